@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Yummy.List;
+using Yummy.Serialisation;
+using Yummy.Types;
+
+namespace Yummy.Client.Lists;
+
+/// <summary>
+/// Web-backed location lookups using the "location" endpoint.
+/// </summary>
+public class LocationWebQuery(YummyWebApiClient api) : ILocationQuery
+{
+    const string path = "location";
+    private readonly YummyWebApiClient webapi = api;
+
+
+    public async Task<IEnumerable<int>> GetActiveAsync(DateTime startDate, DateTime endDate)
+    {
+        // Dates go into the route as yyyy-MM-dd, so any time of day on either bound is dropped.
+        var result = await webapi.GetAsync<IEnumerable<int>>($"{path}/active/{startDate:yyyy-MM-dd}/{endDate:yyyy-MM-dd}");
+        return result;
+    }
+
+    public async Task<IEnumerable<Location>> GetAllAsync()
+    {
+        var result = await webapi.GetAsync<IEnumerable<Location>>($"{path}/");
+        return result;
+    }
+
+    /// <summary>
+    /// Explicit implementation, so PullAllAsync is only reachable through the sync query interface,
+    /// not on LocationWebQuery itself.
+    /// </summary>
+    async Task<ResultMessage<IEnumerable<Location>>> Sync.IBasicSyncQuery<Location>.PullAllAsync()
+    {
+        return await webapi.GetResultMessageAsync<IEnumerable<Location>>(path, SerializationMethod.Newtonsoft);
+    }
+}

@@ -1,0 +1,26 @@
+using Talredex.Super;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Yummy.Serialisation;
+using Yummy.Types;
+using Yummy.Work;
+
+namespace Yummy.Client.Lists;
+
+/// <summary>
+/// Pulls timesheet activities for sync from the "work" endpoint.
+/// </summary>
+public class TimesheetActivityWebQuery(YummyWebApiClient api) : Sync.IBasicSyncQuery<TimesheetActivityDto>
+{
+    const string path = "work";
+    private readonly YummyWebApiClient webapi = api;
+
+
+    public async Task<ResultMessage<IEnumerable<TimesheetActivityDto>>> PullAllAsync()
+    {
+        var pth = $"{path}/activityp";
+        // Uses System.Text.Json, unlike the other list pulls which deserialise with Newtonsoft.
+        return await webapi.GetResultMessageAsync<IEnumerable<TimesheetActivityDto>>(pth, SerializationMethod.SystemTextJson);
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.Extensions.Logging;
+using System;
+using Yummy.Agronomy;
+using Yummy.Client.DataStore;
+using Yummy.Logging;
+using Yummy.Sync;
+
+namespace Yummy.Client.Sync
+{
+    /// <summary>
+    /// Keeps field summaries keyed by an Int32 id in step with the service, using the basic sync
+    /// base with no keep window.
+    /// </summary>
+    public class FieldSummarySyncSlave : BasicSyncSlave<FieldSummary,Int32>
+    {
+        public FieldSummarySyncSlave(IBasicDatastore<FieldSummary> store, IMemoryStore<FieldSummary,Int32> memstore, YummyWebApiClient webApiClient, IBasicSyncQuery<FieldSummary> query, ILoggerFacade logger, TimeSpan maxTimeOffline, TimeSpan refreshPeriod,String title) : base(store, memstore, webApiClient, query, logger, maxTimeOffline, refreshPeriod,title)
+        {
+        }
+    }
+}

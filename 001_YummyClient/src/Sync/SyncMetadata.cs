@@ -1,0 +1,3 @@
+namespace Yummy.Client.Sync
+{
+}

@@ -1,0 +1,37 @@
+using Telvovo.App;
+using System.Diagnostics;
+using Prism.Commands;
+using Telvovo.Types;
+
+namespace ZensaRix.Home
+{
+    public class NewsViewModel : BindableBase
+    {
+        readonly FarmAppSettings farmApp;
+        readonly IAppConfig localConfig;
+
+        public NewsViewModel()
+        {
+            this.LaunchUrlCommand = new DelegateCommand<string>(ExecuteLaunchUrl);
+        }
+
+        /// <summary>
+        /// The arguments are not stored; both constructors only set up the launch command.
+        /// </summary>
+        public NewsViewModel(FarmAppSettings farmApp, IAppConfig localConfig)
+        {
+            this.LaunchUrlCommand = new DelegateCommand<string>(ExecuteLaunchUrl);
+        }
+
+        public DelegateCommand<string> LaunchUrlCommand { get; private set; }
+
+        private void ExecuteLaunchUrl(string url)
+        {
+            // UseShellExecute hands the string to the shell, so the default browser or handler
+            // opens it; a null or empty string throws.
+            var uri = new ProcessStartInfo(url);
+            uri.UseShellExecute = true;
+            Process.Start(uri);
+        }
+    }
+}

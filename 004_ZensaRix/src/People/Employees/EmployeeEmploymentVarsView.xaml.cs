@@ -1,0 +1,23 @@
+using Dapplo.Microsoft.Extensions.Hosting.AppServices;
+using Dapplo.Microsoft.Extensions.Hosting.Wpf;
+using Microsoft.Extensions.DependencyInjection;
+using System.Windows;
+using System.Windows.Controls;
+using Yummy.Employees;
+using YummyCore;
+using YummyCore.Helpers;
+
+namespace ZensaRix.People.Employees
+{
+    public partial class EmployeeEmploymentVarsView : UserControl
+    {
+        /// <summary>
+        /// The version list and editor bind EmploymentVarsHistory and CurrentEmploymentVars from
+        /// the data context.
+        /// </summary>
+        public EmployeeEmploymentVarsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

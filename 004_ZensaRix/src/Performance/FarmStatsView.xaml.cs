@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using Prism.Commands;
+using Yummy.Client.Reports;
+using Yummy.Client.UI;
+
+namespace ZensaRix.Performance;
+
+/// <summary>
+/// Interaction logic for FarmStatsView.xaml
+/// </summary>
+public partial class FarmStatsView : UserControl
+{
+    public FarmStatsView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,3 @@
+namespace ZensaRix.Performance.PerfPage
+{
+}

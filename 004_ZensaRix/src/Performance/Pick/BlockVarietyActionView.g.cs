@@ -1,0 +1,7 @@
+namespace ZensaRix.Performance.Pick {
+    public partial class BlockVarietyActionView : System.Windows.Controls.UserControl {
+        public BlockVarietyActionView() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace ZensaRix.Performance.Pick;
+
+public partial class PickOverview : UserControl
+{
+    public PickOverview()
+    {
+        InitializeComponent();
+    }
+}

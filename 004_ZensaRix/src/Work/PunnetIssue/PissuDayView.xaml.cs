@@ -1,0 +1,21 @@
+using System.CodeDom.Compiler;
+using System.Reactive.Subjects;
+using System.Windows;
+using System.Windows.Controls;
+using Yummy.Client.UI;
+using Yummy.Types;
+using YummyCore;
+using ZensaRix.Shell.Commands;
+using ZensaRix.Shell.Messages;
+using ZensaRix.Shell.Tools;
+
+namespace ZensaRix.Work.PunnetIssue
+{
+    public partial class PissuDayView : UserControl
+    {
+        public PissuDayView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace Talredex.Super.Saff;
+
+public enum SaffMessageActionType
+{
+    ContributionTransactionRequest,
+    MemberVerificationRequest
+}
+
+/// <summary>
+/// Error is declared after Warning, so it sorts higher.
+/// </summary>
+public enum SaffValidationSeverity
+{
+    Warning,
+    Error
+}
+
+/// <summary>
+/// Other is first, so it is the default value.
+/// </summary>
+public enum SaffSexCode
+{
+    Other,
+    Male,
+    Female
+}

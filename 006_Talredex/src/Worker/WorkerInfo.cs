@@ -1,0 +1,11 @@
+using Talredex.Models;
+using Talredex.Protobuf;
+
+namespace Talredex.Worker;
+
+public record WorkerInfo(long WorkerId, string FirstName, string LastName, DateTime DateOfBirth, string WorkerEmail, string LoginUsername, string LoginEmail)
+{
+    public string LoginUsername { get; set; } = LoginUsername;
+
+    public string LoginEmail { get; set; } = LoginEmail;
+}

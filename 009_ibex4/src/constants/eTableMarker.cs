@@ -1,0 +1,11 @@
+namespace ibex4.constants
+{
+	enum eTableMarker
+	{
+		/// <summary>
+		/// None is zero, the default.
+		/// </summary>
+		none,
+		row_equivalent
+	}
+}

@@ -1,0 +1,11 @@
+namespace ibex4.fonts
+{
+    /// <summary>
+    /// Anchor offsets and loaded anchors are held at matching indices.
+    /// </summary>
+    internal class BaseRecord
+    {
+        internal AnchorTable[] AnchorTables;
+        internal int[] AnchorTableOffsets;
+    }
+}

@@ -1,0 +1,311 @@
+namespace ibex4.fonts
+{
+/// <summary>
+/// Static lookup from a Unicode code point to a byte position in the Central European single-byte
+/// code page. It is declared abstract and holds only static members, so it is never instantiated
+/// and callers go through getGlyphIndex. Each position from 0 to 255 is the target of at most one
+/// code point. Positions 129, 131, 136, 144 and 152 are the target of none.
+/// </summary>
+public abstract class CodePage1250
+{
+	/// <summary>
+	/// Keys are Unicode code points and values are byte positions from 0 to 255. The table is
+	/// filled once, in the static constructor, and nothing shown changes it afterwards.
+	/// </summary>
+	private static collections.ExtendedMap<int, int> _unicode_to_glyph_index;
+	/// <summary>
+	/// The runtime runs this before the first access to the class, so getGlyphIndex never sees an
+	/// empty table. Every entry is added here, and a new entry must use a code point that is not
+	/// already a key.
+	/// </summary>
+	static CodePage1250()
+	{
+		_unicode_to_glyph_index = new collections.ExtendedMap<int, int>();
+		// Positions 0 to 127 map to themselves, so ASCII text keeps its byte values. Code point 0
+		// also returns 0, the same result as a character with no entry, so a caller cannot tell
+		// the two apart from the return value.
+		_unicode_to_glyph_index.Add(0,0);
+		_unicode_to_glyph_index.Add(1,1);
+		_unicode_to_glyph_index.Add(2,2);
+		_unicode_to_glyph_index.Add(3,3);
+		_unicode_to_glyph_index.Add(4,4);
+		_unicode_to_glyph_index.Add(5,5);
+		_unicode_to_glyph_index.Add(6,6);
+		_unicode_to_glyph_index.Add(7,7);
+		_unicode_to_glyph_index.Add(8,8);
+		_unicode_to_glyph_index.Add(9,9);
+		_unicode_to_glyph_index.Add(10,10);
+		_unicode_to_glyph_index.Add(11,11);
+		_unicode_to_glyph_index.Add(12,12);
+		_unicode_to_glyph_index.Add(13,13);
+		_unicode_to_glyph_index.Add(14,14);
+		_unicode_to_glyph_index.Add(15,15);
+		_unicode_to_glyph_index.Add(16,16);
+		_unicode_to_glyph_index.Add(17,17);
+		_unicode_to_glyph_index.Add(18,18);
+		_unicode_to_glyph_index.Add(19,19);
+		_unicode_to_glyph_index.Add(20,20);
+		_unicode_to_glyph_index.Add(21,21);
+		_unicode_to_glyph_index.Add(22,22);
+		_unicode_to_glyph_index.Add(23,23);
+		_unicode_to_glyph_index.Add(24,24);
+		_unicode_to_glyph_index.Add(25,25);
+		_unicode_to_glyph_index.Add(26,26);
+		_unicode_to_glyph_index.Add(27,27);
+		_unicode_to_glyph_index.Add(28,28);
+		_unicode_to_glyph_index.Add(29,29);
+		_unicode_to_glyph_index.Add(30,30);
+		_unicode_to_glyph_index.Add(31,31);
+		_unicode_to_glyph_index.Add(32,32);
+		_unicode_to_glyph_index.Add(33,33);
+		_unicode_to_glyph_index.Add(34,34);
+		_unicode_to_glyph_index.Add(35,35);
+		_unicode_to_glyph_index.Add(36,36);
+		_unicode_to_glyph_index.Add(37,37);
+		_unicode_to_glyph_index.Add(38,38);
+		_unicode_to_glyph_index.Add(39,39);
+		_unicode_to_glyph_index.Add(40,40);
+		_unicode_to_glyph_index.Add(41,41);
+		_unicode_to_glyph_index.Add(42,42);
+		_unicode_to_glyph_index.Add(43,43);
+		_unicode_to_glyph_index.Add(44,44);
+		_unicode_to_glyph_index.Add(45,45);
+		_unicode_to_glyph_index.Add(46,46);
+		_unicode_to_glyph_index.Add(47,47);
+		_unicode_to_glyph_index.Add(48,48);
+		_unicode_to_glyph_index.Add(49,49);
+		_unicode_to_glyph_index.Add(50,50);
+		_unicode_to_glyph_index.Add(51,51);
+		_unicode_to_glyph_index.Add(52,52);
+		_unicode_to_glyph_index.Add(53,53);
+		_unicode_to_glyph_index.Add(54,54);
+		_unicode_to_glyph_index.Add(55,55);
+		_unicode_to_glyph_index.Add(56,56);
+		_unicode_to_glyph_index.Add(57,57);
+		_unicode_to_glyph_index.Add(58,58);
+		_unicode_to_glyph_index.Add(59,59);
+		_unicode_to_glyph_index.Add(60,60);
+		_unicode_to_glyph_index.Add(61,61);
+		_unicode_to_glyph_index.Add(62,62);
+		_unicode_to_glyph_index.Add(63,63);
+		_unicode_to_glyph_index.Add(64,64);
+		_unicode_to_glyph_index.Add(65,65);
+		_unicode_to_glyph_index.Add(66,66);
+		_unicode_to_glyph_index.Add(67,67);
+		_unicode_to_glyph_index.Add(68,68);
+		_unicode_to_glyph_index.Add(69,69);
+		_unicode_to_glyph_index.Add(70,70);
+		_unicode_to_glyph_index.Add(71,71);
+		_unicode_to_glyph_index.Add(72,72);
+		_unicode_to_glyph_index.Add(73,73);
+		_unicode_to_glyph_index.Add(74,74);
+		_unicode_to_glyph_index.Add(75,75);
+		_unicode_to_glyph_index.Add(76,76);
+		_unicode_to_glyph_index.Add(77,77);
+		_unicode_to_glyph_index.Add(78,78);
+		_unicode_to_glyph_index.Add(79,79);
+		_unicode_to_glyph_index.Add(80,80);
+		_unicode_to_glyph_index.Add(81,81);
+		_unicode_to_glyph_index.Add(82,82);
+		_unicode_to_glyph_index.Add(83,83);
+		_unicode_to_glyph_index.Add(84,84);
+		_unicode_to_glyph_index.Add(85,85);
+		_unicode_to_glyph_index.Add(86,86);
+		_unicode_to_glyph_index.Add(87,87);
+		_unicode_to_glyph_index.Add(88,88);
+		_unicode_to_glyph_index.Add(89,89);
+		_unicode_to_glyph_index.Add(90,90);
+		_unicode_to_glyph_index.Add(91,91);
+		_unicode_to_glyph_index.Add(92,92);
+		_unicode_to_glyph_index.Add(93,93);
+		_unicode_to_glyph_index.Add(94,94);
+		_unicode_to_glyph_index.Add(95,95);
+		_unicode_to_glyph_index.Add(96,96);
+		_unicode_to_glyph_index.Add(97,97);
+		_unicode_to_glyph_index.Add(98,98);
+		_unicode_to_glyph_index.Add(99,99);
+		_unicode_to_glyph_index.Add(100,100);
+		_unicode_to_glyph_index.Add(101,101);
+		_unicode_to_glyph_index.Add(102,102);
+		_unicode_to_glyph_index.Add(103,103);
+		_unicode_to_glyph_index.Add(104,104);
+		_unicode_to_glyph_index.Add(105,105);
+		_unicode_to_glyph_index.Add(106,106);
+		_unicode_to_glyph_index.Add(107,107);
+		_unicode_to_glyph_index.Add(108,108);
+		_unicode_to_glyph_index.Add(109,109);
+		_unicode_to_glyph_index.Add(110,110);
+		_unicode_to_glyph_index.Add(111,111);
+		_unicode_to_glyph_index.Add(112,112);
+		_unicode_to_glyph_index.Add(113,113);
+		_unicode_to_glyph_index.Add(114,114);
+		_unicode_to_glyph_index.Add(115,115);
+		_unicode_to_glyph_index.Add(116,116);
+		_unicode_to_glyph_index.Add(117,117);
+		_unicode_to_glyph_index.Add(118,118);
+		_unicode_to_glyph_index.Add(119,119);
+		_unicode_to_glyph_index.Add(120,120);
+		_unicode_to_glyph_index.Add(121,121);
+		_unicode_to_glyph_index.Add(122,122);
+		_unicode_to_glyph_index.Add(123,123);
+		_unicode_to_glyph_index.Add(124,124);
+		_unicode_to_glyph_index.Add(125,125);
+		_unicode_to_glyph_index.Add(126,126);
+		_unicode_to_glyph_index.Add(127,127);
+		// From here on the byte values are not code points. For example, the euro sign, code point
+		// 8364, is written as byte 128, and a table of code points would have no slot for it.
+		// Entries are listed in byte order, and the jumps from 128 to 130 and from 135 to 137 are
+		// the positions no code point maps to.
+		_unicode_to_glyph_index.Add(8364,128);
+		_unicode_to_glyph_index.Add(8218,130);
+		_unicode_to_glyph_index.Add(8222,132);
+		_unicode_to_glyph_index.Add(8230,133);
+		_unicode_to_glyph_index.Add(8224,134);
+		_unicode_to_glyph_index.Add(8225,135);
+		_unicode_to_glyph_index.Add(8240,137);
+		// Accented Latin letters from above U+00FF are scattered through the upper half. For
+		// example, code point 352 goes to 138 and its lowercase 353 goes to 154, so case pairs are
+		// not a fixed distance apart.
+		_unicode_to_glyph_index.Add(352,138);
+		_unicode_to_glyph_index.Add(8249,139);
+		_unicode_to_glyph_index.Add(346,140);
+		_unicode_to_glyph_index.Add(356,141);
+		_unicode_to_glyph_index.Add(381,142);
+		_unicode_to_glyph_index.Add(377,143);
+		_unicode_to_glyph_index.Add(8216,145);
+		_unicode_to_glyph_index.Add(8217,146);
+		_unicode_to_glyph_index.Add(8220,147);
+		_unicode_to_glyph_index.Add(8221,148);
+		_unicode_to_glyph_index.Add(8226,149);
+		_unicode_to_glyph_index.Add(8211,150);
+		_unicode_to_glyph_index.Add(8212,151);
+		// No entry maps to 152. A code point with no entry cannot reach that position and returns
+		// 0 instead.
+		_unicode_to_glyph_index.Add(8482,153);
+		_unicode_to_glyph_index.Add(353,154);
+		_unicode_to_glyph_index.Add(8250,155);
+		_unicode_to_glyph_index.Add(347,156);
+		_unicode_to_glyph_index.Add(357,157);
+		_unicode_to_glyph_index.Add(382,158);
+		_unicode_to_glyph_index.Add(378,159);
+		// Where a Latin-1 character is also in this code page it keeps its own value, as here 160
+		// goes to 160. The other positions in 160 to 255 hold letters from the U+0100 to U+017F
+		// range or spacing diacritics. For example, 321 goes to 163 and 729 goes to 255.
+		_unicode_to_glyph_index.Add(160,160);
+		_unicode_to_glyph_index.Add(711,161);
+		_unicode_to_glyph_index.Add(728,162);
+		_unicode_to_glyph_index.Add(321,163);
+		_unicode_to_glyph_index.Add(164,164);
+		_unicode_to_glyph_index.Add(260,165);
+		_unicode_to_glyph_index.Add(166,166);
+		_unicode_to_glyph_index.Add(167,167);
+		_unicode_to_glyph_index.Add(168,168);
+		_unicode_to_glyph_index.Add(169,169);
+		_unicode_to_glyph_index.Add(350,170);
+		_unicode_to_glyph_index.Add(171,171);
+		_unicode_to_glyph_index.Add(172,172);
+		_unicode_to_glyph_index.Add(173,173);
+		_unicode_to_glyph_index.Add(174,174);
+		_unicode_to_glyph_index.Add(379,175);
+		_unicode_to_glyph_index.Add(176,176);
+		_unicode_to_glyph_index.Add(177,177);
+		_unicode_to_glyph_index.Add(731,178);
+		_unicode_to_glyph_index.Add(322,179);
+		_unicode_to_glyph_index.Add(180,180);
+		_unicode_to_glyph_index.Add(181,181);
+		_unicode_to_glyph_index.Add(182,182);
+		_unicode_to_glyph_index.Add(183,183);
+		_unicode_to_glyph_index.Add(184,184);
+		_unicode_to_glyph_index.Add(261,185);
+		_unicode_to_glyph_index.Add(351,186);
+		_unicode_to_glyph_index.Add(187,187);
+		_unicode_to_glyph_index.Add(317,188);
+		_unicode_to_glyph_index.Add(733,189);
+		_unicode_to_glyph_index.Add(318,190);
+		_unicode_to_glyph_index.Add(380,191);
+		_unicode_to_glyph_index.Add(340,192);
+		_unicode_to_glyph_index.Add(193,193);
+		_unicode_to_glyph_index.Add(194,194);
+		_unicode_to_glyph_index.Add(258,195);
+		_unicode_to_glyph_index.Add(196,196);
+		_unicode_to_glyph_index.Add(313,197);
+		_unicode_to_glyph_index.Add(262,198);
+		_unicode_to_glyph_index.Add(199,199);
+		_unicode_to_glyph_index.Add(268,200);
+		_unicode_to_glyph_index.Add(201,201);
+		_unicode_to_glyph_index.Add(280,202);
+		_unicode_to_glyph_index.Add(203,203);
+		_unicode_to_glyph_index.Add(282,204);
+		_unicode_to_glyph_index.Add(205,205);
+		_unicode_to_glyph_index.Add(206,206);
+		_unicode_to_glyph_index.Add(270,207);
+		_unicode_to_glyph_index.Add(272,208);
+		_unicode_to_glyph_index.Add(323,209);
+		_unicode_to_glyph_index.Add(327,210);
+		_unicode_to_glyph_index.Add(211,211);
+		_unicode_to_glyph_index.Add(212,212);
+		_unicode_to_glyph_index.Add(336,213);
+		_unicode_to_glyph_index.Add(214,214);
+		_unicode_to_glyph_index.Add(215,215);
+		_unicode_to_glyph_index.Add(344,216);
+		_unicode_to_glyph_index.Add(366,217);
+		_unicode_to_glyph_index.Add(218,218);
+		_unicode_to_glyph_index.Add(368,219);
+		_unicode_to_glyph_index.Add(220,220);
+		_unicode_to_glyph_index.Add(221,221);
+		_unicode_to_glyph_index.Add(354,222);
+		_unicode_to_glyph_index.Add(223,223);
+		_unicode_to_glyph_index.Add(341,224);
+		_unicode_to_glyph_index.Add(225,225);
+		_unicode_to_glyph_index.Add(226,226);
+		_unicode_to_glyph_index.Add(259,227);
+		_unicode_to_glyph_index.Add(228,228);
+		_unicode_to_glyph_index.Add(314,229);
+		_unicode_to_glyph_index.Add(263,230);
+		_unicode_to_glyph_index.Add(231,231);
+		_unicode_to_glyph_index.Add(269,232);
+		_unicode_to_glyph_index.Add(233,233);
+		_unicode_to_glyph_index.Add(281,234);
+		_unicode_to_glyph_index.Add(235,235);
+		_unicode_to_glyph_index.Add(283,236);
+		_unicode_to_glyph_index.Add(237,237);
+		_unicode_to_glyph_index.Add(238,238);
+		_unicode_to_glyph_index.Add(271,239);
+		_unicode_to_glyph_index.Add(273,240);
+		_unicode_to_glyph_index.Add(324,241);
+		_unicode_to_glyph_index.Add(328,242);
+		_unicode_to_glyph_index.Add(243,243);
+		_unicode_to_glyph_index.Add(244,244);
+		_unicode_to_glyph_index.Add(337,245);
+		_unicode_to_glyph_index.Add(246,246);
+		_unicode_to_glyph_index.Add(247,247);
+		_unicode_to_glyph_index.Add(345,248);
+		_unicode_to_glyph_index.Add(367,249);
+		_unicode_to_glyph_index.Add(250,250);
+		_unicode_to_glyph_index.Add(369,251);
+		_unicode_to_glyph_index.Add(252,252);
+		_unicode_to_glyph_index.Add(253,253);
+		_unicode_to_glyph_index.Add(355,254);
+		_unicode_to_glyph_index.Add(729,255);
+	}
+
+	/// <summary>
+	/// Returns the byte position for a code point. For example, 65 gives 65, 8364 gives 128 and 352
+	/// gives 138. Any code point without an entry gives 0, including negative values and values
+	/// above the U+FFFF range, so the result is always between 0 and 255. The method only reads the
+	/// table, which the static constructor has already filled.
+	/// </summary>
+	public static int getGlyphIndex(int code_point)
+	{
+		// The key is checked before the indexer is used, so a missing code point falls through to
+		// the default rather than reaching the indexer.
+		if (_unicode_to_glyph_index.ContainsKey(code_point))
+		{
+			return _unicode_to_glyph_index[code_point];
+		}
+		// A value of 0 means the code page has no position for this character. It also equals the
+		// result for code point 0 itself.
+		return 0;
+	}
+}
+}

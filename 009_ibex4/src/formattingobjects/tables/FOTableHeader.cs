@@ -1,0 +1,21 @@
+using System;
+using ibex4.formattingobjects;
+using ibex4.renderer;
+
+namespace ibex4.formattingobjects.tables
+{
+    /// <summary>
+    /// Lays out exactly as a body; only the name used in error messages differs.
+    /// </summary>
+    internal class FOTableHeader : FOTableHeaderOrFooter, ICloneable
+    {
+        public FOTableHeader(FRenderingContext rc)
+            : base(rc)
+        {
+        }
+        public override string getDescriptionForErrorMessages()
+        {
+            return "table-header";
+        }
+    }
+}

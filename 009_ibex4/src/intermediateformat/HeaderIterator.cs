@@ -1,0 +1,14 @@
+using ibex4.formattingobjects;
+using ibex4.logical;
+using ibex4.renderer;
+
+namespace ibex4.intermediateformat;
+
+/// <summary>
+/// Replays a stored subset from the given offset, halting at the end of the FO "table-header"
+/// element.
+/// </summary>
+internal class HeaderIterator : SubsetIterator
+{
+    public HeaderIterator(FIntermediateFormat inter, long offset, FStorageLocation StorageLocation) : base(inter, offset, StorageLocation, EHaltingNamespace.FO, "table-header") { }
+}

@@ -1,0 +1,19 @@
+using ibex4.datatypes;
+using ibex4.formattingobjects;
+using ibex4.formattingobjects.inline;
+using ibex4.logical;
+using ibex4.properties;
+using ibex4.properties.datatype;
+using ibex4.properties.generated;
+using ibex4.renderer;
+using ibex4.formatters;
+
+namespace ibex4.layout
+{
+	/// <summary>
+	/// Character-data rules apply unchanged.
+	/// </summary>
+	internal class CustomPageNumberCitationPlacerBehaviour : PCDATAPlacerBehaviour
+	{
+	}
+}

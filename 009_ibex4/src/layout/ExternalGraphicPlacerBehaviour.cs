@@ -1,0 +1,10 @@
+namespace ibex4.layout {
+	/// <summary>
+	/// Images accept space-start and space-end.
+	/// </summary>
+	internal class ExternalGraphicPlacerBehaviour : PlacerBehaviour {
+		public override bool getElementCanHaveSpaceStartAndEnd() {
+			return true;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace ibex4.layout
+{
+    /// <summary>
+    /// Plain text keeps every default of PlacerBehaviour.
+    /// </summary>
+    internal class PCDATAPlacerBehaviour : PlacerBehaviour
+    {
+    }
+}

@@ -1,0 +1,35 @@
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// Defines no initialise or getDefault, so its starting value is whatever the Property base sets.
+/// </summary>
+internal class ActiveStateProperty : Property
+{
+
+
+    public static string getPropertyName()
+    {
+        return "active-state";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.ACTIVE_STATE_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public ActiveStateProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

@@ -1,0 +1,46 @@
+using TextNode = ibex4.flow.node.TextNode;
+using FRenderingContext = ibex4.renderer.FRenderingContext;
+using Character = ibex4.flow.characters.Character;
+namespace ibex4.properties.generated {
+    /// <summary>
+    /// 7.29.18 border-bottom-color
+    /// Inherited?:   no
+    /// Percentages:  N/A
+    /// Media:        visual
+    /// </summary>
+    internal class BorderBottomColorProperty  : ibex4.properties.bases.ColorInherit {
+
+        public static string getPropertyName() 
+        {
+            return "border-bottom-color";
+        }
+
+
+        /// <summary>
+        /// Id 47 must stay unique across property classes; this run numbers properties one after
+        /// another.
+        /// </summary>
+        public override int getId() 
+        {
+            return 47;
+        }
+
+
+        /// <summary>
+        /// No initialise override here; the initial color comes from ColorInherit.
+        /// </summary>
+        public override string getName() 
+        {
+            return getPropertyName();
+        }
+        
+        
+        /// <summary>
+        /// Only the name and id differ from the other border color classes.
+        /// </summary>
+        public BorderBottomColorProperty(FRenderingContext rc) : base(rc)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using ibex4.interfaces;
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// Marked NotParseable, and declares no initialise or getDefault, so its starting value comes from
+/// StringProperty.
+/// </summary>
+internal class ExternalDestinationProperty : StringProperty, NotParseable
+{
+
+
+    public static string getPropertyName()
+    {
+        return "external-destination";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.EXTERNAL_DESTINATION_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public ExternalDestinationProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

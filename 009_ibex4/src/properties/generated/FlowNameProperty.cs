@@ -1,0 +1,35 @@
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// No default is declared. initialise and the starting value come from StringProperty.
+/// </summary>
+internal class FlowNameProperty : StringProperty
+{
+
+
+    public static string getPropertyName()
+    {
+        return "flow-name";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.FLOW_NAME_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public FlowNameProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

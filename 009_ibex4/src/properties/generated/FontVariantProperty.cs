@@ -1,0 +1,60 @@
+using TextNode = ibex4.flow.node.TextNode;
+using FRenderingContext = ibex4.renderer.FRenderingContext;
+using Character = ibex4.flow.characters.Character;
+namespace ibex4.properties.generated {
+    /// <summary>
+    /// 7.9.3 font-variant
+    /// Inherited?:   yes
+    /// Percentages:  N/A
+    /// Media:        visual
+    /// </summary>
+    internal class FontVariantProperty  : StringProperty {
+
+        public static string getPropertyName() 
+        {
+            return "font-variant";
+        }
+
+
+        /// <summary>
+        /// Id 71 must stay unique across property classes; this run numbers properties one after
+        /// another.
+        /// </summary>
+        public override int getId() 
+        {
+            return 71;
+        }
+
+
+        /// <summary>
+        /// Seeds the specified value with "normal", the same literal getDefault returns; change
+        /// both together.
+        /// </summary>
+        public override void initialise(FRenderingContext rc) 
+        {
+            setSpecified(rc, "normal");
+        }
+
+
+        /// <summary>
+        /// Static, so the default can be read without an instance; it must match what initialise
+        /// sets.
+        /// </summary>
+        public static string getDefault(FRenderingContext rc) 
+        {
+            return "normal";
+        }
+    
+    
+        public override string getName() 
+        {
+            return getPropertyName();
+        }
+        
+        
+        public FontVariantProperty(FRenderingContext rc) : base(rc)
+        {
+
+        }
+    }
+}

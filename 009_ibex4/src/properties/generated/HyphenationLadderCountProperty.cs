@@ -1,0 +1,59 @@
+using TextNode = ibex4.flow.node.TextNode;
+using FRenderingContext = ibex4.renderer.FRenderingContext;
+using Character = ibex4.flow.characters.Character;
+namespace ibex4.properties.generated {
+    /// <summary>
+    /// 7.33.1 hyphenation-ladder-count
+    /// Inherited?:   yes
+    /// Percentages:  N/A
+    /// Media:        visual
+    /// </summary>
+    internal class HyphenationLadderCountProperty  : Property {
+
+        public static string getPropertyName() 
+        {
+            return "hyphenation-ladder-count";
+        }
+
+
+        /// <summary>
+        /// Id 80 must stay unique across property classes; this run numbers properties one after
+        /// another.
+        /// </summary>
+        public override int getId() 
+        {
+            return 80;
+        }
+
+
+        /// <summary>
+        /// Seeds a single-space string, the same literal getDefault returns; change both together.
+        /// </summary>
+        public override void initialise(FRenderingContext rc) 
+        {
+            setSpecified(rc, " ");
+        }
+
+
+        /// <summary>
+        /// Static, so the default can be read without an instance; it must match what initialise
+        /// sets.
+        /// </summary>
+        public static string getDefault(FRenderingContext rc) 
+        {
+            return " ";
+        }
+    
+    
+        public override string getName() 
+        {
+            return getPropertyName();
+        }
+        
+        
+        public HyphenationLadderCountProperty(FRenderingContext rc) : base(rc)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using ibex4.interfaces;
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// Carries the NotParseable marker like external-destination. With no initialise override,
+/// StringProperty supplies the starting value.
+/// </summary>
+internal class InternalDestinationProperty : StringProperty, NotParseable
+{
+
+
+    public static string getPropertyName()
+    {
+        return "internal-destination";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.INTERNAL_DESTINATION_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public InternalDestinationProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

@@ -1,0 +1,62 @@
+using TextNode = ibex4.flow.node.TextNode;
+using FRenderingContext = ibex4.renderer.FRenderingContext;
+using Character = ibex4.flow.characters.Character;
+namespace ibex4.properties.generated {
+    /// <summary>
+    /// 7.34.6 margin-bottom
+    /// Inherited?:   no
+    /// Percentages:  refer to width of containing block
+    /// Media:        visual
+    /// </summary>
+    internal class MarginBottomProperty  : ibex4.properties.bases.MarginWidthInherit {
+
+        public static string getPropertyName() 
+        {
+            return "margin-bottom";
+        }
+
+
+        /// <summary>
+        /// Id 82 must stay unique across property classes; this run numbers properties one after
+        /// another.
+        /// </summary>
+        public override int getId() 
+        {
+            return 82;
+        }
+
+
+        /// <summary>
+        /// The default "0pt" is absolute, so the percentage reference does not affect it.
+        /// </summary>
+        public override void initialise(FRenderingContext rc) 
+        {
+            setSpecified(rc, "0pt");
+        }
+
+
+        /// <summary>
+        /// Static, so the default can be read without an instance; it must match what initialise
+        /// sets.
+        /// </summary>
+        public static string getDefault(FRenderingContext rc) 
+        {
+            return "0pt";
+        }
+    
+    
+        public override string getName() 
+        {
+            return getPropertyName();
+        }
+        
+        
+        /// <summary>
+        /// Percentages resolve against height here; for example, 10% of a 500pt height gives 50pt.
+        /// </summary>
+        public MarginBottomProperty(FRenderingContext rc) : base(rc, ibex4.constants.ePercentRefersTo.height)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// A StringProperty with no default. initialise is inherited unchanged from the base.
+/// </summary>
+internal class MasterNameProperty : StringProperty
+{
+
+
+    public static string getPropertyName()
+    {
+        return "master-name";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.MASTER_NAME_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public MasterNameProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

@@ -1,0 +1,46 @@
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+internal class PagePositionProperty : StringProperty
+{
+
+
+    public static string getPropertyName()
+    {
+        return "page-position";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.PAGE_POSITION_PROP_INDEX;
+    }
+
+    /// <summary>
+    /// Starts each instance at "any". getDefault must return the identical literal so both defaults
+    /// agree.
+    /// </summary>
+    public override void initialise(FRenderingContext rc)
+    {
+        setSpecified(rc, "any");
+    }
+
+    public static string? getDefault(FRenderingContext rc)
+    {
+        return "any";
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public PagePositionProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

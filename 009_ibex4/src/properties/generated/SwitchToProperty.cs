@@ -1,0 +1,35 @@
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// No initialise override or getDefault. The starting value comes from the Property base.
+/// </summary>
+internal class SwitchToProperty : Property
+{
+
+
+    public static string getPropertyName()
+    {
+        return "switch-to";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.SWITCH_TO_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public SwitchToProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

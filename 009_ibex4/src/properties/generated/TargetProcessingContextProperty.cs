@@ -1,0 +1,36 @@
+using ibex4.properties.bases;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+/// <summary>
+/// Like target-presentation-context, it declares no default and inherits initialise from the
+/// Property base.
+/// </summary>
+internal class TargetProcessingContextProperty : Property
+{
+
+
+    public static string getPropertyName()
+    {
+        return "target-processing-context";
+    }
+
+    public override int getId()
+    {
+        return (int) ePropIndex.TARGET_PROCESSING_CONTEXT_PROP_INDEX;
+    }
+
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+
+    public TargetProcessingContextProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+
+
+}

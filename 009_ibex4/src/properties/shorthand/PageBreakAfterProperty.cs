@@ -1,0 +1,17 @@
+using System;
+using ibex4.generated;
+using ibex4.constants;
+
+
+namespace ibex4.properties.shorthand
+{
+  /// <summary>
+  /// page-break-after drives break-after together with keep-with-next.
+  /// </summary>
+  internal class PageBreakAfterProperty : PageBreakExpanderProperty
+  {
+	public PageBreakAfterProperty() : base(PropertyName.BREAK_AFTER,PropertyName.KEEP_WITH_NEXT,PrecisionLevels.PAGE_BREAK_AFTER) {}
+	public override string getName() {return getPropertyName();}
+    public new static String getPropertyName() {return "page-break-after";}
+  }
+}

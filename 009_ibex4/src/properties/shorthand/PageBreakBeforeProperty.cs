@@ -1,0 +1,17 @@
+using System;
+using ibex4.generated;
+using ibex4.constants;
+
+
+namespace ibex4.properties.shorthand
+{
+  /// <summary>
+  /// page-break-before drives break-before together with keep-with-next.
+  /// </summary>
+  internal class PageBreakBeforeProperty : PageBreakExpanderProperty
+  {
+	public PageBreakBeforeProperty() : base(PropertyName.BREAK_BEFORE,PropertyName.KEEP_WITH_NEXT,PrecisionLevels.PAGE_BREAK_BEFORE) {}
+	public override string getName() {return getPropertyName();}
+    public new static String getPropertyName() {return "page-break-before";}
+  }
+}

@@ -1,0 +1,32 @@
+using ibex4.constants;
+using ibex4.renderer;
+
+namespace ibex4.properties.special;
+
+/// <summary>
+/// Property defaulting to "600", set by initialise.
+/// </summary>
+internal class UnderlineOffsetProperty : Property
+{
+    public UnderlineOffsetProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+
+    public static new string getPropertyName()
+    {
+        return "underline-offset";
+    }
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+    /// <summary>
+    /// Every new instance starts specified as "600" before any user value is applied.
+    /// </summary>
+    public override void initialise(FRenderingContext rc)
+    {
+        setSpecified(rc, "600");
+    }
+}

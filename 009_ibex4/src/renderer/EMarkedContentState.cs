@@ -1,0 +1,13 @@
+namespace ibex4.renderer
+{
+	enum EMarkedContentState
+	{
+		/// <summary>
+		/// Uninitialized is zero, the state before marked content is opened.
+		/// </summary>
+		Uninitialized,
+		Text,
+		Link,
+		Artifact
+	}
+}

@@ -1,0 +1,15 @@
+using ibex4.collections;
+using ibex4.formattingobjects;
+using ibex4.logging;
+
+
+
+namespace ibex4.renderer
+{
+    /// <summary>
+    /// Map type kept distinct so pending blocks are not mixed up with other maps.
+    /// </summary>
+    class PendingBlockMap : ExtendedMap<object, object>
+    {
+    }
+}

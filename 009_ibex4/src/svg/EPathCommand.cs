@@ -1,0 +1,31 @@
+namespace ibex4.svg
+{
+	enum EPathCommand {
+		/// <summary>
+		/// The first two members mark missing neighbours rather than path commands.
+		/// </summary>
+		NoPreviousCommand,
+		NoNextCommand,
+        Unknown,
+        MoveToAbsolute,
+		MoveToRelative,
+        LineToAbsolute,
+        LineToRelative,
+        VerticalLineToAbsolute,
+        VerticalLineToRelative,
+        HorizontalLineToAbsolute,
+        HorizontalLineToRelative,
+		CurveToAbsolute,
+		CurveToRelative,
+		SmoothCurveToAbsolute,
+		SmoothCurveToRelative,
+		QuadraticBézierCurveAbsolute,
+		QuadraticBézierCurveRelative,
+		SmoothQuadraticBézierCurveAbsolute,
+		SmoothQuadraticBézierCurveRelative,
+		EllipticalArcAbsolute,
+		EllipticalArcRelative,
+		ClosePathAbsolute,
+		ClosePathRelative
+	};
+}

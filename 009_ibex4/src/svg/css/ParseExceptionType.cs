@@ -1,0 +1,4 @@
+namespace ibex4.svg.css
+{
+    public enum ParseExceptionType { Warning, Error };
+}

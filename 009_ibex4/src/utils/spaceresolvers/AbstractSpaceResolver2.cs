@@ -1,0 +1,3 @@
+namespace ibex4.utils.spaceresolvers
+{
+}

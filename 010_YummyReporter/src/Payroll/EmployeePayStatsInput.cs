@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using Punfai.Report.Model;
+using Yummy.Data;
+using Yummy.Data.Entities;
+using Yummy.Payroll;
+namespace Yummy.Reporter.Payroll;
+/// <summary>
+/// Input for building employee pay statistics up to EndDate.
+/// </summary>
+internal sealed record EmployeePayStatsInput(
+    DateTime EndDate,
+    IReadOnlyList<PayslipDisplayViewModel> Payslips
+);

@@ -1,0 +1,16 @@
+using System.Text.Json;
+using Punfai.Report;
+using Punfai.Report.Module;
+using Punfai.Jasper.Module;
+using Yummy.Payroll;
+using Punfai.Report.Model;
+using Yummy.Data;
+using Yummy.Data.Entities;
+using Yummy.Data.QueryModel;
+
+namespace Yummy.Reporter.Payroll
+{
+    public partial class PayrunReporter
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Telvovo.Terms;
+using Telvovo.Types;
+
+namespace Telvovo.App;
+
+public interface ICachedSeasonQuery<T>
+{
+	/// <summary>
+	/// When refresh is true the data is loaded again; the result may be null.
+	/// </summary>
+	Task<IEnumerable<T>?> GetSeasonAsync(TelvovoSeason season, bool refresh);
+	Task<IEnumerable<T>?> GetDateRangeAsync(DateTime startDate, DateTime endDate, bool refresh);
+}

@@ -1,0 +1,10 @@
+namespace Telvovo.App;
+
+public interface INumberQuery
+{
+	/// <summary>
+	/// Returns null when no number is left.
+	/// </summary>
+	int? GrabNextNumber();
+
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Telvovo.Packing;
+using Telvovo.Types;
+
+namespace Telvovo.Central;
+
+/// <summary>
+/// Pool of central pallet numbers that also consumes pallet-packed events.
+/// </summary>
+public interface IClientCentralPalletNumberStore : IAsyncMessageConsumer<PalletPackedEvent>
+{
+	/// <summary>
+	/// Returns null when the pool is empty; EnsurePlenty refills it.
+	/// </summary>
+	int? GrabNextCentralPalletNumber();
+
+	Task<ResultMessage> EnsurePlenty();
+
+	IEnumerable<int> Pool { get; }
+}

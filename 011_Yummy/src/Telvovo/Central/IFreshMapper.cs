@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Telvovo.Central;
+
+/// <summary>
+/// Loads the mappings for one organisation code.
+/// </summary>
+public interface IFreshMapper
+{
+	Task<FreshMapping> LoadMappings(string telvovoOrgCode);
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Telvovo.Central;
+
+/// <summary>
+/// Reads organisations by code.
+/// </summary>
+public interface IOrganisationQuery
+{
+	Task<IEnumerable<Organisation>> GetAllAsync();
+	Task<Organisation?> GetAsync(string code);
+	Task<IEnumerable<Organisation>> GetManyAsync(IEnumerable<string> codes);
+	/// <summary>
+	/// Returns short summaries instead of full organisation records.
+	/// </summary>
+	Task<IEnumerable<OrgSumm>> GetSummsAsync(IEnumerable<string> codes);
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Telvovo.Types;
+
+namespace Telvovo.Contractors;
+
+/// <summary>
+/// Queries for contractors, filtered by pay and work periods.
+/// </summary>
+public interface IContractorQuery
+{
+	Task<Contractor?> GetAsync(int id);
+	Task<IEnumerable<Contractor>> GetAllAsync();
+	/// <summary>
+	/// Contractors paid in the financial year that ends with finYearEnd.
+	/// </summary>
+	Task<IEnumerable<Contractor>> GetPaidAsync(TelvovoYear finYearEnd);
+	Task<IEnumerable<Contractor>> GetPaidAsync(TelvovoWeek week);
+	Task<IEnumerable<Contractor>> GetWorkingAsync(TelvovoWeek week);
+	/// <summary>
+	/// Returns null when no primary company is set.
+	/// </summary>
+	Task<Contractor?> GetPrimaryCompanyAsync();
+}

@@ -1,0 +1,10 @@
+namespace Telvovo.Dashboard;
+
+/// <summary>
+/// Whether an AWOL suppression rule covers a contractor or a single worker.
+/// </summary>
+public enum AwolSuppressionRuleScope
+{
+	Contractor = 0,
+	Worker = 1
+}

@@ -1,0 +1,11 @@
+namespace Telvovo.Dashboard;
+
+/// <summary>
+/// A worker's state for one day; only Missed counts as absent.
+/// </summary>
+public enum AwolWorkerAttendanceDayState
+{
+	Off = 0,
+	Present = 1,
+	Missed = 2
+}

@@ -1,0 +1,12 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Telvovo.Dashboard;
+
+public interface IAwolDailyWorkerActivityFactQuery
+{
+	/// <summary>
+	/// Gets the daily activity facts from windowStart to windowEnd.
+	/// </summary>
+	Task<IReadOnlyList<AwolDailyWorkerActivityFact>> GetFactsAsync(DateOnly windowStart, DateOnly windowEnd, CancellationToken cancellationToken = default);
+}

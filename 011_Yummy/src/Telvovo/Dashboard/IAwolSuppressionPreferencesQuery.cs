@@ -1,0 +1,12 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Telvovo.Dashboard;
+
+public interface IAwolSuppressionPreferencesQuery
+{
+	/// <summary>
+	/// Reads the stored AWOL suppression preferences.
+	/// </summary>
+	Task<AwolSuppressionPreferences> GetPreferencesAsync(CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,12 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Telvovo.Dashboard;
+
+public interface IAwolSuppressionPreferencesWriter
+{
+	/// <summary>
+	/// Saves the AWOL suppression preferences.
+	/// </summary>
+	Task SavePreferencesAsync(AwolSuppressionPreferences preferences, CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,10 @@
+namespace Telvovo.Employees.Employment;
+
+/// <summary>
+/// Group of employees picked for a bulk employment change.
+/// </summary>
+public enum EmploymentBulkCohort
+{
+	RecentlyActive = 0,
+	RecentlyCreated = 1
+}

@@ -1,0 +1,11 @@
+namespace Telvovo.Employees.Employment;
+
+/// <summary>
+/// What to do with a rate when conditions are applied; NoChange is the default.
+/// </summary>
+public enum EmploymentConditionRateAction
+{
+	NoChange = 0,
+	UseConfiguredRate = 1,
+	SetCustomRate = 2
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Telvovo.List;
+
+/// <summary>
+/// Reads the full list of customers.
+/// </summary>
+public interface ICustomerQuery
+{
+	Task<IEnumerable<Customer>> GetAllAsync();
+}

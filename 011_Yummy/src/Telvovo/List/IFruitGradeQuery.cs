@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Telvovo.List;
+
+/// <summary>
+/// Reads the full list of fruit grades.
+/// </summary>
+public interface IFruitGradeQuery
+{
+	Task<IEnumerable<FruitGrade>> GetAllAsync();
+}

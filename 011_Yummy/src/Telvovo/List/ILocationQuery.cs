@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Telvovo.List;
+
+public interface ILocationQuery
+{
+	Task<IEnumerable<Location>> GetAllAsync();
+	/// <summary>
+	/// Returns only the ids of locations active between the two dates.
+	/// </summary>
+	Task<IEnumerable<int>> GetActiveAsync(DateTime startDate, DateTime endDate);
+
+}

@@ -1,0 +1,34 @@
+using System;
+using Yummy.List;
+using Yummy.Types;
+
+namespace Yummy.Agronomy.Messages
+{
+    /// <summary>
+    /// Message for a deleted cultivar. Id is the guid passed to the constructor, not one taken from
+    /// the cultivar.
+    /// </summary>
+    public class CultivarDeletedOperation : IYummyOperation
+    {
+        private readonly Guid guid;
+        private readonly Cultivar cultivar;
+
+        public Guid Id => this.guid;
+
+        public Cultivar Cultivar => this.cultivar;
+
+        public CultivarDeletedOperation(Guid guid, Cultivar cultivar)
+        {
+            this.guid = guid;
+            this.cultivar = cultivar;
+        }
+
+        /// <summary>
+        /// Wraps this operation in an envelope with the given orgCode, username and stationName.
+        /// </summary>
+        public IEnvelope Envelop(string orgCode, string username, string stationName)
+        {
+            return Envelope<CultivarDeletedOperation>.Create(this, orgCode, username, stationName);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using System.Text;
+
+namespace Yummy.Serialisation
+{
+
+    /// <summary>
+    /// Newtonsoft JSON with camelCase names and ISO dates; bytes are UTF-8 text.
+    /// </summary>
+    public class JsonYummySerializer : IYummySerializer
+    {
+        private static JsonSerializerSettings jsonSettings;
+        public SerializationMethod SerializationMethod => SerializationMethod.JSON;
+
+        public static JsonSerializerSettings JsonSettings
+        {
+            get
+            {
+                // Settings are created lazily without a lock, so two threads arriving together may
+                // each build a separate instance; both hold the same values.
+                if (jsonSettings is null)
+                {
+                    jsonSettings = new JsonSerializerSettings()
+                    {
+                        TypeNameHandling = TypeNameHandling.None,
+                        DateFormatHandling = DateFormatHandling.IsoDateFormat,
+                        DateParseHandling = DateParseHandling.DateTimeOffset,
+                        DateTimeZoneHandling = DateTimeZoneHandling.Unspecified,
+                        NullValueHandling = NullValueHandling.Include,
+                        MissingMemberHandling = MissingMemberHandling.Ignore,
+                        Formatting = Formatting.None,
+                        ContractResolver = new CamelCasePropertyNamesContractResolver(),
+                        Converters = [new SemVersionJsonConverter(), new ExpandoJsonConverter(), new YummyYearJsonConverter()]
+                    };
+                };
+
+                return jsonSettings;
+            }
+        }
+        public string SerializeToString<T>(T item)
+        {
+            var res = JsonConvert.SerializeObject(item, JsonSettings);
+            return res;
+        }
+
+        public byte[] Serialize<T>(T item)
+        {
+            var strData = JsonConvert.SerializeObject(item, JsonSettings);
+            var data = Encoding.UTF8.GetBytes(strData);
+            return data;
+        }
+
+        public object Deserialize(string data, System.Type t)
+        {
+            var res = JsonConvert.DeserializeObject(data, t, JsonSettings);
+            return res;
+        }
+
+        public T Deserialize<T>(string data)
+        {
+            var res = JsonConvert.DeserializeObject<T>(data, JsonSettings);
+            return res;
+        }
+
+        public T Deserialize<T>(byte[] buffer)
+        {
+            var strData = Encoding.UTF8.GetString(buffer);
+            var res = JsonConvert.DeserializeObject<T>(strData, JsonSettings);
+            return res;
+        }
+    }
+}
