@@ -6,8 +6,6 @@ using System.Windows;
 using ZensaRix.App;
 using Yummy.Client.Employees;
 using Yummy.Logging;
-using ZensaRix.Client.UI.Main;
-using FMS.Props;
 
 namespace ZensaRix
 {

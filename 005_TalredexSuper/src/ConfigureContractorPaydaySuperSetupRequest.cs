@@ -1,5 +1,3 @@
-using Talredex.Contractor;
-using Talredex.Payroll;
 
 namespace Talredex.Super;
 

@@ -1,5 +1,4 @@
 using System;
-using Talredex.Core;
 
 namespace Talredex.Super;
 

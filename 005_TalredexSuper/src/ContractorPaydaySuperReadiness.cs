@@ -1,5 +1,3 @@
-using Talredex.Ozedi;
-using Talredex.OzediCore;
 
 namespace Talredex.Super;
 

@@ -1,4 +1,3 @@
-using TalredexCore;
 
 namespace Talredex.Super;
 

@@ -1,5 +1,4 @@
 using Talredex.EventSource;
-using Talredex.Error;
 
 namespace Talredex;
 

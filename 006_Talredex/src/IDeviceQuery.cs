@@ -1,4 +1,3 @@
-using Talredex.Device;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using Yummy.ComponentModel;
 using Yummy.Types;
 
 namespace Yummy.Reporter;

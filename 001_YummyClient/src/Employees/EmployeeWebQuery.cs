@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 
 using Talredex;
 using Talredex.Worker;
-using Talredex.Worker.WorkerPositions;
 
 using Yummy.Client.Azure;
 using Yummy.Employees;

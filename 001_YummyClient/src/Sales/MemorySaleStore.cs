@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Yummy;
-using Yummy.Helpers;
 using Yummy.Sales;
 using Yummy.List;
 using Yummy.Types;

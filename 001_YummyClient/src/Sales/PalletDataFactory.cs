@@ -5,7 +5,6 @@ using Yummy.Logging;
 using Yummy.Packing;
 using Yummy.Sales;
 using Yummy.Sync;
-using Talredex.Types;
 using System;
 using System.IO;
 using Yummy.App;

@@ -1,5 +1,4 @@
 using System;
-using Talredex.Client.Util;
 using Yummy.Client.DataStore;
 using Yummy.Logging;
 using Yummy.Sync;

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
-using Talredex.Client.Util;
 using Yummy.Client.DataStore;
 using Yummy.Client.Sync;
 using Yummy.Logging;
 using Yummy.Sync;
 using Yummy.Types;
-using Yummy.Util;
 
 
 namespace Yummy.Client.Sync

@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using YummyCore;
 
 namespace Yummy.Client.Sync;
 

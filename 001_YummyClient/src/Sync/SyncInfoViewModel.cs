@@ -1,5 +1,4 @@
 using System;
-using YummyCore;
 using Yummy.Types;
 using Yummy.Sync;
 using Yummy.Client.Sync;

@@ -9,7 +9,6 @@ using Yummy.Client.UI;
 using Yummy.List;
 using Yummy.Reporter;
 using Yummy.Types;
-using Yummy.UI;
 using ZensaRix.CommonViews;
 using System;
 using System.Collections.Generic;

@@ -7,11 +7,8 @@ using System.Linq;
 using Yummy;
 using Yummy.Agronomy;
 using Yummy.List;
-using RallaNex;
 using Yummy.Client;
 using ZensaRix.Setup;
-using ZensaRix.Tables;
-using ZensaRix.Tables.Common;
 
 namespace ZensaRix.Agronomy
 {

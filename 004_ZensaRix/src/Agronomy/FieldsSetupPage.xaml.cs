@@ -4,12 +4,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Yummy.List;
-using RallaNex;
-using ZensaRix.Records;
-using ZensaRix.Regulatory;
-using ZensaRix.Registrations;
 using ZensaRix.Setup;
-using ZensaRix.Tables.Editable.Setup;
 
 namespace ZensaRix.Agronomy
 {

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows.Data;
 using Yummy.Agronomy;
 using Yummy.App;
-using Yummy.Client.Helpers;
 using Yummy.Client.UI;
 using Yummy.List;
 using Yummy.Reporter;

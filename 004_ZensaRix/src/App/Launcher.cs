@@ -1,5 +1,4 @@
 using Yummy.App;
-using AgProject.Login;
 using Microsoft.Extensions.Logging;
 using System.Globalization;
 using System.Security.Policy;
@@ -8,7 +7,6 @@ using ZensaRix.Shell;
 using System.Printing;
 using Microsoft.AspNetCore.Components;
 using Yummy.Central;
-using Talredex.Config;
 using Microsoft.Extensions.DependencyInjection;
 using System.Diagnostics;
 

@@ -1,5 +1,4 @@
 using Talredex.Client.Login;
-using Talredex.Client.Login.Entitlement;
 using Yummy.Central;
 
 namespace ZensaRix.App;

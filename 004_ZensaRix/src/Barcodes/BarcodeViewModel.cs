@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using ZensaRix.Emails;
-using ZensaRix.Views.QualityControl.Cooling;
 using Yummy.Client.UI;
 
 namespace ZensaRix.Barcodes

@@ -7,17 +7,12 @@ using System.Printing;
 using System.Threading.Tasks;
 using System.Windows;
 using ZensaRix.CommonViews;
-using ZensaRix.Emails;
-using ZensaRix.Hardware;
 using ZensaRix.Printing;
-using ZensaRix.Views.QualityControl.Cooling;
 using Yummy.App;
 using Yummy.Hardware;
 using Yummy.List;
 using Yummy.Packing;
-using Yummy.Queries;
 using Yummy.Types;
-using ZensaRix.Pdf;
 using ZensaRix.Utils;
 
 namespace ZensaRix.Barcodes

@@ -10,13 +10,13 @@ using System.Linq;
 
 using Prism.Commands;
 
-using Telvovo.Types;
-using Telvovo.Agronomy;
-using Telvovo.Hardware;
-using Telvovo.List;
+using Yummy.Types;
+using Yummy.Agronomy;
+using Yummy.Hardware;
+using Yummy.List;
 
-using Telvovo.Logging;
-using Telvovo.Client.DataStore;
+using Yummy.Logging;
+using Yummy.Client.DataStore;
 
 namespace ZensaRix.Barcodes
 {
@@ -35,7 +35,7 @@ namespace ZensaRix.Barcodes
         readonly PlainBarcodeGenerator plainGenerator;
 
         BarcodeType btype = BarcodeType.CODE128;
-        Telvovo.Hardware.RetroEncoder encoder = new Telvovo.Hardware.RetroEncoder();
+        Yummy.Hardware.RetroEncoder encoder = new Yummy.Hardware.RetroEncoder();
 
         readonly SimpleLocalQuery<FieldSummary, int> fieldQuery;
         readonly ICultivarQuery cultQuery;

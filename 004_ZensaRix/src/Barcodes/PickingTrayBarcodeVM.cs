@@ -10,17 +10,17 @@ using System.Linq;
 
 using Prism.Commands;
 
-using Telvovo.Types;
-using Telvovo.App;
-using Telvovo.Client.DataStore;
+using Yummy.Types;
+using Yummy.App;
+using Yummy.Client.DataStore;
 
-using Telvovo.Hardware;
-using Telvovo.Picking;
-
-
+using Yummy.Hardware;
+using Yummy.Picking;
 
 
-using Telvovo.Logging;
+
+
+using Yummy.Logging;
 
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;

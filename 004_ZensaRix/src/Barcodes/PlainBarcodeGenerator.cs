@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using WpfControl = System.Windows.Controls.Control;
 
-using Telvovo.Logging;
-using Telvovo.Hardware;
-using Telvovo.App;
+using Yummy.Logging;
+using Yummy.Hardware;
+using Yummy.App;
 
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;

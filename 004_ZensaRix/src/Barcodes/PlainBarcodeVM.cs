@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Prism.Commands;
 using System.Threading.Tasks;
-using Telvovo.Types;
-using Telvovo.Hardware;
+using Yummy.Types;
+using Yummy.Hardware;
 
 namespace ZensaRix.Barcodes
 {
@@ -25,7 +25,7 @@ namespace ZensaRix.Barcodes
         /// Left at the enum's default value until BType is set.
         /// </summary>
         BarcodeType btype;
-        Telvovo.Hardware.RetroEncoder encoder = new Telvovo.Hardware.RetroEncoder();
+        Yummy.Hardware.RetroEncoder encoder = new Yummy.Hardware.RetroEncoder();
 
         // @Ctor
 

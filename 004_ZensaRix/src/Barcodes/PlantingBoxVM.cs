@@ -7,8 +7,6 @@ using Yummy.Hardware;
 using Yummy.List;
 using Yummy.Types;
 using Yummy.Work.Planting;
-using YummyCore.Barcodes;
-using YummyCore.Tasks;
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;
 using ZensaRix.Utils;

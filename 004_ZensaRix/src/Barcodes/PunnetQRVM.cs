@@ -9,8 +9,6 @@ using Yummy.Hardware;
 using Yummy.List;
 using Yummy.Packing.PunnetScanning;
 using Yummy.Types;
-using YummyCore.Barcodes;
-using YummyCore.Tasks;
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;
 using ZensaRix.Utils;

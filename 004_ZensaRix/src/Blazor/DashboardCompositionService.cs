@@ -1,7 +1,7 @@
 using Talredex.Central;
 using Talredex.Super;
 using Talredex.Worker;
-using Telvovo.App;
+using Yummy.App;
 
 namespace ZensaRix.Blazor;
 

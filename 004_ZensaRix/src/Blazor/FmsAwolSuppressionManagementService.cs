@@ -1,6 +1,6 @@
 using NorraRel.Farm.Contracts;
-using Telvovo.Dashboard;
-using Telvovo.Logging;
+using Yummy.Dashboard;
+using Yummy.Logging;
 
 namespace ZensaRix.Blazor;
 

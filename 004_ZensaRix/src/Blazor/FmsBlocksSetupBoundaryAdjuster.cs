@@ -4,7 +4,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Yummy.Errors;
 using Yummy.Logging;
 
 namespace ZensaRix.Blazor;

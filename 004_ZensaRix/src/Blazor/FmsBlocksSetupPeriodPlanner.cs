@@ -1,7 +1,7 @@
 using NorraRel.Farm.Contracts;
-using Telvovo.Agronomy;
-using Telvovo.Logging;
-using Telvovo.Types;
+using Yummy.Agronomy;
+using Yummy.Logging;
+using Yummy.Types;
 
 namespace ZensaRix.Blazor;
 

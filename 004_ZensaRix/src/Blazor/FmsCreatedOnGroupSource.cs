@@ -1,8 +1,8 @@
 using NorraRel.Farm.Contracts;
-using Telvovo.Contractors;
-using Telvovo.Employees;
-using Telvovo.Employees.Groups;
-using Telvovo.Logging;
+using Yummy.Contractors;
+using Yummy.Employees;
+using Yummy.Employees.Groups;
+using Yummy.Logging;
 
 namespace ZensaRix.Blazor;
 

@@ -1,6 +1,6 @@
 using System.Text.Json;
-using Telvovo.Dashboard;
-using Telvovo.Logging;
+using Yummy.Dashboard;
+using Yummy.Logging;
 
 namespace ZensaRix.Blazor;
 

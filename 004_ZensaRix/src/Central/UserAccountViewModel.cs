@@ -1,9 +1,9 @@
 using Microsoft.Extensions.Logging;
 using Prism.Commands;
 using System.Windows.Data;
-using Telvovo.Central;
-using Telvovo.Client.UI;
-using Telvovo.Logging;
+using Yummy.Central;
+using Yummy.Client.UI;
+using Yummy.Logging;
 
 namespace ZensaRix.Central;
 
@@ -15,7 +15,7 @@ private List<string>? allroles;
 
  private readonly IAccountRepository? accountRepo;
 
- private readonly List<TelvovoUser> userList;
+ private readonly List<YummyUser> userList;
   /// <summary>
   /// Without a repository, no commands are created and CurrentChanged is not hooked, so ScreenState
   /// stays at whatever the first read gives.

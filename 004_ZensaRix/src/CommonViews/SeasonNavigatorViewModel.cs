@@ -1,11 +1,11 @@
 namespace ZensaRix.CommonViews;
 
-public class SeasonNavigatorViewModel : Telvovo.Types.BindableBase
+public class SeasonNavigatorViewModel : Yummy.Types.BindableBase
 {
  private readonly int seasonStartMonth;
- private readonly Telvovo.Types.TelvovoSeason thisSeason;
- private readonly Telvovo.Types.TelvovoYear thisYear;
- private Telvovo.Types.TelvovoSeason season;
+ private readonly Yummy.Types.YummySeason thisSeason;
+ private readonly Yummy.Types.YummyYear thisYear;
+ private Yummy.Types.YummySeason season;
  private bool isWorking;
 
 
@@ -16,8 +16,8 @@ public class SeasonNavigatorViewModel : Telvovo.Types.BindableBase
 thisYear = new(DateTime.Now.Year);
  // The current season is fixed at construction, so the upper bound on stepping forward never moves
  // while this instance lives.
- thisSeason = Telvovo.Types.TelvovoSeason.FromDate(DateTime.Today, seasonStartMonth);
- season = Telvovo.Types.TelvovoSeason.FromDate(DateTime.Today, seasonStartMonth);
+ thisSeason = Yummy.Types.YummySeason.FromDate(DateTime.Today, seasonStartMonth);
+ season = Yummy.Types.YummySeason.FromDate(DateTime.Today, seasonStartMonth);
  
  }
 
@@ -25,8 +25,8 @@ thisYear = new(DateTime.Now.Year);
  {
  this.seasonStartMonth = seasonStartMonth;
  thisYear = new(DateTime.Now.Year);
- thisSeason = Telvovo.Types.TelvovoSeason.FromDate(DateTime.Today, seasonStartMonth);
- season = Telvovo.Types.TelvovoSeason.FromDate(DateTime.Today, seasonStartMonth);
+ thisSeason = Yummy.Types.YummySeason.FromDate(DateTime.Today, seasonStartMonth);
+ season = Yummy.Types.YummySeason.FromDate(DateTime.Today, seasonStartMonth);
  PreviousSeasonCommand = new Prism.Commands.DelegateCommand(ExecutePreviousSeason, CanExecutePrevious);
  NextSeasonCommand = new Prism.Commands.DelegateCommand(ExecuteNextSeason, CanExecuteNext);  
  }
@@ -38,7 +38,7 @@ thisYear = new(DateTime.Now.Year);
  set{ isWorking = value; raise(); }
  }
 
- public Telvovo.Types.TelvovoSeason SelectedSeason
+ public Yummy.Types.YummySeason SelectedSeason
  {
  get => season;
  }

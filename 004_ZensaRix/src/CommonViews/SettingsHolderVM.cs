@@ -1,18 +1,18 @@
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Telvovo.Client.UI;
+using Yummy.Client.UI;
 
 namespace ZensaRix.CommonViews;
 
 public class SettingsHolderVM : NavigationViewModelBase
 {
  private Subject<bool> closedSubject = new Subject<bool>();
- private readonly Telvovo.App.ISettingsVM settingsVM;
- private Telvovo.App.IAppConfig config;
+ private readonly Yummy.App.ISettingsVM settingsVM;
+ private Yummy.App.IAppConfig config;
 
  
         
-    public SettingsHolderVM(Telvovo.App.ISettingsVM settingsVM, Telvovo.App.IAppConfig config)
+    public SettingsHolderVM(Yummy.App.ISettingsVM settingsVM, Yummy.App.IAppConfig config)
     {
         this.settingsVM = settingsVM;
         this.config = config;

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Commands;
-using Telvovo.Payroll;
-using Telvovo.Types;
-using Telvovo.Weave;
+using Yummy.Payroll;
+using Yummy.Types;
 
 namespace ZensaRix.Financial
 {

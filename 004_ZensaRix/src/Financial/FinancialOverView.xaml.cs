@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Yummy.Repository;
 
 namespace ZensaRix.Financial
 {

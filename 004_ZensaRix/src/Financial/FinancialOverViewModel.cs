@@ -20,9 +20,7 @@ using Yummy.List;
 using Yummy.Payroll;
 using Yummy.Picking;
 using Yummy.Sales;
-using Yummy.Support;
 using Yummy.Types;
-using Yummy.WorkTime;
 using ZensaRix.CommonViews;
 
 namespace ZensaRix.Financial

@@ -1,7 +1,7 @@
 using System;
 using Prism.Commands;
-using Telvovo.App;
-using Telvovo.Types;
+using Yummy.App;
+using Yummy.Types;
 
 namespace ZensaRix.Home
 {

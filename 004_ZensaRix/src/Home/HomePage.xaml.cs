@@ -1,9 +1,8 @@
-using Telvovo.App;
+using Yummy.App;
 using System.Windows;
 using System.Windows.Controls;
 using ZensaRix;
-using ZensaRix.Database;
-using Telvovo.Types;
+using Yummy.Types;
 
 namespace ZensaRix.Home
 {

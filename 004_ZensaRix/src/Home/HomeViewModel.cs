@@ -1,9 +1,8 @@
 using System;
 using System.Windows;
 using Prism.Commands;
-using Telvovo.App;
-using Telvovo.Client.UI;
-using Telvovo.DocumentModel.Excel;
+using Yummy.App;
+using Yummy.Client.UI;
 
 namespace ZensaRix.Home
 {

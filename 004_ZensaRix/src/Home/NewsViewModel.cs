@@ -1,7 +1,7 @@
-using Telvovo.App;
+using Yummy.App;
 using System.Diagnostics;
 using Prism.Commands;
-using Telvovo.Types;
+using Yummy.Types;
 
 namespace ZensaRix.Home
 {

@@ -8,10 +8,10 @@ using LiveChartsCore.Measure;
 using LiveChartsCore.SkiaSharpView.Painting;
 using LiveChartsCore.SkiaSharpView.VisualElements;
 using Prism.Commands;
-using Telvovo.App;
-using Telvovo.Performance;
-using Telvovo.Types;
-using Telvovo.Client.UI;
+using Yummy.App;
+using Yummy.Performance;
+using Yummy.Types;
+using Yummy.Client.UI;
 
 namespace ZensaRix.Home
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using Telvovo.Logging;
+using Yummy.Logging;
 
 namespace ZensaRix.Logging
 {

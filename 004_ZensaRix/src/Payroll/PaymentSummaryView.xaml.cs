@@ -12,7 +12,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Yummy.Client;
 using Yummy.Client.UI;
-using Yummy.Client.UI.Contractors;
 using Yummy.Payroll;
 using Yummy.Types;
 

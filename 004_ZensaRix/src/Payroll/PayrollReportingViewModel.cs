@@ -26,7 +26,6 @@ using Yummy.Types;
 using Yummy.Work;
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;
-using ZensaRix.Shell.Reports;
 using System.Windows.Documents;
 
 namespace ZensaRix.Payroll;

@@ -24,7 +24,6 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
-using ZensaRix.Shell.Menu;
 using System.Reactive.Linq;
 
 

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using ZensaRix.Payroll;
-using Telvovo.Payroll;
+using Yummy.Payroll;
 
 namespace ZensaRix.Payroll {
     public partial class SuperPageView : UserControl {

@@ -9,15 +9,14 @@ using System.Windows.Data;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Prism.Commands;
-using Telvovo.Client;
-using Telvovo.Client.UI;
-using Telvovo.Payroll;
-using Telvovo.Contractors;
-using Telvovo.App;
-using ZensaRix.Account;
+using Yummy.Client;
+using Yummy.Client.UI;
+using Yummy.Payroll;
+using Yummy.Contractors;
+using Yummy.App;
 using ZensaRix.CommonViews;
-using Telvovo.Types;
-using Telvovo.Reporter.Payroll;
+using Yummy.Types;
+using Yummy.Reporter.Payroll;
 using Talredex.Client;
 using Talredex.Workplace;
 
@@ -30,7 +29,7 @@ namespace ZensaRix.Payroll {
         private readonly Subject<string> messageSubject = new Subject<string>();
         private ISuperQuery superQuery;
         private IContractorQuery contractorQuery;
-        private Telvovo.Logging.ILoggerFacade logger;
+        private Yummy.Logging.ILoggerFacade logger;
         private SuperFund defaultFund;
         private readonly Commander commander;
         private string newDefaultFundUsi;
@@ -52,7 +51,7 @@ namespace ZensaRix.Payroll {
         }
 
         public SuperPageViewModel(FarmAppSettings farmApp,ISuperQuery superQuery, IContractorQuery contractorQuery,
-                    Telvovo.Logging.ILoggerFacade logger, Commander commander = null) {
+                    Yummy.Logging.ILoggerFacade logger, Commander commander = null) {
             this.superQuery = superQuery;
             this.contractorQuery = contractorQuery;
             this.logger = logger;
@@ -68,8 +67,8 @@ namespace ZensaRix.Payroll {
             periodNavigator.ShowQuarter = true;
             // Whole-week periods are used as given, with no extra day added to the end time.
             periodNavigator.Add24HoursToEndTime = false;
-            var curQuarter = TelvovoYear.GetQuarter(DateTime.Now.AddMonths(-3));
-            var startOfWeek = TelvovoWeek.FromDate(DateTime.Now.AddDays(-7));
+            var curQuarter = YummyYear.GetQuarter(DateTime.Now.AddMonths(-3));
+            var startOfWeek = YummyWeek.FromDate(DateTime.Now.AddDays(-7));
             // Opens on the week that held the date seven days ago. curQuarter is computed but not
             // used.
             periodNavigator.SetPeriod(startOfWeek.From, startOfWeek.To);

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Yummy.Employees;
-using Yummy.Reporter.Dongas;
 using Yummy.Reporter;
 using Yummy.Client.UI;
 using Yummy.Logging;

@@ -1,8 +1,6 @@
-using ZensaRix.Masters;
 using Microsoft.Extensions.DependencyInjection;
 using System.Windows;
 using System.Windows.Controls;
-using ZensaRix.Services;
 using Yummy.Client;
 
 namespace ZensaRix.People

@@ -6,7 +6,6 @@ using Yummy.Employees;
 using Yummy.Central;
 using Yummy.Logging;
 using Yummy.Payroll;
-using Yummy.Reporter.Employees;
 using Yummy.Types;
 using Yummy.Work;
 using ZensaRix.App;

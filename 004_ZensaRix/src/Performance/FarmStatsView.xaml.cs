@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Prism.Commands;
-using Yummy.Client.Reports;
 using Yummy.Client.UI;
 
 namespace ZensaRix.Performance;

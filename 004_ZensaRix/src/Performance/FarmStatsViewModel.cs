@@ -1,23 +1,18 @@
 using Yummy.App;
 using Yummy.Contractors;
 using Prism.Commands;
-using ZensaRix.States;
 
 using Yummy.Types;
-using Yummy.Upload;
 using Yummy.Work;
 using Yummy.Picking;
 
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Yummy.IO;
 using static System.Linq.Enumerable;
 using static Yummy.Types.YummyHelpers;
 using User = System.String;
-using Yummy.Market;
 using Yummy.Client.UI;
 using System.Windows.Data;
-using Yummy.Client.Reports;
 using ZensaRix.CommonViews;
 
 namespace ZensaRix.Performance

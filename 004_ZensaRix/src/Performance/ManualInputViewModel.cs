@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Data;
-using Yummy.Picking.Guided;
 
 namespace ZensaRix.Performance
 {

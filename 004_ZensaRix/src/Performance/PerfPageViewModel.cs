@@ -9,18 +9,18 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
-using Telvovo.Alg;
-using Telvovo.App;
-using Telvovo.Central;
-using Telvovo.Client.UI;
-using Telvovo.Contractors;
-using Telvovo.List;
-using Telvovo.Packing;
-using Telvovo.Packing.PunnetIssue;
-using Telvovo.Payroll;
-using Telvovo.Performance;
-using Telvovo.Types;
-using Telvovo.Work;
+using Yummy.Alg;
+using Yummy.App;
+using Yummy.Central;
+using Yummy.Client.UI;
+using Yummy.Contractors;
+using Yummy.List;
+using Yummy.Packing;
+using Yummy.Packing.PunnetIssue;
+using Yummy.Payroll;
+using Yummy.Performance;
+using Yummy.Types;
+using Yummy.Work;
 using ZensaRix.Performance.Pack;
 
 namespace ZensaRix.Performance
@@ -220,7 +220,7 @@ namespace ZensaRix.Performance
             this.MiniActionColumnMinWidth = displayOptions.MiniActionColumnMinWidth;
 
             // Payroll handling is enabled only for users in the "Payroll" role.
-            this.CanHandlePayroll = app.TelvovoUser.IsInRole("Payroll");
+            this.CanHandlePayroll = app.YummyUser.IsInRole("Payroll");
             this.localConfig = app.LocalConfig;
 
             this.ScreenMode = ScreenStates.LIST_SESSIONS;
@@ -274,9 +274,9 @@ namespace ZensaRix.Performance
         public static PerfPageViewModel CreatePickPage(
             string title, IMessageStream messageStream,
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
-            Telvovo.Client.Agronomy.BlockLocalQuery blockQuery, IDivisionQuery divisionQuery, ILocationQuery locationQuery, ICultivarQuery cultivarQuery, Telvovo.Client.Lists.TrayDefinitionLocalQuery trayDefinitionQuery,
+            Yummy.Client.Agronomy.BlockLocalQuery blockQuery, IDivisionQuery divisionQuery, ILocationQuery locationQuery, ICultivarQuery cultivarQuery, Yummy.Client.Lists.TrayDefinitionLocalQuery trayDefinitionQuery,
             IWorkQuery workQuery, IContractorQuery contractorQuery,
-            Telvovo.Client.Picking.PickRecordWebQuery pickRecordQuery, IPunnetTypeQuery punnetTypeQuery, Telvovo.Employees.IEmployeeClient employeeQuery, IRunnerGrowerQuery growerQuery, PerformancePageDisplayOptions? displayOptions = null)
+            Yummy.Client.Picking.PickRecordWebQuery pickRecordQuery, IPunnetTypeQuery punnetTypeQuery, Yummy.Employees.IEmployeeClient employeeQuery, IRunnerGrowerQuery growerQuery, PerformancePageDisplayOptions? displayOptions = null)
         {
             return CreatePickingPage(title, messageStream, app, settingsQuery, configQuery, sessionQuery, lightSessionQuery, activityQuery,
                 blockQuery, divisionQuery, locationQuery, cultivarQuery, trayDefinitionQuery, workQuery, contractorQuery, pickRecordQuery,
@@ -287,9 +287,9 @@ namespace ZensaRix.Performance
         public static PerfPageViewModel CreatePickabillyPage(
             string title, IMessageStream messageStream,
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
-            Telvovo.Client.Agronomy.BlockLocalQuery blockQuery, IDivisionQuery divisionQuery, ILocationQuery locationQuery, ICultivarQuery cultivarQuery, Telvovo.Client.Lists.TrayDefinitionLocalQuery trayDefinitionQuery,
+            Yummy.Client.Agronomy.BlockLocalQuery blockQuery, IDivisionQuery divisionQuery, ILocationQuery locationQuery, ICultivarQuery cultivarQuery, Yummy.Client.Lists.TrayDefinitionLocalQuery trayDefinitionQuery,
             IWorkQuery workQuery, IContractorQuery contractorQuery,
-            Telvovo.Client.Picking.PickRecordWebQuery pickRecordQuery, IPunnetTypeQuery punnetTypeQuery, Telvovo.Employees.IEmployeeClient employeeQuery, PerformancePageDisplayOptions? displayOptions = null)
+            Yummy.Client.Picking.PickRecordWebQuery pickRecordQuery, IPunnetTypeQuery punnetTypeQuery, Yummy.Employees.IEmployeeClient employeeQuery, PerformancePageDisplayOptions? displayOptions = null)
         {
             return CreatePickingPage(title, messageStream, app, settingsQuery, configQuery, sessionQuery, lightSessionQuery, activityQuery,
                 blockQuery, divisionQuery, locationQuery, cultivarQuery, trayDefinitionQuery, workQuery, contractorQuery, pickRecordQuery,
@@ -300,9 +300,9 @@ namespace ZensaRix.Performance
         public static PerfPageViewModel CreatePickingPage(
             string title, IMessageStream messageStream,
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
-            Telvovo.Client.Agronomy.BlockLocalQuery blockQuery, IDivisionQuery divisionQuery, ILocationQuery locationQuery, ICultivarQuery cultivarQuery, Telvovo.Client.Lists.TrayDefinitionLocalQuery trayDefinitionQuery,
+            Yummy.Client.Agronomy.BlockLocalQuery blockQuery, IDivisionQuery divisionQuery, ILocationQuery locationQuery, ICultivarQuery cultivarQuery, Yummy.Client.Lists.TrayDefinitionLocalQuery trayDefinitionQuery,
             IWorkQuery workQuery, IContractorQuery contractorQuery,
-            Telvovo.Client.Picking.PickRecordWebQuery pickRecordQuery, IPunnetTypeQuery punnetTypeQuery, Telvovo.Employees.IEmployeeClient employeeQuery, IRunnerGrowerQuery? growerQuery,
+            Yummy.Client.Picking.PickRecordWebQuery pickRecordQuery, IPunnetTypeQuery punnetTypeQuery, Yummy.Employees.IEmployeeClient employeeQuery, IRunnerGrowerQuery? growerQuery,
             PerformancePageCompositionConfiguration composition, PerformanceSharedComponentConfiguration? componentConfiguration, PerformancePageDisplayOptions? displayOptions = null)
         {
             // Composition keys are resolved against the catalog first, so the key checks below see
@@ -384,7 +384,7 @@ namespace ZensaRix.Performance
             string title, IMessageStream messageStream,
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
             ILocationQuery locationQuery, IWorkQuery workQuery, IContractorQuery contractorQuery,
-            IPunnetIssueQuery punnetIssueQuery, IPunnetTypeQuery punnetTypeQuery, Telvovo.Employees.IEmployeeClient employeeQuery, PerformanceSharedComponentConfiguration? componentConfiguration = null, PerformancePageDisplayOptions? displayOptions = null)
+            IPunnetIssueQuery punnetIssueQuery, IPunnetTypeQuery punnetTypeQuery, Yummy.Employees.IEmployeeClient employeeQuery, PerformanceSharedComponentConfiguration? componentConfiguration = null, PerformancePageDisplayOptions? displayOptions = null)
         {
             return new PerfPageViewModel(title, messageStream,
                app, settingsQuery, configQuery, sessionQuery, activityQuery, contractorQuery,
@@ -434,7 +434,7 @@ namespace ZensaRix.Performance
         public static PerfPageViewModel CreatePiecePage(
             string title, IMessageStream messageStream,
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
-            ILocationQuery locationQuery, IWorkQuery workQuery, Telvovo.Employees.IEmployeeClient employeeQuery, IContractorQuery contractorQuery, PerformanceSharedComponentConfiguration? componentConfiguration = null, PerformancePageDisplayOptions? displayOptions = null)
+            ILocationQuery locationQuery, IWorkQuery workQuery, Yummy.Employees.IEmployeeClient employeeQuery, IContractorQuery contractorQuery, PerformanceSharedComponentConfiguration? componentConfiguration = null, PerformancePageDisplayOptions? displayOptions = null)
         {
             return new PerfPageViewModel(title, messageStream,
                app, settingsQuery, configQuery, sessionQuery, activityQuery, contractorQuery,
@@ -727,7 +727,7 @@ namespace ZensaRix.Performance
             // The pay calculator is rebuilt per session from the org config and settings loaded by
             // LoadLists; both must be loaded before a session is selected, or this dereferences a
             // null config.
-            this.payCalculator = Telvovo.Performance.HortAward2022.Create(sess, this.config!.CasualPayRate, settings.GlobalAppSettings);
+            this.payCalculator = Yummy.Performance.HortAward2022.Create(sess, this.config!.CasualPayRate, settings.GlobalAppSettings);
 
             //merely hold the list of workers for this session, so they don't display while deleting
             List<IPerfWorker> sessionperfs = new();

@@ -1,11 +1,9 @@
 using Prism.Notifications;
-using YummyCore;
 using System;
 using System.Linq;
 using static Yummy.App.Sowing.SowingCommon;
 using System.Runtime.CompilerServices;
 using SkiaSharp;
-using Yummy.Picking.Guided;
 using Yummy.Types;
 using Yummy.Performance;
 using Yummy.Work;

@@ -9,7 +9,6 @@ using Prism.Events;
 
 using Yummy.Types;
 using Yummy.Picking;
-using Yummy.Identity;
 using Yummy.Performance;
 
 namespace ZensaRix.Performance

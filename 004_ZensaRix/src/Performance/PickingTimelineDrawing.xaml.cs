@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 
-using Yummy.Domains;
 
 namespace ZensaRix.Performance
 {

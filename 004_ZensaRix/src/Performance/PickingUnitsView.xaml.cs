@@ -3,8 +3,6 @@ using System.Security;
 using System.Windows;
 using System.Windows.Controls;
 
-using Yummy.Definitions.Contracts;
-using Yummy.Domains;
 using Yummy.Picking;
 
 

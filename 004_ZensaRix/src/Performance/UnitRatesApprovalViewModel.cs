@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Yummy.App;
-using Yummy.Http;
 using Yummy.Payroll;
 using Yummy.Payroll.Sessions;
 using Yummy.Performance;

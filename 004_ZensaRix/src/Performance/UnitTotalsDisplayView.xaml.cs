@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using Yummy.App;
-using Yummy.Http;
 using Yummy.Payroll;
 using Yummy.Performance;
 using Yummy.Serialisation;

@@ -5,21 +5,12 @@ using System.Windows.Documents;
 using System.Windows;
 using Punfai.Report;
 using Punfai.Report.Wpf;
-using Telvovo.App;
-using Telvovo.Farm.Coop;
-using Telvovo.Farm.Crates;
-using Telvovo.Farm.Flocks;
-using Telvovo.Farm.Ramen;
-using Telvovo.Farm.Semen;
-using Telvovo.Production;
-using Telvovo.Sales;
-using ZensaRix.Shell.Reports.Sales;
-using Telvovo.Types;
-using Telvovo.Logging;
-using Telvovo.Weighing.Weighments;
+using Yummy.App;
+using Yummy.Sales;
+using Yummy.Types;
+using Yummy.Logging;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps;
-using Telvovo.Admin.Printing;
 
 namespace ZensaRix.Printing
 {

@@ -1,7 +1,6 @@
 using Prism.Commands;
 using Yummy.App;
 using Yummy.Client.UI;
-using Yummy.Cloning;
 using Yummy.List;
 using Yummy.Packing;
 using Yummy.Sales;

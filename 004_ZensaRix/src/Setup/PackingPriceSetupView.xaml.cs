@@ -1,4 +1,3 @@
-using TalredexCore.Packaging;
 using Microsoft.Xaml.Behaviors.Core;
 using Newtonsoft.Json.Linq;
 using System.Collections;

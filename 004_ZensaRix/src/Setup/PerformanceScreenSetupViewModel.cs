@@ -7,7 +7,6 @@ using Prism.Events;
 using Prism.Mvvm;
 using Yummy.App;
 using Yummy.Client;
-using Yummy.Client.Navigation;
 using Yummy.Client.UI;
 using Yummy.Payroll;
 using ZensaRix.Performance;

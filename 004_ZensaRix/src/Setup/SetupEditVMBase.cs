@@ -3,8 +3,6 @@ using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Yummy.Types;
-using YummyDesktop.Setup.Things;
-using ZensaRix.Ion;
 
 namespace ZensaRix.Setup
 {

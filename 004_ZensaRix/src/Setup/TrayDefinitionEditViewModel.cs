@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using ZensaRix.Setup.Common;
 using Prism.Commands;
 using System.Runtime.CompilerServices;
 using Yummy.List;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Data;
-using ZensaRix.Setup.Common;
 using Prism.Commands;
 using Yummy.List;
 using Yummy.Picking;

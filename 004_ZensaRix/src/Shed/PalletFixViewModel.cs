@@ -3,12 +3,11 @@ using System.Reactive.Subjects;
 
 using Prism.Commands;
 
-using Telvovo.List;
-using Telvovo.Packing;
-using Telvovo.Types;
-using Telvovo.Client.UI;
-using Telvovo.App;
-using Telvovo.DTO;
+using Yummy.List;
+using Yummy.Packing;
+using Yummy.Types;
+using Yummy.Client.UI;
+using Yummy.App;
 using System.Windows.Data;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -43,7 +42,7 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
         this.palletQuery = palletQuery;
         this.farmApp = farmApp;
 
-        Creator = farmApp.TelvovoUser.Username;
+        Creator = farmApp.YummyUser.Username;
 
         punnetTypeList = new ObservableCollection<PunnetType>();
         cultivarList = new ObservableCollection<Cultivar>();

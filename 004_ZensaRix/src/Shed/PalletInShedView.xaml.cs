@@ -1,6 +1,5 @@
 using Yummy.Client.UI;
 using Yummy.List;
-using Yummy.Printing;
 using Yummy.Reporter;
 using Yummy.Types;
 using Prism.Commands;
@@ -16,7 +15,6 @@ using System.Reactive.Linq;
 using Yummy.Packing;
 using System.Drawing.Printing;
 using Yummy.Logging;
-using Yummy.Eggs;
 using ZensaRix.Printing; 
 
 namespace ZensaRix.Shed;

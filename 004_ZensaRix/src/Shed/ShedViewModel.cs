@@ -13,10 +13,8 @@ using System.Threading.Tasks;
 using Yummy.App;
 using Yummy.Central;
 using Yummy.Client.UI;
-using Yummy.Client.UI.RaceBlades;
 using Yummy.Packing;
 using Yummy.Sales;
-using Yummy.Tools;
 using Yummy.Types;
 using ZensaRix.Sales;
 

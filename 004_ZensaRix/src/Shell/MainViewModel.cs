@@ -18,7 +18,6 @@ using Yummy.Client.App;
 using Yummy.Client.EventStore;
 using Yummy.Client.UI;
 using Yummy.Logging;
-using Yummy.NetClient;
 using Yummy.Sync;
 using Yummy.Types;
 using ZensaRix.Shell.Common;

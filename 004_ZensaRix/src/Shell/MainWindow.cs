@@ -9,17 +9,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ZensaRix.Shell.UICore;
-using ZensaRix.Utility;
 using Yummy.Client;
 using Yummy.Client.App;
 using Yummy.Client.EventStore;
 using Yummy.Client.UI;
 using Yummy.Logging;
-using Yummy.Report;
 using Yummy.Sync;
 using Yummy.Types;
-using ZensaRix.Screens.Users.Login;
-using ZensaRix.Screens.License;
 using System.Net.Security;
 
 

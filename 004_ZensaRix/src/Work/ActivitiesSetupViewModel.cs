@@ -6,8 +6,6 @@ using System.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
 using System.Windows.Data;
-using YummyCore.List;
-using YummyCore.Work;
 using Yummy.Client.UI;
 using Yummy.List;
 using Yummy.Types;

@@ -3,7 +3,6 @@ using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows;
-using YummyCore.Work;
 using Yummy.Types;
 using Yummy.Work;
 

@@ -1,4 +1,3 @@
-using Talredex.Importers.LegacyMssql;
 
 namespace Talredex.Work;
 

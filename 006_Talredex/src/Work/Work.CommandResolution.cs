@@ -1,5 +1,3 @@
-using MelleRo.Email;
-using MelleRo.Email.EmailEvents;
 using Microsoft.Extensions.Logging;
 using System;
 

@@ -1,4 +1,3 @@
-using OpenDtos;
 
 namespace Talredex.Worker;
 

@@ -1,4 +1,3 @@
-using Talredex.Commands;
 
 namespace Talredex.Worker;
 

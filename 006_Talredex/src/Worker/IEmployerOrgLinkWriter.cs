@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Talredex.Worker.Employment;
 
 namespace Talredex.Worker;
 

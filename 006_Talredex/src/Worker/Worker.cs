@@ -1,11 +1,5 @@
 using Talredex;
-using Talredex.BusinessObjects;
-using Talredex.Data;
-using Talredex.DataAccess;
-using Talredex.DataStructures;
-using Talredex.DataStructures.Queries;
 using Talredex.Security;
-using Talredex.Services;
 using System;
 
 namespace Talredex.Worker;

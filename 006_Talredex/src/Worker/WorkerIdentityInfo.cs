@@ -1,5 +1,3 @@
-using Talredex.Models;
-using Talredex.Protobuf;
 
 namespace Talredex.Worker;
 

@@ -1,4 +1,3 @@
-using Talredex.Models;
 
 namespace Talredex.Worker;
 

@@ -1,4 +1,3 @@
-using Talredex.Employer;
 
 namespace Talredex.Workplace;
 

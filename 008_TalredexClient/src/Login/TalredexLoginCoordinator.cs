@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using Talredex.Client.Auth;
 using Talredex.Security;
-using CachedLib;
 using Microsoft.Extensions.Logging;
 
 namespace Talredex.Client.Login;

@@ -1,5 +1,4 @@
 using Talredex.Client.Auth;
-using CachedLib;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using OpenIddict.Client;

@@ -1,4 +1,3 @@
-using Talredex.Client.Addins;
 using Talredex.Security;
 
 namespace Talredex.Client.Login;

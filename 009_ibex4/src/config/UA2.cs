@@ -3,7 +3,6 @@ using ibex4.licensing;
 using ibex4.config;
 using ibex4.interfaces;
 using ibex4.parser;
-using ibex4.tokenizer;
 using ibex4.logical;
 using ibex4.logging;
 

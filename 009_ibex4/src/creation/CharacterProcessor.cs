@@ -5,7 +5,6 @@ using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
 using ibex4.renderer;
-using ibex4.utils.filetypes;
 using ibex4.utils.helpers;
 using ibex4.xml;
 namespace ibex4.creation {

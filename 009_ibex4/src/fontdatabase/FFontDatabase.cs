@@ -5,16 +5,6 @@ namespace ibex4.fontdatabase {
     using System.IO;
     using System.Text;
     using System.Threading.Tasks;
-    using collections;
-    using fonts;
-    using fonts.truetype.tables;
-    using formattingobjects;
-    using interfaces;
-    using logging;
-    using logical;
-    using renderer;
-    using runtimes;
-    using utils.helpers;
 
     internal class FFontDatabase {
 

@@ -1,5 +1,4 @@
 namespace ibex4.fontdatabase {
-    using interfaces;
 
     /// <summary>
     ///     Represents an entry in the font database

@@ -2,7 +2,6 @@ namespace ibex4.fontdatabase {
     using System;
     using System.IO;
 
-    using layout;
 
     /// <summary>
     ///     This class writes an XSL-FO summary out to the specified text writer,

@@ -1,10 +1,5 @@
 namespace ibex4.fontdatabase {
     using System;
-    using collections;
-    using formattingobjects;
-    using logging;
-    using logical;
-    using runtimes;
     using System.Collections.Generic;
 
     public class FontFinder {

@@ -1,5 +1,4 @@
 namespace ibex4.fontdatabase {
-    using interfaces;
 
     /// <summary>
     ///     This makes a mapping from a single font family name

@@ -1,6 +1,5 @@
 namespace ibex4.fonts;
 
-using collections;
 
 /// <summary>
 /// Static lookup from a Unicode code point to a glyph slot in a font laid out for the Greek

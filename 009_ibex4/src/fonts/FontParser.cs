@@ -6,7 +6,6 @@ using ibex4.logging;
 using ibex4.properties.generated;
 using ibex4.regularex;
 using ibex4.renderer;
-using ibex4.util;
 
 namespace ibex4.fonts;
 

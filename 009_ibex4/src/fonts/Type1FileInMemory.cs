@@ -3,7 +3,6 @@ using ibex4.logging;
 using ibex4.exceptions;
 using ibex4.collections;
 using ibex4.renderer;
-using ibex4.resources;
 
 namespace ibex4.fonts
 {

@@ -1,12 +1,9 @@
 using System;
 using ibex4.logging;
 using ibex4.exceptions;
-using ibex4.pdf;
 using ibex4.collections;
 using ibex4.renderer;
 using ibex4.formattingobjects;
-using ibex4.resources;
-using ibex4.fonts.xml;
 
 namespace ibex4.fonts
 {

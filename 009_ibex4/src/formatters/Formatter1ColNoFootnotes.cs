@@ -1,7 +1,6 @@
 using ibex4.collections;
 using ibex4.constants;
 using ibex4.formattingobjects;
-using ibex4.global;
 using ibex4.layout;
 using ibex4.regions;
 using ibex4.renderer;

@@ -1,12 +1,8 @@
 using ibex4.collections;
 using ibex4.constants;
-using ibex4.debugging;
-using ibex4.errors;
 using ibex4.formattingobjects;
-using ibex4.instance;
 using ibex4.layout;
 using ibex4.logical;
-using ibex4.maths;
 using ibex4.regions;
 using System.Diagnostics.CodeAnalysis;
 using static ibex4.flowobjects.FlowObject;

@@ -1,8 +1,6 @@
 using ibex4.formattingobjects;
-using ibex4.intermediateformat.io.xml;
 using ibex4.logging;
 using ibex4.reading;
-using ibex4.reading.fo;
 using ibex4.reading.ps;
 using ibex4.renderer;
 using ibex4.xml;

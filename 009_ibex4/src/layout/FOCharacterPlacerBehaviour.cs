@@ -1,7 +1,6 @@
 using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
-using ibex4.logical.properties;
 
 namespace ibex4.layout
 {

@@ -2,7 +2,6 @@ using ibex4.collections;
 using ibex4.constants;
 using ibex4.formatters;
 using ibex4.formattingobjects;
-using ibex4.fval;
 using ibex4.logical;
 using ibex4.renderer;
 

@@ -4,7 +4,6 @@ using ibex4.formattingobjects.tables;
 using ibex4.interfaces;
 using ibex4.logical;
 using ibex4.properties;
-using ibex4.properties.expr;
 using ibex4.regions;
 using ibex4.renderer;
 using SixLabors.ImageSharp;

@@ -1,12 +1,10 @@
 using ibex4.collections;
 using ibex4.constants;
-using ibex4.datatypes;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
 using ibex4.logical;
 using ibex4.properties;
-using ibex4.properties.datatype;
 using ibex4.properties.generated;
 using ibex4.renderer;
 

@@ -1,7 +1,6 @@
 using ibex4.collections;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
-using ibex4.logical.properties;
 using ibex4.renderer;
 
 namespace ibex4.layout

@@ -1,10 +1,8 @@
-using ibex4.datatypes;
 using ibex4.formatters;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.logical;
 using ibex4.properties;
-using ibex4.properties.datatype;
 using ibex4.properties.generated;
 using ibex4.renderer;
 

@@ -1,5 +1,4 @@
 using ibex4.collections;
-using ibex4.datatypes;
 using ibex4.formatters;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;

@@ -11,7 +11,6 @@ using ibex4.formattingobjects;
 using ibex4.logging;
 using ibex4.renderer;
 using ibex4.utils.helpers;
-using ibex4.utils.interfaces;
 
 
 

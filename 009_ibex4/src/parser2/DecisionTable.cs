@@ -1,6 +1,5 @@
 using ibex4.interfaces;
 using ibex4.exceptions;
-using ibex4.tokenizer;
 using ibex4.versioning;
 using ibex4.config;
 using ibex4.parser;

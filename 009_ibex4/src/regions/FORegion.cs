@@ -14,7 +14,6 @@ using ibex4.logical;
 using ibex4.renderer;
 using ibex4.utils;
 using ibex4.visitors;
-using ibex4.xslFormatter;
 
 namespace ibex4.regions;
 

@@ -4,7 +4,6 @@ using ibex4.interfaces;
 using ibex4.logical;
 using ibex4.logging;
 using ibex4.properties;
-using ibex4.properties.traits;
 using ibex4.properties.shorthand;
 
 

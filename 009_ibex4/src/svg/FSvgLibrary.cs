@@ -6,9 +6,7 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 
 using ibex4.formattingobjects;
-using ibex4.svg.attributes;
 using ibex4.svg.nodes;
-using ibex4.svg.render;
 
 namespace ibex4.svg
 {

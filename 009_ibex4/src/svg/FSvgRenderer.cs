@@ -13,7 +13,6 @@ using ibex4.logical;
 using ibex4.svg.brushes;
 using ibex4.svg.nodewriters;
 using ibex4.interfaces;
-using ibex4.svg.interfaces;
 using ibex4.color;
 using ibex4.destinations.pdf.maths;
 using ibex4.destinations.pdf.maths.shading;

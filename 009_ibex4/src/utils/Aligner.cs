@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using ibex4.collections;
 using ibex4.formattingobjects;
-using ibex4.framework.extended;
 using ibex4.logical;
 
 namespace ibex4.utils;

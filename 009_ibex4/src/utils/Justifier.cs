@@ -1,4 +1,3 @@
-using ibex4.counters;
 using ibex4.properties.generated;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;

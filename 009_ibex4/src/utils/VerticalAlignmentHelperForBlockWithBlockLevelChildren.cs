@@ -1,5 +1,4 @@
 using ibex4.formattingobjects;
-using ibex4.framework.extended;
 using ibex4.interfaces;
 
 

@@ -5,7 +5,6 @@ using ibex4.logging;
 using ibex4.regions;
 using ibex4.utils.helpers;
 using ibex4.collections;
-using ibex4.framework.extended;
 
 namespace ibex4.utils;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Punfai.Report.Model;
-using Yummy.Data;
-using Yummy.Data.Entities;
 using Yummy.Payroll;
 namespace Yummy.Reporter.Payroll;
 /// <summary>

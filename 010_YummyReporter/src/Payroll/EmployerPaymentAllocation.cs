@@ -8,7 +8,6 @@ using Yummy.Central;
 using Yummy.Contractors;
 using Yummy.Payroll;
 using Yummy.Reporter;
-using Yummy.Reporter.Reports.Core;
 using Yummy.Types;
 
 namespace Yummy.Reporter.Payroll;

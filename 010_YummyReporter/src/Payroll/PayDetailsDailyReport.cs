@@ -4,12 +4,10 @@ using System.Linq;
 using System.Runtime.InteropServices.JavaScript;
 using Talredex;
 using Punfai.Report;
-using Yummy.Api;
 using Yummy.Types;
 using Yummy.Payroll;
 using System.Threading.Tasks;
 using System.IO;
-using YummyPayroll.Report;
 
 namespace Yummy.Reporter.Payroll;
 

@@ -12,8 +12,6 @@ using SvgLib;
 using Yummy.Payroll;
 using Yummy.Work;
 using Yummy.Logging;
-using Yummy.Locations;
-using Yummy.Ads;
 
 namespace Yummy.Reporter.Payroll;
 public partial class PayrunReporter

@@ -4,9 +4,6 @@ using Punfai.Report.Module;
 using Punfai.Jasper.Module;
 using Yummy.Payroll;
 using Punfai.Report.Model;
-using Yummy.Data;
-using Yummy.Data.Entities;
-using Yummy.Data.QueryModel;
 
 namespace Yummy.Reporter.Payroll
 {

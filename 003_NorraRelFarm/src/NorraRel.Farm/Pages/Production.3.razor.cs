@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 using System.Text.Json;
-using AgbitStd.Organisations;
 using Yummy.Packing.PunnetIssue;
 using Yummy.Types;
 using Microsoft.AspNetCore.Components;

@@ -12,7 +12,6 @@ using Punfai.Report.Barcode;
 using Punfai.Report.Wpf;
 
 using ZensaRix.Printing;
-using ZensaRix.Shell.Reports.Dongas;
 
 using Yummy.App;
 using Yummy.Employees;

@@ -1,4 +1,4 @@
-using Telvovo.Types;
+using Yummy.Types;
 
 namespace ZensaRix.Payroll.Payrun
 {

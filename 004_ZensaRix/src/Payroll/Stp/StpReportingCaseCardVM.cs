@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Telvovo.Types;
+using Yummy.Types;
 
 namespace ZensaRix.Payroll.Stp
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telvovo.Payroll;
+using Yummy.Payroll;
 
 namespace ZensaRix.Payroll.Stp
 {

@@ -1,5 +1,4 @@
 using Talredex.Client;
-using Talredex.Super.Demand;
 using Talredex.Workplace.Employment;
 using Prism.Commands;
 using Prism.Mvvm;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Yummy.Contractors;
-using Yummy.Core;
 using Yummy.Employees;
 using Yummy.Employees.Employment;
 using Yummy.Types;

@@ -1,15 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Farm;
 using Talredex;
 using Punfai;
 using Talredex.Super;
 
-using Yummy.Security;
 using Yummy.Types;
 using Yummy.Employees;
-using ZensaRix.Security;
 using Yummy.Payroll;
 
 

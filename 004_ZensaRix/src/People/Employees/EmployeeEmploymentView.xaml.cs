@@ -5,8 +5,6 @@ using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using Yummy.Employees;
-using YummyCore;
-using YummyCore.Helpers;
 
 namespace ZensaRix.People.Employees
 {

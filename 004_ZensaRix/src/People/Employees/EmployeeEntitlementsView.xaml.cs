@@ -4,8 +4,6 @@ using Microsoft.Extensions.DependencyInjection;
 using System.Windows;
 using System.Windows.Controls;
 using Yummy.Employees;
-using YummyCore;
-using YummyCore.Helpers;
 
 namespace ZensaRix.People.Employees
 {

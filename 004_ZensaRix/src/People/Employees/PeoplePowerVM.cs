@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Yummy.App;
 using Yummy.Employees;
 using Yummy.Logging;
-using Yummy.Reporter.Employees;
 using Yummy.Types;
 using Yummy.Work;
 using ZensaRix.People.Tiles;

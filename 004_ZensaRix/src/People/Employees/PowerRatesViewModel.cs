@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Data;
 using Yummy.App;
-using Yummy.Data;
 using Yummy.Employees;
 using Yummy.Logging;
 using Yummy.Types;

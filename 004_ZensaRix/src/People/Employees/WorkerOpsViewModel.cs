@@ -10,7 +10,6 @@ using Yummy;
 using Yummy.App;
 using Yummy.Central;
 using Yummy.Client;
-using Yummy.Client.Worker;
 using Yummy.Employees;
 
 namespace ZensaRix.People.Employees;

@@ -4,7 +4,6 @@ using System.Reactive.Subjects;
 using Yummy.App;
 using Yummy.Employees;
 using Yummy.Logging;
-using Yummy.Reporter.Employees;
 using Yummy.Types;
 
 namespace ZensaRix.People.Tiles;

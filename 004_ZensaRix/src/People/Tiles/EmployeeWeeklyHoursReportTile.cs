@@ -6,7 +6,6 @@ using System.Windows.Data;
 using Yummy.App;
 using Yummy.Employees;
 using Yummy.Logging;
-using Yummy.Reporter.Employees;
 using Yummy.Types;
 using Yummy.Work;
 

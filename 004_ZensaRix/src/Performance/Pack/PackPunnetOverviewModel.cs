@@ -9,7 +9,6 @@ using Yummy.Employees;
 using Yummy.List;
 using Yummy.Packing.PunnetIssue;
 using Yummy.Performance;
-using Yummy.Tools;
 using Yummy.Types;
 using ZensaRix.Work.PunnetIssue;
 

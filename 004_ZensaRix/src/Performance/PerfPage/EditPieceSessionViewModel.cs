@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Telvovo.Work;
+using Yummy.Work;
 using System.Collections.ObjectModel;
 using Prism.Events;
 using Prism.Commands;
-using Telvovo.App;
+using Yummy.App;
 using ZensaRix.Work;
-using Telvovo.Performance;
+using Yummy.Performance;
 using System.Windows.Data;
-using Telvovo.Employees;
-using Telvovo.List;
+using Yummy.Employees;
+using Yummy.List;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Telvovo.Types;
+using Yummy.Types;
 
 namespace ZensaRix.Performance.PerfPage;
 
@@ -31,12 +31,12 @@ private const int const_no_of_workers = 3;
 /// </summary>
 private const int const_trailing_no_empty_lines = 2;
 
-private readonly Telvovo.Types.IMessageStream mediator;
-private readonly Telvovo.App.FarmAppSettings appSettings;
-private readonly Telvovo.Employees.IEmployeeClient employeeQuery;
-private readonly Telvovo.List.ILocationQuery locationQuery;
-private readonly Telvovo.Work.IActivityQuery activityQuery;
-private Telvovo.Performance.ISessionStats currentSession;
+private readonly Yummy.Types.IMessageStream mediator;
+private readonly Yummy.App.FarmAppSettings appSettings;
+private readonly Yummy.Employees.IEmployeeClient employeeQuery;
+private readonly Yummy.List.ILocationQuery locationQuery;
+private readonly Yummy.Work.IActivityQuery activityQuery;
+private Yummy.Performance.ISessionStats currentSession;
 
 public ObservableCollection<PiecemealRecordVM> WorkItems { get; private set; } = new ObservableCollection<PiecemealRecordVM>();
 public List<IDisposable> workItemSubscriptions = new List<IDisposable>();

@@ -1,13 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Telvovo.Performance;
+using Yummy.Performance;
 using System.Reactive;
 using System.Reactive.Subjects;
-using Telvovo.Work;
+using Yummy.Work;
 using CommunityToolkit.Mvvm.Messaging;
-using ZensaRix.Timesheets;
-using Telvovo.Activities;
 using ZensaRix.Work;
 
 namespace ZensaRix.Performance.PerfPage;

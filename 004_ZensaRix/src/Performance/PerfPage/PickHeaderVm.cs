@@ -11,18 +11,15 @@ using System.Linq;
 using Yummy.List;
 using Yummy.Picking;
 using Yummy.Performance;
-using Yummy.Performance.WorkOrder;
 using Yummy.Picking.Crunch;
 using Yummy.Types;
 using Yummy.Work;
-using ZensaRix.Resources;
 using LiveChartsCore;
 using LiveChartsCore.Kernel;
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Painting;
 using LiveChartsCore.Themes;
 using CommunityToolkit.Mvvm.Input;
-using ZensaRix.PerfWork;
 using LiveChartsCore.Defaults;
 
 

@@ -1,9 +1,7 @@
-using ZensaRix.PerfWork;
 using Yummy.Agronomy;
 using Yummy.List;
 using Yummy.Picking;
 using Yummy.Performance;
-using Yummy.Performance.WorkOrder;
 using Yummy.Picking.Crunch;
 using Yummy.App;
 using Yummy.Employees;

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Yummy.DexEntity;
-using Yummy.Location;
 using Yummy.Performance;
 using Yummy.Work;
 

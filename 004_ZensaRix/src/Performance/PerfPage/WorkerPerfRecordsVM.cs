@@ -4,14 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
-using Yummy.DexEntity;
 using Yummy.Performance;
 using Yummy.Types;
 using Yummy.Work;
 using Yummy.List;
 using System.Collections.Generic;
-using Yummy.Domain;
-using YummyCore;
 using Yummy.Central;
 using System.Runtime.CompilerServices;
 

@@ -5,7 +5,6 @@ using Yummy.Client.Lists;
 using Yummy.Client.UI;
 using Yummy.List;
 using Yummy.Picking;
-using Yummy.Reporter.ByProduct;
 using Yummy.Types;
 using ZensaRix.CommonViews;
 

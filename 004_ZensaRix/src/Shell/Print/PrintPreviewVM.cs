@@ -1,4 +1,3 @@
-using Imageflow.Util;
 using Yummy.Types;
 
 namespace ZensaRix.Shell.Print

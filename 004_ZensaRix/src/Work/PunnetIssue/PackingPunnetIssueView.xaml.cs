@@ -16,13 +16,7 @@ using Yummy.List;
 using Yummy.Packing.PunnetIssue;
 using Yummy.Payroll;
 using Yummy.Types;
-using YummyCore;
 using ZensaRix.Shell;
-using ZensaRix.Shell.Core;
-using ZensaRix.Shell.Core.Prompts;
-using ZensaRix.Shell.Messages;
-using ZensaRix.Shell.Tools;
-using ZensaRix.Views.MenuView;
 
 namespace ZensaRix.Work.PunnetIssue
 {

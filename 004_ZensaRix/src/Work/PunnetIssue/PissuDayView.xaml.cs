@@ -4,10 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Yummy.Client.UI;
 using Yummy.Types;
-using YummyCore;
-using ZensaRix.Shell.Commands;
-using ZensaRix.Shell.Messages;
-using ZensaRix.Shell.Tools;
 
 namespace ZensaRix.Work.PunnetIssue
 {

@@ -15,7 +15,6 @@ using Yummy.Client.UI;
 using Yummy.List;
 using Yummy.Packing.PunnetIssue;
 using Yummy.Types;
-using YummyCore;
 
 namespace ZensaRix.Work.PunnetIssue;
 

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows.Data;
 using Yummy.App;
 using Yummy.Client.UI;
-using Yummy.Client.Utils;
 using Yummy.Contractors;
 using Yummy.Employees;
 using Yummy.List;

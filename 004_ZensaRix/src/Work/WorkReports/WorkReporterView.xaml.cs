@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Yummy.Setup;
 using Yummy.Work;
 using ZensaRix.Setup;
 

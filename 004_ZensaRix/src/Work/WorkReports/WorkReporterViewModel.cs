@@ -14,7 +14,6 @@ using Yummy.List;
 using Yummy.Serialisation;
 using Yummy.Types;
 using Yummy.Work;
-using YummyCore.Infrastructure;
 using ZensaRix.CommonViews;
 
 namespace ZensaRix.Work.WorkReports

@@ -3,31 +3,29 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
-using Telvovo.Client.DataStore;
-using Telvovo.Client.Lists;
-using Telvovo.Employees;
+using Yummy.Client.DataStore;
+using Yummy.Client.Lists;
+using Yummy.Employees;
 using System.Text;
 using System.Collections.ObjectModel;
-using Telvovo.Contractors;
-using Telvovo.Picking;
-using Telvovo.Client.UI;
+using Yummy.Contractors;
+using Yummy.Picking;
+using Yummy.Client.UI;
 using Prism.Regions;
-using Telvovo.Packing;
-using Telvovo.App;
-using Telvovo.List;
-using Telvovo.Client.Helper;
-using Telvovo.Work;
-using Telvovo.Performance;
+using Yummy.Packing;
+using Yummy.App;
+using Yummy.List;
+using Yummy.Work;
+using Yummy.Performance;
 using ZensaRix.Shell.Common;
 using ZensaRix.CommonViews;
-using ZensaRix.ViewModels;
 using System.Threading.Tasks;
-using Telvovo.Payroll;
+using Yummy.Payroll;
 using System.Windows.Controls;
-using Telvovo.Serialisation;
+using Yummy.Serialisation;
 using Prism.Commands;
 using System.ComponentModel;
-using Telvovo.Types;
+using Yummy.Types;
 using System.Diagnostics;
 
 namespace ZensaRix.Work.WorkReports
@@ -45,7 +43,7 @@ namespace ZensaRix.Work.WorkReports
         readonly TrayDefinitionLocalQuery tdefQuery;
         readonly IPerformanceQuery performanceQuery;
         readonly ITrayPackingQuery packingQuery;
-        readonly Telvovo.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery;
+        readonly Yummy.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery;
         readonly IPunnetTypeQuery punnetTypeQuery;
         readonly ICultivarQuery cultivarQuery;
         readonly IPayItemQuery payItemLiveQuery;
@@ -53,7 +51,7 @@ namespace ZensaRix.Work.WorkReports
         readonly IDivisionQuery divisionQuery;
         readonly IAppSettingsQuery appSettingsQuery;
         readonly PeriodViewModel periodVM;
-        readonly ITelvovoSerializer serializer;
+        readonly IYummySerializer serializer;
         private readonly MyobExportTemplatePersistence myobTemplatePersistence;
 
         bool hasBegun = false;
@@ -121,7 +119,7 @@ namespace ZensaRix.Work.WorkReports
             SaveMappingsCommand = new DelegateCommand(ExecuteSaveMappingsCommand, CanSaveMyobSettings);
             SaveTemplatesCommand = new DelegateCommand(ExecuteSaveTemplatesCommand, CanSaveMyobSettings);
             RunQueryCommand = new DelegateCommand(RunQuery);
-            serializer = Telvovo.Serialisation.Utils.GetSerializer(SerializationMethod.JsonOptim);
+            serializer = Yummy.Serialisation.Utils.GetSerializer(SerializationMethod.JsonOptim);
         }
         #endregion
 
@@ -141,7 +139,7 @@ namespace ZensaRix.Work.WorkReports
              TrayDefinitionLocalQuery tdefQuery,
              IPerformanceQuery performanceQuery,
              ITrayPackingQuery packingQuery,
-             Telvovo.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery,
+             Yummy.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery,
              IPunnetTypeQuery punnetTypeQuery,
              ICultivarQuery cultivarQuery)
         {
@@ -171,7 +169,7 @@ namespace ZensaRix.Work.WorkReports
             RunQueryCommand = new DelegateCommand(RunQuery, CanRunQuery);
             periodVM = new PeriodViewModel();
             LoadingVM = new LoadingViewModel();
-            serializer = Telvovo.Serialisation.Utils.GetSerializer(SerializationMethod.JsonOptim);
+            serializer = Yummy.Serialisation.Utils.GetSerializer(SerializationMethod.JsonOptim);
             // The save callback sends through the message stream, and the verify callback reads
             // FMS settings as of a given time, so a save can be confirmed against the stored
             // value.
@@ -181,8 +179,8 @@ namespace ZensaRix.Work.WorkReports
                 {
                     var settingsResult = await appSettingsQuery.GetFMSSettings(asOf);
                     return settingsResult.SuccessWithValue
-                        ? ResultMessage<Telvovo.App.MyobExportTemplate>.Succeed(settingsResult.Result.MyobExportTemplate)
-                        : ResultMessage<Telvovo.App.MyobExportTemplate>.Fail(settingsResult.Message);
+                        ? ResultMessage<Yummy.App.MyobExportTemplate>.Succeed(settingsResult.Result.MyobExportTemplate)
+                        : ResultMessage<Yummy.App.MyobExportTemplate>.Fail(settingsResult.Message);
                 });
 
         }
@@ -401,7 +399,7 @@ namespace ZensaRix.Work.WorkReports
             var divs = DivisionMappings.Where(a => !string.IsNullOrWhiteSpace(a.Mapping)).ToDictionary(a => a.Key, a => a.Mapping);
             var activitiesDict = ActivityMappings.Where(a => !string.IsNullOrWhiteSpace(a.DescriptionMapping.Mapping)).ToDictionary(a => a.ActivityId, a => a.DescriptionMapping.Mapping);
             var activitiesJobDict = ActivityMappings.Where(a => !string.IsNullOrWhiteSpace(a.JobMapping.Mapping)).ToDictionary(a => a.ActivityId, a => a.JobMapping.Mapping);
-            var template = new Telvovo.App.MyobExportTemplate(
+            var template = new Yummy.App.MyobExportTemplate(
                 PickingDescriptionTemplate,
                 PackingDescriptionTemplate,
                 PieceworkDescriptionTemplate,
@@ -731,7 +729,7 @@ namespace ZensaRix.Work.WorkReports
             return aggitems;
         }
 
-        string FillTemplate(string template, Telvovo.Work.TimesheetActivity? activity, Telvovo.List.Division? division, Location? location,
+        string FillTemplate(string template, Yummy.Work.TimesheetActivity? activity, Yummy.List.Division? division, Location? location,
             string unitName, string unitMeasure, decimal? rate)
         {
             var sb = new StringBuilder(

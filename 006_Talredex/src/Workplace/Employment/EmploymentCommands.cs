@@ -1,10 +1,6 @@
 using System;
 using Microsoft.Extensions.Logging;
 using Talredex.Security;
-using Talredex.Services;
-using Talredex.Audit;
-using MelleRo.Organization;
-using Talredex.Data.Repositories;
 
 namespace Talredex.Workplace.Employment;
 

@@ -1,6 +1,4 @@
 using Talredex.Central;
-using Talredex.Employer;
-using Talredex.Workplace.Roster;
 
 namespace Talredex.Workplace.Employment;
 

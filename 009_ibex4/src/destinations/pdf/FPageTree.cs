@@ -7,7 +7,6 @@ using ibex4.interfaces;
 using ibex4.renderer;
 using ibex4.logical;
 
-using IbexGraphics;
 
 	namespace ibex4.destinations.pdf
 	{

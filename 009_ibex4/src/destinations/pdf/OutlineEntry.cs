@@ -3,18 +3,15 @@ using System.Text;
 
 using ibex4.collections;
 using ibex4.destinations.pdf;
-using ibex4.destinations.svg;
 using ibex4.destinations;
 using ibex4.exceptions;
 using ibex4.formattingobjects;
 using ibex4.interfaces;
 using ibex4.utils.helpers;
-using ibex4.core;
 using ibex4.destinations.pdf.primitives;
 using ibex4.renderer;
 using ibex4.logical;
 
-using IbexGraphics;
 
 	namespace ibex4.destinations.pdf
 	{

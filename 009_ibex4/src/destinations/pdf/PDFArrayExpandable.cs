@@ -2,7 +2,6 @@ using ibex4.destinations.pdf.primitives;
 using ibex4.interfaces;
 using ibex4.renderer;
 
-using IbexGraphics;
 
 	namespace ibex4.destinations.pdf
 	{

@@ -7,7 +7,6 @@ using ibex4.renderer;
 using ibex4.formattingobjects;
 using ibex4.exceptions;
 
-using IbexGraphics;
 
 
 	namespace ibex4.destinations.pdf

@@ -9,7 +9,6 @@ using ibex4.logical;
 using ibex4.renderer;
 using ibex4.utils.helpers;
 
-using IbexGraphics;
 
 
 	namespace ibex4.destinations.pdf

@@ -3,7 +3,6 @@ using ibex4.interfaces;
 using ibex4.renderer;
 using ibex4.formattingobjects;
 
-using IbexGraphics;
 
 	namespace ibex4.destinations.pdf
 	{

@@ -2,7 +2,6 @@ using ibex4.interfaces;
 using ibex4.renderer;
 using ibex4.destinations.pdf.primitives;
 using ibex4.logical;
-using ibex4.zone;
 
 namespace ibex4.destinations.pdf;
 

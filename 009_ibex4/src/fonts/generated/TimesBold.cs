@@ -1,4 +1,3 @@
-using ibex4.font;
 
 namespace ibex4.fonts.generated
 {

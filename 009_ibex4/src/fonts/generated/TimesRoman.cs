@@ -1,7 +1,5 @@
 using ibex4.fonts;
 using ibex4.fonts.generated;
-using ibex4.fonts.type1ps.type;
-using ibex4.fonts.type1ps.type.generic;
 
 namespace ibex4.fonts.generated {
     /// <summary>

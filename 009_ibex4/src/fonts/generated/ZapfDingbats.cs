@@ -1,5 +1,4 @@
 using ibex4.fonts.generated;
-using ibex4.fonts.type1ps.type.generic;
 
 namespace ibex4.fonts.generated {
     /// <summary>

@@ -1,12 +1,9 @@
 using System;
 using ibex4.bidi;
-using ibex4.bidi.chartype;
 using ibex4.collections;
 using ibex4.constants;
 using ibex4.destinations.pdf;
 using ibex4.destinations.pdf.writers;
-using ibex4.formattingobjects.block;
-using ibex4.formattingobjects.xslfo;
 using ibex4.interfaces;
 using ibex4.logical;
 using ibex4.properties;
@@ -15,7 +12,6 @@ using ibex4.renderer;
 using ibex4.utils;
 using ibex4.utils.columnwidthcalcs;
 using ibex4.utils.helpers;
-using ibex4.pd;
 
 namespace ibex4.formattingobjects.inline
 {

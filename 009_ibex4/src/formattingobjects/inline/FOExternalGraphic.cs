@@ -6,10 +6,7 @@ using ibex4.utils.columnwidthcalcs;
 using ibex4.constants;
 using ibex4.destinations.pdf.writers;
 using ibex4.logging;
-using ibex4.interfaces.xml;
 using ibex4.properties.generated;
-using ibex4.utils.location;
-using ibex4.destinations.pdf.dataobjects;
 using ibex4.properties;
 using ibex4.logical;
 

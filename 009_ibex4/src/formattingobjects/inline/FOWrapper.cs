@@ -1,7 +1,6 @@
 using ibex4.renderer;
 using ibex4.constants;
 using ibex4.interfaces;
-using ibex4.destinations.pdf.dataobjects;
 using ibex4.destinations.pdf.writers;
 using ibex4.utils.columnwidthcalcs;
 

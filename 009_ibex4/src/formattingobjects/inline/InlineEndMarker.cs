@@ -1,5 +1,4 @@
 using ibex4.destinations.pdf.writers;
-using ibex4.formattingobjects.block;
 using ibex4.interfaces;
 using ibex4.properties.generated;
 using ibex4.renderer;

@@ -4,9 +4,7 @@ using ibex4.utils.helpers;
 using ibex4.collections;
 using ibex4.renderer;
 using ibex4.interfaces;
-using ibex4.pd;
 using ibex4.logical;
-using ibex4.constants.ctraits;
 
 namespace ibex4.formattingobjects.inline
 {

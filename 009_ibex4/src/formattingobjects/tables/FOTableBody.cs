@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ibex4.collections;
 using ibex4.constants;
 using ibex4.destinations.pdf.writers;
-using ibex4.formattingobjects.indents;
 using ibex4.formatters;
 using ibex4.interfaces;
 using ibex4.intermediateformat;
@@ -18,7 +17,6 @@ using ibex4.utils.borderresolvers;
 using ibex4.utils.columnwidthcalcs;
 using ibex4.utils.helpers;
 using ibex4.xml;
-using ibex4.xml.attributes;
 
 namespace ibex4.formattingobjects.tables;
 

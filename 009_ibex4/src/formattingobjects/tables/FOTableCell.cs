@@ -3,7 +3,6 @@ using ibex4.collections;
 using ibex4.destinations.pdf.writers;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.tables;
-using ibex4.fotree;
 using ibex4.interfaces;
 using ibex4.layout;
 using ibex4.logical;

@@ -12,10 +12,8 @@ namespace ibex4.formattingobjects.tables
     using ibex4.layout;
     using ibex4.logical;
     using ibex4.properties;
-    using ibex4.propertyenums;
     using ibex4.regions;
     using ibex4.renderer;
-    using ibex4.units;
     using ibex4.utils;
     using ibex4.utils.columnwidthcalcs;
     using ibex4.utils.helpers;

@@ -1,6 +1,4 @@
-using ibex4.collections.cloneable;
 using ibex4.collections;
-using ibex4.collections.list;
 using ibex4.logging;
 using ibex4.regions;
 using ibex4.renderer;

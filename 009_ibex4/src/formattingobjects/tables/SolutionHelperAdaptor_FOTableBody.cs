@@ -1,5 +1,3 @@
-using ibex4.collections.cloned;
-using ibex4.collections.stack;
 using ibex4.collections;
 using ibex4.exceptions;
 using ibex4.layout;

@@ -1,7 +1,6 @@
 using System;
 using ibex4.constants;
 using ibex4.destinations.pdf;
-using ibex4.fo;
 using ibex4.formattingobjects;
 using ibex4.renderer;
 using ibex4.logical;

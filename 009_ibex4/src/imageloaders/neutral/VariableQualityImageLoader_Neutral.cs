@@ -1,6 +1,5 @@
 using ibex4.constants;
 using ibex4.destinations.pdf;
-using ibex4.fo;
 using ibex4.logging;
 using ibex4.logical;
 using ibex4.renderer;

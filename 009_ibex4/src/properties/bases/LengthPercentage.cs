@@ -1,5 +1,4 @@
 using System;
-using ibex4.regex;
 using ibex4.renderer;
 using ibex4.logging;
 using ibex4.exceptions;

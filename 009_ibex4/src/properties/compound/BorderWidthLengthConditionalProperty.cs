@@ -5,7 +5,6 @@ using ibex4.properties;
 using ibex4.properties.bases;
 using ibex4.properties.generated;
 using ibex4.renderer;
-using ibex4.util;
 
 namespace ibex4.properties.compound
 {

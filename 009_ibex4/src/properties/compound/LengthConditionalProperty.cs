@@ -3,7 +3,6 @@ using ibex4.exceptions;
 using ibex4.properties;
 using ibex4.properties.generated;
 using ibex4.renderer;
-using ibex4.util;
 
 namespace ibex4.properties.compound
 {

@@ -3,7 +3,6 @@ using ibex4.logical;
 using ibex4.constants;
 using ibex4.renderer;
 using ibex4.logging;
-using ibex4.generated;
 
 namespace ibex4.properties.shorthand
 {

@@ -1,7 +1,6 @@
 using ibex4.renderer;
 using ibex4.logical;
 using ibex4.logging;
-using ibex4.generated;
 using ibex4.regularex;
 using ibex4.utils.helpers;
 using System;

@@ -1,4 +1,3 @@
-using ibex4.generated;
 using ibex4.constants;
 using System;
 namespace ibex4.properties.shorthand

@@ -1,5 +1,4 @@
 using System;
-using ibex4.generated;
 using ibex4.constants;
 using ibex4.renderer;
 using ibex4.logical;

@@ -1,6 +1,5 @@
 using ibex4.renderer;
 using ibex4.logical;
-using ibex4.generated;
 using ibex4.constants;
 using System;
 using ibex4.logging;

@@ -1,5 +1,4 @@
 using System;
-using ibex4.generated;
 using ibex4.constants;
 
 namespace ibex4.properties.shorthand

@@ -1,7 +1,6 @@
 using System;
 using ibex4.renderer;
 using ibex4.logical;
-using ibex4.generated;
 using ibex4.constants;
 namespace ibex4.properties.shorthand
 {

@@ -1,4 +1,3 @@
-using ibex4.core;
 
 namespace ibex4.svg.css
 {

@@ -1,4 +1,3 @@
-using ibex4.core;
 using ibex4.formattingobjects;
 
 namespace ibex4.svg.css

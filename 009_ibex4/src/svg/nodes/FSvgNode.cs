@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using ibex4.collections;
 using ibex4.formattingobjects;
-using ibex4.maths;
 using ibex4.svg.properties;
 using ibex4.utils.helpers;
-using ibex4.utils.logging;
 
 using ibex4.renderer;
 

@@ -1,9 +1,7 @@
 using ibex4.collections;
 using ibex4.formattingobjects;
-using ibex4.maths;
 using ibex4.svg.properties;
 using ibex4.utils.helpers;
-using ibex4.utils.logging;
 
 using ibex4.renderer;
 

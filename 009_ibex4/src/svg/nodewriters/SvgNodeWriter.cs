@@ -1,9 +1,6 @@
 using ibex4.collections;
 using ibex4.constants;
 using ibex4.formattingobjects;
-using ibex4.formattingobjects.block;
-using ibex4.formattingobjects.table;
-using ibex4.images;
 using ibex4.interfaces;
 using ibex4.intermediateformat;
 using ibex4.logging;
@@ -11,7 +8,6 @@ using ibex4.regions;
 using ibex4.renderer;
 using ibex4.svg.nodes;
 using ibex4.svg.properties;
-using ibex4.utils.filetypes;
 using ibex4.utils.helpers;
 using NamedColour = ibex4.utils.helpers.ColourHelper.NamedColour;
 namespace ibex4.svg.nodewriters {

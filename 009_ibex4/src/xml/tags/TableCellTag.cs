@@ -3,7 +3,6 @@ using ibex4.collections;
 using ibex4.constants;
 using ibex4.exceptions;
 using ibex4.formattingobjects;
-using ibex4.formattingobjects.fonts;
 using ibex4.formattingobjects.tables;
 using ibex4.logical;
 using ibex4.renderer;

@@ -1,4 +1,4 @@
-namespace Telvovo.App;
+namespace Yummy.App;
 
 public interface ICacheDbTimeframe<T> : ICacheDbTimeframe
 	where T : class

@@ -1,4 +1,4 @@
-namespace Telvovo.App;
+namespace Yummy.App;
 
 /// <summary>
 /// Key-based cache store; each id addresses one value or one list of values.

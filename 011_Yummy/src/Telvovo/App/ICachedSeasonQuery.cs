@@ -1,13 +1,12 @@
-using Telvovo.Terms;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.App;
+namespace Yummy.App;
 
 public interface ICachedSeasonQuery<T>
 {
 	/// <summary>
 	/// When refresh is true the data is loaded again; the result may be null.
 	/// </summary>
-	Task<IEnumerable<T>?> GetSeasonAsync(TelvovoSeason season, bool refresh);
+	Task<IEnumerable<T>?> GetSeasonAsync(YummySeason season, bool refresh);
 	Task<IEnumerable<T>?> GetDateRangeAsync(DateTime startDate, DateTime endDate, bool refresh);
 }

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
-using Telvovo.Central;
+using Yummy.Central;
 
-namespace Telvovo.App;
+namespace Yummy.App;
 
 /// <summary>
 /// View model for settings that reads from and writes to an app config.

@@ -1,4 +1,4 @@
-namespace Telvovo.App;
+namespace Yummy.App;
 
 /// <summary>
 /// Dotted keys for performance screen parts; the first segment groups them, as in

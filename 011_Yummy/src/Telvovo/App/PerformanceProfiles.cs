@@ -1,4 +1,4 @@
-namespace Telvovo.App;
+namespace Yummy.App;
 
 /// <summary>
 /// PermissionDefault leaves the profile to the user's permissions.

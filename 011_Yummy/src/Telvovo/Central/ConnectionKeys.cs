@@ -1,4 +1,4 @@
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Keys read from the ClientConnections config section; renaming a key breaks any config that uses

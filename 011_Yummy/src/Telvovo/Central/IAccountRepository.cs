@@ -1,12 +1,12 @@
 using System.Threading.Tasks;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Returns the user who is signed in now.
 /// </summary>
 public interface IAccountRepository
 {
-	Task<ResultMessage<TelvovoUser>> GetCurrentUserAsync();
+	Task<ResultMessage<YummyUser>> GetCurrentUserAsync();
 }

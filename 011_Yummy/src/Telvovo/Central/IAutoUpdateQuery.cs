@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Looks up the current version and installer for an app in an organisation.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telvovo.Packing;
-using Telvovo.Types;
+using Yummy.Packing;
+using Yummy.Types;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Pool of central pallet numbers that also consumes pallet-packed events.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Talredex;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Shared queue of commands with a status and a log for each message.

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Connection details and blob tokens per organisation or worker.

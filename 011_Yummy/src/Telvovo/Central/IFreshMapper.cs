@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Loads the mappings for one organisation code.

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Rates and config that apply on a given date, so past dates get the rates of their time.

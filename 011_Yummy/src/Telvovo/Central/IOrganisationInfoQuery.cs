@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Adds synchronous organisation info on top of the async organisation query.

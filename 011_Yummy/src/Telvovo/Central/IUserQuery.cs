@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Looks up users, one by username or all of them.
 /// </summary>
 public interface IUserQuery
 {
-	Task<ResultMessage<TelvovoUser>> GetAsync(string username);
-	Task<IEnumerable<TelvovoUser>> GetAllAsync();
+	Task<ResultMessage<YummyUser>> GetAsync(string username);
+	Task<IEnumerable<YummyUser>> GetAllAsync();
 }

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Creates a user from a username.

@@ -1,13 +1,13 @@
 using System.Security.Claims;
 using System.Security.Principal;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Central;
+namespace Yummy.Central;
 
 /// <summary>
 /// Claim type names read from a principal; they must match the names used when claims are issued.
 /// </summary>
-public static class TelvovoClaimTypes
+public static class YummyClaimTypes
 {
 	public const string OrgCode = "OrgCode";
 	public const string Permission = "Permission";

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Contractors;
+namespace Yummy.Contractors;
 
 /// <summary>
 /// Queries for contractors, filtered by pay and work periods.
@@ -14,9 +14,9 @@ public interface IContractorQuery
 	/// <summary>
 	/// Contractors paid in the financial year that ends with finYearEnd.
 	/// </summary>
-	Task<IEnumerable<Contractor>> GetPaidAsync(TelvovoYear finYearEnd);
-	Task<IEnumerable<Contractor>> GetPaidAsync(TelvovoWeek week);
-	Task<IEnumerable<Contractor>> GetWorkingAsync(TelvovoWeek week);
+	Task<IEnumerable<Contractor>> GetPaidAsync(YummyYear finYearEnd);
+	Task<IEnumerable<Contractor>> GetPaidAsync(YummyWeek week);
+	Task<IEnumerable<Contractor>> GetWorkingAsync(YummyWeek week);
 	/// <summary>
 	/// Returns null when no primary company is set.
 	/// </summary>

@@ -1,4 +1,4 @@
-namespace Telvovo.Dashboard;
+namespace Yummy.Dashboard;
 
 /// <summary>
 /// Whether an AWOL suppression rule covers a contractor or a single worker.

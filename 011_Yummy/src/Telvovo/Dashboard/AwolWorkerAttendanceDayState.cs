@@ -1,4 +1,4 @@
-namespace Telvovo.Dashboard;
+namespace Yummy.Dashboard;
 
 /// <summary>
 /// A worker's state for one day; only Missed counts as absent.

@@ -1,4 +1,4 @@
-namespace Telvovo.Dashboard;
+namespace Yummy.Dashboard;
 
 /// <summary>
 /// Ids of dashboard tiles, kept stable because they name tiles.

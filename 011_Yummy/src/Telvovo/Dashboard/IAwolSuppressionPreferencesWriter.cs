@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Telvovo.Dashboard;
+namespace Yummy.Dashboard;
 
 public interface IAwolSuppressionPreferencesWriter
 {

@@ -2,7 +2,7 @@ using Talredex.Central;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Telvovo.Dashboard;
+namespace Yummy.Dashboard;
 
 public interface IFarmAwolTileQuery
 {

@@ -1,4 +1,4 @@
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// The kind of identifier an employee is checked against when it is typed in by hand.

@@ -1,4 +1,4 @@
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// Readiness to print an ID; the values start at 1, so 0 is not a valid state.

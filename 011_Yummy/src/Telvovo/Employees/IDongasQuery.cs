@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// Queries for dongas, their occupants and the rent charged for them.

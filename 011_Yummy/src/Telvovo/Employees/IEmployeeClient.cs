@@ -1,16 +1,15 @@
 using Talredex;
 using System.Threading.Tasks;
-using Telvovo.Central;
-using Telvovo.Central.Client;
-using Telvovo.Types;
+using Yummy.Central;
+using Yummy.Types;
 
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// Client view of employees that adds image lookups and worker and contractor checks to the
 /// employee query.
 /// </summary>
-public interface IEmployeeClient : IEmployeeQuery, Telvovo.Types.IBasicQuery<EmployeeSummary, int>, IEmployeeImageQuery
+public interface IEmployeeClient : IEmployeeQuery, Yummy.Types.IBasicQuery<EmployeeSummary, int>, IEmployeeImageQuery
 {
 
 	/// <summary>

@@ -1,6 +1,6 @@
-using Telvovo.Employees.Employment;
+using Yummy.Employees.Employment;
 
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// Runs a full check of one employee's employment records.

@@ -2,18 +2,17 @@ using Talredex.Worker;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telvovo.Central;
-using Telvovo.Payroll;
-using Telvovo.Terms;
-using Telvovo.Types;
+using Yummy.Central;
+using Yummy.Payroll;
+using Yummy.Types;
 
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// Main read interface for employee data, payroll details and worker links.
 /// </summary>
 public interface IEmployeeQuery 
-	: Telvovo.Types.IBasicQuery<EmployeeSummary, int>
+	: Yummy.Types.IBasicQuery<EmployeeSummary, int>
 {
 	/// <summary>
 	/// CreationGuid is unique and can be used as a correlation id when adding employee to task queue to help resolve person id from syntheticID
@@ -32,12 +31,12 @@ public interface IEmployeeQuery
 	/// <summary>
 	/// Previously contractors had to report team leaders during end of week reporting for auditing 
 	/// </summary>
-	Task<IEnumerable<OrgEmployeeDto>> GetDtosForContractor(int contractorId, TelvovoWeek week);
+	Task<IEnumerable<OrgEmployeeDto>> GetDtosForContractor(int contractorId, YummyWeek week);
 
 	/// <summary>
 	/// Takes the same per-week filter as the contractor lookup, but for a recruiter.
 	/// </summary>
-	Task<IEnumerable<OrgEmployeeDto>> GetDtosForRecruiter(int recruiterId, TelvovoWeek week);
+	Task<IEnumerable<OrgEmployeeDto>> GetDtosForRecruiter(int recruiterId, YummyWeek week);
 
 	/// <summary>
 	/// This is to support enhancit to notify employee or manager of expiring training

@@ -1,6 +1,6 @@
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Employees;
+namespace Yummy.Employees;
 
 /// <summary>
 /// Report queries over hours worked, expiring records and pay variables.

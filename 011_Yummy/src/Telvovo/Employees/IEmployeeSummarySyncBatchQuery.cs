@@ -1,9 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Telvovo.Sync;
-using Telvovo.Types;
+using Yummy.Sync;
+using Yummy.Types;
 
-namespace Telvovo.Employees
+namespace Yummy.Employees
 {
 	/// <summary>
 	/// Sync of employee summaries keyed by int, as a full snapshot or as the changes since a time.

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telvovo.Central;
+using Yummy.Central;
 
-namespace Telvovo.Equipment;
+namespace Yummy.Equipment;
 
 /// <summary>
 /// Reads stations together with their sync status.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace Telvovo.Equipment;
+namespace Yummy.Equipment;
 
 /// <summary>
 /// Vehicles, with trucks and tractors as filtered lists.

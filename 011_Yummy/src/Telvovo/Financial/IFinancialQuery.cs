@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telvovo.Types;
+using Yummy.Types;
 
-namespace Telvovo.Financial;
+namespace Yummy.Financial;
 
 /// <summary>
 /// An expense name with its cost, held as a decimal for money.
@@ -24,5 +24,5 @@ public interface IExpenseCostQuery
 /// </summary>
 public interface IFinancialQuery
 {
-	Task<IEnumerable<CultivarIncome>> GetCultivarIncomeAsync(TelvovoSeason season);
+	Task<IEnumerable<CultivarIncome>> GetCultivarIncomeAsync(YummySeason season);
 }

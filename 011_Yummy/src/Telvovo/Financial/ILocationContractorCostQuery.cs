@@ -1,4 +1,4 @@
-namespace Telvovo.Financial;
+namespace Yummy.Financial;
 
 using System;
 using System.Collections.Generic;

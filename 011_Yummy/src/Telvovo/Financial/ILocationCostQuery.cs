@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace Telvovo.Financial;
+namespace Yummy.Financial;
 
 /// <summary>
 /// Cost per location between two dates.

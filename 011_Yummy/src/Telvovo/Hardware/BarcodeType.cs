@@ -1,6 +1,6 @@
-namespace Telvovo.Hardware;
+namespace Yummy.Hardware;
 
-using Telvovo.Types.Attributes;
+using Yummy.Types.Attributes;
 
 /// <summary>
 /// Kinds of scanned barcode; the values after None are implicit, so inserting a member renumbers

@@ -1,4 +1,4 @@
-namespace Telvovo.Hardware;
+namespace Yummy.Hardware;
 
 /// <summary>
 /// One-dimensional barcode encoder whose output is shown in DisplayFont.

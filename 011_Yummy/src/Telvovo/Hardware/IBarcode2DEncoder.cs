@@ -1,4 +1,4 @@
-namespace Telvovo.Hardware;
+namespace Yummy.Hardware;
 
 /// <summary>
 /// Two-dimensional encoder that returns an image as bytes rather than text.

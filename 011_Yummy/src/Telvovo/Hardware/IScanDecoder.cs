@@ -1,4 +1,4 @@
-namespace Telvovo.Hardware;
+namespace Yummy.Hardware;
 
 
 /// <summary>

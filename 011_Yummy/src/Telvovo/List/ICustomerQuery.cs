@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace Telvovo.List;
+namespace Yummy.List;
 
 /// <summary>
 /// Reads the full list of customers.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace Telvovo.List;
+namespace Yummy.List;
 
 public interface ILocationQuery
 {

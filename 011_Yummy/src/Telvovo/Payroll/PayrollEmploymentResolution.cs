@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Telvovo.Payroll;
+namespace Yummy.Payroll;
 
 /// <summary>
 /// Result of resolving which employer(s) an employee should be paid through during a pay

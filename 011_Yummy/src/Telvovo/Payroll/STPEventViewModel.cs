@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Telvovo.Payroll;
+namespace Yummy.Payroll;
 
 /// <summary>
 /// ATO's proposed STP data 
@@ -119,7 +119,7 @@ public class STPEventEmpViewModel : Stp.IStpPayeeEvent
     #endregion
 
     /// <summary>
-    /// ABN the contractor has access to. If not Telvovo, contractor may be a 3rd part ABN
+    /// ABN the contractor has access to. If not Yummy, contractor may be a 3rd part ABN
     /// </summary>
     public string? ContractorABN { get; set; }
     /// <summary>

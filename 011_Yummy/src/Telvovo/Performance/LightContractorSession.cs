@@ -1,10 +1,9 @@
 using System.Text.Json.Serialization;
-using Talredex.Domain;
 using Talredex.Work;
-using Telvovo.Performance;
-using Telvovo.Work;
+using Yummy.Performance;
+using Yummy.Work;
 
-namespace Telvovo.Performance;
+namespace Yummy.Performance;
 
 [Obsolete("Use Talredex.Work.ContractorSessionSummary")]
 public record LightContractorSession(

@@ -1,8 +1,8 @@
-using Telvovo.Performance;
-using Telvovo.Work;
+using Yummy.Performance;
+using Yummy.Work;
 using System.Text.Json.Serialization;
 
-namespace Telvovo.Performance;
+namespace Yummy.Performance;
 
 public record LightSession(
 int?              SessionId,

@@ -1,6 +1,6 @@
 using Talredex;
 
-namespace Telvovo.Performance;
+namespace Yummy.Performance;
 
 
 /// <summary>

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using Talredex.Common;
-using Telvovo.Employees;
-using Telvovo.Performance;
-using Telvovo.Work;
+using Yummy.Employees;
+using Yummy.Performance;
+using Yummy.Work;
 
-namespace Telvovo.Picking {
+namespace Yummy.Picking {
   [ProtoContract]
   public class PerfPicker : IPerfWorker {
     ISessionStats session;

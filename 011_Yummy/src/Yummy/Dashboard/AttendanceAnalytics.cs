@@ -1,15 +1,7 @@
 using System.Collections.Immutable;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Yummy.Plonk;
 using Yummy.Plonk.Schema;
-using Yummy.Contracts;
-using Yummy.Core.Schema.Analytics;
-using Yummy.Core.Schema.Stats;
-using Yummy.Core.Schema.TypeHandlers;
-using Yummy.Shared.Flow;
-using Talredex.Foundation.Identity;
-using Zaaya.Structs;
 
 namespace Yummy.Dashboard;
 

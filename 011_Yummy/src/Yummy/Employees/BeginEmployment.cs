@@ -3,9 +3,7 @@ namespace Yummy.Employees;
 using System;
 using Talredex.Schema;
 using Talredex.Security;
-using Talredex.Security.Permissions;
 using Microsoft.Extensions.Logging;
-using Types;
 
 /// <summary>
 /// Command to create a new employment record for an employee.

@@ -1,6 +1,5 @@
 namespace Yummy.Employees;
 
-using Yummy.Core;
 using Yummy.Types;
 using static Yummy.Core.Constants;
 using static Yummy.Employees.EmployeeConstants;

@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Yummy.Bclist.CompanyDivision.Domain.Entities;
 using Yummy.Types;
 
 namespace Yummy.List;

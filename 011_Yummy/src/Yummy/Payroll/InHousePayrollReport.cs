@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Yummy.BusinessFinancial.BasLodgement;
 using Yummy.Contractors;
 using Yummy.Financial;
 using Yummy.Types;

@@ -1,11 +1,7 @@
-using TalredexCore;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using Yummy.Accounts;
-using Yummy.FairWork;
 using Yummy.Types;
-using Yummy.FairWork.PayCode;
 
 namespace Yummy.Payroll
 {

@@ -1,19 +1,13 @@
 namespace Yummy.Performance;
 
-using Talredex.Units;
-using agr.Org;
-using Talredex.Retail;
 using Humanizer;
-using Yummy.Common;
 using Yummy.List;
 using Yummy.Packing;
 using Yummy.Picking;
 using Yummy.Work;
 using System.Linq;
 using System;
-using Talredex.Classification;
 using Yummy.Payroll;
-using CloudFx;
 
 public class WorkSessionVM : IFullSessionStats {
     private IEnumerable<ISessionStats> contractorStats;

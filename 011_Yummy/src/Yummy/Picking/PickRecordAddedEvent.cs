@@ -1,5 +1,4 @@
 using Yummy.Agronomy;
-using Yummy.Tickets;
 using Yummy.Types;
 
 namespace Yummy.Picking;

@@ -1,6 +1,4 @@
-using Talredex.Yummy;
 using Yummy.Agronomy;
-using Yummy.Tickets;
 using Yummy.Types;
 
 namespace Yummy.Picking;

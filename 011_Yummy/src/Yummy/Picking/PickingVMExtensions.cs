@@ -1,9 +1,7 @@
 namespace Yummy.Picking;
 
-using Talredex.Yummy;
 using Yummy.Employees;
 using Yummy.Agronomy;
-using Yummy.Tickets;
 using System.Text.Json;
 using Yummy.List;
 

@@ -1,12 +1,12 @@
 using Microsoft.EntityFrameworkCore;
 using Nito.AsyncEx;
 using System.Linq;
-using Telvovo.Agronomy;
-using Telvovo.Logging;
-using Telvovo.Types;
+using Yummy.Agronomy;
+using Yummy.Logging;
+using Yummy.Types;
 
 
-namespace Telvovo.Client.DataStore
+namespace Yummy.Client.DataStore
 {
     public class BlockDatastore : IRegularDatastore<Block, int>
     {

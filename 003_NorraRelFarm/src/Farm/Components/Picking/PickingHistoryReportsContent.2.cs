@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using Microsoft.AspNetCore.Components;
 using NorraRel.Components.Charts;
 using NorraRel.Farm.Contracts;
-using NorraRel.Farm.Utilities;
 
 namespace NorraRel.Farm.Components.Picking;
 

@@ -3,20 +3,13 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
-using Talredex.Areas.Production.Data;
-using Talredex.Areas.Production.OrganisationUnitDetail;
-using Talredex.Areas.Production.PickingResource;
-using Talredex.Document;
-using Talredex.Model.GeoJson;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using NorraRel.Components.Charts;
-using NorraRel.Components.Maps;
 using NorraRel.Farm.Contracts;
 using NorraRel.Services;
-using Yummy.Services;
 using Yummy.Types;
 
 namespace NorraRel.Farm.Components.Picking {

@@ -1,11 +1,6 @@
-using YummyCore;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using NorraRel.Components.Charts;
-using NorraRel.Components.DataGrid.Filters;
-using NorraRel.Components.Feedback;
-using NorraRel.Configuration;
-using NorraRel.DataGrid;
 using NorraRel.Farm.Contracts;
 using System.Linq;
 using System.IO.Compression;

@@ -1,5 +1,4 @@
 using NorraRel.Farm.Contracts;
-using Yummy.Database.Connection;
 
 namespace NorraRel.Farm.Services;
 

@@ -1,5 +1,4 @@
 using NorraRel.Farm.Contracts;
-using Yummy.Database.Connection;
 using Yummy.Employees.Groups;
 
 namespace NorraRel.Farm.Services;

@@ -1,5 +1,4 @@
 using Talredex.Worker;
-using Yummy.Database.Connection;
 using Yummy.Employees.Employment;
 using NorraRel.Farm.Contracts;
 

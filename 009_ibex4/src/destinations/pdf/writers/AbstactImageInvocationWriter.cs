@@ -2,7 +2,6 @@ using ibex4.collections;
 using ibex4.constants;
 using ibex4.destinations.pdf.primitives;
 using ibex4.formattingobjects.inline;
-using ibex4.mappings.adapters;
 using ibex4.logical;
 using ibex4.renderer;
 using ibex4.utils.helpers;
@@ -11,7 +10,6 @@ namespace ibex4.destinations.pdf.writers;
 
 
 
-using ibex4.pdfuab;
 /// <summary>
 /// the background image for the page has been invoked wherever
 /// this page was invoked, with possible default transformation

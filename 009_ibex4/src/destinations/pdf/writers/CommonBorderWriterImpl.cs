@@ -6,7 +6,6 @@ using ibex4.utils.creators;
 using ibex4.formattingobjects;
 using ibex4.renderer;
 using ibex4.color;
-using ibex4.destinations.pdf.highlevel;
 using ibex4.logical;
 
 namespace ibex4.destinations.pdf.writers {

@@ -1,7 +1,6 @@
 using ibex4.collections;
 using ibex4.color;
 using ibex4.destinations.pdf.primitives;
-using ibex4.mappings.adapters;
 using ibex4.constants;
 using ibex4.logical;
 using ibex4.renderer;
@@ -10,7 +9,6 @@ namespace ibex4.destinations.pdf.writers;
 
 
 
-using ibex4.pdfuab;
 internal class FilledRectangleWriter : SegmentListHolderWriter
 {
      

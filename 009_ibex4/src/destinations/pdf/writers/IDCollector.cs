@@ -3,7 +3,6 @@ using ibex4.destinations.pdf.primitives;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.logical;
-using ibex4.mappings.adapters;
 using ibex4.renderer;
 using ibex4.utils.helpers;
 
@@ -12,7 +11,6 @@ namespace ibex4.destinations.pdf.writers;
 
 
 using ibex4.logging;
-using ibex4.pdfuab;
 /// <summary>
 /// Collects ids and index keys and stores them for later forward reference writing link writing,
 /// long title writing and index writing etc.

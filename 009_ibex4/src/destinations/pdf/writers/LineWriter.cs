@@ -1,7 +1,6 @@
 using ibex4.collections;
 using ibex4.constants;
 using ibex4.destinations.pdf.primitives;
-using ibex4.mappings.adapters;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
@@ -15,7 +14,6 @@ namespace ibex4.destinations.pdf.writers;
 
 
 
-using ibex4.pdfuab;
 
 internal class LineWriter : IDCollector,IPDFWriter
 {

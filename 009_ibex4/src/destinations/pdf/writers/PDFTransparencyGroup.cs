@@ -4,9 +4,7 @@ using ibex4.renderer;
 namespace ibex4.destinations.pdf.writers;
 
 
-using ibex4.mappings.adapters;
 
-using ibex4.pdfuab;
 
 internal class PDFTransparencyGroup : PDFDictionaryWithStream
 {

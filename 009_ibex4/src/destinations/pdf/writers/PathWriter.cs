@@ -1,6 +1,5 @@
 using ibex4.collections;
 using ibex4.destinations.pdf.primitives;
-using ibex4.mappings.adapters;
 using ibex4.constants;
 using ibex4.logical;
 
@@ -8,7 +7,6 @@ namespace ibex4.destinations.pdf.writers;
 
 
 
-using ibex4.pdfuab;
 internal class PathWriter : SegmentListHolderWriter
 {
      

@@ -13,9 +13,7 @@ using ibex4.utils.helpers;
 namespace ibex4.destinations.pdf.writers;
 
 
-using ibex4.mappings.adapters;
 
-using ibex4.pdfuab;
 
 /// <summary>
 /// Writes a table together with its caption.

@@ -3,7 +3,6 @@ using ibex4.interfaces;
 using ibex4.constants;
 using ibex4.collections;
 using ibex4.formattingobjects.inline;
-using ibex4.destinations.pdf.highlevel;
 
 namespace ibex4.destinations.pdf.writers {
 internal class WordBreakWriter : WordWriter {

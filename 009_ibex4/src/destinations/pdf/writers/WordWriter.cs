@@ -8,10 +8,8 @@ using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
 using ibex4.logging;
 using ibex4.logical;
-using ibex4.logical.createdbylog;
 using ibex4.regions;
 using ibex4.renderer;
-using ibex4.renderer.pdfstructure;
 using ibex4.utils;
 
 namespace ibex4.destinations.pdf.writers

@@ -3,7 +3,6 @@ namespace ibex4.fonts.truetype.tables
     using System;
     using System.IO;
 
-    using ibex4.fonts.truetype.types;
 
     /** <p>
     * The Table Directory begins immediately after the header.

@@ -1,6 +1,5 @@
 using System;
 using ibex4.collections;
-using ibex4.framework.extended;
 using ibex4.logging;
 using ibex4.logical;
 using ibex4.formattingobjects;

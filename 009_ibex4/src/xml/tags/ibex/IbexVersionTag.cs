@@ -1,5 +1,4 @@
 using ibex4.collections;
-using ibex4.framework.extended;
 using ibex4.logging;
 using ibex4.logical;
 using ibex4.formattingobjects;

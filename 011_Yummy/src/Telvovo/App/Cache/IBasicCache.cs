@@ -1,4 +1,4 @@
-namespace Telvovo.App.Cache;
+namespace Yummy.App.Cache;
 
 /// <summary>
 /// Simple cache of one type that can be read in full, cleared or merged into.

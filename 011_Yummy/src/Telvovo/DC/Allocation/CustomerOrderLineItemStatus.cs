@@ -1,4 +1,4 @@
-namespace Telvovo.DC.Allocation;
+namespace Yummy.DC.Allocation;
 
 /// <summary>
 /// Numbered states of an order line item; the values are fixed so stored numbers keep their

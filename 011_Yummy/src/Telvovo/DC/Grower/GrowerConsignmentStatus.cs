@@ -1,4 +1,4 @@
-namespace Telvovo.DC.Grower;
+namespace Yummy.DC.Grower;
 
 /// <summary>
 /// Stages of a grower consignment, numbered from Packed (0) to Paid (4).

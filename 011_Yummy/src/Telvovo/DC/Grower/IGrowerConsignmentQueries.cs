@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Telvovo.DC.Grower;
+namespace Yummy.DC.Grower;
 
 /// <summary>
 /// Read side for grower consignments; the write side is IGrowerConsignmentWriteService.

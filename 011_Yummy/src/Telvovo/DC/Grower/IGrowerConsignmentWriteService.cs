@@ -1,6 +1,6 @@
 using System;
 
-namespace Telvovo.DC.Grower;
+namespace Yummy.DC.Grower;
 
 /// <summary>
 /// Write side for grower consignments, kept apart from the query interface.

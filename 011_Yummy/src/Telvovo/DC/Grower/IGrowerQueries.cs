@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Telvovo.DC.Grower;
+namespace Yummy.DC.Grower;
 
 /// <summary>
 /// Read side for growers with paged summaries and counts.

@@ -1,6 +1,5 @@
-using Telvovo.Terms;
 
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 /// <summary>
 /// Actions that can be taken on an employee's employment; None means nothing is needed.

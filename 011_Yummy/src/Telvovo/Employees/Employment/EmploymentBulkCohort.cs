@@ -1,4 +1,4 @@
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 /// <summary>
 /// Group of employees picked for a bulk employment change.

@@ -1,4 +1,4 @@
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 /// <summary>
 /// What to do with a rate when conditions are applied; NoChange is the default.

@@ -1,7 +1,7 @@
 using System;
-using Telvovo.Types.Attributes;
+using Yummy.Types.Attributes;
 
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 /// <summary>
 /// Flags, so reasons combine; Worked plus Returned is 5.

@@ -1,7 +1,7 @@
 using System;
-using Telvovo;
+using Yummy;
 
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 /// <summary>Dry-run request for a bulk employment-conditions change.</summary>
 public sealed record EmploymentConditionsPreviewRequest(

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Telvovo;
+using Yummy;
 
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 /// <summary>
 /// One preview row per worker; CanApply and AlreadyApplied are separate flags, and Blockers lists

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Telvovo.Employees.Employment;
+namespace Yummy.Employees.Employment;
 
 public sealed record HostAllocationPreviewRequest(
     HostAllocationCohortRequest Cohort,

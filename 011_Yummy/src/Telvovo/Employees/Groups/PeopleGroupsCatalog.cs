@@ -1,6 +1,6 @@
-namespace Telvovo.Employees.Groups;
+namespace Yummy.Employees.Groups;
 
-using Telvovo.Types.Attributes;
+using Yummy.Types.Attributes;
 
 /// <summary>
 /// A member as shown in a people group; employer and worker id may be missing.

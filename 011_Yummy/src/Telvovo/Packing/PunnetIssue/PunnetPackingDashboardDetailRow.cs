@@ -1,4 +1,4 @@
-namespace Telvovo.Packing.PunnetIssue;
+namespace Yummy.Packing.PunnetIssue;
 
 /// <summary>
 /// Nullable EmployerId, SessionId and PayslipId let a row exist without an employer, session or

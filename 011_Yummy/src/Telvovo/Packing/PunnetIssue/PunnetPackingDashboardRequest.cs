@@ -1,4 +1,4 @@
-namespace Telvovo.Packing.PunnetIssue;
+namespace Yummy.Packing.PunnetIssue;
 
 /// <summary>
 /// Filter arrays default to null; the shown code does not say whether null and empty mean the same.

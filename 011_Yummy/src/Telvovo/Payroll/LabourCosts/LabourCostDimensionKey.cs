@@ -1,4 +1,4 @@
-namespace Telvovo.Payroll.LabourCosts;
+namespace Yummy.Payroll.LabourCosts;
 
 /// <summary>
 /// Complete comparison-safe labour-cost dimensions. Names are snapshots, not join keys.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Telvovo.Payroll.LabourCosts;
+namespace Yummy.Payroll.LabourCosts;
 // The reconciliation diagnostic envelope comparing the live and committed labour-cost sources.
 public sealed record LabourCostReconciliationDiagnostic(
     string DiagnosticVersion,

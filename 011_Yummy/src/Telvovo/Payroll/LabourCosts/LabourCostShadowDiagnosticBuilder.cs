@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace Telvovo.Payroll.LabourCosts;
+namespace Yummy.Payroll.LabourCosts;
 
 public static class LabourCostShadowDiagnosticBuilder
 {

@@ -1,4 +1,4 @@
-namespace Telvovo.Payroll.LabourCosts;
+namespace Yummy.Payroll.LabourCosts;
 
 public sealed record WorkerTimeHoursEvidence(
     int? TimesheetConsolidatedId,

@@ -1,4 +1,4 @@
-namespace Telvovo.Payroll.Reconciliation;
+namespace Yummy.Payroll.Reconciliation;
 
 /// <summary>
 /// Complete or grain-partial comparison between payroll and accepted STP for one employee FY.

@@ -1,4 +1,4 @@
-namespace Telvovo.Payroll.Reconciliation;
+namespace Yummy.Payroll.Reconciliation;
 
 /// <summary>
 /// Pure employer/year STP diagnostic aggregate.

@@ -1,13 +1,13 @@
-using Telvovo.Agronomy;
-using Telvovo.Contractors;
-using Telvovo.Employees;
-using Telvovo.Central;
-using Telvovo.Performance;
-using Telvovo.Types;
-using Telvovo.List;
+using Yummy.Agronomy;
+using Yummy.Contractors;
+using Yummy.Employees;
+using Yummy.Central;
+using Yummy.Performance;
+using Yummy.Types;
+using Yummy.List;
 using System.Threading.Tasks;
 
-namespace Telvovo.Picking.Crunch;
+namespace Yummy.Picking.Crunch;
 
 
 public class PickSessionCruncher

@@ -1,8 +1,8 @@
 using System.Text.Json.Serialization;
-using Telvovo.Contractors;
-using Telvovo.Performance;
+using Yummy.Contractors;
+using Yummy.Performance;
 
-namespace Telvovo.Picking.Crunch;
+namespace Yummy.Picking.Crunch;
 
 /// <summary>
 /// Aggregated performance statistics for a single pick session, combining crew information

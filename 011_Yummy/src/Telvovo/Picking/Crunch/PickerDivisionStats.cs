@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace Telvovo.Picking.Crunch;
+namespace Yummy.Picking.Crunch;
 
 /// <summary>
 /// Per-session values for one picker in one division, kept as parallel lists: index i in every list

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json.Serialization;
 
 
-namespace Telvovo.Picking.Crunch;
+namespace Yummy.Picking.Crunch;
 public record PickerStatsSeason(
 	int Season,
 	long? WorkerId,
@@ -45,7 +45,7 @@ public record PickerStatsSeason(
 	/// <summary>
 	/// Season is the start date's year; this first session seeds Divisions.
 	/// </summary>
-	public static PickerStatsSeason Create(Telvovo.Types.TelvovoSeason season, PickerSessionPerfStats picker, DateTimeOffset readTime)
+	public static PickerStatsSeason Create(Yummy.Types.YummySeason season, PickerSessionPerfStats picker, DateTimeOffset readTime)
 	{
 		return new PickerStatsSeason(
 			season.SeasonStartDate.Year,

@@ -2,7 +2,7 @@
 
 using Talredex.Work;
 
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>
 /// Adds Home/Host validation facts to a scan-only hosted-work result.

@@ -1,4 +1,4 @@
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 public sealed record RecordedWorkAmountAssessment(
 	RecordedWorkAmountIdentity Identity,

@@ -1,4 +1,4 @@
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>
 /// One printable component of a worksheet amount. It deliberately contains no

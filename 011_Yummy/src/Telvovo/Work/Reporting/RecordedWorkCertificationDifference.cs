@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>A session difference together with its certification disposition and explanation.</summary>
 public sealed record RecordedWorkCertificationDifference(

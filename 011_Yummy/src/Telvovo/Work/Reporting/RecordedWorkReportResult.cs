@@ -1,4 +1,4 @@
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>
 /// Combines the capability decision, evidence-backed report projection, and governance summary carried

@@ -1,4 +1,4 @@
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>
 /// Executes the certified observed-work query and exposes the result under every report lens through

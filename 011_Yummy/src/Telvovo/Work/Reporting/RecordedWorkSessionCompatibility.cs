@@ -1,7 +1,7 @@
 using System.Globalization;
-using Telvovo.Performance;
+using Yummy.Performance;
 
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>
 /// Proves that a grouped session result and the normalized unit fact set describe the same work.

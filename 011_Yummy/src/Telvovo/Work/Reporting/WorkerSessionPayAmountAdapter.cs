@@ -1,6 +1,6 @@
-using Telvovo.Payroll.LabourCosts;
+using Yummy.Payroll.LabourCosts;
 
-namespace Telvovo.Work.Reporting;
+namespace Yummy.Work.Reporting;
 
 /// <summary>
 /// Projects a complete session pay outcome into the Recorded-Work amount

@@ -1,4 +1,3 @@
-using Talredex.Workplace.Capability;
 using Talredex.Workplace.Employment;
 using Yummy.Employees;
 

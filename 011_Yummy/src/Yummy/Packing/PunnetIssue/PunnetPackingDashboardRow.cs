@@ -1,4 +1,3 @@
-using Yummy.Database;
 
 namespace Yummy.Packing.PunnetIssue;
 

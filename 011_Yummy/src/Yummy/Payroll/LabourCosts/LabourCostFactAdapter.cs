@@ -2,7 +2,6 @@ namespace Yummy.Payroll.LabourCosts;
 
 using System;
 using System.Collections.Generic;
-using Yummy.Caching;
 
 /// <summary>
 /// Adapts an existing <see cref="PayItemFlat" /> to the explicit

@@ -2,7 +2,6 @@ namespace Yummy.Payroll.LabourCosts;
 
 using System;
 using System.Collections.Generic;
-using Yummy.Caching;
 
 /// <summary>
 /// Represents one stage-neutral fact about a labour-cost item before it is

@@ -2,9 +2,6 @@ using System.Collections.Immutable;
 using Microsoft.Extensions.Logging;
 using Nito.AsyncEx;
 using Yummy;
-using Yummy.CoreInstances;
-using Yummy.HTTPS.APICore;
-using Yummy.Payroll.Db;
 
 namespace Yummy.Payroll.LabourCosts;
 

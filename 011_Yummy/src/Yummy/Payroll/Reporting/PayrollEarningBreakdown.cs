@@ -1,4 +1,3 @@
-using Talredex.Classification;
 
 namespace Yummy.Payroll.Reporting;
 

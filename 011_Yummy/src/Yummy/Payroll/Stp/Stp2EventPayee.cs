@@ -4,7 +4,6 @@ using System.Linq;
 using Talredex;
 using Yummy.Contractors;
 using Yummy.Employees;
-using Yummy.Labour;
 
 namespace Yummy.Payroll.Stp;
 

@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Talredex.Core;
 
 namespace Yummy.Picking.Crunch;
 

@@ -1,14 +1,8 @@
 using Yummy.Central;
-using Yummy.Activities;
 using Yummy.Contractors;
-using Yummy.Employers;
 using Yummy.Employees;
 using Yummy.Payroll;
-using Yummy.Locations;
-using Yummy.Locations.Analytics;
 using Yummy.Performance;
-using Yummy.Rebates;
-using Yummy.Traywizard;
 using System;
 using System.Collections.Generic;
 using System.Linq;

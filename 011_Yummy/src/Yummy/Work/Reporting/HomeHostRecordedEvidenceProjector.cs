@@ -1,4 +1,3 @@
-using Yummy.Time;
 
 namespace Yummy.Work.Reporting;
 

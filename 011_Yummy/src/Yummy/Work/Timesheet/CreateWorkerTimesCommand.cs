@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 
 using Yummy.Types;
-using Yummy.Work.Attendance;
 
 /// <summary>
 /// Represents a command to create work times for workers.

@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using NorraRel.Farm.Contracts;
-using Telvovo.Employees.Employment;
+using Yummy.Employees.Employment;
 
 namespace NorraRel.Farm.Components.People;
 

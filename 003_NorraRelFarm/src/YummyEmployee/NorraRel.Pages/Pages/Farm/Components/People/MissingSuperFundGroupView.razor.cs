@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using NorraRel.Farm.Contracts;
-using NorraRel.Pages.Components;
 using Yummy.Employees.Groups;
 
 namespace NorraRel.Farm.Components.People;

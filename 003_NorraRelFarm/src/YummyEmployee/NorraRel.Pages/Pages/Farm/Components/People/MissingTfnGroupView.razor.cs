@@ -1,5 +1,4 @@
 using Talredex;
-using NorraRel.Pages.Components;
 
 namespace NorraRel.Farm.Components.People;
 
