@@ -26,7 +26,7 @@ public class EmailMessage {
         MailAddress? replyTo,
         string? subject,
         string? body,
-        string?[]? attachments,
+        string?[]? attachments = null,
         bool processBodyAsHtml = false) {
         this.to = new[] { to };
         // Missing cc or bcc become empty arrays, not null.

@@ -12,7 +12,13 @@ public enum DashboardFreshnessState
     Assembling = 3,
     Partial = 4,
     Failed = 5,
-    NotAvailable = 6
+    NotAvailable = 6,
+    // Names the tile definitions and the farm dashboard use for the states above.
+    Actual = Fresh,
+    Pending = Assembling,
+    PartialError = Partial,
+    Error = Failed,
+    Unavailable = NotAvailable
 }
 
 public enum DashboardTileImportance
@@ -22,7 +28,11 @@ public enum DashboardTileImportance
     /// </summary>
     Primary = 0,
     Secondary = 1,
-    Optional = 2
+    Optional = 2,
+    Critical = 3,
+    // Names the tile definitions and the farm dashboard use for the levels above.
+    Important = Primary,
+    Normal = Secondary
 }
 
 public enum DashboardTileStability
@@ -32,7 +42,10 @@ public enum DashboardTileStability
     /// </summary>
     Stable = 0,
     Trial = 1,
-    Experimental = 2
+    Experimental = 2,
+    // Whether the tile must always be returned or can exist only when data is available.
+    Required = 3,
+    Optional = 4
 }
 
 public static class DashboardTileVersions

@@ -3,6 +3,9 @@ using System.Text.Json;
 
 namespace Talredex.Dashboard;
 
+// Second copy, not built: DashboardContracts.cs holds the one declaration of these three enums,
+// with the members of both copies.
+#if SECOND_COPY
 /// <summary>
 /// Whether the tile must always be returned or can exist only when data is available.
 /// </summary>
@@ -37,6 +40,8 @@ public enum DashboardFreshnessState
     Pending,
     Unavailable
 }
+
+#endif
 
 /// <summary>
 /// Backend definition for a dashboard tile, including typed payload construction.

@@ -9,6 +9,8 @@ public record HostedWorkImportReference(
     int ImportedSessionId,
     int ImportedSessionCount);
 
+// Repeat, not built: IHostedWorkImportStatusReader.cs holds the same enum with the same values.
+#if SECOND_COPY
 // The import status of a hosted session.
 public enum HostedWorkImportStatus
 {
@@ -16,6 +18,7 @@ public enum HostedWorkImportStatus
     Imported,
     DuplicateImport
 }
+#endif
 
 // A session offered for import, next to its import status.
 // Composed from a summary rather than repeating its fields.

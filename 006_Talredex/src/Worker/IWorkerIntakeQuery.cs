@@ -21,9 +21,12 @@ public enum WorkerIdentityMatchKind
 {
 	Unknown = 0,
 	Exact = 10,
+	Strong = 15,
 	Similar = 20,
+	Probable = 25,
 	Weak = 30,
 	Conflict = 40,
+	None = 50,
 }
 
 /// <summary>

@@ -28,8 +28,8 @@ public record WorkerIntakeCommandOutcome(
 	public CommandResult ToCommandResult() => new(
 		Success: Severity is WorkerIntakeSeverity.Success or WorkerIntakeSeverity.Warning,
 		Message: Message,
-		Value: this,
-		ValueType: GetType().FullName
+		ResponsePayload: this,
+		ResponseType: GetType().FullName
 	);
 
 	/// <summary>

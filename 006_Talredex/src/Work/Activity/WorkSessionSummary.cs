@@ -14,6 +14,9 @@ public record EmployerDisplay
     public string Code { get; init; } = string.Empty;
 
     public string Name { get; init; } = string.Empty;
+
+    /// <summary>No employer known: id 0 and empty code and name.</summary>
+    public static EmployerDisplay Unknown { get; } = new();
 }
 
 public record ContractorDisplay

@@ -29,13 +29,13 @@ public record WorkSessionOutputRollup
 
     public string MeasureName { get; init; } = "";
 
-    public decimal Quantity { get; init; }
+    public decimal Quantity { get; set; }
 
-    public decimal? PieceworkValue { get; init; }
+    public decimal? PieceworkValue { get; set; }
 
     /// <summary>
     /// When false, PieceworkValue may cover only part of Quantity or be null. Treat it as a partial
     /// total.
     /// </summary>
-    public bool IsPieceworkValueComplete { get; init; }
+    public bool IsPieceworkValueComplete { get; set; }
 }

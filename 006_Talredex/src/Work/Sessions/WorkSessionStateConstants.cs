@@ -15,7 +15,11 @@ public enum WorkSessionLifecycleState
     NotStarted = 1,
     Underway = 2,
     Ended = 3,
-    Indeterminate = 4
+    Indeterminate = 4,
+    // Names the legacy mapping and the work pages use for the states above.
+    Ongoing = Underway,
+    Closed = Ended,
+    Complete = Ended
 }
 
 public enum WorkSessionDataCompletenessState
@@ -40,7 +44,9 @@ public enum WorkSessionStatusBasis
     Observed = 2,
     Inferred = 3,
     TimedOut = 4,
-    SourceDetermined = 5
+    SourceDetermined = 5,
+    // No basis recorded.
+    None = Unknown
 }
 
 public enum WorkSessionRollupQuality

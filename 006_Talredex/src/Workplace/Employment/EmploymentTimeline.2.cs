@@ -4,9 +4,13 @@ using System.Linq;
 
 namespace Talredex.Workplace.Employment;
 
+// Older second copies, not built: EmploymentTimelineModels.cs holds the enums the planner and its
+// callers use.
+#if SECOND_COPY
 public enum EmploymentTimelineIssueCode { FutureEffectiveDate, UnknownEmployee, UnknownEmployeeCompany, InvalidTaxType, InvalidEmploymentBasis, InvalidClassificationLevel, InvalidHourlyRateBase, OpenEmploymentConflict, OverlappingEmploymentRecord }
 public enum EmploymentTimelineIssueSeverity { Warning, Error }
 public enum EmploymentTimelineChangeKind { Hire, Rehire, ClassificationChanged, BaseRateChanged, TerminationProposed }
+#endif
 
 public sealed record EmploymentTimelineIssue(EmploymentTimelineIssueCode Code, EmploymentTimelineIssueSeverity Severity, string Message, int? EmployeeId = null, DateTime? Date = null);
 public sealed record EmploymentTimelineChange(EmploymentTimelineChangeKind Kind, int EmployeeId, DateTime EffectiveDate, string Description);

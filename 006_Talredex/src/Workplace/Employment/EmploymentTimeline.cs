@@ -9,7 +9,7 @@ public sealed record EmploymentPaySetup(
     string TaxType,
     string EmploymentBasis,
     string ClassificationLevel,
-    decimal? HourlyRateBase)
+    decimal? HourlyRateBase = null)
 {
     /// <summary>
     /// Null text fields become empty strings; tax type is lowercased and basis uppercased so equal
@@ -77,7 +77,7 @@ public sealed record EmploymentPayDateResolution(
     DateTime RequestedEffectiveDate,
     DateTime ResolvedEffectiveDate,
     EmploymentTimelinePeriod? Employment,
-    string? Error);
+    string? Error = null);
 
 public sealed record EmploymentTimelineState(
     IReadOnlyList<EmploymentTimelinePeriod> Periods,

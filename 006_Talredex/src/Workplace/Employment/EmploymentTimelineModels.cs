@@ -62,4 +62,14 @@ public enum EmploymentTimelineRepairKind
 	ExpandEmploymentToRecordedWork = 4,
 	ExtendEmploymentToRecordedWork = 5,
 	RemoveRedundantPayTransition = 6,
+	// Names the planner's proposals and the employment screens use for the kinds above.
+	CreateInitialPayAnchor = InitializePayAnchor,
+	MissingInitialPayAnchor = InitializePayAnchor,
+	InitialPayAnchorNeedsCorrection = RepairInitialPayAnchor,
+	ConstructInitialEmployment = MaterializeLegacyEmployment,
+	MissingExplicitEmployment = MaterializeLegacyEmployment,
+	CreateFirstPeriodWithAnchor = MaterializeLegacyEmployment,
+	WorkPrecedesEmployment = ExpandEmploymentToRecordedWork,
+	WorkFollowsTerminiation = ExtendEmploymentToRecordedWork,
+	ExactRedundantPayTransition = RemoveRedundantPayTransition,
 }
