@@ -63,7 +63,7 @@ public record CountryCode(string Name, string Alpha2Code, string Alpha3Code, int
     /// The out overload uses looser tests, so the same text can resolve under that one and fail
     /// under this one.
     /// </summary>
-    public static (bool, CountryCode, string) Parse(string countryText)
+    public static (bool Success, CountryCode value, string Failure) Parse(string countryText)
     {
         CountryCode country = null;
         string ret = null;

@@ -22,10 +22,23 @@ public class CommandPermissionAttribute : Attribute
     /// Passed unchanged to HasPermission.
     /// </summary>
     public bool Strict { get; }
-    public CommandPermissionAttribute(string permission, bool strict = true)
+    /// <summary>
+    /// Only a user in the SuperUser role may run the command, on top of the permission.
+    /// </summary>
+    public bool RequiresSuperAdmin { get; }
+    /// <summary>
+    /// What the permission allows on this command, for readers of the attribute.
+    /// </summary>
+    public string? Note { get; set; }
+    /// <summary>
+    /// Scope flag some commands set (to false); CanExecuteCommand does not read it.
+    /// </summary>
+    public bool Scope { get; set; } = true;
+    public CommandPermissionAttribute(string permission, bool strict = true, bool requiresSuperAdmin = false)
     {
         Permission = permission;
         Strict = strict;
+        RequiresSuperAdmin = requiresSuperAdmin;
     }
 }
 public static class CommandSecurity
@@ -45,6 +58,8 @@ public static class CommandSecurity
         }
         foreach (var attr in commandType.GetCustomAttributes<CommandPermissionAttribute>(true))
         {
+            if (attr.RequiresSuperAdmin && !user.IsInAnyRole([UserRoles.SuperUser]))
+                return false;
             if (!user.HasPermission(attr.Permission, attr.Strict))
                 return false;
         }

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Talredex.Workplace
 {
-    public record class EmploymentVars(int EmployeeId, DateTime EffectiveDate, string TaxType, string EmploymentBasis, string ClassificationLevel, decimal? HourlyRateBase)
+    public record class EmploymentVars(int EmployeeId, DateTime EffectiveDate, string TaxType, string EmploymentBasis, string ClassificationLevel, decimal? HourlyRateBase = null)
     {
     }
 

@@ -1,4 +1,4 @@
-namespace Talredex.Central;
+namespace Talredex.Workplace;
 
 /// <summary>
 /// A contractor (the business an employee is employed under) of one organisation; EmployerId links
@@ -6,9 +6,16 @@ namespace Talredex.Central;
 /// </summary>
 public record Contractor(
     int ContractorId,
-    string ContractorName,
     int? EmployerId,
+    string ContractorName,
     string? BusinessName,
     string? ABN,
+    string? BusinessStreet,
+    string? BusinessCity,
+    string? BusinessState,
+    string? BusinessPostcode,
+    string? BusinessPhone,
+    string? BusinessEmail,
     bool Archived,
-    DateTimeOffset? CreatedAt);
+    DateTimeOffset CreatedAt,
+    string? Creator);
