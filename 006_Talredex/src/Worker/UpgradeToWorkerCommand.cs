@@ -8,7 +8,7 @@ namespace Talredex.Worker
     public record UpgradeToWorkerCommand(
         Guid MessageGuid, 
         int EmployeeId,
-        bool CreateWorkerAnyway = false,
+        bool CreateAnyway = false,
         string? RequestedModifier = null
         ) : IWorkerCommand
     {
