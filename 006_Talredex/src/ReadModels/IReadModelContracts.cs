@@ -21,6 +21,13 @@ namespace Talredex.ReadModels
         Assembling = 3,
         Partial = 4,
         Failed = 5,
-        NotAvailable = 6
+        NotAvailable = 6,
+        // Names callers use for the values above, and values they need beside them.
+        Loading = Assembling,
+        Rebuilding = Assembling,
+        Refreshing = Partial,
+        Unavailable = Failed,
+        Unsupported = NotAvailable,
+        Missing = NotAvailable
     }
 }

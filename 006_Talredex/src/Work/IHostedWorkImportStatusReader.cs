@@ -25,7 +25,14 @@ namespace Talredex.Work
         ImportedMissingRows = 3,
         ImportedExtraRows = 4,
         ImportedDifferent = 5,
-        ImportedAmbiguous = 6
+        ImportedAmbiguous = 6,
+        // Names callers use for the values above, and values they need beside them.
+        Match = ImportedClean,
+        MatchedImportedHome = ImportedClean,
+        DifferenceRecorded = ImportedDifferent,
+        DuplicateImportedHomeSessions = ImportedAmbiguous,
+        PostImportChanged = 7,
+        PostImportRateDifference = 8
     }
 
     public enum HostedWorkScanReadiness
@@ -36,7 +43,15 @@ namespace Talredex.Work
         ReadyForImport = 1,
         ReadyForBestEffortImport = 2,
         RepairRecommended = 3,
-        Blocked = 4
+        Blocked = 4,
+        // Names callers use for the values above; the values still rise with severity.
+        Ready = ReadyForImport,
+        ReadyForAuthorityReview = ReadyForImport,
+        BestEffort = ReadyForBestEffortImport,
+        ReadyWithApprovedMappings = ReadyForBestEffortImport,
+        ReviewRequired = ReadyForBestEffortImport,
+        NeedsRepair = RepairRecommended,
+        NeedsConfirmation = RepairRecommended
     }
 
     public enum HostedWorkScanScope
@@ -48,7 +63,10 @@ namespace Talredex.Work
         Session = 2,
         Employee = 3,
         Metadata = 4,
-        Rate = 5
+        Rate = 5,
+        // Names callers use for the values above, and values they need beside them.
+        Week = HostWeek,
+        Employer = 6
     }
 
     public enum HostedWorkScanSeverity
@@ -58,7 +76,9 @@ namespace Talredex.Work
         /// </summary>
         Info = 1,
         Warning = 2,
-        Blocker = 3
+        Blocker = 3,
+        // Names callers use for the values above, and values they need beside them.
+        Blocking = Blocker
     }
 
     public interface IHostedWorkImportStatusReader

@@ -40,6 +40,8 @@ public enum WorkerIntakeSeverity
 	Warning = 20,
 	Blocked = 30,
 	Error = 40,
+	// Names callers use for the values above, and values they need beside them.
+	OK = Success,
 }
 
 /// <summary>
@@ -59,6 +61,13 @@ public enum WorkerIntakeOutcomeCode
 	ReadyToPrintIdCard = 80,
 	NoActionRequired = 90,
 	Failed = 100,
+	// Names callers use for the values above, and values they need beside them.
+	WorkerReady = 5,
+	WorkerCandidate = DuplicateFound,
+	NeedsHumanDecision = MultiplePossibleMatches,
+	ContractorSelectionRequired = DestinationContractorRequired,
+	RejectedByValidation = IdentityCorrectionRequired,
+	UniversalIdReady = ReadyToPrintIdCard,
 }
 
 public enum WorkerIntakeNextActionCode
@@ -77,4 +86,13 @@ public enum WorkerIntakeNextActionCode
 	Reload = 110,
 	AddAsNewHostEmployee = 120,
 	CreateWorkerAnyway = 130,
+	// Names callers use for the values above, and values they need beside them.
+	OpenContractorMatch = ChooseDestinationContractor,
+	UpgradeToWorker = CreateWorker,
+	BeginEmploymentUnderSelectedContractor = CreateHostEmploymentRecord,
+	LinkToSelectedEmployeeAndBeginEmployment = LinkHostEmployee,
+	SwitchHostContractor = SwitchHostEmploymentContractor,
+	CreateAnyway = CreateWorkerAnyway,
+	Retry = 140,
+	UpgradeToWorkerWithNewIdentityDetails = 150,
 }

@@ -31,7 +31,11 @@ public enum WorkActivityHostStatus
     Failed = 2,
     Unsupported = 3,
     Assembling = 4,
-    NotAvailable = 5
+    NotAvailable = 5,
+    // Names callers use for the values above, and values they need beside them.
+    Success = Loaded,
+    Preparing = Assembling,
+    Unavailable = NotAvailable
 }
 
 /// <summary>
@@ -48,7 +52,12 @@ public enum WorkSessionSourceTable
     PickRecord = 4,
     PackingPunnet = 5,
     PackingTray = 6,
-    Piecework = 7
+    Piecework = 7,
+    // Names callers use for the values above, and values they need beside them.
+    TimeSheet = Timesheet,
+    CheckIn = 8,
+    BlockCut = 9,
+    BlockUnit = 10
 }
 
 public enum WorkParticipantActivityState
@@ -60,5 +69,9 @@ public enum WorkParticipantActivityState
     Ongoing = 1,
     Finished = 2,
     Incomplete = 3,
-    NeedsReview = 4
+    NeedsReview = 4,
+    // Names callers use for the values above, and values they need beside them.
+    Complete = Finished,
+    InvalidStart = Incomplete,
+    Indeterminate = NeedsReview
 }

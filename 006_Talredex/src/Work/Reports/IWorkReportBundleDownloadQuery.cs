@@ -39,7 +39,11 @@ public enum WorkReportArtifactKind
     /// </summary>
     ProductionDetailCsv = 1,
     WorkerSessionCsv = 2,
-    LabourHireInvoiceBreakdownCsv = 3
+    LabourHireInvoiceBreakdownCsv = 3,
+    // Names callers use for the values above, and values they need beside them.
+    ProductionDetailV1 = ProductionDetailCsv,
+    WorkerSessionDetailV1 = WorkerSessionCsv,
+    LabourHireInvoiceBreakdownV1 = LabourHireInvoiceBreakdownCsv
 }
 
 public enum WorkReportBundleFailureCode
@@ -54,7 +58,9 @@ public enum WorkReportBundleFailureCode
     BundleTooLarge = 5,
     BundleUnavailable = 6,
     NetworkError = 7,
-    InvalidResponse = 8
+    InvalidResponse = 8,
+    // Names callers use for the values above, and values they need beside them.
+    ResponseTooLarge = BundleTooLarge
 }
 
 public enum WorkReportHostStatus
@@ -66,7 +72,11 @@ public enum WorkReportHostStatus
     /// <summary>
     /// ReportingDisabled is distinct from Unsupported.
     /// </summary>
-    ReportingDisabled = 4
+    ReportingDisabled = 4,
+    // Names callers use for the values above, and values they need beside them.
+    Included = Loaded,
+    NoData = NoRecords,
+    UnsupportedVersion = Unsupported
 }
 
 public enum WorkReportOrganisationVisibility
@@ -75,5 +85,7 @@ public enum WorkReportOrganisationVisibility
     /// Zero is EmployerContributions, so the default is the narrower view.
     /// </summary>
     EmployerContributions = 0,
-    FullOrganisation = 1
+    FullOrganisation = 1,
+    // Names callers use for the values above, and values they need beside them.
+    Full = FullOrganisation
 }

@@ -34,7 +34,10 @@ public enum WorkSessionRollupCoverage
 {
     Unknown = 0,
     SourceSummary = 1,
-    AccessibleContributions = 2
+    AccessibleContributions = 2,
+    // Names callers use for the values above, and values they need beside them.
+    SummaryOnly = SourceSummary,
+    Participants = AccessibleContributions
 }
 
 public enum WorkSessionStatusBasis
@@ -54,7 +57,9 @@ public enum WorkSessionRollupQuality
     Unknown = 0,
     Reliable = 1,
     Estimated = 2,
-    Questionable = 3
+    Questionable = 3,
+    // Names callers use for the values above, and values they need beside them.
+    Confirmed = Reliable
 }
 
 public static class WorkSourceSystems

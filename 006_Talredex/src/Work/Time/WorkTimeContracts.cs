@@ -20,7 +20,10 @@ public enum WorkTimeQuality
     Unknown = 0,
     Reliable = 1,
     Estimated = 2,
-    Questionable = 3
+    Questionable = 3,
+    // Names callers use for the values above, and values they need beside them.
+    Normal = Reliable,
+    Recorded = Reliable
 }
 
 public enum WorkTimeState
@@ -28,7 +31,11 @@ public enum WorkTimeState
     Missing = 0,
     Complete = 1,
     Open = 2,
-    Invalid = 3
+    Invalid = 3,
+    // Names callers use for the values above, and values they need beside them.
+    Unknown = Missing,
+    InvalidStart = Invalid,
+    Questionable = Invalid
 }
 
 public static class WorkTimeIssueCodes

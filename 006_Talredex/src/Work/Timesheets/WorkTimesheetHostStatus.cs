@@ -8,5 +8,8 @@ public enum WorkTimesheetHostStatus
     Loaded = 0,
     NoRecords = 1,
     Failed = 2,
-    Unsupported = 3
+    Unsupported = 3,
+    // Names callers use for the values above, and values they need beside them.
+    Available = Loaded,
+    Empty = NoRecords
 }

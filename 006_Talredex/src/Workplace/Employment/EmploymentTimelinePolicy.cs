@@ -13,6 +13,11 @@ public enum LocalEmploymentRepairAction
 	ExpandEmploymentToRecordedWork = 4,
 	ExtendEmploymentToRecordedWork = 5,
 	RemoveRedundantPayTransition = 6,
+	// Names callers use for the values above, and values they need beside them.
+	CreateMissingEmployment = MaterializeLegacyEmployment,
+	CorrectFutureEmploymentStart = 7,
+	CorrectFutureEmploymentTermination = 8,
+	CorrectFuturePayTransition = 9,
 }
 
 /// <summary>
