@@ -5,13 +5,13 @@ namespace Talredex;
 public record Result(bool Success, string Message) : IResult
 {
     public static Result Succeed(string message = "ok") => new Result(true, message);
-    public static Result Fail(string errormessage) => new Result(false, errormessage);
+    public static Result Fail(string message) => new Result(false, message);
 
     public static Result<T> Succeed<T>(T value, string message = "ok") => new Result<T>(true, message, value!);
     /// <summary>
     /// A failed result carries default(T), which is null for reference types.
     /// </summary>
-    public static Result<T> Fail<T>(string errormessage) => new Result<T>(false, errormessage, default(T)!);
+    public static Result<T> Fail<T>(string message) => new Result<T>(false, message, default(T)!);
 
     /// <summary>
     /// A null value becomes a failure with "not found"; any non-null value, including zero or an
