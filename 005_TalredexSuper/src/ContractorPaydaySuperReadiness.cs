@@ -15,7 +15,7 @@ public static class ContractorPaydaySuperReadiness
         // Test mode is chosen only when the organisation code is in the configured test set; any
         // other code, including null, falls back to production.
         var environment = OzediConfiguration.TestOrganisationCodes.Contains(organisationCode)
-            ? OzediApiEnvironment.Test
+            ? OzediApiEnvironment.Sandpit
             : OzediApiEnvironment.Production;
         var missing = new List<ContractorPaydaySuperMissingPrerequisite>();
         var hasProvider = config != null;
@@ -64,19 +64,19 @@ public static class ContractorPaydaySuperReadiness
             ClientId: config?.ClientId,
             AccountNumber: config?.AccountNumber,
             PaymentBankSource: config?.PaymentBankSource ?? PaymentBankSource.Unknown,
-            HasProvider: hasProvider,
+            HasProviderSetup: hasProvider,
             HasPaydaySuperBeginDate: hasPaydaySuperBeginDate,
-            HasOzediProvider: hasOzediProvider,
+            IsOzediProviderSelected: hasOzediProvider,
             HasClientId: hasClientId,
             HasAccountNumber: hasAccountNumber,
             HasPaymentBankSource: hasPaymentBankSource,
             IsPaymentSetupReady: isPaymentSetupReady,
-            HasLastValidatedAt: hasLastValidatedAt,
-            IsTestOrganisation: environment == OzediApiEnvironment.Test,
-            RecommendedEnvironment: environment,
-            OzediReady: status == ContractorPaydaySuperReadinessStatus.Ready,
+            HasBeenValidated: hasLastValidatedAt,
+            IsTestOrganisation: environment == OzediApiEnvironment.Sandpit,
+            OzediEnvironment: environment,
+            IsReady: status == ContractorPaydaySuperReadinessStatus.Ready,
             MissingPrerequisites: missing,
-            Messages: missing.Select(ToMessage).ToArray());
+            MissingPrerequisiteMessages: missing.Select(ToMessage).ToArray());
     }
 
     private static ContractorPaydaySuperReadinessStatus DetermineStatus(

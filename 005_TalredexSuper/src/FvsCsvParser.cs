@@ -93,8 +93,8 @@ public static class FvsCsvParser
             byUsi[usi] = new SuperFundCatalogRecord(
                 Usi: usi,
                 Abn: Clean(Field(fields, abnIndex)),
-                FundName: Clean(Field(fields, nameIndex)),
-                Esa: Clean(Field(fields, esaIndex)),
+                Name: Clean(Field(fields, nameIndex)),
+                ElectronicServiceAddress: Clean(Field(fields, esaIndex)),
                 Bsb: Clean(Field(fields, bsbIndex)),
                 AccountNumber: Clean(Field(fields, accountNumberIndex)),
                 AccountName: Clean(Field(fields, accountNameIndex)),

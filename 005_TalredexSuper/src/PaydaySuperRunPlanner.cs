@@ -144,14 +144,14 @@ public static class PaydaySuperRunPlanner
 
         return new PaydaySuperRunLinePlan(
             EmployeeId: liability.EmployeeId,
-            PayrollId: liability.PayrollId,
-            DisplayName: displayName,
+            EmployeePayrollId: liability.PayrollId,
+            EmployeeDisplayName: displayName,
             Status: PaydaySuperLineStatus.Included,
             InclusionDecision: PaydaySuperInclusionDecision.Included,
             BlockSource: null,
             BlockReason: null,
-            ValidationMessage: message,
-            TfnAvailable: HasRealTfn(profile.TaxFileNumber),
+            BlockMessage: message,
+            TfnProvided: HasRealTfn(profile.TaxFileNumber),
             TfnHash: HashTfn(profile.TaxFileNumber),
             SuperFundName: profile.SuperFundName,
             SuperFundUsi: profile.SuperFundUsi,
@@ -160,9 +160,9 @@ public static class PaydaySuperRunPlanner
             SalarySacrificeAmount: contribution.SalarySacrificedAmount ?? 0,
             EmployerAdditionalAmount: contribution.VoluntaryAmount ?? 0,
             OtherContributionAmount: 0,
-            TotalContributionAmount: liability.TotalLiabilityAmount,
+            TotalLiabilityAmount: liability.TotalLiabilityAmount,
             PreviouslySubmittedAmount: liability.PreviouslySubmittedAmount,
-            NetContributionAmount: liability.NetContributionAmount,
+            TotalContributionAmount: liability.NetContributionAmount,
             SourcePayslipIds: liability.SourcePayslipIds,
             SourcePayPeriodStart: liability.SourcePayPeriodStart,
             SourcePayPeriodEnd: liability.SourcePayPeriodEnd,
@@ -179,14 +179,14 @@ public static class PaydaySuperRunPlanner
     {
         return new PaydaySuperRunLinePlan(
             EmployeeId: liability.EmployeeId,
-            PayrollId: liability.PayrollId,
-            DisplayName: displayName,
+            EmployeePayrollId: liability.PayrollId,
+            EmployeeDisplayName: displayName,
             Status: PaydaySuperLineStatus.Blocked,
             InclusionDecision: PaydaySuperInclusionDecision.ExcludedSystem,
             BlockSource: PaydaySuperBlockSource.Talredex,
             BlockReason: blockReason,
-            ValidationMessage: blockMessage,
-            TfnAvailable: HasRealTfn(profile?.TaxFileNumber),
+            BlockMessage: blockMessage,
+            TfnProvided: HasRealTfn(profile?.TaxFileNumber),
             TfnHash: HashTfn(profile?.TaxFileNumber),
             SuperFundName: profile?.SuperFundName,
             SuperFundUsi: profile?.SuperFundUsi,
@@ -195,9 +195,9 @@ public static class PaydaySuperRunPlanner
             SalarySacrificeAmount: liability.SalarySacrificeAmount,
             EmployerAdditionalAmount: liability.EmployerAdditionalAmount,
             OtherContributionAmount: liability.OtherContributionAmount,
-            TotalContributionAmount: liability.TotalLiabilityAmount,
+            TotalLiabilityAmount: liability.TotalLiabilityAmount,
             PreviouslySubmittedAmount: liability.PreviouslySubmittedAmount,
-            NetContributionAmount: liability.NetContributionAmount,
+            TotalContributionAmount: liability.NetContributionAmount,
             SourcePayslipIds: liability.SourcePayslipIds,
             SourcePayPeriodStart: liability.SourcePayPeriodStart,
             SourcePayPeriodEnd: liability.SourcePayPeriodEnd,
@@ -214,8 +214,8 @@ public static class PaydaySuperRunPlanner
         var sender = new SaffSender(
             employer.Abn ?? "",
             employer.OrganisationName,
-            given,
             family,
+            given,
             null,
             employer.ContactEmail ?? "",
             employer.ContactPhone ?? "");
@@ -240,48 +240,48 @@ public static class PaydaySuperRunPlanner
         string fundUsi = SaffNormalize.Usi(profile.SuperFundUsi);
         // No ABN for an APRA fund: the fund is identified by its USI.
         return new SaffFund(
-            FundKind: SaffFundKind.Apra,
-            ABN: null,
-            USI: profile.SuperFundUsi,
-            ProductName: profile.SuperFundName,
-            RegisteredProductName: null,
-            PaymentType: "DirectCredit",
+            Kind: SaffFundKind.Apra,
+            Abn: null,
+            Usi: profile.SuperFundUsi,
+            OrganisationName: profile.SuperFundName,
+            SmsfElectronicServiceAddress: null,
+            PaymentMethodCode: "DirectCredit",
             PaymentDate: paymentDate,
-            MemberNumber: null,
-            SplitPayment: null,
-            SplitAmount: null,
-            BankBSB: null,
-            AccountNumber: null,
-            AccountName: null,
+            PaymentReferenceNumber: null,
+            BpayBillerCode: null,
+            PaymentAmount: null,
+            SmsfBsb: null,
+            SmsfAccountNumber: null,
+            SmsfAccountName: null,
             // The employee's fund is flagged when it is the employer's default fund.
-            IsDefault: fundUsi != null && fundUsi == defaultFundUsi);
+            IsEmployerDefaultFund: fundUsi != null && fundUsi == defaultFundUsi);
     }
 
     private static SaffEmployee MapEmployee(SuperEmployeeProfile profile, SuperLiabilityLine liability)
     {
         var saffEmployee = new SaffEmployee(
-            TFN: profile.TaxFileNumber,
-            TFNExemptionCode: null,
-            Identifier: null,
+            TfnOrEmployeeId: profile.TaxFileNumber,
+            NameTitle: null,
+            NameSuffix: null,
             FamilyName: profile.FamilyName ?? "",
             GivenName: profile.GivenName ?? "",
             OtherGivenName: profile.OtherGivenName,
-            SexCode: profile.Sex,
+            Sex: profile.Sex,
             BirthDate: profile.BirthDate,
-            AddressTypeCode: "RES",
+            AddressUsageCode: "RES",
             AddressLine1: profile.AddressLine1,
             AddressLine2: null,
             AddressLine3: null,
             AddressLine4: null,
-            SuburbOrPlaceOrLocality: profile.Suburb,
+            Suburb: profile.Suburb,
             Postcode: profile.Postcode,
-            StateOrTerritory: profile.StateCode,
-            Country: profile.CountryCode,
-            EmailAddress: profile.Email,
-            PhoneNumber: profile.PhoneLandline,
-            MobilPhoneNumber: profile.PhoneMobile,
-            MemberNumber: profile.SuperFundMemberNumber,
-            EmployeeCode: liability.PayrollId ?? liability.EmployeeId.ToString());
+            StateCode: profile.StateCode,
+            CountryCode: profile.CountryCode,
+            Email: profile.Email,
+            PhoneLandline: profile.PhoneLandline,
+            PhoneMobile: profile.PhoneMobile,
+            FundMemberNumber: profile.SuperFundMemberNumber,
+            PayrollEmployeeNumber: liability.PayrollId ?? liability.EmployeeId.ToString());
         return saffEmployee;
     }
 
@@ -311,8 +311,8 @@ public static class PaydaySuperRunPlanner
         employerAdditional -= offset;
 
         return new SaffContribution(
-            PaydayFrom: liability.SourcePayPeriodStart,
-            PaydayTo: liability.SourcePayPeriodEnd,
+            PayPeriodStartDate: liability.SourcePayPeriodStart,
+            PayPeriodEndDate: liability.SourcePayPeriodEnd,
             SuperGuaranteeAmount: superGuarantee == 0m ? null : superGuarantee,
             SalarySacrificedAmount: salarySacrifice == 0m ? null : salarySacrifice,
             VoluntaryAmount: employerAdditional == 0m ? null : employerAdditional);

@@ -16,7 +16,8 @@ namespace Talredex.Super
         Weekly,
         AdHoc,
         Onboarding,
-        SweepUp
+        SweepUp,
+        Monthly
     }
 
     /// <summary>
@@ -188,7 +189,9 @@ namespace Talredex.Super
         Unknown,
         Contractor,
         ProviderPortal,
-        Manual
+        Manual,
+        ClientDirect,
+        OzediLimitedClearingAccount
     }
 
     public enum PaydaySuperArtifactType

@@ -40,45 +40,46 @@ public static class SuperSaffExport
         // 62001 becomes "062001". Contact name and phone fall back to the second field only when
         // the first is null or whitespace.
         var context = new PaydaySuperEmployerContext(
-            EmployerId: contractor.Id,
-            EmployerAbn: contractor.ABN?.ToString(),
-            EmployerName: contractor.GetOfficialName(),
+            ContractorId: contractor.Id,
+            Abn: contractor.ABN?.ToString(),
+            OrganisationName: contractor.GetOfficialName(),
             ContactName: NullIfBlank(contractor.ContactName) ?? NullIfBlank(contractor.AuthPerson),
             ContactEmail: contractor.BusinessEmail,
             ContactPhone: NullIfBlank(contractor.ContactPhone) ?? NullIfBlank(contractor.BusinessPhone),
             // Contractor.BankBSB is a decimal? in Core (Decimal columns).
-            Bsb: contractor.BankBSB.HasValue ? contractor.BankBSB.Value.ToString("000000") : null,
+            BankBsb: contractor.BankBSB.HasValue ? contractor.BankBSB.Value.ToString("000000") : null,
             BankAccountNumber: contractor.BankAccountNumber,
             BankAccountName: contractor.BankAccountName,
-            SuperFundIdentifier: Talredex.Super.Saff.SaffNormalize.Usi(defaultFundUsi));
+            DefaultFundUsi: Talredex.Super.Saff.SaffNormalize.Usi(defaultFundUsi));
 
-        // Each record's SuperAmount is used as ordinary-time earnings, SGC-subject earnings and
-        // SGC base alike. All other earnings and salary sacrifice are zero, and no open exceptions
-        // are passed.
+        // Each record's SuperAmount is used as super guarantee, total liability and net
+        // contribution alike. All other amounts and the previously submitted amount are zero, and
+        // no payslip ids are passed.
         var liabilities = records
             .Select(r => new SuperLiabilityLine(
                 EmployeeId: r.EmployeeId,
-                EmployeeDisplayName: r.EmployeeId.ToString(),
-                PeriodStart: DateOnly.FromDateTime(r.PeriodStartDate),
-                PeriodEnd: DateOnly.FromDateTime(r.PeriodEndDate),
-                OrdinaryTimeEarnings: r.SuperAmount, AllowanceEarnings: 0m,
-                OvertimeEarnings: 0m, LeaveAccrual: 0m,
-                SubjectToSgcEarnings: r.SuperAmount, SalarySacrificeContribution: 0m,
-                SgcBase: r.SuperAmount,
-                OpenExceptionIds: Array.Empty<int>()))
+                PayrollId: r.EmployeeId.ToString(),
+                SourcePayPeriodStart: DateOnly.FromDateTime(r.PeriodStartDate),
+                SourcePayPeriodEnd: DateOnly.FromDateTime(r.PeriodEndDate),
+                SuperGuaranteeAmount: r.SuperAmount, SalarySacrificeAmount: 0m,
+                EmployerAdditionalAmount: 0m, OtherContributionAmount: 0m,
+                TotalLiabilityAmount: r.SuperAmount, PreviouslySubmittedAmount: 0m,
+                NetContributionAmount: r.SuperAmount,
+                SourcePayslipIds: Array.Empty<int>()))
             .ToList();
 
         var profiles = records.Select(ToProfile).ToList();
 
-        // The export period maps from to CutoffDate and to to ClearanceDate. Every call gets a
-        // fresh RunGuid, so two builds of the same records never share a run.
+        // The export period maps from to LiabilityStartDate and to to LiabilityEndDate, and the
+        // payment date is today. Every call gets a fresh MessageGuid, so two builds of the same
+        // records never share a run.
         var plan = PaydaySuperRunPlanner.Plan(
             new BuildPaydaySuperRunCommand(
-                RunGuid: Guid.NewGuid(), EmployerId: contractor.Id,
+                MessageGuid: Guid.NewGuid(), ContractorId: contractor.Id,
                 RunType: PaydaySuperRunType.Monthly,
-                PaydayDate: null, PaydayRange: null,
-                CutoffDate: DateOnly.FromDateTime(from), ClearanceDate: DateOnly.FromDateTime(to),
-                CreatedUtc: DateOnly.FromDateTime(DateTime.Today)),
+                AnchorPayPeriodStart: null, AnchorPayPeriodEnd: null,
+                LiabilityStartDate: DateOnly.FromDateTime(from), LiabilityEndDate: DateOnly.FromDateTime(to),
+                PaymentDate: DateOnly.FromDateTime(DateTime.Today)),
             context, liabilities, profiles);
 
         // Issues are collected before the error check so that warning-only issues still reach the
@@ -89,17 +90,17 @@ public static class SuperSaffExport
                 string.Join("; ", employerIssues));
 
         // Each non-included line becomes one message, falling back from BlockMessage to
-        // BlockReason to "excluded". The display name here is the employee id, so a line reads
-        // like "42 (42): excluded".
+        // BlockReason to "excluded". The display name is the profile's given and family name, so
+        // a line reads like "Jo Smith (42): excluded".
         var exclusions = plan.Lines
             .Where(l => l.Status != PaydaySuperLineStatus.Included)
             .Select(l => $"{l.EmployeeDisplayName} ({l.EmployeeId}): {l.BlockMessage ?? l.BlockReason?.ToString() ?? "excluded"}")
             .ToList();
 
-        // Every file is built as first attempt and never as a resubmission, on schema "1.0".
+        // Every file is built as sequence 1, on version "1.0", with negatives unsupported.
         var artifact = SaffArtifactBuilder.BuildContributionFile(
-            Guid.NewGuid(), plan.RunGuid, generationAttempt: 1,
-            schemaVersion: "1.0", isResubmission: false, lines: plan.Lines);
+            Guid.NewGuid(), plan.RunGuid, artifactSequence: 1,
+            version: "1.0", negativesSupported: false, lines: plan.Lines);
         if (!artifact.SuccessWithValue)
             return Result.Fail<SaffExportOutcome>(artifact.Message);
 
@@ -111,28 +112,28 @@ public static class SuperSaffExport
     }
 
     /// <summary>
-    /// DisplayName carries the last name only. Middle name and mobile are always null. A default
+    /// FamilyName carries the last name only. Middle name and mobile are always null. A default
     /// DateOfBirth is treated as unknown, and country is lower-cased.
     /// </summary>
     private static SuperEmployeeProfile ToProfile(EmployeeSuperRecord r) => new(
         EmployeeId: r.EmployeeId,
-        DisplayName: NullIfBlank(r.LastName),
-        FirstName: NullIfBlank(r.FirstName),
-        MiddleName: null,
+        FamilyName: NullIfBlank(r.LastName),
+        GivenName: NullIfBlank(r.FirstName),
+        OtherGivenName: null,
         Sex: ParseSex(r.Gender),
-        DateOfBirth: r.DateOfBirth == default ? null : DateOnly.FromDateTime(r.DateOfBirth),
-        Tfn: NormaliseTfn(r.TaxFileNumber),
+        BirthDate: r.DateOfBirth == default ? null : DateOnly.FromDateTime(r.DateOfBirth),
+        TaxFileNumber: NormaliseTfn(r.TaxFileNumber),
         AddressLine1: NullIfBlank(r.AddrHomeStreet),
-        AddressSuburb: NullIfBlank(r.AddrHomeSuburb),
-        AddressPostcode: NullIfBlank(r.AddrHomePostcode),
-        AddressState: NullIfBlank(r.AddrHomeState),
-        AddressCountry: NullIfBlank(r.AddrHomeCountry)?.ToLowerInvariant(),
+        Suburb: NullIfBlank(r.AddrHomeSuburb),
+        Postcode: NullIfBlank(r.AddrHomePostcode),
+        StateCode: NullIfBlank(r.AddrHomeState),
+        CountryCode: NullIfBlank(r.AddrHomeCountry)?.ToLowerInvariant(),
         Email: NullIfBlank(r.Email),
-        MobilePhone: null,
-        FixedPhone: NullIfBlank(r.Phone),
-        FundName: NullIfBlank(r.SuperFundName),
-        FundIdentifier: Talredex.Super.Saff.SaffNormalize.Usi(r.FundIdentifier),
-        FundMemberNumber: NullIfBlank(r.SuperFundMemberNumber));
+        PhoneMobile: null,
+        PhoneLandline: NullIfBlank(r.Phone),
+        SuperFundName: NullIfBlank(r.SuperFundName),
+        SuperFundUsi: Talredex.Super.Saff.SaffNormalize.Usi(r.FundIdentifier),
+        SuperFundMemberNumber: NullIfBlank(r.SuperFundMemberNumber));
 
     /// <summary>
     /// Non-blank values are returned trimmed, so every mapped text field carries no outer

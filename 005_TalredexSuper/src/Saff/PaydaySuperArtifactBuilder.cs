@@ -28,7 +28,7 @@ public static class SaffArtifactBuilder
         // Lines lacking a SaffLine are dropped even when marked included, so the count and total
         // cover exported lines only.
         var included = lines
-            .Where(line => line.Status == PaydaySuperRunLineStatus.Included && line.SaffLine != null)
+            .Where(line => line.Status == PaydaySuperLineStatus.Included && line.SaffLine != null)
             .ToList();
 
         if (included.Count == 0)

@@ -16,11 +16,11 @@ public enum SaffValidationSeverity
 }
 
 /// <summary>
-/// Other is first, so it is the default value.
+/// UnspecifiedInconsistentOrNotRecorded is first, so it is the default value.
 /// </summary>
 public enum SaffSexCode
 {
-    Other,
+    UnspecifiedInconsistentOrNotRecorded,
     Male,
     Female
 }

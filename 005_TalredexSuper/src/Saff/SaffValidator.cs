@@ -191,7 +191,7 @@ public static class SaffValidator
         }
 
         // Any fund kind other than Apra is validated under the SMSF rules.
-        if (fund.Kind == PaydaySuperFundKind.Apra)
+        if (fund.Kind == SaffFundKind.Apra)
         {
             if (string.IsNullOrWhiteSpace(fund.Usi))
             {

@@ -23,12 +23,12 @@ public class SuperLiabilityCalculatorTests
             ]);
 
         var line = Assert.Single(rows);
-        Assert.Equal("10", line.EmployeeManagerNumber);
-        Assert.Equal(300m, line.Entitlement);
-        Assert.Equal(175m, line.Submitted);
-        Assert.Equal(125m, line.Difference);
+        Assert.Equal("10", line.PayrollId);
+        Assert.Equal(300m, line.TotalLiabilityAmount);
+        Assert.Equal(175m, line.PreviouslySubmittedAmount);
+        Assert.Equal(125m, line.NetContributionAmount);
         // Payslip ids come back in ascending id order for the employee.
-        Assert.Equal(new[] { 1, 2 }, line.PayslipIds);
+        Assert.Equal(new[] { 1, 2 }, line.SourcePayslipIds);
     }
 
     [Fact]
@@ -49,22 +49,22 @@ public class SuperLiabilityCalculatorTests
             rows,
             line =>
             {
-                Assert.Equal("20", line.EmployeeManagerNumber);
-                Assert.Equal(85m, line.Entitlement);
-                Assert.Equal(-10m, line.Reductions);
-                Assert.Equal(0m, line.Submitted);
-                Assert.Equal(85m, line.Difference);
-                Assert.Equal(new[] { 1 }, line.PayslipIds);
+                Assert.Equal("20", line.PayrollId);
+                Assert.Equal(85m, line.TotalLiabilityAmount);
+                Assert.Equal(-10m, line.SalarySacrificeAmount);
+                Assert.Equal(0m, line.PreviouslySubmittedAmount);
+                Assert.Equal(85m, line.NetContributionAmount);
+                Assert.Equal(new[] { 1 }, line.SourcePayslipIds);
             },
             line =>
             {
                 // A submission-only line has zero entitlement and no payslips, so its difference
                 // is the negated submitted amount.
-                Assert.Equal("30", line.EmployeeManagerNumber);
-                Assert.Equal(0m, line.Entitlement);
-                Assert.Equal(40m, line.Submitted);
-                Assert.Equal(-40m, line.Difference);
-                Assert.Empty(line.PayslipIds);
+                Assert.Equal("30", line.PayrollId);
+                Assert.Equal(0m, line.TotalLiabilityAmount);
+                Assert.Equal(40m, line.PreviouslySubmittedAmount);
+                Assert.Equal(-40m, line.NetContributionAmount);
+                Assert.Empty(line.SourcePayslipIds);
             });
     }
 }
