@@ -129,6 +129,7 @@ class Program
                 services.AddSingleton<IWorkplaceQueryFactory, WorkplaceWebQueryFactory>();
                 services.AddSingleton<IWorkActivityQuery, WorkActivityWebQuery>();
                 services.AddSingleton<IWorkReportBundleDownloadQuery, WorkReportBundleWebQuery>();
+                services.AddSingleton<Talredex.Work.Timesheets.IWorkTimesheetQuery, WorkTimesheetWebQuery>();
                 // Registered as a ready-made instance, so every consumer gets this one settings
                 // object with cached snapshots turned on.
                 services.AddSingleton(new NorraRel.Work.Services.HostActivityPageSettings { UseCachedSnapshots = true });

@@ -46,12 +46,12 @@ public class SimpleApiClient
         }
         catch (HttpRequestException httpEx)
         {
-            return Result.Fail<T>(message: $"API: {path} HTTP ERROR: {httpEx.Message}; INNER: {httpEx.InnerException?.Message}");
+            return Result.Fail<T>($"API: {path} HTTP ERROR: {httpEx.Message}; INNER: {httpEx.InnerException?.Message}");
         }
         catch (Exception ex) when (ex.GetType().FullName == "Java.Net.UnknownHostException")
         {
             // Android
-            return Result.Fail<T>(message: $"API: {path} HTTP ERROR: {ex.Message}; INNER: {ex.InnerException?.Message}");
+            return Result.Fail<T>($"API: {path} HTTP ERROR: {ex.Message}; INNER: {ex.InnerException?.Message}");
         }
         catch (Exception ex)
         {

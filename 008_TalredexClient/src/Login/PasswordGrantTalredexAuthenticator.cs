@@ -1,7 +1,7 @@
 using Talredex.Client.Auth;
 using Microsoft.Extensions.Logging;
 using OpenIddict.Client;
-using OpenIddict.Client.OpenIddictClientModels;
+using static OpenIddict.Client.OpenIddictClientModels;
 
 namespace Talredex.Client.Login;
 

@@ -7,15 +7,47 @@ public abstract record TalredexAccessScope
   public sealed record MultiOrganisation(IReadOnlyList<string> OrganisationCodes) : TalredexAccessScope;
 }
 
-public sealed record TalredexClientProfile(
-  TalredexOrganisationMode OrganisationMode,
-  TalredexLocationMode LocationMode,
-  bool AutoSelectSingleOrganisation,
-  bool ReuseLastOrganisation,
-  bool ReuseLastLocation,
-  bool RegisterDeviceWhenOrganisationSelected,
-  string? DefaultLocation)
+public sealed record TalredexClientProfile
 {
+  /// <summary>
+  /// promptForEmail asks for the email address as the user name; supportsOfflineContinue lets the
+  /// session become ready when device registration cannot reach the server; requestLocationContext
+  /// false drops the location step whatever the location mode; initializeLocationAutomatically
+  /// takes the last location again; doneAction is the location the step settles on when nothing
+  /// else is chosen. Only a multi-organisation dashboard skips auto-selection, reuse of the last
+  /// organisation and device registration.
+  /// </summary>
+  public TalredexClientProfile(
+    TalredexOrganisationMode organisationMode,
+    TalredexLocationMode locationMode,
+    bool promptForEmail,
+    bool supportsOfflineContinue,
+    bool requestLocationContext,
+    bool initializeLocationAutomatically,
+    string? doneAction)
+  {
+    var dashboard = organisationMode == TalredexOrganisationMode.MultiOrganisationDashboard;
+    OrganisationMode = organisationMode;
+    LocationMode = requestLocationContext ? locationMode : TalredexLocationMode.None;
+    AutoSelectSingleOrganisation = !dashboard;
+    ReuseLastOrganisation = !dashboard;
+    ReuseLastLocation = initializeLocationAutomatically;
+    RegisterDeviceWhenOrganisationSelected = !dashboard;
+    DefaultLocation = doneAction;
+    PromptForEmail = promptForEmail;
+    SupportsOfflineContinue = supportsOfflineContinue;
+  }
+
+  public TalredexOrganisationMode OrganisationMode { get; init; }
+  public TalredexLocationMode LocationMode { get; init; }
+  public bool AutoSelectSingleOrganisation { get; init; }
+  public bool ReuseLastOrganisation { get; init; }
+  public bool ReuseLastLocation { get; init; }
+  public bool RegisterDeviceWhenOrganisationSelected { get; init; }
+  public string? DefaultLocation { get; init; }
+  public bool PromptForEmail { get; init; }
+  public bool SupportsOfflineContinue { get; init; }
+
   /// <summary>
   /// The default location argument is "unknown"; passing null explicitly makes a location Required
   /// instead of Optional.
@@ -24,11 +56,11 @@ public sealed record TalredexClientProfile(
     new(
       TalredexOrganisationMode.SingleOrganisation,
       defaultLocation is null ? TalredexLocationMode.Required : TalredexLocationMode.Optional,
-      AutoSelectSingleOrganisation: true,
-      ReuseLastOrganisation: true,
-      ReuseLastLocation: true,
-      RegisterDeviceWhenOrganisationSelected: true,
-      DefaultLocation: defaultLocation);
+      promptForEmail: false,
+      supportsOfflineContinue: false,
+      requestLocationContext: true,
+      initializeLocationAutomatically: true,
+      doneAction: defaultLocation);
 
   /// <summary>
   /// A dashboard that spans organisations reuses no earlier choice, registers no device and has no
@@ -38,9 +70,9 @@ public sealed record TalredexClientProfile(
     new(
       TalredexOrganisationMode.MultiOrganisationDashboard,
       TalredexLocationMode.None,
-      AutoSelectSingleOrganisation: false,
-      ReuseLastOrganisation: false,
-      ReuseLastLocation: false,
-      RegisterDeviceWhenOrganisationSelected: false,
-      DefaultLocation: null);
+      promptForEmail: false,
+      supportsOfflineContinue: false,
+      requestLocationContext: false,
+      initializeLocationAutomatically: false,
+      doneAction: null);
 }

@@ -70,7 +70,7 @@ public sealed class TalredexLoginCoordinator : ITalredexLoginCoordinator
             return SetState(new TalredexSignInRequiredState(
                 preferences,
                 preferences.RememberUsername ? preferences.LastUsername : null,
-                "Please sign in."));
+                profile.PromptForEmail ? "Please sign in with your email address." : "Please sign in."));
         }
 
         // A stored token is not proof of a session; the user query decides whether it is still
@@ -277,7 +277,8 @@ public sealed class TalredexLoginCoordinator : ITalredexLoginCoordinator
 
     /// <summary>
     /// Resolution order: current choice, last saved location, profile default, then none if the
-    /// location is optional; only a required location with nothing found asks the user.
+    /// location is optional; only a required location with nothing found asks the user, and
+    /// AskEveryStartup asks whenever nothing was chosen in this run.
     /// </summary>
     private bool TryResolveSelectedLocation(out TalredexLoginState? state)
     {
@@ -289,6 +290,13 @@ public sealed class TalredexLoginCoordinator : ITalredexLoginCoordinator
         }
 
         if (!string.IsNullOrWhiteSpace(selectedLocation)) return true;
+        // Asked on every start: the last location and the default only prefill the question.
+        if (profile.LocationMode == TalredexLocationMode.AskEveryStartup)
+        {
+            state = new TalredexLocationSelectionState(preferences, TalredexSessionUser.From(currentUser!), CreateDevice(currentUser!), selectedOrganisation!, (profile.ReuseLastLocation ? preferences.LastLocationName : null) ?? profile.DefaultLocation);
+            return false;
+        }
+
         if (profile.ReuseLastLocation && !string.IsNullOrWhiteSpace(preferences.LastLocationName)) { selectedLocation = preferences.LastLocationName; return true; }
         if (!string.IsNullOrWhiteSpace(profile.DefaultLocation)) { selectedLocation = profile.DefaultLocation; return true; }
         if (profile.LocationMode == TalredexLocationMode.Optional) { selectedLocation = null; return true; }
@@ -308,8 +316,9 @@ public sealed class TalredexLoginCoordinator : ITalredexLoginCoordinator
             // Each registration call gets a fresh command id while the device id stays stable.
             var result = await Commander.PostStatic(new RegisterDevice(Guid.NewGuid(), device.DeviceId, device.DeviceName, device.AppName, device.AppVersion, device.HardwarePlatform, device.Username, selectedLocation, device.IpAddress), apiClient, selectedOrganisation, device.DeviceId);
             attemptedRegistration = true;
-            // A failed registration returns a failure without changing CurrentState.
-            if (!result.Success) return Result.Fail<TalredexLoginState>("Device registration failed: " + result.Message);
+            // A failed registration returns a failure without changing CurrentState, unless the
+            // profile lets the session continue offline when the server could not be reached.
+            if (!result.Success && !(profile.SupportsOfflineContinue && TalredexConnectivityFailure.IsLikelyConnectivityFailure(result.Message))) return Result.Fail<TalredexLoginState>("Device registration failed: " + result.Message);
         }
 
         if (selectedOrganisation is not null)

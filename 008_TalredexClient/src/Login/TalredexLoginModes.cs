@@ -6,7 +6,11 @@ namespace Talredex.Client.Login;
 public enum TalredexOrganisationMode
 {
     SingleOrganisation = 0,
-    MultiOrganisationDashboard = 1
+    MultiOrganisationDashboard = 1,
+    /// <summary>
+    /// An organisation must be chosen before the session is ready: the single-organisation flow.
+    /// </summary>
+    Required = SingleOrganisation
 }
 
 /// <summary>
@@ -16,5 +20,10 @@ public enum TalredexLocationMode
 {
     None = 0,
     Optional = 1,
-    Required = 2
+    Required = 2,
+    /// <summary>
+    /// Required, and asked on every start: neither the last location nor the default is taken
+    /// without asking.
+    /// </summary>
+    AskEveryStartup = 3
 }

@@ -8,7 +8,7 @@ namespace Talredex.Client.Login;
 /// </summary>
 public sealed record TalredexReadySession(
 	TalredexSessionUser User,
-	Talredex.Client.Device Device,
+	Device Device,
 	TalredexAccessScope AccessScope,
 	string? CurrentLocation,
 	bool DeviceRegistrationAttempted,
@@ -23,7 +23,7 @@ public sealed record TalredexReadySession(
 
 	internal TalredexReadySession(
 		WappUser rawUser,
-		Talredex.Client.Device device,
+		Device device,
 		TalredexAccessScope accessScope,
 		string? currentLocation,
 		bool deviceRegistrationAttempted,

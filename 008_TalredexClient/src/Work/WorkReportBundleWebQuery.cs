@@ -230,7 +230,7 @@ public sealed class WorkReportBundleWebQuery : IWorkReportBundleDownloadQuery
 
   private static WorkReportBundleResult TooLarge(long bytes) =>
     WorkReportBundleResult.Fail(
-      WorkReportBundleFailureCode.ResponseTooLarge,
+      WorkReportBundleFailureCode.BundleTooLarge,
       $"The Work-report response exceeds the {WorkReportBundleQueryLimit.MaximumBytes}-byte client limit ({bytes} bytes reported).");
 
   private static class WorkReportBundleQueryLimit
