@@ -1,0 +1,222 @@
+// Stands in for the farm REST API (the agrapi base address) that 008's ApiClient, Commander and web
+// queries call: the signed-in user, command posts, the command queue and its status and log, and
+// the worker, workplace, work-activity, timesheet and report-bundle reads. It keeps what is posted
+// and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
+// ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
+// Binds to 127.0.0.1 only.
+using System.Collections.Concurrent;
+using System.IO.Compression;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace FarmApi;
+
+public static class FarmApiHost
+{
+    public static void Main(string[] args) => Create(args).Run();
+
+    /// <summary>
+    /// Builds the server; "--urls http://127.0.0.1:0" picks a free port. The state it keeps is the
+    /// FarmApiState singleton.
+    /// </summary>
+    public static WebApplication Create(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(new WebApplicationOptions
+        {
+            Args = args,
+            ContentRootPath = AppContext.BaseDirectory,
+            ApplicationName = typeof(FarmApiHost).Assembly.GetName().Name
+        });
+        var seedFile = Path.Combine(AppContext.BaseDirectory, "farmapi-seed.json");
+        builder.Configuration.AddJsonFile(seedFile, optional: false);
+        builder.Configuration.AddCommandLine(args);
+        builder.Logging.ClearProviders();
+        var seed = JsonNode.Parse(File.ReadAllText(seedFile))!["Seed"]!.AsObject();
+        builder.Services.AddSingleton(new FarmApiState(seed));
+
+        var app = builder.Build();
+        var state = app.Services.GetRequiredService<FarmApiState>();
+
+        // Every path needs a bearer token of a seeded user that has not expired.
+        app.Use(async (context, next) =>
+        {
+            var user = state.UserOf(context.Request.Headers.Authorization.ToString());
+            if (user is null)
+            {
+                context.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                return;
+            }
+            context.Items["user"] = user;
+            await next(context);
+        });
+
+        app.MapGet("/user", (HttpContext context) => Ok(context.Items["user"]));
+
+        app.MapPost("/command", async (HttpRequest request) =>
+        {
+            var card = await Body(request);
+            state.Posted.Enqueue(card);
+            return Results.Json(new { success = true, message = "ok", responsePayload = (object?)null, responseType = (string?)null });
+        });
+
+        app.MapPost("/command/queue", async (HttpRequest request) =>
+        {
+            var card = await Body(request);
+            var guid = card["messageGuid"]!.GetValue<Guid>();
+            state.Queued[guid] = card;
+            state.Log.Enqueue(new JsonObject
+            {
+                ["id"] = state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
+                ["level"] = 0, ["phase"] = "Queue", ["eventCode"] = "Queued", ["message"] = "Queued " + card["messageType"],
+                ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
+            });
+            return Ok(null);
+        });
+
+        app.MapGet("/command/status/{guid:guid}", (Guid guid) =>
+            state.Queued.ContainsKey(guid)
+                ? Ok(new { handled = false, failed = false, message = "queued" })
+                : Fail("not found"));
+
+        app.MapGet("/command/processing", (string? orgCode, string? commandType) =>
+            Ok(state.Queued.Values
+                .Where(c => orgCode is null || (string?)c["orgCode"] == orgCode)
+                .Where(c => commandType is null || (string?)c["messageType"] == commandType)
+                .Select(c => new { messageGuid = (Guid)c["messageGuid"]!, commandType = (string?)c["messageType"], statusMessage = "queued", orgCode = (string?)c["orgCode"], createdAt = (DateTimeOffset)c["createdAt"]! })
+                .ToArray()));
+
+        app.MapGet("/command/{guid:guid}/log", (Guid guid, long? afterId, int? take) =>
+            Ok(state.Log.Where(e => (Guid)e["messageGuid"]! == guid && (long)e["id"]! > (afterId ?? 0)).Take(take ?? 200).ToArray()));
+
+        app.MapGet("/worker/identity", (string? email, string? passportNumber, string? tfn) =>
+            Found(state.Seed("workers").FirstOrDefault(w =>
+                Same(w!["email"], email) || Same(w["passportNumber"], passportNumber) || Same(w["taxFileNumber"], tfn))));
+
+        app.MapGet("/worker/identity/by-id/{id:long}", (long id) =>
+            Found(state.Seed("workers").FirstOrDefault(w => (long)w!["workerId"]! == id)));
+
+        app.MapGet("/worker/employers", () => Ok(state.Seed("employers")));
+
+        app.MapPost("/worker/employers/by-ids", (int[] ids) =>
+            Ok(state.Seed("employers").Where(e => ids.Contains((int)e!["employerId"]!)).ToArray()));
+
+        app.MapGet("/workplace/{org}/employees/{id:int}", (string org, int id) =>
+            Found((state.SeedObject("employees")[org] as JsonArray ?? []).FirstOrDefault(e => (int)e!["employeeId"]! == id)));
+
+        app.MapPost("/work/activity/hosts/snapshot", async (HttpRequest request) =>
+        {
+            var body = await Body(request);
+            return Ok(new { startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(), organisations = state.Organisations(body) });
+        });
+
+        app.MapPost("/work/timesheets/snapshot", async (HttpRequest request) =>
+        {
+            var body = await Body(request);
+            return Ok(new
+            {
+                startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(),
+                hosts = state.Organisations(body).Select(o => new { organisation = o, status = 0 }).ToArray()
+            });
+        });
+
+        app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
+        {
+            var body = await Body(request);
+            var zip = state.ReportBundle(body);
+            return Results.File(zip, "application/zip", $"work-report-{body["startDate"]}.zip");
+        });
+
+        return app;
+    }
+
+    static async Task<JsonObject> Body(HttpRequest request) =>
+        (await JsonNode.ParseAsync(request.Body))!.AsObject();
+
+    static bool Same(JsonNode? node, string? value) =>
+        !string.IsNullOrEmpty(value) && string.Equals((string?)node, value, StringComparison.OrdinalIgnoreCase);
+
+    static IResult Ok(object? value) => Results.Json(new { success = true, message = "ok", value });
+
+    static IResult Fail(string message) => Results.Json(new { success = false, message, value = (object?)null });
+
+    static IResult Found(JsonNode? value) => value is null ? Fail("not found") : Ok(value);
+}
+
+/// <summary>
+/// What the stand-in holds: the seed, and the command cards posted and queued since it started.
+/// </summary>
+public sealed class FarmApiState(JsonObject seed)
+{
+    public ConcurrentQueue<JsonObject> Posted { get; } = new();
+    public ConcurrentDictionary<Guid, JsonObject> Queued { get; } = new();
+    public ConcurrentQueue<JsonObject> Log { get; } = new();
+
+    public JsonArray Seed(string name) => seed[name]!.AsArray();
+
+    public JsonObject SeedObject(string name) => seed[name]!.AsObject();
+
+    public JsonNode? UserOf(string authorization)
+    {
+        const string prefix = "Bearer ";
+        if (!authorization.StartsWith(prefix, StringComparison.Ordinal)) return null;
+        var parts = authorization[prefix.Length..].Split('.');
+        if (parts.Length != 3 || !long.TryParse(parts[1], out var expires)) return null;
+        if (DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= expires) return null;
+        try
+        {
+            var name = Encoding.UTF8.GetString(Convert.FromBase64String(Pad(parts[0].Replace('-', '+').Replace('_', '/'))));
+            return SeedObject("users")[name];
+        }
+        catch (FormatException)
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// The seeded organisations named by a request's homeOrgCode and organisationCodes.
+    /// </summary>
+    public JsonNode[] Organisations(JsonObject request)
+    {
+        var codes = (request["organisationCodes"] as JsonArray ?? []).Select(c => (string?)c).Append((string?)request["homeOrgCode"]).ToHashSet();
+        return Seed("organisations").Where(o => codes.Contains((string?)o!["code"])).Select(o => o!.DeepClone()).ToArray();
+    }
+
+    /// <summary>
+    /// A ZIP of one CSV per requested organisation with report rows, and a manifest.json naming
+    /// each host's file, row count and length.
+    /// </summary>
+    public byte[] ReportBundle(JsonObject request)
+    {
+        var rows = SeedObject("reportRows");
+        var hosts = new JsonArray();
+        using var output = new MemoryStream();
+        using (var zip = new ZipArchive(output, ZipArchiveMode.Create, leaveOpen: true))
+        {
+            foreach (var organisation in Organisations(request))
+            {
+                var code = (string)organisation["code"]!;
+                if (rows[code] is not JsonArray lines) continue;
+                var csv = Encoding.UTF8.GetBytes(string.Join("\n", lines.Select(l => (string?)l)) + "\n");
+                var fileName = code + ".csv";
+                using (var entry = zip.CreateEntry(fileName).Open()) entry.Write(csv);
+                hosts.Add(new JsonObject
+                {
+                    ["organisation"] = organisation, ["visibility"] = 1, ["employerCount"] = 1, ["status"] = 0,
+                    ["artifactVersion"] = "v1", ["fileName"] = fileName, ["rowCount"] = lines.Count - 1, ["contentLength"] = csv.Length, ["message"] = ""
+                });
+            }
+            var manifest = new JsonObject
+            {
+                ["contractVersion"] = "work-report-bundle-v1", ["startDate"] = request["startDate"]?.DeepClone(), ["endDate"] = request["endDate"]?.DeepClone(),
+                ["artifactKind"] = request["artifactKind"]?.DeepClone(), ["generatedAt"] = DateTimeOffset.UtcNow, ["hosts"] = hosts
+            };
+            using var manifestEntry = zip.CreateEntry("manifest.json").Open();
+            manifestEntry.Write(Encoding.UTF8.GetBytes(manifest.ToJsonString()));
+        }
+        return output.ToArray();
+    }
+
+    static string Pad(string base64) => base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '=');
+}
