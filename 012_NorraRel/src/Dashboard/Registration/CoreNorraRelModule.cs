@@ -19,71 +19,71 @@ public sealed class CoreNorraRelModule : INorraRelModule
     public IEnumerable<RazorScreenDefinition> GetScreens()
     {
         yield return new RazorScreenDefinition(
-            id: "workspace",
-            path: "/",
-            title: "Workspace",
-            navLabel: "Workspace",
-            group: "Shared",
-            order: 10,
-            componentType: typeof(Home),
-            showInNavigation: true);
+            Id: "workspace",
+            Route: "/",
+            Title: "Workspace",
+            NavLabel: "Workspace",
+            Section: "Shared",
+            Order: 10,
+            ComponentType: typeof(Home),
+            ShowInNavigation: true);
 
         // Organisations and Sessions are shown only to signed-in users, while the workspace and
         // example screens are always visible.
         yield return new RazorScreenDefinition(
-            id: "organisations",
-            path: "/organisations",
-            title: "Organisations",
-            navLabel: "Organisations",
-            group: "Shared",
-            order: 20,
-            componentType: typeof(Organisations),
-            showInNavigation: true,
-            isVisible: context => context.IsSignedIn);
+            Id: "organisations",
+            Route: "/organisations",
+            Title: "Organisations",
+            NavLabel: "Organisations",
+            Section: "Shared",
+            Order: 20,
+            ComponentType: typeof(Organisations),
+            ShowInNavigation: true,
+            CanShow: context => context.IsSignedIn);
 
         yield return new RazorScreenDefinition(
-            id: "sessions",
-            path: "/sessions",
-            title: "Sessions",
-            navLabel: "Sessions",
-            group: "Shared",
-            order: 30,
-            componentType: typeof(Sessions),
-            showInNavigation: true,
-            isVisible: context => context.IsSignedIn);
+            Id: "sessions",
+            Route: "/sessions",
+            Title: "Sessions",
+            NavLabel: "Sessions",
+            Section: "Shared",
+            Order: 30,
+            ComponentType: typeof(Sessions),
+            ShowInNavigation: true,
+            CanShow: context => context.IsSignedIn);
 
         yield return new RazorScreenDefinition(
-            id: "layout-examples",
-            path: "/examples/layout",
-            title: "Layout Examples",
-            navLabel: "Layout Examples",
-            group: "Examples",
-            order: 70,
-            componentType: typeof(LayoutExamples),
-            showInNavigation: true);
+            Id: "layout-examples",
+            Route: "/examples/layout",
+            Title: "Layout Examples",
+            NavLabel: "Layout Examples",
+            Section: "Examples",
+            Order: 70,
+            ComponentType: typeof(LayoutExamples),
+            ShowInNavigation: true);
 
         yield return new RazorScreenDefinition(
-            id: "chart-examples",
-            path: "/examples/charts",
-            title: "Chart Examples",
-            navLabel: "Chart Examples",
-            group: "Examples",
-            order: 80,
-            componentType: typeof(ChartExamples),
-            showInNavigation: true);
+            Id: "chart-examples",
+            Route: "/examples/charts",
+            Title: "Chart Examples",
+            NavLabel: "Chart Examples",
+            Section: "Examples",
+            Order: 80,
+            ComponentType: typeof(ChartExamples),
+            ShowInNavigation: true);
 
         // Sign-in is visible only while signed out, so it is the opposite of the organisations and
         // sessions screens.
         yield return new RazorScreenDefinition(
-            id: "login",
-            path: "/login",
-            title: "Sign In",
-            navLabel: "Sign In",
-            group: "Access",
-            order: 90,
-            componentType: typeof(Login),
-            showInNavigation: true,
-            isVisible: context => !context.IsSignedIn);
+            Id: "login",
+            Route: "/login",
+            Title: "Sign In",
+            NavLabel: "Sign In",
+            Section: "Access",
+            Order: 90,
+            ComponentType: typeof(Login),
+            ShowInNavigation: true,
+            CanShow: context => !context.IsSignedIn);
     }
 
     /// <summary>
@@ -101,45 +101,45 @@ public sealed class CoreNorraRelModule : INorraRelModule
     public IEnumerable<RazorTileDefinition> GetTiles()
     {
         yield return new RazorTileDefinition(
-            id: "workspace-session",
-            screenId: "workspace",
-            placement: "primary",
-            order: 10,
-            componentType: typeof(WorkspaceStatusTile),
-            size: RazorTileSize.Standard);
+            Id: "workspace-session",
+            PageId: "workspace",
+            Zone: "primary",
+            Order: 10,
+            ComponentType: typeof(WorkspaceStatusTile),
+            Size: RazorTileSize.Standard);
 
         yield return new RazorTileDefinition(
-            id: "workspace-organisation",
-            screenId: "workspace",
-            placement: "primary",
-            order: 20,
-            componentType: typeof(SelectedOrganisationTile),
-            size: RazorTileSize.Standard);
+            Id: "workspace-organisation",
+            PageId: "workspace",
+            Zone: "primary",
+            Order: 20,
+            ComponentType: typeof(SelectedOrganisationTile),
+            Size: RazorTileSize.Standard);
 
         // Active sessions uses the wide size and sits last in the primary placement, after the
         // status and organisation tiles.
         yield return new RazorTileDefinition(
-            id: "workspace-sessions",
-            screenId: "workspace",
-            placement: "primary",
-            order: 30,
-            componentType: typeof(ActiveSessionsTile),
-            size: RazorTileSize.Wide);
+            Id: "workspace-sessions",
+            PageId: "workspace",
+            Zone: "primary",
+            Order: 30,
+            ComponentType: typeof(ActiveSessionsTile),
+            Size: RazorTileSize.Wide);
 
         yield return new RazorTileDefinition(
-            id: "workspace-next-step",
-            screenId: "workspace",
-            placement: "secondary",
-            order: 40,
-            componentType: typeof(NextStepTile),
-            size: RazorTileSize.Standard);
+            Id: "workspace-next-step",
+            PageId: "workspace",
+            Zone: "secondary",
+            Order: 40,
+            ComponentType: typeof(NextStepTile),
+            Size: RazorTileSize.Standard);
 
         yield return new RazorTileDefinition(
-            id: "workspace-patterns",
-            screenId: "workspace",
-            placement: "secondary",
-            order: 50,
-            componentType: typeof(SharedPatternsTile),
-            size: RazorTileSize.Standard);
+            Id: "workspace-patterns",
+            PageId: "workspace",
+            Zone: "secondary",
+            Order: 50,
+            ComponentType: typeof(SharedPatternsTile),
+            Size: RazorTileSize.Standard);
     }
 }

@@ -1,0 +1,8 @@
+namespace NorraRel.Dashboard.Contracts;
+
+public enum RazorTileSize
+{
+    Standard,
+    Wide,
+    Full
+}

@@ -1,0 +1,11 @@
+namespace NorraRel.Startup;
+
+public enum WorkspaceStartupState
+{
+    Initializing,
+    RestoringSession,
+    RestoreFailed,
+    SignInRequired,
+    SigningIn,
+    Ready
+}

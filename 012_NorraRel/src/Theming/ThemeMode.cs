@@ -1,0 +1,7 @@
+namespace NorraRel.Theming;
+
+public enum ThemeMode
+{
+    Light,
+    Dark
+}
