@@ -92,7 +92,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
 
     /// <summary>
     /// A host with no sessions and no errors is still shown when its status is anything other than
-    /// NoActivity, for example while it is Preparing or Unavailable.
+    /// NoActivity, for example while it is Assembling or NotAvailable.
     /// </summary>
     private static bool ShouldShowHost(OrganisationWorkActivityResult host) =>
         host.Sessions.Length > 0 ||
@@ -846,13 +846,13 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     }
 
     /// <summary>
-    /// Polling continues while the read model reports a background refresh, a Refreshing or
-    /// Rebuilding state, or any host still Preparing.
+    /// Polling continues while the read model reports a background refresh, a Partial or
+    /// Assembling state, or any host still Assembling.
     /// </summary>
     private static bool ShouldPoll(WorkActivitySnapshot value)
         => value.Freshness.RefreshInProgress ||
-           value.Freshness.State is ReadModelFreshnessState.Refreshing or ReadModelFreshnessState.Rebuilding ||
-           value.Hosts.Any(host => host.Status == WorkActivityHostStatus.Preparing);
+           value.Freshness.State is ReadModelFreshnessState.Partial or ReadModelFreshnessState.Assembling ||
+           value.Hosts.Any(host => host.Status == WorkActivityHostStatus.Assembling);
 
     private TimeSpan GetPollDelay(WorkActivitySnapshot value)
     {
@@ -1333,27 +1333,27 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
 
     private static string HostStatusText(OrganisationWorkActivityResult host) => host.Status switch
     {
-        WorkActivityHostStatus.Success => $"{host.Summary.SessionCount} sessions",
+        WorkActivityHostStatus.Loaded => $"{host.Summary.SessionCount} sessions",
         WorkActivityHostStatus.NoActivity => "No activity",
         WorkActivityHostStatus.Unsupported => "Unsupported",
-        WorkActivityHostStatus.Preparing => "Preparing",
-        WorkActivityHostStatus.Unavailable => "Not available",
+        WorkActivityHostStatus.Assembling => "Preparing",
+        WorkActivityHostStatus.NotAvailable => "Not available",
         _ => "Unavailable"
     };
 
     private static string HostPillClass(WorkActivityHostStatus status) => status switch
     {
-        WorkActivityHostStatus.Success => "host-pill host-pill-ok",
+        WorkActivityHostStatus.Loaded => "host-pill host-pill-ok",
         WorkActivityHostStatus.NoActivity => "host-pill host-pill-ok",
-        WorkActivityHostStatus.Preparing => "host-pill host-pill-pending",
+        WorkActivityHostStatus.Assembling => "host-pill host-pill-pending",
         _ => "host-pill host-pill-warn"
     };
 
     private string FreshnessClass => snapshot.Freshness.State switch
     {
         ReadModelFreshnessState.Fresh => "activity-freshness is-fresh",
-        ReadModelFreshnessState.Stale or ReadModelFreshnessState.Refreshing => "activity-freshness is-stale",
-        ReadModelFreshnessState.Unavailable or ReadModelFreshnessState.Unsupported => "activity-freshness is-unavailable",
+        ReadModelFreshnessState.Stale or ReadModelFreshnessState.Partial => "activity-freshness is-stale",
+        ReadModelFreshnessState.Failed or ReadModelFreshnessState.NotAvailable => "activity-freshness is-unavailable",
         _ => "activity-freshness is-preparing"
     };
 
@@ -1361,9 +1361,9 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     {
         ReadModelFreshnessState.Fresh => "Up to date",
         ReadModelFreshnessState.Stale => "Recent data",
-        ReadModelFreshnessState.Refreshing => "Partly updated",
-        ReadModelFreshnessState.Unavailable => "Update unavailable",
-        ReadModelFreshnessState.Unsupported => "Not available",
+        ReadModelFreshnessState.Partial => "Partly updated",
+        ReadModelFreshnessState.Failed => "Update unavailable",
+        ReadModelFreshnessState.NotAvailable => "Not available",
         _ => "Preparing activity"
     };
 
@@ -1415,14 +1415,14 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
 
         return new WorkSessionRollup
         {
-            Coverage = WorkSessionRollupCoverage.SummaryOnly,
+            Coverage = WorkSessionRollupCoverage.SourceSummary,
             ParticipantCount = session.WorkerCount,
             PaymentModes = session.WorkModes
                 .Select(mode => mode == WorkMode.Hourly ? WorkPaymentMode.Hourly : WorkPaymentMode.Piecework)
                 .Distinct()
                 .ToArray(),
             Time = new WorkSessionTimeRollup { HoursClocked = session.Time.TotalHours, HoursWorked = session.Time.TotalHours, IsEstimated = session.Time.IsEstimated },
-            Quality = session.Time.IsEstimated ? WorkSessionRollupQuality.Estimated : WorkSessionRollupQuality.Confirmed
+            Quality = session.Time.IsEstimated ? WorkSessionRollupQuality.Estimated : WorkSessionRollupQuality.Reliable
         };
     }
 
@@ -1441,7 +1441,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
 
         return new WorkSessionRollup
         {
-            Coverage = WorkSessionRollupCoverage.Participants,
+            Coverage = WorkSessionRollupCoverage.AccessibleContributions,
             ParticipantCount = result.Workers.Length,
             Time = new WorkSessionTimeRollup
             {
@@ -1450,7 +1450,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
                 LunchHours = result.Workers.Sum(worker => worker.Time.LunchHours)
             },
             HasPayableOutputTotals = true,
-            Quality = WorkSessionRollupQuality.Confirmed
+            Quality = WorkSessionRollupQuality.Reliable
         };
     }
 
@@ -1480,11 +1480,11 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     private static bool WorkerNeedsAttention(WorkSessionWorker worker)
     {
         // A worker is flagged either by the data completeness state or by an activity state of
-        // InvalidStart or Indeterminate. The row style, the banner count and the status detail all
+        // Incomplete or NeedsReview. The row style, the banner count and the status detail all
         // use this same test.
         var dataState = worker.DataCompleteness?.State;
         return dataState == WorkSessionDataCompletenessState.NeedsAttention ||
-               worker.ActivityStatus.State is WorkParticipantActivityState.InvalidStart or WorkParticipantActivityState.Indeterminate;
+               worker.ActivityStatus.State is WorkParticipantActivityState.Incomplete or WorkParticipantActivityState.NeedsReview;
     }
 
     private static string ParticipantAttentionHeading(WorkSessionWorkersResult result)
@@ -1508,9 +1508,9 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
         return worker.ActivityStatus.State switch
         {
             WorkParticipantActivityState.Ongoing => "Ongoing",
-            WorkParticipantActivityState.Complete => "Finished",
-            WorkParticipantActivityState.InvalidStart => "Incomplete",
-            WorkParticipantActivityState.Indeterminate => "Needs review",
+            WorkParticipantActivityState.Finished => "Finished",
+            WorkParticipantActivityState.Incomplete => "Incomplete",
+            WorkParticipantActivityState.NeedsReview => "Needs review",
             _ => worker.DataCompleteness?.State == WorkSessionDataCompletenessState.Complete ? "Resolved" : "Not assessed"
         };
     }
@@ -1523,8 +1523,8 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
         return worker.ActivityStatus.State switch
         {
             WorkParticipantActivityState.Ongoing => "worker-data worker-data-ongoing",
-            WorkParticipantActivityState.Complete => "worker-data worker-data-complete",
-            WorkParticipantActivityState.InvalidStart or WorkParticipantActivityState.Indeterminate => "worker-data worker-data-attention",
+            WorkParticipantActivityState.Finished => "worker-data worker-data-complete",
+            WorkParticipantActivityState.Incomplete or WorkParticipantActivityState.NeedsReview => "worker-data worker-data-attention",
             _ => worker.DataCompleteness?.State == WorkSessionDataCompletenessState.Complete
                 ? "worker-data worker-data-complete"
                 : "worker-data worker-data-unknown"
@@ -1560,8 +1560,8 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
 
         return worker.ActivityStatus.State switch
         {
-            WorkParticipantActivityState.InvalidStart => "A finish time is still required.",
-            WorkParticipantActivityState.Indeterminate => "Review this worker's time records.",
+            WorkParticipantActivityState.Incomplete => "A finish time is still required.",
+            WorkParticipantActivityState.NeedsReview => "Review this worker's time records.",
             _ => ""
         };
     }
@@ -1583,17 +1583,17 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     private static string LifecycleLabel(WorkSessionSummary session) => LifecycleOf(session).State switch
     {
         WorkSessionLifecycleState.NotStarted => "Not started",
-        WorkSessionLifecycleState.Ongoing => "Ongoing",
+        WorkSessionLifecycleState.Underway => "Ongoing",
         WorkSessionLifecycleState.Indeterminate => "Check status",
-        WorkSessionLifecycleState.Complete => "Ended",
+        WorkSessionLifecycleState.Ended => "Ended",
         _ => "Unknown"
     };
 
     private static string LifecycleClass(WorkSessionSummary session) => LifecycleOf(session).State switch
     {
-        WorkSessionLifecycleState.Ongoing => "session-lifecycle session-lifecycle-underway",
+        WorkSessionLifecycleState.Underway => "session-lifecycle session-lifecycle-underway",
         WorkSessionLifecycleState.Indeterminate => "session-lifecycle session-lifecycle-indeterminate",
-        WorkSessionLifecycleState.Complete => "session-lifecycle session-lifecycle-ended",
+        WorkSessionLifecycleState.Ended => "session-lifecycle session-lifecycle-ended",
         _ => "session-lifecycle session-lifecycle-unknown"
     };
 
@@ -1644,7 +1644,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     private static bool ShouldShowListCompletenessWarning(WorkSessionSummary session)
     {
         var lifecycleState = LifecycleOf(session).State;
-        var meaningfulLifecycle = lifecycleState is WorkSessionLifecycleState.Indeterminate or WorkSessionLifecycleState.Complete;
+        var meaningfulLifecycle = lifecycleState is WorkSessionLifecycleState.Indeterminate or WorkSessionLifecycleState.Ended;
         return meaningfulLifecycle &&
                CompletenessOf(session).State == WorkSessionDataCompletenessState.NeedsAttention;
     }
@@ -1658,7 +1658,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
         var completeness = CompletenessOf(session).State;
         return completeness == WorkSessionDataCompletenessState.NeedsAttention ||
                (completeness == WorkSessionDataCompletenessState.Complete &&
-                LifecycleOf(session).State != WorkSessionLifecycleState.Ongoing);
+                LifecycleOf(session).State != WorkSessionLifecycleState.Underway);
     }
 
     private static string CompletenessLabel(WorkSessionSummary session)
@@ -1718,12 +1718,12 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
 
     private static string ParticipationOngoingLabel(WorkSessionSummary session, int count)
     {
-        // The wording of the ongoing count depends on the session's source table: check-ins,
+        // The wording of the ongoing count depends on the session's source table: packing,
         // timesheets, or anything else.
-        if (session.Key.SourceTable == WorkSessionSourceTable.CheckIn)
+        if (session.Key.SourceTable is WorkSessionSourceTable.PackingPunnet or WorkSessionSourceTable.PackingTray)
             return count == 1 ? "1 likely still packing" : $"{count} likely still packing";
 
-        return session.Key.SourceTable == WorkSessionSourceTable.TimeSheet
+        return session.Key.SourceTable == WorkSessionSourceTable.Timesheet
             ? count == 1 ? "1 still clocked on" : $"{count} still clocked on"
             : count == 1 ? "1 participant ongoing" : $"{count} participants ongoing";
     }
@@ -1812,7 +1812,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     private static WorkTimeContribution WorkTimeOf(WorkSessionWorker worker)
     {
         if (worker.WorkTime.Segments.Length > 0 ||
-            worker.WorkTime.State != WorkTimeState.Unknown ||
+            worker.WorkTime.State != WorkTimeState.Missing ||
             worker.WorkTime.HoursClocked != 0 ||
             worker.WorkTime.HoursWorked != 0)
             return worker.WorkTime;
@@ -1831,7 +1831,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
                 LunchHours = worker.Time.LunchHours,
                 PaymentMode = mode,
                 State = worker.Time.FinishedAt is null ? WorkTimeState.Open : WorkTimeState.Complete,
-                Quality = WorkTimeQuality.Recorded
+                Quality = WorkTimeQuality.Reliable
             }]
             : [],
             StartedAt = worker.Time.StartedAt,
@@ -1840,8 +1840,8 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
             HoursWorked = worker.Time.HoursWorked,
             LunchHours = worker.Time.LunchHours,
             PaymentModes = hasBoundary ? [mode] : [],
-            State = hasBoundary ? worker.Time.FinishedAt is null ? WorkTimeState.Open : WorkTimeState.Complete : WorkTimeState.Unknown,
-            Quality = WorkTimeQuality.Recorded
+            State = hasBoundary ? worker.Time.FinishedAt is null ? WorkTimeState.Open : WorkTimeState.Complete : WorkTimeState.Missing,
+            Quality = WorkTimeQuality.Reliable
         };
     }
 
@@ -1865,7 +1865,7 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
         var state = time.State switch
         {
             WorkTimeState.Open => "Open",
-            WorkTimeState.InvalidStart => "Needs review",
+            WorkTimeState.Invalid => "Needs review",
             _ => time.Quality == WorkTimeQuality.Estimated ? "Estimated" : ""
         };
         return string.Join(" · ", new[] { segmentText, modes, state }.Where(value => !string.IsNullOrWhiteSpace(value)));

@@ -1451,17 +1451,17 @@ public class Timesheets : ComponentBase, IDisposable, IAsyncDisposable
     /// </summary>
     private static string HostStatusLabel(WorkTimesheetHostSnapshot host) => host.Status switch
     {
-        WorkTimesheetHostStatus.Available => $"{host.Summary.RecordCount} records",
-        WorkTimesheetHostStatus.Empty => "No records",
+        WorkTimesheetHostStatus.Loaded => $"{host.Summary.RecordCount} records",
+        WorkTimesheetHostStatus.NoRecords => "No records",
         WorkTimesheetHostStatus.Unsupported => "Unsupported",
         _ => "Unavailable"
     };
 
     /// <summary>
-    /// Empty counts as healthy. Only Unsupported and other non-ok statuses get the warning style.
+    /// NoRecords counts as healthy. Only Unsupported and other non-ok statuses get the warning style.
     /// </summary>
     private static string HostStatusClass(WorkTimesheetHostStatus status) =>
-        status is WorkTimesheetHostStatus.Available or WorkTimesheetHostStatus.Empty
+        status is WorkTimesheetHostStatus.Loaded or WorkTimesheetHostStatus.NoRecords
             ? "host-status host-status-ok"
             : "host-status host-status-warn";
 
@@ -1527,9 +1527,9 @@ public class Timesheets : ComponentBase, IDisposable, IAsyncDisposable
     private static string TimeEvidence(WorkTimesheetRecord record)
     {
         var station = string.IsNullOrWhiteSpace(record.Audit.CaptureStation) ? "" : record.Audit.CaptureStation;
-        // Quality is shown only when it ranks above Normal. This relies on the declared order of
+        // Quality is shown only when it ranks above Reliable. This relies on the declared order of
         // WorkTimeQuality members.
-        var quality = record.Time.Quality <= WorkTimeQuality.Normal ? "" : record.Time.Quality.ToString();
+        var quality = record.Time.Quality <= WorkTimeQuality.Reliable ? "" : record.Time.Quality.ToString();
         return string.Join(" · ", new[] { station, quality }.Where(value => !string.IsNullOrWhiteSpace(value)));
     }
 
@@ -1559,17 +1559,17 @@ public class Timesheets : ComponentBase, IDisposable, IAsyncDisposable
     {
         WorkTimeState.Complete => "Complete",
         WorkTimeState.Open => "Open",
-        WorkTimeState.Questionable => "Questionable",
+        WorkTimeState.Invalid => "Questionable",
         _ => "Missing"
     };
 
     /// <summary>
-    /// Green only for Complete time with Normal quality. Complete time with any other quality falls
+    /// Green only for Complete time with Reliable quality. Complete time with any other quality falls
     /// through to the warning style.
     /// </summary>
     private static string TimeStateClass(WorkTimesheetRecord record) => record.Time.State switch
     {
-        WorkTimeState.Complete when record.Time.Quality == WorkTimeQuality.Normal => "state-pill state-good",
+        WorkTimeState.Complete when record.Time.Quality == WorkTimeQuality.Reliable => "state-pill state-good",
         WorkTimeState.Open => "state-pill state-open",
         _ => "state-pill state-warn"
     };

@@ -19,7 +19,7 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
     private DateOnly startDate;
     private DateOnly endDate;
     private WindowPreset preset = WindowPreset.Custom;
-    private WorkReportArtifactKind artifactKind = WorkReportArtifactKind.ProductionDetailV1;
+    private WorkReportArtifactKind artifactKind = WorkReportArtifactKind.ProductionDetailCsv;
     private WorkReportBundleManifest? manifest;
     private string? message;
     private bool messageIsError;
@@ -51,19 +51,19 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
 
     private string ArtifactTitle => artifactKind switch
     {
-        WorkReportArtifactKind.ProductionDetailV1 => "Production detail",
-        WorkReportArtifactKind.WorkerSessionDetailV1 => "Worker sessions",
-        WorkReportArtifactKind.LabourHireInvoiceBreakdownV1 => "Labour hire invoice breakdown",
+        WorkReportArtifactKind.ProductionDetailCsv => "Production detail",
+        WorkReportArtifactKind.WorkerSessionCsv => "Worker sessions",
+        WorkReportArtifactKind.LabourHireInvoiceBreakdownCsv => "Labour hire invoice breakdown",
         _ => "Work report",
     };
 
     private string ArtifactExplanation => artifactKind switch
     {
-        WorkReportArtifactKind.ProductionDetailV1 =>
+        WorkReportArtifactKind.ProductionDetailCsv =>
             "One row per recorded production line, retaining worker, quantity, unit, activity and location evidence where supplied.",
-        WorkReportArtifactKind.WorkerSessionDetailV1 =>
+        WorkReportArtifactKind.WorkerSessionCsv =>
             "One row per worker and source session, with time completeness, production summary and rate-fitness indicators.",
-        WorkReportArtifactKind.LabourHireInvoiceBreakdownV1 =>
+        WorkReportArtifactKind.LabourHireInvoiceBreakdownCsv =>
             "Recorded Work grouped by day and rate, retaining activity, location and unit. Observed amounts remain separate from invoice-ready amounts when rate authority is incomplete.",
         _ => string.Empty,
     };
@@ -77,14 +77,14 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
         messageIsError ? "report-message report-message-error" : "report-message";
 
     /// <summary>
-    /// Only Included hosts count here. NoData, disabled, unsupported and failed hosts still appear
+    /// Only Loaded hosts count here. NoRecords, disabled, unsupported and failed hosts still appear
     /// in the per-host list, but add nothing to the host or row totals.
     /// </summary>
     private int LoadedHostCount =>
-        manifest?.Hosts.Count(host => host.Status == WorkReportHostStatus.Included) ?? 0;
+        manifest?.Hosts.Count(host => host.Status == WorkReportHostStatus.Loaded) ?? 0;
 
     private int TotalRows =>
-        manifest?.Hosts.Where(host => host.Status == WorkReportHostStatus.Included)
+        manifest?.Hosts.Where(host => host.Status == WorkReportHostStatus.Loaded)
             .Sum(host => host.RowCount) ?? 0;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -195,9 +195,9 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
         // Lets the renderer track the value the browser changes, so an update made while a binder
         // is active is not overwritten.
         builder.SetUpdatesAttributeName("value");
-        RenderOption(builder, 26, WorkReportArtifactKind.ProductionDetailV1, "Production detail");
-        RenderOption(builder, 27, WorkReportArtifactKind.WorkerSessionDetailV1, "Worker sessions");
-        RenderOption(builder, 28, WorkReportArtifactKind.LabourHireInvoiceBreakdownV1, "Labour hire invoice breakdown");
+        RenderOption(builder, 26, WorkReportArtifactKind.ProductionDetailCsv, "Production detail");
+        RenderOption(builder, 27, WorkReportArtifactKind.WorkerSessionCsv, "Worker sessions");
+        RenderOption(builder, 28, WorkReportArtifactKind.LabourHireInvoiceBreakdownCsv, "Labour hire invoice breakdown");
         builder.CloseElement();
         builder.CloseElement();
         builder.AddMarkupContent(29, " ");
@@ -340,7 +340,7 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
 
         builder.OpenElement(13, "dl");
         RenderDetail(builder, 14, "Population", VisibilityLabel(host));
-        if (host.Status == WorkReportHostStatus.Included)
+        if (host.Status == WorkReportHostStatus.Loaded)
         {
             RenderDetail(builder, 15, "Rows", host.RowCount.ToString("N0", CultureInfo.InvariantCulture));
             RenderDetail(builder, 16, "File", host.FileName);
@@ -544,8 +544,8 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
 
     private static string DownloadMessage(WorkReportBundleManifest value)
     {
-        var loaded = value.Hosts.Count(host => host.Status == WorkReportHostStatus.Included);
-        // Every non-Included status counts as failed, including NoData, because such a host
+        var loaded = value.Hosts.Count(host => host.Status == WorkReportHostStatus.Loaded);
+        // Every non-Loaded status counts as failed, including NoRecords, because such a host
         // produced no file.
         var failed = value.Hosts.Length - loaded;
         return failed == 0
@@ -571,14 +571,14 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
             : host.Organisation.Name;
 
     private static string HostClass(WorkReportHostManifest host) =>
-        host.Status == WorkReportHostStatus.Included ? "host-result host-result-ok" : "host-result host-result-warn";
+        host.Status == WorkReportHostStatus.Loaded ? "host-result host-result-ok" : "host-result host-result-warn";
 
     private static string HostStatus(WorkReportHostManifest host) => host.Status switch
     {
-        WorkReportHostStatus.Included => "Included",
-        WorkReportHostStatus.NoData => "No records",
+        WorkReportHostStatus.Loaded => "Included",
+        WorkReportHostStatus.NoRecords => "No records",
         WorkReportHostStatus.ReportingDisabled => "Reporting disabled",
-        WorkReportHostStatus.UnsupportedVersion => "Not supported",
+        WorkReportHostStatus.Unsupported => "Not supported",
         _ => "Could not load",
     };
 
@@ -587,7 +587,7 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
     /// count of 1 reads "Employer contribution (1)".
     /// </summary>
     private static string VisibilityLabel(WorkReportHostManifest host) =>
-        host.Visibility == WorkReportOrganisationVisibility.Full
+        host.Visibility == WorkReportOrganisationVisibility.FullOrganisation
             ? "Full organisation"
             : $"Employer contribution{(host.EmployerCount == 1 ? "" : "s")} ({host.EmployerCount})";
 
