@@ -583,7 +583,7 @@ public class WorkReportsContent : ComponentBase, IDisposable, IAsyncDisposable
     };
 
     /// <summary>
-    /// Anything other than Full is labelled as employer contributions, with the count pluralised. A
+    /// Anything other than FullOrganisation is labelled as employer contributions, with the count pluralised. A
     /// count of 1 reads "Employer contribution (1)".
     /// </summary>
     private static string VisibilityLabel(WorkReportHostManifest host) =>

@@ -1,15 +1,17 @@
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
-using NorraRel.Dashboard.Services;
 using NorraRel.Services;
+using NorraRel.Work.Registration;
+using NorraRel.Work.Services;
 using Talredex;
 using Talredex.Central;
 
 namespace Program.Tests;
 
 /// <summary>
-/// Builds a bUnit context with the services as the desktop host registers them: the workspace
-/// platform, then the host's own session, selection store and organisation query, here as doubles.
+/// Builds a bUnit context with the services as the desktop host registers them: the Work module and
+/// the workspace platform (as AddNorraRelFarmModule adds them), then the host's own session,
+/// selection store and organisation query, here as doubles, and its host activity settings.
 /// </summary>
 internal static class NorraRelTestHost
 {
@@ -17,11 +19,12 @@ internal static class NorraRelTestHost
     {
         var context = new BunitContext();
         context.JSInterop.Mode = JSRuntimeMode.Loose;
-        context.Services.AddNorraRelPlatform();
+        context.Services.AddNorraRelWorkModule();
         context.Services.AddSingleton<OrganisationSelectionState>();
         context.Services.AddSingleton<IWorkspaceSession>(session);
         context.Services.AddSingleton<IOrganisationSelectionStore, TestOrganisationSelectionStore>();
         context.Services.AddSingleton<IOrganisationQuery>(new TestOrganisationQuery(organisations));
+        context.Services.AddSingleton(new HostActivityPageSettings { UseCachedSnapshots = true });
         return context;
     }
 }
