@@ -10,7 +10,6 @@ namespace Talredex;
 /// </summary>
 public record Employee
 {
-    public int? EmployeeId { get; init; }
     public string FirstName { get; init; } = string.Empty;
     public string LastName { get; init; } = string.Empty;
     public string KnownAs { get; init; } = string.Empty;

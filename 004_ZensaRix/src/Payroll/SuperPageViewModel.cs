@@ -13,6 +13,7 @@ using Yummy.Client;
 using Yummy.Client.UI;
 using Yummy.Payroll;
 using Yummy.Contractors;
+using Contractor = Yummy.Contractors.Contractor; // not Talredex.Workplace.Contractor
 using Yummy.App;
 using ZensaRix.CommonViews;
 using Yummy.Types;

@@ -2,6 +2,7 @@ using Yummy.App;
 using Yummy.Client.Employees;
 using Yummy.Client.Work;
 using Yummy.Contractors;
+using Contractor = Yummy.Contractors.Contractor; // not Talredex.Workplace.Contractor
 using Yummy.Employees;
 using Yummy.Central;
 using Yummy.Logging;

@@ -9,6 +9,7 @@ using Yummy.Alg;
 using Yummy.App;
 using Yummy.Client.UI;
 using Yummy.Contractors;
+using Contractor = Yummy.Contractors.Contractor; // not Talredex.Workplace.Contractor
 using Yummy.Employees;
 using Yummy.Types;
 using ZensaRix.App;
