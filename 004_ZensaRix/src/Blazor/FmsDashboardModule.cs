@@ -34,53 +34,57 @@ public sealed class FmsDashboardModule : INorraRelModule
     {
         // Every page receives Embedded = true, so it renders inside the dashboard frame.
         yield return new RazorPageDefinition(
-            id: "fms-dashboard-overview",
-            groupId: "fms-dashboard",
-            route: "Overview",
-            title: "Overview",
-            order: 10,
-            pageType: typeof(FmsHomeOverview),
-            visibilityRule: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-overview"),
-            parameters: new Dictionary<string, object?>
+            Id: "fms-dashboard-overview",
+            ScreenId: "fms-dashboard",
+            Route: "Overview",
+            Title: "Overview",
+            NavLabel: "Overview",
+            Order: 10,
+            ComponentType: typeof(FmsHomeOverview),
+            CanShow: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-overview"),
+            ComponentParameters: new Dictionary<string, object?>
             {
                 ["Embedded"] = true
             });
 
         yield return new RazorPageDefinition(
-            id: "fms-dashboard-host-activity",
-            groupId: "fms-dashboard",
-            route: "Activity",
-            title: "Activity",
-            order: 20,
-            pageType: typeof(HostActivityContent),
-            visibilityRule: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-host-activity"),
-            parameters: new Dictionary<string, object?>
+            Id: "fms-dashboard-host-activity",
+            ScreenId: "fms-dashboard",
+            Route: "Activity",
+            Title: "Activity",
+            NavLabel: "Activity",
+            Order: 20,
+            ComponentType: typeof(HostActivityContent),
+            CanShow: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-host-activity"),
+            ComponentParameters: new Dictionary<string, object?>
             {
                 ["Embedded"] = true
             });
 
         yield return new RazorPageDefinition(
-            id: "fms-dashboard-work-reports",
-            groupId: "fms-dashboard",
-            route: "Reports",
-            title: "Work Reports",
-            order: 25,
-            pageType: typeof(WorkReportsContent),
-            visibilityRule: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-work-reports"),
-            parameters: new Dictionary<string, object?>
+            Id: "fms-dashboard-work-reports",
+            ScreenId: "fms-dashboard",
+            Route: "Reports",
+            Title: "Work Reports",
+            NavLabel: "Work Reports",
+            Order: 25,
+            ComponentType: typeof(WorkReportsContent),
+            CanShow: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-work-reports"),
+            ComponentParameters: new Dictionary<string, object?>
             {
                 ["Embedded"] = true
             });
 
         yield return new RazorPageDefinition(
-            id: "fms-dashboard-awol",
-            groupId: "fms-dashboard",
-            route: "AWOL",
-            title: "AWOL",
-            order: 30,
-            pageType: typeof(AwolDrillIn),
-            visibilityRule: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-awol"),
-            parameters: new Dictionary<string, object?>
+            Id: "fms-dashboard-awol",
+            ScreenId: "fms-dashboard",
+            Route: "AWOL",
+            Title: "AWOL",
+            NavLabel: "AWOL",
+            Order: 30,
+            ComponentType: typeof(AwolDrillIn),
+            CanShow: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-awol"),
+            ComponentParameters: new Dictionary<string, object?>
             {
                 ["Embedded"] = true
             });
@@ -91,12 +95,12 @@ public sealed class FmsDashboardModule : INorraRelModule
         // This tile follows the Overview page's visibility, so it disappears whenever that page is
         // hidden. Order 900 keeps it last in the footer.
         yield return new RazorTileDefinition(
-            id: "fms-release-notes",
-            pageId: "fms-dashboard-overview",
-            section: "footer",
-            order: 900,
-            componentType: typeof(FmsReleaseNotesTile),
-            size: RazorTileSize.Full,
-            visibilityRule: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-overview"));
+            Id: "fms-release-notes",
+            PageId: "fms-dashboard-overview",
+            Zone: "footer",
+            Order: 900,
+            ComponentType: typeof(FmsReleaseNotesTile),
+            Size: RazorTileSize.Full,
+            CanShow: context => context.IsFarmOrganisation && hostState.IsDashboardPageEnabled("fms-dashboard-overview"));
     }
 }

@@ -26,16 +26,16 @@ public static class PeopleGroupDefinitions
     /// </summary>
     private static PeopleGroupDefinition Fixed(string id, string title, string question,
         Type rowType, Type componentType) => new(
-        id: id,
-        title: title,
-        question: question,
-        rowType: rowType,
-        componentType: componentType,
-        parameters: [],
-        presets: [],
-        badgePolicy: PeopleGroupBadgePolicy.Fixed,
-        recordPolicy: PeopleGroupRecordPolicy.Automatic,
-        screenVisible: context => context.IsFarmOrganisation);
+        Id: id,
+        Title: title,
+        Question: question,
+        RowType: rowType,
+        ComponentType: componentType,
+        Parameters: [],
+        Presets: [],
+        BadgePolicy: PeopleGroupBadgePolicy.Fixed,
+        RecordPolicy: PeopleGroupRecordPolicy.Automatic,
+        CanShow: context => context.IsFarmOrganisation);
 
     /// <summary>
     /// Builds a preset's parameter map; ToDictionary throws if one name is given twice, and an
@@ -50,17 +50,17 @@ public static class PeopleGroupDefinitions
     /// seven days including today.
     /// </summary>
     public static PeopleGroupDefinition CreatedOn { get; } = new(
-        id: CreatedOnId,
-        title: "Created date",
-        question: "Which employees were created in a date window?",
-        rowType: typeof(NewStarterRow),
-        componentType: typeof(CreatedOnGroupView),
-        parameters:
+        Id: CreatedOnId,
+        Title: "Created date",
+        Question: "Which employees were created in a date window?",
+        RowType: typeof(NewStarterRow),
+        ComponentType: typeof(CreatedOnGroupView),
+        Parameters:
         [
             new("from", PeopleGroupParameterType.Date, Required: false, DefaultToken: "today-1"),
             new("to", PeopleGroupParameterType.Date, Required: false, DefaultToken: null)
         ],
-        presets:
+        Presets:
         [
             Preset("Created today", ("from", "today"), ("to", "today")),
             Preset("Yesterday", ("from", "today-1"), ("to", "today-1")),
@@ -68,24 +68,24 @@ public static class PeopleGroupDefinitions
             // One deliberate opt-in: the whole active workforce, with no date window.
             Preset("All active", [])
         ],
-        badgePolicy: PeopleGroupBadgePolicy.DefaultParameters,
-        recordPolicy: PeopleGroupRecordPolicy.Automatic,
-        screenVisible: context => context.IsFarmOrganisation);
+        BadgePolicy: PeopleGroupBadgePolicy.DefaultParameters,
+        RecordPolicy: PeopleGroupRecordPolicy.Automatic,
+        CanShow: context => context.IsFarmOrganisation);
 
     /// <summary>
     /// Spelled out in full, but every setting matches what Fixed would produce for these arguments.
     /// </summary>
     public static PeopleGroupDefinition MissingTfn { get; } = new(
-        id: MissingTfnId,
-        title: "Missing TFN",
-        question: "Which employees of STP-enabled employers have no tax file number recorded?",
-        rowType: typeof(MissingTfnRow),
-        componentType: typeof(MissingTfnGroupView),
-        parameters: [],
-        presets: [],
-        badgePolicy: PeopleGroupBadgePolicy.Fixed,
-        recordPolicy: PeopleGroupRecordPolicy.Automatic,
-        screenVisible: context => context.IsFarmOrganisation);
+        Id: MissingTfnId,
+        Title: "Missing TFN",
+        Question: "Which employees of STP-enabled employers have no tax file number recorded?",
+        RowType: typeof(MissingTfnRow),
+        ComponentType: typeof(MissingTfnGroupView),
+        Parameters: [],
+        Presets: [],
+        BadgePolicy: PeopleGroupBadgePolicy.Fixed,
+        RecordPolicy: PeopleGroupRecordPolicy.Automatic,
+        CanShow: context => context.IsFarmOrganisation);
 
     /// <summary>
     /// The Fixed group views below take no parameters and have no presets. They are visible only to
@@ -112,30 +112,30 @@ public static class PeopleGroupDefinitions
     /// the Fixed views above.
     /// </summary>
     public static PeopleGroupDefinition EmploymentTimelineIssues { get; } = new(
-        id: EmploymentTimelineIssuesId,
-        title: "Employment alignment",
-        question: "Which recently active employees have missing, overlapping, ambiguous, or invalid employment periods?",
-        rowType: typeof(EmploymentTimelineIssueRow),
-        componentType: typeof(EmploymentTimelineIssuesGroupView),
-        parameters: [],
-        presets: [],
-        badgePolicy: PeopleGroupBadgePolicy.None,
-        recordPolicy: PeopleGroupRecordPolicy.ComponentManaged,
-        screenVisible: context => context.IsFarmOrganisation);
+        Id: EmploymentTimelineIssuesId,
+        Title: "Employment alignment",
+        Question: "Which recently active employees have missing, overlapping, ambiguous, or invalid employment periods?",
+        RowType: typeof(EmploymentTimelineIssueRow),
+        ComponentType: typeof(EmploymentTimelineIssuesGroupView),
+        Parameters: [],
+        Presets: [],
+        BadgePolicy: PeopleGroupBadgePolicy.None,
+        RecordPolicy: PeopleGroupRecordPolicy.ComponentManaged,
+        CanShow: context => context.IsFarmOrganisation);
 
     /// <summary>
     /// Same policies as EmploymentTimelineIssues: no badge, and the component records its own
     /// results.
     /// </summary>
     public static PeopleGroupDefinition HostPayDiscrepancies { get; } = new(
-        id: HostPayDiscrepanciesId,
-        title: "Host pay differences",
-        question: "Which linked Host employees have pay setup that differs from Home before work import?",
-        rowType: typeof(HostPayDiscrepancyRow),
-        componentType: typeof(HostPayDiscrepanciesGroupView),
-        parameters: [],
-        presets: [],
-        badgePolicy: PeopleGroupBadgePolicy.None,
-        recordPolicy: PeopleGroupRecordPolicy.ComponentManaged,
-        screenVisible: context => context.IsFarmOrganisation);
+        Id: HostPayDiscrepanciesId,
+        Title: "Host pay differences",
+        Question: "Which linked Host employees have pay setup that differs from Home before work import?",
+        RowType: typeof(HostPayDiscrepancyRow),
+        ComponentType: typeof(HostPayDiscrepanciesGroupView),
+        Parameters: [],
+        Presets: [],
+        BadgePolicy: PeopleGroupBadgePolicy.None,
+        RecordPolicy: PeopleGroupRecordPolicy.ComponentManaged,
+        CanShow: context => context.IsFarmOrganisation);
 }

@@ -4,7 +4,6 @@ using NorraRel.Components.Charts;
 using NorraRel.Dashboard.Components;
 using NorraRel.Farm.Contracts;
 using NorraRel.Services;
-using NorraRel.Work.Models;
 
 namespace NorraRel.Farm.Pages;
 
