@@ -67,7 +67,7 @@ public static class FarmApiHost
             state.Queued[guid] = card;
             state.Log.Enqueue(new JsonObject
             {
-                ["id"] = state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
+                ["id"] = (long)state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
                 ["level"] = 0, ["phase"] = "Queue", ["eventCode"] = "Queued", ["message"] = "Queued " + card["messageType"],
                 ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
             });
