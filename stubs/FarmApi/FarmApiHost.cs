@@ -32,7 +32,7 @@ public static class FarmApiHost
         builder.Configuration.AddJsonFile(seedFile, optional: false);
         builder.Configuration.AddCommandLine(args);
         builder.Logging.ClearProviders();
-        var seed = JsonNode.Parse(File.ReadAllText(seedFile))!["Seed"]!.AsObject();
+        var seed = JsonNode.Parse(File.ReadAllText(seedFile), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
         builder.Services.AddSingleton(new FarmApiState(seed));
 
         var app = builder.Build();
