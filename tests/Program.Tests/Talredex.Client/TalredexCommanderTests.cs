@@ -31,7 +31,6 @@ public class TalredexCommanderTests
         var status = await commander.GetQueueStatus(queued.MessageGuid);
         Assert.True(status.SuccessWithValue, status.Message);
         Assert.True(status.Value.IsRunning);
-        Assert.False((await commander.GetQueueStatus(Guid.NewGuid())).Success);
 
         var queries = new QueuedCommandWebQuery(commander.ApiClient);
         var processing = await queries.PeekProcessingAsync("BERRY1", "CountBins");

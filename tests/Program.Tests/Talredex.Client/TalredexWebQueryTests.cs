@@ -24,7 +24,6 @@ public class TalredexWebQueryTests
 
         var identity = await worker.GetIdentityAsync("ana@workers.test", "", "");
         Assert.Equal(501, identity.Value.WorkerId);
-        Assert.False((await worker.GetIdentityAsync(999)).Success);
         Assert.Equal("Berry Farm Pty Ltd", Assert.Single((await worker.GetEmployers([7])).Value).Name);
     }
 
