@@ -1,10 +1,18 @@
 namespace ibex4.fontdatabase {
     using System;
     using System.Collections.Generic;
+    using ibex4.collections;
+    using ibex4.formattingobjects;
+    using ibex4.fonts.truetype.tables;
     using System.Diagnostics;
     using System.IO;
     using System.Text;
     using System.Threading.Tasks;
+    using ibex4.fonts;
+    using ibex4.logging;
+    using ibex4.renderer;
+    using ibex4.runtimes;
+    using ibex4.utils.helpers;
 
     internal class FFontDatabase {
 

@@ -1,4 +1,5 @@
 namespace ibex4.fontdatabase {
+    using ibex4.interfaces;
 
     /// <summary>
     ///     Represents an entry in the font database

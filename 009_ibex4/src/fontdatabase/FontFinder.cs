@@ -1,6 +1,10 @@
 namespace ibex4.fontdatabase {
     using System;
     using System.Collections.Generic;
+    using ibex4.collections;
+    using ibex4.formattingobjects;
+    using ibex4.logging;
+    using ibex4.runtimes;
 
     public class FontFinder {
         private readonly ExtendedList<string> m_paths = new ExtendedList<string>();

@@ -1,3 +1,5 @@
+using ibex4.collections;
+
 namespace ibex4.fonts;
 
 

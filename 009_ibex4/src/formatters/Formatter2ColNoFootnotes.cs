@@ -104,8 +104,8 @@ namespace ibex4.formatters
             {
                // The specified text of the span property is compared, not a resolved enum, so two
                // spellings of the same value would start a new group.
-               string s = prev_node.get(EPropertyName.span).getSpecifiedWithUnits();
-               string b = block.get(EPropertyName.span).getSpecifiedWithUnits();
+               string s = prev_node.get(Ids.SPAN).getSpecifiedWithUnits();
+               string b = block.get(Ids.SPAN).getSpecifiedWithUnits();
                if (s.Equals(b))
                {
                   sra_set.push_back(block);

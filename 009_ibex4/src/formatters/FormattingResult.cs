@@ -5,7 +5,6 @@ using ibex4.layout;
 using ibex4.logical;
 using ibex4.regions;
 using System.Diagnostics.CodeAnalysis;
-using static ibex4.flowobjects.FlowObject;
 
 namespace ibex4.formatters
 {

@@ -259,7 +259,7 @@ namespace ibex4.formattingobjects
         public override void updateAfterAttributesSet()
         {
             _linefeed_treatment = ibex4.constants.ELinefeedTreatment.treat_as_space;
-            string lftemp = get(ibex4.constants.EPV.linefeed_treatment).getString(this);
+            string lftemp = get(ibex4.constants.Ids.LINEFEED_TREATMENT).getString(this);
             if ("ignore".Equals(lftemp))
             {
                 _linefeed_treatment = ibex4.constants.ELinefeedTreatment.ignore;
@@ -275,7 +275,7 @@ namespace ibex4.formattingobjects
 
             _whitespace_treatment = ibex4.constants.EWhitespaceTreatment.ignore_if_surrounding_linefeed;
 
-            string wwhite = get(ibex4.constants.EPV.white_space_treatment).getString(this);
+            string wwhite = get(ibex4.constants.Ids.WHITE_SPACE_TREATMENT).getString(this);
             if ("ignore".Equals(wwhite))
             {
                 _whitespace_treatment = ibex4.constants.EWhitespaceTreatment.ignore;
@@ -294,7 +294,7 @@ namespace ibex4.formattingobjects
             }
 
             _collapseWhitespace = ibex4.constants.EWhitespaceCollapse.collapse;
-            string wscollapse = get(ibex4.constants.EPV.white_space_collapse).getString(this);
+            string wscollapse = get(ibex4.constants.Ids.WHITE_SPACE_COLLAPSE).getString(this);
             // Only the exact string "false" turns collapsing off.
             if ("false".Equals(wscollapse))
             {
@@ -505,7 +505,7 @@ namespace ibex4.formattingobjects
         {
             if (ExtendedList<ibex4.interfaces.IFormattedLineOrBlock>.empty(FormattedElements)) return false;
             if (accepted >= FormattedElements.size()) return false;
-            int i = @get(ibex4.constants.EPV.widows).getInteger(this);
+            int i = @get(ibex4.constants.Ids.WIDOWS).getInteger(this);
             if (i == 0) return false;
             // The leftover lines number more than the widows setting, so the remainder is long
             // enough.
@@ -588,17 +588,17 @@ namespace ibex4.formattingobjects
                     {
                         // A lone line with text-indent becomes Only, so it gets both the
                         // first-line indent and last-line alignment.
-                        if (line.GetHasPropertyOnThisOrOnSomeParent(ibex4.constants.EPV.text_indent))
+                        if (line.GetHasPropertyOnThisOrOnSomeParent(ibex4.constants.Ids.TEXT_INDENT))
                         {// fix for onlychild and first
                             line.Situation = ibex4.renderer.ESituation.Only;
                         }
-                        else if (line.GetHasPropertyOnThisOrOnSomeParent(ibex4.constants.EPV.text_align_last))
+                        else if (line.GetHasPropertyOnThisOrOnSomeParent(ibex4.constants.Ids.TEXT_ALIGN_LAST))
                         {
                             line.Situation = ibex4.renderer.ESituation.First;
                         }
                         else line.Situation = ibex4.renderer.ESituation.Last;
                     }
-                    else if (line.GetHasPropertyOnThisOrOnSomeParent(ibex4.constants.EPV.text_align_last))
+                    else if (line.GetHasPropertyOnThisOrOnSomeParent(ibex4.constants.Ids.TEXT_ALIGN_LAST))
                     {
                         line.Situation = ibex4.renderer.ESituation.First;
                     }
@@ -670,7 +670,7 @@ namespace ibex4.formattingobjects
             // a later pass append to a stale line.
             _active_line = null;
 
-            if (GetHasPropertyNotInherited(ibex4.constants.EPV.end_indent))
+            if (GetHasPropertyNotInherited(ibex4.constants.Ids.END_INDENT))
             {
                 fixLastLineEndIndent(rc);
             }
@@ -693,8 +693,8 @@ namespace ibex4.formattingobjects
 
         private void fixLastLineEndIndent(ibex4.renderer.FRenderingContext rc)
         {
-            if (!GetHasPropertyNotInherited(ibex4.constants.EPV.end_indent)) return;
-            int ei = get(ibex4.constants.EPV.end_indent).getMps(this);
+            if (!GetHasPropertyNotInherited(ibex4.constants.Ids.END_INDENT)) return;
+            int ei = get(ibex4.constants.Ids.END_INDENT).getMps(this);
             if (ei >= 0) return;
             if (ExtendedList<ibex4.interfaces.IFormattedLineOrBlock>.size(FormattedElements) < 2) return;
             object o = FormattedElements.last();
@@ -746,7 +746,7 @@ namespace ibex4.formattingobjects
             if (checkForSpecifiedWidths(data)) return data;
             // With wrap-option no-wrap, nothing breaks, so the longest unbreakable piece is the
             // sum of all inline children.
-            bool force_width_to_block_size = "no-wrap".Equals(get(ibex4.constants.EPV.wrap_option).getSpecifiedWithUnits());
+            bool force_width_to_block_size = "no-wrap".Equals(get(ibex4.constants.Ids.WRAP_OPTION).getSpecifiedWithUnits());
             foreach (BlockOrInlineLevelNode n in _children)
             {
                 if (n is formattingobjects.inline.FInlineLevelNode)
@@ -796,7 +796,7 @@ namespace ibex4.formattingobjects
         {
             if ((FormattedElements == null) || (FormattedElements.empty())) return;
             bool require_shaping_bidi = false;
-            string Direction = get(ibex4.constants.EPV.writing_mode).getSpecifiedWithUnits();
+            string Direction = get(ibex4.constants.Ids.WRITING_MODE).getSpecifiedWithUnits();
             if (!Direction.Equals("lr-tb"))
             {
                 require_shaping_bidi = true;

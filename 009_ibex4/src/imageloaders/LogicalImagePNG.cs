@@ -8,6 +8,8 @@ using ibex4.constants;
 using ibex4.exceptions;
 using ibex4.utils.helpers;
 class LogicalImagePNG : LogicalImage {
+	public LogicalImagePNG() : base(ImageType.Png) {
+	}
 	
 	public override bool getUseTransparencyGroup() {
 		return true;

@@ -12,6 +12,8 @@ using ibex4.utils.helpers;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 class VectorImage : LogicalImage {
+		public VectorImage() : base(ImageType.Vector) {
+		}
 		ResourceUsage _resources;
 		ExtendedList<object> _nested_images;
 		UsedFontCollection _usedFonts;

@@ -13,6 +13,7 @@ using ibex4.xml;
 using ibex4.xml.tags;
 using ibex4.intermediateformat;
 using HarfBuzzSharp;
+using Tag = ibex4.xml.tags.Tag;
 using System.Collections.Generic;
 
 namespace ibex4.indexing;

@@ -48,25 +48,25 @@ abstract class AbstractInlinePlacer : Placer
     {
         // Only a space-start set on this element counts; an inherited value is ignored. Without
         // space-start, space-after is used as the start space and is always retained.
-        if (source.GetHasPropertyNotInherited(Properties.prop_space_start))
+        if (source.GetHasPropertyNotInherited(Ids.SPACE_START))
         {
-            dest.inline_raw_space_start = source.get(Properties.prop_space_start)
-                .get(Properties.prop_minimum).getMps(source);
+            dest.inline_raw_space_start = source.get(Ids.SPACE_START)
+                .get(Ids.MINIMUM).getMps(source);
             // Conditionality is only consulted for a non-zero minimum, so a zero space is never
             // marked retained.
             if (dest.inline_raw_space_start != 0)
             {
                 Property conditionality = ((ibex4.properties.generated.SpaceStartProperty)
-                    source.get(Properties.prop_space_start)).get(Properties.prop_conditionality);
+                    source.get(Ids.SPACE_START)).get(Ids.CONDITIONALITY);
                 if ("retain".Equals(conditionality.getSpecifiedWithUnits()))
                 {
                     dest.inline_retain_space_start = true;
                 }
             }
         }
-        else if (source.GetHasPropertyNotInherited(Properties.prop_space_after))
+        else if (source.GetHasPropertyNotInherited(Ids.SPACE_AFTER))
         {
-            dest.inline_raw_space_start = source.get(Properties.prop_space_after).getMps(source);
+            dest.inline_raw_space_start = source.get(Ids.SPACE_AFTER).getMps(source);
             dest.inline_retain_space_start = true;
         }
     }
@@ -78,23 +78,23 @@ abstract class AbstractInlinePlacer : Placer
     /// </summary>
     private void applySpaceEndFromPrevWord(FInlineLevelNode dest, ObjectWithAttributes prev)
     {
-        if (prev.GetHasPropertyNotInherited(Properties.prop_space_end))
+        if (prev.GetHasPropertyNotInherited(Ids.SPACE_END))
         {
-            dest.inline_raw_space_start = prev.get(Properties.prop_space_end)
-                .get(Properties.prop_minimum).getMps(prev);
+            dest.inline_raw_space_start = prev.get(Ids.SPACE_END)
+                .get(Ids.MINIMUM).getMps(prev);
             if (dest.inline_raw_space_start != 0)
             {
                 Property conditionality = ((ibex4.properties.generated.SpaceEndProperty)
-                    prev.get(Properties.prop_space_end)).get(Properties.prop_conditionality);
+                    prev.get(Ids.SPACE_END)).get(Ids.CONDITIONALITY);
                 if ("retain".Equals(conditionality.getSpecifiedWithUnits()))
                 {
                     dest.inline_retain_space_start = true;
                 }
             }
         }
-        else if (prev.GetHasPropertyNotInherited(Properties.prop_space_before))
+        else if (prev.GetHasPropertyNotInherited(Ids.SPACE_BEFORE))
         {
-            dest.inline_raw_space_start = prev.get(Properties.prop_space_before).getMps(prev);
+            dest.inline_raw_space_start = prev.get(Ids.SPACE_BEFORE).getMps(prev);
             dest.inline_retain_space_start = true;
         }
     }
@@ -179,9 +179,9 @@ abstract class AbstractInlinePlacer : Placer
     protected EWrap getNoWrap(AreaStack stack, FOBlock block)
     {
         EWrap noWrap = EWrap.wrap; // this is the normal situation
-        if ("no-wrap".Equals(block.get(Properties.prop_wrap_option).getString(block)))
+        if ("no-wrap".Equals(block.get(Ids.WRAP_OPTION).getString(block)))
         {
-            string overflow = block.get(Properties.prop_overflow).getString(block);
+            string overflow = block.get(Ids.OVERFLOW).getString(block);
             if ("visible".Equals(overflow))
             {
                 noWrap = EWrap.no_wrap_visible;
@@ -386,12 +386,12 @@ abstract class AbstractInlinePlacer : Placer
         result.z_index = block.z_index;
         // text-indent is stored as the block's last-line end indent; the start indent is only
         // applied to the block's first line.
-        int textStartIndent = block.get(Properties.prop_text_indent).getMps(block);
+        int textStartIndent = block.get(Ids.TEXT_INDENT).getMps(block);
         result.setBlockLastLineEndIndent(textStartIndent);
 
         if (block.getFormattedLinesAndBlocksCount() == 0)
         {
-            int temp = block.get(Properties.prop_start_indent).getMps(block);
+            int temp = block.get(Ids.START_INDENT).getMps(block);
             // A continuation part of a split block starts at indent zero, because only the leading
             // part carries the first-line indent.
             if (block.getHasBeenSplit() && !block.getIsLeadingPart())
@@ -605,7 +605,7 @@ abstract class AbstractInlinePlacer : Placer
 
     public static void updateFontSize(FRenderingContext rc, FInlineLevelNode node)
     {
-        Property size = node.get(Properties.prop_font_size);
+        Property size = node.get(Ids.FONT_SIZE);
 
         node.FontSize = size.getPts(node);
 
@@ -900,7 +900,7 @@ abstract class AbstractInlinePlacer : Placer
 
             if (proposed_width > line_width_available)
             {
-                int positiveTextStartIndentUnaccountedFor = containing_block_of_line.get(Properties.prop_text_indent)
+                int positiveTextStartIndentUnaccountedFor = containing_block_of_line.get(Ids.TEXT_INDENT)
                     .getMps(containing_block_of_line);
 
                 // Only a zero or negative text-indent reaches here. The word is then placed even
@@ -1161,8 +1161,8 @@ abstract class AbstractInlinePlacer : Placer
                     {
                         edge.activated = true;
                     }
-                    else if (edge.start_marker.GetHasPropertyNotInherited(Properties.prop_background)
-                             || edge.start_marker.GetHasPropertyNotInherited(Properties.prop_border))
+                    else if (edge.start_marker.GetHasPropertyNotInherited(Ids.BACKGROUND)
+                             || edge.start_marker.GetHasPropertyNotInherited(Ids.BORDER))
                     {
                         edge.start_marker.setBorder_SideWidth(EBorderSide.Left, 0);
                         edge.start_marker.setBorder(EBorderSide.Left, EBorderStyle.None, 0,

@@ -25,8 +25,8 @@ namespace ibex4.layout
                 // Under ignore, the white-space-collapse value decides. Suppress blocks a new
                 // line, while retain and unknown values allow it.
                 case EWhitespaceTreatment.ignore:
-                case EWhitespaceTreatment.ignore_Add_Exception_For_Linefeed:
-                    string wce = word.get((int)EProperty.WHITESPACE_COLLAPSE).getSpecifiedWithUnits();
+                case EWhitespaceTreatment.ignore_if_surrounding_linefeed:
+                    string wce = word.get((int)Ids.WHITE_SPACE_COLLAPSE).getSpecifiedWithUnits();
                     if ("auto".Equals(wce))
                     {
                         // A single space is suppressed, any other character is kept.

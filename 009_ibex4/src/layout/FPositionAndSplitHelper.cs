@@ -240,7 +240,7 @@ namespace ibex4.layout
                 // A cell that contains a page or column break is split even when it fits, so it
                 // gets partial solutions just like an oversize cell.
                 EBreakType crb = containsChildrenWithPageOrColumnBreaks(rc, block, false, false);
-                if (crb != EBreakType.NONE)
+                if (crb != EBreakType.None)
                 {
                     sol.KeepWithNextOrPrevStrength = Math.Max(keepStrengthWithNext, keepStrengthWithPrevious);
 

@@ -8,6 +8,7 @@ using ibex4.properties;
 using ibex4.properties.generated;
 using ibex4.renderer;
 using ibex4.utils;
+using ibex4.constants;
 
 namespace ibex4.layout
 {
@@ -198,7 +199,7 @@ namespace ibex4.layout
             LayoutManager.PositionChildBlock(rc, temp, flot, 0, current_column_number_zerobased);
 
             // need to move the flot down if @clear on the flot dictates
-            String clear = flot.@get(Property.CLEAR).getSpecifiedWithUnits();
+            String clear = flot.@get(Ids.CLEAR).getSpecifiedWithUnits();
             adjustForClear(rc, stack, ref_area, clear, flot);
 
             // We now need to ensure the flot is moved to below

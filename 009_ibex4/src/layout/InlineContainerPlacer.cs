@@ -6,6 +6,7 @@ using ibex4.renderer;
 using ibex4.visitors;
 using ibex4.properties;
 using ibex4.properties.generated;
+using ibex4.constants;
 
 namespace ibex4.layout
 { 
@@ -42,9 +43,9 @@ namespace ibex4.layout
 
 			// Only a positive explicit content width is used; zero or negative means the width is
 			// derived from the content.
-			if (container.GetHasPropertyNotInherited(Property.CONTENT_WIDTH))
+			if (container.GetHasPropertyNotInherited(Ids.CONTENT_WIDTH))
 			{
-				int i = container.getOpt(Property.CONTENT_WIDTH);
+				int i = container.getOpt(Ids.CONTENT_WIDTH);
 				if (i > 0)
 				{
 					preferredContentIpd = i;

@@ -7,6 +7,7 @@ using ibex4.interfaces;
 using ibex4.renderer;
 using ibex4.properties;
 using ibex4.properties.generated;
+using ibex4.constants;
 
 namespace ibex4.layout
 {		
@@ -46,14 +47,14 @@ namespace ibex4.layout
 
 			start_marker.inline_raw_space_start = space_start;
 			Property spacestartproperty =
-				((SpaceStartProperty) (inline.@get(Property.SPACE_START))).@get(Property.CONDITIONALITY);
+				((SpaceStartProperty) (inline.@get(Ids.SPACE_START))).@get(Ids.CONDITIONALITY);
 			if ("retain".Equals(spacestartproperty.getSpecifiedWithUnits()))
 			{
 				start_marker.inline_retain_space_start = true;
 			}
 			Property spacestartprecedenceproperty =
-				((SpaceStartProperty) (inline.@get(Property.SPACE_START)))
-				.@get(Property.PRECEDENCE);
+				((SpaceStartProperty) (inline.@get(Ids.SPACE_START)))
+				.@get(Ids.PRECEDENCE);
 			if ("force".Equals(spacestartprecedenceproperty.getSpecifiedWithUnits()))
 			{
 				start_marker.inline_retain_space_start = true;
@@ -71,14 +72,14 @@ namespace ibex4.layout
 
 			end_marker.inline_raw_space_end = space_end;
 			Property spaceendproperty =
-				((SpaceEndProperty) (inline.@get(Property.SPACE_END))).@get(Property.CONDITIONALITY);
+				((SpaceEndProperty) (inline.@get(Ids.SPACE_END))).@get(Ids.CONDITIONALITY);
 			if ("retain".Equals(spaceendproperty.getSpecifiedWithUnits()))
 			{
 				end_marker.inline_retain_space_end = true;
 			}
 			Property spaceendprecedenceproperty =
-				((SpaceEndProperty) (inline.@get(Property.SPACE_END)))
-				.@get(Property.PRECEDENCE);
+				((SpaceEndProperty) (inline.@get(Ids.SPACE_END)))
+				.@get(Ids.PRECEDENCE);
 			if ("force".Equals(spaceendprecedenceproperty.getSpecifiedWithUnits()))
 			{
 				end_marker.inline_retain_space_end = true;

@@ -9,6 +9,7 @@ using ibex4.renderer;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using System;
+using ibex4.constants;
 namespace ibex4.layout {
 	/// <summary>
 	/// Places one child block in the current region: computes its static position (or its user
@@ -39,7 +40,7 @@ namespace ibex4.layout {
 			}
 		}
 		private static void moveDownPastFloatsForClear(FRenderingContext rc, AreaStack stack, ObjectWithAttributes block) {
-			String clear = block.get((int)PropertyName.CLEAR).getSpecifiedWithUnits();
+			String clear = block.get((int)Ids.CLEAR).getSpecifiedWithUnits();
 			// "auto" means no clearance was asked for, so the block keeps its position.
 			if ("auto".Equals(clear)) {
 				return;
@@ -121,7 +122,7 @@ namespace ibex4.layout {
 			if (start_intrusion == 0 && end_intrusion == 0) {
 				return;
 			}
-			String float_attribute = block.get((int)PropertyName.WRAP_OPTION).getSpecifiedWithUnits();
+			String float_attribute = block.get((int)Ids.WRAP_OPTION).getSpecifiedWithUnits();
 			// Under "auto", reference areas are treated as "block" and everything else as "line".
 			if ("auto".Equals(float_attribute)) {
 				if (block is AReferenceArea) {
@@ -195,10 +196,10 @@ namespace ibex4.layout {
 		private static bool getBlockFitsWithSideFloat(AreaStack stack, ObjectWithAttributes containing_ref, ObjectWithAttributes block, int  float_intrusion_from_ref_area) {
 			int block_ipd = 0;
 			if (block is FOBlock) {
-				if (block.GetHasPropertyNotInherited((int)PropertyName.BLOCK_PROGRESSION_UNIT)) {
-					Property bpu = block.get((int)PropertyName.BLOCK_PROGRESSION_UNIT);
-					Property width = bpu.get((int)PropertyName.WIDTH);
-					Property height = bpu.get((int)PropertyName.HEIGHT);
+				if (block.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION)) {
+					Property bpu = block.get(Ids.INLINE_PROGRESSION_DIMENSION);
+					Property width = bpu.get(Ids.OPTIMUM);
+					Property height = bpu.get(Ids.MINIMUM);
 					if (!width.getIsAuto(block)) {
 						block_ipd = width.getMps(block);
 					} else if (!height.getIsAuto(block)) {
@@ -264,7 +265,7 @@ namespace ibex4.layout {
 		/// </summary>
 		private static InlineProgressionDimensionInfo caclulateInlineProgressionDimension(AreaStack stack, BlockLevelNode block, int current_column_number_zerobased) {
 			InlineProgressionDimensionInfo result = new InlineProgressionDimensionInfo();
-			Property iprop = block.get((int)PropertyName.BLOCK_PROGRESSION_UNIT).get((int)PropertyName.WIDTH);
+			Property iprop = block.get(Ids.INLINE_PROGRESSION_DIMENSION).get(Ids.OPTIMUM);
 			ObjectWithAttributes block_parent = block.getParent();
 			ObjectWithAttributes reference_area = stack.getReferenceArea();
 			bool user_didnt_request_a_valid_width = iprop.getIsAuto(block);

@@ -30,7 +30,7 @@ namespace ibex4.layout
 					// fully shrinkable when calculating reduceWidthToNonfixed. 
 					// They could then be truncated to 0 length if not enough space is available.
 					int spaceLeft = lineWidth - widthSoFar;
-					Property p = leader.@get(Property.LEADER_PATTERN_WIDTH).@get(Property.ADJUST);
+					Property p = leader.@get(Ids.LEADER_PATTERN_WIDTH);
 					int leaderPatternWidthAdjust = 0;
 					if (!p.getIsAuto(leader))
 					{

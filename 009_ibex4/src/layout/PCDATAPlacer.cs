@@ -2,6 +2,7 @@ using ibex4.collections;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.layout
 {
@@ -24,7 +25,7 @@ namespace ibex4.layout
         protected override FInlineLevelNode splitWord(FRenderingContext rc, AreaStack stack, FFOLine currentLine, FInlineLevelNode abs, int room)
         {
             FPCDATA fp = (FPCDATA)abs;
-            string hy = fp.get((int)EProperty.HYPHENATE).getSpecifiedWithUnits();
+            string hy = fp.get((int)Ids.HYPHENATE).getSpecifiedWithUnits();
             HyphenCounts hs = HyphenCounts.ZERO;
             // Hyphenation applies only when the property is specified exactly as "true". Otherwise
             // every count stays zero and the word is cut without hyphens.

@@ -94,8 +94,8 @@ namespace ibex4.layout
                 case EWhitespaceTreatment.preserve:
                     return false;
                 case EWhitespaceTreatment.ignore:
-                case EWhitespaceTreatment.ignore_Add_Exception_For_Linefeed:
-                    string wce = word.get((int)EProperty.WHITESPACE_COLLAPSE).getSpecifiedWithUnits();
+                case EWhitespaceTreatment.ignore_if_surrounding_linefeed:
+                    string wce = word.get((int)Ids.WHITE_SPACE_COLLAPSE).getSpecifiedWithUnits();
                     if ("auto".Equals(wce))
                     {
                         return true;

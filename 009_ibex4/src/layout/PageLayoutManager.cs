@@ -7,6 +7,7 @@ using ibex4.properties;
 using ibex4.regions;
 using ibex4.renderer;
 using ibex4.visitors;
+using ibex4.constants;
 
 namespace ibex4.layout
 {	
@@ -178,9 +179,9 @@ namespace ibex4.layout
 			if ((container != null) && (container.getCompletelyLoaded()))
 			{
 				BlockLevelNode last_block = (BlockLevelNode)children.last();
-				if (last_block.GetHasPropertyNotInherited(Property.BREAK_AFTER))
+				if (last_block.GetHasPropertyNotInherited(Ids.BREAK_AFTER))
 				{
-					last_block.setPropertyToNull(Property.BREAK_AFTER);
+					last_block.setPropertyToNull(Ids.BREAK_AFTER);
 				}
 			}
 		}

@@ -5,6 +5,7 @@ using System.Xml;
 
 
 using ibex4.collections;
+using ibex4.formattingobjects;
 using ibex4.constants;
 using ibex4.creation;
 using ibex4.intermediateformat;
@@ -13,6 +14,7 @@ using ibex4.utils.helpers;
 using ibex4.exceptions;
 using ibex4.fontdatabase;
 using ibex4.fonts;
+using ibex4.interfaces;
 using ibex4.logging;
 using ibex4.xml;
 

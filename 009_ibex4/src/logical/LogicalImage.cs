@@ -337,7 +337,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
 
     if (master != null)
     {
-      precedence = master.get(Qsax.column_count).getInteger(master);
+      precedence = master.get(Ids.COLUMN_COUNT).getInteger(master);
     }
 
     FORegion newRegion = null;
@@ -358,7 +358,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     }
     else
     {
-      int gap = master.get(Qsax.column_gap).getMps(this);
+      int gap = master.get(Ids.COLUMN_GAP).getMps(this);
 
       newRegion = new FORegionBody(rc, name, type, precedence);
       newRegion.setGap(gap);
@@ -376,10 +376,10 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
   /// </summary>
   public FLogicalPage setupViewportReferenceAreas(FOPageSequence ps, FFOSimplePageMaster master)
   {
-    _single_page_master_name = master.get(Qsax.master_name).getString(master);
+    _single_page_master_name = master.get(Ids.MASTER_NAME).getString(master);
 
-    int height = master.get(Qsax.page_height).getMps(this);
-    int width = master.get(Qsax.page_width).getMps(this);
+    int height = master.get(Ids.PAGE_HEIGHT).getMps(this);
+    int width = master.get(Ids.PAGE_WIDTH).getMps(this);
 
     nonrotateablearea.height = height;
     nonrotateablearea.width = width;
@@ -409,16 +409,16 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     _page_viewport_area.allocation_offset_left_edge = 0;
 
     // margins define the reference area inside the viewport area
-    _margin_left = master.get(Qsax.margin_left).getMps(this);
-    _margin_right = master.get(Qsax.margin_right).getMps(this);
-    _margin_top = master.get(Qsax.margin_top).getMps(this);
-    _margin_bottom = master.get(Qsax.margin_bottom).getMps(this);
+    _margin_left = master.get(Ids.MARGIN_LEFT).getMps(this);
+    _margin_right = master.get(Ids.MARGIN_RIGHT).getMps(this);
+    _margin_top = master.get(Ids.MARGIN_TOP).getMps(this);
+    _margin_bottom = master.get(Ids.MARGIN_BOTTOM).getMps(this);
 
     // The attributes have to be appended and calcTraits run before getRotationDegreesChecked,
     // because the rotation is read from the reference_orientation copied here.
     _page_reference_area
         .appendAttributesFrom(ps)
-        .appendAttributeFrom(master, Qsax.reference_orientation);
+        .appendAttributeFrom(master, Ids.REFERENCE_ORIENTATION);
     _page_reference_area.calcTraits();
 
     _page_reference_area.allocation_offset_left_edge = _margin_left;
@@ -501,7 +501,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     _after_region_has_precedence = true;
     if (region_before_master != null)
     {
-      if (!region_before_master.get(Qsax.precedence).getSpecifiedEquals("true"))
+      if (!region_before_master.get(Ids.PRECEDENCE).getSpecifiedEquals("true"))
       {
         _before_region_has_precedence = false;
       }
@@ -509,7 +509,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
 
     if (region_after_master != null)
     {
-      if (!"true".Equals(region_after_master.get(Qsax.precedence).getSpecifiedWithUnits()))
+      if (!"true".Equals(region_after_master.get(Ids.PRECEDENCE).getSpecifiedWithUnits()))
       {
         _after_region_has_precedence = false;
       }
@@ -522,7 +522,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     ePercentRefersTo refersTo = ePercentRefersTo.width;
     if (region_before_master != null)
     {
-      Property extent_before_property = region_before_master.get(Qsax.extent);
+      Property extent_before_property = region_before_master.get(Ids.EXTENT);
 
       if (!extent_before_property.getIsReadOnly())
       {
@@ -540,7 +540,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
 
     if (region_after_master != null)
     {
-      Property extent_after_property = region_after_master.get(Qsax.extent);
+      Property extent_after_property = region_after_master.get(Ids.EXTENT);
 
       if (!extent_after_property.getIsReadOnly())
       {
@@ -559,7 +559,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
 
     if (region_start_master != null)
     {
-      Property extent_start_property = region_start_master.get(Qsax.extent);
+      Property extent_start_property = region_start_master.get(Ids.EXTENT);
 
       if (!extent_start_property.getIsReadOnly())
       {
@@ -578,7 +578,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
 
     if (region_end_master != null)
     {
-      Property extent_end_property = region_end_master.get(Qsax.extent);
+      Property extent_end_property = region_end_master.get(Ids.EXTENT);
 
       if (!extent_end_property.getIsReadOnly())
       {
@@ -599,7 +599,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     if (region_before_master != null)
     {
       _region_before.appendAttributesFrom(region_before_master).calcTraits();
-      _region_before.setName(region_before_master.get(Qsax.region_name).getString(region_before_master));
+      _region_before.setName(region_before_master.get(Ids.REGION_NAME).getString(region_before_master));
       _used_regions.push_back(_region_before);
       placeRegionBefore();
     }
@@ -608,8 +608,8 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     {
       _region_after.appendAttributesFrom(region_after_master).calcTraits();
       _used_regions.push_back(_region_after);
-      string name = region_after_master.get(Qsax.region_name).getString(region_after_master);
-      _region_after.setName(region_after_master.get(Qsax.region_name).getString(region_after_master));
+      string name = region_after_master.get(Ids.REGION_NAME).getString(region_after_master);
+      _region_after.setName(region_after_master.get(Ids.REGION_NAME).getString(region_after_master));
       placeRegionAfter();
     }
 
@@ -617,7 +617,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     {
       _region_start.appendAttributesFrom(region_start_master).calcTraits();
       _used_regions.push_back(_region_start);
-      _region_start.setName(region_start_master.get(Qsax.region_name).getString(region_start_master));
+      _region_start.setName(region_start_master.get(Ids.REGION_NAME).getString(region_start_master));
       placeRegionStart();
     }
 
@@ -625,7 +625,7 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
     {
       _region_end.appendAttributesFrom(region_end_master).calcTraits();
       _used_regions.push_back(_region_end);
-      _region_end.setName(region_end_master.get(Qsax.region_name).getString(region_end_master));
+      _region_end.setName(region_end_master.get(Ids.REGION_NAME).getString(region_end_master));
       placeRegionEnd();
     }
 
@@ -645,12 +645,12 @@ internal class FLogicalPage : FixedLogicalPage, IVisitable, IAnObjectWithBorders
       {
         RegionTemplateInPageMaster master_for_this_region = (RegionTemplateInPageMaster)body_region_as_object;
 
-        int margin_left = master_for_this_region.get(Qsax.margin_left).getMps(this);
-        int margin_right = master_for_this_region.get(Qsax.margin_right).getMps(this);
-        int margin_top = master_for_this_region.get(Qsax.margin_top).getMps(this);
-        int margin_bottom = master_for_this_region.get(Qsax.margin_bottom).getMps(this);
+        int margin_left = master_for_this_region.get(Ids.MARGIN_LEFT).getMps(this);
+        int margin_right = master_for_this_region.get(Ids.MARGIN_RIGHT).getMps(this);
+        int margin_top = master_for_this_region.get(Ids.MARGIN_TOP).getMps(this);
+        int margin_bottom = master_for_this_region.get(Ids.MARGIN_BOTTOM).getMps(this);
 
-        string name = master_for_this_region.get(Qsax.region_name).getString(master_for_this_region);
+        string name = master_for_this_region.get(Ids.REGION_NAME).getString(master_for_this_region);
         FORegion body_region = createRegion(rc, false, name, master_for_this_region, ERegionType.Body);
 
         body_region.setExists(true)

@@ -574,7 +574,7 @@ namespace ibex4.parser2
                             
                             eDecision z = _static_decision_table.get( top_c, curr_c );
 
-                            if( z == eDecision.empty )
+                            if( z == eDecision.undefined )
                             {
                                 throw new ParseFailedException( "unable to parse " + new String( _expression ) +  " (decision table empty)" );
                             }

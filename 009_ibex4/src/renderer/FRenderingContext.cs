@@ -843,7 +843,7 @@ namespace ibex4.renderer {
       ExtendedList<object> markers_on_this_page) {
       // search for the first HEAD, or entire
       foreach (Occurrence o in markers_on_this_page) {
-        if (o.part == EPart.entire || o.part == EPart.head) {
+        if (o.part == EPart.all || o.part == EPart.head) {
           return o.marker; // means head or entire was started on this page
         }
       }
@@ -882,7 +882,7 @@ namespace ibex4.renderer {
       ExtendedList<object> markers_on_this_page) {
       // if there are any head or entire then use the last one
       foreach (Occurrence o in markers_on_this_page.Reversed()) {
-        if (o.part == EPart.entire || o.part == EPart.head) {
+        if (o.part == EPart.all || o.part == EPart.head) {
           return o.marker; // means head or entire was started on this page
         }
       }
@@ -905,7 +905,7 @@ namespace ibex4.renderer {
       ExtendedList<object> markers_on_this_page) {
       // if there are any tail or entire then just take the last one
       foreach (Occurrence o in markers_on_this_page.Reversed()) {
-        if (o.part == EPart.entire || o.part == EPart.tail) {
+        if (o.part == EPart.all || o.part == EPart.tail) {
           return o.marker; // means tail or entire was on this page
         }
       }
@@ -1038,10 +1038,10 @@ namespace ibex4.renderer {
         // the font factory.
         ObjectWithAttributes dummy = new FOBlock(this);
 
-        dummy.addProperty(Enums.FONT_FAMILY, _factory.make(Enums.FONT_FAMILY, "helvetica", PrecisionLevels.NOT_FROM_SHORTHAND));
-        dummy.addProperty(Enums.FONT_SIZE, _factory.make(Enums.FONT_SIZE, "12pt", PrecisionLevels.NOT_FROM_SHORTHAND));
-        dummy.addProperty(Enums.FONT_STYLE, _factory.make(Enums.FONT_STYLE, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
-        dummy.addProperty(Enums.FONT_WEIGHT, _factory.make(Enums.FONT_WEIGHT, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_FAMILY, _factory.make(Ids.FONT_FAMILY, "helvetica", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_SIZE, _factory.make(Ids.FONT_SIZE, "12pt", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_STYLE, _factory.make(Ids.FONT_STYLE, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_WEIGHT, _factory.make(Ids.FONT_WEIGHT, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
         m_fallbackFontHandle = GetFontHandleFromFactory(dummy);
       }
       return m_fallbackFontHandle;
@@ -1056,10 +1056,10 @@ namespace ibex4.renderer {
         FFontFactory ff = getDocument().getFontFactory();
         ObjectWithAttributes dummy = new FOBlock(this);
 
-        dummy.addProperty(Enums.FONT_FAMILY, _factory.make(Enums.FONT_FAMILY, "helvetica", PrecisionLevels.NOT_FROM_SHORTHAND));
-        dummy.addProperty(Enums.FONT_SIZE, _factory.make(Enums.FONT_SIZE, "12pt", PrecisionLevels.NOT_FROM_SHORTHAND));
-        dummy.addProperty(Enums.FONT_STYLE, _factory.make(Enums.FONT_STYLE, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
-        dummy.addProperty(Enums.FONT_WEIGHT, _factory.make(Enums.FONT_WEIGHT, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_FAMILY, _factory.make(Ids.FONT_FAMILY, "helvetica", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_SIZE, _factory.make(Ids.FONT_SIZE, "12pt", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_STYLE, _factory.make(Ids.FONT_STYLE, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
+        dummy.addProperty(Ids.FONT_WEIGHT, _factory.make(Ids.FONT_WEIGHT, "normal", PrecisionLevels.NOT_FROM_SHORTHAND));
         ILogicalFont font = ff.getFont(dummy, -1);
 
         _sig = new PDFSignatureField(this, font);
@@ -1598,7 +1598,7 @@ namespace ibex4.renderer {
     public void addIndexRangeEnd(BlockOrInlineLevelNode index_range_end, FLogicalPageNum page_number_logical,
       FPhysicalPageNum page_number_physical) {
       // we've already checked that there is no admin issue. Now read off what we need.
-      string ref_id = index_range_end.get(Enums.REF_ID).getSpecifiedWithUnits();
+      string ref_id = index_range_end.get(Ids.REF_ID).getSpecifiedWithUnits();
       if (StringHelper.empty(ref_id)) {
         Logger.getLogger()
           .info("index-range-end element has empty or missing ref-id attribute");
@@ -1661,7 +1661,7 @@ namespace ibex4.renderer {
                    " cannot find matching change-bar-begin");
         return;
       }
-      if (StringHelper.empty(end.get(Enums.CHANGE_BAR_CLASS).getSpecifiedWithUnits())) {
+      if (StringHelper.empty(end.get(Ids.CHANGE_BAR_CLASS).getSpecifiedWithUnits())) {
         Logger.getLogger()
           .warning("found a change-bar-end at " + end.getXMLLocation() +
                    " with missing or empty change-bar-class");
@@ -1852,7 +1852,7 @@ namespace ibex4.renderer {
         return null;
       }
       // only return one if it has been configured!
-      if (!source.GetHasPropertyNotInherited(Enums.COUNTER_NAME)) {
+      if (!source.GetHasPropertyNotInherited(Ids.COUNTER_NAME)) {
         Logger.getLogger()
           .warning("ibex:custom-counter element is missing the counter-name attribute");
         return null;
@@ -1860,7 +1860,7 @@ namespace ibex4.renderer {
       if (_custom_numbers == null) {
         _custom_numbers = new();
       }
-      string counter = source.get(Enums.COUNTER_NAME).getString(source);
+      string counter = source.get(Ids.COUNTER_NAME).getString(source);
       CustomNumber ret = (CustomNumber)_custom_numbers.getObject(counter);
       if (ret == null) {
         Logger.getLogger()
@@ -1868,18 +1868,18 @@ namespace ibex4.renderer {
         ret = new();
         _custom_numbers.Add(counter, ret);
         try {
-          if (source.GetHasPropertyNotInherited(Enums.VALUE)) {
-            int value = source.get(Enums.VALUE).getInteger(source);
+          if (source.GetHasPropertyNotInherited(Ids.VALUE)) {
+            int value = source.get(Ids.VALUE).getInteger(source);
             ret.value = value;
           }
-          if (source.GetHasPropertyNotInherited(Enums.POST_INCREMENT)) {
-            string post = source.get(Enums.POST_INCREMENT).getString(source);
+          if (source.GetHasPropertyNotInherited(Ids.COUNTER_POST_INCREMENT)) {
+            string post = source.get(Ids.COUNTER_POST_INCREMENT).getString(source);
             if ("true".Equals(post)) {
               ret.post_increment = true;
             }
           }
-          if (source.GetHasPropertyNotInherited(Enums.PRE_INCREMENT)) {
-            string pre = source.get(Enums.PRE_INCREMENT).getString(source);
+          if (source.GetHasPropertyNotInherited(Ids.COUNTER_PRE_INCREMENT)) {
+            string pre = source.get(Ids.COUNTER_PRE_INCREMENT).getString(source);
             if ("true".Equals(pre)) {
               ret.pre_increment = true;
             }
@@ -1918,7 +1918,7 @@ namespace ibex4.renderer {
     /// the selection methods rely on that order through first() and last().
     /// </summary>
     public void addMarkerOccurrence(ObjectWithAttributes container, FOMarker marker, FPhysicalPageNum page_number) {
-      string class_name = marker.get(Enums.MARKER_CLASS_NAME).getSpecifiedWithUnits();
+      string class_name = marker.get(Ids.MARKER_CLASS_NAME).getSpecifiedWithUnits();
       if (StringHelper.empty(class_name)) {
         return;
       }

@@ -80,7 +80,7 @@ class Renderer
         else if (rc.ProducerSource == EProducerSource.IbexProperties)
         {
             // get the producer from the ibex properties file
-            string producer = doc.get(UserAgentPropertyList.PRODUCER).getString(doc);
+            string producer = doc.get(Ids.PRODUCER).getString(doc);
             if (!StringHelper.empty(producer))
                 infoBlock.addEntry(Names.PRODUCER, PrimitiveFactory.makeStringUnicode(producer, doc, infoBlock));
         }
@@ -96,14 +96,14 @@ class Renderer
             // various meta data
             if (!rc.getSubjectLoadedFromMetadata())
             {
-                string subject = doc.get(UserAgentPropertyList.DC_SUBJECT).getString(doc);
+                string subject = doc.get(Ids.SUBJECT).getString(doc);
                 if (!StringHelper.empty(subject))
                     infoBlock.addEntry(Names.SUBJECT, PrimitiveFactory.makeStringUnicode(subject, doc, infoBlock));
             }
 
             if (!rc.getAuthorLoadedFromMetadata())
             {
-                string author = doc.get(UserAgentPropertyList.DC_CREATOR).getSpecifiedWithUnits();
+                string author = doc.get(Ids.CREATOR).getSpecifiedWithUnits();
                 if (!StringHelper.empty(author))
                 {
                     infoBlock.addEntry(Names.AUTHOR, PrimitiveFactory.makeStringUnicode(author, doc, infoBlock));
@@ -118,7 +118,7 @@ class Renderer
             }
             else
             {
-                string title = doc.get(UserAgentPropertyList.DC_TITLE).getSpecifiedWithUnits();
+                string title = doc.get(Ids.TITLE).getSpecifiedWithUnits();
                 if (!StringHelper.empty(title))
                 {
                     infoBlock.addEntry(Names.TITLE, PrimitiveFactory.makeStringUnicode(title, doc, infoBlock));
@@ -143,13 +143,13 @@ class Renderer
                 }
             }
 
-            string creator = doc.get(UserAgentPropertyList.DC_DESCRIPTION).getString(doc);
+            string creator = doc.get(Ids.DESCRIPTION).getString(doc);
             if (!StringHelper.empty(creator))
                  infoBlock.addEntry(Names.CREATOR, PrimitiveFactory.makeStringUnicode(creator, doc, infoBlock));
 
             if (!rc.getKeywordsLoadedFromMetadata())
             {
-                string keywords = doc.get(UserAgentPropertyList.KEYWORDS).getString(doc);
+                string keywords = doc.get(Ids.KEYWORDS).getString(doc);
                 if (!StringHelper.empty(keywords))
                     infoBlock.addEntry(Names.KEYWORDS, PrimitiveFactory.makeStringUnicode(keywords, doc, infoBlock));
             }

@@ -35,9 +35,9 @@ namespace ibex4.runtimes
             JpegMetadata jpeg = image.Metadata.GetJpegMetadata();
             if (jpeg == null) return false;
 
-            SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor? colorType = jpeg.ColorType;
+            SixLabors.ImageSharp.Formats.Jpeg.JpegColorType? colorType = jpeg.ColorType;
 
-            return (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.Luminance);
+            return (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.Luminance);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace ibex4.runtimes
         {
             JpegEncoder jpegEncoder = new JpegEncoder();
             jpegEncoder.Quality = InQuality;
-            jpegEncoder.ColorType = SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.Rgb;
+            jpegEncoder.ColorType = SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.Rgb;
             return jpegEncoder;
         }
 
@@ -55,46 +55,41 @@ namespace ibex4.runtimes
         /// The flag is true only when the metadata holds a colour type listed below. When it is
         /// false, the RGB in the result is a default, not a detected type.
         /// </summary>
-        internal static (bool, EIbexJpegColorType) GetComplexJPEGColorType(Image image)
+        internal static (bool complex, EIbexJpegColorType colorType) GetComplexJPEGColorType(Image image)
         {
             if ((image == null) || (image.Metadata == null)) return (false, EIbexJpegColorType.RGB);
-            SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor? colorType = image.Metadata.GetJpegMetadata().ColorType;
+            SixLabors.ImageSharp.Formats.Jpeg.JpegColorType? colorType = image.Metadata.GetJpegMetadata().ColorType;
             if (colorType != null)
             {
-                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.Luminance)
+                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.Luminance)
                 {
                     return (true, EIbexJpegColorType.Luminance);
                 }
 
-                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.Cmyk)
+                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.Cmyk)
                 {
                     return (true, EIbexJpegColorType.CMYK);
                 }
 
-                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.YCbCrRatio444)
+                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.YCbCrRatio444)
                 {
                     return (true, EIbexJpegColorType.YCbCrRatio444);
                 }
 
-                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.YCbCrRatio420)
+                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.YCbCrRatio420)
                 {
                     return (true, EIbexJpegColorType.YCbCrRatio420);
                 }
 
                 // Every subsampling other than 4:4:4 and 4:2:0 falls into one class.
-                if ((colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.YCbCrRatio422) ||
-                    (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.YCbCrRatio411) ||
-                    (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.YCbCrRatio410))
+                if ((colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.YCbCrRatio422) ||
+                    (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.YCbCrRatio411) ||
+                    (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegColorType.YCbCrRatio410))
                 {
                     // Archaic JPEG
                     return (true, EIbexJpegColorType.YCbCrRatioOther);
                 }
 
-                // YCCK holds CMYK data after a colour transform, so it is classed with CMYK.
-                if (colorType == SixLabors.ImageSharp.Formats.Jpeg.JpegEncodingColor.Ycck)
-                {
-                    return (true, EIbexJpegColorType.CMYK);
-                }
             }
             // Reached for a null colour type and for any value not listed above, such as Rgb.
             return (false, EIbexJpegColorType.RGB);

@@ -1,5 +1,6 @@
 using ibex4.formattingobjects;
 using ibex4.logical;
+using ibex4.renderer;
 using ibex4.svg.xml;
 using ibex4.utils;
 using System;

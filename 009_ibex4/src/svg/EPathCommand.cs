@@ -1,4 +1,4 @@
-namespace ibex4.svg
+namespace ibex4.svg.paths
 {
 	enum EPathCommand {
 		/// <summary>

@@ -1,4 +1,4 @@
-namespace ibex4.svg
+namespace ibex4.svg.paths
 {
     /// <summary>
     /// Whether coordinates are absolute or relative to the current point.

@@ -1,6 +1,7 @@
 using ibex4.renderer;
 using ibex4.constants;
 using ibex4.logging;
+using ibex4.regularex;
 
 namespace ibex4.utils;
 

@@ -1,5 +1,6 @@
 using ibex4.formattingobjects;
 using ibex4.interfaces;
+using ibex4.constants;
 
 
 namespace ibex4.utils;
@@ -27,7 +28,7 @@ internal class VerticalAlignmentHelperForBlockWithBlockLevelChildren :Aligner
             return;
         }
 
-        string align = block_w_block_level_children.get(Property.DISPLAY_ALIGN).getString(
+        string align = block_w_block_level_children.get(Ids.DISPLAY_ALIGN).getString(
             block_w_block_level_children);
 
         alignCollection(

@@ -1,5 +1,6 @@
 using ibex4.formattingobjects;
 using ibex4.interfaces;
+using ibex4.constants;
 
 namespace ibex4.utils;
 
@@ -21,7 +22,7 @@ internal class VerticalAlignmentHelperForFOBlock :Aligner
             return;
         }
 
-        string align = block.get(Property.DISPLAY_ALIGN).getString(block);
+        string align = block.get(Ids.DISPLAY_ALIGN).getString(block);
         alignCollection(block, align, block.getFormattedLinesAndBlocksEnumerator());
     }
 }

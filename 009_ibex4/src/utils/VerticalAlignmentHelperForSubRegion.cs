@@ -5,6 +5,7 @@ using ibex4.logging;
 using ibex4.regions;
 using ibex4.utils.helpers;
 using ibex4.collections;
+using ibex4.constants;
 
 namespace ibex4.utils;
 
@@ -22,7 +23,7 @@ internal class VerticalAlignmentHelperForSubRegion :Aligner
     public void align(FORegion region, SubRegion subregion)
     {
         // display-align is read from the region but resolved against the subregion.
-        string align = region.get(Property.DISPLAY_ALIGN).getString(subregion);
+        string align = region.get(Ids.DISPLAY_ALIGN).getString(subregion);
         if ("auto".Equals(align))
         {
             return;

@@ -7,6 +7,7 @@ using ibex4.interfaces;
 using ibex4.logging;
 using ibex4.logical;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.destinations.pdf
 {
@@ -35,10 +36,10 @@ namespace ibex4.destinations.pdf
         {
             if (source != null)
             {
-                if (source.GetHasPropertyNotInherited(Arialms.NAME_FOX_internaldestination))
+                if (source.GetHasPropertyNotInherited(Ids.INTERNAL_DESTINATION))
                 {
                     bInternalDestinationPropertyExists = true;
-                    InternalDestination = source.@get(Arialms.NAME_FOX_internaldestination).getString(source);
+                    InternalDestination = source.@get(Ids.INTERNAL_DESTINATION).getString(source);
                 }
             }
         }

@@ -2,6 +2,7 @@ using ibex4.collections;
 using ibex4.destinations.pdf.primitives;
 using ibex4.destinations.pdf.writers;
 using ibex4.formattingobjects;
+using ibex4.interfaces;
 using ibex4.logical;
 using ibex4.renderer;
 using System;

@@ -303,7 +303,7 @@ namespace ibex4.destinations.pdf
         string lang = "en-US";
         if (dl != null)
         {
-          string? tmp_xml_lang = dl.get(Constants.PR_X_XML_LANG).getSpecifiedWithUnits();
+          string? tmp_xml_lang = dl.get(Ids.XML_LANG).getSpecifiedWithUnits();
           if (tmp_xml_lang != null && tmp_xml_lang.Length > 0)
           {
             lang = tmp_xml_lang;
@@ -343,33 +343,33 @@ namespace ibex4.destinations.pdf
       {
         // Only the exact string "true" enables each flag; any other value, including a different
         // letter case, leaves the entry out.
-        if ("true".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_hide_toolbar).getSpecifiedWithUnits()))
+        if ("true".Equals(viewer_preferences_node.get(Ids.HIDE_TOOLBAR).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.HIDE_TOOLBAR, PrimitiveBoolean.True);
         }
-        if ("true".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_hide_menubar).getSpecifiedWithUnits()))
+        if ("true".Equals(viewer_preferences_node.get(Ids.HIDE_MENUBAR).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.HIDE_MENUBAR, PrimitiveBoolean.True);
         }
-        if ("true".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_hide_windowui).getSpecifiedWithUnits()))
+        if ("true".Equals(viewer_preferences_node.get(Ids.HIDE_WINDOW_UI).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.HIDE_WINDOW_UI, PrimitiveBoolean.True);
         }
-        if ("true".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_fit_window).getSpecifiedWithUnits()))
+        if ("true".Equals(viewer_preferences_node.get(Ids.FIT_WINDOW).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.FIT_WINDOW, PrimitiveBoolean.True);
         }
-        if ("true".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_center_window).getSpecifiedWithUnits()))
+        if ("true".Equals(viewer_preferences_node.get(Ids.CENTER_WINDOW).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.CENTER_WINDOW, PrimitiveBoolean.True);
         }
-        if ("true".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_display_doc_title).getSpecifiedWithUnits()))
+        if ("true".Equals(viewer_preferences_node.get(Ids.DISPLAY_DOC_TITLE).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.DISPLAY_DOC_TITLE, PrimitiveBoolean.True);
         }
         // Print scaling is written only for the value "none"; every other value leaves the
         // viewer's default in place.
-        if ("none".Equals(viewer_preferences_node.get(Constants.PR_FO_VIEWER_PREFERENCES_print_scaling).getSpecifiedWithUnits()))
+        if ("none".Equals(viewer_preferences_node.get(Ids.PRINT_SCALING).getSpecifiedWithUnits()))
         {
           m_viewer_preferences_dict.addEntry(Names.PRINT_SCALING, Names.NONE);
         }
@@ -630,8 +630,8 @@ namespace ibex4.destinations.pdf
         // The position is pushed for every bookmark, but popped only on the path that adds an
         // entry; when a bookmark is skipped its value stays on the stack for its later siblings.
         stack.push_back(count);
-        string? internal_destination = bookmark.get(Constants.PR_X_INTERNAL_DESTINATION).getString(bookmark);
-        string? external_destination = bookmark.get(Constants.PR_X_EXTERNAL_DESTINATION).getString(bookmark);
+        string? internal_destination = bookmark.get(Ids.INTERNAL_DESTINATION).getString(bookmark);
+        string? external_destination = bookmark.get(Ids.EXTERNAL_DESTINATION).getString(bookmark);
         // An external destination alone is reported as unsupported; a bookmark with both kinds of
         // destination is handled as an internal one.
         if (StringHelper.empty(internal_destination) && StringHelper.empty(external_destination))
@@ -660,28 +660,28 @@ namespace ibex4.destinations.pdf
                 string title_text = title_node.extractTextFromChildElements();
                 // Colour, weight and style are taken only when set directly on the bookmark, so
                 // values inherited from ancestors do not apply to outline entries.
-                if (bookmark.GetHasPropertyNotInherited(Constants.PR_COLOR))
+                if (bookmark.GetHasPropertyNotInherited(Ids.COLOR))
                 {
-                    colour_value = bookmark.get(Constants.PR_COLOR).getString(bookmark);
+                    colour_value = bookmark.get(Ids.COLOR).getString(bookmark);
                 }
-                if (bookmark.GetHasPropertyNotInherited(Constants.PR_FONT_WEIGHT))
+                if (bookmark.GetHasPropertyNotInherited(Ids.FONT_WEIGHT))
                 {
-                    string? font_weight = bookmark.get(Constants.PR_FONT_WEIGHT).getString(bookmark);
+                    string? font_weight = bookmark.get(Ids.FONT_WEIGHT).getString(bookmark);
                     if ("bold".Equals(font_weight))
                     {
                         bBold = true;
                     }
                 }
-                if (bookmark.GetHasPropertyNotInherited(Constants.PR_FONT_STYLE))
+                if (bookmark.GetHasPropertyNotInherited(Ids.FONT_STYLE))
                 {
-                    string? font_style = bookmark.get(Constants.PR_FONT_STYLE).getString(bookmark);
+                    string? font_style = bookmark.get(Ids.FONT_STYLE).getString(bookmark);
                     if ("italic".Equals(font_style))
                     {
                         bItalic = true;
                     }
                 }
                 // Bookmarks start closed unless starting-state is exactly "show".
-                string? starting_state = bookmark.get(Constants.PR_X_STARTING_STATE).getSpecifiedWithUnits();
+                string? starting_state = bookmark.get(Ids.STARTING_STATE).getSpecifiedWithUnits();
                 if ("show".Equals(starting_state))
                 {
                     bShow = true;
@@ -1102,11 +1102,11 @@ namespace ibex4.destinations.pdf
       }
       // The producer is updated only when update-producer is set directly on the node with the
       // exact value "true".
-      if (!pdfa_node.GetHasPropertyNotInherited(Constants.PR_FO_PDFA_update_producer))
+      if (!pdfa_node.GetHasPropertyNotInherited(Ids.XMP_UPDATE_PRODUCER))
       {
         return false;
       }
-      string candidate = pdfa_node.get(Constants.PR_FO_PDFA_update_producer).getSpecifiedWithUnits();
+      string candidate = pdfa_node.get(Ids.XMP_UPDATE_PRODUCER).getSpecifiedWithUnits();
       if ("true".Equals(candidate))
       {
         return true;
@@ -1144,9 +1144,9 @@ namespace ibex4.destinations.pdf
           {
             bool update_creation_date = true;
             /// But can be suppressed by the ibex:pdfa property
-            if (pdfa_node.GetHasPropertyNotInherited(Constants.PR_FO_PDFA_update_creation_date))
+            if (pdfa_node.GetHasPropertyNotInherited(Ids.XMP_UPDATE_CREATION_DATE))
             {
-              string? update_creation_date_value = pdfa_node.get(Constants.PR_FO_PDFA_update_creation_date).getSpecifiedWithUnits();
+              string? update_creation_date_value = pdfa_node.get(Ids.XMP_UPDATE_CREATION_DATE).getSpecifiedWithUnits();
               if ("false".Equals(update_creation_date_value))
               {
                 update_creation_date = false;
@@ -1160,9 +1160,9 @@ namespace ibex4.destinations.pdf
           {
             bool update_modification_date = true;
             /// But can be suppressed by the ibex:pdfa property
-            if (pdfa_node.GetHasPropertyNotInherited(Constants.PR_FO_PDFA_update_modification_date))
+            if (pdfa_node.GetHasPropertyNotInherited(Ids.XMP_UPDATE_MODIFICATION_DATE))
             {
-              string? update_modification_date_value = pdfa_node.get(Constants.PR_FO_PDFA_update_modification_date).getSpecifiedWithUnits();
+              string? update_modification_date_value = pdfa_node.get(Ids.XMP_UPDATE_MODIFICATION_DATE).getSpecifiedWithUnits();
               if ("false".Equals(update_modification_date_value))
               {
                 update_modification_date = false;
@@ -1247,12 +1247,12 @@ namespace ibex4.destinations.pdf
       {
         // Attachments without a src are logged and skipped, so the loop continues with the next
         // one.
-        if (!fonode.GetHasPropertyNotInherited(Constants.PR_SRC))
+        if (!fonode.GetHasPropertyNotInherited(Ids.SRC))
         {
           Logger.getLogger().severe("ibex:attach element has no src attribute");
           continue;
         }
-        string path = fonode.get(Constants.PR_SRC).getSpecifiedWithUnits();
+        string path = fonode.get(Ids.SRC).getSpecifiedWithUnits();
         byte[] content = null;
         try
         {
@@ -1286,9 +1286,9 @@ namespace ibex4.destinations.pdf
           content = Flate.compress(content);
           streamdict.addEntry(Names.FILTER, Names.FLATEDECODE);
         }
-        if (fonode.GetHasPropertyNotInherited(Constants.PR_MIME_TYPE))
+        if (fonode.GetHasPropertyNotInherited(Ids.MIME_TYPE))
         {
-          string mime_type = fonode.get(Constants.PR_MIME_TYPE).getSpecifiedWithUnits();
+          string mime_type = fonode.get(Ids.MIME_TYPE).getSpecifiedWithUnits();
           // The MIME type is written as a PDF name in the stream's Subtype.
           streamdict.addEntry(Names.SUBTYPE, new Name(mime_type));
         }
@@ -1312,21 +1312,21 @@ namespace ibex4.destinations.pdf
         string filename = path;
         // The display file name comes from dc-title when it is set; otherwise the source path is
         // used as the name.
-        if (fonode.GetHasPropertyNotInherited(DesignCentre.PR_FO_PDFA_dc_title))
+        if (fonode.GetHasPropertyNotInherited(Ids.TITLE))
         {
-          filename = fonode.get(DesignCentre.PR_FO_PDFA_dc_title).getSpecifiedWithUnits();
+          filename = fonode.get(Ids.TITLE).getSpecifiedWithUnits();
         }
         PrimitiveString filename_as_string = PrimitiveFactory.makeString(filename, rc.getDocument(), this);
         embedded_file_stream_dictionary.addEntry(Names.F, filename_as_string);
         embedded_file_stream_dictionary.addEntry(Names.UF, filename_as_string);
         string description = path;  /// in case we do not have a description
-        if (!fonode.GetHasPropertyNotInherited(Constants.PR_DESCRIPTION))
+        if (!fonode.GetHasPropertyNotInherited(Ids.DESCRIPTION))
         {
           description = "";
         }
         else
         {
-          description = fonode.get(Constants.PR_DESCRIPTION).getSpecifiedWithUnits();
+          description = fonode.get(Ids.DESCRIPTION).getSpecifiedWithUnits();
         }
         embedded_file_stream_dictionary.addEntry(Names.DESC, PrimitiveFactory.makeString(
             description, rc.getDocument(), this));
@@ -1337,7 +1337,7 @@ namespace ibex4.destinations.pdf
         // The file name is the key in the sorted list, so two attachments with the same name clash
         // there.
         embedded_names_dictionary.Add(filename, ir);
-        if (fonode.GetHasPropertyNotInherited(Constants.PR_ID))
+        if (fonode.GetHasPropertyNotInherited(Ids.ID))
         {
           string attach_id = fonode.id();
           this.rc.storeEmbeddedFileId(attach_id, embedded_file_stream_dictionary);
@@ -1382,16 +1382,16 @@ namespace ibex4.destinations.pdf
         dh.initialiseDOM();
         // The empty branch means that an explicit "false" suppresses the date update; any other
         // case updates it.
-        if (pdfua_node.GetHasPropertyNotInherited(Constants.PR_FO_PDFAUA_update_creation_date) &&
-            "false".Equals(pdfua_node.get(Constants.PR_FO_PDFAUA_update_creation_date).getSpecifiedWithUnits()))
+        if (pdfua_node.GetHasPropertyNotInherited(Ids.XMP_UPDATE_CREATION_DATE) &&
+            "false".Equals(pdfua_node.get(Ids.XMP_UPDATE_CREATION_DATE).getSpecifiedWithUnits()))
         {
         }
         else
         {
           dh.updateCreationDate();
         }
-        if (pdfua_node.GetHasPropertyNotInherited(Constants.PR_FO_PDFAUA_update_modification_date) &&
-            "false".Equals(pdfua_node.get(Constants.PR_FO_PDFAUA_update_modification_date).getSpecifiedWithUnits()))
+        if (pdfua_node.GetHasPropertyNotInherited(Ids.XMP_UPDATE_MODIFICATION_DATE) &&
+            "false".Equals(pdfua_node.get(Ids.XMP_UPDATE_MODIFICATION_DATE).getSpecifiedWithUnits()))
         {
         }
         else

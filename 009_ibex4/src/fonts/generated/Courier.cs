@@ -1,7 +1,6 @@
 using ibex4.interfaces;
 using ibex4.logging;
 namespace ibex4.fonts.generated {
-	using  LogicalStandardFont = ibex4.fonts.LogicalStandardFont;
 	using  ILogicalFont        = ibex4.interfaces.ILogicalFont;
 	
 	/// <summary>

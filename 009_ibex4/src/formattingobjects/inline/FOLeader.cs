@@ -34,8 +34,8 @@ namespace ibex4.formattingobjects.inline
 		private eLeaderStyle _style;
 		public eLeaderStyle getStyle()
 		{
-			// Resolved once and cached; notset marks the cache as empty.
-			if (this._style == eLeaderStyle.notset)
+			// Resolved once and cached; unknown marks the cache as empty.
+			if (this._style == eLeaderStyle.unknown)
 			{
 				string style = this.@get(146).getString(this);
 				string rule_style = this.@get(149).getString(this);

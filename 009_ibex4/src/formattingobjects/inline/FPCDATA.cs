@@ -82,7 +82,7 @@ namespace ibex4.formattingobjects.inline
                 AbstractInlinePlacer.AssignFontHandles(rc, this);
 
             ILogicalFont mainFont = rc.getFont(Fonts.MainFontHandle);
-            Property propLetterSpacing = get((int)PropertyConsts.letter_spacing);
+            Property propLetterSpacing = get((int)Ids.LETTER_SPACING);
             bool bHasApplicableLetterSpacing = false;
             int ApplicableLetterSpacing = 0;
             if (!propLetterSpacing.getIsNormal())
@@ -94,7 +94,7 @@ namespace ibex4.formattingobjects.inline
                     bHasApplicableLetterSpacing = true;
             }
 
-            Property propFontStretch = get((int)PropertyConsts.font_stretch);
+            Property propFontStretch = get((int)Ids.FONT_STRETCH);
             bool FontStretchApplies = false;
             float FontStretchValue = 1f;
             // Only "semi-condensed" maps to a factor (0.85); every other stretch keyword leaves
@@ -1054,7 +1054,7 @@ namespace ibex4.formattingobjects.inline
         {
             if (_whiteSpaceCollapse == EWhitespaceCollapse.unknown)
             {
-                if (get((int)PropertyConsts.hyphenate).getSpecifiedEquals("true"))
+                if (get((int)Ids.HYPHENATE).getSpecifiedEquals("true"))
                     _whiteSpaceCollapse = EWhitespaceCollapse.collapse;
                 else
                     _whiteSpaceCollapse = EWhitespaceCollapse.preserve;
@@ -1236,7 +1236,7 @@ namespace ibex4.formattingobjects.inline
             // A word with no font size set falls back to the font-size property, so that the width
             // is not zero.
             if (FontSize == 0)
-                FontSize = get((int)PropertyConsts.font_size).getPts(this);
+                FontSize = get((int)Ids.FONT_SIZE).getPts(this);
 
             float mps = 0f;
 
@@ -1340,7 +1340,7 @@ namespace ibex4.formattingobjects.inline
 
         public void applyTextTransform()
         {
-            var Transform = get((int)PropertyConsts.text_transform);
+            var Transform = get((int)Ids.TEXT_TRANSFORM);
             string strTransform = Transform.getString(this);
             if ("none".Equals(strTransform))
             {
@@ -1371,7 +1371,7 @@ namespace ibex4.formattingobjects.inline
             if (mLetters.empty())
                 return;
 
-            float TempFontSize = FontSize > 0 ? FontSize : this.get((int)PropertyConsts.font_size).getPts(this);
+            float TempFontSize = FontSize > 0 ? FontSize : this.get((int)Ids.FONT_SIZE).getPts(this);
 
             for (int i = 0; i < mLetters.size(); i++)
             {

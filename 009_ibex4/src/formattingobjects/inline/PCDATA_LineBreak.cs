@@ -172,7 +172,7 @@ internal class PCDATA_WordBreak : PCDATA_WordBreakBase, IExtractable
         {
 			// The text-decoration check is cached; the font and PDF/UA checks below are repeated
 			// on each call unless the cache is already true.
-			if (this._needsToBeWritten == TriState.uninited)
+			if (this._needsToBeWritten == TriState.not_yet_evaluated)
 			{
 				string text_decoration = this.@get(121).getString(this);
 				if ("underline".Equals(text_decoration))

@@ -179,14 +179,14 @@ namespace ibex4.formattingobjects.tables
                 FOTableColumn col = (FOTableColumn)it.next();
 
                 int the_column_number_one_indexed = next_column_number_one_indexed;
-                if (col.GetHasPropertyNotInherited(Ids.column_number))
+                if (col.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER))
                 {
-                    the_column_number_one_indexed = (int)col.get(Ids.column_number).getInteger(col);
+                    the_column_number_one_indexed = (int)col.get(Ids.COLUMN_NUMBER).getInteger(col);
                     if (the_column_number_one_indexed < 1)
                     {
                         StringBuilder builder = new StringBuilder();
                         builder.Append("table-column").Append(" element has invalid ")
-                            .Append(Ids.names[Ids.column_number]).Append(" attribute '")
+                            .Append(Ids.names[Ids.COLUMN_NUMBER]).Append(" attribute '")
                             .Append(the_column_number_one_indexed).Append("'");
                         Logger.getLogger().warning(builder.ToString());
                         the_column_number_one_indexed = 1;
@@ -231,9 +231,9 @@ namespace ibex4.formattingobjects.tables
                     col.calcTraits();
                     int col_num_one_indexed = previous_column_number_one_indexed + 1;
 
-                    if (col.GetHasPropertyNotInherited(Ids.column_number))
+                    if (col.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER))
                     {
-                        col_num_one_indexed = (int)col.get(Ids.column_number).getInteger(col);
+                        col_num_one_indexed = (int)col.get(Ids.COLUMN_NUMBER).getInteger(col);
                     }
 
                     _highest_column_number_discovered = Math.Max(_highest_column_number_discovered, col_num_one_indexed);
@@ -311,9 +311,9 @@ namespace ibex4.formattingobjects.tables
         /// </summary>
         public bool getOmitHeaderOnBreak()
         {
-            if (_omitHeaderOnBreak == TriState.unset)
+            if (_omitHeaderOnBreak == TriState.not_yet_evaluated)
             {
-                if (get(Ids.omit_header_at_break).getSpecifiedEquals("true"))
+                if (get(Ids.TABLE_OMIT_HEADER_AT_BREAK).getSpecifiedEquals("true"))
                 {
                     _omitHeaderOnBreak = TriState.tru;
                 }
@@ -328,9 +328,9 @@ namespace ibex4.formattingobjects.tables
 
         public bool getOmitFooterOnBreak()
         {
-            if (_omitFooterOnBreak == TriState.unset)
+            if (_omitFooterOnBreak == TriState.not_yet_evaluated)
             {
-                if (get(Ids.omit_footer_at_break).getSpecifiedEquals("true"))
+                if (get(Ids.TABLE_OMIT_FOOTER_AT_BREAK).getSpecifiedEquals("true"))
                 {
                     _omitFooterOnBreak = TriState.tru;
                 }
@@ -778,12 +778,12 @@ namespace ibex4.formattingobjects.tables
             {
                 FOTableColumn col = (FOTableColumn)it.next();
 
-                if (col.GetHasPropertyNotInherited(Ids.column_width) == false)
+                if (col.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH) == false)
                 {
                     return false;
                 }
 
-                string width = col.get(Ids.column_width).getSpecifiedWithUnits();
+                string width = col.get(Ids.COLUMN_WIDTH).getSpecifiedWithUnits();
                 if (StringHelper.empty(width))
                 {
                     return false;
@@ -794,7 +794,7 @@ namespace ibex4.formattingobjects.tables
                     return false;
                 }
 
-                _own_width_from_columns += col.get(Ids.column_width).getMps(this);
+                _own_width_from_columns += col.get(Ids.COLUMN_WIDTH).getMps(this);
             }
 
             if (ExtendedList<Object>.size(_columns) != getHighestColumnNumberDiscovered())
@@ -822,7 +822,7 @@ namespace ibex4.formattingobjects.tables
 
         public bool getBordersAreCollapsed()
         {
-            string str = get(Ids.border_collapse).getString(this);
+            string str = get(Ids.BORDER_COLLAPSE).getString(this);
             return "collapse".Equals(str);
         }
 
@@ -846,8 +846,8 @@ namespace ibex4.formattingobjects.tables
                     {
                         String align_value_text = "";
 
-                        string align_char = cell.get(Ids.text_align).getSpecifiedWithUnits();
-                        string align_char1 = cell.get(Ids.text_align1).getSpecifiedWithUnits();
+                        string align_char = cell.get(Ids.TEXT_ALIGN).getSpecifiedWithUnits();
+                        string align_char1 = cell.get(Ids.TEXT_ALIGN_LAST).getSpecifiedWithUnits();
 
                         if (align_char != null && align_char.Length == 1)
                             align_value_text = align_char;
@@ -895,8 +895,8 @@ namespace ibex4.formattingobjects.tables
                 {
                     foreach (FOTableCell cell in cells_for_this_column)
                     {
-                        string alignment_char1_string = cell.get(Ids.text_align).getSpecifiedWithUnits();
-                        string alignment_char2_string = cell.get(Ids.text_align1).getSpecifiedWithUnits();
+                        string alignment_char1_string = cell.get(Ids.TEXT_ALIGN).getSpecifiedWithUnits();
+                        string alignment_char2_string = cell.get(Ids.TEXT_ALIGN_LAST).getSpecifiedWithUnits();
 
                         string align_value_text = "";
 

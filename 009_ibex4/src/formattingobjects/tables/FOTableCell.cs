@@ -10,6 +10,7 @@ using ibex4.regions;
 using ibex4.renderer;
 using ibex4.utils;
 using ibex4.utils.creators;
+using ibex4.constants;
 
 namespace ibex4.formattingobjects.tables
 {
@@ -147,7 +148,7 @@ namespace ibex4.formattingobjects.tables
         {
             if (m_colspan == 0)
             {
-                m_colspan = get(PROP_CODE.colspan).getShort(this);
+                m_colspan = get(Ids.NUMBER_COLUMNS_SPANNED).getShort(this);
                 m_colspan = Math.Max(1, m_colspan);
             }
 
@@ -185,7 +186,7 @@ namespace ibex4.formattingobjects.tables
         {
             if (Rowspan == ROWSPAN_UNDEFINED)
             {
-                Rowspan = get(PROP_CODE.rowspan).getShort(this);
+                Rowspan = get(Ids.NUMBER_ROWS_SPANNED).getShort(this);
                 Rowspan = Math.Max(1, Rowspan);
             }
 
@@ -198,7 +199,7 @@ namespace ibex4.formattingobjects.tables
         /// </summary>
         public int getOriginalRowspan()
         {
-            int n = get(PROP_CODE.rowspan).getShort(this);
+            int n = get(Ids.NUMBER_ROWS_SPANNED).getShort(this);
             return Math.Max(1, n);
         }
 

@@ -10,6 +10,7 @@ using ibex4.renderer;
 using ibex4.utils;
 using ibex4.utils.creators;
 using ibex4.logical;
+using ibex4.constants;
 
 
 namespace ibex4.formattingobjects.tables
@@ -53,7 +54,7 @@ namespace ibex4.formattingobjects.tables
 
         public override void getBackgroundOnly(FRenderingContext rc, TransformationStack tstack, FSegmentListWrapper segment_list_holder, ExtendedList<object> background_image_list)
         {
-            FOColour col = get(PROP_CODE.background_color).getColor(this);
+            FOColour col = get(Ids.BACKGROUND_COLOR).getColor(this);
 
             // A transparent column takes the parent table's background colour. It is written back
             // as the column's own attribute, so later calls see it directly.
@@ -64,12 +65,12 @@ namespace ibex4.formattingobjects.tables
                 if (o is FOTable)
                 {
                     FOTable tab = (FOTable)o;
-                    col = tab.get(PROP_CODE.background_color).getColor(tab);
+                    col = tab.get(Ids.BACKGROUND_COLOR).getColor(tab);
 
                     if (!col.getIsTransparent())
                     {
                         // Background comes from the parent table
-                        setAttribute(PROP_CODE.background_color, col);
+                        setAttribute(Ids.BACKGROUND_COLOR, col);
                     }
                 }
             }

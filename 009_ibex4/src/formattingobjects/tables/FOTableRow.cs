@@ -59,7 +59,7 @@ namespace ibex4.formattingobjects.tables
         private bool rtl()
         {
             // Only the "rl-tb" writing mode counts as right-to-left here.
-            return "rl-tb".Equals(get(EPropertyName.WRITING_MODE).getString(this));
+            return "rl-tb".Equals(get(Ids.WRITING_MODE).getString(this));
         }
 
         public void insertInColumnNumberPositionReplacing(FOTableCell cell, bool doing_split)
@@ -279,8 +279,8 @@ namespace ibex4.formattingobjects.tables
 
             if (!getHasBeenSplit()) {
                 Property block_progression_dimension = null;
-                if (GetHasPropertyNotInherited(EPropertyName.BLOCK_PROGRESSION_DIMENSION)) {
-                    block_progression_dimension = get(EPropertyName.BLOCK_PROGRESSION_DIMENSION).get(EPropertyName.OPTIMUM);
+                if (GetHasPropertyNotInherited(Ids.BLOCK_PROGRESSION_DIMENSION)) {
+                    block_progression_dimension = get(Ids.BLOCK_PROGRESSION_DIMENSION).get(Ids.OPTIMUM);
                 }
 
                 if (block_progression_dimension != null && !block_progression_dimension.getIsAuto(this)) {
@@ -699,14 +699,14 @@ namespace ibex4.formattingobjects.tables
             }
 
             // seems like width is being ignored by UA so setting it here locally
-            Property cell_width = cell.get(EPropertyName.WIDTH).get(EPropertyName.LENGTH);
+            Property cell_width = cell.get(Ids.INLINE_PROGRESSION_DIMENSION).get(Ids.OPTIMUM);
 
             // A specified width on a cell changes how columns work.
             bool respectSpecifiedWidthOnCell = false;
 
             if (!cell_width.getIsAuto(cell)) {
 
-                if (cell.GetHasPropertyNotInherited(EPropertyName.NUMBER_COLUMNS_SPANNED)) {
+                if (cell.GetHasPropertyNotInherited(Ids.NUMBER_COLUMNS_SPANNED)) {
                     // A cell with both a width and a column span follows the UA2 setting for which
                     // one decides.
                     respectSpecifiedWidthOnCell = UA2.PreferColumnsSpannedOverWidthOnCells == false;
@@ -1317,7 +1317,7 @@ namespace ibex4.formattingobjects.tables
                 return;
             }
 
-            Property p = InBody.get(EPropertyName.BORDER_COLLAPSE);
+            Property p = InBody.get(Ids.BORDER_COLLAPSE);
             // Only collapsed bodies are changed, because there the cell's bottom border is shared
             // with the next row.
             if (p != null && p.getSpecifiedEquals("collapse")) {
@@ -1406,8 +1406,8 @@ namespace ibex4.formattingobjects.tables
 
             m_cells.push_back(cell);
 
-            if (cell.GetHasPropertyNotInherited(EPropertyName.COLUMN_NUMBER)) {
-                int no = cell.get(EPropertyName.COLUMN_NUMBER).getInteger(cell);
+            if (cell.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER)) {
+                int no = cell.get(Ids.COLUMN_NUMBER).getInteger(cell);
                 cell.setColumnNumberZeroBased(no - 1);
                 // The next free column follows the end of this span. For example, column-number 3
                 // with a span of 2 takes zero-based columns 2 and 3, and the next cell starts at
@@ -1432,8 +1432,8 @@ namespace ibex4.formattingobjects.tables
 
             foreach (FOTableCell cell in m_cells) {
 
-                if (cell.GetHasPropertyNotInherited(EPropertyName.COLUMN_NUMBER)) {
-                    int requested_column = cell.get(EPropertyName.COLUMN_NUMBER).getInteger(cell);
+                if (cell.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER)) {
+                    int requested_column = cell.get(Ids.COLUMN_NUMBER).getInteger(cell);
                     cell.setColumnNumberZeroBased(requested_column - 1);
 
                     // An explicit column-number resets the running position to just past its span,
@@ -1483,8 +1483,8 @@ namespace ibex4.formattingobjects.tables
             int last_col_used_plus_one = _highest_column_found_so_far - 1;
 
             foreach (FOTableCell cell in m_cells) {
-                if (cell.GetHasPropertyNotInherited(EPropertyName.COLUMN_NUMBER)) {
-                    int requested_column = cell.get(EPropertyName.COLUMN_NUMBER).getInteger(cell);
+                if (cell.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER)) {
+                    int requested_column = cell.get(Ids.COLUMN_NUMBER).getInteger(cell);
                     // Mirrors the requested column from the right. For example, with 5 known
                     // columns, column-number 1 and a span of 1 give zero-based column 4.
                     int set_column = _highest_column_found_so_far - requested_column - (cell.getColspan() - 1);
@@ -1588,8 +1588,8 @@ namespace ibex4.formattingobjects.tables
         {
             // Every cell needs a non-auto width and a span of one. An empty row returns true.
             foreach (FOTableCell cell in this) {
-                if (cell.GetHasPropertyNotInherited(EPropertyName.WIDTH)) {
-                    if (cell.get(EPropertyName.WIDTH).get(EPropertyName.LENGTH).getIsAuto(cell)) {
+                if (cell.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION)) {
+                    if (cell.get(Ids.INLINE_PROGRESSION_DIMENSION).get(Ids.OPTIMUM).getIsAuto(cell)) {
                         return false;
                     }
                     if (cell.getColspan() > 1) {

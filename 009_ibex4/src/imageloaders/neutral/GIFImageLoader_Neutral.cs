@@ -6,6 +6,7 @@ using ibex4.renderer;
 using ibex4.logical;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats;
+using SixLabors.ImageSharp.Formats.Gif;
 using SixLabors.ImageSharp.PixelFormats;
 using System.Runtime.CompilerServices;
 using ibex4.logging;

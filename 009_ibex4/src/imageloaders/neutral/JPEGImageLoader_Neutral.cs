@@ -83,7 +83,8 @@ namespace ibex4.imageloaders.neutral
             var exifProfile = source.Metadata.ExifProfile;
             ushort val = 0;
 
-            if (!exifProfile.TryGetValue(SixLabors.ImageSharp.Metadata.Profiles.Exif.ExifTag.Orientation, out var value))
+            var value = exifProfile.GetValue(SixLabors.ImageSharp.Metadata.Profiles.Exif.ExifTag.Orientation);
+            if (value == null)
             {
                 return 0;
             }

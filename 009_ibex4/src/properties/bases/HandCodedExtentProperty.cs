@@ -24,14 +24,14 @@ namespace ibex4.properties.bases
                 // that only has its units set.
                 switch (rt)
                 {
-                    case (ERegionType.main):
-                    case (ERegionType.region_before):
+                    case (ERegionType.Body):
+                    case (ERegionType.Before):
                         {
                             len = getPercentageOfWidthOfParent(container);
                             break;
                         }
-                    case (ERegionType.region_after):
-                    case (ERegionType.region_start):
+                    case (ERegionType.After):
+                    case (ERegionType.Start):
                         {
                             len = getPercentageOfHeightOfParent(container);
                             break;

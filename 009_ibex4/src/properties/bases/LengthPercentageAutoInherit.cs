@@ -60,10 +60,10 @@ namespace ibex4.properties.bases
            }
            // If the ancestor sets a span itself, the result follows whether that span's optimum is
            // auto.
-           if(ancestor.GetHasPropertyNotInherited(Ids.span))
+           if(ancestor.GetHasPropertyNotInherited(Ids.SPAN))
            {
-                 Property span= ancestor.get(Ids.span);
-                 if(span.get(Ids.optimum).getIsAuto(ancestor))
+                 Property span= ancestor.get(Ids.SPAN);
+                 if(span.get(Ids.OPTIMUM).getIsAuto(ancestor))
                  {
                     return true;
                  }

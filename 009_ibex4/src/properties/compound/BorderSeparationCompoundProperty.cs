@@ -25,9 +25,9 @@ namespace ibex4.properties.compound
         {
             switch(id)
             {
-                case(ibex4.constants.Ids.inline_progression_direction):
+                case(ibex4.constants.Ids.INLINE_PROGRESSION_DIRECTION):
                     return _inlineDirection;
-                case(ibex4.constants.Ids.block_progression_direction):
+                case(ibex4.constants.Ids.BLOCK_PROGRESSION_DIRECTION):
                     return _blockDirection;
                 default:
                     throw new IbexException("No attribute is called '" + getName() + "." + ibex4.constants.Ids.names[id]);

@@ -29,11 +29,11 @@ namespace ibex4.properties.compound
         {
             switch(id)
             {
-                case(ibex4.constants.Ids.within_column):
+                case(ibex4.constants.Ids.WITHIN_COLUMN):
                     return _withinColumn;
-                case(ibex4.constants.Ids.within_line):
+                case(ibex4.constants.Ids.WITHIN_LINE):
                     return _withinLine;
-                case(ibex4.constants.Ids.within_page):
+                case(ibex4.constants.Ids.WITHIN_PAGE):
                     return _withinPage;
                 default:
                     throw new IbexException("No such attribute '" + id + "'");

@@ -58,11 +58,11 @@ namespace ibex4.properties.compound
         {
             switch (id)
             {
-                case (Ids.minimum):
+                case (Ids.MINIMUM):
                     return _minimum;
-                case (Ids.maximum):
+                case (Ids.MAXIMUM):
                     return _maximum;
-                case (Ids.optimum):
+                case (Ids.OPTIMUM):
                     return _optimum;
                 default:
                     throw new IbexException("No attribute is called '" + getName() + "." + id);

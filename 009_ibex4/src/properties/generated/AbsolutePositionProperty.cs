@@ -12,7 +12,7 @@ namespace ibex4.properties.generated
 	/// place.
 	/// </summary>
 	public static new String getPropertyName(){return "absolute-position";}
-	public override int getId(){return PropertyName.ABSOLUTE_POSITION;}
+	public override int getId(){return Ids.ABSOLUTE_POSITION;}
 
 	public override void initialise(FRenderingContext rc)
 	{

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -16,7 +17,7 @@ internal class AutoRestoreProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.AUTO_RESTORE_PROP_INDEX;
+        return (int) Ids.AUTO_RESTORE;
     }
 
 

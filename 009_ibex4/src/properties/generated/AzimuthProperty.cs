@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
 	/// Defines no initialise or getDefault, so any default comes from Property.
 	/// </summary>
 	public static new String getPropertyName(){return "azimuth";}
-	public override int getId(){return PropertyName.AZIMUTH;}
+	public override int getId(){return Ids.AZIMUTH;}
 
 	public override string getName() {return getPropertyName();}
 	public AzimuthProperty(FRenderingContext rc) : base(rc) {}

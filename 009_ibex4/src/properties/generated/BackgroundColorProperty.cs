@@ -1,6 +1,4 @@
-using TextNode = ibex4.flow.node.TextNode;
 using FRenderingContext = ibex4.renderer.FRenderingContext;
-using Character = ibex4.flow.characters.Character;
 namespace ibex4.properties.generated {
     /// <summary>
     /// 7.31.7 background-color

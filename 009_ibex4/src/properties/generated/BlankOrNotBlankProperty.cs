@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class BlankOrNotBlankProperty : StringProperty
@@ -13,7 +14,7 @@ internal class BlankOrNotBlankProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.BLANK_OR_NOT_BLANK_PROP_INDEX;
+        return (int) Ids.BLANK_OR_NOT_BLANK;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class BorderCollapseProperty : StringProperty
@@ -13,7 +14,7 @@ internal class BorderCollapseProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.BORDER_COLLAPSE_PROP_INDEX;
+        return (int) Ids.BORDER_COLLAPSE;
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using ibex4.properties.bases;
 using ibex4.properties.compound;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class BorderSeparationProperty : BorderSeparationCompoundProperty
@@ -17,7 +18,7 @@ internal class BorderSeparationProperty : BorderSeparationCompoundProperty
     /// </summary>
     public override int getId()
     {
-        return (int) ePropIndex.BORDER_SEPARATION_SUBPROPERTIES_PROP_INDEX;
+        return (int) Ids.BORDER_SEPARATION;
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
   {
 	public static new String getPropertyName(){return "bottom";}
 
-	public override int getId(){return PropertyName.BOTTOM;}
+	public override int getId(){return Ids.BOTTOM;}
 
 	public override void initialise(FRenderingContext rc)
 	{

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class CaptionSideProperty : StringProperty
@@ -13,7 +14,7 @@ internal class CaptionSideProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.CAPTION_SIDE_PROP_INDEX;
+        return (int) Ids.CAPTION_SIDE;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -17,7 +18,7 @@ internal class CaseTitleProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.CASE_TITLE_PROP_INDEX;
+        return (int) Ids.CASE_TITLE;
     }
 
 

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class ColumnCountProperty : ibex4.properties.bases.NumberInherit
@@ -13,7 +14,7 @@ internal class ColumnCountProperty : ibex4.properties.bases.NumberInherit
 
     public override int getId()
     {
-        return (int) ePropIndex.COLUMN_COUNT_PROP_INDEX;
+        return (int) Ids.COLUMN_COUNT;
     }
 
     /// <summary>

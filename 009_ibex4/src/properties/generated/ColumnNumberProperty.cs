@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -16,7 +17,7 @@ internal class ColumnNumberProperty : ibex4.properties.bases.NumberProp
 
     public override int getId()
     {
-        return (int) ePropIndex.COLUMN_NUMBER_PROP_INDEX;
+        return (int) Ids.COLUMN_NUMBER;
     }
 
 

@@ -14,7 +14,7 @@ internal class ColumnWidthProperty : ibex4.properties.bases.LengthPercentage
 
     public override int getId()
     {
-        return (int) ePropIndex.COLUMN_WIDTH_PROP_INDEX;
+        return (int) Ids.COLUMN_WIDTH;
     }
 
 

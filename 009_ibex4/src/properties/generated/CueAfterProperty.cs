@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
 	/// Defines no initialise or getDefault, so any default comes from Property.
 	/// </summary>
 	public static new String getPropertyName(){return "cue-after";}
-	public override int getId(){return PropertyName.CUE_AFTER;}
+	public override int getId(){return Ids.CUE_AFTER;}
 
 	public override string getName() {return getPropertyName();}
 	public CueAfterProperty(FRenderingContext rc) : base(rc) {}

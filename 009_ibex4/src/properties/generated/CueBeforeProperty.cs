@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class CueBeforeProperty : Property
   {
 	public static new String getPropertyName(){return "cue-before";}
-	public override int getId(){return PropertyName.CUE_BEFORE;}
+	public override int getId(){return Ids.CUE_BEFORE;}
 
 	public override string getName() {return getPropertyName();}
 	public CueBeforeProperty(FRenderingContext rc) : base(rc) {}

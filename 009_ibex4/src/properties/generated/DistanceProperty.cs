@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -17,7 +18,7 @@ internal class DistanceProperty : ibex4.properties.bases.HandCodedExtentProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.DISTANCE_SUBPROPERTIES_PROP_INDEX;
+        return (int) Ids.DISTANCE;
     }
 
     public override void initialise(FRenderingContext rc)

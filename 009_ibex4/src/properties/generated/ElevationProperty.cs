@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class ElevationProperty : Property
   {
 	public static new String getPropertyName(){return "elevation";}
-	public override int getId(){return PropertyName.ELEVATION;}
+	public override int getId(){return Ids.ELEVATION;}
 
 	public override string getName() {return getPropertyName();}
 	public ElevationProperty(FRenderingContext rc) : base(rc) {}

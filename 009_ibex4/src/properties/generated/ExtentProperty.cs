@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class ExtentProperty : ibex4.properties.bases.HandCodedExtentProperty
@@ -16,7 +17,7 @@ internal class ExtentProperty : ibex4.properties.bases.HandCodedExtentProperty
     /// </summary>
     public override int getId()
     {
-        return (int) ePropIndex.EXTENT_SUBPROPERTIES_PROP_INDEX;
+        return (int) Ids.EXTENT;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class FormatProperty : StringProperty
@@ -13,7 +14,7 @@ internal class FormatProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.FORMAT_PROP_INDEX;
+        return (int) Ids.FORMAT;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class GroupingSeparatorProperty : StringProperty
@@ -13,7 +14,7 @@ internal class GroupingSeparatorProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.GROUPING_SEPARATOR_PROP_INDEX;
+        return (int) Ids.GROUPING_SEPARATOR;
     }
 
     /// <summary>

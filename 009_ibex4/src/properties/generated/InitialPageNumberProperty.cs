@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class InitialPageNumberProperty : Property
@@ -13,7 +14,7 @@ internal class InitialPageNumberProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.INITIAL_PAGE_NUMBER_PROP_INDEX;
+        return (int) Ids.INITIAL_PAGE_NUMBER;
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using ibex4.interfaces;
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -18,7 +19,7 @@ internal class InternalDestinationProperty : StringProperty, NotParseable
 
     public override int getId()
     {
-        return (int) ePropIndex.INTERNAL_DESTINATION_PROP_INDEX;
+        return (int) Ids.INTERNAL_DESTINATION;
     }
 
 

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class LeaderLengthProperty : ibex4.properties.bases.HandCodedLeaderLengthProperty
@@ -17,7 +18,7 @@ internal class LeaderLengthProperty : ibex4.properties.bases.HandCodedLeaderLeng
     /// </summary>
     public override int getId()
     {
-        return (int) ePropIndex.LEADER_LENGTH_SUBPROPERTIES_PROP_INDEX;
+        return (int) Ids.LEADER_LENGTH;
     }
 
     public override string getName()

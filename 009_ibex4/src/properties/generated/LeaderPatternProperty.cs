@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class LeaderPatternProperty : StringProperty
@@ -13,7 +14,7 @@ internal class LeaderPatternProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.LEADER_PATTERN_PROP_INDEX;
+        return (int) Ids.LEADER_PATTERN;
     }
 
     /// <summary>

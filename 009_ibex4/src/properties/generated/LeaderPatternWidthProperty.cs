@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class LeaderPatternWidthProperty : Property
@@ -13,7 +14,7 @@ internal class LeaderPatternWidthProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.LEADER_PATTERN_WIDTH_PROP_INDEX;
+        return (int) Ids.LEADER_PATTERN_WIDTH;
     }
 
     /// <summary>

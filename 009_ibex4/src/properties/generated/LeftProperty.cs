@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
   {
 	public static new String getPropertyName(){return "left";}
 
-	public override int getId(){return PropertyName.LEFT;}
+	public override int getId(){return Ids.LEFT;}
 
 	public override void initialise(FRenderingContext rc)
 	{

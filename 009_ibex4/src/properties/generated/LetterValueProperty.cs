@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class LetterValueProperty : StringProperty
@@ -13,7 +14,7 @@ internal class LetterValueProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.LETTER_VALUE_PROP_INDEX;
+        return (int) Ids.LETTER_VALUE;
     }
 
     /// <summary>

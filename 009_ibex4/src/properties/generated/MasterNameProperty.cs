@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -16,7 +17,7 @@ internal class MasterNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.MASTER_NAME_PROP_INDEX;
+        return (int) Ids.MASTER_NAME;
     }
 
 

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class MaximumRepeatsProperty : ibex4.properties.bases.HandCodedMaximumRepeatsProperty
@@ -13,7 +14,7 @@ internal class MaximumRepeatsProperty : ibex4.properties.bases.HandCodedMaximumR
 
     public override int getId()
     {
-        return (int) ePropIndex.MAXIMUM_REPEATS_PROP_INDEX;
+        return (int) Ids.MAXIMUM_REPEATS;
     }
 
     /// <summary>

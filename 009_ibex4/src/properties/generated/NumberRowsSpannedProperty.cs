@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class NumberRowsSpannedProperty : ibex4.properties.bases.NumberProp
@@ -13,7 +14,7 @@ internal class NumberRowsSpannedProperty : ibex4.properties.bases.NumberProp
 
     public override int getId()
     {
-        return (int) ePropIndex.NUMBER_ROWS_SPANNED_PROP_INDEX;
+        return (int) Ids.NUMBER_ROWS_SPANNED;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class OddOrEvenProperty : StringProperty
@@ -13,7 +14,7 @@ internal class OddOrEvenProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.ODD_OR_EVEN_PROP_INDEX;
+        return (int) Ids.ODD_OR_EVEN;
     }
 
     /// <summary>

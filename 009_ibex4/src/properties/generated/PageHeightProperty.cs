@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class PageHeightProperty : ibex4.properties.bases.HandCodedPageHeightProperty
@@ -13,7 +14,7 @@ internal class PageHeightProperty : ibex4.properties.bases.HandCodedPageHeightPr
 
     public override int getId()
     {
-        return (int) ePropIndex.PAGE_HEIGHT_PROP_INDEX;
+        return (int) Ids.PAGE_HEIGHT;
     }
 
     /// <summary>

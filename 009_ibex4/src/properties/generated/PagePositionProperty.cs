@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class PagePositionProperty : StringProperty
@@ -13,7 +14,7 @@ internal class PagePositionProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.PAGE_POSITION_PROP_INDEX;
+        return (int) Ids.PAGE_POSITION;
     }
 
     /// <summary>

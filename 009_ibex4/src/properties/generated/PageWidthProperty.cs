@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class PageWidthProperty : ibex4.properties.bases.HandCodedPageWidthProperty
@@ -13,7 +14,7 @@ internal class PageWidthProperty : ibex4.properties.bases.HandCodedPageWidthProp
 
     public override int getId()
     {
-        return (int) ePropIndex.PAGE_WIDTH_PROP_INDEX;
+        return (int) Ids.PAGE_WIDTH;
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class PauseAfterProperty : Property
   {
 	public static new String getPropertyName(){return "pause-after";}
-	public override int getId(){return PropertyName.PAUSE_AFTER;}
+	public override int getId(){return Ids.PAUSE_AFTER;}
 
 	public override string getName() {return getPropertyName();}
 	public PauseAfterProperty(FRenderingContext rc) : base(rc) {}

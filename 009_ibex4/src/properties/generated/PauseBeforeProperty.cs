@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class PauseBeforeProperty : Property
   {
 	public static new String getPropertyName(){return "pause-before";}
-	public override int getId(){return PropertyName.PAUSE_BEFORE;}
+	public override int getId(){return Ids.PAUSE_BEFORE;}
 
 	public override string getName() {return getPropertyName();}
 	public PauseBeforeProperty(FRenderingContext rc) : base(rc) {}

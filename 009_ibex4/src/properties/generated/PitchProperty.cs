@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class PitchProperty : Property
   {
 	public static new String getPropertyName(){return "pitch";}
-	public override int getId(){return PropertyName.PITCH;}
+	public override int getId(){return Ids.PITCH;}
 
 	public override string getName() {return getPropertyName();}
 	public PitchProperty(FRenderingContext rc) : base(rc) {}

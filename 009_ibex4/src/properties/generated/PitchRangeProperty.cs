@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
   internal class PitchRangeProperty : Property
   {
 	public static new String getPropertyName(){return "pitch-range";}
-	public override int getId(){return PropertyName.PITCH_RANGE;}
+	public override int getId(){return Ids.PITCH_RANGE;}
 
 	public override string getName() {return getPropertyName();}
 	public PitchRangeProperty(FRenderingContext rc) : base(rc) {}

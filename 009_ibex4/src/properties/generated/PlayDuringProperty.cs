@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class PlayDuringProperty : Property
   {
 	public static new String getPropertyName(){return "play-during";}
-	public override int getId(){return PropertyName.PLAY_DURING;}
+	public override int getId(){return Ids.PLAY_DURING;}
 
 	public override string getName() {return getPropertyName();}
 	public PlayDuringProperty(FRenderingContext rc) : base(rc) {}

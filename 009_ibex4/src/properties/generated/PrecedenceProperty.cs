@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class PrecedenceProperty : StringProperty
@@ -13,7 +14,7 @@ internal class PrecedenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.PRECEDENCE_PROP_INDEX;
+        return (int) Ids.PRECEDENCE;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -16,7 +17,7 @@ internal class RegionNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.REGION_NAME_PROP_INDEX;
+        return (int) Ids.REGION_NAME;
     }
 
 

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class RetrieveBoundaryWithinTableProperty : StringProperty
@@ -13,7 +14,7 @@ internal class RetrieveBoundaryWithinTableProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.RETRIEVE_BOUNDARY_WITHIN_TABLE_PROP_INDEX;
+        return (int) Ids.RETRIEVE_BOUNDARY_WITHIN_TABLE;
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class RichnessProperty : Property
   {
 	public static new String getPropertyName(){return "richness";}
-	public override int getId(){return PropertyName.RICHNESS;}
+	public override int getId(){return Ids.RICHNESS;}
 
 	public override string getName() {return getPropertyName();}
 	public RichnessProperty(FRenderingContext rc) : base(rc) {}

@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
   {
 	public static new String getPropertyName(){return "right";}
 
-	public override int getId(){return PropertyName.RIGHT;}
+	public override int getId(){return Ids.RIGHT;}
 
 	public override void initialise(FRenderingContext rc)
 	{

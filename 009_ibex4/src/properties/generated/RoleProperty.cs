@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
 	/// role defaults to "none"; initialise and getDefault must stay in step.
 	/// </summary>
 	public static new String getPropertyName(){return "role";}
-	public override int getId(){return PropertyName.ROLE;}
+	public override int getId(){return Ids.ROLE;}
 
 	public override void initialise(FRenderingContext rc)
 	{

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class RuleStyleProperty : StringProperty
@@ -13,7 +14,7 @@ internal class RuleStyleProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.RULE_STYLE_PROP_INDEX;
+        return (int) Ids.RULE_STYLE;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class RuleThicknessProperty : ibex4.properties.bases.Length
@@ -13,7 +14,7 @@ internal class RuleThicknessProperty : ibex4.properties.bases.Length
 
     public override int getId()
     {
-        return (int) ePropIndex.RULE_THICKNESS_PROP_INDEX;
+        return (int) Ids.RULE_THICKNESS;
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
 	/// source-document defaults to "none"; initialise and getDefault must stay in step.
 	/// </summary>
 	public static new String getPropertyName(){return "source-document";}
-	public override int getId(){return PropertyName.SOURCE_DOCUMENT;}
+	public override int getId(){return Ids.SOURCE_DOCUMENT;}
 
 	public override void initialise(FRenderingContext rc)
 	{

@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class SpeakHeaderProperty : Property
   {
 	public static new String getPropertyName(){return "speak-header";}
-	public override int getId(){return PropertyName.SPEAK_HEADER;}
+	public override int getId(){return Ids.SPEAK_HEADER;}
 
 	public override string getName() {return getPropertyName();}
 	public SpeakHeaderProperty(FRenderingContext rc) : base(rc) {}

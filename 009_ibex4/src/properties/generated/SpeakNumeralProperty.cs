@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class SpeakNumeralProperty : Property
   {
 	public static new String getPropertyName(){return "speak-numeral";}
-	public override int getId(){return PropertyName.SPEAK_NUMERAL;}
+	public override int getId(){return Ids.SPEAK_NUMERAL;}
 
 	public override string getName() {return getPropertyName();}
 	public SpeakNumeralProperty(FRenderingContext rc) : base(rc) {}

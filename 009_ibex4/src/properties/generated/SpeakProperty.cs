@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class SpeakProperty : Property
   {
 	public static new String getPropertyName(){return "speak";}
-	public override int getId(){return PropertyName.SPEAK;}
+	public override int getId(){return Ids.SPEAK;}
 
 	public override string getName() {return getPropertyName();}
 	public SpeakProperty(FRenderingContext rc) : base(rc) {}

@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class SpeakPunctuationProperty : Property
   {
 	public static new String getPropertyName(){return "speak-punctuation";}
-	public override int getId(){return PropertyName.SPEAK_PUNCTUATION;}
+	public override int getId(){return Ids.SPEAK_PUNCTUATION;}
 
 	public override string getName() {return getPropertyName();}
 	public SpeakPunctuationProperty(FRenderingContext rc) : base(rc) {}

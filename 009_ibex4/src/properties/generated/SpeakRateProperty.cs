@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class SpeakRateProperty : Property
   {
 	public static new String getPropertyName(){return "speak-rate";}
-	public override int getId(){return PropertyName.SPEAK_RATE;}
+	public override int getId(){return Ids.SPEAK_RATE;}
 
 	public override string getName() {return getPropertyName();}
 	public SpeakRateProperty(FRenderingContext rc) : base(rc) {}

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class StartingStateProperty : Property
@@ -13,7 +14,7 @@ internal class StartingStateProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.STARTING_STATE_PROP_INDEX;
+        return (int) Ids.STARTING_STATE;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class StartsRowProperty : StringProperty
@@ -13,7 +14,7 @@ internal class StartsRowProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.STARTS_ROW_PROP_INDEX;
+        return (int) Ids.STARTS_ROW;
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace ibex4.properties.generated
   internal class StressProperty : Property
   {
 	public static new String getPropertyName(){return "stress";}
-	public override int getId(){return PropertyName.STRESS;}
+	public override int getId(){return Ids.STRESS;}
 
 	public override string getName() {return getPropertyName();}
 	public StressProperty(FRenderingContext rc) : base(rc) {}

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class TableLayoutProperty : StringProperty
@@ -13,7 +14,7 @@ internal class TableLayoutProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.TABLE_LAYOUT_PROP_INDEX;
+        return (int) Ids.TABLE_LAYOUT;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 internal class TableOmitHeaderAtBreakProperty : StringProperty
@@ -13,7 +14,7 @@ internal class TableOmitHeaderAtBreakProperty : StringProperty
 
     public override int getId()
     {
-        return (int) ePropIndex.TABLE_OMIT_HEADER_AT_BREAK_PROP_INDEX;
+        return (int) Ids.TABLE_OMIT_HEADER_AT_BREAK;
     }
 
     /// <summary>

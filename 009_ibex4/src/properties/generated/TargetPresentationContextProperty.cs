@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -17,7 +18,7 @@ internal class TargetPresentationContextProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.TARGET_PRESENTATION_CONTEXT_PROP_INDEX;
+        return (int) Ids.TARGET_PRESENTATION_CONTEXT;
     }
 
 

@@ -1,5 +1,6 @@
 using ibex4.properties.bases;
 using ibex4.renderer;
+using ibex4.constants;
 
 namespace ibex4.properties.generated;
 /// <summary>
@@ -16,7 +17,7 @@ internal class TargetStylesheetProperty : Property
 
     public override int getId()
     {
-        return (int) ePropIndex.TARGET_STYLESHEET_PROP_INDEX;
+        return (int) Ids.TARGET_STYLESHEET;
     }
 
 

@@ -11,7 +11,7 @@ namespace ibex4.properties.generated
   {
 	public static new String getPropertyName(){return "top";}
 
-	public override int getId(){return PropertyName.TOP;}
+	public override int getId(){return Ids.TOP;}
 
 	public override void initialise(FRenderingContext rc)
 	{

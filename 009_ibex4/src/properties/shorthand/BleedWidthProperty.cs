@@ -6,14 +6,14 @@ namespace ibex4.properties.shorthand
   internal class BleedWidthProperty : FourPartPropertyExpander
   {
     public BleedWidthProperty() : base(
-    	PropertyName.IBEX_BLEED_TOP_WIDTH,
-	    PropertyName.IBEX_BLEED_RIGHT_WIDTH,
-	    PropertyName.IBEX_BLEED_BOTTOM_WIDTH,
-	    PropertyName.IBEX_BLEED_LEFT_WIDTH,
-	    PropertyName.IBEX_BLEED_TOP_WIDTH,
-	    PropertyName.IBEX_BLEED_RIGHT_WIDTH,
-	    PropertyName.IBEX_BLEED_BOTTOM_WIDTH,
-	    PropertyName.IBEX_BLEED_LEFT_WIDTH,
+    	Ids.IBEX_BLEED_TOP_WIDTH,
+	    Ids.IBEX_BLEED_RIGHT_WIDTH,
+	    Ids.IBEX_BLEED_BOTTOM_WIDTH,
+	    Ids.IBEX_BLEED_LEFT_WIDTH,
+	    Ids.IBEX_BLEED_TOP_WIDTH,
+	    Ids.IBEX_BLEED_RIGHT_WIDTH,
+	    Ids.IBEX_BLEED_BOTTOM_WIDTH,
+	    Ids.IBEX_BLEED_LEFT_WIDTH,
 	    PrecisionLevels.BLEED_WIDTH)
 	{}
 

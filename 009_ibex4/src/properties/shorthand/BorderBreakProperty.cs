@@ -19,19 +19,19 @@ namespace ibex4.properties.shorthand
 	{
 		// The value is passed through as given, so all four sides always receive the same text.
 		setAttributeIfNotAlreadySet(rc, container, 
-		                            PropertyName.BORDER_START_BREAK, 
+		                            Ids.BORDER_START_BREAK, 
 		                            value, 
 		                            PrecisionLevels.BORDER);
 		setAttributeIfNotAlreadySet(rc, container, 
-		                            PropertyName.BORDER_END_BREAK, 
+		                            Ids.BORDER_END_BREAK, 
 		                            value, 
 		                            PrecisionLevels.BORDER);
 		setAttributeIfNotAlreadySet(rc, container, 
-		                            PropertyName.BORDER_BEFORE_BREAK, 
+		                            Ids.BORDER_BEFORE_BREAK, 
 		                            value, 
 		                            PrecisionLevels.BORDER);
 		setAttributeIfNotAlreadySet(rc, container, 
-		                            PropertyName.BORDER_AFTER_BREAK, 
+		                            Ids.BORDER_AFTER_BREAK, 
 		                            value, 
 		                            PrecisionLevels.BORDER);
 	}

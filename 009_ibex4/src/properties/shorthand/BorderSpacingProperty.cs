@@ -4,6 +4,7 @@ using ibex4.logging;
 using ibex4.regularex;
 using ibex4.utils.helpers;
 using System;
+using ibex4.constants;
 namespace ibex4.properties.shorthand
 {
   /// <summary>
@@ -29,18 +30,18 @@ namespace ibex4.properties.shorthand
 		Property bs = null;
 		// Reuses a border-spacing already set on this container, else creates and adds one, so
 		// both parts land on one object.
-		if (container.GetHasPropertyNotInherited(PropertyName.BORDER_SPACING))
+		if (container.GetHasPropertyNotInherited(Ids.BORDER_SPACING))
 		{
-			bs = container.get(PropertyName.BORDER_SPACING);
+			bs = container.get(Ids.BORDER_SPACING);
 		}
 		else
 		{
-			bs = rc.getFactory().makeNew(PropertyName.BORDER_SPACING);
-			container.addProperty(PropertyName.BORDER_SPACING,bs);
+			bs = rc.getFactory().makeNew(Ids.BORDER_SPACING);
+			container.addProperty(Ids.BORDER_SPACING,bs);
 		}
 
-		Property bsh = bs.get(PropertyName.BORDER_SPACING_INLINE_DIRECTION);
-		Property bsv = bs.get(PropertyName.BORDER_SPACING_BLOCK_DIRECTION);
+		Property bsh = bs.get(Ids.INLINE_PROGRESSION_DIRECTION);
+		Property bsv = bs.get(Ids.BLOCK_PROGRESSION_DIRECTION);
 		
 		// One value sets both directions; "2pt 4pt" sets inline 2pt and block 4pt.
 		if (parts.Length == 1)

@@ -11,14 +11,14 @@ namespace ibex4.properties.shorthand
     /// Arguments must stay in the order top, right, bottom, left, before, end, after, start.
     /// </summary>
     public BorderWidthProperty() : base(
-    	PropertyName.BORDER_TOP_WIDTH,
-	    PropertyName.BORDER_RIGHT_WIDTH,
-	    PropertyName.BORDER_BOTTOM_WIDTH,
-	    PropertyName.BORDER_LEFT_WIDTH,
-	    PropertyName.BORDER_BEFORE_WIDTH,
-	    PropertyName.BORDER_END_WIDTH,
-	    PropertyName.BORDER_AFTER_WIDTH,
-	    PropertyName.BORDER_START_WIDTH,
+    	Ids.BORDER_TOP_WIDTH,
+	    Ids.BORDER_RIGHT_WIDTH,
+	    Ids.BORDER_BOTTOM_WIDTH,
+	    Ids.BORDER_LEFT_WIDTH,
+	    Ids.BORDER_BEFORE_WIDTH,
+	    Ids.BORDER_END_WIDTH,
+	    Ids.BORDER_AFTER_WIDTH,
+	    Ids.BORDER_START_WIDTH,
 	    PrecisionLevels.BORDER_WIDTH)
 	{}
 

@@ -13,10 +13,10 @@ namespace ibex4.properties.shorthand
   {
     public MarginProperty() : base(
     //the last four arguments (abstract properties) are meaningless for margins, just for generalisation
-    	PropertyName.MARGIN_TOP,
-	    PropertyName.MARGIN_RIGHT,
-	    PropertyName.MARGIN_BOTTOM,
-	    PropertyName.MARGIN_LEFT,
+    	Ids.MARGIN_TOP,
+	    Ids.MARGIN_RIGHT,
+	    Ids.MARGIN_BOTTOM,
+	    Ids.MARGIN_LEFT,
 	    0,0,0,0,
 		PrecisionLevels.MARGIN)
 	{}

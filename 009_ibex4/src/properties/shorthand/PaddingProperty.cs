@@ -9,14 +9,14 @@ namespace ibex4.properties.shorthand
     /// start.
     /// </summary>
     public PaddingProperty() : base(
-    	PropertyName.PADDING_TOP,
-	    PropertyName.PADDING_RIGHT,
-	    PropertyName.PADDING_BOTTOM,
-	    PropertyName.PADDING_LEFT,
-	    PropertyName.PADDING_BEFORE,
-	    PropertyName.PADDING_END,
-	    PropertyName.PADDING_AFTER,
-	    PropertyName.PADDING_START,
+    	Ids.PADDING_TOP,
+	    Ids.PADDING_RIGHT,
+	    Ids.PADDING_BOTTOM,
+	    Ids.PADDING_LEFT,
+	    Ids.PADDING_BEFORE,
+	    Ids.PADDING_END,
+	    Ids.PADDING_AFTER,
+	    Ids.PADDING_START,
 	    PrecisionLevels.PADDING
 	    )
 	{}

@@ -9,7 +9,7 @@ namespace ibex4.properties.shorthand
   /// </summary>
   internal class PageBreakAfterProperty : PageBreakExpanderProperty
   {
-	public PageBreakAfterProperty() : base(PropertyName.BREAK_AFTER,PropertyName.KEEP_WITH_NEXT,PrecisionLevels.PAGE_BREAK_AFTER) {}
+	public PageBreakAfterProperty() : base(Ids.BREAK_AFTER,Ids.KEEP_WITH_NEXT,PrecisionLevels.PAGE_BREAK_AFTER) {}
 	public override string getName() {return getPropertyName();}
     public new static String getPropertyName() {return "page-break-after";}
   }

@@ -9,7 +9,7 @@ namespace ibex4.properties.shorthand
   /// </summary>
   internal class PageBreakBeforeProperty : PageBreakExpanderProperty
   {
-	public PageBreakBeforeProperty() : base(PropertyName.BREAK_BEFORE,PropertyName.KEEP_WITH_NEXT,PrecisionLevels.PAGE_BREAK_BEFORE) {}
+	public PageBreakBeforeProperty() : base(Ids.BREAK_BEFORE,Ids.KEEP_WITH_NEXT,PrecisionLevels.PAGE_BREAK_BEFORE) {}
 	public override string getName() {return getPropertyName();}
     public new static String getPropertyName() {return "page-break-before";}
   }

@@ -24,12 +24,12 @@ namespace ibex4.properties.shorthand
     {
 		if ("auto".Equals(s))
 		{
-	        setAttributeIfNotAlreadySet(rc,container,PropertyName.KEEP_WITH_NEXT,"auto",PrecisionLevels.PAGE_BREAK_INSIDE);
+	        setAttributeIfNotAlreadySet(rc,container,Ids.KEEP_WITH_NEXT,"auto",PrecisionLevels.PAGE_BREAK_INSIDE);
 		}
 		else if ("avoid".Equals(s))
 		{ 
 	        // "avoid" is expressed by setting keep-with-next to "always".
-	        setAttributeIfNotAlreadySet(rc,container,PropertyName.KEEP_WITH_NEXT,"always",PrecisionLevels.PAGE_BREAK_INSIDE);
+	        setAttributeIfNotAlreadySet(rc,container,Ids.KEEP_WITH_NEXT,"always",PrecisionLevels.PAGE_BREAK_INSIDE);
 	    }
 		else
 		{

@@ -18,23 +18,23 @@ namespace ibex4.properties.shorthand
 	{
 		if ("static".Equals(s))
 		{
-			setAttributeIfNotAlreadySet(rc, container,PropertyName.POSITION,"static",PrecisionLevels.POSITION);
+			setAttributeIfNotAlreadySet(rc, container,Ids.POSITION,"static",PrecisionLevels.POSITION);
 		}
 		else if ("relative".Equals(s))
 		{
-			setAttributeIfNotAlreadySet(rc, container,PropertyName.POSITION,"relative",PrecisionLevels.POSITION);
+			setAttributeIfNotAlreadySet(rc, container,Ids.POSITION,"relative",PrecisionLevels.POSITION);
 		}
 		else if ("absolute".Equals(s))
 		{
 			// "absolute" and "fixed" keep position static and carry the mode in absolute-position
 			// instead.
-			setAttributeIfNotAlreadySet(rc, container,PropertyName.POSITION,"static",PrecisionLevels.POSITION);
-			setAttributeIfNotAlreadySet(rc, container,PropertyName.ABSOLUTE_POSITION,"absolute",PrecisionLevels.POSITION);
+			setAttributeIfNotAlreadySet(rc, container,Ids.POSITION,"static",PrecisionLevels.POSITION);
+			setAttributeIfNotAlreadySet(rc, container,Ids.ABSOLUTE_POSITION,"absolute",PrecisionLevels.POSITION);
 		}
 		else if ("fixed".Equals(s))
 		{
-			setAttributeIfNotAlreadySet(rc, container,PropertyName.POSITION,"static",PrecisionLevels.POSITION);
-			setAttributeIfNotAlreadySet(rc, container,PropertyName.ABSOLUTE_POSITION,"fixed",PrecisionLevels.POSITION);
+			setAttributeIfNotAlreadySet(rc, container,Ids.POSITION,"static",PrecisionLevels.POSITION);
+			setAttributeIfNotAlreadySet(rc, container,Ids.ABSOLUTE_POSITION,"fixed",PrecisionLevels.POSITION);
 		}
 		else
 		{

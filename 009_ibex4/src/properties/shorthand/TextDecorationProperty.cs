@@ -29,42 +29,42 @@ namespace ibex4.properties.shorthand
 		if (s.IndexOf("no-overline") != -1)
 		{
 			setAttributeIfNotAlreadySet(
-	            rc,container,PropertyName.OVERLINE,"no-overline",
+	            rc,container,Ids.TEXT_DECORATION_OVERLINE,"no-overline",
 	            PrecisionLevels.NOT_FROM_SHORTHAND
 	        );
         } 
         else if (s.IndexOf("overline") != -1)
         {
         	setAttributeIfNotAlreadySet(
-	            rc,container,PropertyName.OVERLINE,"overline",
+	            rc,container,Ids.TEXT_DECORATION_OVERLINE,"overline",
 	            PrecisionLevels.NOT_FROM_SHORTHAND
 	        );
         }
         if (s.IndexOf("no-underline") != -1)
 		{
         	setAttributeIfNotAlreadySet(
-	            rc,container,PropertyName.UNDERLINE,"no-underline",
+	            rc,container,Ids.TEXT_DECORATION_UNDERLINE,"no-underline",
 	            PrecisionLevels.NOT_FROM_SHORTHAND
 	        );
         } 
         else if (s.IndexOf("underline") != -1) 
         {
 	        setAttributeIfNotAlreadySet(
-	            rc,container,PropertyName.UNDERLINE,"underline",
+	            rc,container,Ids.TEXT_DECORATION_UNDERLINE,"underline",
 	            PrecisionLevels.NOT_FROM_SHORTHAND
 	        );
         }
         if (s.IndexOf("no-line-through") != -1)
 		{
 	        setAttributeIfNotAlreadySet(
-	            rc,container,PropertyName.LINE_THROUGH,"no-line-through",
+	            rc,container,Ids.TEXT_DECORATION_LINE_THROUGH,"no-line-through",
 	            PrecisionLevels.NOT_FROM_SHORTHAND
 	        );   
 		} 
 		else if (s.IndexOf("line-through") != -1)
 		{
 	        setAttributeIfNotAlreadySet(
-	            rc,container,PropertyName.LINE_THROUGH,"line-through",
+	            rc,container,Ids.TEXT_DECORATION_LINE_THROUGH,"line-through",
 	            PrecisionLevels.NOT_FROM_SHORTHAND
 	        );
 		}

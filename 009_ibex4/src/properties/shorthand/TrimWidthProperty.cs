@@ -6,14 +6,14 @@ namespace ibex4.properties.shorthand
   internal class TrimWidthProperty : FourPartPropertyExpander
   {
     public TrimWidthProperty() : base(
-    	PropertyName.IBEX_TRIM_TOP_WIDTH,
-	    PropertyName.IBEX_TRIM_RIGHT_WIDTH,
-	    PropertyName.IBEX_TRIM_BOTTOM_WIDTH,
-	    PropertyName.IBEX_TRIM_LEFT_WIDTH,
-	    PropertyName.IBEX_TRIM_TOP_WIDTH,
-	    PropertyName.IBEX_TRIM_RIGHT_WIDTH,
-	    PropertyName.IBEX_TRIM_BOTTOM_WIDTH,
-	    PropertyName.IBEX_TRIM_LEFT_WIDTH,
+    	Ids.IBEX_TRIM_TOP_WIDTH,
+	    Ids.IBEX_TRIM_RIGHT_WIDTH,
+	    Ids.IBEX_TRIM_BOTTOM_WIDTH,
+	    Ids.IBEX_TRIM_LEFT_WIDTH,
+	    Ids.IBEX_TRIM_TOP_WIDTH,
+	    Ids.IBEX_TRIM_RIGHT_WIDTH,
+	    Ids.IBEX_TRIM_BOTTOM_WIDTH,
+	    Ids.IBEX_TRIM_LEFT_WIDTH,
 	    PrecisionLevels.TRIM_WIDTH)
 	{}
 

@@ -20,19 +20,19 @@ namespace ibex4.properties.shorthand
 		if ("normal".Equals(white_space))
 		{
 		    setAttributeIfNotAlreadySet(rc, container, 
-		    							PropertyName.LINEFEED_TREATMENT, 
+		    							Ids.LINEFEED_TREATMENT, 
 		    							"treat-as-space",
 		                                PrecisionLevels.WHITE_SPACE);
 		    setAttributeIfNotAlreadySet(rc, container, 
-		                                PropertyName.WHITE_SPACE_COLLAPSE, 
+		                                Ids.WHITE_SPACE_COLLAPSE, 
 		                                "true",
 		                                PrecisionLevels.WHITE_SPACE);
 		    setAttributeIfNotAlreadySet(rc, container, 
-		                                PropertyName.WHITE_SPACE_TREATMENT, 
+		                                Ids.WHITE_SPACE_TREATMENT, 
 		                                "ignore-if-surrounding-linefeed",
 		                                PrecisionLevels.WHITE_SPACE);
 		    setAttributeIfNotAlreadySet(rc, container, 
-		                                PropertyName.WRAP_OPTION, 
+		                                Ids.WRAP_OPTION, 
 		                                "wrap",
 		                                PrecisionLevels.WHITE_SPACE);
 	    }
@@ -40,19 +40,19 @@ namespace ibex4.properties.shorthand
 	    {
 	        // "pre" preserves linefeeds and spaces, turns collapsing off and disables wrapping.
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.LINEFEED_TREATMENT, 
+	                                    Ids.LINEFEED_TREATMENT, 
 	                                    "preserve",
 	                                    PrecisionLevels.WHITE_SPACE);
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.WHITE_SPACE_COLLAPSE, 
+	                                    Ids.WHITE_SPACE_COLLAPSE, 
 	                                    "false",
 	                                    PrecisionLevels.WHITE_SPACE);
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.WHITE_SPACE_TREATMENT,
+	                                    Ids.WHITE_SPACE_TREATMENT,
 	                                    "preserve",
 	                                    PrecisionLevels.WHITE_SPACE);
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.WRAP_OPTION, 
+	                                    Ids.WRAP_OPTION, 
 	                                    "no-wrap",
 	                                    PrecisionLevels.WHITE_SPACE);
 	    }
@@ -60,19 +60,19 @@ namespace ibex4.properties.shorthand
 	    {
 	        // "no-wrap" matches "normal" except that wrapping is off.
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.LINEFEED_TREATMENT, 
+	                                    Ids.LINEFEED_TREATMENT, 
 	                                    "treat-as-space",
 	                                    PrecisionLevels.WHITE_SPACE);
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.WHITE_SPACE_COLLAPSE, 
+	                                    Ids.WHITE_SPACE_COLLAPSE, 
 	                                    "true",
 	                                    PrecisionLevels.WHITE_SPACE);
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.WHITE_SPACE_TREATMENT, 
+	                                    Ids.WHITE_SPACE_TREATMENT, 
 	                                    "ignore-if-surrounding-linefeed",
 	                                    PrecisionLevels.WHITE_SPACE);
 	        setAttributeIfNotAlreadySet(rc, container, 
-	                                    PropertyName.WRAP_OPTION, 
+	                                    Ids.WRAP_OPTION, 
 	                                    "no-wrap",
 	                                    PrecisionLevels.WHITE_SPACE);
 		}

@@ -2,6 +2,7 @@ using ibex4.formattingobjects;
 using ibex4.properties;
 using ibex4.renderer;
 using ibex4.xml;
+using ibex4.constants;
 
 namespace ibex4.reading.properties;
 
@@ -19,11 +20,11 @@ internal class PropertiesCustomEventHandler : XMLEventHandler
 
         // The name must be set on this element itself, not inherited, so a parent's name never
         // produces a duplicate entry.
-        if (evnt.context.document != null && node.GetHasPropertyNotInherited((int)EProperty.IBEX_NAME))
+        if (evnt.context.document != null && node.GetHasPropertyNotInherited((int)Ids.NAME))
         {
-            string customAttributeName = node.get((int)EProperty.IBEX_NAME).getSpecifiedWithUnits();
+            string customAttributeName = node.get((int)Ids.NAME).getSpecifiedWithUnits();
             // The value is read without checking that it was specified; only the name is tested.
-            string customAttributeValue = node.get((int)EProperty.IBEX_VALUE).getSpecifiedWithUnits();
+            string customAttributeValue = node.get((int)Ids.VALUE).getSpecifiedWithUnits();
             evnt.context.document.addCustomAttribute(customAttributeName, customAttributeValue);
         }
     }

@@ -9,7 +9,6 @@ using ibex4.renderer;
 using ibex4.svg.nodes;
 using ibex4.svg.properties;
 using ibex4.utils.helpers;
-using NamedColour = ibex4.utils.helpers.ColourHelper.NamedColour;
 namespace ibex4.svg.nodewriters {
 #nullable disable warnings
 

@@ -53,9 +53,9 @@ class ColumnWidthCalculatorAuto: IColumnWidthCalculator
       int column_index_zero_based = column_number_one_based-1;
 
 
-      if(tableColumn.GetHasPropertyNotInherited(Ids.pi_column_width))
+      if(tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
       {
-        Property property = tableColumn.get(Ids.pi_column_width);
+        Property property = tableColumn.get(Ids.COLUMN_WIDTH);
 
         if(property != null)
           if(!property.getIsAuto(tableColumn))

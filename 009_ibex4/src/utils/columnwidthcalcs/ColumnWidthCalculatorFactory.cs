@@ -24,14 +24,14 @@ class ColumnWidthCalculatorFactory
       int definedCodedXMM = 0;
       foreach (FOTableColumn tableColumn in columns)
       {
-        if (!tableColumn.GetHasPropertyNotInherited(Ids.pi_column_width))
+        if (!tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
         {
           codedXMMInTableColumn++;
           codedTableColumn = tableColumn;
         }
         else
         {
-          string s = tableColumn.get(Ids.pi_column_width).getSpecifiedWithUnits();
+          string s = tableColumn.get(Ids.COLUMN_WIDTH).getSpecifiedWithUnits();
           // Any proportional width sets the count to 2, which prevents the single-column fill-in
           // below.
           if (s != null && s.StartsWith("proportional"))
@@ -39,7 +39,7 @@ class ColumnWidthCalculatorFactory
             codedXMMInTableColumn = 2;
             break;
           }
-          definedCodedXMM += tableColumn.get(Ids.pi_column_width).getMps(tableColumn);
+          definedCodedXMM += tableColumn.get(Ids.COLUMN_WIDTH).getMps(tableColumn);
         }
       }
 
@@ -51,14 +51,14 @@ class ColumnWidthCalculatorFactory
         int autoIPD = table.content_ipd - definedCodedXMM;
         if (autoIPD > 0)
         {
-          Property newProperty = rc.getFactory().makeNew(Ids.pi_column_width);
+          Property newProperty = rc.getFactory().makeNew(Ids.COLUMN_WIDTH);
           newProperty.setSpecified(rc, IntHelper.stringFromLong((int)(autoIPD * 0.001f)) + "pt");
-          codedTableColumn.addProperty(Ids.pi_column_width, newProperty);
+          codedTableColumn.addProperty(Ids.COLUMN_WIDTH, newProperty);
         }
       }
     }
 
-    string strTableLayout = table.get(Ids.pi_table_layout).getString(table);
+    string strTableLayout = table.get(Ids.TABLE_LAYOUT).getString(table);
     bool bFixed = false;
     if ("fixed".Equals(strTableLayout))
     {
@@ -70,7 +70,7 @@ class ColumnWidthCalculatorFactory
       bFixed = true;
       foreach (FOTableColumn tableColumn in columns)
       {
-        if (!tableColumn.GetHasPropertyNotInherited(Ids.pi_column_width))
+        if (!tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
         {
           bFixed = false;
           break;
@@ -93,7 +93,7 @@ class ColumnWidthCalculatorFactory
 
         foreach (FOTableColumn tableColumn in columns)
         {
-          if (tableColumn.GetHasPropertyNotInherited(Ids.pi_column_width))
+          if (tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
           {
             atLeastOneColumn = true;
           }
@@ -126,9 +126,9 @@ class ColumnWidthCalculatorFactory
       {
         foreach (FOTableColumn tableColumn in columns)
         {
-          if (tableColumn.GetHasPropertyNotInherited(Ids.pi_column_width))
+          if (tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
           {
-            string s = tableColumn.get(Ids.pi_column_width).getString(tableColumn);
+            string s = tableColumn.get(Ids.COLUMN_WIDTH).getString(tableColumn);
             if (s != null && s.StartsWith("proportional-column-width"))
             {
               Logger.getLogger().warning("error on fo:table-column from " + tableColumn.getXMLLocation() +

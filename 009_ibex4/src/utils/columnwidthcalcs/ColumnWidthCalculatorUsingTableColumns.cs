@@ -36,7 +36,7 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
     #region fill the fixed and proportional columns lists and the total_widths_mps
     foreach (FOTableColumn tableColumn in tableColumns)
     {
-      Property property = tableColumn.get(Ids.pi_column_width);
+      Property property = tableColumn.get(Ids.COLUMN_WIDTH);
       string	raw_value = property.getString(tableColumn);
 
       // get the column number
@@ -49,7 +49,7 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
       {
         StringBuilder sb = new StringBuilder();
         sb.Append("table-column").Append(" element has no ")
-          .Append(Ids.names[Ids.pi_column_width]).Append(" attribute");
+          .Append(Ids.names[Ids.COLUMN_WIDTH]).Append(" attribute");
         Logger.getLogger().warning(sb.ToString());
         // A column without a width is logged, placed at column 1 and given a default width of 3cm.
         next_column_number_one_based = 1;
@@ -115,9 +115,9 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
           dummy_table_column.setCorrectColumnNumberZeroBased(correct_column_number_zero_based);
           proportionalWidths.push_back(dummy_table_column);
           // proportional with of 1, so that it gets things with no value
-          Property	dummy_table_column_with_property = rc.getFactory().makeNew(Ids.pi_column_width);
+          Property	dummy_table_column_with_property = rc.getFactory().makeNew(Ids.COLUMN_WIDTH);
           dummy_table_column_with_property.setSpecified(rc,"proportional-column-width(1)");
-          dummy_table_column.addProperty(Ids.pi_column_width,dummy_table_column_with_property);
+          dummy_table_column.addProperty(Ids.COLUMN_WIDTH,dummy_table_column_with_property);
         }
       }
     }
@@ -156,7 +156,7 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
       float	total_proportions = 0;
       foreach (FOTableColumn tableColumn in proportionalWidths)
       {
-        string	raw_value = tableColumn.get(Ids.pi_column_width).getString(tableColumn);
+        string	raw_value = tableColumn.get(Ids.COLUMN_WIDTH).getString(tableColumn);
 
         try
         {

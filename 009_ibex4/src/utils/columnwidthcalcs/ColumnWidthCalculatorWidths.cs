@@ -179,7 +179,7 @@ class ColumnWidthCalculatorWidths: IColumnWidthCalculator
         // found writes a negative value.
         string w = System.Convert.ToString(aWIDTHS[i]*0.001f, ByteHelper.NZFormat);
 
-        tableColumn.setProperty(Ids.pi_column_width, w+"pt");
+        tableColumn.setProperty(Ids.COLUMN_WIDTH, w+"pt");
         table.addColumn(tableColumn);
       }
     }

@@ -13,6 +13,7 @@ using ibex4.logical;
 using ibex4.properties;
 using ibex4.regularex;
 using ibex4.renderer;
+using ibex4.constants;
 
 // Generates background image and background color objects according to
 // rules specified in
@@ -42,7 +43,7 @@ internal class BackgroundCreator
 		if (_source.background_color == null || _source.background_color.getIsTransparent()) {
 			need_to_make_background_color = false;
 		}
-		Property background_image_prop = _source.get(FOTypes.background_image);
+		Property background_image_prop = _source.get(Ids.BACKGROUND_IMAGE);
 		if (background_image_prop.getIsNone()) {
 			need_to_make_background_image = false;
 		}
@@ -87,9 +88,9 @@ internal class BackgroundCreator
 		}
 		// This stays -1 when internal_gridsize is absent or cannot be read as an integer.
 		int mp_internal_gridsize = -1;
-		if (_source.GetHasPropertyNotInherited(FOTypes.internal_gridsize)) {
+		if (_source.GetHasPropertyNotInherited(Ids.DPI)) {
 			try {
-				mp_internal_gridsize = _source.get(FOTypes.internal_gridsize).getInteger(_source);
+				mp_internal_gridsize = _source.get(Ids.DPI).getInteger(_source);
 			} catch (Exception) {
 				// If this fails, continue.
 			}
@@ -122,9 +123,9 @@ internal class BackgroundCreator
 		// http://www.w3.org/TR/CSS21/colors.html#propdef-background
 		//
 		// background-position
-		Property background_position_x    = _source.get(FOTypes.background_position_horizontal);
-		Property background_position_y    = _source.get(FOTypes.background_position_vertical);
-		Property background_repeat_prop   = _source.get(FOTypes.background_repeat);
+		Property background_position_x    = _source.get(Ids.BACKGROUND_POSITION_HORIZONTAL);
+		Property background_position_y    = _source.get(Ids.BACKGROUND_POSITION_VERTICAL);
+		Property background_repeat_prop   = _source.get(Ids.BACKGROUND_REPEAT);
 		
 		string  horiz_val  = background_position_x.getSpecifiedWithUnits();
 		string  vert_val   = background_position_y.getSpecifiedWithUnits();

@@ -12,7 +12,7 @@ internal abstract class SeparationHelper
     /// </summary>
     public static bool getIsSeparate(ObjectWithAttributes source)
     {
-        var sep = source.@get(EPropertyEnum.border_collapse).getString(source);
+        var sep = source.@get(Ids.BORDER_COLLAPSE).getString(source);
         if ("separate".Equals(sep)) return true;
         return false;
     }
@@ -28,8 +28,8 @@ internal abstract class SeparationHelper
     public static int getBlockProgressionDimension(ObjectWithAttributes source)
     {
         return
-            ((BorderSeparationProperty)source.@get(EPropertyEnum.border_separation))
-            .@get(EPropertyEnum.block_progression_dimension)
+            ((BorderSeparationProperty)source.@get(Ids.BORDER_SEPARATION))
+            .@get(Ids.BLOCK_PROGRESSION_DIMENSION)
             .getMps(source);
     }
 
@@ -39,8 +39,8 @@ internal abstract class SeparationHelper
     public static int getInlineProgressionDimension(ObjectWithAttributes source)
     {
         return
-            ((BorderSeparationProperty)source.@get(EPropertyEnum.border_separation))
-            .@get(EPropertyEnum.inline_progression_dimension)
+            ((BorderSeparationProperty)source.@get(Ids.BORDER_SEPARATION))
+            .@get(Ids.INLINE_PROGRESSION_DIMENSION)
             .getMps(source);
     }
 }

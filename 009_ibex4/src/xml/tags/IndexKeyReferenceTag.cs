@@ -1,5 +1,6 @@
 using ibex4.logical;
 using ibex4.collections;
+using ibex4.intermediateformat;
 using ibex4.formattingobjects;
 using ibex4.logging;
 using ibex4.renderer;

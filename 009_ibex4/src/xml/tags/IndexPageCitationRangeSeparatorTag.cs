@@ -3,6 +3,7 @@ using ibex4.formattingobjects;
 using ibex4.logging;
 using ibex4.renderer;
 using ibex4.collections;
+using ibex4.intermediateformat;
 
 namespace ibex4.xml.tags;
 

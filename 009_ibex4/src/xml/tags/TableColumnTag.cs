@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.intermediateformat;
 using ibex4.constants;
 using ibex4.exceptions;
 using ibex4.formattingobjects.tables;

@@ -1,5 +1,6 @@
 using System;
 using ibex4.collections;
+using ibex4.intermediateformat;
 using ibex4.exceptions;
 using ibex4.formattingobjects.tables;
 using ibex4.logging;

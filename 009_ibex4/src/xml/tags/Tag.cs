@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.intermediateformat;
 using ibex4.interfaces;
 using ibex4.logging;
 using ibex4.logical;

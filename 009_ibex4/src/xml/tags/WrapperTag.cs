@@ -4,7 +4,9 @@ using ibex4.formattingobjects.inline;
 using ibex4.logging;
 using ibex4.renderer;
 using ibex4.collections;
+using ibex4.intermediateformat;
 using ibex4.interfaces;
+using ibex4.constants;
 
 namespace ibex4.xml.tags;
 
@@ -35,7 +37,7 @@ internal class WrapperTag :TagForElementsWhichCanBeBlockOrInline
         if (o != null && o is FOWrapper && o.ObjectNumberInternal == rc.getLastAllocatedObjectNumber())
         {
             FOWrapper fow = (FOWrapper)o;
-            if (fow.GetHasPropertyNotInherited(Property.LEFT) || fow.GetHasPropertyNotInherited(Property.RIGHT))
+            if (fow.GetHasPropertyNotInherited(Ids.LEFT) || fow.GetHasPropertyNotInherited(Ids.RIGHT))
             {
                 ObjectWithAttributes o2 = (ObjectWithAttributes)context.peek();
                 if (o2 != null)

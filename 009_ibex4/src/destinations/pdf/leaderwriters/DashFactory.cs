@@ -3,6 +3,7 @@ using ibex4.formattingobjects.inline;
 using ibex4.renderer;
 using ibex4.utils;
 using ibex4.logical;
+using ibex4.constants;
 namespace ibex4.destinations.pdf.leaderwriters
 {
     /// <summary>
@@ -58,11 +59,11 @@ namespace ibex4.destinations.pdf.leaderwriters
         }
         private static int getThickness(FOLeader word)
         {
-            return word.get(IndexNumbers._150_rule_thickness).getMps(word);
+            return word.get(Ids.RULE_THICKNESS).getMps(word);
         }
         private static void applyAlignmentAdjust(FOLeader word, XY start, XY end)
         {
-            String adjust = word.get(IndexNumbers._92_alignment_adjust).getString(word);
+            String adjust = word.get(Ids.ALIGNMENT_ADJUST).getString(word);
             return;
         }
         private static void getWritableGraphics000(FSegmentListWrapper result, FOLeader word, FRenderingContext rc)

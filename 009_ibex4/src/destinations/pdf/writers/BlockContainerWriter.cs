@@ -27,11 +27,11 @@ namespace ibex4.destinations.pdf.writers
         {
             // Note the overflow might be hidden, but the the HEIGHT=100%
             // delivers min(resolved%, ...) 
-            if (!writee.GetHasPropertyNotInherited(ibex4.constants.Property.OVERFLOW))
+            if (!writee.GetHasPropertyNotInherited(ibex4.constants.Ids.OVERFLOW))
             {
                 return false;
             }
-            string specified = writee[ibex4.constants.Property.OVERFLOW].getSpecifiedWithUnits();
+            string specified = writee[ibex4.constants.Ids.OVERFLOW].getSpecifiedWithUnits();
             if ("hidden".Equals(specified))
             {
                 return true;

@@ -1,5 +1,4 @@
 using System;
-using Rule = ibex4.constants.Rule;
 using AreaStack = ibex4.collections.AreaStack;
 using ObjectWithAttributes = ibex4.logical.ObjectWithAttributes;
 using FOTableCell = ibex4.formattingobjects.tables.FOTableCell;

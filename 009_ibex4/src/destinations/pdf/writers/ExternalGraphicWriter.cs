@@ -1,27 +1,15 @@
 using System;
-using ReferenceIterator = ibex4.interfaces.ReferenceIterator;
-using StatefulCounter = ibex4.destinations.pdf.primitives.StatefulCounter;
-using Length = ibex4.attributes.Length;
 using FInlineLevelNode = ibex4.formattingobjects.inline.FInlineLevelNode;
 using FOExternalGraphic = ibex4.formattingobjects.inline.FOExternalGraphic;
 using FRenderingContext = ibex4.renderer.FRenderingContext;
 using AreaStack = ibex4.collections.AreaStack;
 using TransformationStack = ibex4.collections.TransformationStack;
 using ObjectWithAttributes = ibex4.logical.ObjectWithAttributes;
-using LengthPair = ibex4.attributes.LengthPair;
-using DestinationData = ibex4.destinations.pdf.links.DestinationData;
-using HyperlinkAnnotation = ibex4.destinations.pdf.links.HyperlinkAnnotation;
-using PDFAnnotation = ibex4.destinations.pdf.links.PDFAnnotation;
 using Name = ibex4.destinations.pdf.primitives.Name;
 using LogicalImage = ibex4.logical.LogicalImage;
-using PrimitiveString = ibex4.destinations.pdf.primitives.PrimitiveString;
 using FPDFObjectNum = ibex4.renderer.FPDFObjectNum;
 using ClipRect = ibex4.utils.ClipRect;
-using ZipFile = ibex4.resources.ZipFile;
 using VectorImage = ibex4.imageloaders.VectorImage;
-using FOInlineLevelNode = ibex4.formattingobjects.inline.FOInlineLevelNode;
-using LeaderVisitor = ibex4.interfaces.LeaderVisitor;
-using LeaderHandlerAdapter = ibex4.interfaces.LeaderHandlerAdapter;
 using ibex4.formattingobjects;
 using ibex4.logical;
 using ibex4.imageloaders;
@@ -130,7 +118,7 @@ namespace ibex4.destinations.pdf.writers
             FRenderingContext rc = adapter.getRC();
             ClipRect clip_rect = null;
             // Only an overflow value of "hidden" clips the image, and the clip is the content box.
-            if ("hidden".Equals(word[ibex4.constants.Property.OVERFLOW].getString(word)))
+            if ("hidden".Equals(word[ibex4.constants.Ids.OVERFLOW].getString(word)))
             {
                 clip_rect = new ClipRect();
                 clip_rect.inline_progression_dimension = word.content_ipd;
@@ -185,7 +173,7 @@ namespace ibex4.destinations.pdf.writers
 
             FRenderingContext rc = adapter.getRC();
             ClipRect clip_rect = null;
-            if ("hidden".Equals(word[ibex4.constants.Property.OVERFLOW].getString(word)))
+            if ("hidden".Equals(word[ibex4.constants.Ids.OVERFLOW].getString(word)))
             {
                 clip_rect = new ClipRect();
                 clip_rect.inline_progression_dimension = word.content_ipd;

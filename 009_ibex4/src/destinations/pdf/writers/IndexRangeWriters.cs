@@ -1,13 +1,11 @@
 using System;
+using ibex4.constants;
 using BlockOrInlineLevelNode = ibex4.formattingobjects.BlockOrInlineLevelNode;
 using ObjectWithAttributes = ibex4.logical.ObjectWithAttributes;
 using FRenderingContext = ibex4.renderer.FRenderingContext;
-using Property = ibex4.constants.Property;
-using InlineContainer = ibex4.formattingobjects.FOContainer;
 using AreaStack = ibex4.collections.AreaStack;
 using TransformationStack = ibex4.collections.TransformationStack;
 using EPassType = ibex4.constants.EPassType;
-using AreaLevelNode = ibex4.formattingobjects.AreaLevelNode;
 
 
 namespace ibex4.destinations.pdf.writers
@@ -41,10 +39,10 @@ namespace ibex4.destinations.pdf.writers
             
             // A begin entry is recorded only when the class property is set on this node itself.
             // The key is read without such a check.
-            if (word.GetHasPropertyNotInherited(Property.CLASS))
+            if (word.GetHasPropertyNotInherited(Ids.INDEX_CLASS))
             {
-                string indexClass = word[ibex4.constants.Property.CLASS].getString(word);
-                string indexKey = word[ibex4.constants.Property.KEY].getString(word);
+                string indexClass = word[ibex4.constants.Ids.INDEX_CLASS].getString(word);
+                string indexKey = word[ibex4.constants.Ids.INDEX_KEY].getString(word);
                 // The begin entry records only the physical page number.
                 rc.addIndexBeginEntry(indexClass, indexKey, word, rc.getPageNumberPhysical());
             }

@@ -1,19 +1,12 @@
 using System;
-using ReferenceIterator = ibex4.interfaces.ReferenceIterator;
 using AreaStack = ibex4.collections.AreaStack;
 using TransformationStack = ibex4.collections.TransformationStack;
 using ObjectWithAttributes = ibex4.logical.ObjectWithAttributes;
 using EPassType = ibex4.constants.EPassType;
 using InlineLevelNode = ibex4.formattingobjects.BlockOrInlineLevelNode;
-using ContentLevelNode = ibex4.formattingobjects.AreaLevelNode;
 using FInlineNode = ibex4.formattingobjects.inline.FInlineLevelNode;
-using FOInlineNode = ibex4.formattingobjects.inline.FOInlineLevelNode;
-using InlineVisitor = ibex4.interfaces.InlineVisitor;
-using ReferenceParent = ibex4.interfaces.ReferenceParent;
-using InlineHandlerAdapter = ibex4.interfaces.InlineHandlerAdapter;
 using FRenderingContext = ibex4.renderer.FRenderingContext;
 using FLogicalPage = ibex4.logical.FLogicalPage;
-using ElementList = ibex4.collections.ElementList;
 
 using StaticContent = ibex4.formattingobjects.FOStaticContent;
 using PageSequence = ibex4.formattingobjects.FOPageSequence;
@@ -22,17 +15,9 @@ using FOLeader = ibex4.formattingobjects.inline.FOLeader;
 using ExternalGraphic = ibex4.formattingobjects.inline.FOExternalGraphic;
 using FPCDATA = ibex4.formattingobjects.inline.FPCDATA;
 using FOInlineContainer = ibex4.formattingobjects.inline.FOInlineContainer;
-using TextOfPageNumberFactory = ibex4.renderer.TextOfPageNumberFactory;
-using FOBlockCommon = ibex4.formattingobjects.FOBlockCommon;
 using BlockLevelAspect = ibex4.formattingobjects.BlockLevelAspect;
 using ibex4.interfaces;
 using System.Resources;
-using PropertyList = ibex4.attributes.PropertyList;
-using PropertyLookup = ibex4.attributes.PropertyLookup;
-using Property = ibex4.constants.Property;
-using LengthPair = ibex4.attributes.LengthPair;
-using Length = ibex4.attributes.Length;
-using la = ibex4.constants.LengthAdjusters;
 
 namespace ibex4.destinations.pdf.writers
 {

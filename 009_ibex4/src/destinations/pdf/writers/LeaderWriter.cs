@@ -54,7 +54,7 @@ namespace ibex4.destinations.pdf.writers
             // The leader's block dimensions are temporarily replaced by the rule thickness, so the
             // background and borders hug the rule rather than the full line height.
             int thickness_to_really_use =
-                foleader[Property.RULE_THICKNESS].getMps(foleader);
+                foleader[Ids.RULE_THICKNESS].getMps(foleader);
             int orig_abpd = foleader.allocation_block_progression_dimension;
             int orig_cblock_progression_dimension = foleader.content_block_progression_dimension;
 
@@ -101,7 +101,7 @@ namespace ibex4.destinations.pdf.writers
 
             // An unknown style falls through to a plain single rule.
             default:
-            case eLeaderStyle.rule:
+            case eLeaderStyle.solid:
                 element = RuleFactory.getWritableGraphics(foleader, rc, false);
                     if (element != null)
                     {

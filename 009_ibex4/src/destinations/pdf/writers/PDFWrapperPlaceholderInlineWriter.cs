@@ -2,6 +2,7 @@ using ibex4.interfaces;
 
 using ibex4.logical;
 using ibex4.collections;
+using ibex4.constants;
 
 namespace ibex4.destinations.pdf.writers {
 /// <summary>

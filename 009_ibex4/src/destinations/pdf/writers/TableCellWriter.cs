@@ -10,9 +10,9 @@ using FOTableBody = ibex4.formattingobjects.tables.FOTableBody;
 using FOTableColumn = ibex4.formattingobjects.tables.FOTableColumn;
 using FOTable = ibex4.formattingobjects.tables.FOTable;
 using FOTableHeader = ibex4.formattingobjects.tables.FOTableHeader;
-using Property = ibex4.constants.Property;
 using FOColour = ibex4.color.FOColour;
 using ibex4.formattingobjects;
+using ibex4.constants;
 
 namespace ibex4.destinations.pdf.writers
 {
@@ -29,7 +29,7 @@ namespace ibex4.destinations.pdf.writers
         /// </summary>
         private void updateBackgroundColor(FOTableCell cell)
         {
-            FOColour background_color = cell[Property.BACKGROUND_COLOR].getColor(cell);
+            FOColour background_color = cell[Ids.BACKGROUND_COLOR].getColor(cell);
             // If the cell is transparent, inherit from below
             if (background_color != null && background_color.getIsTransparent())
             {
@@ -39,11 +39,11 @@ namespace ibex4.destinations.pdf.writers
                 FOTableRow row = cell.getParentAsRowOrNull();
                 if (row != null)
                 {
-                    background_color = row[Property.BACKGROUND_COLOR].getColor(row);
+                    background_color = row[Ids.BACKGROUND_COLOR].getColor(row);
                     if (!background_color.getIsTransparent())
                     {
                         // Copy the background color into the cell.
-                        cell.setAttribute(Property.BACKGROUND_COLOR, background_color);
+                        cell.setAttribute(Ids.BACKGROUND_COLOR, background_color);
                         bResolved = true;
                     }
                     else
@@ -53,11 +53,11 @@ namespace ibex4.destinations.pdf.writers
                         FOTableBody body = (FOTableBody)row.getParent();
                         if (body != null)
                         {
-                            background_color = body[Property.BACKGROUND_COLOR].getColor(body);
+                            background_color = body[Ids.BACKGROUND_COLOR].getColor(body);
                             if (!background_color.getIsTransparent())
                             {
                                 // Copy the background color into the cell.
-                                cell.setAttribute(Property.BACKGROUND_COLOR, background_color);
+                                cell.setAttribute(Ids.BACKGROUND_COLOR, background_color);
                                 bResolved = true;
                             }
                             else
@@ -76,11 +76,11 @@ namespace ibex4.destinations.pdf.writers
                                     if (columns.Count > column)
                                     {
                                         FOTableColumn tableColumn = (FOTableColumn)columns[column];
-                                        background_color = tableColumn[Property.BACKGROUND_COLOR].getColor(tableColumn);
+                                        background_color = tableColumn[Ids.BACKGROUND_COLOR].getColor(tableColumn);
                                         if (!background_color.getIsTransparent())
                                         {
                                             // Copy the background color into the cell.
-                                            cell.setAttribute(Property.BACKGROUND_COLOR, background_color);
+                                            cell.setAttribute(Ids.BACKGROUND_COLOR, background_color);
                                             bResolved = true;
                                         }
                                     }
@@ -90,11 +90,11 @@ namespace ibex4.destinations.pdf.writers
                                 {
                                     if (table != null)
                                     {
-                                        background_color = table[Property.BACKGROUND_COLOR].getColor(table);
+                                        background_color = table[Ids.BACKGROUND_COLOR].getColor(table);
                                         if (!background_color.getIsTransparent())
                                         {
                                             // Copy the background color into the cell.
-                                            cell.setAttribute(Property.BACKGROUND_COLOR, background_color);
+                                            cell.setAttribute(Ids.BACKGROUND_COLOR, background_color);
                                             bResolved = true;
                                         }
                                     }

@@ -3,8 +3,6 @@ using AreaStack = ibex4.collections.AreaStack;
 using TransformationStack = ibex4.collections.TransformationStack;
 using ObjectWithAttributes = ibex4.logical.ObjectWithAttributes;
 using EPassType = ibex4.constants.EPassType;
-using ReferenceIterator = ibex4.interfaces.ReferenceIterator;
-using Rule = ibex4.constants.Rule;
 
 
 namespace ibex4.destinations.pdf.writers

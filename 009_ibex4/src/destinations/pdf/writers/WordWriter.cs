@@ -298,10 +298,10 @@ namespace ibex4.destinations.pdf.writers
             FRun current_run = null;
             int current_ipd = 0;
             bool current_justify = word.getJustified();
-            String current_decoration_underline = word.get(IndexNumbers._121_text_decoration_underline).getString(word);
-            String current_decoration_overline = word.get(IndexNumbers._122_text_decoration_overline).getString(word);
-            String current_decoration_linethrough = word.get(IndexNumbers._123_text_decoration_linethrough).getString(word);
-            FOColour current_color = ColorFactory.make(word.get(IndexNumbers._128_color).getSpecifiedWithUnits());
+            String current_decoration_underline = word.get(Ids.TEXT_DECORATION_UNDERLINE).getString(word);
+            String current_decoration_overline = word.get(Ids.TEXT_DECORATION_OVERLINE).getString(word);
+            String current_decoration_linethrough = word.get(Ids.TEXT_DECORATION_LINE_THROUGH).getString(word);
+            FOColour current_color = ColorFactory.make(word.get(Ids.COLOR).getSpecifiedWithUnits());
             float current_font_size = word.FontSize;
             foreach (FLetter Letter in word)
             {
@@ -375,10 +375,10 @@ namespace ibex4.destinations.pdf.writers
             FRun current_run = null;
             int current_ipd = 0;
             bool current_justify = word.getJustified();
-            String current_decoration_underline = word.get(IndexNumbers._121_text_decoration_underline).getString(word);
-            String current_decoration_overline = word.get(IndexNumbers._122_text_decoration_overline).getString(word);
-            String current_decoration_linethrough = word.get(IndexNumbers._123_text_decoration_linethrough).getString(word);
-            FOColour current_color = ColorFactory.make(word.get(IndexNumbers._128_color).getSpecifiedWithUnits());
+            String current_decoration_underline = word.get(Ids.TEXT_DECORATION_UNDERLINE).getString(word);
+            String current_decoration_overline = word.get(Ids.TEXT_DECORATION_OVERLINE).getString(word);
+            String current_decoration_linethrough = word.get(Ids.TEXT_DECORATION_LINE_THROUGH).getString(word);
+            FOColour current_color = ColorFactory.make(word.get(Ids.COLOR).getSpecifiedWithUnits());
             float current_font_size = word.FontSize;
             int last_diacritic_y_adjust = 0;
             foreach (FLetter Letter in word)

@@ -195,7 +195,7 @@ namespace ibex4.destinations.pdf.writers
                     {
                         XmlLangPropertySpecified = true;
                     }
-                    if (owa.get(IndexNumbers._348_stu_ibex_correspondingtexttodisplay).getString(owa) != "")
+                    if (owa.get(Ids.IBEX_ABBREV).getString(owa) != "")
                     {
                         EInContent = true;
                     }
@@ -215,7 +215,7 @@ namespace ibex4.destinations.pdf.writers
                         FInlineNamesMap SpanAttributes = null;
                         if (!(owa is InlineMarker))
                         {
-                            var EValue = owa.get(IndexNumbers._348_stu_ibex_correspondingtexttodisplay).getString(owa);
+                            var EValue = owa.get(Ids.IBEX_ABBREV).getString(owa);
                             if (EValue != "")
                             {
                                 SpanAttributes = new FInlineNamesMap();
@@ -282,16 +282,16 @@ namespace ibex4.destinations.pdf.writers
                     {
                         // NullWriter objects are never drawn, so their IDs and index keys are
                         // collected here, before the hidden check.
-                        if (writer is NullWriter && objectWithAttributes.GetHasPropertyNotInherited(IndexNumbers._219_internal_shim_xyzzy))
+                        if (writer is NullWriter && objectWithAttributes.GetHasPropertyNotInherited(Ids.ID))
                         {
                             // Collect the header identifiers, etc., in this case
                             ((IDCollector)writer).CollectIdsAndIndexKeys(adapter, stack, tstack, (ObjectWithAttributes)ObjectToWrite, add_objects);
                         }
                         // Only visibility set directly on the object, not inherited, is checked. A
                         // hidden object and all of its children are skipped entirely.
-                        if (objectWithAttributes.GetHasPropertyNotInherited(IndexNumbers._225_visibility))
+                        if (objectWithAttributes.GetHasPropertyNotInherited(Ids.VISIBILITY))
                         {
-                            if (objectWithAttributes.get(IndexNumbers._225_visibility).getString(objectWithAttributes) == "hidden")
+                            if (objectWithAttributes.get(Ids.VISIBILITY).getString(objectWithAttributes) == "hidden")
                             {
                                 return;
                             }

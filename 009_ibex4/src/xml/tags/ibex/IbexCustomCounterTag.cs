@@ -4,6 +4,7 @@ using ibex4.formattingobjects.inline;
 using ibex4.renderer;
 using ibex4.collections;
 using ibex4.logging;
+using ibex4.constants;
 
 namespace ibex4.xml.tags.ibex;
 
@@ -22,7 +23,7 @@ internal class IbexCustomCounterTag :Tag
         FInlineLevelNode inline = new FOCustomPageNumberCitation_InsertCurrentValue(rc);
         inline.SetProperties_ZOrder_Parent(attrs, context, true);
 
-        if (!inline.GetHasPropertyNotInherited(Property.COUNTER_NAME))
+        if (!inline.GetHasPropertyNotInherited(Ids.COUNTER_NAME))
         {
             Logger.getLogger().warning(
                 "ibex:custom-counter element is missing the counter-name attribute");

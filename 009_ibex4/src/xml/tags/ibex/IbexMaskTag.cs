@@ -5,6 +5,7 @@ using ibex4.logical;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.renderer;
+using ibex4.destinations.pdf;
 
 namespace ibex4.xml.tags.ibex;
 

@@ -1,0 +1,10 @@
+namespace ibex4.constants
+{
+	/// <summary>
+	/// Which table element a collapsed border was taken from.
+	/// </summary>
+	internal enum EBorderCollapsedFrom
+	{
+		Table, Body, Row, Column, Cell
+	}
+}
