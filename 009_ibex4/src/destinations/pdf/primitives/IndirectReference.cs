@@ -50,7 +50,7 @@ namespace ibex4.destinations.pdf.primitives
         /// <summary>
         /// Returns an empty string when the target is neither a bare number nor a PDFObject.
         /// </summary>
-        public string FlattenToString()
+        public override string FlattenToString()
         {
             if (bJustANumber)
             {

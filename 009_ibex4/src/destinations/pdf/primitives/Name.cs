@@ -114,7 +114,7 @@ namespace ibex4.destinations.pdf.primitives
 	    #endregion
 	    #region IWriteableAsPDF Members
 
-	    public string FlattenToString()
+	    public override string FlattenToString()
 	    {
 	        return "/" + _value.ToString();
 	    }

@@ -25,6 +25,19 @@ namespace ibex4.destinations.pdf.primitives
 
 		public abstract void writeAsPDF(FRenderingContext rc);
 
+		/// <summary>
+		/// The PDF text of this value, as writeAsPDF writes it (unencrypted), for dictionaries
+		/// that are written out as flat text.
+		/// </summary>
+		public virtual string FlattenToString()
+		{
+			System.IO.MemoryStream ms = new System.IO.MemoryStream();
+			FRenderingContext rc = new FRenderingContext();
+			rc.setDestinationStream(ms);
+			writeAsPDF(rc);
+			return ibex4.utils.helpers.ByteHelper.getString(ms.ToArray()).Trim();
+		}
+
 		protected PDFObject getContainingObject()
 		{
 			return _containingObject;
