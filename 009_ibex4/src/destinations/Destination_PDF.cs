@@ -525,7 +525,7 @@ namespace ibex4.destinations
         bool bPushedChild;
         public FStructElem Child;
         public MarkedContentScope(WriterAdapter InAdapter, 
-            string InType, int InZindex, bool InAddObjects, string InLang,
+            string InType, int InZindex, bool InAddObjects, string xmllang,
             PDFDictionary InAttributes = null, FInlineNamesMap InInlineAttributes = null)
         {
             rc = InAdapter.getRC();
@@ -543,7 +543,7 @@ namespace ibex4.destinations
                     bActive = false;
                     return;
                 }
-                FStructElem elem = new FStructElem(InLang);
+                FStructElem elem = new FStructElem(xmllang);
                 elem.CorrespondingPDFObject.setNumberIfZero(rc);
                 elem.ElementType = InType;
                 elem.Attributes = InAttributes;
