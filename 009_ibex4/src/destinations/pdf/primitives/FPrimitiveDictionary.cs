@@ -23,6 +23,17 @@ namespace ibex4.destinations.pdf.primitives
 			return this;
 		}
 
+		/// <summary>
+		/// Copies every entry of other into this dictionary, replacing entries with the same key.
+		/// </summary>
+		public void addAll(FPrimitiveDictionary other)
+		{
+			foreach (var entry in other._map)
+			{
+				_map[entry.Key] = entry.Value;
+			}
+		}
+
 		public bool contains(Name key)
 		{
 			return _map.ContainsKey(key);

@@ -50,11 +50,11 @@ internal class LineWriter : IDCollector,IPDFWriter
                     FPCDATA fpcdata = (FPCDATA)node;
                     fpcdata.AssignFontToEachLetter(rc);
                     fpcdata.translateUnicodeCharsToAscii(rc);
-                    pageNumberCitationBase.calculateWidth(rc, ((bool? )null));
+                    pageNumberCitationBase.calculateWidth(rc, null);
                 }
                 else
                 {
-                    pageNumberCitationBase.calculateWidth(rc, ((bool?)null));
+                    pageNumberCitationBase.calculateWidth(rc, null);
                 }
             }
         }

@@ -261,7 +261,7 @@ namespace ibex4.destinations.pdf.writers
 		/// writer, only a warning is logged.
 		/// </summary>
 		public static void Write(WriterAdapter adapter, AreaStack stack, TransformationStack tstack, object ObjectToWrite, 
-                                bool add_objects, EPassType pass_type)
+                                bool add_objects, EPassType pass_type = EPassType.Normal)
 		{
 			if(ObjectToWrite == null)
 			{
