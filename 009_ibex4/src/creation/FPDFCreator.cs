@@ -219,7 +219,7 @@ internal class FPDFCreator
     for (int index = 0; index < EFlowMapRegionNames.names.Length; ++index)
     {
       FOFlowAssignment oneFlowmapAssignment = this.createOneFlowmapAssignment(rc, EFlowMapRegionNames.names[index], EFlowMapRegionNames.names[index]);
-      node.push_back((FONode) oneFlowmapAssignment);
+      node.push_back(oneFlowmapAssignment);
       extendedMap.Add(EFlowMapRegionNames.names[index], EFlowMapRegionNames.names[index]);
     }
     foreach (IntermediateFormatHeader allFlowAndStaticContentHeader in rc.getIntermediateFormat().getAllFlowAndStaticContentHeaders())
@@ -227,7 +227,7 @@ internal class FPDFCreator
       if (!extendedMap.ContainsKey(allFlowAndStaticContentHeader.flowName))
       {
         FOFlowAssignment oneFlowmapAssignment = this.createOneFlowmapAssignment(rc, allFlowAndStaticContentHeader.flowName, allFlowAndStaticContentHeader.flowName);
-        node.push_back((FONode) oneFlowmapAssignment);
+        node.push_back(oneFlowmapAssignment);
         extendedMap.Add(allFlowAndStaticContentHeader.flowName, allFlowAndStaticContentHeader.flowName);
       }
     }
@@ -246,10 +246,10 @@ internal class FPDFCreator
     flowAssignment.setTarget(targetList);
     FOFlowNameSpecifier flowNameSpecifier = new FOFlowNameSpecifier(rc);
     flowNameSpecifier.setProperty(300, (object) flow_name);
-    sourceList.push_back((FONode) flowNameSpecifier);
+    sourceList.push_back(flowNameSpecifier);
     FORegionNameSpecifier regionNameSpecifier = new FORegionNameSpecifier(rc);
     regionNameSpecifier.setProperty(302, (object) region_name);
-    targetList.push_back((FONode) regionNameSpecifier);
+    targetList.push_back(regionNameSpecifier);
     return flowAssignment;
   }
 
@@ -312,10 +312,10 @@ internal class FPDFCreator
           FOFlowTargetList targetList = new FOFlowTargetList(rc);
           FOFlowNameSpecifier flowNameSpecifier = new FOFlowNameSpecifier(rc, str);
           FORegionNameSpecifier regionNameSpecifier = new FORegionNameSpecifier(rc, str);
-          sourceList.push_back((FONode) flowNameSpecifier);
-          targetList.push_back((FONode) regionNameSpecifier);
+          sourceList.push_back(flowNameSpecifier);
+          targetList.push_back(regionNameSpecifier);
           flowAssignment.setTarget(targetList).setSource(sourceList);
-          nodeList.push_back((FONode) flowAssignment);
+          nodeList.push_back(flowAssignment);
         }
       }
     }
@@ -981,8 +981,8 @@ internal class FPDFCreator
         {
           foreach (FSpanReferenceArea node in extendedList1)
           {
-            node.setParent((FONode) mainReferenceArea);
-            mainReferenceArea.push_back((FONode) node);
+            node.setParent(mainReferenceArea);
+            mainReferenceArea.push_back(node);
           }
         }
         FootnoteReferenceArea footnoteReferenceArea = bodyRegion.getFootnoteReferenceArea();
@@ -1001,8 +1001,8 @@ internal class FPDFCreator
           {
             foreach (FSpanReferenceArea node in extendedList2)
             {
-              node.setParent((FONode) footnoteReferenceArea);
-              footnoteReferenceArea.push_back((FONode) node);
+              node.setParent(footnoteReferenceArea);
+              footnoteReferenceArea.push_back(node);
             }
           }
         }

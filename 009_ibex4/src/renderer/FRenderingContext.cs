@@ -44,7 +44,7 @@ using System.Text;
 namespace ibex4.renderer {
 
   /// <summary>Represents the current state of rendering. Added to a log object, file stream</summary>
-  class FRenderingContext {
+  class FRenderingContext : IChecker {
     public FHarfbuzzHelper HarfbuzzHelper;
     public bool bHaveStartedRenderingDeferredLines;
     public bool bDisposing;

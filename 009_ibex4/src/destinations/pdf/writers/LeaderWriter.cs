@@ -89,7 +89,7 @@ namespace ibex4.destinations.pdf.writers
             {
             case eLeaderStyle.dots:
                     DotFactory dotFactory = new DotFactory();
-                    ElementList words = dotFactory.getWritableGraphics(stack, tstack,
+                    ExtendedList<object> words = dotFactory.getWritableGraphics(stack, tstack,
                                                         foleader, rc, logical_page);
 
                     foreach (FPCDATA leaderWord in words)
@@ -127,7 +127,7 @@ namespace ibex4.destinations.pdf.writers
                 break;
             case eLeaderStyle.space:
                 SpaceFactory spaceFactory = new SpaceFactory();
-                ElementList spaces = spaceFactory.getWritableGraphics(stack, tstack,
+                ExtendedList<object> spaces = spaceFactory.getWritableGraphics(stack, tstack,
                                                         foleader, rc, logical_page);
 
                 // The space style still produces words, so any id or text handling in the word
