@@ -227,9 +227,9 @@ namespace ibex4.formatters
             mra.allocation_block_progression_dimension = attempt_available_b_p_d;
 
             AreaStack stack = new AreaStack(incoming_stack, 2, long_region_copy);
-            ExtendedList<object> overflow = new ExtendedList<object>();
+            ExtendedList<object> attempt_overflow = new ExtendedList<object>();
             FormattingResult result = _subformatter_2col.format(rc, long_region_copy, stack, new_set,
-               attempt_available_b_p_d, new Spacing(true), overflow);
+               attempt_available_b_p_d, new Spacing(true), attempt_overflow);
 
             FSolutionSet AttemptSolutions = new FSolutionSet();
 

@@ -113,7 +113,7 @@ public void render(FRenderingContext rc, SvgTree tree, MemoryStream destination_
 			int idx = kvp.Key;
 			SVGNodeStack state = new SVGNodeStack();
 			state.push(root);
-			NodeWriter writer;
+			FNodeWriter writer;
 			writer = NodeWriterFactory.GetWriter(root);
 			// The last argument is true only on the first pass, letting a node writer do one-time
 			// work once even though the tree is walked once per z-index.

@@ -433,7 +433,7 @@ namespace ibex4.destinations.pdf
         }
 
         /// Add the names dictionary to the objects that must be rendered
-        m_unwrittenObjects.push_back(new RenderedObject(exrc: rc, renderable: names_dictionary));
+        m_unwrittenObjects.push_back(new RenderedObject(rc, names_dictionary));
       }
 
       this.generateOpenActionObject(rc);
@@ -451,7 +451,7 @@ namespace ibex4.destinations.pdf
           m_unwrittenObjects.add_range(mark_info.getRenderedObjects(rc));
           this.addEntry(Names.MARKINFO, new IndirectReference(mark_info));
         }
-        StructTreeRoot root_node = new StructTreeRoot(rc.getNext(), imported: false);
+        StructTreeRoot root_node = new StructTreeRoot(rc.getNext(), never_compress: false);
         root_node.addEntry(Names.TYPE, Names.STRUCTREEROOT);
         this.addEntry(Names.STRUCTREEROOT, new IndirectReference(root_node));
         root_node.makePDFObjects(rc, m_unwrittenObjects);
@@ -1117,7 +1117,7 @@ namespace ibex4.destinations.pdf
     private PDFDictionary? GeneratePDFAMetadata()
     {
       /// Generate the metadata stream containing XMP PDF-A information
-      this._metadata = new Metadata(rc.getNext(), imported: true);
+      this._metadata = new Metadata(rc.getNext(), never_compress: true);
 
       /*
         <?xpacket begin="\uFEFF" id="W5M0MpCehiHzreSzNTczkc9d"?>
@@ -1356,13 +1356,13 @@ namespace ibex4.destinations.pdf
       }
       this._embedded_file_dictionary.addEntry(Names.NAMES, names);
       /// Add the embedded file dictionary to the things that must be rendered
-      m_unwrittenObjects.push_back(new RenderedObject(exrc: rc, renderable: this._embedded_file_dictionary));
+      m_unwrittenObjects.push_back(new RenderedObject(rc, this._embedded_file_dictionary));
     }
 
     private PDFDictionary GeneratePDFUAMetadata()
     {
       /// Generate the metadata stream containing XMP PDF-UA-1 information
-      this._metadata = new Metadata(rc.getNext(), imported: true); /// imported to avoid compression
+      this._metadata = new Metadata(rc.getNext(), never_compress: true); /// imported to avoid compression
       /// Key in dictionary
       this._metadata.addEntry(Names.SUBTYPE, Names.XML);
       /*

@@ -713,7 +713,7 @@ namespace ibex4.formattingobjects.inline
                 else
                 {
 
-                    IShapingWrapper shaper = rc.getShapingWrapper();
+                    ShapingWrapper shaper = rc.getShapingWrapper();
 
                     bool bOK2Shape = true;
 

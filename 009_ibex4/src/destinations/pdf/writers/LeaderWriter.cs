@@ -1,6 +1,7 @@
 using ibex4.color;
 using ibex4.constants;
 using ibex4.destinations.pdf.leaderwriters;
+using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.renderer;
 using ibex4.collections;
