@@ -174,7 +174,7 @@ namespace ibex4.formatters
             BlockLevelNode first = blocks_to_position_in_sra.first();
             Spacing new_spacing2 = (Spacing)spacing.Clone();
 
-            if (first.getSpanType() == FModelEnumerations.ESpanType.all)
+            if (first.getSpanType() == ESpanType.all)
             {
                final_result = positionSpanAll(rc, stack, blocks_to_position_in_sra, new_spacing2, overflow_from_inner, at_top_of_page, at_top_of_column, sra_num);
                last_sra = final_result.sra;

@@ -20,7 +20,7 @@ namespace ibex4.formattingobjects;
 	 * A block or block container formatting object.
 	 *
 	 */
-	abstract internal class BlockLevelNode : BlockOrInlineLevelNode, IAnObjectWithBorders, AnObjectWhichCanBeSplit
+	abstract internal class BlockLevelNode : BlockOrInlineLevelNode, IAnObjectWithBorders, AnObjectWhichCanBeSplit, IFormattedLineOrBlock
 	{
         /// <summary>
         /// Shared by every block: when true, space-before is counted with a block's own size when

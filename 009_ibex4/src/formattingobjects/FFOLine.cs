@@ -179,7 +179,7 @@ namespace ibex4.formattingobjects
                     }
                 }
             }
-            return get(CSS_Properties.font_size).getPts(this);
+            return get(Ids.FONT_SIZE).getPts(this);
         }
 
         public int recalculateWidth()
@@ -310,7 +310,7 @@ foreach (FInlineLevelNode o in m_children)
         {
             bool bNoWrap = false;
 
-            if ("no-wrap".Equals(get(CSS_Properties.white_space).getString(this)))
+            if ("no-wrap".Equals(get(Ids.WRAP_OPTION).getString(this)))
                 bNoWrap = true;
 
             if (m_children != null)
@@ -607,7 +607,7 @@ foreach (FInlineLevelNode o in m_children)
 
         public bool getLeftToRight()
         {
-            string s = get(CSS_Properties.direction).getSpecifiedWithUnits();
+            string s = get(Ids.DIRECTION).getSpecifiedWithUnits();
             if ("lr-tb".Equals(s))
                 return true;
             return false;

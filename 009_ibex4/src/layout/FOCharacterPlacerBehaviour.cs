@@ -33,7 +33,7 @@ namespace ibex4.layout
                         if (foc.getLetterCount() == 1)
                         {
                             FLetter letter = foc.getLetters().first();
-                            if (CharCode.SPACE == letter.CodePoint)
+                            if (Unicode.SPACE == letter.CodePoint)
                             {
                                 return true;
                             }

@@ -213,7 +213,7 @@ internal abstract class FORegion : ObjectWithAttributes, IAnObjectWithBorders, A
 	/// inline and block dimensions.
 	/// </summary>
 	public void calculateContentRectangle() {
-		string rot_s = get(AttributeName.REFERENCE_ORIENTATION).getSpecifiedWithUnits();
+		string rot_s = get(Ids.REFERENCE_ORIENTATION).getSpecifiedWithUnits();
 		if ("90".Equals(rot_s) || "270".Equals(rot_s)) {
 			content_ipd = allocation_block_progression_dimension - getBordersAndPaddingBlockProgressionDimension();
 			content_block_progression_dimension = allocation_ipd - getBorderAndPaddingInline();
@@ -323,7 +323,7 @@ internal abstract class FORegion : ObjectWithAttributes, IAnObjectWithBorders, A
 	/// </summary>
 	public Visibility getVisibility (FRenderingContext rc) {
 		Visibility v = new ();
-		String s = this.get(AttributeName.OVERFLOW).getString (this);
+		String s = this.get(Ids.OVERFLOW).getString (this);
 		v.visible = rc.Settings.OverflowIsVisible;
 		if ("auto".Equals (s))
 			v.visible = rc.Settings.OverflowIsVisible;

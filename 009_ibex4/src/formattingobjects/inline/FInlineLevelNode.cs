@@ -63,7 +63,7 @@ namespace ibex4.formattingobjects.inline
 			// Default bidi contribution is one neutral space, so non-text inlines take part in
 			// bidi resolution without fixing a direction.
 			types.push_back(EBidiType.ON);
-			chars.push_back(DBidiConstants.CHAR_SPACE);
+			chars.push_back(Unicode.SPACE);
 		}
 		public override object Clone()
 		{

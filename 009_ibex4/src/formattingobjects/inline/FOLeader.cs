@@ -108,7 +108,7 @@ namespace ibex4.formattingobjects.inline
 		public XY getStart()
 		{
 			// The y value is relative to the baseline; only rule styles are shifted.
-			XY retval = new XY(this.allocation_offset_left_edge, DBaselines.ZERO);
+			XY retval = new XY(this.allocation_offset_left_edge, 0);
 			switch (this.getStyle())
 			{
 				case eLeaderStyle.dashes:
@@ -121,7 +121,7 @@ namespace ibex4.formattingobjects.inline
 						// Thick rules are raised by half their thickness so the line is centred on
 						// its position.
 						if (thickness > 1000)
-							retval.ay = retval.ay - (thickness / DBaselines.TWO)*1;
+							retval.ay = retval.ay - (thickness / 2)*1;
 						break;
 					}
 			}

@@ -236,7 +236,7 @@ namespace ibex4.formattingobjects.inline
 
                 // A soft hyphen stays hidden and zero-width until a line break makes it visible
                 // (see shrinkAndReturnOverflow_SoftHyphenate).
-                if (L.CodePoint == FConstants.SOFT_HYPHEN)
+                if (L.CodePoint == Unicode.SOFT_HYPHEN)
                 {
                     L.suppressed = true;
                     letter_width = 0;
@@ -357,7 +357,7 @@ namespace ibex4.formattingobjects.inline
             if (empty())
                 return false;
             FLetter l = mLetters.last();
-            if (l.CodePoint == FConstants.NON_BREAKING_SPACE_CODE)
+            if (l.CodePoint == Unicode.NON_BREAKING_SPACE)
                 return true;
             return false;
         }
@@ -377,7 +377,7 @@ namespace ibex4.formattingobjects.inline
                     ret.ascii++;
                     continue;
                 }
-                if (item.CodePoint == FConstants.SOFT_HYPHEN)
+                if (item.CodePoint == Unicode.SOFT_HYPHEN)
                 {
                     ret.soft++;
                     continue;
@@ -1551,7 +1551,7 @@ namespace ibex4.formattingobjects.inline
                         break;
                     meaningful_pixels -= width;
                     carry_to_index++;
-                    if (item.CodePoint == FConstants.SOFT_HYPHEN)
+                    if (item.CodePoint == Unicode.SOFT_HYPHEN)
                     {
                         last_recorded_hyphen_position = next_record_hyphen_position;
                     }
@@ -1611,7 +1611,7 @@ namespace ibex4.formattingobjects.inline
                         break;
                     meaningful_pixels -= width;
                     carry_to_index++;
-                    if ((item.CodePoint == 0x002D) || (item.CodePoint == FConstants.SOFT_HYPHEN))
+                    if ((item.CodePoint == 0x002D) || (item.CodePoint == Unicode.SOFT_HYPHEN))
                     {
                         last_recorded_hyphen_position = next_record_hyphen_position;
                     }

@@ -1,5 +1,6 @@
 using ibex4.bidi;
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
@@ -45,11 +46,11 @@ internal abstract class LeaderFactory
             leader.GetIndentEnd ();
         }
         leader.getStart ();
-        leader.@get (S.KIND).getString (leader);
+        leader.@get (Ids.LEADER_PATTERN).getString (leader);
         // Horizontal shift that lines up dots across leaders sharing the same orientation origin;
         // "page" and unknown values leave it at 0.
         int COMPENSATION = 0;
-        string reference_orientation = leader.@get (S.REFERENCE_ORIENTATION).getString (leader);
+        string reference_orientation = leader.@get (Ids.LEADER_ALIGNMENT).getString (leader);
         if ("reference-area".Equals (reference_orientation)) {
             if (leader._containingReferenceAreaStartEdgeIsSet) {
                 COMPENSATION = -leader._amountOfDeferrementAdjustmentX;

@@ -1,4 +1,5 @@
 using ibex4.color;
+using ibex4.constants;
 using ibex4.formattingobjects.inline;
 using ibex4.logical;
 using ibex4.renderer;
@@ -45,13 +46,13 @@ internal class RuleFactory
 
     private static int getThickness (FOLeader word)
     {
-        float thickness = word.@get (S.RULE_THICKNESS).getMps ((ObjectWithAttributes)word);
+        float thickness = word.@get (Ids.RULE_THICKNESS).getMps ((ObjectWithAttributes)word);
         return (int)thickness;
     }
 
     private static void applyAlignmentAdjust (FOLeader word, XY start, XY end)
     {
-        word.@get (S.KIND).getString (word);
+        word.@get (Ids.LEADER_PATTERN).getString (word);
     }
 
     private static void adjustForLineThickness (FOLeader word, XY start)

@@ -9,9 +9,9 @@ namespace ibex4.destinations.pdf.primitives
 	{
 		private float _value;
 
-		public PrimitiveFloat(float value)
+		public PrimitiveFloat(double value)
 		{
-			_value = value;
+			_value = (float)value;
 		}
 
 		public override void writeAsPDF(FRenderingContext rc)
