@@ -305,7 +305,7 @@ internal class FPDFCreator
       other.add_range(extendedList3);
       foreach (string str in other)
       {
-        if (!ArrayHelper.contains((object[]) EFlowMapRegionNames.names, (object) str))
+        if (!ArrayHelper.contains(EFlowMapRegionNames.names, str))
         {
           FOFlowAssignment flowAssignment = new FOFlowAssignment(rc);
           FOFlowSourceList sourceList = new FOFlowSourceList(rc);
@@ -472,7 +472,7 @@ internal class FPDFCreator
       }
     }
     bool isTaggedElseIgnored = !rc.CreatingPDFUA() ? false : rc.Settings.PDFUA_PutPageSequenceAreasInPartElements;
-    new WriterAdapter(rc, (XMLContext) null);
+    new WriterAdapter(rc, (PDFPage) null);
     bool ForceNewPage = true;
     // The loop keeps going while any non-static flow has content left, or any footnotes or
     // before-floats are still pending. Those can spill onto later pages after the flows are

@@ -385,7 +385,7 @@ namespace ibex4.formatters
         /// Builds candidate break points for the current flow area within available_b_p_d. The
         /// result is undefined when none of the branches apply.
         /// </summary>
-        public (EOldFormatResult result, FSolutionSet Solutions) CreateSolutions(FRenderingContext rc, AreaStack stack, int available_b_p_d, bool at_top_of_page, bool at_top_of_column, int current_column_number, bool ignore_keeps)
+        public (EOldFormatResult result, FSolutionSet Solutions) CreateSolutions(FRenderingContext rc, AreaStack stack, int available_b_p_d, bool at_top_of_page, bool at_top_of_column, int current_column_number, bool ignore_keeps = false)
         {
             FORegion region = stack.getRegion();
             FSpanReferenceArea sra = stack.getSpanReferenceArea();

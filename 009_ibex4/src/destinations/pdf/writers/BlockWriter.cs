@@ -28,8 +28,9 @@ internal class BlockWriter : IDCollector, IPDFWriter {
 					adapter.WriteBackground(stack, tstack, block, true, add_objects);
 				}
 				using (new PushContentTransform(tstack, block)) {
+					// The block's formatted lines and child blocks, in order.
 					WriterFactory.WriteEnumerable(adapter, stack, tstack,
-						block, add_objects, pass_type);
+						block.getFormattedLinesAndBlocksEnumerable(), add_objects, pass_type);
 					// Floats are drawn with the block that is their reference area.
 					if (block is AReferenceArea) {
 						WriterFactory.WriteEnumerable(adapter, stack, tstack,
