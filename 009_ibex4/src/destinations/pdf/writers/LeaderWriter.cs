@@ -1,6 +1,7 @@
 using ibex4.color;
 using ibex4.constants;
 using ibex4.destinations.pdf.leaderwriters;
+using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.renderer;
 using ibex4.collections;
@@ -54,7 +55,7 @@ namespace ibex4.destinations.pdf.writers
             // The leader's block dimensions are temporarily replaced by the rule thickness, so the
             // background and borders hug the rule rather than the full line height.
             int thickness_to_really_use =
-                foleader[Property.RULE_THICKNESS].getMps(foleader);
+                foleader[Ids.RULE_THICKNESS].getMps(foleader);
             int orig_abpd = foleader.allocation_block_progression_dimension;
             int orig_cblock_progression_dimension = foleader.content_block_progression_dimension;
 
@@ -89,7 +90,7 @@ namespace ibex4.destinations.pdf.writers
             {
             case eLeaderStyle.dots:
                     DotFactory dotFactory = new DotFactory();
-                    ElementList words = dotFactory.getWritableGraphics(stack, tstack,
+                    ExtendedList<object> words = dotFactory.getWritableGraphics(stack, tstack,
                                                         foleader, rc, logical_page);
 
                     foreach (FPCDATA leaderWord in words)
@@ -101,7 +102,7 @@ namespace ibex4.destinations.pdf.writers
 
             // An unknown style falls through to a plain single rule.
             default:
-            case eLeaderStyle.rule:
+            case eLeaderStyle.solid:
                 element = RuleFactory.getWritableGraphics(foleader, rc, false);
                     if (element != null)
                     {
@@ -127,7 +128,7 @@ namespace ibex4.destinations.pdf.writers
                 break;
             case eLeaderStyle.space:
                 SpaceFactory spaceFactory = new SpaceFactory();
-                ElementList spaces = spaceFactory.getWritableGraphics(stack, tstack,
+                ExtendedList<object> spaces = spaceFactory.getWritableGraphics(stack, tstack,
                                                         foleader, rc, logical_page);
 
                 // The space style still produces words, so any id or text handling in the word
