@@ -20,6 +20,6 @@ public interface ICacheStore
 	/// <summary>
 	/// Check to see if a bunch of keys exist in cache, allow for efficient lookups on large lists of keys
 	/// </summary>
-	/// <returns>IsFound = true if all were found, list of found keys</returns>
-	Task<(bool IsFound, IEnumerable<string> FoundKeys)> Exists(IEnumerable<string> ids);
+	/// <returns>exist = true if all were found, list of missing keys</returns>
+	Task<(bool exist, IEnumerable<string> missing)> Exists(IEnumerable<string> ids);
 }

@@ -2,6 +2,7 @@ namespace Yummy.Employees;
 
 using System;
 using Talredex.Schema;
+using Yummy.Types;
 using Talredex.Security;
 using Microsoft.Extensions.Logging;
 

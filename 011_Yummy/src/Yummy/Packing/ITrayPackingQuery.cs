@@ -1,5 +1,7 @@
 namespace Yummy.Packing;
 
+using Yummy.Types;
+
 /// <summary>
 /// Tray packing checks over a date range, comparing packed trays with sold trays.
 /// </summary>

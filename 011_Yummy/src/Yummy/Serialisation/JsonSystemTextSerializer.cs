@@ -62,5 +62,14 @@ namespace Yummy.Serialisation
             return res;
         }
 
+        public void Serialize<T>(Stream stream, T item)
+        {
+            LengthPrefix.Write(stream, Serialize(item));
+        }
+
+        public T Deserialize<T>(Stream stream)
+        {
+            return Deserialize<T>(LengthPrefix.Read(stream));
+        }
     }
 }

@@ -69,5 +69,15 @@ namespace Yummy.Serialisation
             var res = JsonConvert.DeserializeObject<T>(strData, JsonSettings);
             return res;
         }
+
+        public void Serialize<T>(Stream stream, T item)
+        {
+            LengthPrefix.Write(stream, Serialize(item));
+        }
+
+        public T Deserialize<T>(Stream stream)
+        {
+            return Deserialize<T>(LengthPrefix.Read(stream));
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace Yummy.Serialisation
         public override SemVersion Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         {
             SemVersion data = null;
-            SemVersion.TryParse(reader.GetString(), ref data);
+            SemVersion.TryParse(reader.GetString(), out data);
             return data;
         }
 

@@ -30,7 +30,7 @@ namespace Yummy.Types
         /// Stamps the body's runtime type name and the local current time; body must not be null
         /// since its type is read.
         /// </summary>
-        public static Envelope<T> Create(T body, string orgCode, string username, string stationName, Guid? aggregateId)
+        public static Envelope<T> Create(T body, string orgCode, string username, string stationName, Guid? aggregateId = null)
         {
             return new Envelope<T>(body, CreateDefaultBodyTypeFor(body.GetType()), orgCode, username, stationName, aggregateId, DateTimeOffset.Now);
         }

@@ -9,3 +9,10 @@ public interface IBasicCache<T> : IBasicCache
 	Task ClearAllAsync();
 	Task MergeAsync(IEnumerable<T> records);
 }
+
+/// <summary>
+/// Any basic cache, whatever it holds.
+/// </summary>
+public interface IBasicCache
+{
+}

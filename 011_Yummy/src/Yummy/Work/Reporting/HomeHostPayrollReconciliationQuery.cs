@@ -78,5 +78,8 @@ public enum HomeHostPayrollReadyDifferenceKind
   CalculatedAmount = 13,
   PayableAmount = 14,
   RoundingAdjustment = 15,
-  EarningsTotal = 16
+  EarningsTotal = 16,
+  DuplicateWorkerOutcome = 17,
+  EmployeeIdentityChanged = 18,
+  WorkerLinkChanged = 19
 }
