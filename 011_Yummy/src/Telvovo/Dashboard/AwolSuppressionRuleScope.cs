@@ -6,5 +6,6 @@ namespace Yummy.Dashboard;
 public enum AwolSuppressionRuleScope
 {
 	Contractor = 0,
-	Worker = 1
+	Worker = 1,
+	Employee = 2
 }

@@ -7,5 +7,7 @@ public enum AwolWorkerAttendanceDayState
 {
 	Off = 0,
 	Present = 1,
-	Missed = 2
+	Missed = 2,
+	Seen = 3,
+	NotExpected = 4
 }

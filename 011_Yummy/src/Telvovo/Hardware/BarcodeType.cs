@@ -59,5 +59,6 @@ public enum BarcodeType
 	[Display("Picker Number")]
 	PickerNumber,
 	[Display("Tag Number")]
-	TagNumber
+	TagNumber,
+	Unknown
 }

@@ -22,7 +22,7 @@ public sealed record MoveEmploymentPayTransitionCommand(
             orgCode,
             username,
             stationName,
-            id: null);
+            aggregateId: null);
     }
 
     public EmploymentVarsEffectiveDateChangedEvent Accept()

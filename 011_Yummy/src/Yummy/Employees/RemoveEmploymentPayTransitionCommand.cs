@@ -20,7 +20,7 @@ public sealed record RemoveEmploymentPayTransitionCommand(
             orgCode,
             username,
             stationName,
-            id: null);
+            aggregateId: null);
     }
 
     public EmploymentVarsDeletedEvent Accept()

@@ -24,13 +24,13 @@ public sealed record SetEmploymentPaySetupCommand(
 {
     public IEnvelope Envelop(string orgCode, string username, string stationName)
     {
-        // Passes id: null, so the envelope gets no explicit id from the command.
+        // Passes aggregateId: null, so the envelope gets no explicit id from the command.
         return Envelope<SetEmploymentPaySetupCommand>.Create(
             this,
             orgCode,
             username,
             stationName,
-            id: null);
+            aggregateId: null);
     }
 
     public EmploymentVarsUpdatedEvent Accept()

@@ -20,7 +20,7 @@ public sealed record UseConfiguredEmploymentRateCommand(
             orgCode,
             username,
             stationName,
-            id: null);
+            aggregateId: null);
     }
 
     public EmploymentVarsCustomRateClearedEvent Accept()

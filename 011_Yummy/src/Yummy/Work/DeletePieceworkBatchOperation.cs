@@ -22,5 +22,5 @@ public class DeletePieceworkBatchOperation : IYummyOperation
     /// such anchor.
     /// </summary>
     public IEnvelope Envelop(string orgCode, string username, string stationName) =>
-    Envelope<DeletePieceworkBatchOperation>.Create(this, orgCode, username, stationName, anchor: batchId);
+    Envelope<DeletePieceworkBatchOperation>.Create(this, orgCode, username, stationName, aggregateId: batchId);
 }

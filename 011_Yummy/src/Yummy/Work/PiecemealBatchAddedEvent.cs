@@ -22,7 +22,7 @@ public class PiecemealBatchAddedEvent : IYummyEvent
     /// construction.
     /// </summary>
     public IEnvelope Envelop(string orgCode, string username, string stationName) =>
-        Envelope<PiecemealBatchAddedEvent>.Create(this, orgCode, username, stationName, anchor:batch.BatchId);
+        Envelope<PiecemealBatchAddedEvent>.Create(this, orgCode, username, stationName, aggregateId: batch.BatchId);
 
     public Guid Id => id;
 

@@ -60,6 +60,6 @@ public class WorkerTagsAssignedEvent : IYummyEvent, IDontClogTheLog
             orgCode: orgCode,
             username: username,
             stationName: stationName,
-            objectKey: this.Id);
+            aggregateId: this.Id);
     }
 }

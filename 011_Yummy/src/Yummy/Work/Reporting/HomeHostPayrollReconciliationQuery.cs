@@ -55,7 +55,9 @@ public enum HomeHostRecordedEvidenceDifferenceKind
   QuantityBasis = 14,
   Quantity = 15,
   EffectiveRate = 16,
-  RateApprovalState = 17
+  RateApprovalState = 17,
+  MissingHostWorkerIdentity = 18,
+  MissingImportedWorkerIdentity = 19
 }
 
 /// <summary>

@@ -80,7 +80,9 @@ public enum HostedWorkValidationIssueKind
   CustomHourlyRateMismatch = 9,
   HostEmploymentTimelineIssue = 10,
   HomeEmploymentTimelineIssue = 11,
-  TaxTypeMismatch = 12
+  TaxTypeMismatch = 12,
+  EmployeeMissingOnHost = 13,
+  ConfigurationError = 14
 }
 
 public enum RecordedWorkFactReviewCode
@@ -158,7 +160,9 @@ public enum RecordedWorkSessionDifferenceCode
   OuterCount = 18,
   InnerCount = 19,
   SourceRate = 20,
-  RatePayBy = 21
+  RatePayBy = 21,
+  SourceRateMismatch = 22,
+  RatePayByMismatch = 23
 }
 
 /// <summary>

@@ -11,14 +11,20 @@ public enum RecordedWorkAmountBasis
   DirectUnitRateEstimate = 2,
   MinimumFloorTestedEstimate = 3,
   PayrollCompatibleOutcome = 4,
-  CommittedPayroll = 5
+  CommittedPayroll = 5,
+  BaseSessionPay = 6,
+  PayrollReadyEarningsPreview = 7,
+  TrustedPayrollTotal = 8
 }
 
 public enum RecordedWorkAmountSelectionReason
 {
   RicherCalculatedOutcome = 1,
   DirectEstimateOnly = 2,
-  NoAmountAvailable = 3
+  NoAmountAvailable = 3,
+  CalculatedAmount = 4,
+  DirectAmountFallback = 5,
+  NoSelectableAmount = 6
 }
 
 /// <summary>

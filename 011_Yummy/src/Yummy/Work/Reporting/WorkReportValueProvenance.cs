@@ -18,4 +18,8 @@ public enum WorkReportValueProvenance
     LimitedPreset,
     EmploymentAgreement,
     SessionRecordedRate,
+    RunningPreset,
+    SourcePreset,
+    LimitedPrimaryPreset,
+    LimitedSubsidyPreset
 }

@@ -1,0 +1,24 @@
+namespace Yummy.Employees;
+
+/// <summary>
+/// A running account against an employee (a loan, advance or bond) repaid from pay through its
+/// pay item type; an account with a closing date is closed.
+/// </summary>
+public record EmployeeAccount(
+    int? AccountId,
+    int EmployeeId,
+    DateTime OpeningDate,
+    string AccountName,
+    decimal? StartingBalance,
+    decimal? AutoRepayment,
+    string PayslipDescription,
+    int PayItemType,
+    DateTime? ClosingDate,
+    bool IsClosed,
+    DateTimeOffset ModifiedAt,
+    int? PayslipId);
+
+/// <summary>
+/// A basis of employment (e.g. casual, full time) that an employee can be employed on.
+/// </summary>
+public record EmploymentBasis(string Code, string Description);

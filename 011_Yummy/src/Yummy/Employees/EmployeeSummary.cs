@@ -1,0 +1,65 @@
+using ProtoBuf;
+
+namespace Yummy.Employees;
+
+/// <summary>
+/// The short form of an employee that lists, pickers and tags work from.
+/// </summary>
+[ProtoContract]
+public record EmployeeSummary
+{
+    public EmployeeSummary(int employeeId, string firstName, string lastName, string knownAs, bool isActive, int contractorId, int? recruiterId = null, long? workerId = null)
+    {
+        EmployeeId = employeeId;
+        FirstName = firstName;
+        LastName = lastName;
+        KnownAs = knownAs;
+        IsActive = isActive;
+        ContractorId = contractorId;
+        RecruiterId = recruiterId;
+        WorkerId = workerId;
+    }
+
+    /// <summary>
+    /// For protobuf-net, which sets the members after construction.
+    /// </summary>
+    private EmployeeSummary()
+    {
+    }
+
+    [ProtoMember(1)] public int EmployeeId { get; init; }
+    [ProtoMember(2)] public string FirstName { get; init; }
+    [ProtoMember(3)] public string LastName { get; init; }
+    [ProtoMember(4)] public string KnownAs { get; init; }
+    [ProtoMember(5)] public bool IsActive { get; init; }
+    [ProtoMember(6)] public int ContractorId { get; init; }
+    [ProtoMember(7)] public int? RecruiterId { get; init; }
+    [ProtoMember(8)] public long? WorkerId { get; init; }
+
+    public string DisplayName => GetDisplayName(FirstName, LastName, KnownAs);
+
+    /// <summary>
+    /// "First Last", with the known-as name in brackets when it is given and differs from the
+    /// first name, e.g. "Singha Chang (Beer)".
+    /// </summary>
+    public static string GetDisplayName(string? firstName, string? lastName, string? knownAs = null)
+    {
+        var name = string.Join(" ", new[] { firstName, lastName }.Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => a!.Trim()));
+        if (!string.IsNullOrWhiteSpace(knownAs) && !string.Equals(knownAs.Trim(), firstName?.Trim(), StringComparison.OrdinalIgnoreCase))
+            name = name.Length == 0 ? knownAs.Trim() : $"{name} ({knownAs.Trim()})";
+        return name;
+    }
+
+    /// <summary>
+    /// The employer is the contractor; a worker placed by a recruiter shows it after, as
+    /// "Contractor (Recruiter)". Null when neither is known.
+    /// </summary>
+    public static string? GetEmployerName(string? contractorName, string? recruiterName)
+    {
+        var hasContractor = !string.IsNullOrWhiteSpace(contractorName);
+        var hasRecruiter = !string.IsNullOrWhiteSpace(recruiterName) && recruiterName != contractorName;
+        if (hasContractor && hasRecruiter) return $"{contractorName} ({recruiterName})";
+        if (hasContractor) return contractorName;
+        return hasRecruiter ? recruiterName : null;
+    }
+}

@@ -1,0 +1,66 @@
+using ProtoBuf;
+
+namespace Yummy.List;
+
+/// <summary>
+/// A packed unit type: an inner container (e.g. a punnet) of a given weight in grams, packed so
+/// many to an outer container (e.g. a tray), within one division.
+/// </summary>
+[ProtoContract]
+public record PunnetType
+{
+    public PunnetType(int punnetTypeId, string description, string code, int weight, int defaultTrayCount, bool isLayerTray, int displayOrder, decimal? defaultPayRate, string outerCode, string innerCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
+    {
+        PunnetTypeId = punnetTypeId;
+        Description = description;
+        Code = code;
+        Weight = weight;
+        DefaultTrayCount = defaultTrayCount;
+        IsLayerTray = isLayerTray;
+        DisplayOrder = displayOrder;
+        DefaultPayRate = defaultPayRate;
+        OuterCode = outerCode;
+        InnerCode = innerCode;
+        Archived = archived;
+        InnerContainerName = innerContainerName;
+        OuterContainerName = outerContainerName;
+        DivisionCode = divisionCode;
+    }
+
+    /// <summary>
+    /// For protobuf-net, which sets the members after construction.
+    /// </summary>
+    private PunnetType()
+    {
+    }
+
+    [ProtoMember(1)] public int PunnetTypeId { get; init; }
+    [ProtoMember(2)] public string Description { get; init; }
+    [ProtoMember(3)] public string Code { get; init; }
+    [ProtoMember(4)] public int Weight { get; init; }
+    [ProtoMember(5)] public int DefaultTrayCount { get; init; }
+    [ProtoMember(6)] public bool IsLayerTray { get; init; }
+    [ProtoMember(7)] public int DisplayOrder { get; init; }
+    [ProtoMember(8)] public decimal? DefaultPayRate { get; init; }
+    [ProtoMember(9)] public string OuterCode { get; init; }
+    [ProtoMember(10)] public string InnerCode { get; init; }
+    [ProtoMember(11)] public bool? Archived { get; init; }
+    [ProtoMember(12)] public string InnerContainerName { get; init; }
+    [ProtoMember(13)] public string OuterContainerName { get; init; }
+    [ProtoMember(14)] public string DivisionCode { get; init; }
+
+    /// <summary>
+    /// English plural of a container or unit name: "Tray" gives "Trays", "Box" gives "Boxes",
+    /// "Berry" gives "Berries"; a name already ending in s is left as it is.
+    /// </summary>
+    public static string Pluralise(string name)
+    {
+        if (string.IsNullOrWhiteSpace(name)) return name;
+        var trimmed = name.TrimEnd();
+        var lower = trimmed.ToLowerInvariant();
+        if (lower.EndsWith("s")) return trimmed;
+        if (lower.EndsWith("x") || lower.EndsWith("ch") || lower.EndsWith("sh") || lower.EndsWith("z")) return trimmed + "es";
+        if (lower.Length > 1 && lower.EndsWith("y") && "aeiou".IndexOf(lower[^2]) < 0) return trimmed[..^1] + "ies";
+        return trimmed + "s";
+    }
+}
