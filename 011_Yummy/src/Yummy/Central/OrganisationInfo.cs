@@ -12,7 +12,7 @@ namespace Yummy.Central
     /// </summary>
     public class OrganisationInfo
     {
-        public OrganisationInfo(string shortCode, string code, string freshSupplierCode, string name, int? primaryContractorId, int? primaryGrowerId, SemVersion currentFieldAppVersion, SemVersion currentFMSVersion, SemVersion yummyServiceVersion, string serverUrl, int seasonStartMonth, FeatureSet features, string[] permissions, string payrollEmail, string employeeSequence)
+        public OrganisationInfo(string shortCode, string code, string freshSupplierCode, string name, int? primaryContractorId, int? primaryGrowerId, SemVersion currentFieldAppVersion, SemVersion currentFMSVersion, SemVersion yummyServiceVersion, string serverUrl, int seasonStartMonth, FeatureSet features, string[] permissions = null, string payrollEmail = null, string employeeSequence = null)
         {
             this.ShortCode = shortCode;
             this.Code = code;

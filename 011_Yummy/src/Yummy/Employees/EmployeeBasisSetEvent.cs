@@ -2,8 +2,6 @@ namespace Yummy.Employees;
 
 using System;
 using Yummy.Types;
-using static Yummy.Core.Constants;
-using static Yummy.Employees.EmployeeConstants;
 
 /// <summary>
 /// Equality compares EmployeeIds by reference, not by contents. EventStream is 10 unless stated

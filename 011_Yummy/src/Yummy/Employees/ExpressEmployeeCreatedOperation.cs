@@ -1,6 +1,4 @@
 using Yummy.Types;
-using static Yummy.Core.Constants;
-using static Yummy.Employees.EmployeeConstants;
 namespace Yummy.Employees;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Yummy.Types;
-using static Yummy.Employees.EmployeeConstants;
 namespace Yummy.Employees;
 
 /// <summary>

@@ -2,8 +2,6 @@ namespace Yummy.Employees;
 
 using System;
 using Yummy.Types;
-using static Yummy.Core.Constants;
-using static Yummy.Employees.EmployeeConstants;
 
 /// <summary>
 /// Setters are private, so the values cannot change after construction.

@@ -1,8 +1,6 @@
 namespace Yummy.Employees;
 
 using Yummy.Types;
-using static Yummy.Core.Constants;
-using static Yummy.Employees.EmployeeConstants;
 /// <summary>
 /// Setters are public, so the ids can still change after construction and before enveloping.
 /// </summary>

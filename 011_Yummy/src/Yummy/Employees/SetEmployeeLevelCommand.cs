@@ -1,4 +1,3 @@
-using static Yummy.Employees.EmployeeConstants;
 using Yummy.Types;
 
 namespace Yummy.Employees;

@@ -71,6 +71,14 @@ public record Location(
     [property: ProtoMember(8)] bool Archived = false)
 {
     public string LocationName => Name;
+
+    public string DisplayName => GetDisplayName(Name, OrgCode);
+
+    /// <summary>
+    /// The name, with the organisation code in brackets when the location belongs to one.
+    /// </summary>
+    public static string GetDisplayName(string name, string? orgCode) =>
+        string.IsNullOrWhiteSpace(orgCode) ? name : $"{name} ({orgCode})";
 }
 
 /// <summary>

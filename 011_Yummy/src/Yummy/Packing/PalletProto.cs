@@ -7,7 +7,7 @@ namespace Yummy.Packing
     /// protobuf-net transfer form of a Pallet. Tag numbers 1 to 16 identify fields on the wire, so
     /// changing or reusing one breaks reading data written earlier.
     /// </summary>
-    [ProtoContract]
+    [ProtoContract(SkipConstructor = true)]
     public class PalletProto
     {
         public PalletProto(

@@ -11,7 +11,7 @@ namespace Yummy.Packing
     /// A single tray line on a pallet: one punnet type, cultivar, size and grade, with a count of
     /// trays.
     /// </summary>
-    [ProtoContract]
+    [ProtoContract(SkipConstructor = true)]
     public class PalletTray
     {
         public PalletTray(

@@ -42,7 +42,7 @@ public class ClientDeletePickRecordCommand : IYummyCommand
     }
 }
 
-[ProtoContract]
+[ProtoContract(SkipConstructor = true)]
 public class ClientPickRecordDeletedEvent : IYummyEvent, IStayLocal
 {
     public ClientPickRecordDeletedEvent(Guid id, Guid pickRecordGuid)
@@ -143,7 +143,7 @@ public sealed class TransferPickingWorkerDayCommand : IYummyCommand
         => Envelope<TransferPickingWorkerDayCommand>.Create(this, orgCode, username, stationName);
 }
 
-[ProtoContract]
+[ProtoContract(SkipConstructor = true)]
 public sealed class PickingWorkerDayTransferredEvent : IYummyEvent, IStayLocal
 {
     /// <summary>

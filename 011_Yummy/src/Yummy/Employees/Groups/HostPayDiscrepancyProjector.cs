@@ -105,7 +105,7 @@ public static class HostPayDiscrepancyProjector
             string.Join("; ", hostValues),
             string.Join("; ", homeValues),
             issueGroups.Length,
-            CanAddToHomeNetwork: workerId.HasValue && !hasMissingHostWorkerId && hasFieldMismatch,
+            CanCopyHomePaySetup: workerId.HasValue && !hasMissingHostWorkerId && hasFieldMismatch,
             homeEmployeeId,
             conditionDifferenceDetails);
     }

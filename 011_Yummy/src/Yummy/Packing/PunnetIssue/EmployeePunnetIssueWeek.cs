@@ -101,7 +101,7 @@ public class EmployeePunnetIssueWeek
         // include the new event.
         vm.Apply(PackingPunnet.From(envt));
         updatePacked();
-        changedSubject.OnNext(envt);
+        changedSubject.OnNext((IEnvelope<IYummyEvent>)envt);
     }
 
     private void onIssueCountOverridden(PunnetCountViewModel vm)
@@ -131,7 +131,7 @@ public class EmployeePunnetIssueWeek
         var envt = evt.Envelop(currentOrg, currentUser, currentStation);
         vm.Apply(PackingPunnet.From(envt));
         updatePacked();
-        changedSubject.OnNext(envt);
+        changedSubject.OnNext((IEnvelope<IYummyEvent>)envt);
     }
 
     private void onCloseCountOverridden(PunnetCountViewModel vm)
@@ -149,7 +149,7 @@ public class EmployeePunnetIssueWeek
         var envt = evt.Envelop(currentOrg, currentUser, currentStation);
         vm.Apply(PackingPunnet.From(envt));
         updatePacked();
-        changedSubject.OnNext(envt);
+        changedSubject.OnNext((IEnvelope<IYummyEvent>)envt);
     }
     
     /// <summary>
