@@ -1,4 +1,5 @@
 using Talredex.Worker;
+using Talredex.Workplace;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

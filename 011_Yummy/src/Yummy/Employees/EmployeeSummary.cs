@@ -1,4 +1,5 @@
 using ProtoBuf;
+using Talredex.Worker;
 
 namespace Yummy.Employees;
 
@@ -39,16 +40,14 @@ public record EmployeeSummary
     public string DisplayName => GetDisplayName(FirstName, LastName, KnownAs);
 
     /// <summary>
-    /// "First Last", with the known-as name in brackets when it is given and differs from the
-    /// first name, e.g. "Singha Chang (Beer)".
+    /// The same display and short names as a worker's: the known-as name first, the real names
+    /// after it in brackets.
     /// </summary>
-    public static string GetDisplayName(string? firstName, string? lastName, string? knownAs = null)
-    {
-        var name = string.Join(" ", new[] { firstName, lastName }.Where(a => !string.IsNullOrWhiteSpace(a)).Select(a => a!.Trim()));
-        if (!string.IsNullOrWhiteSpace(knownAs) && !string.Equals(knownAs.Trim(), firstName?.Trim(), StringComparison.OrdinalIgnoreCase))
-            name = name.Length == 0 ? knownAs.Trim() : $"{name} ({knownAs.Trim()})";
-        return name;
-    }
+    public static string GetDisplayName(string? firstName, string? lastName, string? knownAs = null) =>
+        WorkerSumm.GetDisplayName(firstName, lastName, knownAs);
+
+    public static string GetShortName(string? firstName, string? lastName, string? knownAs = null) =>
+        WorkerSumm.GetShortName(firstName, lastName, knownAs);
 
     /// <summary>
     /// The employer is the contractor; a worker placed by a recruiter shows it after, as

@@ -1,4 +1,5 @@
 using Talredex;
+using Yummy.Types;
 using System.Linq;
 
 namespace Yummy.Employees;
