@@ -1,5 +1,6 @@
 namespace Yummy.Payroll.LabourCosts;
  
+#if SECOND_COPY // second copy; LabourCostCompatibilityDifferenceKind is built from LabourCostFact.cs
 /// <summary>
 /// Identifies the part of the existing projection compared with the candidate
 /// labour-cost fact model.
@@ -22,6 +23,7 @@ public enum LabourCostCompatibilityDifferenceKind
     DimensionalHours,
     PayrollMeasure,
 }
+#endif
 
 /// <summary>
 /// Describes one numeric difference between the legacy and candidate

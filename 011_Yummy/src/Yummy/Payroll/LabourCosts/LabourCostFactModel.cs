@@ -1,5 +1,7 @@
 namespace Yummy.Payroll.LabourCosts;
 
+#if SECOND_COPY // second copies; LabourCostSourceStage and LabourCostFactWarningCode are built from
+// LabourCostMeasureReconciliation.cs, LabourCostDateBasis from LabourCostFact.cs
 /// <summary>
 /// Describes the processing phase whose facts are being exposed.
 /// </summary>
@@ -37,6 +39,7 @@ public enum LabourCostFactWarningCode
     /// </summary>
     ReferenceDateFallbackUsed,
 }
+#endif
 
 /// <summary>
 /// A non-fatal condition observed while mapping source data to a fact.

@@ -1,5 +1,6 @@
 namespace Yummy.Payroll.LabourCosts;
 
+#if SECOND_COPY // second copy; LabourCostReconciliationBucketKind is built from LabourCostFact.cs
 public enum LabourCostReconciliationBucketKind
 {
     ExactMatch,
@@ -8,6 +9,7 @@ public enum LabourCostReconciliationBucketKind
     EstimateWithoutCommittedPayroll,
     AmbiguousMatch,
 }
+#endif
 
 public sealed record LabourCostShadowPeriod(
     DateTime StartDate,
@@ -61,7 +63,7 @@ public sealed record LabourCostReconciliationDiagnostic(
     LabourCostShadowDiagnostic CommittedSource,
     LabourCostReconciliationOutcome Outcome,
     IReadOnlyList<LabourCostReconciliationBucket> CostTypeBuckets,
-    DateTime BuiltAt);
+    DateTimeOffset BuiltAt);
 
 public static class LabourCostReconciliationDiagnosticBuilder
 {
