@@ -27,6 +27,11 @@ DateTimeOffset? DeclaredStartTime = null) : ISessionStats
     /// <summary>
     /// This will only be set for contractor sessions.
     /// </summary>
+    public DateTimeOffset StartTime { get; private set; } = StartTime;
+    public DateTimeOffset? FinishTime { get; private set; } = FinishTime;
+    public DateTimeOffset? DeclaredStartTime { get; private set; } = DeclaredStartTime;
+    public DateTimeOffset? DeclaredFinishTime { get; private set; } = DeclaredFinishTime;
+
     [JsonIgnore]
     public int? ContractorId => null;
 
@@ -105,6 +110,42 @@ DateTimeOffset? DeclaredStartTime = null) : ISessionStats
             Table,
             DeclaredFinishTime, DeclaredStartTime);
     }
+
+    /// <summary>
+    /// A light session carries no unit totals.
+    /// </summary>
+    public ISessionStatsUnit[] GetUnits() => [];
+
+    public double GetLunch() => lunchHours;
+
+    public void SetLunch(double lunchHours)
+    {
+        this.lunchHours = lunchHours;
+    }
+
+    /// <summary>
+    /// As WorkSession.Apply: the times given keep the session's offset and count as declared; a
+    /// missing time or lunch leaves the current one.
+    /// </summary>
+    public void Apply(SessionTimeSetEvent msg)
+    {
+        if (msg.StartTime.HasValue)
+        {
+            StartTime = new(msg.StartTime.Value, StartTime.Offset);
+            DeclaredStartTime = StartTime;
+        }
+        if (msg.FinishTime.HasValue)
+        {
+            FinishTime = new DateTimeOffset(msg.FinishTime.Value, StartTime.Offset);
+            DeclaredFinishTime = FinishTime;
+        }
+        if (msg.LunchTime.HasValue)
+        {
+            lunchHours = msg.LunchTime.Value;
+        }
+    }
+
+    private double lunchHours = 0d;
 
     #endregion
 }
