@@ -1,4 +1,4 @@
-using Prism.Commands;using Prism.Mvvm;using System;using System.Collections.Generic;using System.Collections.ObjectModel;using System.Linq;using System.Reactive.Linq;using System.Reactive.Subjects;using System.Windows.Data;using Yummy.Performance;namespace ZensaRix.Performance;public class PickSessionsViewModel:BindableBase,IPerfSessions
+using Prism.Commands;using Yummy.Types;using System;using System.Collections.Generic;using System.Collections.ObjectModel;using System.Linq;using System.Reactive.Linq;using System.Reactive.Subjects;using System.Windows.Data;using Yummy.Performance;namespace ZensaRix.Performance;public class PickSessionsViewModel:BindableBase,IPerfSessions
 {
  /// <summary>
  /// Totals per work unit across all loaded sessions, rebuilt by displayPeriodTotals on each

@@ -1,6 +1,4 @@
 using Prism.Commands;
-using Prism.Ioc;
-using Prism.Regions;
 using Yummy;
 using Yummy.Agronomy;
 using Yummy.Alg;

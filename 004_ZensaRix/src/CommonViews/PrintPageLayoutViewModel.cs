@@ -2,7 +2,7 @@ using ZensaRix.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 
 namespace ZensaRix.CommonViews;
 

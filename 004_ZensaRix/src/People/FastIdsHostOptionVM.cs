@@ -4,7 +4,7 @@ namespace ZensaRix.People;
 /// Row in the host option picker; an unavailable option can be deselected but never selected, and
 /// Reason explains why when present.
 /// </summary>
-public class FastIdsHostOptionVM : Prism.Mvvm.BindableBase
+public class FastIdsHostOptionVM : Yummy.Types.BindableBase
 {
     private bool isSelected;
     private readonly Action? selectionChanged;

@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using Talredex.Worker;
 using Talredex.Workplace;
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 using Yummy.Employees;
 
 namespace ZensaRix.People;

@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 namespace ZensaRix.People;
 
-public class FastIdsHostPlacementVM : Prism.Mvvm.BindableBase
+public class FastIdsHostPlacementVM : Yummy.Types.BindableBase
 {
     private string? status;
     private string? message;

@@ -6,7 +6,7 @@ namespace ZensaRix.People
     /// Row shown for one tag; only the employee can change after creation, and Number, Id and
     /// Region stay fixed.
     /// </summary>
-    public class TagNumberDisplayVM : Prism.Mvvm.BindableBase
+    public class TagNumberDisplayVM : Yummy.Types.BindableBase
     {
         public int? Id { get; }
         public int Number { get; }

@@ -3,7 +3,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Mvvm;
 using Yummy.Employees;
 using Yummy.Types;
 using Yummy.Work;

@@ -12,7 +12,7 @@ namespace ZensaRix.Performance;
 /// Session header that shows only the blurb, worker count and total quantity; the pay and rate
 /// figures live in HeaderStatsViewModel.
 /// </summary>
-public class HeaderBasicViewModel : Prism.Mvvm.BindableBase, IPerfSessionHeader
+public class HeaderBasicViewModel : Yummy.Types.BindableBase, IPerfSessionHeader
 {
     public HeaderBasicViewModel(string title)
     {

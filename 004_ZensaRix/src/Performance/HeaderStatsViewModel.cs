@@ -7,7 +7,7 @@ using Yummy.Performance;
 
 namespace ZensaRix.Performance;
 
-public class HeaderStatsViewModel : Prism.Mvvm.BindableBase, IPerfSessionHeader
+public class HeaderStatsViewModel : Yummy.Types.BindableBase, IPerfSessionHeader
 {
     /// <summary>
     /// Stays null when the parameterless constructor is used.

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Mvvm;
 using Yummy.App;
 using Yummy.Performance;
 using Yummy.Types;

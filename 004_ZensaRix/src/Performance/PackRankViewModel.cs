@@ -13,7 +13,7 @@ namespace ZensaRix.Performance;
 /// PerformanceOverView の下位VM
 /// 作業台実績および作業人：PerfWorkerPay のリスト
 /// </summary>
-public class PackRankViewModel: Prism.Mvvm.BindableBase, IPerfRanking
+public class PackRankViewModel: Yummy.Types.BindableBase, IPerfRanking
 {
     /// <summary>
     /// Emits each new selection to subscribers of WorkersSelected; it is never completed.

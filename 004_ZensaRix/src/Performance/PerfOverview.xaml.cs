@@ -1,4 +1,3 @@
-using Prism.Ioc;
 using System.Windows.Controls;
 using Yummy;
 using Yummy.App;

@@ -7,7 +7,6 @@ using System.Reactive;
 using System.Reactive.Subjects;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Prism.Mvvm;
 
 namespace ZensaRix.Performance;
 

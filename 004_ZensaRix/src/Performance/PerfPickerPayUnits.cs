@@ -1,4 +1,3 @@
-using Prism.Notifications;
 using System;
 using System.Linq;
 using static Yummy.App.Sowing.SowingCommon;

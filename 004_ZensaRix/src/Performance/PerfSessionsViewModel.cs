@@ -6,7 +6,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Data;
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 using Yummy.List;
 using Yummy.Performance;
 

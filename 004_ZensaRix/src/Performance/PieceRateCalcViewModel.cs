@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 using Yummy.List;
 using Yummy.Performance;
 

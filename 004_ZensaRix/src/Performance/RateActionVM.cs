@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 using Yummy.Performance;
 
 namespace ZensaRix.Performance

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prism.Mvvm;
+using Yummy.Types;
 using Yummy.App;
 
 namespace ZensaRix.Setup;

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using Talredex.Client;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Mvvm;
+using Yummy.Types;
 using Yummy.App;
 using Yummy.Client;
 using Yummy.Client.UI;

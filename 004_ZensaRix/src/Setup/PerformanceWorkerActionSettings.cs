@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
-using Prism.Mvvm;
+using Yummy.Types;
 
 namespace ZensaRix.Setup;
 

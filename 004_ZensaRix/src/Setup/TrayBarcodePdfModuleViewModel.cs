@@ -1,5 +1,5 @@
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -4,8 +4,6 @@ using Yummy.Reporter;
 using Yummy.Types;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Mvvm;
-using Prism.Regions;
 using Punfai.Report.Wpf;
 using System.Reactive.Subjects;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Prism.Commands;
-using Prism.Navigation.Regions;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;

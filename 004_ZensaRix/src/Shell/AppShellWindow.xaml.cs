@@ -1,5 +1,4 @@
 using System.Windows;
-using Prism.Mvvm;
 using ZensaRix.App;
 
 namespace ZensaRix.Shell

@@ -1,6 +1,5 @@
 using Talredex;
 using Prism.Commands;
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -29,7 +28,7 @@ namespace ZensaRix.Shell
     /// and checks for updates. Only the parameterised constructor followed by Initialise gives a
     /// working shell.
     /// </summary>
-    public class MainViewModel : Prism.Mvvm.BindableBase, IDisposable
+    public class MainViewModel : Yummy.Types.BindableBase, IDisposable
     {
         private readonly ISyncMaster syncMaster;
         private readonly List<IScreen> mainScreens;

@@ -1,7 +1,6 @@
 using Talredex.Client;
 using Talredex.Workplace.Employment;
 using Prism.Commands;
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using Talredex.Client;
 using Prism.Commands;
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -4,7 +4,7 @@ using Talredex.Client;
 using Talredex.Worker;
 using Talredex.Workplace;
 using Prism.Commands;
-using Prism.Mvvm;
+using Yummy.Types;
 using System.Collections.ObjectModel;
 using Yummy;
 using Yummy.App;

@@ -1,6 +1,5 @@
 using Dapplo.Microsoft.Extensions.Hosting.Wpf;
 using Prism.Commands;
-using Prism.Mvvm;
 using Punfai.Report;
 using Punfai.Report.OfficeOpenXml.Fillers;
 using Punfai.Report.Wpf;

@@ -12,7 +12,7 @@ namespace ZensaRix.Performance.Pack;
 /// Reviews one session's scanned trays grouped by scan time, and deletes or retypes the trays from
 /// a selected group. The delete and swap commands stay disabled while IsWorking is set.
 /// </summary>
-public class PackTrayFunctionsVM : Prism.Mvvm.BindableBase, ISessionAction
+public class PackTrayFunctionsVM : Yummy.Types.BindableBase, ISessionAction
 {
     public enum SummaryModeType { None, Selected, Editing, Deleting };
 

@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using System.Collections.ObjectModel;
 using Yummy.Central;
 using Yummy.Performance;

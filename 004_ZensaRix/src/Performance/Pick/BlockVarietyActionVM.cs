@@ -12,7 +12,6 @@ using Yummy.Picking.Crunch;
 using Yummy.Types;
 using Yummy.List;
 using Yummy.Employees;
-using Prism.Mvvm;
 using LiveChartsCore.Themes;
 using LiveChartsCore.Drawing;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Prism.Mvvm;
+using Yummy.Types;
 
 namespace ZensaRix.Performance.Pick;
 

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Prism.Commands;
-using Prism.Mvvm;
 using Yummy.Client.Picking;
 using Yummy.Employees;
 using Yummy.Performance;

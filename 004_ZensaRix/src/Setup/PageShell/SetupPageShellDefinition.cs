@@ -1,5 +1,5 @@
 using System;
-using Prism.Mvvm;
+using Yummy.Types;
 
 namespace ZensaRix.Setup.PageShell
 {

@@ -1,4 +1,4 @@
-using Prism.Mvvm;
+using Yummy.Types;
 
 namespace ZensaRix.Setup.Workspace
 {

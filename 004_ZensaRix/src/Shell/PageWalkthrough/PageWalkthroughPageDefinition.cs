@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using Prism.Mvvm;
+using Yummy.Types;
 
 namespace ZensaRix.Shell.PageWalkthrough
 {

@@ -18,7 +18,7 @@ namespace ZensaRix.Work.Hosts
 	/// Keeps start, finish, lunch and worked hours consistent: editing start, finish or lunch
 	/// recomputes hours, editing hours recomputes finish.
 	/// </summary>
-	public class FunctionWeekViewModel : Prism.Mvvm.BindableBase
+	public class FunctionWeekViewModel : Yummy.Types.BindableBase
 	{
 		private readonly FarmAppSettings appSettings;
 		private readonly IMessageStream messageStream;

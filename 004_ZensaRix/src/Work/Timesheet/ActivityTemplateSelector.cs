@@ -1,5 +1,4 @@
 using Prism.Commands;
-using Prism.Mvvm;
 using System;
 using System.ComponentModel;
 using System.Windows.Controls;

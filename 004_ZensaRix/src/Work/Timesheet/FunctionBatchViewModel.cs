@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Yummy.App;
 using Prism.Commands;
-using Prism.Mvvm;
 using System.Windows.Data;
 using Yummy.Types;
 using System.Windows;

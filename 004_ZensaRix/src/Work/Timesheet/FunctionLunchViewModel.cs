@@ -1,5 +1,4 @@
 using Prism.Commands;
-using Prism.Mvvm;
 using System.Reactive.Subjects;
 using System.Reactive.Linq;
 using System.Linq;

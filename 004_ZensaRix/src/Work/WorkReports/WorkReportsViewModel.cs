@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using Yummy.Contractors;
 using Yummy.Picking;
 using Yummy.Client.UI;
-using Prism.Regions;
 using Yummy.Packing;
 using Yummy.App;
 using Yummy.List;
