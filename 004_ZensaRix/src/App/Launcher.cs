@@ -90,7 +90,7 @@ public class Launcher
             // Size and position must be on the view model before the window is built so it opens
             // at the saved bounds.
             setWindow(shellVM, userConfig);
-            shellVM.ShowStarting();
+            shellVM.ShowStarting("Starting Talredex FMS...");
             ZensaRix.Shell.AppShellWindow mainWindow = new ZensaRix.Shell.AppShellWindow
             {
                 DataContext = shellVM,

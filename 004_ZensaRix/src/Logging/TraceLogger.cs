@@ -20,13 +20,13 @@ namespace ZensaRix.Logging
             // Categories not listed fall back to Information.
             switch (category)
             {
-                case Category.Verbose:
+                case Category.Debug:
                     tracetype = TraceEventType.Verbose;
                     break;
-                case Category.Error:
+                case Category.Exception:
                     tracetype = TraceEventType.Error;
                     break;
-                case Category.Warning:
+                case Category.Warn:
                     tracetype = TraceEventType.Warning;
                     break;
                 case Category.Info:
