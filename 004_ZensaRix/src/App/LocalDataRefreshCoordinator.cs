@@ -129,9 +129,9 @@ public class LocalDataRefreshCoordinator
 
     private async Task HandleRefreshRequest(IEnvelope<LocalDataRefreshRequest> request)
     {
-        // Only requests for the Farms scope are acted on; all other scopes are ignored without a
+        // Only requests for the People scope are acted on; all other scopes are ignored without a
         // status message.
-        if (request.TBody.Scope != LocalDataRefreshScope.Farms)
+        if (request.TBody.Scope != LocalDataRefreshScope.People)
         {
             return;
         }
