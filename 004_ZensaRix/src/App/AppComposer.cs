@@ -244,7 +244,7 @@ namespace ZensaRix.App
             var pallet_master = localUserConfig.GetBoolean("palletmaster");
             this.pcPermissions = pallet_master is true ? ["shed.pallets"] : Array.Empty<string>();
 
-            this.loginMessageStream = new Mediator("startup", Environment.UserName, Environment.MachineName, logger);
+            this.loginMessageStream = new Yummy.Types.Mediator("startup", Environment.UserName, Environment.MachineName, logger);
             var ysc = new YummyWebApiClient(new Uri(cxc.ApiCentral), this.logger, this.loginMessageStream, tokenservice);
             var acctRep = new Yummy.Client.Central.AccountWebRepository(ysc, logger);
 
@@ -283,7 +283,7 @@ namespace ZensaRix.App
 
             // create farm connection
             logger.LogInfo("FMS farm open: creating farm message stream and connection manager");
-            var ms = new Mediator(organisationCode, yu.Username, this.stationName, logger);
+            var ms = new Yummy.Types.Mediator(organisationCode, yu.Username, this.stationName, logger);
             var yummyTokenProvider = new TalredexYummyApiTokenProvider(services.GetRequiredService<Talredex.Client.Login.ITalredexTokenService>());
             this.conman = new ConnectionManager(organisationCode, localUserConfig, logger, ms, yummyTokenProvider);
             var ysc = new YummyWebApiClient(new Uri(conman.Connections.ApiFarm), logger, ms, yummyTokenProvider);
