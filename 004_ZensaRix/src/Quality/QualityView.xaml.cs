@@ -1,3 +1,8 @@
+using System.Collections.ObjectModel;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Prism.Commands;
+using Yummy.App;
 using Yummy.Client.UI;
 using ZensaRix.Utils;
 
