@@ -334,8 +334,6 @@ namespace ibex4.bidi
             _map.Add('⫺', '⫹');
             // CJK and fullwidth brackets get their own entries. Their ASCII look-alikes do not
             // cover them, because lookup is by exact char.
-            _map.Add('〈', '〉');
-            _map.Add('〉', '〈');
             _map.Add('《', '》');
             _map.Add('》', '《');
             _map.Add('「', '」');

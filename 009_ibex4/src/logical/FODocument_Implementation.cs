@@ -255,7 +255,11 @@ namespace ibex4.logical
 
 		public void setWebProxy(System.Net.IWebProxy proxy)
 		{
-			setWebProxy(proxy);
+			FRenderingContext rc = getRC();
+			if (rc != null)
+			{
+				rc.setWebProxy(proxy);
+			}
 		}
 
 		private void generateStreams(

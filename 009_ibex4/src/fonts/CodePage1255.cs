@@ -1,0 +1,263 @@
+using ibex4.collections;
+
+namespace ibex4.fonts;
+
+
+/// <summary>
+/// Static lookup from a Unicode code point to a glyph slot in a font laid out for the Hebrew
+/// single-byte encoding (Windows code page 1255). Slots that the code page leaves undefined are
+/// never produced.
+/// </summary>
+public abstract class CodePage1255 {
+
+    private static ExtendedMap<int, int> _unicode_to_glyph_index;
+
+    static CodePage1255() {
+        _unicode_to_glyph_index = new ExtendedMap<int, int>(); // Translation table for CP 1255
+
+        _unicode_to_glyph_index.Add(0, 0);
+        _unicode_to_glyph_index.Add(1, 1);
+        _unicode_to_glyph_index.Add(2, 2);
+        _unicode_to_glyph_index.Add(3, 3);
+        _unicode_to_glyph_index.Add(4, 4);
+        _unicode_to_glyph_index.Add(5, 5);
+        _unicode_to_glyph_index.Add(6, 6);
+        _unicode_to_glyph_index.Add(7, 7);
+        _unicode_to_glyph_index.Add(8, 8);
+        _unicode_to_glyph_index.Add(9, 9);
+        _unicode_to_glyph_index.Add(10, 10);
+        _unicode_to_glyph_index.Add(11, 11);
+        _unicode_to_glyph_index.Add(12, 12);
+        _unicode_to_glyph_index.Add(13, 13);
+        _unicode_to_glyph_index.Add(14, 14);
+        _unicode_to_glyph_index.Add(15, 15);
+        _unicode_to_glyph_index.Add(16, 16);
+        _unicode_to_glyph_index.Add(17, 17);
+        _unicode_to_glyph_index.Add(18, 18);
+        _unicode_to_glyph_index.Add(19, 19);
+        _unicode_to_glyph_index.Add(20, 20);
+        _unicode_to_glyph_index.Add(21, 21);
+        _unicode_to_glyph_index.Add(22, 22);
+        _unicode_to_glyph_index.Add(23, 23);
+        _unicode_to_glyph_index.Add(24, 24);
+        _unicode_to_glyph_index.Add(25, 25);
+        _unicode_to_glyph_index.Add(26, 26);
+        _unicode_to_glyph_index.Add(27, 27);
+        _unicode_to_glyph_index.Add(28, 28);
+        _unicode_to_glyph_index.Add(29, 29);
+        _unicode_to_glyph_index.Add(30, 30);
+        _unicode_to_glyph_index.Add(31, 31);
+        _unicode_to_glyph_index.Add(32, 32);
+        _unicode_to_glyph_index.Add(33, 33);
+        _unicode_to_glyph_index.Add(34, 34);
+        _unicode_to_glyph_index.Add(35, 35);
+        _unicode_to_glyph_index.Add(36, 36);
+        _unicode_to_glyph_index.Add(37, 37);
+        _unicode_to_glyph_index.Add(38, 38);
+        _unicode_to_glyph_index.Add(39, 39);
+        _unicode_to_glyph_index.Add(40, 40);
+        _unicode_to_glyph_index.Add(41, 41);
+        _unicode_to_glyph_index.Add(42, 42);
+        _unicode_to_glyph_index.Add(43, 43);
+        _unicode_to_glyph_index.Add(44, 44);
+        _unicode_to_glyph_index.Add(45, 45);
+        _unicode_to_glyph_index.Add(46, 46);
+        _unicode_to_glyph_index.Add(47, 47);
+        _unicode_to_glyph_index.Add(48, 48);
+        _unicode_to_glyph_index.Add(49, 49);
+        _unicode_to_glyph_index.Add(50, 50);
+        _unicode_to_glyph_index.Add(51, 51);
+        _unicode_to_glyph_index.Add(52, 52);
+        _unicode_to_glyph_index.Add(53, 53);
+        _unicode_to_glyph_index.Add(54, 54);
+        _unicode_to_glyph_index.Add(55, 55);
+        _unicode_to_glyph_index.Add(56, 56);
+        _unicode_to_glyph_index.Add(57, 57);
+        _unicode_to_glyph_index.Add(58, 58);
+        _unicode_to_glyph_index.Add(59, 59);
+        _unicode_to_glyph_index.Add(60, 60);
+        _unicode_to_glyph_index.Add(61, 61);
+        _unicode_to_glyph_index.Add(62, 62);
+        _unicode_to_glyph_index.Add(63, 63);
+        _unicode_to_glyph_index.Add(64, 64);
+        _unicode_to_glyph_index.Add(65, 65);
+        _unicode_to_glyph_index.Add(66, 66);
+        _unicode_to_glyph_index.Add(67, 67);
+        _unicode_to_glyph_index.Add(68, 68);
+        _unicode_to_glyph_index.Add(69, 69);
+        _unicode_to_glyph_index.Add(70, 70);
+        _unicode_to_glyph_index.Add(71, 71);
+        _unicode_to_glyph_index.Add(72, 72);
+        _unicode_to_glyph_index.Add(73, 73);
+        _unicode_to_glyph_index.Add(74, 74);
+        _unicode_to_glyph_index.Add(75, 75);
+        _unicode_to_glyph_index.Add(76, 76);
+        _unicode_to_glyph_index.Add(77, 77);
+        _unicode_to_glyph_index.Add(78, 78);
+        _unicode_to_glyph_index.Add(79, 79);
+        _unicode_to_glyph_index.Add(80, 80);
+        _unicode_to_glyph_index.Add(81, 81);
+        _unicode_to_glyph_index.Add(82, 82);
+        _unicode_to_glyph_index.Add(83, 83);
+        _unicode_to_glyph_index.Add(84, 84);
+        _unicode_to_glyph_index.Add(85, 85);
+        _unicode_to_glyph_index.Add(86, 86);
+        _unicode_to_glyph_index.Add(87, 87);
+        _unicode_to_glyph_index.Add(88, 88);
+        _unicode_to_glyph_index.Add(89, 89);
+        _unicode_to_glyph_index.Add(90, 90);
+        _unicode_to_glyph_index.Add(91, 91);
+        _unicode_to_glyph_index.Add(92, 92);
+        _unicode_to_glyph_index.Add(93, 93);
+        _unicode_to_glyph_index.Add(94, 94);
+        _unicode_to_glyph_index.Add(95, 95);
+        _unicode_to_glyph_index.Add(96, 96);
+        _unicode_to_glyph_index.Add(97, 97);
+        _unicode_to_glyph_index.Add(98, 98);
+        _unicode_to_glyph_index.Add(99, 99);
+        _unicode_to_glyph_index.Add(100, 100);
+        _unicode_to_glyph_index.Add(101, 101);
+        _unicode_to_glyph_index.Add(102, 102);
+        _unicode_to_glyph_index.Add(103, 103);
+        _unicode_to_glyph_index.Add(104, 104);
+        _unicode_to_glyph_index.Add(105, 105);
+        _unicode_to_glyph_index.Add(106, 106);
+        _unicode_to_glyph_index.Add(107, 107);
+        _unicode_to_glyph_index.Add(108, 108);
+        _unicode_to_glyph_index.Add(109, 109);
+        _unicode_to_glyph_index.Add(110, 110);
+        _unicode_to_glyph_index.Add(111, 111);
+        _unicode_to_glyph_index.Add(112, 112);
+        _unicode_to_glyph_index.Add(113, 113);
+        _unicode_to_glyph_index.Add(114, 114);
+        _unicode_to_glyph_index.Add(115, 115);
+        _unicode_to_glyph_index.Add(116, 116);
+        _unicode_to_glyph_index.Add(117, 117);
+        _unicode_to_glyph_index.Add(118, 118);
+        _unicode_to_glyph_index.Add(119, 119);
+        _unicode_to_glyph_index.Add(120, 120);
+        _unicode_to_glyph_index.Add(121, 121);
+        _unicode_to_glyph_index.Add(122, 122);
+        _unicode_to_glyph_index.Add(123, 123);
+        _unicode_to_glyph_index.Add(124, 124);
+        _unicode_to_glyph_index.Add(125, 125);
+        _unicode_to_glyph_index.Add(126, 126);
+        _unicode_to_glyph_index.Add(127, 127);
+        _unicode_to_glyph_index.Add(8364, 128);
+        _unicode_to_glyph_index.Add(8218, 130);
+        _unicode_to_glyph_index.Add(402, 131);
+        _unicode_to_glyph_index.Add(8222, 132);
+        _unicode_to_glyph_index.Add(8230, 133);
+        _unicode_to_glyph_index.Add(8224, 134);
+        _unicode_to_glyph_index.Add(8225, 135);
+        _unicode_to_glyph_index.Add(710, 136);
+        _unicode_to_glyph_index.Add(8240, 137);
+        _unicode_to_glyph_index.Add(8249, 139);
+        _unicode_to_glyph_index.Add(8216, 145);
+        _unicode_to_glyph_index.Add(8217, 146);
+        _unicode_to_glyph_index.Add(8220, 147);
+        _unicode_to_glyph_index.Add(8221, 148);
+        _unicode_to_glyph_index.Add(8226, 149);
+        _unicode_to_glyph_index.Add(8211, 150);
+        _unicode_to_glyph_index.Add(8212, 151);
+        _unicode_to_glyph_index.Add(732, 152);
+        _unicode_to_glyph_index.Add(8482, 153);
+        _unicode_to_glyph_index.Add(8250, 155);
+        _unicode_to_glyph_index.Add(160, 160);
+        _unicode_to_glyph_index.Add(161, 161);
+        _unicode_to_glyph_index.Add(162, 162);
+        _unicode_to_glyph_index.Add(163, 163);
+        _unicode_to_glyph_index.Add(8362, 164);
+        _unicode_to_glyph_index.Add(165, 165);
+        _unicode_to_glyph_index.Add(166, 166);
+        _unicode_to_glyph_index.Add(167, 167);
+        _unicode_to_glyph_index.Add(168, 168);
+        _unicode_to_glyph_index.Add(169, 169);
+        _unicode_to_glyph_index.Add(215, 170);
+        _unicode_to_glyph_index.Add(171, 171);
+        _unicode_to_glyph_index.Add(172, 172);
+        _unicode_to_glyph_index.Add(173, 173);
+        _unicode_to_glyph_index.Add(174, 174);
+        _unicode_to_glyph_index.Add(175, 175);
+        _unicode_to_glyph_index.Add(176, 176);
+        _unicode_to_glyph_index.Add(177, 177);
+        _unicode_to_glyph_index.Add(178, 178);
+        _unicode_to_glyph_index.Add(179, 179);
+        _unicode_to_glyph_index.Add(180, 180);
+        _unicode_to_glyph_index.Add(181, 181);
+        _unicode_to_glyph_index.Add(182, 182);
+        _unicode_to_glyph_index.Add(183, 183);
+        _unicode_to_glyph_index.Add(184, 184);
+        _unicode_to_glyph_index.Add(185, 185);
+        _unicode_to_glyph_index.Add(247, 186);
+        _unicode_to_glyph_index.Add(187, 187);
+        _unicode_to_glyph_index.Add(188, 188);
+        _unicode_to_glyph_index.Add(189, 189);
+        _unicode_to_glyph_index.Add(190, 190);
+        _unicode_to_glyph_index.Add(191, 191);
+        _unicode_to_glyph_index.Add(1456, 192);
+        _unicode_to_glyph_index.Add(1457, 193);
+        _unicode_to_glyph_index.Add(1458, 194);
+        _unicode_to_glyph_index.Add(1459, 195);
+        _unicode_to_glyph_index.Add(1460, 196);
+        _unicode_to_glyph_index.Add(1461, 197);
+        _unicode_to_glyph_index.Add(1462, 198);
+        _unicode_to_glyph_index.Add(1463, 199);
+        _unicode_to_glyph_index.Add(1464, 200);
+        _unicode_to_glyph_index.Add(1465, 201);
+        _unicode_to_glyph_index.Add(1467, 203);
+        _unicode_to_glyph_index.Add(1468, 204);
+        _unicode_to_glyph_index.Add(1469, 205);
+        _unicode_to_glyph_index.Add(1470, 206);
+        _unicode_to_glyph_index.Add(1471, 207);
+        _unicode_to_glyph_index.Add(1472, 208);
+        _unicode_to_glyph_index.Add(1473, 209);
+        _unicode_to_glyph_index.Add(1474, 210);
+        _unicode_to_glyph_index.Add(1475, 211);
+        _unicode_to_glyph_index.Add(1520, 212);
+        _unicode_to_glyph_index.Add(1521, 213);
+        _unicode_to_glyph_index.Add(1522, 214);
+        _unicode_to_glyph_index.Add(1523, 215);
+        _unicode_to_glyph_index.Add(1524, 216);
+        _unicode_to_glyph_index.Add(1488, 224);
+        _unicode_to_glyph_index.Add(1489, 225);
+        _unicode_to_glyph_index.Add(1490, 226);
+        _unicode_to_glyph_index.Add(1491, 227);
+        _unicode_to_glyph_index.Add(1492, 228);
+        _unicode_to_glyph_index.Add(1493, 229);
+        _unicode_to_glyph_index.Add(1494, 230);
+        _unicode_to_glyph_index.Add(1495, 231);
+        _unicode_to_glyph_index.Add(1496, 232);
+        _unicode_to_glyph_index.Add(1497, 233);
+        _unicode_to_glyph_index.Add(1498, 234);
+        _unicode_to_glyph_index.Add(1499, 235);
+        _unicode_to_glyph_index.Add(1500, 236);
+        _unicode_to_glyph_index.Add(1501, 237);
+        _unicode_to_glyph_index.Add(1502, 238);
+        _unicode_to_glyph_index.Add(1503, 239);
+        _unicode_to_glyph_index.Add(1504, 240);
+        _unicode_to_glyph_index.Add(1505, 241);
+        _unicode_to_glyph_index.Add(1506, 242);
+        _unicode_to_glyph_index.Add(1507, 243);
+        _unicode_to_glyph_index.Add(1508, 244);
+        _unicode_to_glyph_index.Add(1509, 245);
+        _unicode_to_glyph_index.Add(1510, 246);
+        _unicode_to_glyph_index.Add(1511, 247);
+        _unicode_to_glyph_index.Add(1512, 248);
+        _unicode_to_glyph_index.Add(1513, 249);
+        _unicode_to_glyph_index.Add(1514, 250);
+        _unicode_to_glyph_index.Add(8206, 253);
+        _unicode_to_glyph_index.Add(8207, 254);
+    }
+
+    /// <summary>
+    /// Returns the slot for a code point, or 0 when the code page has no slot for it.
+    /// </summary>
+    public static int getGlyphIndex(int code_point) {
+        if (_unicode_to_glyph_index.ContainsKey(code_point)) {
+            return _unicode_to_glyph_index[code_point];
+        }
+        return 0;
+    }
+
+}
