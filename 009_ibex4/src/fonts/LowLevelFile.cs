@@ -46,9 +46,9 @@ namespace ibex4.fonts
             return _data[m_offset++];
         }
 
-        public int readByte()
+        public byte readByte()
         {
-            return (sbyte)_data[m_offset++];
+            return _data[m_offset++];
         }
 
         public int readUnsignedShort(int pos)
@@ -56,7 +56,7 @@ namespace ibex4.fonts
             return (_data[pos] << 8) | _data[pos + 1];
         }
 
-        public int readShort(int pos)
+        public short readShort(int pos)
         {
             return (short)readUnsignedShort(pos);
         }
@@ -68,7 +68,7 @@ namespace ibex4.fonts
             return v;
         }
 
-        public int readShort()
+        public short readShort()
         {
             return (short)readUnsignedShort();
         }
