@@ -241,10 +241,10 @@ namespace ibex4.svg.nodes
                         for (int z = sb_char.Length - 1; z >= 0; z--)
                             sbReverse.Append(sb_char[z]);
 
-                        BaseEmbeddingLevel real_value = BaseEmbeddingLevel.leftToRight;
+                        BaseEmbeddingLevel real_value = BaseEmbeddingLevel.LEFT_TO_RIGHT;
                         if ("rl-tb".Equals(writing_mode))
                         {
-                            real_value = BaseEmbeddingLevel.rightToLeft;
+                            real_value = BaseEmbeddingLevel.RIGHT_TO_LEFT;
                         }
 
                         // returns arraylist of integers that are glyph indexes in the font file. return true if we shaped.
