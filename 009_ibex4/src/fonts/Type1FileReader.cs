@@ -31,6 +31,7 @@ namespace ibex4.fonts
             {
                 _sourceFileInMemory = new Type1FileInMemory();
                 _sourceFileInMemory.load(rc, fileName_pfb, filename_pfm);
+                _sourceFileInMemory.setIsAdobeRoman(isAbobeRoman());
             }
             catch (Exception e)
             {

@@ -44,6 +44,8 @@ namespace ibex4.destinations.pdf.fonts
 				// Force IndexToLocFormat to 1, so the loca table uses 32 bit offsets.
 				dest_.putByte( entry.getOffsetOfTable() + 50, (byte) 0 );
 				dest_.putByte( entry.getOffsetOfTable() + 51, (byte) 1);
+				// The copied checkSumAdjustment is cleared, as the checksums below require.
+				dest_.putULong( offsetOfChecksumAdjustment_, 0 );
 			}
 			entry.setLength( dest_.getOffset() - (int) entry.getOffsetOfTable() );
 		}

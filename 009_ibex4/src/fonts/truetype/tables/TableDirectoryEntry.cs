@@ -107,12 +107,11 @@ namespace ibex4.fonts.truetype.tables
         {
             // Length is rounded up so the checksum covers whole four-byte words.
             int length = lengthOfTable_;
-            // Adds the remainder, not the gap to the next multiple of 4: length 5 gives 6 and 6
-            // gives 8, while 7 gives 10, which goes past the next boundary.
+            // Adds the gap to the next multiple of 4: length 5 gives 8 and 7 gives 8.
             int zeroPaddingCount = lengthOfTable_ % 4;
             if (zeroPaddingCount != 0)
             {
-                length += zeroPaddingCount;
+                length += 4 - zeroPaddingCount;
             }
             checksum_ = (int)file.calculateChecksum(offsetOfTable_, length);
         }
