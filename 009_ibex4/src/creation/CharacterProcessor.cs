@@ -215,7 +215,7 @@ namespace ibex4.creation {
 
          ControlCodeUtils.splitIntoStrings(rc, buff, string_chars, num_chars, v);
 
-         FormattingObject current = context.peek();
+         FormattingObject current = (FormattingObject)context.peek();
 
 	     BidiTypeResolver resolver = rc.getBidiTypeResolver();
 

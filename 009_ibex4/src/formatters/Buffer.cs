@@ -563,7 +563,7 @@ namespace ibex4.formatters
 
             int revised_avail_b_p_d = avail_b_p_d;
             bool floats_required_retry_with_different_bpd = false;
-            FSpanReferenceArea current_sra = stack.getReferenceArea();
+            FSpanReferenceArea current_sra = (FSpanReferenceArea)stack.getReferenceArea();
 
             ExtendedList<object> floatAnchorElements = new ExtendedList<object>();
 

@@ -413,4 +413,36 @@ internal class ExtendedList<T> : List<T>, ICloneable
         }
         return output;
     }
+
+    /// <summary>
+    /// A Java-style forward iterator over the list as it stands.
+    /// </summary>
+    public Iterator iterator()
+    {
+        return new Iterator(this);
+    }
+}
+
+/// <summary>
+/// Forward iterator over a list: hasNext() then next() for each element in order.
+/// </summary>
+internal class Iterator
+{
+    private readonly IList _list;
+    private int _next;
+
+    public Iterator(IList list)
+    {
+        _list = list;
+    }
+
+    public bool hasNext()
+    {
+        return _next < _list.Count;
+    }
+
+    public object next()
+    {
+        return _list[_next++];
+    }
 }

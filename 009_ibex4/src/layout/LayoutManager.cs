@@ -275,7 +275,7 @@ namespace ibex4.layout {
 				int user_width = iprop.getMps(block);
 				result.requested_ipd = user_width;
 				result.ipd_specified_by_user = true;
-				Extents beap = block.getBorderAndPaddingInline();
+				int beap = block.getBorderAndPaddingInline();
 				result.requested_ipd = block.getMaxWidthFitsWithinParentWidth(block.getIsAbsolutelyPositioned(), result.requested_ipd);
 			} else {
 				if (block.getCanCalculateOwnWidthFromColumns()) {

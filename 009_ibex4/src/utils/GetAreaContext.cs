@@ -75,9 +75,10 @@ class GetAreaContext
         return _mps;
     }
 				
-    public void setMps(int mps)
+    public GetAreaContext setMps(int mps)
     {
         this._mps = mps;
+        return this;
     }
 				
     /// <summary>

@@ -216,6 +216,30 @@ namespace ibex4.formattingobjects.inline
 		public virtual bool getNaturalLanguageBreaksKeepWithPrev() {
 			return true;
 		}
+		/// <summary>
+		/// On reformatting (after a split) each edge gets fresh start and end markers made from its
+		/// inline, as an overflow word gets them, keeping whether the edge is active.
+		/// </summary>
+		public void generateNewEdges(FRenderingContext rc)
+		{
+			ExtendedList<object> leading = getLeadingEdges();
+			ExtendedList<object> trailing = getTrailingEdges();
+			leading_edges.clear();
+			trailing_edges.clear();
+			foreach (Edge e in leading)
+			{
+				InlineStartMarker im = new InlineStartMarker(rc, e.inline);
+				im.setProperties(e.inline.getProperties());
+				im.calcBackgroundTraits();
+				addLeadingEdge(e.inline, im).activated = e.activated;
+			}
+			foreach (Edge e in trailing)
+			{
+				InlineEndMarker iem = new InlineEndMarker(rc, e.inline);
+				iem.setProperties(e.inline.getProperties());
+				addTrailingEdge(e.inline, iem).activated = e.activated;
+			}
+		}
 		public Edge addLeadingEdge(FOInline inline, InlineStartMarker ism)
 		{
 			Edge edge = new Edge(inline, ism);

@@ -264,7 +264,7 @@ namespace ibex4.formattingobjects.tableandcaption
         {
             if (m_caption == null) { return 0; }
 
-            int insert = rc.Settings.TableCaptionDefaultWidthPercentage;
+            string insert = rc.Settings.TableCaptionDefaultWidthPercentage;
 
             if (m_caption.GetHasPropertyNotInherited(101))
             {

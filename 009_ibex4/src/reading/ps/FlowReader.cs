@@ -268,7 +268,7 @@ internal class FlowReader
       }
       else if (parent is ITextGoesInParentBlock)
       {
-        fo = context.getTextDestinationAbove(fo);
+        fo = context.getTextDestinationAbove(fo) as FormattingObject;
         if (fo != null && fo.getAllowsText())
         {
           addedChars = CharacterProcessor.characters(rc, context, text);

@@ -66,7 +66,7 @@ internal abstract class Tag
                 {
                     fn.setAnchorExists(true);
                 }
-                td = context.getTextDestinationAbove(o);
+                td = context.getTextDestinationAbove((ObjectWithAttributes)o);
                 // The inline is reparented to that outer destination so its parent matches where
                 // it is stored.
                 inline.setParent((ObjectWithAttributes)td);

@@ -1,0 +1,41 @@
+using ibex4.constants;
+using ibex4.renderer;
+
+namespace ibex4.properties.generated;
+
+/// <summary>
+/// range-minimum
+/// Inherited?:   no
+/// Percentages:  as the range property it belongs to
+/// </summary>
+internal class RangeMinimumProperty : bases.LengthPercentageAutoInherit
+{
+    public static string getPropertyName()
+    {
+        return "range-minimum";
+    }
+
+    public override int getId()
+    {
+        return Ids.RANGE_MINIMUM;
+    }
+
+    public override void initialise(FRenderingContext rc)
+    {
+        setSpecified(rc, "auto");
+    }
+
+    public static string getDefault(FRenderingContext rc)
+    {
+        return "auto";
+    }
+
+    public override string getName()
+    {
+        return getPropertyName();
+    }
+
+    public RangeMinimumProperty(FRenderingContext rc) : base(rc)
+    {
+    }
+}
