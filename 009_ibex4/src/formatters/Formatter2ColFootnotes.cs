@@ -79,7 +79,6 @@ namespace ibex4.formatters
             new Spacing(true), // spacing
             overflow, // overflow
             false, // apply_after_spacing
-            is_last_column_in_sra, // is_last_column_in_sra
             at_top_of_page, // at_top_of_page
             at_top_of_column, // at_top_of_column
             sra_number, // sra_number

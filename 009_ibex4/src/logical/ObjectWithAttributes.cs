@@ -34,8 +34,8 @@ namespace ibex4.logical
 		/// </summary>
 		private Property[] _properties;
 		/// <summary>
-		/// Initial values handed out for ids that are neither specified here nor inherited, made once per
-		/// node so that a caller which changes a component of one changes no other node.
+		/// Initial values handed out for ids that are neither specified here nor inherited, looked up
+		/// once per node (the factory hands out its shared read-only instance where it has one).
 		/// </summary>
 		private Property[] _initialValues;
 
@@ -156,8 +156,9 @@ namespace ibex4.logical
 		}
 
 		/// <summary>
-		/// The value of a property for this node: the one specified here; else, for an inherited
-		/// property, the one specified on the nearest ancestor; else the initial value.
+		/// The value of a property for this node: the one specified here (for a relative property,
+		/// also the absolute one it maps to); else, for an inherited property, the one specified on
+		/// the nearest ancestor; else the initial value.
 		/// </summary>
 		public Property get(int id)
 		{
@@ -165,6 +166,19 @@ namespace ibex4.logical
 			if (p != null)
 			{
 				return p;
+			}
+			if (_properties != null && id > 0 && id < Ids.relative.Length && Ids.relative[id])
+			{
+				string wm = getWritingMode();
+				int absolute = ("lr-tb".Equals(wm) || "rl-tb".Equals(wm)) ? RelativeAttributeTranslator.findAbsoluteId(wm, id) : 0;
+				if (absolute > 0 && absolute != id)
+				{
+					p = internalGet(absolute);
+					if (p != null)
+					{
+						return p;
+					}
+				}
 			}
 			if (id > 0 && id < Ids.inherited.Length && Ids.inherited[id])
 			{
@@ -315,7 +329,8 @@ namespace ibex4.logical
 			_properties[id] = p;
 			if (p != null && Ids.relative[id])
 			{
-				int absolute = RelativeAttributeTranslator.findAbsoluteId(getWritingMode(), id);
+				string wm = getWritingMode();
+				int absolute = ("lr-tb".Equals(wm) || "rl-tb".Equals(wm)) ? RelativeAttributeTranslator.findAbsoluteId(wm, id) : 0;
 				if (absolute > 0 && absolute != id)
 				{
 					_properties[absolute] = p;
