@@ -2362,7 +2362,7 @@ namespace ibex4.logical
 			return GetType().Name;
 		}
 
-		public virtual bool getHeightPropertyAppliesToThisElement() { return true; }
+		public virtual bool getHeightPropertyAppliesToThisElement() { return false; }
 		public virtual bool getShouldBreakAfterOnThisObjectBePromoted(ObjectWithAttributes child) { return false; }
 		public virtual bool getCanContainCharacterData() { return false; }
 		public virtual bool getCanContainBlockLevelChildren() { return false; }
