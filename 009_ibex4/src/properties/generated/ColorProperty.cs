@@ -6,6 +6,7 @@ namespace ibex4.properties.generated;
 /// <summary>
 /// color
 /// Inherited?:   yes
+/// Initial:      depends on user agent
 /// Percentages:  N/A
 /// </summary>
 internal class ColorProperty : bases.ColorInherit
@@ -20,15 +21,7 @@ internal class ColorProperty : bases.ColorInherit
         return Ids.COLOR;
     }
 
-    public override void initialise(FRenderingContext rc)
-    {
-        setSpecified(rc, "black");
-    }
-
-    public static string getDefault(FRenderingContext rc)
-    {
-        return "black";
-    }
+    // No initialise override: the initial color is the user agent's (ColorInherit).
 
     public override string getName()
     {
