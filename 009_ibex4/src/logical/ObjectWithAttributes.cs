@@ -548,12 +548,19 @@ namespace ibex4.logical
 			int id = Ids.nameToId[baseName];
 			int component = Ids.nameToId[componentName];
 			Property compound = internalGet(id);
-			if (compound == null)
+			if (compound == null || Ids.cached[id] || compound.getIsReadOnly())
 			{
+				// the factory hands the same instance to every node with the same value, so the
+				// component is set on a copy of this node's own
+				Property existing = compound;
 				compound = rc.getFactory().makeNew(id);
 				if (compound == null)
 				{
 					return;
+				}
+				if (existing != null && existing._specified != null)
+				{
+					compound.setSpecified(rc, existing._specified);
 				}
 				addProperty(id, compound);
 			}
