@@ -1,0 +1,21 @@
+using ProtoBuf;
+
+namespace Yummy.Work;
+
+/// <summary>
+/// An activity that time is booked to (picking, pruning, ...). An activity with a system code is
+/// one the system relies on; piecemeal activities are paid by the piece, team ones by the team.
+/// </summary>
+[ProtoContract(SkipConstructor = true)]
+public record TimesheetActivity(
+    [property: ProtoMember(1)] int Id,
+    [property: ProtoMember(2)] string? SystemCode,
+    [property: ProtoMember(3)] string Description,
+    [property: ProtoMember(4)] int Order,
+    [property: ProtoMember(5)] string? DivisionCode,
+    [property: ProtoMember(6)] string? GLCode,
+    [property: ProtoMember(7)] bool IsPiecemeal,
+    [property: ProtoMember(8)] bool Archived,
+    [property: ProtoMember(9)] string? Category,
+    [property: ProtoMember(10)] bool IsTeam,
+    [property: ProtoMember(11)] int? PayItemTypeId = null);
