@@ -22,3 +22,8 @@ public record EmployeeAccount(
 /// A basis of employment (e.g. casual, full time) that an employee can be employed on.
 /// </summary>
 public record EmploymentBasis(string Code, string Description);
+
+/// <summary>
+/// One day an employee worked: the activity and the hours.
+/// </summary>
+public record EmployeeWorkDay(int EmployeeId, DateTime WorkDate, int ActivityId, string ActivityName, decimal HoursWorked);

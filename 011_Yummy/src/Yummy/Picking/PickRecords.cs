@@ -94,7 +94,7 @@ public record PickBox(
 /// </summary>
 [ProtoContract(SkipConstructor = true)]
 public record PickEventRecord(
-    [property: ProtoMember(1)] Guid PickRecordGuid,
+    [property: ProtoMember(1)] int RecordId,
     [property: ProtoMember(2)] DateTime RecordedAt,
     [property: ProtoMember(3)] int BlockId,
     [property: ProtoMember(4)] string StationName,
