@@ -82,7 +82,7 @@ namespace ibex4.formattingobjects.inline
                 AbstractInlinePlacer.AssignFontHandles(rc, this);
 
             ILogicalFont mainFont = rc.getFont(Fonts.MainFontHandle);
-            Property propLetterSpacing = get((int)PropertyConsts.letter_spacing);
+            Property propLetterSpacing = get((int)Ids.LETTER_SPACING);
             bool bHasApplicableLetterSpacing = false;
             int ApplicableLetterSpacing = 0;
             if (!propLetterSpacing.getIsNormal())
@@ -94,7 +94,7 @@ namespace ibex4.formattingobjects.inline
                     bHasApplicableLetterSpacing = true;
             }
 
-            Property propFontStretch = get((int)PropertyConsts.font_stretch);
+            Property propFontStretch = get((int)Ids.FONT_STRETCH);
             bool FontStretchApplies = false;
             float FontStretchValue = 1f;
             // Only "semi-condensed" maps to a factor (0.85); every other stretch keyword leaves
@@ -236,7 +236,7 @@ namespace ibex4.formattingobjects.inline
 
                 // A soft hyphen stays hidden and zero-width until a line break makes it visible
                 // (see shrinkAndReturnOverflow_SoftHyphenate).
-                if (L.CodePoint == FConstants.SOFT_HYPHEN)
+                if (L.CodePoint == Unicode.SOFT_HYPHEN)
                 {
                     L.suppressed = true;
                     letter_width = 0;
@@ -357,7 +357,7 @@ namespace ibex4.formattingobjects.inline
             if (empty())
                 return false;
             FLetter l = mLetters.last();
-            if (l.CodePoint == FConstants.NON_BREAKING_SPACE_CODE)
+            if (l.CodePoint == Unicode.NON_BREAKING_SPACE)
                 return true;
             return false;
         }
@@ -377,7 +377,7 @@ namespace ibex4.formattingobjects.inline
                     ret.ascii++;
                     continue;
                 }
-                if (item.CodePoint == FConstants.SOFT_HYPHEN)
+                if (item.CodePoint == Unicode.SOFT_HYPHEN)
                 {
                     ret.soft++;
                     continue;
@@ -713,7 +713,7 @@ namespace ibex4.formattingobjects.inline
                 else
                 {
 
-                    IShapingWrapper shaper = rc.getShapingWrapper();
+                    ShapingWrapper shaper = rc.getShapingWrapper();
 
                     bool bOK2Shape = true;
 
@@ -1054,7 +1054,7 @@ namespace ibex4.formattingobjects.inline
         {
             if (_whiteSpaceCollapse == EWhitespaceCollapse.unknown)
             {
-                if (get((int)PropertyConsts.hyphenate).getSpecifiedEquals("true"))
+                if (get((int)Ids.HYPHENATE).getSpecifiedEquals("true"))
                     _whiteSpaceCollapse = EWhitespaceCollapse.collapse;
                 else
                     _whiteSpaceCollapse = EWhitespaceCollapse.preserve;
@@ -1236,7 +1236,7 @@ namespace ibex4.formattingobjects.inline
             // A word with no font size set falls back to the font-size property, so that the width
             // is not zero.
             if (FontSize == 0)
-                FontSize = get((int)PropertyConsts.font_size).getPts(this);
+                FontSize = get((int)Ids.FONT_SIZE).getPts(this);
 
             float mps = 0f;
 
@@ -1340,7 +1340,7 @@ namespace ibex4.formattingobjects.inline
 
         public void applyTextTransform()
         {
-            var Transform = get((int)PropertyConsts.text_transform);
+            var Transform = get((int)Ids.TEXT_TRANSFORM);
             string strTransform = Transform.getString(this);
             if ("none".Equals(strTransform))
             {
@@ -1371,7 +1371,7 @@ namespace ibex4.formattingobjects.inline
             if (mLetters.empty())
                 return;
 
-            float TempFontSize = FontSize > 0 ? FontSize : this.get((int)PropertyConsts.font_size).getPts(this);
+            float TempFontSize = FontSize > 0 ? FontSize : this.get((int)Ids.FONT_SIZE).getPts(this);
 
             for (int i = 0; i < mLetters.size(); i++)
             {
@@ -1551,7 +1551,7 @@ namespace ibex4.formattingobjects.inline
                         break;
                     meaningful_pixels -= width;
                     carry_to_index++;
-                    if (item.CodePoint == FConstants.SOFT_HYPHEN)
+                    if (item.CodePoint == Unicode.SOFT_HYPHEN)
                     {
                         last_recorded_hyphen_position = next_record_hyphen_position;
                     }
@@ -1611,7 +1611,7 @@ namespace ibex4.formattingobjects.inline
                         break;
                     meaningful_pixels -= width;
                     carry_to_index++;
-                    if ((item.CodePoint == 0x002D) || (item.CodePoint == FConstants.SOFT_HYPHEN))
+                    if ((item.CodePoint == 0x002D) || (item.CodePoint == Unicode.SOFT_HYPHEN))
                     {
                         last_recorded_hyphen_position = next_record_hyphen_position;
                     }
