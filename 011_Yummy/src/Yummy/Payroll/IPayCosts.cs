@@ -71,7 +71,7 @@ public interface IPayCosts
 
     /// <summary>
     /// Allowances grouped by their STP allowance type; "other" allowances carry their ATO
-    /// sub-type as the code beside.
+    /// sub-type as the code beside, the rest none.
     /// </summary>
     IEnumerable<StpAllowance> GetStpAllowances() => GetCosts()
         .Select(a => (Codes: StpAllowance.CodesFor(a.CostTypeId), a.Cost))
@@ -99,20 +99,20 @@ public enum PayCostType
 /// <summary>
 /// One STP allowance total: the ATO allowance type and the code that goes with it.
 /// </summary>
-public record StpAllowance(string AU_STP_code, string Payit_code, decimal Amount)
+public record StpAllowance(string AU_STP_code, string? Payit_code, decimal Amount)
 {
-    internal static (string AuStp, string Payit)? CodesFor(int costTypeId) => (PayslipItemTypes)costTypeId switch
+    internal static (string AuStp, string? Payit)? CodesFor(int costTypeId) => (PayslipItemTypes)costTypeId switch
     {
-        PayslipItemTypes.AllowanceLeadingHand => ("KN", "LeadingHand"),
-        PayslipItemTypes.AllowanceWetWeather => ("KN", "WetWeather"),
-        PayslipItemTypes.AllowanceFirstAid => ("QN", "FirstAid"),
-        PayslipItemTypes.AllowanceCar => ("CD", "Car"),
-        PayslipItemTypes.AllowanceLaundry => ("LD", "Laundry"),
-        PayslipItemTypes.AllowanceMeals => ("MD", "Meals"),
-        PayslipItemTypes.AllowanceTools => ("TD", "Tools"),
-        PayslipItemTypes.AllowanceQualification => ("QN", "Qualification"),
-        PayslipItemTypes.AllowanceAwardTransport => ("AD", "AwardTransport"),
-        PayslipItemTypes.AllowanceTravel => ("RD", "Travel"),
+        PayslipItemTypes.AllowanceLeadingHand => ("KN", null),
+        PayslipItemTypes.AllowanceWetWeather => ("KN", null),
+        PayslipItemTypes.AllowanceFirstAid => ("QN", null),
+        PayslipItemTypes.AllowanceCar => ("CD", null),
+        PayslipItemTypes.AllowanceLaundry => ("LD", null),
+        PayslipItemTypes.AllowanceMeals => ("MD", null),
+        PayslipItemTypes.AllowanceTools => ("TD", null),
+        PayslipItemTypes.AllowanceQualification => ("QN", null),
+        PayslipItemTypes.AllowanceAwardTransport => ("AD", null),
+        PayslipItemTypes.AllowanceTravel => ("RD", null),
         PayslipItemTypes.AllowanceOtherGeneral => ("OD", "G1"),
         PayslipItemTypes.AllowanceOtherHomeOffice => ("OD", "H1"),
         PayslipItemTypes.AllowanceOtherNonDeductible => ("OD", "ND"),
