@@ -20,13 +20,13 @@ public sealed record PayrollEmploymentResolution(
     IReadOnlyList<PayrollEmploymentResolutionIssue> Issues)
 {
     /// <summary>
-    /// Only Resolved and Transfer count as ready, so any other status keeps this resolution out of
+    /// Only Ready and ReadyUsingLegacyFallback count as ready, so any other status keeps this resolution out of
     /// calculation even when Contexts is non-empty. Callers should check this flag instead of
     /// comparing Status themselves, so that the set of ready statuses stays defined in one place.
-    /// Issues are not consulted here, so a Resolved result with entries in Issues still reports
+    /// Issues are not consulted here, so a Ready result with entries in Issues still reports
     /// ready.
     /// </summary>
-    public bool IsReady => Status is PayrollEmploymentResolutionStatus.Resolved or PayrollEmploymentResolutionStatus.Transfer;
+    public bool IsReady => Status is PayrollEmploymentResolutionStatus.Ready or PayrollEmploymentResolutionStatus.ReadyUsingLegacyFallback;
 }
 
 /// <summary>Work evidence for one employee on one work date, with the number of work items.</summary>

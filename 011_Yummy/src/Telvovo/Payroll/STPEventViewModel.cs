@@ -69,17 +69,17 @@ public class STPEventEmpViewModel : Stp.IStpPayeeEvent
         // kept. The rules are the same Employee validators that ValidateATOInfo uses, so a record
         // that has been fixed should then pass that check, as long as the employer's values are
         // themselves valid.
-        if (!Employee.ValidateTFN(e.PayeeTFN).IsValid) e.PayeeTFN = "111111111";
+        if (!Employee.ValidateTFN(e.PayeeTFN).success) e.PayeeTFN = "111111111";
         // If the employer has no business postcode, the ?. makes this null, so the postcode can
         // still fail validation after the fix.
-        if (!Employee.ValidatePostcode(e.PayeePostcode, e.PayeeCountry).IsValid) e.PayeePostcode = employer.BusinessPostcode?.ToString();
+        if (!Employee.ValidatePostcode(e.PayeePostcode, e.PayeeCountry).success) e.PayeePostcode = employer.BusinessPostcode?.ToString();
         // A fixed placeholder date is used because there is no employer value to fall back on.
-        if (!Employee.ValidateDoB(e.PayeeDateOfBirth).IsValid) e.PayeeDateOfBirth = new DateTime(2000, 1, 1);
-        if (!Employee.ValidateAddress(e.PayeeAddressLine1).IsValid) e.PayeeAddressLine1 = employer.BusinessStreet;
+        if (!Employee.ValidateDoB(e.PayeeDateOfBirth).success) e.PayeeDateOfBirth = new DateTime(2000, 1, 1);
+        if (!Employee.ValidateAddress(e.PayeeAddressLine1).success) e.PayeeAddressLine1 = employer.BusinessStreet;
         // ParseState returns a tuple, and only its second item is taken as the state value. The
         // first item is ignored here.
-        if (!Employee.ValidateState(e.PayeeState).IsValid) e.PayeeState = Employee.ParseState(employer.BusinessState).Item2;
-        if (!Employee.ValidateSuburb(e.PayeeSuburb).IsValid) e.PayeeSuburb = employer.BusinessCity;
+        if (!Employee.ValidateState(e.PayeeState).success) e.PayeeState = Employee.ParseState(employer.BusinessState).Item2;
+        if (!Employee.ValidateSuburb(e.PayeeSuburb).success) e.PayeeSuburb = employer.BusinessCity;
     }
 
     #endregion

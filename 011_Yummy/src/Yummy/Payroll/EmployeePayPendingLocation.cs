@@ -17,5 +17,5 @@ public record EmployeePayPendingLocation(
     /// Depends on the enum's numeric order: any status from Ready through Warning inclusive allows
     /// generation.
     /// </summary>
-    public bool CanGenerate => EmploymentStatus is >= PayrollEmploymentResolutionStatus.Ready and <= PayrollEmploymentResolutionStatus.Warning;
+    public bool CanGenerate => EmploymentStatus is >= PayrollEmploymentResolutionStatus.Ready and <= PayrollEmploymentResolutionStatus.ReadyUsingLegacyFallback;
 }

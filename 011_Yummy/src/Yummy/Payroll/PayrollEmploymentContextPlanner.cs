@@ -86,7 +86,7 @@ public sealed class PayrollEmploymentContextPlanner
 				issues.Add(new PayrollEmploymentResolutionIssue(
 					PayrollEmploymentResolutionIssueCode.AmbiguousEmployment,
 					$"Employee {employeeId} has more than one employment containing {date:d}.",
-					Date: date));
+					WorkDate: date));
 			}
 			else if (periods.Count == 0 && legacy is not null)
 			{
@@ -108,7 +108,7 @@ public sealed class PayrollEmploymentContextPlanner
 				issues.Add(new PayrollEmploymentResolutionIssue(
 					PayrollEmploymentResolutionIssueCode.WorkOutsideExplicitEmployment,
 					message,
-					Date: date));
+					WorkDate: date));
 			}
 		}
 

@@ -31,7 +31,7 @@ public class PayslipDisplayViewModel : IPayrollCostSource
 	public string? SuperMemberNumber { get; init; }
 	public string? TaxType { get; init; }
 	public string? EmploymentBasisCode { get; init; }
-	public int ClassificationLevel { get; init; }
+	public string? ClassificationLevel { get; init; }
 	public List<PayslipItemDisplayViewModel> PayslipItems { get; init; } = [];
 	public IEnumerable<PayeeItemTotal> ItemsYtd { get; init; } = [];
 	public IEnumerable<PayeeEntitlementDisplay> Entitlements { get; init; } = [];
@@ -89,7 +89,7 @@ public class PayslipDisplayViewModel : IPayrollCostSource
 			SuperMemberNumber = p.SuperMemberNumber,
 			TaxType = p.TaxType,
 			EmploymentBasisCode = p.EmploymentBasisCode,
-			ClassificationLevel = p.ClassificationLevel,
+			ClassificationLevel = p.ClassificationLevel.ToString(),
 			PayslipItems = p.PayslipItems.Select(i => PayslipItemDisplayViewModel.From(i, itemTypes, activities, locations, divisions)).ToList(),
 			ItemsYtd = p.ItemsYtd ?? [],
 			Entitlements = PayeeEntitlementDisplay.From(p.PeriodAccruals ?? [], p.EntitlementTotals ?? []).ToArray(),
@@ -135,7 +135,7 @@ public class PayslipItemDisplayViewModel : IPayCost
 			PayslipId = item.PayslipId,
 			ItemType = itemTypes.FirstOrDefault(a => a.Id == item.PayslipItemTypeId),
 			Activity = activity,
-			Division = activity == null ? null : divisions.FirstOrDefault(a => a.Code == activity.DivisionCode),
+			Division = activity == null ? null : divisions.FirstOrDefault(a => a.DivisionCode == activity.DivisionCode),
 			Location = item.LocationId == null ? null : locations.FirstOrDefault(a => a.Id == item.LocationId),
 			Description = item.Description,
 			Quantity = item.Quantity,

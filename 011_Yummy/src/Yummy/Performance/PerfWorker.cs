@@ -314,7 +314,7 @@ public class PerfWorkerPay : BindableBase
 	/// Hourly-paid workers are never reported as floored.
 	/// </summary>
 	public virtual bool IsFloored =>
-		!perf.IsPaidHourly && HortAward2022.ApplyMinimumFloor(perf).IsFloored;
+		!perf.IsPaidHourly && HortAward2022.ApplyMinimumFloor(perf).didAdjust;
 
 	public virtual decimal? PayPerHour
 	{

@@ -36,6 +36,12 @@ public class PerfWorkerUnit
 	/// </summary>
 	public decimal Pay => (PayableQty * Rate) ?? 0;
 
+	/// <summary>
+	/// The unit with the variant it is paid by, as a pay line describes it: "Strawberry (punnet)".
+	/// </summary>
+	public string GetUnitNameVariantString()
+		=> string.IsNullOrWhiteSpace(PayableVariantName) ? UnitName : $"{UnitName} ({PayableVariantName})";
+
 	public void SetRate(decimal? rate, int payBy)
 	{
 		Rate = rate;

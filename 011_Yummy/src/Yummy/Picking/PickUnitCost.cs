@@ -34,6 +34,11 @@ public record PickUnitCost
     public decimal InnerCount { get; init; }
     public string InnerName { get; init; }
     public bool IsRubbish { get; init; }
-    public decimal? Cost { get; init; }
+    public decimal? Cost { get; private set; }
     public bool? IsMaintenance { get; init; }
+
+    /// <summary>
+    /// Prices the unit once the pay calculator knows its rate (HortAward2022.SetEventCosts).
+    /// </summary>
+    public void SetCost(decimal? cost) => Cost = cost;
 }

@@ -50,5 +50,10 @@ public class WorkerTime
 
     public void SetLunch(decimal lunchTime) => LunchTime = lunchTime;
 
+    /// <summary>
+    /// The hours between start and finish less lunch, never below zero.
+    /// </summary>
+    public decimal GetHoursWorked() => Math.Max(0m, (decimal)(FinishedAt - StartedAt).TotalHours - LunchTime);
+
     public void SetPieceworkFlag(bool isPiecework) => IsPiecework = isPiecework;
 }

@@ -52,25 +52,25 @@ public static class LabourCostShadowDiagnosticBuilder
             .ToArray();
 
         var statistics = new LabourCostLineageStatistics(
-            LabourCostItems: facts.Length,
-            ConflictingSourceIdentities: facts.Select(a => a.EmployerId).Distinct().Count(),
-            DistinctEmployerIds: facts.Select(a => a.EmployerId).Distinct().OrderBy(a => a).ToArray(),
-            DistinctLabourWorkers: facts.Select(a => a.EmployeeId).Distinct().Count(),
-            DistinctSessions: facts.Where(a => a.Provenance.SessionId is not null)
+            ItemCount: facts.Length,
+            EmployerCount: facts.Select(a => a.EmployerId).Distinct().Count(),
+            EmployerIds: facts.Select(a => a.EmployerId).Distinct().OrderBy(a => a).ToArray(),
+            EmployeeCount: facts.Select(a => a.EmployeeId).Distinct().Count(),
+            SessionCount: facts.Where(a => a.Provenance.SessionId is not null)
                 .Select(a => a.Provenance.SessionId!.Value).Distinct().Count(),
-            DistinctPayslips: facts.Where(a => a.Provenance.PayslipId is not null)
+            PayslipCount: facts.Where(a => a.Provenance.PayslipId is not null)
                 .Select(a => a.Provenance.PayslipId!.Value).Distinct().Count(),
-            DistinctPayslipItems: facts.Where(a => a.Provenance.PayslipItemId is not null)
+            PayslipItemCount: facts.Where(a => a.Provenance.PayslipItemId is not null)
                 .Select(a => a.Provenance.PayslipItemId!.Value).Distinct().Count(),
-            ItemsWithoutWorkDate: facts.Count(a => a.WorkDate is null),
-            ItemsWithoutSessionProvenance: facts.Count(a => a.Provenance.SessionId is null),
-            ItemsWithoutPayslipItemProvenance:
+            MissingWorkDateCount: facts.Count(a => a.WorkDate is null),
+            MissingSessionCount: facts.Count(a => a.Provenance.SessionId is null),
+            MissingPayslipItemCount:
                 facts.Count(a => a.Provenance.PayslipItemId is null),
-            ItemsWithoutActivity: facts.Count(a => a.ActivityId is null),
-            ItemsWithoutAreaLocation: facts.Count(a => a.LocationId is null),
-            EarliestWorkDate: dates.Length == 0 ? null : dates.Min(),
-            LatestWorkDate: dates.Length == 0 ? null : dates.Max(),
-            UsesPayPeriodEndFallbackWhenWorkDateIsMissing:
+            UnallocatedActivityCount: facts.Count(a => a.ActivityId is null),
+            UnallocatedLocationCount: facts.Count(a => a.LocationId is null),
+            FirstWorkDate: dates.Length == 0 ? null : dates.Min(),
+            LastWorkDate: dates.Length == 0 ? null : dates.Max(),
+            PostedFallbackRowsIndistinguishable:
                 context.Stage == LabourCostSourceStage.CommittedPayroll &&
                 context.DateBasis == LabourCostDateBasis.WorkDateOrPayPeriodEndFallback,
             WarningCounts: warnings);

@@ -48,14 +48,14 @@ public static class WorkerSessionHoursEvidenceProjector
 		// Always resolved here; overlap is carried as a flag and left to the payable policy to act
 		// on.
 		return new WorkerSessionHoursEvidence(
-			Decision: WorkerSessionHoursConsistencyDecision.Resolved,
-			OperationalPolicy: OperationalPolicy,
-			PayrollPolicy: PayrollPolicy,
+			ConsistencyDecision: WorkerSessionHoursConsistencyDecision.Resolved,
+			OperationalPolicyVersion: OperationalPolicy,
+			PayrollPolicyVersion: PayrollPolicy,
 			OperationalHours: operationalHours,
 			PayrollEquivalentHours: payrollHours,
-			PayrollEquivalentVariance: payrollHours - operationalHours,
+			Difference: payrollHours - operationalHours,
 			HasOverlappingTimes: hasOverlappingTimes,
-			TimeEvidence: timeEvidence);
+			Times: timeEvidence);
 	}
 
 	/// <summary>
@@ -74,14 +74,14 @@ public static class WorkerSessionHoursEvidenceProjector
 		// Generated lines carry no operational side, so operational hours, variance and per-time
 		// evidence stay empty.
 		return new WorkerSessionHoursEvidence(
-			Decision: WorkerSessionHoursConsistencyDecision.Resolved,
-			OperationalPolicy: null,
-			PayrollPolicy: GeneratedPolicy,
+			ConsistencyDecision: WorkerSessionHoursConsistencyDecision.Resolved,
+			OperationalPolicyVersion: null,
+			PayrollPolicyVersion: GeneratedPolicy,
 			OperationalHours: null,
 			PayrollEquivalentHours: baseHours,
-			PayrollEquivalentVariance: null,
+			Difference: null,
 			HasOverlappingTimes: false,
-			TimeEvidence: []);
+			Times: []);
 	}
 
 	private static WorkerTimeHoursEvidence CreateTimeEvidence(Yummy.Work.WorkerTime time)
@@ -110,10 +110,10 @@ public static class WorkerSessionHoursEvidenceProjector
 			TimesheetConsolidatedId: time.TimesheetConsolidatedId,
 			StartedAt: time.StartedAt,
 			FinishedAt: time.FinishedAt,
-			LunchTimeHours: time.LunchTime,
-			ExactElapsedHours: operationalHours,
-			RawPaidHours: rawPaidHours,
+			LunchHours: time.LunchTime,
+			ExactWorkedHours: operationalHours,
+			PayrollUnroundedWorkedHours: rawPaidHours,
 			PayrollRoundedWorkedHours: roundedHours,
-			Variance: roundedHours - operationalHours);
+			Difference: roundedHours - operationalHours);
 	}
 }

@@ -83,11 +83,11 @@ public static class EmployerFinancialYearDiagnosticBuilder
                 paygwVariance));
         }
 
-        // Any warning at all, including a duplicate identity, downgrades the result to Partial
+        // Any warning at all, including a duplicate identity, downgrades the result to Incomplete
         // even if STP is complete.
-        var completeness = warnings.Count == 0 && acceptedStp.Completeness == StpCompleteness.Complete
+        var completeness = warnings.Count == 0 && acceptedStp.Completeness == ReconciliationCompleteness.Complete
             ? ReconciliationCompleteness.Complete
-            : ReconciliationCompleteness.Partial;
+            : ReconciliationCompleteness.Incomplete;
 
         return new EmployerFinancialYearDiagnostic(
             contractorId,
@@ -97,6 +97,7 @@ public static class EmployerFinancialYearDiagnosticBuilder
             warnings,
             payrollWatermark,
             stpWatermark,
-            builtAt ?? DateTimeOffset.UtcNow);
+            builtAt ?? DateTimeOffset.UtcNow,
+            EmployerFinancialYearDiagnostic.CurrentProjectionVersion);
     }
 }
