@@ -14,6 +14,21 @@ namespace Yummy.Sales
     }
 
     /// <summary>
+    /// A pallet was allocated to a sale; GrowerSaleId is the sale's number.
+    /// </summary>
+    public record PalletAddedToSaleEvent(Guid Id, Guid PalletGuid, Guid SaleGuid, int? GrowerSaleId, int EventStream = YummyEventStreams.Sales) : IYummyEvent
+    {
+        public IEnvelope Envelop(string orgCode, string username, string stationName)
+            => Envelope<PalletAddedToSaleEvent>.Create(this, orgCode, username, stationName, SaleGuid);
+    }
+
+    public record PalletRemovedFromSaleEvent(Guid Id, Guid PalletGuid, Guid SaleGuid, int EventStream = YummyEventStreams.Sales) : IYummyEvent
+    {
+        public IEnvelope Envelop(string orgCode, string username, string stationName)
+            => Envelope<PalletRemovedFromSaleEvent>.Create(this, orgCode, username, stationName, SaleGuid);
+    }
+
+    /// <summary>
     /// A sale was deleted, named by its guid where known and else by its id.
     /// </summary>
     public record SaleDeletedEvent(Guid Id, Guid? SaleGuid, int? SaleId, int EventStream = YummyEventStreams.Sales) : IYummyEvent
