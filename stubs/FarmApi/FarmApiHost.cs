@@ -32,7 +32,7 @@ public static class FarmApiHost
         builder.Configuration.AddJsonFile(seedFile, optional: false);
         builder.Configuration.AddCommandLine(args);
         builder.Logging.ClearProviders();
-        var seed = JsonNode.Parse(File.ReadAllText(seedFile))!["Seed"]!.AsObject();
+        var seed = JsonNode.Parse(File.ReadAllText(seedFile), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
         builder.Services.AddSingleton(new FarmApiState(seed));
 
         var app = builder.Build();
@@ -67,7 +67,7 @@ public static class FarmApiHost
             state.Queued[guid] = card;
             state.Log.Enqueue(new JsonObject
             {
-                ["id"] = state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
+                ["id"] = (long)state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
                 ["level"] = 0, ["phase"] = "Queue", ["eventCode"] = "Queued", ["message"] = "Queued " + card["messageType"],
                 ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
             });

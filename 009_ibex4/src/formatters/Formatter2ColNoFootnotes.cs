@@ -104,8 +104,8 @@ namespace ibex4.formatters
             {
                // The specified text of the span property is compared, not a resolved enum, so two
                // spellings of the same value would start a new group.
-               string s = prev_node.get(EPropertyName.span).getSpecifiedWithUnits();
-               string b = block.get(EPropertyName.span).getSpecifiedWithUnits();
+               string s = prev_node.get(Ids.SPAN).getSpecifiedWithUnits();
+               string b = block.get(Ids.SPAN).getSpecifiedWithUnits();
                if (s.Equals(b))
                {
                   sra_set.push_back(block);
@@ -174,7 +174,7 @@ namespace ibex4.formatters
             BlockLevelNode first = blocks_to_position_in_sra.first();
             Spacing new_spacing2 = (Spacing)spacing.Clone();
 
-            if (first.getSpanType() == FModelEnumerations.ESpanType.all)
+            if (first.getSpanType() == ESpanType.all)
             {
                final_result = positionSpanAll(rc, stack, blocks_to_position_in_sra, new_spacing2, overflow_from_inner, at_top_of_page, at_top_of_column, sra_num);
                last_sra = final_result.sra;
