@@ -7,10 +7,12 @@ namespace Prism.Commands;
 public abstract class DelegateCommandBase : ICommand
 {
     private readonly SynchronizationContext? synchronizationContext;
+    private readonly int creatingThreadId;
 
     protected DelegateCommandBase()
     {
         synchronizationContext = SynchronizationContext.Current;
+        creatingThreadId = Environment.CurrentManagedThreadId;
     }
 
     public event EventHandler? CanExecuteChanged;
@@ -21,7 +23,7 @@ public abstract class DelegateCommandBase : ICommand
         var handler = CanExecuteChanged;
         if (handler is null)
             return;
-        if (synchronizationContext is not null && synchronizationContext != SynchronizationContext.Current)
+        if (synchronizationContext is not null && Environment.CurrentManagedThreadId != creatingThreadId)
             synchronizationContext.Post(_ => handler(this, EventArgs.Empty), null);
         else
             handler(this, EventArgs.Empty);
