@@ -143,7 +143,7 @@ public sealed class BasicPackingProductionPredictionEngine : IPackingProductionP
     }
 
     private static bool IsPickingSession(WorkSessionSummary session)
-        => session.Key.SourceTable is WorkSessionSourceTable.BlockCut or WorkSessionSourceTable.BlockUnit
+        => session.Key.SourceTable is WorkSessionSourceTable.TeamPick or WorkSessionSourceTable.PickRecord
            || session.WorkModes.Contains(WorkMode.Picking);
 
     /// <summary>

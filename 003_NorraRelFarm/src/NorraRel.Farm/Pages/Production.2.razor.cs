@@ -132,10 +132,10 @@ public partial class Production : ComponentBase, IDisposable
     {
         ReadModelFreshnessState.Fresh => "Fresh",
         ReadModelFreshnessState.Stale => "Stale",
-        ReadModelFreshnessState.Loading => "Loading",
+        ReadModelFreshnessState.Assembling => "Loading",
         ReadModelFreshnessState.Partial => "Partial",
         ReadModelFreshnessState.Failed => "Failed",
-        ReadModelFreshnessState.Missing => "Missing",
+        ReadModelFreshnessState.NotAvailable => "Missing",
         _ => isLoading ? "Loading" : "Unknown",
     };
 
@@ -147,7 +147,7 @@ public partial class Production : ComponentBase, IDisposable
     {
         ReadModelFreshnessState.Fresh => "fresh",
         ReadModelFreshnessState.Stale => "stale",
-        ReadModelFreshnessState.Loading => "working",
+        ReadModelFreshnessState.Assembling => "working",
         ReadModelFreshnessState.Partial => "stale",
         ReadModelFreshnessState.Failed => "failed",
         _ => isLoading ? "working" : "unknown",
@@ -246,7 +246,7 @@ public partial class Production : ComponentBase, IDisposable
 
     private bool ShouldPoll =>
         (read?.Freshness.RefreshInProgress ?? false) ||
-        read?.Freshness.State == ReadModelFreshnessState.Loading;
+        read?.Freshness.State == ReadModelFreshnessState.Assembling;
 
     private void ResetSeasonVisuals()
     {

@@ -34,6 +34,7 @@ public static class NorraRelFarmServiceCollectionExtensions
         services.TryAddScoped<IPickingResourcesPageQuery, NotImplementedPickingResourcesPageQuery>();
         services.TryAddScoped<IPickingSessionsPageQuery, NotImplementedPickingSessionsPageQuery>();
         services.TryAddScoped<IPickingHistoryCache, NotImplementedPickingHistoryCache>();
+        services.TryAddScoped<IFarmReportContextQuery, FarmReportContextQuery>();
         services.TryAddScoped<IBlocksSetupPageQuery, NotImplementedBlocksSetupPageQuery>();
         // The refresh signals are singletons, so one instance is shared by every scope.
         services.TryAddSingleton<IBlocksSetupPageRefresh, NoOpBlocksSetupPageRefresh>();

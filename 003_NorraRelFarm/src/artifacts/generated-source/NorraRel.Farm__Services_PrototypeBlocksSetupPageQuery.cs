@@ -288,7 +288,7 @@ public sealed class PrototypeBlocksSetupPageQuery : IBlocksSetupPageQuery
                 && (period.ExpiryDate is null || period.ExpiryDate > asAtDate)))
             {
                 issues.Add(new BlocksSetupIssue(
-                    BlocksSetupIssueKind.NoDefaultPeriod,
+                    BlocksSetupIssueKind.NoActivePeriod,
                     block.LocationId,
                     block.FieldNumber,
                     $"{block.Name} has no active period on {asAtDate:d MMM yyyy}."));

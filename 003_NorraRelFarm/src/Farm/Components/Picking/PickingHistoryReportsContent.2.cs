@@ -8,8 +8,6 @@ namespace NorraRel.Farm.Components.Picking;
 
 public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
 {
-    private const string AllUnitDetailsKey = "__all__";
-
     private static AgrChartModel BuildVsAveragePickerVsSessionChart(IReadOnlyList<PickerTrendPoint> points, int origin)
     {
         // Only days with a group average are kept, so every later

@@ -10,7 +10,7 @@ namespace NorraRel.Farm.Pages;
 
 public partial class Production
 {
-	private async Task PrepareSeasonVisualsAsync(CancellationToken token, bool notifyPreparing = true)
+	private async Task PrepareSeasonVisualsAsync(CancellationToken token, bool notifyPreparing = true, bool includePrediction = false)
 	{
 		// Snapshot the rows so the background build works on a fixed copy even if Rows changes
 		// while it runs.
@@ -59,6 +59,9 @@ public partial class Production
 			if (!token.IsCancellationRequested)
 				isPreparingSeasonChart = false;
 		}
+
+		if (includePrediction)
+			await PreparePredictionAsync(token);
 
 		if (notifyPreparing)
 			await InvokeAsync(StateHasChanged);

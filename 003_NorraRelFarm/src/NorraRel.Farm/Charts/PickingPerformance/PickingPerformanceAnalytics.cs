@@ -1,13 +1,5 @@
 namespace NorraRel.Farm.Charts.PickingPerformance;
 
-public sealed record PickerPerformancePoint(
-    int EmployeeId,
-    string EmployeeName,
-    DateTime RecordedAt,
-    decimal KgsPicked,
-    decimal KgsPerHour,
-    decimal MinutesFromStart);
-
 public static class PickingPerformanceAnalytics
 {
     public static IReadOnlyList<PickerPerformancePoint> MovingAverage(IEnumerable<PickerPerformancePoint> points, int windowSize)

@@ -5,8 +5,6 @@ namespace NorraRel.Farm.Components.Picking;
 
 public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
 {
-    private sealed record HistoryRangeOption(string Key, string Label, DateOnly StartDate, DateOnly EndDate);
-
     /// <summary>
     /// PointCount is kept beside Polyline, so readers need not parse the string.
     /// </summary>

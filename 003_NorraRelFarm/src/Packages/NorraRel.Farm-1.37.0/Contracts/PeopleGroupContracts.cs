@@ -10,7 +10,9 @@ public enum PeopleGroupParameterType
     Department,
     Manager,
     Boolean,
-    TestCases
+    TestCases,
+    Date,
+    Text
 }
 
 public sealed record PeopleGroupParameterDescriptor(

@@ -36,7 +36,7 @@ namespace NorraRel.Farm.Components.People
         protected abstract string FieldLabelPlural { get; }
 
         /// <summary>Per-tab local rule checked client-side before saving.</summary>
-        protected virtual ValueTuple<bool, string?> ValidateLocal(string value) => (true, null);
+        protected virtual (bool isValid, string? message) ValidateLocal(string value) => (true, null);
 
         protected int PendingCount => entries.Count;
 

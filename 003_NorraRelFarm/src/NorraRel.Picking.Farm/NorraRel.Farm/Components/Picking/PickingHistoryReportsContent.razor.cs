@@ -11,14 +11,6 @@ namespace NorraRel.Farm.Components.Picking;
 
 public partial class PickingHistoryReportsContent
 {
-    private const string AllUnitDetailsKey = "__all__";
-
-    private AgrChartModel scoreSessionChart = null!;
-    private AgrChartModel scoreHourlyChart = null!;
-    private int? selectedEmployeeId;
-    private string? selectedScoreSessionKey;
-    private string? message;
-    private string? regressionExportDiagnostic;
     private bool isRegressionExporting;
     private bool isRegressionAnalysisExporting;
 

@@ -44,16 +44,8 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
     private string selectedPickerPerformanceMode = "Raw kg/hr";
     private string selectedUnitDetailKey = "__all__";
     private string scoreRangeKey = string.Empty;
-    private int? selectedEmployeeId;
     private string pickerSearchTextValue = string.Empty;
-    private PickingHistoryCacheStatus? status;
     private string? regressionExportDiagnostic;
-    private int SeasonStartMonth => reportContext.SeasonStartMonth;
-    /// <summary>
-    /// Throws if selectedRangeKey is not among rangeOptions, so the key must be reset whenever the
-    /// options are rebuilt.
-    /// </summary>
-    private HistoryRangeOption SelectedRange => rangeOptions.First(option => option.Key == selectedRangeKey);
 
     private SparklineShape SparklineFor(int employeeId)
     {

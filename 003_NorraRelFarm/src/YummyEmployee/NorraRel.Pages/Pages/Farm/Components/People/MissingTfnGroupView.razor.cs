@@ -19,6 +19,6 @@ public partial class MissingTfnGroupView : RemediationGroupViewBase
     /// <summary>
     /// A TFN that fails this check is rejected here and never reaches the save.
     /// </summary>
-    protected override (bool Valid, string? Message) ValidateLocal(string value)
+    protected override (bool isValid, string? message) ValidateLocal(string value)
         => Employee.ValidateTFN(value);
 }

@@ -1,0 +1,9 @@
+namespace NorraRel.Farm.Contracts;
+
+public enum BlocksSetupIssueKind
+{
+    NoActivePeriod,
+    Gap,
+    Overlap,
+    OverlappingPeriods
+}

@@ -1,0 +1,7 @@
+namespace NorraRel.Farm.Contracts;
+
+public enum EmploymentCohortAction
+{
+    Conditions,
+    Terminate
+}

@@ -1,0 +1,7 @@
+
+namespace NorraRel.Farm.Contracts;
+
+public interface IBlocksSetupPageRefresh
+{
+    event Action? RefreshRequested;
+}
