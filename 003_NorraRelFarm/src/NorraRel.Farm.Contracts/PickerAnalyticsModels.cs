@@ -32,7 +32,41 @@ public sealed record PickerTrendPoint(
     decimal? SessionP50KgsPerHour,
     decimal? SessionP75KgsPerHour,
     decimal? SessionStdDevKgsPerHour,
-    decimal? RollingAverageKgsPerHour);
+    decimal? RollingAverageKgsPerHour,
+    decimal? GroupAverageForDayKgsPerHour = null,
+    decimal? P10KgsPerHourForDay = null,
+    decimal? P25KgsPerHourForDay = null,
+    decimal? P75KgsPerHourForDay = null,
+    decimal? P90KgsPerHourForDay = null)
+{
+    /// <summary>Day number of WorkDate, so charts can plot days from the start of a range.</summary>
+    public int DayNumber => WorkDate.DayNumber;
+
+    /// <summary>The worker's own rate that day.</summary>
+    public decimal Average => KgsPerHour;
+
+    /// <summary>
+    /// The session statistics as plain values: a missing statistic reads as zero, which the charts
+    /// leave out.
+    /// </summary>
+    public decimal P25 => SessionP25KgsPerHour ?? 0m;
+
+    public decimal P75 => SessionP75KgsPerHour ?? 0m;
+
+    public decimal SessionAverage => SessionAverageKgsPerHour ?? 0m;
+
+    public decimal SessionMinimum => SessionMinKgsPerHour ?? 0m;
+
+    public decimal SessionMaximum => SessionMaxKgsPerHour ?? 0m;
+
+    public decimal RollingAverage => RollingAverageKgsPerHour ?? 0m;
+
+    /// <summary>The average rate of every worker that day; zero when unknown.</summary>
+    public decimal OverallAverage => GroupAverageForDayKgsPerHour ?? 0m;
+
+    /// <summary>The worker's rate above (or below) the day's group average; null without one.</summary>
+    public decimal? VsAverageForDayPointsPerHour => KgsPerHour - GroupAverageForDayKgsPerHour;
+}
 
 /// <summary>
 /// Per-worker ranking; trend and percentile are nullable for workers without enough data.

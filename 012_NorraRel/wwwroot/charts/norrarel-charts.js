@@ -63,11 +63,13 @@ function toConfig(model) {
     const scales = {
         x: {
             type: isBar ? "category" : "linear",
+            stacked: !!options.stacked,
             title: { display: !!options.xTitle, text: options.xTitle || "" },
             ticks: isBar || !options.xTickLabels ? {} : { callback: value => tickLabel(options, value) }
         },
         y: {
             beginAtZero: options.beginYAtZero !== false,
+            stacked: !!options.stacked,
             title: { display: !!options.yTitle, text: options.yTitle || "" }
         }
     };

@@ -14,7 +14,7 @@ public sealed record AgrChartDataset(
 	decimal PointRadius = 3m,
 	decimal BorderWidth = 2m,
 	string? YAxisId = null,
-	string? Fill = null,
+	object? Fill = null,
 	bool HideFromLegend = false);
 
 public sealed record AgrChartPoint(
@@ -34,7 +34,8 @@ public sealed record AgrChartOptions(
 	bool Responsive = true,
 	bool MaintainAspectRatio = false,
 	string? TooltipSuffix = null,
-	IReadOnlyDictionary<decimal, string>? XTickLabels = null);
+	IReadOnlyDictionary<decimal, string>? XTickLabels = null,
+	bool Stacked = false);
 
 public sealed record AgrPlotlyFigure(
 	string DataJson,

@@ -124,7 +124,7 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
         return new AgrChartModel(
             "scatter",
             datasets,
-            new AgrChartOptions(XAxisLabel: "Days from range start", YAxisLabel: "kg/hr vs group average", YUnitLabel: "kg/hr"));
+            new AgrChartOptions(XTitle: "Days from range start", YTitle: "kg/hr vs group average", TooltipSuffix: "kg/hr"));
     }
 
     private AgrChartModel BuildQuadrantChart()
@@ -146,7 +146,7 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
             {
                 var color = colors.TryGetValue(group.Key, out var value)
                     ? value
-                    : ("rgb(107, 114, 128)", "rgba(107, 114, 128, 0.18)");
+                    : (Border: "rgb(107, 114, 128)", Background: "rgba(107, 114, 128, 0.18)");
                 // X is the trend slope, drawn at 0 when no slope exists, and Y is the average
                 // kg/hr, so points fall into quadrants around zero trend.
                 return new AgrChartDataset(
@@ -169,9 +169,9 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
             "scatter",
             datasets,
             new AgrChartOptions(
-                XAxisLabel: "Trend, kg/hr per day",
-                YAxisLabel: "Average kg/hr",
-                YUnitLabel: "kg/hr"));
+                XTitle: "Trend, kg/hr per day",
+                YTitle: "Average kg/hr",
+                TooltipSuffix: "kg/hr"));
     }
 
     /// <summary>
@@ -219,9 +219,9 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
                     1.4m)
             ],
             new AgrChartOptions(
-                XAxisLabel: "Days from range start",
-                YAxisLabel: "Score, expected = 100",
-                YUnitLabel: "score"));
+                XTitle: "Days from range start",
+                YTitle: "Score, expected = 100",
+                TooltipSuffix: "score"));
     }
 
     /// <summary>
@@ -264,9 +264,9 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
                     1.4m)
             ],
             new AgrChartOptions(
-                XAxisLabel: "Hour of day",
-                YAxisLabel: "Hourly score",
-                YUnitLabel: "score"));
+                XTitle: "Hour of day",
+                YTitle: "Hourly score",
+                TooltipSuffix: "score"));
     }
 
     private AgrChartModel BuildUnitDetailTrendChart()
@@ -326,9 +326,9 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
             "scatter",
             datasets,
             new AgrChartOptions(
-                XAxisLabel: "Days from range start",
-                YAxisLabel: "kg",
-                YUnitLabel: "kg",
+                XTitle: "Days from range start",
+                YTitle: "kg",
+                TooltipSuffix: "kg",
                 Stacked: true));
     }
 

@@ -89,7 +89,7 @@ namespace NorraRel.Farm.Components.Picking {
             scoreRangeKey = string.Empty;
         }
 
-        private void PrepareSelectedScoreData(bool resetSession) {
+        private void PrepareSelectedScoreData(bool resetSession = true) {
             PickerScoreRow? selected = SelectedScoreRow;
             selectedScoreSessions = selected is null
                 ? Array.Empty<PickerScoreSessionPoint>()
@@ -131,7 +131,7 @@ namespace NorraRel.Farm.Components.Picking {
             message = "Reading local Picking history cache.";
 
             try {
-                var filter = new PickingHistoryReportFilter(SelectedRange.StartDate, SelectedRange.EndDate);
+                var filter = new PickingHistoryReportFilter(SelectedRange.StartDate, SelectedRange.EndDate, Array.Empty<int>());
                 status = await HistoryCache.GetStatusAsync(OrganisationSelection.Current, SelectedRange.StartDate, SelectedRange.EndDate);
                 rankings = await HistoryCache.GetPickerRankingsAsync(OrganisationSelection.Current, filter);
                 unitDetailSnapshot = await HistoryCache.GetUnitDetailTrendsAsync(OrganisationSelection.Current, filter);
@@ -184,10 +184,12 @@ namespace NorraRel.Farm.Components.Picking {
             var previousSeason = currentSeason.GetLastSeason();
             var currentFilter = new PickingHistoryReportFilter(
                 DateOnly.FromDateTime(currentSeason.StartDate),
-                today < DateOnly.FromDateTime(currentSeason.EndDate) ? today : DateOnly.FromDateTime(currentSeason.EndDate));
+                today < DateOnly.FromDateTime(currentSeason.EndDate) ? today : DateOnly.FromDateTime(currentSeason.EndDate),
+                Array.Empty<int>());
             var previousFilter = new PickingHistoryReportFilter(
                 DateOnly.FromDateTime(previousSeason.StartDate),
-                DateOnly.FromDateTime(previousSeason.EndDate));
+                DateOnly.FromDateTime(previousSeason.EndDate),
+                Array.Empty<int>());
 
             var currentRows = await HistoryCache.GetPickerRankingsAsync(OrganisationSelection.Current, currentFilter);
             var previousRows = await HistoryCache.GetPickerRankingsAsync(OrganisationSelection.Current, previousFilter);

@@ -323,4 +323,11 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
                 "index",
                 null));
     }
+
+    /// <summary>
+    /// Rescales a value so that the day's average reads 100: 120 is 20% above the average. A zero
+    /// average has no scale and gives 0.
+    /// </summary>
+    private static decimal IndexAgainstAverage(decimal value, decimal average) =>
+        average == 0m ? 0m : value / average * 100m;
 }

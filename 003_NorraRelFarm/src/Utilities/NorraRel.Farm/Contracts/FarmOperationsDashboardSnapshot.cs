@@ -49,5 +49,5 @@ public sealed record FarmOperationsDashboardSnapshot(
     /// <summary>
     /// Defaults to an empty list, never null, when not set.
     /// </summary>
-    public IReadOnlyList<FarmDashboardSessionHostGroup> SessionHostGroups { get; init; } = [];
+    public IReadOnlyList<FarmDashboardSessionHostGroup> SessionHostGroups { get; set; } = [];
 }

@@ -31,4 +31,7 @@ public sealed record PickingHistoryCacheStatus(bool IsAvailable,
 /// </summary>
 public sealed record PickingHistorySyncOptions(bool IncludeYesterday = true,
     bool IncludeToday = false,
-    bool ForceRefresh = false);
+    bool ForceRefresh = false,
+    bool IncludePerfSessions = false,
+    bool RebuildExistingPerfSessions = false,
+    bool RedownloadPerfPickerValues = false);

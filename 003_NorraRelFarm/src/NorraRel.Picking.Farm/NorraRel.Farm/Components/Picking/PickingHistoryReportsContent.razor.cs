@@ -149,7 +149,7 @@ public partial class PickingHistoryReportsContent
         selectedReportView = view;
         if (view == "Picker Scores")
         {
-            await EnsureScoresLoadedAsync();
+            await LoadScoreAsync();
         }
     }
 
@@ -169,7 +169,7 @@ public partial class PickingHistoryReportsContent
         selectedScoreSessionKey = args.Value?.ToString();
         // Keeps the session the user just picked instead of resetting it the way a picker change
         // does.
-        PrepareSelectedScoreData(resetSessionSelection: false);
+        PrepareSelectedScoreData(resetSession: false);
     }
 
     private void SelectUnitDetail(ChangeEventArgs args)
