@@ -3,7 +3,8 @@ using Yummy.Dashboard;
 namespace ZensaRix.Blazor;
 
 /// <summary>
-/// Keeps the last FMS dashboard snapshot of each organisation and work date on disk.
+/// Keeps the last farm dashboard snapshot on disk, so the dashboard can show it at once while a
+/// fresh one loads.
 /// </summary>
 public interface IFmsDashboardSnapshotDiskCache
 {
