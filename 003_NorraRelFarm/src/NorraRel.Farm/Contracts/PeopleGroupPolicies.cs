@@ -19,9 +19,3 @@ public enum PeopleGroupRecordPolicy
     Automatic,
     ComponentManaged
 }
-
-public sealed record PeopleGroupBadge(
-    string GroupId,
-    int Count,
-    DateTimeOffset ComputedAt,
-    string? StatusMessage = null);
