@@ -55,7 +55,9 @@ public enum HomeHostRecordedEvidenceDifferenceKind
   QuantityBasis = 14,
   Quantity = 15,
   EffectiveRate = 16,
-  RateApprovalState = 17
+  RateApprovalState = 17,
+  MissingHostWorkerIdentity = 18,
+  MissingImportedWorkerIdentity = 19
 }
 
 /// <summary>
@@ -78,5 +80,8 @@ public enum HomeHostPayrollReadyDifferenceKind
   CalculatedAmount = 13,
   PayableAmount = 14,
   RoundingAdjustment = 15,
-  EarningsTotal = 16
+  EarningsTotal = 16,
+  DuplicateWorkerOutcome = 17,
+  EmployeeIdentityChanged = 18,
+  WorkerLinkChanged = 19
 }
