@@ -11,6 +11,7 @@ namespace Yummy.Client
 		ServerError,
 		Unauthorised,
 		Timeout,
-		BadTime
+		BadTime,
+		NotConnected
 	}
 }

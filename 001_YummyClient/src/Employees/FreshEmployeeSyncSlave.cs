@@ -62,7 +62,7 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
 
     public IObservable<SyncerStatus> SyncStatusChanged => statusChangedSubject.AsObservable();
 
-    public IObservable<(ISyncSlave Syncer, SyncerStatus newStatus, string message)> SyncStatusChangedDetailed => statusChangedDetailedSubject.AsObservable();
+    public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Reason)> SyncStatusChangedDetailed => statusChangedDetailedSubject.AsObservable();
 
     public IObservable<Type> DataChanged => dataChangedSubject.AsObservable();
 

@@ -67,7 +67,7 @@ namespace Yummy.Client.Sync
             get => statusChangedSubject.AsObservable();
         }
 
-        public IObservable<(ISyncSlave syncer, SyncerStatus status, string message)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
+        public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Reason)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
 
         public IObservable<Type> DataChanged
         {

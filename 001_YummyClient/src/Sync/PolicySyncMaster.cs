@@ -59,7 +59,7 @@ namespace Yummy.Client.Sync
 
 		public IEnumerable<ISyncSlave> Syncers => items.Select(a => a.Syncer);
 		public IObservable<SyncerStatus> SyncStatusChanged => syncStatusChangedSubject.AsObservable();
-		public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Error)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
+		public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Reason)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
 		public IObservable<Type> DataChanged => dataChangedSubject.AsObservable();
 		public SyncerStatus SyncStatus => GetStatus();
 		public bool IsDisposed { get; private set; }

@@ -53,7 +53,7 @@ public class RegularSyncSlave<T, PK>(
 
 	public IObservable<SyncerStatus> SyncStatusChanged => statusChangedSubject.AsObservable();
 
-	public IObservable<(ISyncSlave Sender, SyncerStatus NewStatus, string Message)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
+	public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Reason)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
 
 	public IObservable<Type> DataChanged => dataChangedSubject.AsObservable();
 

@@ -83,7 +83,7 @@ namespace Yummy.Client.Sync
 		public string Title { get; }
 
 		public IObservable<SyncerStatus> SyncStatusChanged => statusChangedSubject.AsObservable();
-		public IObservable<(ISyncSlave source, SyncerStatus status, string message)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
+		public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Reason)> SyncStatusChangedDetailed => syncStatusChangedDetailedSubject.AsObservable();
 		public IObservable<Type> DataChanged => dataChangedSubject.AsObservable();
 
 		public SyncerStatus SyncroStatus
