@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Punfai.Report.Model;
 using Yummy.Payroll;
 namespace Yummy.Reporter.Payroll;
 /// <summary>

@@ -1,8 +1,6 @@
 using Punfai.Report;
 using Punfai.Report.Ibex;
-using Punfai.Report.Primitives;
 using Punfai.Report.ReportTypes;
-using Punfai.Report.ReportTypes.Generic;
 using System.IO;
 using Yummy.Central;
 using Yummy.Contractors;

@@ -1,0 +1,97 @@
+using Punfai.Report;
+using Yummy.Central;
+using Yummy.Contractors;
+using Yummy.Packing;
+using Yummy.Payroll;
+using Yummy.Types;
+
+namespace Yummy.Reporter;
+
+/// <summary>
+/// A report over the payslips of one employer. The typed RunReport gathers its arguments under the
+/// keys the reports read, lets the report prepare them (practice) and runs it.
+/// </summary>
+public interface ITalredexEmployerPayslipsReport : ITalredexReport
+{
+    /// <summary>Fills data in place before the template is filled; reports that prepare nothing keep this.</summary>
+    Task practice(string format, Dictionary<string, object> data) => Task.CompletedTask;
+
+    async Task<ResultMessage<Stream>> RunReport(string format, Contractor employer, Organisation org,
+        IEnumerable<PayslipDisplayViewModel> payslips, DateTime startDate, DateTime endDate, decimal superRate, decimal gstRate)
+    {
+        var data = new Dictionary<string, object>
+        {
+            ["employer"] = employer,
+            ["org"] = org,
+            ["payslips"] = payslips,
+            ["startDate"] = startDate,
+            ["endDate"] = endDate,
+            ["superRate"] = superRate,
+            ["gstRate"] = gstRate,
+        };
+        await practice(format, data);
+        return await RunReport(data, format);
+    }
+
+    static Task<ResultMessage<Stream>> run(IDictionary<string, object> data, string reportName, IReportingService reportingService)
+        => TalredexReportRun.RunAsync(data, reportName, reportingService);
+}
+
+/// <summary>
+/// A report over a pay period's payslips, of every employer.
+/// </summary>
+public interface ITalredexPayslipsReport : ITalredexReport
+{
+    /// <summary>Fills data in place before the template is filled; reports that prepare nothing keep this.</summary>
+    Task practice(string format, Dictionary<string, object> data) => Task.CompletedTask;
+
+    async Task<ResultMessage<Stream>> RunReport(string format, IEnumerable<PayslipDisplayViewModel> payslips,
+        DateTime startDate, DateTime endDate, IEnumerable<Contractor> contractors, decimal superRate, decimal gstRate)
+    {
+        var data = new Dictionary<string, object>
+        {
+            ["payslips"] = payslips,
+            ["startDate"] = startDate,
+            ["endDate"] = endDate,
+            ["contractors"] = contractors,
+            ["superRate"] = superRate,
+            ["gstRate"] = gstRate,
+        };
+        await practice(format, data);
+        return await RunReport(data, format);
+    }
+
+    static Task<ResultMessage<Stream>> run(IDictionary<string, object> data, string reportName, IReportingService reportingService)
+        => TalredexReportRun.RunAsync(data, reportName, reportingService);
+}
+
+/// <summary>
+/// A report on one pallet.
+/// </summary>
+public interface ITalredexPalletReport : ITalredexReport
+{
+    Task<ResultMessage<Stream>> RunReport(string format, PalletDisplayViewModel pallet)
+        => RunReport(new Dictionary<string, object> { ["pallet"] = pallet }, format);
+
+    static Task<ResultMessage<Stream>> run(IDictionary<string, object> data, string reportName, IReportingService reportingService)
+        => TalredexReportRun.RunAsync(data, reportName, reportingService);
+}
+
+internal static class TalredexReportRun
+{
+    /// <summary>
+    /// Generates the report into a stream, rewound for the caller; on failure the service's message.
+    /// </summary>
+    public static async Task<ResultMessage<Stream>> RunAsync(IDictionary<string, object> data, string reportName, IReportingService reportingService)
+    {
+        var output = new MemoryStream();
+        var stdout = new MemoryStream();
+        var ok = await reportingService.GenerateReportAsync(reportName, data!, output, stdout);
+        if (!ok)
+        {
+            return ResultMessage<Stream>.Fail(System.Text.Encoding.UTF8.GetString(stdout.ToArray()));
+        }
+        output.Position = 0;
+        return ResultMessage.Succeed<Stream>(output);
+    }
+}
