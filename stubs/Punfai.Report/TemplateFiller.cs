@@ -3,10 +3,13 @@
 //   {{name}}            the value of name (a key of a dictionary/ExpandoObject, or a property), looked up in
 //                       the innermost loop item first and then outwards to the data handed in;
 //                       {{a.b}} looks b up in a; {{.}} is the loop item itself.
-//   {{name:fmt}}        the value formatted with fmt (e.g. {{Amount:0.00}}, {{Date:yyyy-MM-dd}}).
+//   {{name:fmt}}        the value formatted with fmt (e.g. {{Amount:0.00}}, {{Date:yyyy-MM-dd}}); for a text
+//                       value each '#' of fmt takes its next character (e.g. {{Bsb:###-###}}).
 //   {{name,N}}          a fixed-width field of N characters: padded on the left (N > 0) or on the right
 //                       (N < 0), and cut to N; {{name,N:fmt}} formats first.
-//   {{#each name}}..{{/each}}  the inner part once per item of the list name.
+//   {{&name}}           the value written as it is, not escaped (e.g. an SVG drawing inside XSL-FO).
+//   {{#each name}}..{{/each}}  the inner part once per item of the list name; a single record (a
+//                       dictionary or an object) counts as a list of one.
 //   {{#if name}}..{{/if}}      the inner part when name is set: not null, false, 0, "" or an empty list;
 //   {{^if name}}..{{/if}}      the inner part when it is not.
 // A section tag alone on its line takes its line with it. Each value is escaped by the report type.
@@ -25,7 +28,7 @@ namespace Punfai.Report
 
         private abstract record Node;
         private sealed record TextNode(string Text) : Node;
-        private sealed record ValueNode(string Path, int? Width, string? Format) : Node;
+        private sealed record ValueNode(string Path, int? Width, string? Format, bool Raw = false) : Node;
         private sealed record SectionNode(string Kind, bool Negated, string Path, List<Node> Body) : Node;
 
         public static string Fill(string template, IDictionary<string, object?> data, Func<string, string> escape)
@@ -63,6 +66,10 @@ namespace Punfai.Report
                     if (stack.Count == 0 || stack.Peek().node.Kind != kind)
                         throw new FormatException($"template: {{{{/{kind}}}}} closes no open {kind}");
                     current = stack.Pop().outer;
+                }
+                else if (body.StartsWith('&'))
+                {
+                    current.Add(ParseValue(body[1..]) with { Raw = true });
                 }
                 else
                 {
@@ -104,7 +111,8 @@ namespace Punfai.Report
                         sb.Append(t.Text);
                         break;
                     case ValueNode v:
-                        sb.Append(escape(FormatValue(Lookup(scopes, v.Path), v.Width, v.Format)));
+                        var text = FormatValue(Lookup(scopes, v.Path), v.Width, v.Format);
+                        sb.Append(v.Raw ? text : escape(text));
                         break;
                     case SectionNode s when s.Kind == "if":
                         if (IsSet(Lookup(scopes, s.Path)) != s.Negated) Render(s.Body, scopes, escape, sb);
@@ -112,8 +120,8 @@ namespace Punfai.Report
                     case SectionNode s:
                         var list = Lookup(scopes, s.Path);
                         if (list is null) break;
-                        if (list is not IEnumerable items || list is string)
-                            throw new InvalidOperationException($"template: {s.Path} is not a list");
+                        IEnumerable items = list is IEnumerable e && list is not string && list is not IDictionary<string, object?> && list is not IDictionary
+                            ? e : new[] { list };
                         foreach (var item in items)
                         {
                             scopes.Add(item);
@@ -131,6 +139,7 @@ namespace Punfai.Report
             {
                 null => "",
                 IFormattable f when format != null => f.ToString(format, CultureInfo.CurrentCulture),
+                string s when format != null => Pattern(s, format),
                 IFormattable f => f.ToString(null, CultureInfo.CurrentCulture),
                 _ => value.ToString() ?? ""
             };
@@ -141,6 +150,18 @@ namespace Punfai.Report
                 text = w > 0 ? text.PadLeft(n) : text.PadRight(n);
             }
             return text;
+        }
+
+        private static string Pattern(string value, string format)
+        {
+            var sb = new StringBuilder();
+            int at = 0;
+            foreach (var c in format)
+            {
+                if (c != '#') sb.Append(c);
+                else if (at < value.Length) sb.Append(value[at++]);
+            }
+            return sb.ToString();
         }
 
         private static bool IsSet(object? value) => value switch
