@@ -91,7 +91,7 @@ namespace ibex4.formatters
          ExtendedList<FOFootnoteBody> pending_footnotes = new ExtendedList<FOFootnoteBody>();
          // Any footnotes the trial layout collects go into a local list that is then dropped, so
          // this call does not add to the caller's pending list.
-         _helper.LayoutFootnotesIfAny(rc, stack, pending_footnotes, (int) FModelEnumerations.ETraitValue.position_anchored_within_block_container_footnotes_cannot_split);
+         _helper.LayoutFootnotesIfAny(rc, stack, pending_footnotes, (int) ETraitValue.position_anchored_within_block_container_footnotes_cannot_split);
 
          var footnotes_not_placed_yet = long_region.getUnpositionedFootnoteBlocks();
          ExtendedList<int> footnotes_might_fit = new ExtendedList<int>();
@@ -290,7 +290,7 @@ namespace ibex4.formatters
 
          ExtendedList<int> anchored_footnote_ids = FootnoteAssist.getListOfFoonoteIdsWithAnchorsPlacedInRegion(region);
 
-         _helper.LayoutFootnotesIfAny(rc, incoming_stack, pending_footnotes_go_here, (int) FModelEnumerations.ETraitValue.position_anchored_within_block_container_footnotes_cannot_split);
+         _helper.LayoutFootnotesIfAny(rc, incoming_stack, pending_footnotes_go_here, (int) ETraitValue.position_anchored_within_block_container_footnotes_cannot_split);
 
          // This line reads best_attempt unconditionally, so it expects at least one attempt to
          // have been recorded.

@@ -1,3 +1,4 @@
+using ibex4.formattingobjects;
 using ibex4.logical;
 using ibex4.renderer;
 

@@ -236,9 +236,9 @@ namespace ibex4.svg.nodewriters
                 return;
             }
             IMarkerHost host = (IMarkerHost)node;
-            string marker_start = host.getMarkerStart().getUrl();
-            string marker_mid = host.getMarkerMid().getUrl();
-            string marker_end = host.getMarkerEnd().getUrl();
+            string marker_start = node.getMarkerStart().getUrl();
+            string marker_mid = node.getMarkerMid().getUrl();
+            string marker_end = node.getMarkerEnd().getUrl();
 
             string[] markers = { marker_start, marker_mid, marker_end };
             ESVGMarkerPosition[] positions = { ESVGMarkerPosition.Start, ESVGMarkerPosition.Middle, ESVGMarkerPosition.End };

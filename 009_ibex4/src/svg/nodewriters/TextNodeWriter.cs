@@ -69,7 +69,7 @@ namespace ibex4.svg.nodewriters
             }
             // A local fragment reference carries a leading "#", which must be stripped before
             // looking the id up as a text node.
-            url = url.removeLeading("#");
+            url = StringHelper.removeLeading(url, "#");
             if (url.Length == 0)
             {
                 return tspans;
@@ -244,7 +244,7 @@ namespace ibex4.svg.nodewriters
             float rc_val = 0;
             if (baseline_shift.EndsWith("%"))
             {
-                baseline_shift = baseline_shift.removeLast(1);
+                baseline_shift = StringHelper.removeLast(baseline_shift, 1);
                 // For example, "50%" with a 14pt font gives 7 points.
                 rc_val = SvgRect.parseToFloat(baseline_shift) / 100.0f * font_size_pts;
             }
@@ -322,7 +322,7 @@ namespace ibex4.svg.nodewriters
                         blk.setProperty(70, tspan.getFontStyle().getString());
                         blk.setProperty(72, tspan.getFontWeight().getString());
                         // The size is converted from mps to points by multiplying by 0.001.
-                        letter.FontSize = (float)((NumericProperty)blk.get(66)).getMps(blk) * 0.001f;
+                        letter.FontSize = (float)blk.get(66).getMps(blk) * 0.001f;
                         letter.BidiType = resolver.getType(character);
                         bidiTypeList.push_back(letter.BidiType);
                         letters.push_back(letter);
