@@ -267,11 +267,9 @@ namespace ibex4.destinations.pdf.writers
 			{
 				return;
 			}
-			if(ObjectToWrite is IPDFWritable)
 			{
-				IPDFWritable writable = (IPDFWritable) ObjectToWrite;
 				IPDFWriter writer = GetWriterFromWritersTable(ObjectToWrite);
-				if(writer == null)
+				if(writer == null && ObjectToWrite is IPDFWritable writable)
 					writer = writable.getWriter();
                 if (writer != null)
                 {
