@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using ibex4;
+using UglyToad.PdfPig;
+using UglyToad.PdfPig.Content;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The jobs of the FO engine, through FODocument as the FO report type calls it, read back
+    /// with PdfPig.
+    /// </summary>
+    public class FODocumentJobsTests
+    {
+        // A 4 by 4 red PNG.
+        private const string PNG = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg==";
+
+        private static string Document(string body)
+        {
+            return "<?xml version='1.0' encoding='UTF-8'?>" +
+                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'>" +
+                "<fo:layout-master-set><fo:simple-page-master master-name='p' page-width='21cm' page-height='29.7cm' margin='1cm'>" +
+                "<fo:region-body/></fo:simple-page-master></fo:layout-master-set>" +
+                "<fo:page-sequence master-reference='p'><fo:flow flow-name='xsl-region-body'>" + body +
+                "</fo:flow></fo:page-sequence></fo:root>";
+        }
+
+        private static byte[] Render(string fo)
+        {
+            using MemoryStream input = new MemoryStream(Encoding.UTF8.GetBytes(fo));
+            using MemoryStream output = new MemoryStream();
+            new FODocument().generate(input, output, false);
+            return output.ToArray();
+        }
+
+        [Fact]
+        public void FoWithTableListAndPngBecomesPdfMarkedAsTheTrial()
+        {
+            string body =
+                "<fo:table><fo:table-column column-width='5cm'/><fo:table-column column-width='5cm'/><fo:table-body>" +
+                "<fo:table-row><fo:table-cell><fo:block>Apples</fo:block></fo:table-cell><fo:table-cell><fo:block>120</fo:block></fo:table-cell></fo:table-row>" +
+                "</fo:table-body></fo:table>" +
+                "<fo:list-block><fo:list-item><fo:list-item-label end-indent='label-end()'><fo:block>1.</fo:block></fo:list-item-label>" +
+                "<fo:list-item-body start-indent='body-start()'><fo:block>Pears</fo:block></fo:list-item-body></fo:list-item></fo:list-block>" +
+                "<fo:block><fo:external-graphic src='url(data:image/png;base64," + PNG + ")' content-width='2cm'/></fo:block>";
+
+            using PdfDocument pdf = PdfDocument.Open(Render(Document(body)));
+
+            Page page = pdf.GetPage(1);
+            Assert.Contains("Apples", page.Text);
+            Assert.Contains("120", page.Text);
+            Assert.Contains("Pears", page.Text);
+            Assert.Single(page.GetImages());
+            // No licence key exists: the render runs as the trial, watermarked and so marked.
+            Assert.EndsWith("/Evaluation", pdf.Information.Producer);
+            Assert.Contains("evaluationcopy", page.Text);
+        }
+
+        [Fact]
+        public void XmlAndXsltBecomePdf()
+        {
+            string xml = "<crop><fruit>Apples</fruit><fruit>Pears</fruit></crop>";
+            string xsl = "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform' xmlns:fo='http://www.w3.org/1999/XSL/Format'>" +
+                "<xsl:template match='/'><fo:root><fo:layout-master-set><fo:simple-page-master master-name='p'><fo:region-body/></fo:simple-page-master></fo:layout-master-set>" +
+                "<fo:page-sequence master-reference='p'><fo:flow flow-name='xsl-region-body'>" +
+                "<xsl:for-each select='crop/fruit'><fo:block>Fruit <xsl:value-of select='.'/></fo:block></xsl:for-each>" +
+                "</fo:flow></fo:page-sequence></fo:root></xsl:template></xsl:stylesheet>";
+            using MemoryStream output = new MemoryStream();
+
+            new FODocument().generate(new MemoryStream(Encoding.UTF8.GetBytes(xml)), new MemoryStream(Encoding.UTF8.GetBytes(xsl)), output, false);
+
+            using PdfDocument pdf = PdfDocument.Open(output.ToArray());
+            Assert.Contains("FruitApplesFruitPears", pdf.GetPage(1).Text);
+        }
+
+        [Fact]
+        public void DoesTextFitMeasuresLinesAgainstTheBox()
+        {
+            FitTestParams wide = new FitTestParams { fontFamily = "helvetica", width = "10cm", height = "3cm" };
+            FitTestDiagnostics wideDiagnostics = new FitTestDiagnostics();
+            FitTestParams narrow = new FitTestParams { fontFamily = "helvetica", width = "2cm", height = "1cm" };
+            FitTestDiagnostics narrowDiagnostics = new FitTestDiagnostics();
+            string text = "Apples and pears from the northern orchard block";
+
+            Assert.True(new FODocument().DoesTextFit(wide, "Apples and pears", wideDiagnostics));
+            Assert.Equal(1, wideDiagnostics.lineCount);
+            Assert.False(new FODocument().DoesTextFit(narrow, text, narrowDiagnostics));
+            Assert.True(narrowDiagnostics.lineCount > 1);
+            Assert.True(narrowDiagnostics.numberOfLinesWhichFitVertically < narrowDiagnostics.lineCount);
+        }
+
+        [Fact]
+        public void MachineTrueTypeFontIsLoadedAndEmbedded()
+        {
+            byte[] bytes = Render(Document("<fo:block font-family='DejaVu Sans'>Plums</fo:block>"));
+
+            using PdfDocument pdf = PdfDocument.Open(bytes);
+            Letter first = pdf.GetPage(1).Letters.First(l => l.Value == "P");
+            Assert.Contains("DejaVu", first.FontName);
+            Assert.Contains("/FontFile2", Encoding.Latin1.GetString(bytes));
+        }
+    }
+}
