@@ -298,7 +298,7 @@ namespace ZensaRix.App
             if (org is null)
             {
                 var availableOrganisations = session.AccessibleOrganisations
-                    .Concat(yu.Organisations.Select(a => a.OrganisationCode))
+                    .Concat(yu.Organisations.Select(a => a.OrgCode))
                     .Where(a => !string.IsNullOrWhiteSpace(a))
                     .Distinct(StringComparer.OrdinalIgnoreCase)
                     .OrderBy(a => a)
@@ -312,8 +312,8 @@ namespace ZensaRix.App
 
             organisationNameLoaded?.Invoke(org.Name);
 
-            var sustUser = yu.Organisations.FirstOrDefault(a => string.Equals(a.OrganisationCode, org.Code, StringComparison.OrdinalIgnoreCase))
-                ?? yu.Organisations.FirstOrDefault(a => string.Equals(a.OrganisationCode, organisationCode, StringComparison.OrdinalIgnoreCase));
+            var sustUser = yu.Organisations.FirstOrDefault(a => string.Equals(a.OrgCode, org.Code, StringComparison.OrdinalIgnoreCase))
+                ?? yu.Organisations.FirstOrDefault(a => string.Equals(a.OrgCode, organisationCode, StringComparison.OrdinalIgnoreCase));
             if (sustUser is null)
             {
                 logger.LogInfo(
