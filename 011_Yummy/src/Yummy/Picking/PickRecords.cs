@@ -103,7 +103,14 @@ public record PickEventRecord(
     [property: ProtoMember(7)] decimal KgsPicked,
     [property: ProtoMember(8)] decimal OuterCount,
     [property: ProtoMember(9)] decimal InnerCount,
-    [property: ProtoMember(10)] bool IsRubbish);
+    [property: ProtoMember(10)] bool IsRubbish) : Yummy.Performance.IPerfEvent
+{
+    /// <summary>
+    /// Kgs, outers and inners picked, as pay variants 0, 1 and 2.
+    /// </summary>
+    public IEnumerable<Yummy.Performance.QuantityVariant> Quantities =>
+        [new(0, KgsPicked), new(1, OuterCount), new(2, InnerCount)];
+}
 
 /// <summary>
 /// A time row as moved with a picker's day from one worker to another.
