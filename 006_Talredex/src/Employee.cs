@@ -19,6 +19,27 @@ public record Employee
     public string? TaxFileNumber { get; init; }
     public string DriversLicense { get; init; } = string.Empty;
 
+    public Employee() { }
+
+    /// <summary>
+    /// An employee from an organisation's full record (Yummy's OrgEmployeeDto.ToEmployee); only
+    /// the fields this record holds are kept.
+    /// </summary>
+    public Employee(long workerId, int employeeId, string? firstName, string? lastName, string? knownAs, string? gender,
+        DateTime? dob, string? nat, string? passport, DateTime? specialVisaExpiry, DateTime? visaExpiry, int mainContractor,
+        string? mainContractorName, string? phoneHome, string? phoneMob, string? email, string? addressLine1, string? addressLine2,
+        string? state, string? pcode, string? countryCode, string? emergencyContactName, string? emergencyContactPhone,
+        string? emergencyContactRelationship, string? emergencyContactNotes, string? awardCode, string? position,
+        string? employmentType, string? classification, decimal? payRate, bool overtime, bool pieceRate, bool toil, bool flex,
+        string? payrollID, decimal? hoursPerWeek, string? taxFileNumber, string? taxResidence, string? driversLicense,
+        string? bankName, string? bankAccName, string? bankBsb, string? bankAccNum, string? superName, string? superUSI,
+        string? superMemberNumber, string? notes, DateTimeOffset? created = null, string? creator = null,
+        DateTimeOffset? modified = null, string? modifier = null, DateTime? startDate = null, DateTime? lastWorked = null)
+    {
+        (FirstName, LastName, KnownAs, Email) = (firstName ?? "", lastName ?? "", knownAs ?? "", email ?? "");
+        (DateOfBirth, PassportNumber, TaxFileNumber, DriversLicense) = (dob, passport, taxFileNumber, driversLicense ?? "");
+    }
+
     // State and territory codes payroll reporting accepts; OTH is for an address outside Australia.
     static readonly string[] StateCodes = ["ACT", "NSW", "NT", "QLD", "SA", "TAS", "VIC", "WA", "OTH"];
     static readonly (string Name, string Code)[] StateNames =
