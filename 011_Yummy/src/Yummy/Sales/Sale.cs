@@ -20,7 +20,7 @@ public class Sale(
     int customerId,
     string purchaseOrder,
     DateTime saleDate,
-    int? deliverToCustomerId,
+    int? deliverToCustomer,
     string invoiceNumber,
     Pallet[] pallets,
     string deliveryCustomerName,
@@ -33,7 +33,8 @@ public class Sale(
     string? comment,
     string? customerName,
     int? saleId,
-    SalePayment[] payments)
+    SalePayment[] payments,
+    string? consignmentReference = null)
 {
     public string OrgCode { get; private set; } = orgCode;
     public int GrowerSaleId { get; private set; } = growerSaleId;
@@ -46,7 +47,7 @@ public class Sale(
     public int CustomerId { get; private set; } = customerId;
     public string PurchaseOrder { get; private set; } = purchaseOrder;
     public DateTime SaleDate { get; private set; } = saleDate;
-    public int? DeliverToCustomerId { get; private set; } = deliverToCustomerId;
+    public int? DeliverToCustomer { get; private set; } = deliverToCustomer;
     public string InvoiceNumber { get; private set; } = invoiceNumber;
     public Pallet[] Pallets { get; private set; } = pallets ?? [];
     public string DeliveryCustomerName { get; private set; } = deliveryCustomerName;
@@ -60,8 +61,29 @@ public class Sale(
     public string? CustomerName { get; private set; } = customerName;
     public int? SaleId { get; private set; } = saleId;
     public SalePayment[] Payments { get; private set; } = payments ?? [];
+    public string? ConsignmentReference { get; private set; } = consignmentReference;
 
     public IEnumerable<PalletTray> Trays => Pallets.SelectMany(a => a.Trays);
+
+    public int PalletCount => Pallets.Length;
+    public int TrayCount => Trays.Sum(a => a.TrayCount);
+    public int UnpricedTrays => Trays.Where(a => !a.TrayPrice.HasValue).Sum(a => a.TrayCount);
+
+    /// <summary>
+    /// What the priced trays fetched; the charges come off it to give SalesNet, and the payments
+    /// off that to give AmountOwing.
+    /// </summary>
+    public decimal SalesGross => Trays.Sum(a => a.GetLinePrice() ?? 0m);
+    public decimal TotalCharges => Charges.Sum(a => a.Amount);
+    public decimal SalesNet => SalesGross - TotalCharges;
+    public decimal AmountPaid => Payments.Sum(a => a.Amount);
+    public decimal AmountOwing => SalesNet - AmountPaid;
+
+    /// <summary>
+    /// Names looked up from the customer list by CustomerId and DeliverToCustomer.
+    /// </summary>
+    public void ApplyCustomerName(string? name) => CustomerName = name;
+    public void ApplyDeliveryCustomerName(string? name) => DeliveryCustomerName = name!;
 
     /// <summary>
     /// The price a tray of each punnet type fetched in each week of sale: the tray-weighted mean of
@@ -117,7 +139,7 @@ public record PunnetWeeklyPrice(YummyWeek Week, int PunnetTypeId, decimal? TrayP
 /// <summary>
 /// A charge taken off a sale, such as freight or royalties.
 /// </summary>
-public record SaleCharge(Guid SaleChargeGuid, int? SaleChargeId, int SaleId, int ChargeTypeId, string Description, decimal Amount, bool IsPerTray);
+public record SaleCharge(Guid SaleChargeGuid, int? SaleChargeId, int SaleId, int ChargeTypeId, string Description, decimal Amount, bool Taxable);
 
 /// <summary>
 /// A payment received for a sale.
