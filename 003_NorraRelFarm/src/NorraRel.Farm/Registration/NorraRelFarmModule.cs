@@ -29,7 +29,6 @@ public sealed class NorraRelFarmModule : INorraRelModule
     public IEnumerable<RazorPageDefinition> GetPages()
     {
         yield return new RazorPageDefinition("fms-dashboard-production", "fms-dashboard", "Packing Production", "Production", 40, typeof(Production), Route: "Production", CanShow: IsFarm);
-        yield return new RazorPageDefinition("fms-dashboard-picking-sessions", "fms-dashboard", "Picking Sessions", "Picking", 50, typeof(PickingSessionsContent), Route: "Picking", CanShow: IsFarm);
         yield return new RazorPageDefinition("fms-dashboard-picking-resources", "fms-dashboard", "Picking Resources", "Resources", 60, typeof(PickingResourcesContent), Route: "Resources", CanShow: IsFarm);
         yield return new RazorPageDefinition("fms-dashboard-picking-history", "fms-dashboard", "Picking History", "History", 70, typeof(PickingHistorySyncContent), Route: "History", CanShow: IsFarm);
         yield return new RazorPageDefinition("fms-dashboard-picking-reports", "fms-dashboard", "Picking Reports", "Picking Reports", 80, typeof(PickingHistoryReportsContent), Route: "PickingReports", CanShow: IsFarm);

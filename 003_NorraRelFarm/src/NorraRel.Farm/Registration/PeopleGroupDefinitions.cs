@@ -57,8 +57,8 @@ public static class PeopleGroupDefinitions
         ComponentType: typeof(CreatedOnGroupView),
         Parameters:
         [
-            new("from", PeopleGroupParameterType.Date, Required: false, DefaultToken: "today-1"),
-            new("to", PeopleGroupParameterType.Date, Required: false, DefaultToken: null)
+            new("from", PeopleGroupParameterType.Date, Required: false, DefaultValue: "today-1"),
+            new("to", PeopleGroupParameterType.Date, Required: false, DefaultValue: null)
         ],
         Presets:
         [
