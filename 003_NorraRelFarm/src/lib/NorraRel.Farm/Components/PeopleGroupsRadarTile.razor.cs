@@ -83,7 +83,7 @@ public class PeopleGroupsRadarTile : ComponentBase {
         try {
             // Definitions with BadgePolicy None are left out of the radar entirely.
             var badgeable = Catalog.Definitions
-                .Where(d => d.BadgePolicy != DataGroupBadgePolicy.None)
+                .Where(d => d.BadgePolicy != PeopleGroupBadgePolicy.None)
                 .ToList();
             // Returning here skips the query, and finally still clears isLoading, so the tile
             // shows the empty message.

@@ -30,7 +30,7 @@ public partial class EmploymentCohortChange : ComponentBase, IDisposable
     private static readonly string[] Levels = ["Level 1", "Level 2", "Level 3", "Level 4", "Level 5"];
     private string taxType = "res", basis = "C", classification = "Level 1";
     private bool useLastWorked = true;
-    private EmploymentBulkCohort cohort = EmploymentBulkCohort.ActiveInRange;
+    private EmploymentBulkCohort cohort = EmploymentBulkCohort.RecentlyActive;
     private EmploymentCandidateSort sort = EmploymentCandidateSort.Worker;
     private bool sortDescending;
     private int? sourceContractorId;
@@ -331,13 +331,13 @@ public partial class EmploymentCohortChange : ComponentBase, IDisposable
     /// </summary>
     private bool HasRecentCohortEvidence(EmploymentBulkContractorOption contractor)
     {
-        var latest = cohort == EmploymentBulkCohort.CreatedInRange
+        var latest = cohort == EmploymentBulkCohort.RecentlyCreated
             ? contractor.LastEmployeeCreated?.Date
             : contractor.LastActive?.Date;
         return latest is not null && latest >= fromDate;
     }
 
-    private string FromLabel => cohort == EmploymentBulkCohort.CreatedInRange
+    private string FromLabel => cohort == EmploymentBulkCohort.RecentlyCreated
         ? "Created from"
         : "Active from";
 
