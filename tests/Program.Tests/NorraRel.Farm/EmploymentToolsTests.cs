@@ -1,0 +1,184 @@
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using NorraRel.Farm.Components.People;
+using NorraRel.Farm.Contracts;
+using Talredex.Central;
+using Talredex.Worker;
+using Xunit;
+using Yummy.Employees.Employment;
+using Yummy.Employees.Groups;
+
+namespace Program.Tests;
+
+/// <summary>
+/// The employment workspace tools that build today (terminate, contractor move, check and repair)
+/// over doubles of the host's employment source, commander and alignment services.
+/// </summary>
+public class EmploymentToolsTests
+{
+    private static readonly OrgSumm Farm = new("FARM1", "Farm One", "F1", "FarmDb");
+
+    private static BunitContext Create(WorkspaceSource source, Commander commander)
+    {
+        var context = NorraRelTestHost.Create(new TestWorkspaceSession { IsSignedIn = true }, Farm);
+        context.Services.AddSingleton<IEmploymentWorkspaceSource>(source);
+        context.Services.AddSingleton<IEmploymentWorkspaceCommander>(commander);
+        return context;
+    }
+
+    [Fact]
+    public async Task Terminate_PreviewsTheSelectedWorkersAndQueuesTheirTermination()
+    {
+        var source = new WorkspaceSource();
+        var commander = new Commander();
+        await using var context = Create(source, commander);
+
+        var tool = context.Render<EmploymentCohortChange>(parameters => parameters.Add(p => p.Action, EmploymentCohortAction.Terminate));
+        tool.WaitForAssertion(() => tool.Find(".employment-bulk-filters select").Change("3"));
+        tool.FindAll("button").Single(button => button.TextContent == "Scan workers").Click();
+        tool.WaitForAssertion(() => tool.FindAll("tbody tr").Single(row => row.TextContent.Contains("Ann Lee")).Click());
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent.StartsWith("Confirm and queue")).Click());
+
+        Assert.Equal([5], Assert.Single(source.Terminations).EmployeeIds);
+        tool.WaitForAssertion(() => Assert.Single(commander.QueuedTerminations));
+    }
+
+    [Fact]
+    public async Task Contractor_MovesTheSelectedWorkersToTheTargetContractor()
+    {
+        var source = new WorkspaceSource();
+        var commander = new Commander();
+        await using var context = Create(source, commander);
+
+        var tool = context.Render<EmploymentBulkTransition>();
+        tool.Find(".employment-bulk-scan").Click();
+        tool.WaitForElement(".employment-bulk-candidates input[type=checkbox]").Change(true);
+        tool.Find(".employment-bulk-target").Change("4");
+        tool.Find(".employment-bulk-preview-button").Click();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent.StartsWith("Confirm and queue")).Click());
+
+        var request = Assert.Single(source.Moves);
+        Assert.Equal(4, request.TargetContractorId);
+        Assert.Equal([5], request.EmployeeIds);
+        tool.WaitForAssertion(() => Assert.Contains("Employment command completed successfully.", tool.Markup));
+    }
+
+    [Fact]
+    public async Task CheckAndRepair_ScansAnOrganisationAndQueuesTheSelectedRepairs()
+    {
+        var alignment = new Alignment();
+        await using var context = NorraRelTestHost.Create(new TestWorkspaceSession { IsSignedIn = true }, Farm);
+        context.Services.AddSingleton<IEmploymentAlignmentSource>(alignment);
+        context.Services.AddSingleton<IEmploymentAlignmentRepairer>(alignment);
+
+        var tool = context.Render<EmploymentTimelineIssuesGroupView>();
+        tool.WaitForAssertion(() => tool.FindAll(".people-groups-chips button").Single().Click());
+        tool.WaitForElement(".people-groups-table input[type=checkbox]").Change(true);
+        tool.Find(".timeline-repair").Click();
+
+        tool.WaitForAssertion(() => Assert.Equal(5, Assert.Single(alignment.Repaired).EmployeeId));
+        Assert.Contains("1 employees queued for repair.", tool.Markup);
+    }
+
+    private static EmploymentBulkCandidate Ann => new(5, 900, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), false, DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-30), DateTime.Today.AddDays(-7), DateTime.Today.AddDays(-1), 5);
+
+    /// <summary>Stands in for the host's FmsEmploymentWorkspaceSource.</summary>
+    private sealed class WorkspaceSource : IEmploymentWorkspaceSource
+    {
+        public List<EmploymentTerminationPreviewRequest> Terminations { get; } = [];
+        public List<EmploymentBulkPreviewRequest> Moves { get; } = [];
+
+        public Task<EmploymentBulkOptionsPayload> GetBulkOptionsAsync(CancellationToken cancellationToken = default) =>
+            Task.FromResult(new EmploymentBulkOptionsPayload([
+                new EmploymentBulkContractorOption(3, "Labour Co", 30, false, DateTime.Today, DateTime.Today),
+                new EmploymentBulkContractorOption(4, "Crew Ltd", 40, false, DateTime.Today, DateTime.Today)]));
+
+        public Task<EmploymentBulkCandidatesPayload> GetBulkCandidatesAsync(EmploymentBulkCohort cohort, DateTime from, int? sourceContractorId, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new EmploymentBulkCandidatesPayload([Ann]));
+
+        public Task<EmploymentTerminationPreviewPayload> PreviewTerminationAsync(EmploymentTerminationPreviewRequest request, CancellationToken cancellationToken = default)
+        {
+            Terminations.Add(request);
+            return Task.FromResult(new EmploymentTerminationPreviewPayload([new EmploymentTerminationPreviewItem(5, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), DateTime.Today, true, false, "Ends today", [])]));
+        }
+
+        public Task<EmploymentBulkPreviewPayload> PreviewBulkTransitionAsync(EmploymentBulkPreviewRequest request, CancellationToken cancellationToken = default)
+        {
+            Moves.Add(request);
+            return Task.FromResult(new EmploymentBulkPreviewPayload([new EmploymentBulkPreviewItem(5, "Ann Lee", 3, "Labour Co", 4, "Crew Ltd", 40, request.StartDate, "", "", "", null, true, false, "Moves", [])]));
+        }
+
+        public Task<HostAllocationOptionsPayload> GetHostAllocationOptionsAsync(CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<HostAllocationCohortPayload> GetHostAllocationCohortAsync(HostAllocationCohortRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<HostAllocationPreviewPayload> PreviewHostAllocationAsync(HostAllocationPreviewRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<HostAllocationHomeGapCountsPayload> GetHomeGapCountsAsync(DateTime from, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<HostAllocationHomeGapScanPayload> ScanHomeGapsAsync(string hostOrganisationCode, DateTime from, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<HostAllocationReversePreviewPayload> PreviewReverseAllocationAsync(HostAllocationReversePreviewRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentConditionsCandidatesPayload> GetConditionsCandidatesAsync(DateTime periodFrom, DateTime periodThrough, DateTime effectiveDate, int? sourceContractorId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentConditionsPreviewPayload> PreviewConditionsAsync(EmploymentConditionsPreviewRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentWorkspaceEmployeeSearchPayload> SearchEmployeesAsync(string search, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentWorkspaceDetailPayload> GetEmployeeAsync(int employeeId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmployeeEmploymentDeepScanPayload> DeepScanEmployeeAsync(int employeeId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    }
+
+    /// <summary>Stands in for the host's FmsEmploymentWorkspaceCommander; queued commands finish at once.</summary>
+    private sealed class Commander : IEmploymentWorkspaceCommander
+    {
+        public List<EmploymentTerminationPreviewPayload> QueuedTerminations { get; } = [];
+        public bool CanSubmit => true;
+
+        public Task<EmploymentBulkQueueResult> QueueTerminationsAsync(EmploymentTerminationPreviewPayload preview, CancellationToken cancellationToken = default)
+        {
+            QueuedTerminations.Add(preview);
+            return Task.FromResult(new EmploymentBulkQueueResult(true, "Queued.", new EmploymentBulkQueuedCommand(Guid.NewGuid(), preview.Items.Count)));
+        }
+
+        public Task<EmploymentBulkQueueResult> QueueBulkTransitionAsync(EmploymentBulkPreviewPayload preview, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new EmploymentBulkQueueResult(true, "Queued.", new EmploymentBulkQueuedCommand(Guid.NewGuid(), preview.Items.Count)));
+
+        public Task<HostPayRepairCommandProgress> GetBulkProgressAsync(EmploymentBulkQueuedCommand command, long? afterLogId = null, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new HostPayRepairCommandProgress(command.CommandGuid, false, false, "Done.", 1, ["Employee 5 moved."]));
+
+        public Task<IReadOnlyList<EmploymentBulkQueuedCommand>> FindActiveBulkTransitionsAsync(CancellationToken cancellationToken = default) =>
+            Task.FromResult<IReadOnlyList<EmploymentBulkQueuedCommand>>([]);
+
+        public Task<EmploymentBulkQueueResult> QueueHostAllocationAsync(HostAllocationPreviewPayload preview, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentBulkQueueResult> QueueReverseHostAllocationAsync(HostAllocationHomeGap employee, HostAllocationReverseSelection action, DateTime employmentStartDate, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentBulkQueueResult> QueueHostIdentityCorrectionAsync(CorrectHostAllocationIdentityCommand command, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentBulkQueueResult> QueueHostEmployeeIdentityLinkAsync(LinkHostEmployeeToHomeWorkerCommand command, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentWorkspaceCommandResult> MaterializeLegacyEmploymentAsync(EmploymentWorkspaceDetailPayload detail, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentWorkspaceCommandResult> RemovePayTransitionAsync(int employeeId, DateTime effectiveDate, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentWorkspaceCommandResult> ReconcilePayTimelineAsync(EmploymentPayTimelineReconciliationRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentWorkspaceCommandResult> PrepareConditionsComparisonAsync(int homeEmployeeId, int expectedEmployerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentBulkQueueResult> QueueConditionsAsync(EmploymentConditionsPreviewPayload preview, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+    }
+
+    /// <summary>Stands in for the host's FmsEmploymentAlignmentSource and FmsEmploymentAlignmentRepairer.</summary>
+    private sealed class Alignment : IEmploymentAlignmentSource, IEmploymentAlignmentRepairer
+    {
+        public List<EmploymentTimelineIssueRow> Repaired { get; } = [];
+        public bool CanRepair => true;
+
+        public Task<EmploymentAlignmentScopeListPayload> ListScopesAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new EmploymentAlignmentScopeListPayload([new EmploymentAlignmentScopeOption("FARM1", "Farm One", true, 2)]));
+
+        public Task<EmploymentAlignmentScopeCountPayload> ScanScopeCountsAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new EmploymentAlignmentScopeCountPayload([]));
+
+        public Task<PeopleGroupListPayload<EmploymentTimelineIssueRow>> ScanScopeAsync(string organisationCode, DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new PeopleGroupListPayload<EmploymentTimelineIssueRow>([
+                new EmploymentTimelineIssueRow(organisationCode, 5, "Ann", "Lee", "", "Labour Co", "", 900, "No employment covers recorded work", DateTime.Today, null, null, 1)]));
+
+        public Task<HostPayRepairResult> RepairAsync(IReadOnlyCollection<EmploymentTimelineIssueRow> rows, CancellationToken cancellationToken = default)
+        {
+            Repaired.AddRange(rows);
+            return Task.FromResult(new HostPayRepairResult(true, 1, rows.Count));
+        }
+
+        public Task<HostPayRepairCommandProgress> GetProgressAsync(HostPayRepairCommand command, long? afterLogId = null, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+
+        public Task<IReadOnlyList<HostPayRepairCommand>> FindActiveRepairsAsync(CancellationToken cancellationToken = default) =>
+            Task.FromResult<IReadOnlyList<HostPayRepairCommand>>([]);
+    }
+}
