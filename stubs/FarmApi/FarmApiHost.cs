@@ -3,6 +3,8 @@
 // the worker, workplace, work-activity, timesheet and report-bundle reads. It keeps what is posted
 // and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
 // ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
+// It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
+// (connection/{org}) and the app command and command-queue posts.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -120,6 +122,31 @@ public static class FarmApiHost
             });
         });
 
+        // 001's connection discovery: the organisation's connections as protobuf bytes in a JSON
+        // string; "{self}" in the seeded values becomes this server's own address.
+        app.MapGet("/connection/{org}", (string org, HttpRequest request) =>
+        {
+            if (state.SeedObject("connections")[org] is not JsonObject seeded) return Results.NotFound();
+            var self = $"{request.Scheme}://{request.Host}/";
+            var connections = seeded.ToDictionary(kv => kv.Key, kv => ((string)kv.Value!).Replace("{self}", self));
+            using var bytes = new MemoryStream();
+            ProtoBuf.Serializer.Serialize(bytes, connections);
+            return Results.Json(Convert.ToBase64String(bytes.ToArray()));
+        });
+
+        // 001's CommandWebClient: command records run at once or queued, kept as posted.
+        app.MapPost("/app/command", async (HttpRequest request) =>
+        {
+            state.AppCommands.Enqueue(await Body(request));
+            return Ok(null);
+        });
+
+        app.MapPost("/app/commandQueue", async (HttpRequest request) =>
+        {
+            state.AppCommandQueue.Enqueue(await Body(request));
+            return Ok(null);
+        });
+
         app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
         {
             var body = await Body(request);
@@ -151,6 +178,8 @@ public sealed class FarmApiState(JsonObject seed)
     public ConcurrentQueue<JsonObject> Posted { get; } = new();
     public ConcurrentDictionary<Guid, JsonObject> Queued { get; } = new();
     public ConcurrentQueue<JsonObject> Log { get; } = new();
+    public ConcurrentQueue<JsonObject> AppCommands { get; } = new();
+    public ConcurrentQueue<JsonObject> AppCommandQueue { get; } = new();
 
     public JsonArray Seed(string name) => seed[name]!.AsArray();
 
