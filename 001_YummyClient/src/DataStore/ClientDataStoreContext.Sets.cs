@@ -8,15 +8,14 @@ namespace Yummy.Client.DataStore;
 
 /// <summary>
 /// The typed record sets of the local farm database, one table each, read and written by the typed
-/// datastores (mostly through their own SQL).
+/// datastores (mostly through their own SQL). The pick sequence and block sets are in their own
+/// files.
 /// </summary>
 public partial class ClientDataStoreContext
 {
     public DbSet<PickRecord> PickRecord { get; set; }
     public DbSet<PickTray> PickTray { get; set; }
-    public DbSet<PickSequence> PickSequence { get; set; }
     public DbSet<RawTimesheetRecord> TimeSheet { get; set; }
-    public DbSet<BlockDto> Block { get; set; }
     public DbSet<BlockRowDto> BlockRow { get; set; }
     public DbSet<BlockCell> BlockCell { get; set; }
     public DbSet<TrayDefinition> TrayDefinition { get; set; }
@@ -26,9 +25,7 @@ public partial class ClientDataStoreContext
     {
         modelBuilder.Entity<PickRecord>().ToTable("PickRecord").HasKey(a => a.PickRecordGuid);
         modelBuilder.Entity<PickTray>().ToTable("PickTray").HasKey(a => a.PickTrayGuid);
-        modelBuilder.Entity<PickSequence>().ToTable("PickSequence").HasKey(a => a.PickSequenceGuid);
         modelBuilder.Entity<RawTimesheetRecord>().ToTable("TimeSheet").HasKey(a => a.TimeSheetId);
-        modelBuilder.Entity<BlockDto>().ToTable("Block").HasKey(a => a.BlockId);
         // A row's cells are their own table, joined by RowId in the datastores (SetCells).
         modelBuilder.Entity<BlockRowDto>(e => { e.ToTable("BlockRow").HasKey(a => a.RowId); e.Ignore(a => a.Cells); });
         modelBuilder.Entity<BlockCell>().ToTable("BlockCell").HasKey(a => a.CellId);

@@ -8,7 +8,7 @@ namespace Yummy.Client.DataStore;
 /// <summary>
 /// The EF Core context of the local farm SQLite file. Each datastore opens one per call on the
 /// file's full path. The schema comes from the migrations (MigrateAsync); the typed record sets
-/// are declared in ClientDataStoreContext.Sets.cs.
+/// are declared in the ClientDataStoreContext.*.cs files.
 /// </summary>
 public partial class ClientDataStoreContext : DbContext
 {
@@ -46,9 +46,13 @@ public partial class ClientDataStoreContext : DbContext
         modelBuilder.Entity<SqliteLocalRecord>().ToTable("Records").HasKey(a => a.Id);
         modelBuilder.Entity<SqliteRecordSync>().ToTable("Syncs").HasKey(a => a.Id);
         OnModelCreatingSets(modelBuilder);
+        OnModelCreatingPickSequence(modelBuilder);
+        OnModelCreatingBlock(modelBuilder);
     }
 
     partial void OnModelCreatingSets(ModelBuilder modelBuilder);
+    partial void OnModelCreatingPickSequence(ModelBuilder modelBuilder);
+    partial void OnModelCreatingBlock(ModelBuilder modelBuilder);
 
     /// <summary>
     /// True when the database file is there.

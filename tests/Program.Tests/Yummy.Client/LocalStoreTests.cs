@@ -1,5 +1,8 @@
 using Microsoft.EntityFrameworkCore;
+using Yummy.Agronomy;
 using Yummy.Client.DataStore;
+using Yummy.List;
+using Yummy.Picking;
 using Xunit;
 
 namespace Program.Tests;
@@ -59,5 +62,88 @@ public class LocalStoreTests : IDisposable
             Assert.Null((await DbSyncHelper.GetSyncTimeAsync(db, "pickrecord")).Result);
             Assert.Equal(t1, (await DbSyncHelper.GetSyncTimeAsync(db, "picktray")).Result);
         }
+    }
+
+    async Task<string> Migrated()
+    {
+        using (var db = new ClientDataStoreContext(dbPath)) await db.Database.MigrateAsync();
+        return dbPath;
+    }
+
+    static TrayDefinition Tray(int id, string desc, float empty) =>
+        new(id, id * 100, id * 100 + 99, desc, desc, empty, false, 20f, null, null, 1.5m, null, "Tray", false);
+
+    [Fact]
+    public async Task TrayDefinitionsAreInsertedUpdatedAndReadBack()
+    {
+        var store = new TrayDefinitionDatastore(await Migrated(), new TestLogger());
+
+        Assert.True(await store.InsertManyAsync(new[] { Tray(1, "Small", 0.4f), Tray(2, "Large", 0.9f) }));
+        Assert.True(await store.UpdateAsync(Tray(2, "Large bin", 1.1f)));
+
+        var all = (await store.GetAllAsync()).OrderBy(a => a.Id).ToArray();
+        Assert.Equal(new[] { "Small", "Large bin" }, all.Select(a => a.Description));
+        Assert.Equal(1.1f, all[1].EmptyWeight);
+        Assert.Equal(1.5m, all[1].FruitWeight);
+        Assert.Null(all[1].DivisionCode);
+    }
+
+    [Fact]
+    public async Task PickTraysMergeAsUpsertsAndAreReadByPeriodAndPicker()
+    {
+        var store = new PickTrayDatastore(await Migrated(), new TestLogger(), TimeSpan.FromDays(7));
+        // Whole seconds: the stored binary form keeps a tenth of a millisecond.
+        var now = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.Now.ToUnixTimeSeconds()).ToLocalTime();
+        var tray = new PickTray(Guid.NewGuid(), null, Guid.NewGuid(), 31, now.AddHours(-2), 1001, null);
+        var other = new PickTray(Guid.NewGuid(), 5, Guid.NewGuid(), 32, now.AddHours(-1), 1002, 0.4f);
+        var old = new PickTray(Guid.NewGuid(), 6, Guid.NewGuid(), 31, now.AddDays(-8), 1003, 0.4f);
+
+        Assert.True(await store.MergeAsync(new[] { tray, other, old }));
+        Assert.True(await store.MergeAsync(new[] { tray with { PickTrayId = 4, TrayNumber = 1011 } }));
+
+        Assert.Equal(2, (await store.GetAllAsync()).Count()); // the one outside the keep window is not kept
+        var picker31 = Assert.Single(await store.GetPeriodAsync(now.AddDays(-1), now, 31));
+        Assert.Equal((4, 1011), (picker31.PickTrayId, picker31.TrayNumber));
+        Assert.Equal(tray.PickedAt, picker31.PickedAt);
+        Assert.True(await store.DeleteAsync(new[] { other.PickTrayGuid }));
+        Assert.Single(await store.GetSinceAsync(now.AddDays(-1)));
+    }
+
+    [Fact]
+    public async Task BlockCellsMergeAndTheirVersionsAreReadByPeriod()
+    {
+        var store = new BlockCellDatastore(await Migrated(), new TestLogger(), TimeSpan.FromDays(365));
+        var cell = new BlockCell(1, 10, 100, 1, "C1", new DateTime(2025, 1, 1), null, 50, 200);
+        var later = new BlockCell(2, 10, 100, 1, "C1 replanted", new DateTime(2025, 6, 1), null, 50, 250);
+
+        Assert.True(await store.MergeAsync(new[] { cell, later }));
+        Assert.True(await store.MergeAsync(new[] { cell with { PlantCount = 210 } }));
+
+        Assert.Equal(210, (await store.GetAllAsync()).Single(a => a.CellId == 1).PlantCount);
+        // In March only the first version is active; the replanting ends it in June.
+        var march = Assert.Single(await store.GetPeriodAsync(new DateTimeOffset(2025, 3, 1, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2025, 3, 31, 0, 0, 0, TimeSpan.Zero)));
+        Assert.Equal(1, march.CellId);
+        Assert.Equal(new[] { 2 }, (await store.GetPeriodAsync(new DateTimeOffset(2025, 7, 1, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2025, 7, 31, 0, 0, 0, TimeSpan.Zero))).Select(a => a.CellId));
+    }
+
+    [Fact]
+    public async Task JsonRecordsMergeOnTheirKeyAndAListIsReplacedWhole()
+    {
+        var path = await Migrated();
+        var records = new SqliteDataStore(path, new TestLogger());
+        var a = new Location(1, "North");
+        var b = new Location(2, "South");
+
+        await records.MergeAsync(new[] { a, b }, l => l.Id);
+        await records.MergeAsync(new[] { b with { Name = "South shed" } }, l => l.Id);
+        Assert.Equal(new[] { "North", "South shed" }, (await records.GetRecordsAsync<Location>()).OrderBy(l => l.Id).Select(l => l.Name));
+        Assert.Equal("North", (await records.GetAsync<Location>(1))!.Name);
+
+        var sizes = new FruitSizeDataStore(path, new TestLogger());
+        Assert.True(await sizes.InsertManyAsync(new[] { new FruitSize("S", "Small"), new FruitSize("L", "Large") }));
+        Assert.True(await sizes.UpdateAsync(new FruitSize("L", "Extra large")));
+        Assert.True(await sizes.RemoveAsync(new FruitSize("S", "")));
+        Assert.Equal("Extra large", Assert.Single(await sizes.GetAllAsync()).Description);
+        Assert.Equal(2, (await records.GetRecordsAsync<Location>()).Count()); // other kinds stay
     }
 }

@@ -48,16 +48,16 @@ public class InitialCreate : Migration
                 EmployeeId = table.Column<int>(type: "INTEGER", nullable: false),
                 PickedAt = table.Column<long>(type: "INTEGER", nullable: false),
                 UnitId = table.Column<int>(type: "INTEGER", nullable: false),
-                FillFactorNumerator = table.Column<int>(type: "INTEGER", nullable: true),
-                FillFactorDenominator = table.Column<int>(type: "INTEGER", nullable: true),
-                NetWeight = table.Column<double>(type: "REAL", nullable: true),
-                EmptyWeight = table.Column<double>(type: "REAL", nullable: true),
-                ContainerCount = table.Column<decimal>(type: "TEXT", nullable: false),
-                BlockId = table.Column<int>(type: "INTEGER", nullable: true),
+                FillFactorNumerator = table.Column<int>(type: "INTEGER", nullable: false),
+                FillFactorDenominator = table.Column<int>(type: "INTEGER", nullable: false),
+                NetWeight = table.Column<float>(type: "REAL", nullable: false),
+                EmptyWeight = table.Column<float>(type: "REAL", nullable: false),
+                ContainerCount = table.Column<int>(type: "INTEGER", nullable: false),
+                BlockId = table.Column<int>(type: "INTEGER", nullable: false),
                 RowId = table.Column<int>(type: "INTEGER", nullable: true),
                 CellId = table.Column<int>(type: "INTEGER", nullable: true),
                 StationName = table.Column<string>(type: "TEXT", nullable: true),
-                Cage = table.Column<string>(type: "TEXT", nullable: true),
+                Cage = table.Column<int>(type: "INTEGER", nullable: true),
                 PayslipId = table.Column<int>(type: "INTEGER", nullable: true),
             },
             constraints: table => table.PrimaryKey("PK_PickRecord", x => x.PickRecordGuid));
@@ -73,7 +73,7 @@ public class InitialCreate : Migration
                 EmployeeId = table.Column<int>(type: "INTEGER", nullable: false),
                 PickedAt = table.Column<long>(type: "INTEGER", nullable: false),
                 TrayNumber = table.Column<int>(type: "INTEGER", nullable: false),
-                EmptyWeight = table.Column<double>(type: "REAL", nullable: true),
+                EmptyWeight = table.Column<float>(type: "REAL", nullable: true),
             },
             constraints: table => table.PrimaryKey("PK_PickTray", x => x.PickTrayGuid));
         migrationBuilder.CreateIndex(name: "IX_PickTray_PickedAt", table: "PickTray", column: "PickedAt");
@@ -100,8 +100,8 @@ public class InitialCreate : Migration
                 EmployeeId = table.Column<int>(type: "INTEGER", nullable: false),
                 Timestamp = table.Column<long>(type: "INTEGER", nullable: false),
                 StationName = table.Column<string>(type: "TEXT", nullable: true),
-                ActivityId = table.Column<int>(type: "INTEGER", nullable: true),
-                LunchTime = table.Column<decimal>(type: "TEXT", nullable: false),
+                ActivityId = table.Column<int>(type: "INTEGER", nullable: false),
+                LunchTime = table.Column<float>(type: "REAL", nullable: true),
                 IsPiecemeal = table.Column<bool>(type: "INTEGER", nullable: false),
                 LocationId = table.Column<int>(type: "INTEGER", nullable: true),
             },
@@ -169,9 +169,14 @@ public class InitialCreate : Migration
             {
                 CellId = table.Column<int>(type: "INTEGER", nullable: false),
                 RowId = table.Column<int>(type: "INTEGER", nullable: false),
+                BlockId = table.Column<int>(type: "INTEGER", nullable: false),
                 CellNumber = table.Column<int>(type: "INTEGER", nullable: false),
+                CellName = table.Column<string>(type: "TEXT", nullable: true),
                 EffectiveDate = table.Column<DateTime>(type: "TEXT", nullable: false),
                 ExpiryDate = table.Column<DateTime>(type: "TEXT", nullable: true),
+                LengthM = table.Column<int>(type: "INTEGER", nullable: true),
+                PlantCount = table.Column<int>(type: "INTEGER", nullable: true),
+                // Read by PickTrayDatastore's tray-weight SQL.
                 CultivarGuid = table.Column<Guid>(type: "TEXT", nullable: true),
             },
             constraints: table => table.PrimaryKey("PK_BlockCell", x => x.CellId));
@@ -181,7 +186,13 @@ public class InitialCreate : Migration
             columns: table => new
             {
                 Id = table.Column<int>(type: "INTEGER", nullable: false),
-                LocationName = table.Column<string>(type: "TEXT", nullable: true),
+                Name = table.Column<string>(type: "TEXT", nullable: true),
+                Timezone = table.Column<string>(type: "TEXT", nullable: true),
+                Region = table.Column<string>(type: "TEXT", nullable: true),
+                State = table.Column<string>(type: "TEXT", nullable: true),
+                OrgCode = table.Column<string>(type: "TEXT", nullable: true),
+                CostCentreCode = table.Column<string>(type: "TEXT", nullable: true),
+                Archived = table.Column<bool>(type: "INTEGER", nullable: false),
             },
             constraints: table => table.PrimaryKey("PK_Location", x => x.Id));
 
