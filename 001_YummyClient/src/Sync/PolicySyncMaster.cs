@@ -786,7 +786,7 @@ namespace Yummy.Client.Sync
 				count,
 				(long)elapsed.TotalMilliseconds,
 				fail == null ? "Success" : "Fail",
-				fail != null ? SyncRunHealth.Failed : results.Any(a => a.IsDegradedStaleUsable) ? SyncRunHealth.DegradedStaleUsable : SyncRunHealth.Success,
+				fail != null ? SyncRunHealth.Failed : results.Any(a => a.IsDegradedStaleUsable) ? SyncRunHealth.DegradedStaleUsable : SyncRunHealth.Healthy,
 				fail?.Item.DomainInfo.Domain ?? "",
 				string.Join(",", results.Where(a => a.IsDegradedStaleUsable).Select(a => a.Item.DomainInfo.Domain).Distinct(StringComparer.OrdinalIgnoreCase)),
 				results.Count(a => a.HadTransientFailure),

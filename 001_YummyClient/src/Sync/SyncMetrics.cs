@@ -35,7 +35,10 @@ namespace Yummy.Client.Sync
             int? deletedCount = null,
             long? syncVersionBefore = null,
             long? syncVersionAfter = null,
-            string? message = null)
+            string? message = null,
+            string? errorType = null,
+            string? errorMessage = null,
+            int? recordsPhysicallyDeleted = null)
         {
         }
     }
