@@ -10,7 +10,7 @@ namespace Yummy.Client.Lists;
 /// <summary>
 /// Web-backed location lookups using the "location" endpoint.
 /// </summary>
-public class LocationWebQuery(YummyWebApiClient api) : ILocationQuery
+public class LocationWebQuery(YummyWebApiClient api) : ILocationQuery, Yummy.Sync.IBasicSyncQuery<Location>
 {
     const string path = "location";
     private readonly YummyWebApiClient webapi = api;
@@ -33,7 +33,7 @@ public class LocationWebQuery(YummyWebApiClient api) : ILocationQuery
     /// Explicit implementation, so PullAllAsync is only reachable through the sync query interface,
     /// not on LocationWebQuery itself.
     /// </summary>
-    async Task<ResultMessage<IEnumerable<Location>>> Sync.IBasicSyncQuery<Location>.PullAllAsync()
+    async Task<ResultMessage<IEnumerable<Location>>> Yummy.Sync.IBasicSyncQuery<Location>.PullAllAsync()
     {
         return await webapi.GetResultMessageAsync<IEnumerable<Location>>(path, SerializationMethod.Newtonsoft);
     }

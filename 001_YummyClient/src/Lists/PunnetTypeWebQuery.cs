@@ -12,7 +12,7 @@ namespace Yummy.Client.Lists;
 /// Serves punnet types and their rates from the "punnettype" endpoint for both list queries and
 /// sync pulls.
 /// </summary>
-public class PunnetTypeWebQuery(YummyWebApiClient api) : Sync.IBasicSyncQuery<Yummy.List.PunnetType>, Yummy.List.IPunnetTypeQuery
+public class PunnetTypeWebQuery(YummyWebApiClient api) : Yummy.Sync.IBasicSyncQuery<Yummy.List.PunnetType>, Yummy.List.IPunnetTypeQuery
 {
     const string path = "punnettype";
     private readonly YummyWebApiClient webapi = api;

@@ -11,7 +11,7 @@ namespace Yummy.Client.Lists;
 /// <summary>
 /// Pulls timesheet activities for sync from the "work" endpoint.
 /// </summary>
-public class TimesheetActivityWebQuery(YummyWebApiClient api) : Sync.IBasicSyncQuery<TimesheetActivityDto>
+public class TimesheetActivityWebQuery(YummyWebApiClient api) : Yummy.Sync.IBasicSyncQuery<TimesheetActivityDto>
 {
     const string path = "work";
     private readonly YummyWebApiClient webapi = api;
