@@ -4,7 +4,8 @@
 // and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
 // ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
-// (connection/{org}) and the app command and command-queue posts.
+// (connection/{org}), the app command and command-queue posts, the server time, and the
+// location list and block cells that the sync slaves pull.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -147,6 +148,15 @@ public static class FarmApiHost
             return Ok(null);
         });
 
+        app.MapGet("/app/serverTime", () => Results.Json(DateTimeOffset.Now));
+
+        // A basic list (the whole list, plain JSON) and the block cells active since a time
+        // (a JSON ResultMessage), as the 001 sync slaves pull them.
+        app.MapGet("/location", () => Results.Json(state.Seed("locations")));
+
+        app.MapGet("/block/cell/since/{since}", (DateTime since) =>
+            Result(state.Seed("blockCells").Where(c => (DateTime?)c!["expiryDate"] is not DateTime expiry || expiry > since).ToArray()));
+
         app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
         {
             var body = await Body(request);
@@ -164,6 +174,11 @@ public static class FarmApiHost
         !string.IsNullOrEmpty(value) && string.Equals((string?)node, value, StringComparison.OrdinalIgnoreCase);
 
     static IResult Ok(object? value) => Results.Json(new { success = true, message = "ok", value });
+
+    /// <summary>
+    /// A success in the shape of 001's ResultMessage (success, message, result).
+    /// </summary>
+    static IResult Result(object? result) => Results.Json(new { success = true, message = "", result });
 
     static IResult Fail(string message) => Results.Json(new { success = false, message, value = (object?)null });
 
