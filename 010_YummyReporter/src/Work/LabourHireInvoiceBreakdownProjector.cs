@@ -129,7 +129,7 @@ public static class LabourHireInvoiceBreakdownProjector
                     SessionCount: group.Select(line => line.SessionId).Distinct().Count(),
                     SourceLineCount: group.Select(line => line.SourceUnitKey).Distinct().Count(),
                     Quantity: quantity,
-                    CalculatedAmount: calculatedAmount,
+                    ObservedRateAmount: calculatedAmount,
                     InvoiceReadyAmount: group.Key.RateIsInvoiceAuthoritative ? calculatedAmount : null,
                     Reviews: reviews)
                 {
