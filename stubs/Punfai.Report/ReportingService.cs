@@ -10,6 +10,16 @@ namespace Punfai.Report
         /// <summary>Writes report reportName filled with data to output. On failure the reason goes to stdout
         /// (UTF-8) when one is given, and false is returned.</summary>
         Task<bool> GenerateReportAsync(string reportName, IDictionary<string, object?> data, Stream output, Stream? stdout = null, bool producePdfA = false);
+
+        /// <summary>Writes the report, registered under its name, filled with its input parameters.</summary>
+        Task<bool> GenerateReportAsync(ReportInfo report, Stream output);
+    }
+
+    /// <summary>A store of reports by number, with their scripts.</summary>
+    public interface IReportRepository
+    {
+        Task<ReportInfo> GetAsync(int id);
+        Task<string> GetScriptAsync(int id);
     }
 
     public class ReportingService : IReportingService
@@ -66,6 +76,9 @@ namespace Punfai.Report
                 return false;
             }
         }
+
+        public Task<bool> GenerateReportAsync(ReportInfo report, Stream output)
+            => GenerateReportAsync(report.Name, report.InputParameters, output);
 
         private static string? ReadResource(Assembly assembly, string name)
         {
