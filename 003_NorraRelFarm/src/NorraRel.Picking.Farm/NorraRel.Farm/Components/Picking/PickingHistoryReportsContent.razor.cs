@@ -11,14 +11,6 @@ namespace NorraRel.Farm.Components.Picking;
 
 public partial class PickingHistoryReportsContent
 {
-    private const string AllUnitDetailsKey = "__all__";
-
-    private AgrChartModel scoreSessionChart = null!;
-    private AgrChartModel scoreHourlyChart = null!;
-    private int? selectedEmployeeId;
-    private string? selectedScoreSessionKey;
-    private string? message;
-    private string? regressionExportDiagnostic;
     private bool isRegressionExporting;
     private bool isRegressionAnalysisExporting;
 
@@ -157,7 +149,7 @@ public partial class PickingHistoryReportsContent
         selectedReportView = view;
         if (view == "Picker Scores")
         {
-            await EnsureScoresLoadedAsync();
+            await LoadScoreAsync();
         }
     }
 
@@ -177,7 +169,7 @@ public partial class PickingHistoryReportsContent
         selectedScoreSessionKey = args.Value?.ToString();
         // Keeps the session the user just picked instead of resetting it the way a picker change
         // does.
-        PrepareSelectedScoreData(resetSessionSelection: false);
+        PrepareSelectedScoreData(resetSession: false);
     }
 
     private void SelectUnitDetail(ChangeEventArgs args)
