@@ -52,7 +52,17 @@ public sealed class SvgDocument
         return new SvgRect(rect);
     }
 
-    public void Save(Stream stream) => new XDocument(root).Save(stream);
+    /// <summary>Writes the svg element alone (UTF-8, no byte order mark, no XML declaration), so that the
+    /// text can stand inside another document, such as a label's XSL-FO.</summary>
+    public void Save(Stream stream)
+    {
+        using var writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings
+        {
+            Encoding = new System.Text.UTF8Encoding(false),
+            OmitXmlDeclaration = true
+        });
+        root.Save(writer);
+    }
 
     private void Set(string name, double value) => root.SetAttributeValue(name, value.ToString(CultureInfo.InvariantCulture));
 }

@@ -2,6 +2,7 @@ using System.Reflection;
 using Yummy.Contractors;
 using Yummy.Payroll;
 using Yummy.Types;
+using Yummy.Work;
 
 namespace Yummy.Reporter.Payroll;
 
