@@ -480,9 +480,9 @@ namespace ibex4.logical
 			}
 			foreach (string name in shorthands)
 			{
-				if (factory.nameToId.ContainsKey(name))
+				if (Ids.nameToId.ContainsKey(name))
 				{
-					factory.createPropertiesUsingExpander(rc, this, factory.nameToId[name], attrs[name].Trim());
+					factory.createPropertiesUsingExpander(rc, this, Ids.nameToId[name], attrs[name].Trim());
 				}
 			}
 			foreach (string name in plain)
@@ -990,7 +990,7 @@ namespace ibex4.logical
 		{
 			if (!_cached_before_indent_is_set)
 			{
-				_cached_before_indent = get(Ids.START_INDENT).getMps(this);
+				_cached_before_indent = computeIndent(Ids.START_INDENT, traits_rtl ? Ids.MARGIN_RIGHT : Ids.MARGIN_LEFT, true);
 				_cached_before_indent_is_set = true;
 			}
 			return _cached_before_indent;
@@ -1000,10 +1000,28 @@ namespace ibex4.logical
 		{
 			if (!_cached_after_indent_is_set)
 			{
-				_cached_after_indent = get(Ids.END_INDENT).getMps(this);
+				_cached_after_indent = computeIndent(Ids.END_INDENT, traits_rtl ? Ids.MARGIN_LEFT : Ids.MARGIN_RIGHT, false);
 				_cached_after_indent_is_set = true;
 			}
 			return _cached_after_indent;
+		}
+
+		/// <summary>
+		/// The computed indent (XSL 1.1 5.3.2): a margin specified without the indent gives the
+		/// inherited indent plus the margin, border and padding, or only the margin on a reference
+		/// area; an indent not specified here is the parent's computed one.
+		/// </summary>
+		private int computeIndent(int indent_id, int margin_id, bool start)
+		{
+			ObjectWithAttributes parent = getParent();
+			bool from_parent = internalGet(indent_id) == null && parent != null && !(parent is AReferenceArea) && !(this is AReferenceArea);
+			int inherited = from_parent ? (start ? parent.GetIndentStart() : parent.GetIndentEnd()) : 0;
+			if (internalGet(indent_id) == null && internalGet(margin_id) != null)
+			{
+				int edges = this is AReferenceArea ? 0 : (start ? getBorderAndPaddingStart() : getBorderAndPaddingEnd());
+				return inherited + internalGet(margin_id).getMps(this) + edges;
+			}
+			return from_parent ? inherited : get(indent_id).getMps(this);
 		}
 
 		public void invalidateIndentCaches()
@@ -1757,15 +1775,14 @@ namespace ibex4.logical
 		// =====================================================================
 
 		/// <summary>
-		/// Recomputes the block-progression dimension from the content and the borders and padding,
-		/// then applies a specified block-progression-dimension; returns the new dimension.
+		/// Unless the dimension is locked, recomputes it (recalcOwnBPDAfterLockCheck, from the content
+		/// or, in the derived classes, from the children); returns the new dimension.
 		/// </summary>
 		public virtual int recalculateOwnBlockProgressionDimension(FRenderingContext rc)
 		{
 			if (!_bpdLocked)
 			{
-				allocation_block_progression_dimension = content_block_progression_dimension + getBordersAndPaddingBlockProgressionDimension();
-				setBlockProgressionDimensionIfSpecified(false);
+				recalcOwnBPDAfterLockCheck(rc);
 			}
 			return allocation_block_progression_dimension;
 		}
@@ -2358,10 +2375,8 @@ namespace ibex4.logical
 
 		public virtual void recalcOwnBPDAfterLockCheck(FRenderingContext rc)
 		{
-			if (!_bpdLocked)
-			{
-				recalculateOwnBlockProgressionDimension(rc);
-			}
+			allocation_block_progression_dimension = content_block_progression_dimension + getBordersAndPaddingBlockProgressionDimension();
+			setBlockProgressionDimensionIfSpecified(false);
 		}
 
 		public virtual string getDescriptionForErrorMessages()
