@@ -50,6 +50,12 @@ public record PunnetType
     [ProtoMember(14)] public string DivisionCode { get; init; }
 
     /// <summary>
+    /// The name with its first letter in upper case: "trays" gives "Trays"; null or blank is left as it is.
+    /// </summary>
+    public static string Capitalise(string name)
+        => string.IsNullOrWhiteSpace(name) ? name : char.ToUpperInvariant(name[0]) + name[1..];
+
+    /// <summary>
     /// English plural of a container or unit name: "Tray" gives "Trays", "Box" gives "Boxes",
     /// "Berry" gives "Berries"; a name already ending in s is left as it is.
     /// </summary>
