@@ -64,10 +64,29 @@ public class PickingHistoryTests
         Assert.Equal(12, MiniExcel.GetSheetNames(workbook).Count);
     }
 
+    [Fact]
+    public async Task FarmOverview_ShowsTheOperationalDashboardAndNarrowsToALocation()
+    {
+        var cache = new HistoryCache
+        {
+            Dashboard = (start, end, location) => new FarmOperationalDashboard(true, start, end, "Live.", location, "All farms", 1234m, 20m, 61.7m, 100m, 9,
+                [new FarmOperationalHourlyOutput(9, 400m)], [new FarmOperationalLocationRow(5, "North Farm", 1234m, 100m, 20m, 61.7m, 9)], [], FarmOperationalConditionSummary.Empty)
+        };
+        await using var context = Create(cache);
+
+        var page = context.Render<NorraRel.Farm.Pages.FarmOverview>();
+        page.WaitForAssertion(() => Assert.Contains("North Farm", page.Find(".farm-location-row").TextContent));
+        page.Find(".farm-location-row").Click();
+
+        page.WaitForAssertion(() => Assert.Equal([null, 5], cache.DashboardLocations));
+    }
+
     /// <summary>Stands in for the host's picking history cache.</summary>
     private sealed class HistoryCache : IPickingHistoryCache
     {
         public List<(DateOnly Start, DateOnly End, PickingHistorySyncOptions Options)> Syncs { get; } = [];
+        public Func<DateOnly, DateOnly, int?, FarmOperationalDashboard>? Dashboard { get; init; }
+        public List<int?> DashboardLocations { get; } = [];
 
         public Task<PickingHistoryCacheStatus> GetStatusAsync(OrgSumm organisation, DateOnly startDate, DateOnly endDate, CancellationToken cancellationToken = default) =>
             Task.FromResult(new PickingHistoryCacheStatus(true, "Ready.", startDate, endDate, 10, 8, 8, 0, null));
@@ -96,8 +115,11 @@ public class PickingHistoryTests
         public Task<PickerRegressionAnalysis> GetPickerRegressionAnalysisAsync(OrgSumm organisation, PickingHistoryReportFilter filter, CancellationToken cancellationToken = default) =>
             Task.FromResult(PickerRegressionAnalysis.Empty);
 
-        public Task<FarmOperationalDashboard> GetFarmOperationalDashboardAsync(OrgSumm organisation, DateOnly startDate, DateOnly endDate, int? locationId = null, CancellationToken cancellationToken = default) =>
-            Task.FromResult(FarmOperationalDashboard.Empty(startDate, endDate, "none", locationId));
+        public Task<FarmOperationalDashboard> GetFarmOperationalDashboardAsync(OrgSumm organisation, DateOnly startDate, DateOnly endDate, int? locationId = null, CancellationToken cancellationToken = default)
+        {
+            DashboardLocations.Add(locationId);
+            return Task.FromResult(Dashboard?.Invoke(startDate, endDate, locationId) ?? FarmOperationalDashboard.Empty(startDate, endDate, "none", locationId));
+        }
 
         public Task<PickerRegressionModelRefreshResult> RefreshPickerRegressionModelAsync(OrgSumm organisation, DateOnly trainingStart, DateOnly trainingEnd, CancellationToken cancellationToken = default) =>
             Task.FromResult(new PickerRegressionModelRefreshResult(false, "No.", null, trainingStart, trainingEnd, 0, 0, 0, null, null));
