@@ -2,6 +2,7 @@ using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using NorraRel.Farm.Components.People;
 using NorraRel.Farm.Contracts;
+using NorraRel.Farm.Services;
 using Talredex.Central;
 using Talredex.Worker;
 using Xunit;
@@ -79,6 +80,40 @@ public class EmploymentToolsTests
 
         tool.WaitForAssertion(() => Assert.Equal(5, Assert.Single(alignment.Repaired).EmployeeId));
         Assert.Contains("1 employees queued for repair.", tool.Markup);
+    }
+
+    [Fact]
+    public async Task HostDifferences_ExportsEveryHostsDifferencesAsCsv()
+    {
+        await using var context = NorraRelTestHost.Create(new TestWorkspaceSession { IsSignedIn = true }, Farm);
+        context.Services.AddSingleton<IHostPayAlignmentSource, HostPay>();
+        context.Services.AddSingleton<IHostPayDiscrepancyRepairer, NotSupportedHostPayDiscrepancyRepairer>();
+        context.Services.AddSingleton<IPeopleGroupsRefresh, NoOpPeopleGroupsRefresh>();
+        var download = context.JSInterop.SetupVoid("NorraRelFarmAwol.downloadText", _ => true);
+        download.SetVoidResult();
+
+        var tool = context.Render<HostPayDiscrepanciesGroupView>();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent == "Export all differences").Click());
+
+        tool.WaitForAssertion(() => Assert.Single(download.Invocations));
+        var call = download.Invocations.Single();
+        Assert.StartsWith("employment-host-condition-differences-", (string)call.Arguments[0]!);
+        Assert.Contains("Ann Lee", (string)call.Arguments[1]!);
+        tool.WaitForAssertion(() => Assert.Contains("Exported 1 affected worker/Host record(s) across 1 enabled Host(s).", tool.Markup));
+    }
+
+    /// <summary>Stands in for the host's FmsHostPayAlignmentSource.</summary>
+    private sealed class HostPay : IHostPayAlignmentSource
+    {
+        public Task<HostPayHostListPayload> ListEnabledHostsAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new HostPayHostListPayload([new HostPayHostOption("HOST1", "Host One", 1)]));
+
+        public Task<HostPayHostCountPayload> ScanHostCountsAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new HostPayHostCountPayload([]));
+
+        public Task<PeopleGroupListPayload<HostPayDiscrepancyRow>> ScanHostAsync(string hostCode, DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
+            Task.FromResult(new PeopleGroupListPayload<HostPayDiscrepancyRow>([
+                new HostPayDiscrepancyRow(hostCode, 15, 900, "Ann Lee", 30, "Labour Co", DateTime.Today, "Rate differs", "25.00", "26.00", 1, true, 5)]));
     }
 
     private static EmploymentBulkCandidate Ann => new(5, 900, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), false, DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-30), DateTime.Today.AddDays(-7), DateTime.Today.AddDays(-1), 5);
