@@ -384,14 +384,14 @@ abstract class AbstractInlinePlacer : Placer
         FFOLine result = new FFOLine(rc);
         result.setParent(block);
         result.z_index = block.z_index;
-        // text-indent is stored as the block's last-line end indent; the start indent is only
+        // last-line-end-indent is stored for the block's last line; text-indent is only
         // applied to the block's first line.
-        int textStartIndent = block.get(Ids.TEXT_INDENT).getMps(block);
+        int textStartIndent = block.get(Ids.LAST_LINE_END_INDENT).getMps(block);
         result.setBlockLastLineEndIndent(textStartIndent);
 
         if (block.getFormattedLinesAndBlocksCount() == 0)
         {
-            int temp = block.get(Ids.START_INDENT).getMps(block);
+            int temp = block.get(Ids.TEXT_INDENT).getMps(block);
             // A continuation part of a split block starts at indent zero, because only the leading
             // part carries the first-line indent.
             if (block.getHasBeenSplit() && !block.getIsLeadingPart())

@@ -1881,8 +1881,13 @@ namespace ibex4.logical
 		/// </summary>
 		public ObjectWithAttributes setAreaFieldsAndColorsFrom(ObjectWithAttributes source, bool copy_colors, bool copy_borders)
 		{
-			allocation_offset_left_edge = source.allocation_offset_left_edge;
-			allocation_offset_top_edge = source.allocation_offset_top_edge;
+			if (getParent() != source)
+			{
+				// offsets are relative to the parent: an area taking the fields of the area it
+				// sits in (a region's main reference area) stays at the parent's origin
+				allocation_offset_left_edge = source.allocation_offset_left_edge;
+				allocation_offset_top_edge = source.allocation_offset_top_edge;
+			}
 			allocation_ipd = source.allocation_ipd;
 			allocation_block_progression_dimension = source.allocation_block_progression_dimension;
 			content_offset_left_edge = source.content_offset_left_edge;
