@@ -59,6 +59,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FoLongerThanAPageBecomesTwoPages()
+        {
+            string body = string.Concat(Enumerable.Range(1, 60).Select(i => "<fo:block>Row" + i + "</fo:block>"));
+
+            using PdfDocument pdf = PdfDocument.Open(Render(Document(body)));
+
+            Assert.Equal(2, pdf.NumberOfPages);
+            Assert.Contains("Row1Row2", pdf.GetPage(1).Text);
+            Assert.DoesNotContain("Row60", pdf.GetPage(1).Text);
+            Assert.Contains("Row60", pdf.GetPage(2).Text);
+        }
+
+        [Fact]
         public void XmlAndXsltBecomePdf()
         {
             string xml = "<crop><fruit>Apples</fruit><fruit>Pears</fruit></crop>";
