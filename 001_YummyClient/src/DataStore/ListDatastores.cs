@@ -10,3 +10,7 @@ public class FruitSizeMemoryStore() : BasicMemoryStore<FruitSize, string>(a => a
 public class PunnetTypeDataStore(string fullPath, ILoggerFacade logger) : SqliteBasicDatastore<PunnetType, int>(fullPath, logger, a => a.PunnetTypeId) { }
 
 public class PunnetTypeMemoryStore() : BasicMemoryStore<PunnetType, int>(a => a.PunnetTypeId) { }
+
+public class FruitGradeDataStore(string fullPath, ILoggerFacade logger) : SqliteBasicDatastore<FruitGrade, int>(fullPath, logger, a => a.Id) { }
+
+public class FruitGradeMemoryStore() : BasicMemoryStore<FruitGrade, int>(a => a.Id) { }
