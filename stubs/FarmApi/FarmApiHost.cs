@@ -5,7 +5,7 @@
 // ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
 // (connection/{org}), the app command and command-queue posts, the server time, and the
-// location list and block cells that the sync slaves pull.
+// location list and block cells that the sync slaves pull, and the customer list.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -153,6 +153,8 @@ public static class FarmApiHost
         // A basic list (the whole list, plain JSON) and the block cells active since a time
         // (a JSON ResultMessage), as the 001 sync slaves pull them.
         app.MapGet("/location", () => Results.Json(state.Seed("locations")));
+
+        app.MapGet("/customer/", () => Results.Json(state.Seed("customers")));
 
         app.MapGet("/block/cell/since/{since}", (DateTime since) =>
             Result(state.Seed("blockCells").Where(c => (DateTime?)c!["expiryDate"] is not DateTime expiry || expiry > since).ToArray()));

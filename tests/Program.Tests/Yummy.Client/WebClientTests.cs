@@ -5,6 +5,7 @@ using Yummy.App;
 using Yummy.Client.Agronomy;
 using Yummy.Client.DataStore;
 using Yummy.Client.Lists;
+using Yummy.Client.Sales;
 using Yummy.Client.Sync;
 using Yummy.List;
 using Yummy.Central;
@@ -109,6 +110,18 @@ public class WebClientTests
         Assert.NotEqual("Z3Jvd2VyQGZhcm0udGVzdA.1.00", api.Tokens.GetToken());
         // The next post goes through with the refreshed token.
         Assert.True((await new CommandWebClient(api.Client).ExecuteAsync(record)).Success);
+    }
+
+    [Fact]
+    public async Task CustomerListIsReadAndAFailedReadGivesNoCustomers()
+    {
+        await using var api = await Api.StartAsync();
+        await api.Tokens.RequestTokenAsync();
+        var customers = new CustomerWebQuery(api.Client);
+
+        Assert.Equal("Fresh Market", Assert.Single(await customers.GetAllAsync()).CustomerName);
+        await api.StandIns.StopApiAsync();
+        Assert.Empty(await customers.GetAllAsync());
     }
 
     static PolicySyncItem Item(Yummy.Sync.ISyncSlave slave, string domain, SyncShape shape) =>
