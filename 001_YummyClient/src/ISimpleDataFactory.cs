@@ -9,6 +9,6 @@ namespace Yummy.Client
 	/// </summary>
 	public interface ISimpleDataFactory<T, PK> where T : class where PK : IEquatable<PK>
 	{
-		(SimpleLocalQuery<T, PK>, ISyncSlave) Create();
+		(SimpleLocalQuery<T, PK> query, ISyncSlave slave) Create();
 	}
 }

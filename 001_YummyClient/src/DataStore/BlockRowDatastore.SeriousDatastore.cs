@@ -197,6 +197,18 @@ namespace Yummy.Client.DataStore
         }
 
         /// <summary>
+        /// The earliest effective date held, or null when no row is stored.
+        /// </summary>
+        public async Task<DateTime?> GetBeginning()
+        {
+            using (var db = new ClientDataStoreContext(fullPath))
+            {
+                if (!await db.BlockRow.AnyAsync()) { return null; }
+                return await db.BlockRow.MinAsync(a => a.EffectiveDate);
+            }
+        }
+
+        /// <summary>
         /// Deletes only versions whose end, from their own expiry or from the next version with the
         /// same row number, lies before now minus KeepWindow. Open-ended current versions are never
         /// removed.

@@ -127,6 +127,23 @@ public class LocalStoreTests : IDisposable
     }
 
     [Fact]
+    public async Task BlockRowsMergeAsUpsertsAndComeBackWithTheirCells()
+    {
+        var path = await Migrated();
+        var rows = new BlockRowDatastore(path, new TestLogger(), TimeSpan.FromDays(365));
+        var row = new BlockRow(10, 100, 1, "R1", new DateTime(2025, 1, 1), null, null, "A", 50, 200);
+        Assert.True(await new BlockCellDatastore(path, new TestLogger(), TimeSpan.FromDays(365)).InsertManyAsync(new[] { new BlockCell(1, 10, 100, 1, "C1", new DateTime(2025, 1, 1), null, 50, 200) }));
+
+        Assert.True(await rows.MergeAsync(new[] { row }));
+        Assert.True(await rows.MergeAsync(new[] { new BlockRow(10, 100, 1, "R1 east", new DateTime(2025, 1, 1), null, null, "A", 55, 210) }));
+
+        var stored = Assert.Single(await rows.GetAllAsync());
+        Assert.Equal(("R1 east", 55, new DateTime(2025, 1, 1)), (stored.RowName, stored.LengthM, stored.EffectiveDate));
+        Assert.Equal(1, Assert.Single(stored.Cells).CellId);
+        Assert.Equal(new DateTime(2025, 1, 1), await rows.GetBeginning());
+    }
+
+    [Fact]
     public async Task JsonRecordsMergeOnTheirKeyAndAListIsReplacedWhole()
     {
         var path = await Migrated();
