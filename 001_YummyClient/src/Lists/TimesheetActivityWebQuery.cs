@@ -1,4 +1,3 @@
-using Talredex.Super;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
