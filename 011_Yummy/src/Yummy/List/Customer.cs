@@ -8,7 +8,7 @@ namespace Yummy.List;
 [ProtoContract(SkipConstructor = true)]
 public record Customer(
     [property: ProtoMember(1)] int? CustomerId,
-    [property: ProtoMember(2)] string CustomerName,
+    [property: ProtoMember(2)] string Name,
     [property: ProtoMember(3)] int? DefaultSaleTypeId,
     [property: ProtoMember(4)] bool IsActive,
     [property: ProtoMember(5)] string VendorNumber,

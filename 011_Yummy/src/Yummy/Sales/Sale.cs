@@ -86,6 +86,18 @@ public class Sale(
     public void ApplyDeliveryCustomerName(string? name) => DeliveryCustomerName = name!;
 
     /// <summary>
+    /// The sale's trays as priced lines: trays alike in punnet type, cultivar, grade, size, inner
+    /// count and price make one line, whatever pallet they stand on.
+    /// </summary>
+    public IEnumerable<TrayPricing> GetTrayPricings(IEnumerable<PunnetType> punnetTypes, IEnumerable<Cultivar> cultivars)
+        => Trays.GroupBy(t => (t.PunnetTypeId, t.CultivarId, t.Grade, t.Size, t.InnerCount, t.TrayPrice))
+            .Select(g => new TrayPricing(g.Key.PunnetTypeId,
+                punnetTypes.FirstOrDefault(p => p.PunnetTypeId == g.Key.PunnetTypeId)?.Description ?? "",
+                g.Key.CultivarId, cultivars.FirstOrDefault(c => c.CultivarGuid == g.Key.CultivarId)?.Description ?? "",
+                g.Key.Grade, g.Key.Size, g.Key.InnerCount, g.Key.TrayPrice, g.Sum(t => t.TrayCount), g.Select(t => t.Guid).ToArray()))
+            .ToArray();
+
+    /// <summary>
     /// The price a tray of each punnet type fetched in each week of sale: the tray-weighted mean of
     /// the priced trays, so 10 trays at 30 and 30 at 34 give 33. A punnet type sold unpriced all
     /// week has no price. Each comes with the fruit a tray of it holds.
