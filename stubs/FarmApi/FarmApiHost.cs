@@ -3,6 +3,9 @@
 // the worker, workplace, work-activity, timesheet and report-bundle reads. It keeps what is posted
 // and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
 // ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
+// It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
+// (connection/{org}), the app command and command-queue posts, the server time, and the
+// location list and block cells that the sync slaves pull.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -120,6 +123,40 @@ public static class FarmApiHost
             });
         });
 
+        // 001's connection discovery: the organisation's connections as protobuf bytes in a JSON
+        // string; "{self}" in the seeded values becomes this server's own address.
+        app.MapGet("/connection/{org}", (string org, HttpRequest request) =>
+        {
+            if (state.SeedObject("connections")[org] is not JsonObject seeded) return Results.NotFound();
+            var self = $"{request.Scheme}://{request.Host}/";
+            var connections = seeded.ToDictionary(kv => kv.Key, kv => ((string)kv.Value!).Replace("{self}", self));
+            using var bytes = new MemoryStream();
+            ProtoBuf.Serializer.Serialize(bytes, connections);
+            return Results.Json(Convert.ToBase64String(bytes.ToArray()));
+        });
+
+        // 001's CommandWebClient: command records run at once or queued, kept as posted.
+        app.MapPost("/app/command", async (HttpRequest request) =>
+        {
+            state.AppCommands.Enqueue(await Body(request));
+            return Ok(null);
+        });
+
+        app.MapPost("/app/commandQueue", async (HttpRequest request) =>
+        {
+            state.AppCommandQueue.Enqueue(await Body(request));
+            return Ok(null);
+        });
+
+        app.MapGet("/app/serverTime", () => Results.Json(DateTimeOffset.Now));
+
+        // A basic list (the whole list, plain JSON) and the block cells active since a time
+        // (a JSON ResultMessage), as the 001 sync slaves pull them.
+        app.MapGet("/location", () => Results.Json(state.Seed("locations")));
+
+        app.MapGet("/block/cell/since/{since}", (DateTime since) =>
+            Result(state.Seed("blockCells").Where(c => (DateTime?)c!["expiryDate"] is not DateTime expiry || expiry > since).ToArray()));
+
         app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
         {
             var body = await Body(request);
@@ -138,6 +175,11 @@ public static class FarmApiHost
 
     static IResult Ok(object? value) => Results.Json(new { success = true, message = "ok", value });
 
+    /// <summary>
+    /// A success in the shape of 001's ResultMessage (success, message, result).
+    /// </summary>
+    static IResult Result(object? result) => Results.Json(new { success = true, message = "", result });
+
     static IResult Fail(string message) => Results.Json(new { success = false, message, value = (object?)null });
 
     static IResult Found(JsonNode? value) => value is null ? Fail("not found") : Ok(value);
@@ -151,6 +193,8 @@ public sealed class FarmApiState(JsonObject seed)
     public ConcurrentQueue<JsonObject> Posted { get; } = new();
     public ConcurrentDictionary<Guid, JsonObject> Queued { get; } = new();
     public ConcurrentQueue<JsonObject> Log { get; } = new();
+    public ConcurrentQueue<JsonObject> AppCommands { get; } = new();
+    public ConcurrentQueue<JsonObject> AppCommandQueue { get; } = new();
 
     public JsonArray Seed(string name) => seed[name]!.AsArray();
 
