@@ -106,11 +106,11 @@ public class PickSessionCruncher
         
 
         return ResultMessage.Succeed(new PickSessionCrunchResult(
-                ReadTime: readTime,
-                Summary: summary,
-                PickerStats: pickerStats,
-                BlockStats: blockStats,
-                StationStats: pickingStationStats
+                GeneratedAt: readTime,
+                SessionPerfStats: summary,
+                PickerSessionPerfStats: pickerStats,
+                BlockSessionPerfStats: blockStats,
+                StationPerfStats: pickingStationStats
             )
         );    
     }

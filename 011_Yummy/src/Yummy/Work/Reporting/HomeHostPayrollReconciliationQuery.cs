@@ -57,7 +57,9 @@ public enum HomeHostRecordedEvidenceDifferenceKind
   EffectiveRate = 16,
   RateApprovalState = 17,
   MissingHostWorkerIdentity = 18,
-  MissingImportedWorkerIdentity = 19
+  MissingImportedWorkerIdentity = 19,
+  EmployeeIdentityChanged = 20,
+  WorkerLinkChanged = 21
 }
 
 /// <summary>
