@@ -1,0 +1,49 @@
+using Xunit;
+using Yummy.Central;
+using Yummy.Performance;
+using Yummy.Picking;
+using Yummy.Picking.Crunch;
+using Yummy.Work;
+
+namespace Program.Tests;
+
+public class PickSessionCruncherTests
+{
+    static readonly DateTime Day = new(2026, 3, 2);
+
+    static PickSession Session() => new(5, "Block 3 strawberries", Day, "S", "Strawberries", 1, "Home farm", 2, "Picking", null, "",
+        [new PickSessionStatsUnit(1, "Strawberry", "", [new PayVariantQuantity(0, "kg", 0)], "Tray", "Punnet", false, 0, 2m, 0)],
+        2, new DateTimeOffset(Day.AddHours(8)), new DateTimeOffset(Day.AddHours(16)), false, "award", WorkSourceTable.Aggregate);
+
+    static PerfWorkerPay Picker(PickSession session, int employeeId, decimal kgsPerBucket)
+    {
+        // A bucket every hour from 9 to 16, on an 8-to-16 timesheet.
+        var events = Enumerable.Range(1, 8)
+            .Select(h => new PickEventRecord(employeeId * 100 + h, Day.AddHours(8 + h), 7, "FIELD-1", "Strawberry", "", kgsPerBucket, 1, 4, false))
+            .ToArray();
+        var picker = new PerfPicker(employeeId, $"Picker {employeeId}", 2, null, "Farm Co",
+            [new PerfWorkerUnit(1, "Strawberry", [new PayVariantQuantity(0, "kg", events.Sum(e => e.KgsPicked))], 0, 2m)],
+            events, [new WorkerTime(employeeId, Day.AddHours(8), Day.AddHours(16), 0m, true, true, true)],
+            25m, "C", 0, 0, 100, true, true);
+        picker.SetSession(session);
+        return new PerfWorkerPay(picker, new HortAward2022(25m, HortAward2022.RateHandlingModes.StraightRates, null!));
+    }
+
+    [Fact]
+    public void SessionStatsRankPickersAgainstTheHourWeightedAverage()
+    {
+        var session = Session();
+        var org = new Organisation("F", "farm", "", "Farm", null!, null!, null!, "", 7, null!, [], "");
+        var pays = new[] { Picker(session, 1, 10m), Picker(session, 2, 20m) };
+
+        var result = PickSessionCruncher.LoadSession(org, session, pays, [], [], [], [], [], DateTimeOffset.Now);
+
+        Assert.True(result.Success, result.Message);
+        var stats = result.Result!;
+        Assert.Equal([2, 1], stats.PickerSessionPerfStats.Select(p => p.EmployeeId));
+        Assert.Equal([80m, 160m], stats.SessionPerfStats.KgsPicked);
+        // 80 and 160 kg over equal hours against an average of 15 kg/h: scores 2/3 and 4/3.
+        var scores = stats.SessionPerfStats.PickerScores;
+        Assert.Equal((0.666667m, 1.333333m), (Math.Round(scores[0], 6), Math.Round(scores[1], 6)));
+    }
+}
