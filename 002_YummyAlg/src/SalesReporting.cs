@@ -54,6 +54,19 @@ public static partial class SalesReporting
 	/// standardPunnetGrams. Unrounded: 40.5 standard trays stay 40.5.
 	/// </summary>
 	public static decimal CalculateStandardTrays(PunnetSaleWeekMatrix week, int standardPunnetCount, int standardPunnetGrams) =>
-		week.PunnetTypes.Zip(week.TrayCounts, (p, trays) => (decimal)trays * p.DefaultTrayCount * p.Weight).Sum()
-			/ (standardPunnetCount * standardPunnetGrams);
+		CalculateKgs(week) * 1000m / (standardPunnetCount * standardPunnetGrams);
+	/// <summary>
+	/// The punnet types given that appear in the sales, in their given order.
+	/// </summary>
+	public static PunnetType[] UsedPunnetTypes(IEnumerable<PunnetSaleDay> sales, PunnetType[] punnetTypes)
+	{
+		var used = sales.Select(a => a.PunnetTypeId).ToHashSet();
+		return ArrayModule.Filter(FuncConvert.FromFunc((PunnetType p) => used.Contains(p.PunnetTypeId)), punnetTypes);
+	}
+
+	/// <summary>
+	/// The kgs of fruit the week's trays hold: trays times punnets a tray times punnet grams.
+	/// </summary>
+	public static decimal CalculateKgs(PunnetSaleWeekMatrix week) =>
+		week.PunnetTypes.Zip(week.TrayCounts, (p, trays) => (decimal)trays * p.DefaultTrayCount * p.Weight).Sum() / 1000m;
 }
