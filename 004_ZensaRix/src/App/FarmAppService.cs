@@ -56,7 +56,6 @@ using Talredex.Client;
 using Talredex.Super;
 using Talredex.Worker;
 using Talredex.Workplace;
-using Yummy.Alg.Resourcing;
 using ZensaRix.Shell;
 using ZensaRix.Blazor;
 using static ZensaRix.Home.HomeViewModel;
