@@ -23,5 +23,5 @@ public class AccountWebRepository : IAccountRepository
     /// Allows 30 seconds, where other calls use the client's default timeout.
     /// </summary>
     public async Task<ResultMessage<YummyUser>> GetCurrentUserAsync()
-        => await apiClient.GetResultMessageAsync<YummyUser>($"user/current", timeoutSeconds: 30);
+        => await apiClient.GetResultMessageAsync<YummyUser>($"user/current", timeout: 30);
 }

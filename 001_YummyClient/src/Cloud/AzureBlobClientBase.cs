@@ -4,6 +4,7 @@ using Yummy.Types;
 using Azure;
 using Azure.Storage.Blobs;
 using Azure.Storage.Blobs.Models;
+using Azure.Storage.Blobs.Specialized;
 
 namespace Yummy.Client.Cloud;
 

@@ -363,7 +363,7 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
                 if (await db.TimeSheet.CountAsync() == 0)
                     return null;
 
-                return await db.TimeSheet.MinAsync(a => a.Timestamp);
+                return (await db.TimeSheet.MinAsync(a => a.Timestamp)).DateTime;
 
             }
         }

@@ -194,7 +194,7 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
                     nameof(EmployeeSummary),
                     pullMode,
                     success: false,
-                    error: result.Message);
+                    errorMessage: result.Message);
                 return ResultMessage<SyncBatch<EmployeeSummary, int>>.Fail(result.Message);
             }
 
@@ -221,8 +221,8 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
                     nameof(EmployeeSummary),
                     pullMode,
                     success: false,
-                    rowsApplied: batch.Changes?.Count,
-                    error: applyResult.Message);
+                    recordCount: batch.Changes?.Count,
+                    errorMessage: applyResult.Message);
                 return ResultMessage<SyncBatch<EmployeeSummary, int>>.Fail(applyResult.Message);
             }
 
@@ -242,9 +242,9 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
                 nameof(EmployeeSummary),
                 pullMode,
                 success: true,
-                rowsApplied: batch.Changes.Count(a => a.Operation == SyncChangeOperation.Upsert),
-                rowsDeleted: batch.Changes.Count(a => a.Operation == SyncChangeOperation.HardDelete),
-                error: fresh ? "fresh" : null);
+                recordCount: batch.Changes.Count(a => a.Operation == SyncChangeOperation.Upsert),
+                deletedCount: batch.Changes.Count(a => a.Operation == SyncChangeOperation.Delete),
+                message: fresh ? "fresh" : null);
             return ResultMessage<SyncBatch<EmployeeSummary, int>>.Succeed(batch, string.Empty);
         }
         catch (Exception ex)
@@ -260,7 +260,7 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
                 nameof(EmployeeSummary),
                 pullMode,
                 success: false,
-                error: ex.Message);
+                errorMessage: ex.Message);
             return ResultMessage<SyncBatch<EmployeeSummary, int>>.Fail("Failed to sync EmployeeSummary: " + ex.Message);
         }
     }
@@ -275,7 +275,7 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
 
         // The whole batch is rejected before anything is written, so the store and the sync time
         // stay as they were.
-        if (batch.Changes.Where(a => a.Operation == SyncChangeOperation.HardDelete).ToList().Count > 0)
+        if (batch.Changes.Where(a => a.Operation == SyncChangeOperation.Delete).ToList().Count > 0)
         {
             return ResultMessage.Fail("Employee fresh sync does not yet support hard delete tombstones");
         }

@@ -14,7 +14,7 @@ public class PackWasteLocalQuery(ISeriousDatastore<PackWaste> datastore, ISeriou
     public async Task ConsumeAsync(IEnvelope<PackWasteWeighedEvent> message)
     {
         var thingToInsert = message.TBody.PackWaste;
-        await datastore.InsertManyAsync(thingToInsert);
+        await datastore.InsertManyAsync([thingToInsert]);
         memstore.AddOrUpdate(thingToInsert);
     }
 }
