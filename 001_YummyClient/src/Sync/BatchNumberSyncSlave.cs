@@ -1,3 +1,6 @@
+using System;
+using Yummy.Client.DataStore;
+using Yummy.Logging;
 using Yummy.Packing;
 using Yummy.Sync;
 
@@ -8,5 +11,9 @@ namespace Yummy.Client.Sync
 	/// </summary>
 	public class BatchNumberSyncSlave : SequenceSyncSlave<BatchNumber, Guid>
 	{
+		public BatchNumberSyncSlave(ISeriousDatastore<BatchNumber> store, ISeriousMemoryStore<BatchNumber, Guid> memstore, YummyWebApiClient webApiClient, ISequenceQuery<BatchNumber> query, ILoggerFacade logger, TimeSpan maxTimeOffline, TimeSpan refreshPeriod, TimeSpan? keepWindow, string title)
+			: base(store, memstore, webApiClient, query, logger, maxTimeOffline, refreshPeriod, keepWindow, a => a.Id!.Value, a => a.Created, title)
+		{
+		}
 	}
 }

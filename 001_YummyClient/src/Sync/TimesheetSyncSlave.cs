@@ -1,3 +1,5 @@
+using Yummy.Client.DataStore;
+using Yummy.Logging;
 using System;
 using Yummy.Sync;
 using Yummy.Work;
@@ -9,5 +11,9 @@ namespace Yummy.Client.Sync
 	/// </summary>
 	public class TimesheetSyncSlave : SequenceSyncSlave<RawTimesheetRecord, Guid>
 	{
+		public TimesheetSyncSlave(ISeriousDatastore<RawTimesheetRecord> store, ISeriousMemoryStore<RawTimesheetRecord, Guid> memstore, YummyWebApiClient webApiClient, ISequenceQuery<RawTimesheetRecord> query, ILoggerFacade logger, TimeSpan maxTimeOffline, TimeSpan refreshPeriod, TimeSpan? keepWindow, string title)
+			: base(store, memstore, webApiClient, query, logger, maxTimeOffline, refreshPeriod, keepWindow, a => a.SequenceId, a => a.Timestamp, title)
+		{
+		}
 	}
 }
