@@ -35,6 +35,7 @@ public class WorkerTime
     [ProtoMember(5)] public bool ClockedOn { get; private set; }
     [ProtoMember(6)] public bool ClockedOff { get; private set; }
     [ProtoMember(7)] public bool IsPiecework { get; private set; }
+    [ProtoMember(8)] public string? DivisionCode { get; private set; }
 
     public void SetClockOn(DateTime startTime)
     {

@@ -35,7 +35,8 @@ public sealed record AgrChartOptions(
 	bool MaintainAspectRatio = false,
 	string? TooltipSuffix = null,
 	IReadOnlyDictionary<decimal, string>? XTickLabels = null,
-	bool Stacked = false);
+	bool Stacked = false,
+	string? EmptyMessage = null);
 
 public sealed record AgrPlotlyFigure(
 	string DataJson,
@@ -80,6 +81,14 @@ public class AgrChart : ComponentBase, IAsyncDisposable
 		builder.AddElementReferenceCapture(14, value => canvas = value);
 		builder.CloseElement();
 		builder.CloseElement();
+		// The empty message shows only when set and no dataset holds a point.
+		if (!string.IsNullOrWhiteSpace(Model?.Options?.EmptyMessage) && Model!.Datasets.All(set => set.Data.Count == 0))
+		{
+			builder.OpenElement(15, "div");
+			builder.AddAttribute(16, "class", "agr-chart-empty");
+			builder.AddContent(17, Model.Options!.EmptyMessage);
+			builder.CloseElement();
+		}
 		builder.CloseElement();
 	}
 

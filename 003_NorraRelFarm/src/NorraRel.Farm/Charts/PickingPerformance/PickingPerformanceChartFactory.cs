@@ -326,11 +326,8 @@ public sealed class PickingPerformanceChartFactory
                 XTitle: xTitle,
                 YTitle: yTitle,
                 EmptyMessage: null,
-                StartAtZero: true,
-                ShowLegend: false,
-                ShowGridLines: true,
-                ShowProjectionLines: false,
-                RateAxisTitle: "kg/hr bucket"));
+                BeginYAtZero: true,
+                ShowLegend: false));
     }
 
     private static decimal BucketSize(decimal range, int bucketCount, decimal fallback)
@@ -414,11 +411,8 @@ public sealed class PickingPerformanceChartFactory
                 XTitle: "Minutes from first event",
                 YTitle: "kg/hr",
                 EmptyMessage: null,
-                StartAtZero: true,
-                ShowLegend: showLegend,
-                ShowGridLines: true,
-                ShowProjectionLines: false,
-                RateAxisTitle: "kg/hr"));
+                BeginYAtZero: true,
+                ShowLegend: showLegend));
     }
 
     private static NorraRel.Components.Charts.AgrChartPoint ToAgrPoint(PickerPerformancePoint point)

@@ -25,10 +25,13 @@ public enum HostAllocationHomeGapKind
 {
 	MissingCentralLink = 10,
 	MissingHomeEmployee = 20,
+	HomeEmployeeRequired = MissingHomeEmployee,
 	MissingWorkerId = 30,
 	AmbiguousIdentity = 40,
 	InsufficientIdentity = 50,
-	ConflictingWorkerLink = 60
+	IdentityReviewRequired = InsufficientIdentity,
+	ConflictingWorkerLink = 60,
+	WorkerLinkConflict = ConflictingWorkerLink
 }
 
 /// <summary>
@@ -38,7 +41,8 @@ public enum HostAllocationIdentityCandidateSource
 {
 	HomeEmployee = 10,
 	Worker = 20,
-	HomeEmployeeAndWorker = 30
+	HomeEmployeeAndWorker = 30,
+	HomeAndWorker = HomeEmployeeAndWorker
 }
 
 /// <summary>
@@ -60,7 +64,9 @@ public enum HostAllocationReverseResolution
 {
 	Automatic = 0,
 	LinkExistingWorker = 10,
+	LinkByIdentity = LinkExistingWorker,
 	CreateWorkerAndHomeEmployee = 20,
+	CreateIdentityAndLink = CreateWorkerAndHomeEmployee,
 	CreateSeparateWorkerAndHomeEmployee = 30,
 	CreateHomeEmployeeForExistingWorker = 40
 }

@@ -6,5 +6,6 @@ namespace Yummy.Employees.Employment;
 public enum EmploymentBulkCohort
 {
 	RecentlyActive = 0,
-	RecentlyCreated = 1
+	RecentlyCreated = 1,
+	SelectedWorkers = 2
 }

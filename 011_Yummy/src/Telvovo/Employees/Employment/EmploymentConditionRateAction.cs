@@ -6,6 +6,8 @@ namespace Yummy.Employees.Employment;
 public enum EmploymentConditionRateAction
 {
 	NoChange = 0,
+	Preserve = NoChange,
 	UseConfiguredRate = 1,
-	SetCustomRate = 2
+	SetCustomRate = 2,
+	SetCustom = SetCustomRate
 }
