@@ -27,7 +27,7 @@ public class FarmModuleTests
         var module = Assert.Single(context.Services.GetServices<INorraRelModule>().OfType<NorraRelFarmModule>());
         var components = module.GetScreens().Select(screen => screen.ComponentType)
             .Concat(module.GetPages().Select(page => page.ComponentType)).ToList();
-        Assert.Equal(8, components.Count);
+        Assert.Equal(9, components.Count);
         foreach (var type in components)
         {
             var rendered = context.Render(builder => { builder.OpenComponent(0, type); builder.CloseComponent(); });

@@ -28,6 +28,7 @@ public sealed class NorraRelFarmModule : INorraRelModule
     /// </summary>
     public IEnumerable<RazorPageDefinition> GetPages()
     {
+        yield return new RazorPageDefinition("fms-dashboard-picking-sessions", "fms-dashboard", "Picking Sessions", "Sessions", 50, typeof(PickingSessionsContent), Route: "Sessions", CanShow: IsFarm);
         yield return new RazorPageDefinition("fms-dashboard-production", "fms-dashboard", "Packing Production", "Production", 40, typeof(Production), Route: "Production", CanShow: IsFarm);
         yield return new RazorPageDefinition("fms-dashboard-picking-resources", "fms-dashboard", "Picking Resources", "Resources", 60, typeof(PickingResourcesContent), Route: "Resources", CanShow: IsFarm);
         yield return new RazorPageDefinition("fms-dashboard-picking-history", "fms-dashboard", "Picking History", "History", 70, typeof(PickingHistorySyncContent), Route: "History", CanShow: IsFarm);
