@@ -46,7 +46,7 @@ public sealed class RecordedWorkReportArtifactService
         ArgumentNullException.ThrowIfNull(report);
         if (request?.ArtifactId != RecordedWorkReportArtifactId.HostLabourReconciliation) throw Mismatch(request);
         return CreateAsync(request, report.Source.Scope, report.Rows.Count,
-            () => HostLabourReconciliationReport.CreateAsync(report, cancellationToken), cancellationToken);
+            () => HostLabourReconciliationCsvReport.CreateAsync(report, cancellationToken), cancellationToken);
     }
 
     public Task<RecordedWorkReportArtifact> CreateAsync(RecordedWorkReportArtifactRequest request, HostLabourReconciliationDetailReport report, CancellationToken cancellationToken = default)

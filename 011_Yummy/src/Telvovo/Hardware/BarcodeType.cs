@@ -60,5 +60,6 @@ public enum BarcodeType
 	PickerNumber,
 	[Display("Tag Number")]
 	TagNumber,
-	Unknown
+	Unknown,
+	Code39
 }

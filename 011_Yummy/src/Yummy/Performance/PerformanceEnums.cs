@@ -18,6 +18,7 @@ namespace Yummy.Performance
         PickRecord,
         PackingPunnet,
         PackingTray,
-        Piecework
+        Piecework,
+        Hour = Timesheet
     }
 }

@@ -43,7 +43,14 @@ public enum WorkerSessionPayKind
     Tax = 8,
     Super = 9,
     Deduction = 10,
-    OtherPayroll = 11
+    OtherPayroll = 11,
+    HourlyWork = Hourly,
+    PieceRate = PieceRateUnit,
+    MinimumFloorTopUp = MinimumFloor,
+    ShiftAdjustment = Shift,
+    ToilFlex = ToilOrFlex,
+    TimeOffInLieuFlex = ToilOrFlex,
+    OtherTimeEarning = OtherEarning
 }
 
 /// <summary>
@@ -95,7 +102,9 @@ public enum WorkerSessionPayLens
     AwardAdjustments = 2,
     PayrollReadyEarnings = 3,
     PayrollOnly = 4,
-    AllLines = 5
+    AllLines = 5,
+    LabourCostLines = AllLines,
+    Line = AllLines
 }
 
 public enum LabourCostDifferenceKind
@@ -113,7 +122,8 @@ public enum WorkerSessionPayCalculationStage
 {
     PerformanceEstimate = 1,
     PayrollReady = 2,
-    CommittedPayroll = 3
+    CommittedPayroll = 3,
+    Payslip = CommittedPayroll
 }
 
 /// <summary>

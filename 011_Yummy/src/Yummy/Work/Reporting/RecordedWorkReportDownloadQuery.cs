@@ -19,7 +19,14 @@ public enum RecordedWorkReportArtifactId
   LabourHireInvoiceBreakdownCsv = 3,
   HostLabourCostsCsv = 4,
   HostLabourReconciliationCsv = 5,
-  HostLabourReconciliationDetailCsv = 6
+  HostLabourReconciliationDetailCsv = 6,
+  RecordedWorkProductionDetail = ProductionDetailCsv,
+  RecordedWorkWorkerSessionSummary = WorkerSessionCsv,
+  LabourHireInvoiceBreakdown = LabourHireInvoiceBreakdownCsv,
+  HostLabourCosts = HostLabourCostsCsv,
+  HostLabourCost = HostLabourCostsCsv,
+  HostLabourReconciliation = HostLabourReconciliationCsv,
+  HostLabourReconciliationDetail = HostLabourReconciliationDetailCsv
 }
 
 /// <summary>

@@ -14,7 +14,13 @@ public enum RecordedWorkAmountBasis
   CommittedPayroll = 5,
   BaseSessionPay = 6,
   PayrollReadyEarningsPreview = 7,
-  TrustedPayrollTotal = 8
+  TrustedPayrollTotal = 8,
+  NotCalculable = Unavailable,
+  Unrated = Unavailable,
+  Hour = DirectHourlyRateEstimate,
+  Piece = DirectUnitRateEstimate,
+  PayslipAmount = CommittedPayroll,
+  WorkCalculationReview
 }
 
 public enum RecordedWorkAmountSelectionReason
@@ -55,7 +61,9 @@ public enum RecordedWorkAmountDifferenceEvidence
 public enum RecordedWorkOutstandingRule
 {
   MinimumFloor = 1,
-  AwardAdjustments = 2
+  AwardAdjustments = 2,
+  PayIneligible,
+  ApprovalStateUnknown
 }
 
 public enum RecordedWorkCertificationDifferenceDisposition

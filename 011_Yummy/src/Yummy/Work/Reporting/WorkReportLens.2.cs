@@ -9,5 +9,7 @@ public enum WorkReportLens
   Performance = 2,
   PayableEstimate = 3,
   ContractorInvoice = 4,
-  PayrollCompatibility = 5
+  PayrollCompatibility = 5,
+  Inventory,
+  Financial
 }

@@ -21,5 +21,10 @@ public enum WorkReportValueProvenance
     RunningPreset,
     SourcePreset,
     LimitedPrimaryPreset,
-    LimitedSubsidyPreset
+    LimitedSubsidyPreset,
+    ApprovedRate,
+    UtilityAgreementFloor,
+    TodgoAgreedRate,
+    ApprovedReconciliationOrigin,
+    HostComputedAmount
 }
