@@ -1,6 +1,7 @@
 using Punfai.Report;
 using Punfai.Report.Ibex;
 using Punfai.Report.ReportTypes;
+using Punfai.Report.Utils;
 using Yummy;
 using Yummy.List;
 using Yummy.Logging;
@@ -17,6 +18,7 @@ public class SalesReporter
 {
     private const string REPORTNAME_SalesListCsv = "SalesListCsv";
     private const string REPORTNAME_SalesItemsCsv = "SalesItemsCsv";
+    private const string REPORTNAME_ConNoteXaml = "ConNoteXaml";
 
     protected string outfolder;
     protected readonly IReportingService reportingService;
@@ -44,6 +46,27 @@ public class SalesReporter
         var service = await ReportingService.CreateAssemblyEmbedded([foType, csvType],
             System.Reflection.Assembly.GetExecutingAssembly(), infos, null);
         return service;
+    }
+
+    /// <summary>
+    /// The sale's delivery (consignment) note as the XAML of a WPF FlowDocument, for the shed to
+    /// show and print; null, with the reason logged, when it cannot be written.
+    /// </summary>
+    public static async Task<string?> ProduceConNoteXaml(SaleDisplayViewModel sale, ILoggerFacade log)
+    {
+        var xmlType = new XmlReportType();
+        var info = new ReportInfo.Builder().NoScript(REPORTNAME_ConNoteXaml, xmlType, "Yummy.Reporter.Sales.con_note.xml").Build();
+        var service = await ReportingService.CreateAssemblyEmbedded([xmlType],
+            System.Reflection.Assembly.GetExecutingAssembly(), [info], null);
+
+        using var output = new MemoryStream();
+        using var stdout = new MemoryStream();
+        if (!await service.GenerateReportAsync(REPORTNAME_ConNoteXaml, new Dictionary<string, object?> { ["sale"] = sale }, output, stdout))
+        {
+            log?.Error("Error producing the delivery note of sale {0}: {1}", sale.DisplayNumber, stdout.ToUtf8String());
+            return null;
+        }
+        return output.ToUtf8String();
     }
 
     public static async Task<SalesReporter> Create(string outputFolder, ILoggerFacade logger)

@@ -9,6 +9,7 @@ using Yummy.App;
 using Yummy.Sales;
 using Yummy.Types;
 using Yummy.Logging;
+using Yummy.Reporter;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps;
 
@@ -36,10 +37,10 @@ namespace ZensaRix.Printing
 
         public async Task<FlowDocument> CreateFlowAsync(SaleDisplayViewModel sale)
         {
-            // The writer is created but not passed on; ProduceConNoteXaml builds the document by
-            // itself.
+            // The writer is created but not passed on; ProduceConNoteXaml builds the document's
+            // XAML by itself, and it is read into the FlowDocument here.
             var writer = new WpfXamlReportType();
-            FlowDocument resultXaml = await SalesReporter.ProduceConNoteXaml(sale, log);
+            FlowDocument resultXaml = (FlowDocument)System.Windows.Markup.XamlReader.Parse(await SalesReporter.ProduceConNoteXaml(sale, log));
             return resultXaml;
         }
 

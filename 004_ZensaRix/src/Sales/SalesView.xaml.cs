@@ -1,4 +1,8 @@
+using System.Windows.Controls;
+using Yummy.App;
 using Yummy.Client.UI;
+using Yummy.Sales;
+using Yummy.Types;
 
 namespace ZensaRix.Sales;
 

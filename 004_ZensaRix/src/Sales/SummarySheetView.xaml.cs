@@ -1,4 +1,18 @@
+using Prism.Commands;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Yummy.App;
 using Yummy.Client.UI;
+using Yummy.List;
+using Yummy.Sales;
+using Yummy.Types;
 using ZensaRix.CommonViews;
 
 namespace ZensaRix.Sales;

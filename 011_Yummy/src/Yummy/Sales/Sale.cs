@@ -8,7 +8,7 @@ namespace Yummy.Sales;
 /// A sale of packed pallets to a customer, with the charges taken off it and the payments made.
 /// Trays are priced per tray (PalletTray.TrayPrice); unpriced trays have no price yet.
 /// </summary>
-public class Sale(
+public partial class Sale(
     string orgCode,
     int growerSaleId,
     Guid? saleGuid,
