@@ -100,7 +100,7 @@ public class AbaReporter
 
 		// BankBSB is turned into a string because the employer's BSB need not be a string, unlike
 		// the employee's.
-		var (isok2, comment2) = Employee.ValidateBankAccount(contractor.BankBSB?.ToString(), contractor.BankAccountNumber);
+		var (isok2, comment2) = Employee.ValidateBankAccount(contractor.BankBSB?.ToString("000000"), contractor.BankAccountNumber);
 		if (!isok2) ret.Add("Employer " + comment2);
 
 		return ret.ToArray();
