@@ -20,7 +20,7 @@ public enum RecordedWorkAmountBasis
   Hour = DirectHourlyRateEstimate,
   Piece = DirectUnitRateEstimate,
   PayslipAmount = CommittedPayroll,
-  WorkCalculationReview
+  WorkCalculationReview = 9
 }
 
 public enum RecordedWorkAmountSelectionReason

@@ -22,9 +22,10 @@ public enum WorkReportValueProvenance
     SourcePreset,
     LimitedPrimaryPreset,
     LimitedSubsidyPreset,
-    ApprovedRate,
-    UtilityAgreementFloor,
-    TodgoAgreedRate,
     ApprovedReconciliationOrigin,
-    HostComputedAmount
+    HostComputedAmount,
+    // The names the reports give the approved rates: a session's approved rate and the agreed ones.
+    ApprovedRate = SessionApproved,
+    UtilityAgreementFloor = EmploymentAgreement,
+    TodgoAgreedRate = ExternalAgreement
 }
