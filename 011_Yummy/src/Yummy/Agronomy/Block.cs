@@ -63,6 +63,14 @@ public class Block
             .ToList();
 
     /// <summary>
+    /// The block periods in effect at any time from periodStart to periodEnd, each field number's
+    /// periods ending where its next one begins.
+    /// </summary>
+    public static IEnumerable<Block> FindActiveDuringPeriod(IEnumerable<Block> blocks, DateTime periodStart, DateTime periodEnd) =>
+        Yummy.Types.YummyEffectiveDateUtil.FindItemsActiveDuringPeriod(blocks, periodStart, periodEnd,
+            a => a.EffectiveDate, a => a.FieldNumber, a => a.ExpiryDate);
+
+    /// <summary>
     /// Each block period with the date it actually ends: its own expiry, or else the start of the
     /// next period of the same field number, or null when it is the last.
     /// </summary>
