@@ -11,7 +11,7 @@ namespace Yummy.Client.Lists;
 /// <summary>
 /// Web-backed fruit size lookups; every read fetches the full list from the "fruitsize" endpoint.
 /// </summary>
-public class FruitSizeWebQuery(YummyWebApiClient api) : IFruitSizeQuery
+public class FruitSizeWebQuery(YummyWebApiClient api) : IFruitSizeQuery, Yummy.Sync.IBasicSyncQuery<FruitSize>
 {
     const string path = "fruitsize";
     private readonly YummyWebApiClient webapi = api;

@@ -215,7 +215,7 @@ namespace ZensaRix.App
             SyncPhase phase)
         {
             var domainInfo = new SyncDomainInfo(domain, syncer.Title, shape, windowKind, AllowsFutureHorizon: false);
-            var policy = new AppSyncPolicy(domain, phase, syncer.RefreshPeriod, syncer.MaxTimeOffline, AppRequirementTier: "Normal", IncludeInStartupSync: true);
+            var policy = new AppSyncPolicy(domain, phase, syncer.RefreshPeriod, syncer.MaxTimeOffline, RetryClass: "Normal", DefaultEnabled: true);
             return new PolicySyncItem(syncer, domainInfo, policy);
         }
         /// <summary>
