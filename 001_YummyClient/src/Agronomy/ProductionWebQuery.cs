@@ -57,7 +57,7 @@ namespace Yummy.Client.Agronomy
 
 		/// <summary>
 		/// The season-window endpoint is tried first. On failure the whole season goes into the
-		/// Primary band, and the message records that the fallback was used.
+		/// ColdHistory band, and the message records that the fallback was used.
 		/// </summary>
 		public async Task<HarvestSeasonWindowRead> GetHarvestSeasonWindowAsync(YummySeason season)
 		{
@@ -73,7 +73,7 @@ namespace Yummy.Client.Agronomy
 			var wm = DateTimeOffset.Now;
 
 			var primary = new HarvestSeasonWindowBand(
-				SeasonWindowBandKind.Primary,
+				SeasonWindowBandKind.ColdHistory,
 				season.StartDate,
 				season.EndDate,
 				wm,
@@ -82,14 +82,14 @@ namespace Yummy.Client.Agronomy
 			// Start MaxValue and end MinValue give an inverted, empty range that marks a band with
 			// no data.
 			var pre = new HarvestSeasonWindowBand(
-				SeasonWindowBandKind.PreSeason,
+				SeasonWindowBandKind.WarmRecent,
 				DateTime.MaxValue,
 				DateTime.MinValue,
 				wm,
 				Array.Empty<FieldProductionDay>());
 
 			var post = new HarvestSeasonWindowBand(
-				SeasonWindowBandKind.PostSeason,
+				SeasonWindowBandKind.HotToday,
 				DateTime.MaxValue,
 				DateTime.MinValue,
 				wm,
@@ -142,27 +142,27 @@ namespace Yummy.Client.Agronomy
 				return result.Result!;
 
 			// Legacy fallback: return rows within the selected season only.
-			// Preseason and Postseason are intentionally empty in fallback mode.
+			// WarmRecent and HotToday are intentionally empty in fallback mode.
 			var rows = await GetBlockUnitProductionAsync(season);
 
 			var wm = DateTimeOffset.Now;
 
 			var primary = new BlockUnitProductionSeasonWindowBand(
-				SeasonWindowBandKind.Primary,
+				SeasonWindowBandKind.ColdHistory,
 				season.StartDate,
 				season.EndDate,
 				wm,
 				rows);
 
 			var pre = new BlockUnitProductionSeasonWindowBand(
-				SeasonWindowBandKind.PreSeason,
+				SeasonWindowBandKind.WarmRecent,
 				DateTime.MaxValue,
 				DateTime.MinValue,
 				wm,
 				Array.Empty<BlockUnitProductionDay>());
 
 			var post = new BlockUnitProductionSeasonWindowBand(
-				SeasonWindowBandKind.PostSeason,
+				SeasonWindowBandKind.HotToday,
 				DateTime.MaxValue,
 				DateTime.MinValue,
 				wm,

@@ -13,6 +13,6 @@ public partial class ClientDataStoreContext
 
     partial void OnModelCreatingBlock(ModelBuilder modelBuilder)
     {
-        modelBuilder.Entity<BlockDto>().ToTable("Block").HasKey(a => a.BlockId);
+        modelBuilder.Entity<BlockDto>(e => { e.ToTable("Block").HasKey(a => a.BlockId); e.Ignore(a => a.Rows); });
     }
 }

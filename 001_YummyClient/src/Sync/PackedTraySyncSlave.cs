@@ -1,5 +1,6 @@
 using System;
 using Yummy.Client.DataStore;
+using Yummy.Logging;
 using Yummy.Packing;
 using Yummy.Sync;
 
@@ -10,5 +11,9 @@ namespace Yummy.Client.Sync
 	/// </summary>
 	public class PackedTraySyncSlave : SequenceSyncSlave<PackedTray, Guid>
 	{
+		public PackedTraySyncSlave(ISeriousDatastore<PackedTray> store, ISeriousMemoryStore<PackedTray, Guid> memstore, YummyWebApiClient webApiClient, ISequenceQuery<PackedTray> query, ILoggerFacade logger, TimeSpan maxTimeOffline, TimeSpan refreshPeriod, TimeSpan? keepWindow, string title)
+			: base(store, memstore, webApiClient, query, logger, maxTimeOffline, refreshPeriod, keepWindow, a => a.SequenceNumber!.Value, a => a.PackedAt, title)
+		{
+		}
 	}
 }

@@ -27,6 +27,19 @@ public record PickRecord(
     [property: ProtoMember(16)] int? PayslipId = null);
 
 /// <summary>
+/// A picker's place in the weigh-in order under a pick record: the sequence number given to the
+/// employee's pick at that time.
+/// </summary>
+[ProtoContract(SkipConstructor = true)]
+public record PickSequence(
+    [property: ProtoMember(1)] Guid PickSequenceGuid,
+    [property: ProtoMember(2)] int? PickSequenceId,
+    [property: ProtoMember(3)] Guid PickRecordGuid,
+    [property: ProtoMember(4)] int EmployeeId,
+    [property: ProtoMember(5)] DateTimeOffset PickedAt,
+    [property: ProtoMember(6)] int SequenceNumber);
+
+/// <summary>
 /// One numbered tray weighed in under a pick record.
 /// </summary>
 [ProtoContract(SkipConstructor = true)]

@@ -657,6 +657,18 @@ namespace Yummy.Client.DataStore
         }
 
         /// <summary>
+        /// The earliest effective date held, or null when no block is stored.
+        /// </summary>
+        public async Task<DateTime?> GetBeginning()
+        {
+            using (var db = new ClientDataStoreContext(fullPath))
+            {
+                if (!await db.Block.AnyAsync()) { return null; }
+                return await db.Block.MinAsync(a => a.EffectiveDate);
+            }
+        }
+
+        /// <summary>
         /// Removes only versions whose ExpiryDateCalc is set and earlier than the cutoff; the open
         /// latest version of each FieldNumber is never removed. Rows and cells go with their block
         /// through cascades.
