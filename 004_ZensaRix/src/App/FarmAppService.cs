@@ -75,7 +75,7 @@ namespace ZensaRix.App
         ILoggerFacade logger = logger;
         private readonly string localAppFolder = localAppFolder;
         private readonly IAppConfig localUserConfig = localUserConfig;
-        private readonly Yummy.Central.IClientCentralPalletNumberStore centralNumberStore;
+        private Yummy.Central.IClientCentralPalletNumberStore centralNumberStore;
         private string[] pcPermissions = pcPermissions;
         private readonly Yummy.Central.IOrganisationQuery orgQuery = orgQuery;
         private readonly IWorkerQuery workerQuery = workerQuery;
@@ -92,60 +92,60 @@ namespace ZensaRix.App
         private readonly IMessageStream messageStream = messageStream;
         private readonly FarmAppSettings farmApp = farmApp;
         private readonly IYummyApiTokenProvider tokenProvider = tokenProvider ?? throw new ArgumentNullException(nameof(tokenProvider));
-        private readonly Yummy.List.IFruitGradeQuery gradeQuery;
-        private readonly Yummy.List.IFruitSizeQuery sizeQuery;
-        private readonly Yummy.Work.IActivityQuery activityQuery;
-        private readonly Yummy.List.ICultivarQuery cultivarQuery;
-        private readonly Yummy.List.IDivisionQuery divisionQuery;
-        private readonly Yummy.List.IPunnetTypeQuery punnetQuery;
-        private readonly Yummy.Types.IBasicQuery<Yummy.Equipment.Vehicle, Guid> vehicleQuery;
-        private readonly Yummy.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery;
-        private readonly Yummy.Packing.ITrayPackingQuery trayPackingQuery;
-        private readonly Yummy.Employees.IEmployeeClient employeeQuery;
-        private readonly Yummy.Client.Work.WorkLocalQuery timesheetQuery;
-        private readonly Yummy.Client.Packing.PalletLocalQuery palletQuery;
-        private readonly Yummy.Client.Sales.SaleLocalQuery saleQuery;
-        private readonly Yummy.List.ICustomerQuery customerQuery;
-        private readonly Yummy.Contractors.IContractorQuery contractorQuery;
-        private readonly Yummy.Agronomy.IFieldQuery fieldQuery;
-        private readonly Yummy.Agronomy.IFieldQuery fieldWebQuery;
-        private readonly SimpleLocalQuery<Yummy.Agronomy.FieldSummary, int> fieldLocalQuery;
-        private readonly Yummy.Client.Agronomy.BlockLocalQuery blockQuery;
-        private readonly TrayDefinitionLocalQuery trayDefinitionLocalQuery;
-        private readonly Yummy.List.ILocationQuery locationQuery;
-        private readonly Yummy.List.IRunnerGrowerQuery runnerGrowerQuery;
-        private readonly Yummy.Performance.IPerformanceQuery performanceQuery;
-        private readonly Yummy.Agronomy.IProductionQuery productionQuery;
-        private readonly Yummy.Sales.ISalesReportingQuery salesReportingQuery;
-        private readonly Yummy.Picking.IPickingQuery pickingQuery;
-        private readonly Yummy.Client.Picking.DailyPickingWebQuery pickStatsQuery;
-        private readonly IPayrunQuery payrunQuery;
-        private readonly IPayslipQuery payslipQuery;
-        private readonly ISuperQuery superQuery;
-        private readonly IOrgConfigQuery orgConfigQuery;
-        private readonly Yummy.Client.Employees.BSBValidationQuery bsbQuery;
+        private readonly Yummy.List.IFruitGradeQuery gradeQuery = new FruitGradeWebQuery(apiClient);
+        private readonly Yummy.List.IFruitSizeQuery sizeQuery = new FruitSizeWebQuery(apiClient);
+        private Yummy.Work.IActivityQuery activityQuery;
+        private Yummy.List.ICultivarQuery cultivarQuery;
+        private Yummy.List.IDivisionQuery divisionQuery;
+        private readonly Yummy.List.IPunnetTypeQuery punnetQuery = new PunnetTypeWebQuery(apiClient);
+        private Yummy.Types.IBasicQuery<Yummy.Equipment.Vehicle, Guid> vehicleQuery;
+        private Yummy.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery;
+        private readonly Yummy.Packing.ITrayPackingQuery trayPackingQuery = new TrayPackingWebQuery(apiClient);
+        private Yummy.Employees.IEmployeeClient employeeQuery;
+        private Yummy.Client.Work.WorkLocalQuery timesheetQuery;
+        private Yummy.Client.Packing.PalletLocalQuery palletQuery;
+        private Yummy.Client.Sales.SaleLocalQuery saleQuery;
+        private readonly Yummy.List.ICustomerQuery customerQuery = new CustomerWebQuery(apiClient);
+        private readonly Yummy.Contractors.IContractorQuery contractorQuery = new ContractorWebQuery(apiClient);
+        private readonly Yummy.Agronomy.IFieldQuery fieldQuery = new FieldWebQuery(apiClient);
+        private readonly Yummy.Agronomy.IFieldQuery fieldWebQuery = new FieldWebQuery(apiClient);
+        private SimpleLocalQuery<Yummy.Agronomy.FieldSummary, int> fieldLocalQuery;
+        private Yummy.Client.Agronomy.BlockLocalQuery blockQuery;
+        private TrayDefinitionLocalQuery trayDefinitionLocalQuery;
+        private readonly Yummy.List.ILocationQuery locationQuery = new LocationWebQuery(apiClient);
+        private readonly Yummy.List.IRunnerGrowerQuery runnerGrowerQuery = new RunnerGrowersWebQuery(apiClient);
+        private readonly Yummy.Performance.IPerformanceQuery performanceQuery = new PerformanceWebQuery(apiClient);
+        private readonly Yummy.Agronomy.IProductionQuery productionQuery = new ProductionWebQuery(apiClient);
+        private readonly Yummy.Sales.ISalesReportingQuery salesReportingQuery = new SalesReportingWebQuery(apiClient);
+        private readonly Yummy.Picking.IPickingQuery pickingQuery = new PickingWebQuery(apiClient);
+        private readonly Yummy.Client.Picking.DailyPickingWebQuery pickStatsQuery = new DailyPickingWebQuery(apiClient);
+        private readonly IPayrunQuery payrunQuery = new PayrunWebQuery(apiClient);
+        private readonly IPayslipQuery payslipQuery = new PayslipWebQuery(apiClient);
+        private readonly ISuperQuery superQuery = new SuperWebQuery(apiClient);
+        private readonly IOrgConfigQuery orgConfigQuery = new OrgConfigWebQuery(apiClient);
+        private readonly Yummy.Client.Employees.BSBValidationQuery bsbQuery = new BSBValidationQuery(apiClient);
 
-        private readonly Yummy.Work.IWorkQuery workQuery;
-        private readonly Yummy.Picking.ICageQuery cageQuery;
-        private readonly IPayItemQuery payItemLiveQuery;
-        private readonly IPayItemQuery payItemPayslipQuery;
-        private readonly Yummy.Client.Work.TagNumberWebQuery tagNumberQuery;
-        private readonly Yummy.Employees.IEmployeeReportQuery employeeReportQuery;
-        private readonly Yummy.Client.Performance.HourlySessionWebQuery hourlySessionQuery;
-        private readonly Yummy.Client.Performance.PackPunnetSessionWebQuery packPunnetSessionQuery;
-        private readonly Yummy.Client.Performance.PackTraySessionWebQuery packTraySessionQuery;
-        private readonly Yummy.Client.Performance.PickSessionWebQuery pickSessionQuery;
-        private readonly Yummy.Client.Performance.PieceSessionWebQuery pieceSessionQuery;
-        private readonly Yummy.Performance.FullSessionQuery fullSessionQuery;
-        private readonly Yummy.Client.Performance.LightSessionWebQuery lightSessionQuery;
+        private Yummy.Work.IWorkQuery workQuery;
+        private readonly Yummy.Picking.ICageQuery cageQuery = new CageWebQuery(apiClient, logger);
+        private readonly IPayItemQuery payItemLiveQuery = new PayItemLiveWebQuery(apiClient);
+        private readonly IPayItemQuery payItemPayslipQuery = new PayItemPayslipWebQuery(apiClient);
+        private readonly Yummy.Client.Work.TagNumberWebQuery tagNumberQuery = new TagNumberWebQuery(apiClient);
+        private readonly Yummy.Employees.IEmployeeReportQuery employeeReportQuery = new EmployeeReportWebQuery(apiClient);
+        private readonly Yummy.Client.Performance.HourlySessionWebQuery hourlySessionQuery = new HourlySessionWebQuery(apiClient);
+        private readonly Yummy.Client.Performance.PackPunnetSessionWebQuery packPunnetSessionQuery = new PackPunnetSessionWebQuery(apiClient);
+        private readonly Yummy.Client.Performance.PackTraySessionWebQuery packTraySessionQuery = new PackTraySessionWebQuery(apiClient);
+        private readonly Yummy.Client.Performance.PickSessionWebQuery pickSessionQuery = new PickSessionWebQuery(apiClient);
+        private readonly Yummy.Client.Performance.PieceSessionWebQuery pieceSessionQuery = new PieceSessionWebQuery(apiClient);
+        private Yummy.Performance.FullSessionQuery fullSessionQuery;
+        private readonly Yummy.Client.Performance.LightSessionWebQuery lightSessionQuery = new LightSessionWebQuery(apiClient);
         private Func<Task<Yummy.Types.ResultMessage>> punnetTypeSyncerHandle;
         private Func<Task<Yummy.Types.ResultMessage>> cultivarSyncerHandle;
         private Func<Task<Yummy.Types.ResultMessage>> trayDefinitionSyncerHandle;
         private Func<Task<Yummy.Types.ResultMessage>> peopleSyncerHandle;
-        private readonly IPayrollCostQuery payrollCostQuery;
-        private readonly SaleNoteLocalGenerator saleNoteGenerator;
-        private readonly CommandWebQuery commandWebQuery;
-        private readonly IAppSettingsQuery settingsQuery;
+        private readonly IPayrollCostQuery payrollCostQuery = new PayrollCostWebQuery(apiClient);
+        private readonly SaleNoteLocalGenerator saleNoteGenerator = new SaleNoteLocalGenerator(localUserConfig, logger);
+        private readonly CommandWebQuery commandWebQuery = new CommandWebQuery(apiClient);
+        private readonly IAppSettingsQuery settingsQuery = new AppSettingsWebQuery(apiClient, messageStream, logger);
         private IEventSyncer eventSyncer;
         private ISyncMaster syncMaster;
         private IDisposable blockSyncRefreshSubscription;
@@ -250,6 +250,127 @@ namespace ZensaRix.App
             var clientCloudConnections = connectionManager.Connections;
             var clientCloudClient = new YummyWebApiClient(new Uri(clientCloudConnections.ApiRoot), logger, messageStream, tokenProvider);
             return new AppReleaseManifestWebQuery(clientCloudClient, "agrapi");
+        }
+        /// <summary>
+        /// Builds the farm's local queries with the syncers that fill them, starts the policy sync
+        /// master and the event syncer, hands the farm to the Blazor host, loads the performance
+        /// screen settings and composes the screens into the main view model. The main view model
+        /// runs the first sync when it is initialised.
+        /// </summary>
+        public async Task<MainViewModel> Compose()
+        {
+            logger.LogInfo("FMS farm open: composing queries and syncers for {0}", organisation.Code);
+            var syncItems = this.ComposeQueriesAndSyncers();
+            this.syncMaster = new PolicySyncMaster(syncItems, connectionManager, logger);
+
+            var eventStore = new ClientEventStore(dbPath, logger);
+            var busClient = new Talredex.Client.Azure.AzureServiceBusClientV2(connectionManager.Connections.FieldBusSender, connectionManager.Connections.FieldAppQueueName, logger);
+            this.eventSyncer = new AzureEventStoreSyncer(busClient, farmApp.CurrentVersion.ToString(), eventStore, messageStream, logger,
+                Environment.ProcessId, organisation.Code, yu.Username, farmApp.StationName, connectionManager);
+            MessageConfig.RegisterMainStreamConsumers(messageStream, eventStore, eventSyncer, organisation, new CommandWebClient(apiClient), logger);
+            this.localDataRefreshCoordinator = new LocalDataRefreshCoordinator(messageStream, () => this.eventSyncer, this.peopleSyncerHandle, logger);
+
+            var dashboardComposition = await dashboardCompositionService.ComposeAsync(farmApp, workerQuery);
+            blazorHostState.SetFarm(farmApp, apiClient, lightSessionQuery, productionQuery, punnetIssueQuery, syncMaster,
+                employeeQuery as Yummy.Employees.IEmployeeQuery, contractorQuery, messageStream, commander, connectionManager.Connections,
+                blockQuery, locationQuery, cultivarQuery, runnerGrowerQuery, dashboardComposition);
+
+            await this.LoadPerformanceScreenConfiguration();
+            var screens = this.ComposeAppScreens();
+            var updater = new FMSUpdateService(farmApp, connectionManager.Connections, logger,
+                System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant(), this.CreateReleaseManifestQuery());
+
+            this.eventSyncer.Start();
+            this.mainVM = new MainViewModel(syncMaster, eventSyncer, screens, updater, messageStream, logger, logFilePath);
+            return this.mainVM;
+        }
+
+        /// <summary>
+        /// Each reference list is kept in the farm database and answered from a memory store that
+        /// its syncer refreshes, so the local query and the syncer share the store pair. The keep
+        /// windows are the ones the sync policy names: 28 days of timesheets and packed trays, two
+        /// years of pallets, twenty years of blocks and sales.
+        /// </summary>
+        private IEnumerable<PolicySyncItem> ComposeQueriesAndSyncers()
+        {
+            var listRefresh = TimeSpan.FromMinutes(30);
+            var listOffline = TimeSpan.FromDays(30);
+            var windowRefresh = TimeSpan.FromMinutes(5);
+            var windowOffline = TimeSpan.FromDays(1);
+            var backgroundRefresh = TimeSpan.FromMinutes(10);
+            var backgroundOffline = TimeSpan.FromDays(7);
+            var twentyYears = TimeSpan.FromDays(365 * 20);
+
+            var divStore = new SqliteBasicDatastore<Yummy.List.Division, string>(dbPath, logger, a => a.DivisionCode);
+            var divMemory = new BasicMemoryStore<Yummy.List.Division, string>(a => a.DivisionCode);
+            this.divisionQuery = new DivisionLocalQuery(divStore, divMemory);
+            var divSyncer = new DivisionSyncSlave(divStore, divMemory, apiClient, new DivisionWebQuery(apiClient), logger, listOffline, listRefresh, "Divisions");
+
+            var gradeSyncer = new FruitGradeSyncSlave(new FruitGradeDataStore(dbPath, logger), new FruitGradeMemoryStore(), apiClient, new FruitGradeWebQuery(apiClient), logger, listOffline, listRefresh, "Fruit grades");
+            var sizeSyncer = new FruitSizeSyncSlave(new FruitSizeDataStore(dbPath, logger), new FruitSizeMemoryStore(), apiClient, new FruitSizeWebQuery(apiClient), logger, listOffline, listRefresh, "Fruit sizes");
+            var punnetTypeSyncer = new PunnetTypeSyncSlave(new PunnetTypeDataStore(dbPath, logger), new PunnetTypeMemoryStore(), apiClient, new PunnetTypeWebQuery(apiClient), logger, listOffline, listRefresh, "Punnet types");
+            this.punnetTypeSyncerHandle = punnetTypeSyncer.PullAll;
+
+            var cultStore = new SqliteBasicDatastore<Yummy.List.Cultivar, Guid>(dbPath, logger, a => a.CultivarGuid);
+            var cultMemory = new BasicMemoryStore<Yummy.List.Cultivar, Guid>(a => a.CultivarGuid);
+            this.cultivarQuery = new CultivarLocalQuery(cultStore, cultMemory);
+            var cultSyncer = new CultivarSyncSlave(cultStore, cultMemory, apiClient, new CultivarWebQuery(apiClient), logger, listOffline, listRefresh, "Cultivars");
+            this.cultivarSyncerHandle = cultSyncer.PullAll;
+
+            var fieldSummaryStore = new SqliteBasicDatastore<Yummy.Agronomy.FieldSummary, int>(dbPath, logger, a => a.FieldNumber);
+            var fieldSummaryMemory = new BasicMemoryStore<Yummy.Agronomy.FieldSummary, int>(a => a.FieldNumber);
+            this.fieldLocalQuery = new SimpleLocalQuery<Yummy.Agronomy.FieldSummary, int>(fieldSummaryStore, fieldSummaryMemory);
+            var fieldSummarySyncer = new FieldSummarySyncSlave(fieldSummaryStore, fieldSummaryMemory, apiClient, new FieldWebQuery(apiClient), logger, listOffline, listRefresh, "Fields");
+
+            var trayDefStore = new TrayDefinitionDatastore(dbPath, logger);
+            var trayDefMemory = new BasicMemoryStore<Yummy.Picking.TrayDefinition, int>(a => a.Id);
+            this.trayDefinitionLocalQuery = new TrayDefinitionLocalQuery(trayDefStore, trayDefMemory);
+            var trayDefSyncer = new TrayDefinitionSyncSlave(trayDefStore, trayDefMemory, apiClient, new TrayDefinitionWebQuery(apiClient), logger, listOffline, listRefresh, "Tray definitions");
+            this.trayDefinitionSyncerHandle = trayDefSyncer.PullAll;
+
+            var vehicleStore = new SqliteBasicDatastore<Yummy.Equipment.Vehicle, Guid>(dbPath, logger, a => a.VehicleGuid);
+            this.vehicleQuery = new SimpleLocalQuery<Yummy.Equipment.Vehicle, Guid>(vehicleStore, new BasicMemoryStore<Yummy.Equipment.Vehicle, Guid>(a => a.VehicleGuid));
+
+            var activityStore = new ActivitiesDatastore(dbPath, logger);
+            var activityMemory = new ActivitiesMemoryStore();
+            var activitySyncer = new ActivitiesSyncSlave(activityStore, activityMemory, apiClient, new TimesheetActivityWebQuery(apiClient), logger, listOffline, listRefresh, "Activities");
+            var timesheetStore = new TimesheetDatastore(dbPath, logger, TimeSpan.FromDays(28));
+            var timesheetMemory = new TimesheetMemoryStore(TimeSpan.FromDays(28));
+            var timesheetWebQuery = new TimesheetWebQuery(apiClient);
+            this.timesheetQuery = new WorkLocalQuery(activityStore, activityMemory, timesheetStore, timesheetWebQuery, apiClient);
+            this.workQuery = this.timesheetQuery;
+            this.activityQuery = this.timesheetQuery;
+            var timesheetSyncer = new TimesheetSyncSlave(timesheetStore, timesheetMemory, apiClient, timesheetWebQuery, logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Timesheets");
+
+            var employeeStore = new EmployeeDataStore(dbPath, logger);
+            var employeeMemory = new EmployeeMemoryStore();
+            this.employeeQuery = new EmployeeLocalQuery(employeeStore, employeeMemory, new EmployeeWebQuery(apiClient), null);
+            var employeeSyncer = new FreshEmployeeSyncSlave(employeeStore, employeeMemory, apiClient, new EmployeeSummarySyncBatchWebQuery(apiClient), logger, windowOffline, windowRefresh, "Employees");
+            this.peopleSyncerHandle = employeeSyncer.PullChanges;
+
+            var packedTraySyncer = new PackedTraySyncSlave(new PackedTrayDatastore(dbPath, logger, TimeSpan.FromDays(28)), new PackedTrayMemoryStore(TimeSpan.FromDays(28)), apiClient, new PackedTrayWebQuery(apiClient), logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Packed trays");
+
+            var (blocks, blockSyncer) = new BlockDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, twentyYears).Create();
+            this.blockQuery = (BlockLocalQuery)blocks;
+            // Blazor's block setup page shows blocks from the local store, so it reloads after each
+            // block sync that changed them.
+            this.blockSyncRefreshSubscription = blockSyncer.DataChanged.Subscribe(_ => blazorHostState.RequestBlocksSetupRefresh());
+
+            var palletFactory = new PalletDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, TimeSpan.FromDays(365 * 2), TimeSpan.FromDays(365 * 2), organisation.Code);
+            var (pallets, palletSyncer) = palletFactory.Create(messageStream, farmApp, () => this.eventSyncer);
+            palletFactory.RegisterEvents(messageStream);
+            this.palletQuery = pallets;
+            this.centralNumberStore = palletFactory.CentralNumberStore;
+
+            var saleFactory = new SaleDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, twentyYears);
+            var (sales, saleSyncer) = saleFactory.Create(messageStream);
+            this.saleQuery = sales;
+
+            this.punnetIssueQuery = new PunnetIssueLocalQuery(new PackingPunnetDatastore(dbPath, logger), new PunnetIssueWebQuery(apiClient), new PackingPunnetMemStore());
+            this.fullSessionQuery = new FullSessionQuery(hourlySessionQuery, packPunnetSessionQuery, packTraySessionQuery, pickSessionQuery, pieceSessionQuery);
+
+            return CreateFmsPolicySyncItems(divSyncer, gradeSyncer, sizeSyncer, punnetTypeSyncer, activitySyncer, cultSyncer, employeeSyncer,
+                timesheetSyncer, packedTraySyncer, fieldSummarySyncer, trayDefSyncer, palletSyncer, saleSyncer, blockSyncer);
         }
         /// <summary>
         /// Builds the navigation menu for the signed-in user. Home is always added. Financial,
