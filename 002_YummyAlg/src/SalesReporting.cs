@@ -10,16 +10,6 @@ using Yummy.Types;
 namespace Yummy.Alg;
 
 /// <summary>
-/// The trays and sales of one punnet type in one week.
-/// </summary>
-public record PunnetSaleWeek(YummyWeek Week, int PunnetTypeId, int TrayCount, decimal Sales);
-
-/// <summary>
-/// One week of sales laid out over the punnet types given, paired by index.
-/// </summary>
-public record PunnetSaleWeekMatrix(YummyWeek Week, PunnetType[] PunnetTypes, int[] TrayCounts, decimal[] Sales);
-
-/// <summary>
 /// Punnet sales grouped into weeks and laid out by punnet type.
 /// </summary>
 public static partial class SalesReporting

@@ -357,7 +357,7 @@ namespace ZensaRix.Payroll
             }
         }
         public ObservableCollection<PayslipItemViewModel> PayslipItems { get; private set; }
-        public ObservableCollection<PayeeItemTotalDisplay> ItemsYtd { get; private set; }
+        public ObservableCollection<PayeeItemTotal> ItemsYtd { get; private set; }
         public ObservableCollection<PayeeEntitlementDisplay> Entitlements { get; private set; }
         public ObservableCollection<EmployeeAccountBalance> Accounts { get; private set; }
         public ObservableCollection<SessionPieceworkRecord> PieceworkRecords { get; private set; }
