@@ -66,6 +66,54 @@ public class EmploymentToolsTests
     }
 
     [Fact]
+    public async Task Conditions_PreviewsANewLevelForTheSelectedWorkersOfLastWeeksPayrunAndQueuesIt()
+    {
+        var source = new WorkspaceSource();
+        var commander = new Commander();
+        await using var context = Create(source, commander);
+
+        var tool = context.Render<EmploymentConditionsChange>();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent == "Scan").Click());
+        tool.WaitForElement(".conditions-table-wrap input[type=checkbox]").Change(true);
+        tool.FindAll(".conditions-change select")[2].Change("Level 2");
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent.StartsWith("Confirm and queue")).Click());
+
+        var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+        Assert.Equal((monday.AddDays(-7), monday.AddDays(-1)), source.ConditionScans[0]);
+        var request = Assert.Single(source.ConditionPreviews);
+        Assert.Equal([5], request.EmployeeIds);
+        Assert.Equal(("Level 2", ""), (request.Amendment.ClassificationLevel, request.Amendment.TaxType));
+        Assert.Single(commander.QueuedConditions);
+        tool.WaitForAssertion(() => Assert.Contains("Employment command completed successfully.", tool.Markup));
+    }
+
+    [Fact]
+    public async Task HostAllocation_PreviewsTheSelectedHomeWorkersOnTheTargetHostAndQueuesThem()
+    {
+        var source = new WorkspaceSource();
+        var commander = new Commander();
+        await using var context = Create(source, commander);
+
+        var tool = context.Render<HostAllocationView>();
+        tool.WaitForElement(".host-allocation-filters select").Change("HOST2");
+        tool.FindAll(".host-chips button").Single(button => button.TextContent == "Host One").Click();
+        tool.FindAll("button").Single(button => button.TextContent == "Scan workers").Click();
+        tool.WaitForElement(".host-allocation-table input[type=checkbox]").Change(true);
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent == "Confirm and queue").Click());
+
+        var cohort = source.Cohorts[0];
+        Assert.Equal(["HOST1"], cohort.SourceHostOrganisationCodes);
+        Assert.Equal(("HOST2", true), (cohort.TargetHostOrganisationCode, cohort.RequireRecentActivity));
+        var preview = Assert.Single(source.Allocations);
+        Assert.Equal(5, Assert.Single(preview.Employees).HomeEmployeeId);
+        Assert.Equal(DayOfWeek.Monday, preview.EmploymentStartDate.DayOfWeek);
+        Assert.Equal("HOST2", Assert.Single(commander.QueuedAllocations).TargetHostOrganisationCode);
+        tool.WaitForAssertion(() => Assert.Contains("Host allocation completed.", tool.Markup));
+    }
+
+    [Fact]
     public async Task CheckAndRepair_ScansAnOrganisationAndQueuesTheSelectedRepairs()
     {
         var alignment = new Alignment();
@@ -123,6 +171,10 @@ public class EmploymentToolsTests
     {
         public List<EmploymentTerminationPreviewRequest> Terminations { get; } = [];
         public List<EmploymentBulkPreviewRequest> Moves { get; } = [];
+        public List<(DateTime From, DateTime Through)> ConditionScans { get; } = [];
+        public List<EmploymentConditionsPreviewRequest> ConditionPreviews { get; } = [];
+        public List<HostAllocationCohortRequest> Cohorts { get; } = [];
+        public List<HostAllocationPreviewRequest> Allocations { get; } = [];
 
         public Task<EmploymentBulkOptionsPayload> GetBulkOptionsAsync(CancellationToken cancellationToken = default) =>
             Task.FromResult(new EmploymentBulkOptionsPayload([
@@ -144,14 +196,41 @@ public class EmploymentToolsTests
             return Task.FromResult(new EmploymentBulkPreviewPayload([new EmploymentBulkPreviewItem(5, "Ann Lee", 3, "Labour Co", 4, "Crew Ltd", 40, request.StartDate, "", "", "", null, true, false, "Moves", [])]));
         }
 
-        public Task<HostAllocationOptionsPayload> GetHostAllocationOptionsAsync(CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<HostAllocationCohortPayload> GetHostAllocationCohortAsync(HostAllocationCohortRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<HostAllocationPreviewPayload> PreviewHostAllocationAsync(HostAllocationPreviewRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<HostAllocationOptionsPayload> GetHostAllocationOptionsAsync(CancellationToken cancellationToken = default) =>
+            Task.FromResult(new HostAllocationOptionsPayload([new HostAllocationHostOption("HOST1", "Host One", [7]), new HostAllocationHostOption("HOST2", "Host Two", [7])], HomeOrganisationCode: "FARM1"));
+
+        public Task<HostAllocationCohortPayload> GetHostAllocationCohortAsync(HostAllocationCohortRequest request, CancellationToken cancellationToken = default)
+        {
+            Cohorts.Add(request);
+            return Task.FromResult(new HostAllocationCohortPayload([new HostAllocationCandidate(5, 900, "Ann Lee", 7, DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-1), ["HOST1"], false, null, "Not allocated")], request.From, DateTime.Today));
+        }
+
+        public Task<HostAllocationPreviewPayload> PreviewHostAllocationAsync(HostAllocationPreviewRequest request, CancellationToken cancellationToken = default)
+        {
+            Allocations.Add(request);
+            var readiness = new WorkerIntakeReadiness(default, default, "Ready", [], [], [], [], [], [], 900, 5, null, "FARM1", "HOST2", 7, false);
+            return Task.FromResult(new HostAllocationPreviewPayload("FARM1", "HOST2", [
+                new HostAllocationPreviewItem(5, 900, "Ann Lee", 7, 40, request.EmploymentStartDate, false, true, HostAllocationResolution.Automatic, "Allocates", readiness)]));
+        }
+
         public Task<HostAllocationHomeGapCountsPayload> GetHomeGapCountsAsync(DateTime from, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<HostAllocationHomeGapScanPayload> ScanHomeGapsAsync(string hostOrganisationCode, DateTime from, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<HostAllocationReversePreviewPayload> PreviewReverseAllocationAsync(HostAllocationReversePreviewRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<EmploymentConditionsCandidatesPayload> GetConditionsCandidatesAsync(DateTime periodFrom, DateTime periodThrough, DateTime effectiveDate, int? sourceContractorId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<EmploymentConditionsPreviewPayload> PreviewConditionsAsync(EmploymentConditionsPreviewRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentConditionsCandidatesPayload> GetConditionsCandidatesAsync(DateTime periodFrom, DateTime periodThrough, DateTime effectiveDate, int? sourceContractorId, CancellationToken cancellationToken = default)
+        {
+            ConditionScans.Add((periodFrom, periodThrough));
+            return Task.FromResult(new EmploymentConditionsCandidatesPayload([
+                new EmploymentConditionsCandidate(5, "Ann Lee", EmploymentConditionsCohortReason.Worked, 3, "Labour Co", 30, DateTime.Today.AddDays(-60), null, null, false, effectiveDate, effectiveDate, DateTime.Today.AddDays(-60), "res", "C", "Level 1", null, 25m, 25m, false, "")],
+                periodFrom, periodThrough, effectiveDate));
+        }
+
+        public Task<EmploymentConditionsPreviewPayload> PreviewConditionsAsync(EmploymentConditionsPreviewRequest request, CancellationToken cancellationToken = default)
+        {
+            ConditionPreviews.Add(request);
+            return Task.FromResult(new EmploymentConditionsPreviewPayload([
+                new EmploymentConditionsPreviewItem(5, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), request.EffectiveDate, request.EffectiveDate, null, "res", "C", "Level 1", null, "res", "C", "Level 2", null, true, false, "Level up", [])]));
+        }
+
         public Task<EmploymentWorkspaceEmployeeSearchPayload> SearchEmployeesAsync(string search, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<EmploymentWorkspaceDetailPayload> GetEmployeeAsync(int employeeId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<EmployeeEmploymentDeepScanPayload> DeepScanEmployeeAsync(int employeeId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
@@ -161,6 +240,8 @@ public class EmploymentToolsTests
     private sealed class Commander : IEmploymentWorkspaceCommander
     {
         public List<EmploymentTerminationPreviewPayload> QueuedTerminations { get; } = [];
+        public List<EmploymentConditionsPreviewPayload> QueuedConditions { get; } = [];
+        public List<HostAllocationPreviewPayload> QueuedAllocations { get; } = [];
         public bool CanSubmit => true;
 
         public Task<EmploymentBulkQueueResult> QueueTerminationsAsync(EmploymentTerminationPreviewPayload preview, CancellationToken cancellationToken = default)
@@ -178,7 +259,12 @@ public class EmploymentToolsTests
         public Task<IReadOnlyList<EmploymentBulkQueuedCommand>> FindActiveBulkTransitionsAsync(CancellationToken cancellationToken = default) =>
             Task.FromResult<IReadOnlyList<EmploymentBulkQueuedCommand>>([]);
 
-        public Task<EmploymentBulkQueueResult> QueueHostAllocationAsync(HostAllocationPreviewPayload preview, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        public Task<EmploymentBulkQueueResult> QueueHostAllocationAsync(HostAllocationPreviewPayload preview, CancellationToken cancellationToken = default)
+        {
+            QueuedAllocations.Add(preview);
+            return Task.FromResult(new EmploymentBulkQueueResult(true, "Queued.", new EmploymentBulkQueuedCommand(Guid.NewGuid(), preview.Items.Count)));
+        }
+
         public Task<EmploymentBulkQueueResult> QueueReverseHostAllocationAsync(HostAllocationHomeGap employee, HostAllocationReverseSelection action, DateTime employmentStartDate, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<EmploymentBulkQueueResult> QueueHostIdentityCorrectionAsync(CorrectHostAllocationIdentityCommand command, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<EmploymentBulkQueueResult> QueueHostEmployeeIdentityLinkAsync(LinkHostEmployeeToHomeWorkerCommand command, CancellationToken cancellationToken = default) => throw new NotSupportedException();
@@ -186,7 +272,12 @@ public class EmploymentToolsTests
         public Task<EmploymentWorkspaceCommandResult> RemovePayTransitionAsync(int employeeId, DateTime effectiveDate, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<EmploymentWorkspaceCommandResult> ReconcilePayTimelineAsync(EmploymentPayTimelineReconciliationRequest request, CancellationToken cancellationToken = default) => throw new NotSupportedException();
         public Task<EmploymentWorkspaceCommandResult> PrepareConditionsComparisonAsync(int homeEmployeeId, int expectedEmployerId, CancellationToken cancellationToken = default) => throw new NotSupportedException();
-        public Task<EmploymentBulkQueueResult> QueueConditionsAsync(EmploymentConditionsPreviewPayload preview, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+
+        public Task<EmploymentBulkQueueResult> QueueConditionsAsync(EmploymentConditionsPreviewPayload preview, CancellationToken cancellationToken = default)
+        {
+            QueuedConditions.Add(preview);
+            return Task.FromResult(new EmploymentBulkQueueResult(true, "Queued.", new EmploymentBulkQueuedCommand(Guid.NewGuid(), preview.Items.Count)));
+        }
     }
 
     /// <summary>Stands in for the host's FmsEmploymentAlignmentSource and FmsEmploymentAlignmentRepairer.</summary>

@@ -10,7 +10,10 @@ using Talredex.Central;
 using Xunit;
 using Yummy.Dashboard;
 using Yummy.Packing.PunnetIssue;
+using Yummy.Performance;
+using Yummy.Picking;
 using Yummy.Types;
+using Yummy.Work;
 using static Program.Tests.FarmRulesTests;
 
 namespace Program.Tests;
@@ -125,6 +128,34 @@ public class FarmPagesTests
     }
 
     [Fact]
+    public async Task PickingSessions_LoadsTheLastWeek_ListsTheSelectedSessionsFastestPickersFirst_AndExportsThem()
+    {
+        var session = new PickSession(12, "Morning", DateTime.Today, "D1", "Berries", 5, "North", 3, "Picking", 3, "Labour Co", [], 2, DateTimeOffset.Now.AddHours(-4), null, true, "piece", WorkSourceTable.PickRecord);
+        var query = new SessionsQuery([session], [Picker(1, "Ann Lee", 40m), Picker(2, "Bob Kay", 60m)]);
+        await using var context = Create(services => services.AddSingleton<IPickingSessionsPageQuery>(query));
+        var download = context.JSInterop.SetupVoid("NorraRelFarmPickingResources.download", _ => true);
+
+        var page = context.Render<PickingSessionsContent>();
+        page.WaitForElement(".session-list-panel tbody tr").Click();
+        page.WaitForAssertion(() => Assert.Equal(["Bob Kay", "Ann Lee"], page.FindAll(".picker-list-panel tbody tr td:first-child").Select(cell => cell.TextContent)));
+        page.FindAll("button").Single(button => button.TextContent.Trim() == "Export Performance").Click();
+
+        Assert.Equal((DateOnly.FromDateTime(DateTime.Today.AddDays(-6)), DateOnly.FromDateTime(DateTime.Today)), Assert.Single(query.Ranges));
+        Assert.Same(session, Assert.Single(query.Selected));
+        page.WaitForAssertion(() => Assert.Single(download.Invocations));
+        var call = download.Invocations.Single();
+        Assert.Equal($"picking-session-{DateTime.Today:yyyy-MM-dd}-performance.xlsx", call.Arguments[0]);
+        using var workbook = new MemoryStream(Convert.FromBase64String((string)call.Arguments[1]!));
+        var rows = workbook.Query(useHeaderRow: false).Cast<IDictionary<string, object>>().Select(row => row.Values.Select(value => value?.ToString()).ToArray()).ToArray();
+        Assert.Equal(("Kgs Per Hour", "Bob Kay", "15"), (rows[0][9], rows[1][1], rows[1][9]));
+    }
+
+    /// <summary>A picker who picked the given kilograms over four clocked hours.</summary>
+    private static PerfPicker Picker(int employeeId, string name, decimal kgs) =>
+        new(employeeId, name, 3, null, "Labour Co", [new PerfWorkerUnit(1, "Bin", [new PayVariantQuantity(0, "Kgs", kgs)], 0, 1m)], [],
+            [new WorkerTime(null, DateTime.Today.AddHours(8), DateTime.Today.AddHours(12), 0m, true, true, true)], 25m, "C", null, 0, null, true, true);
+
+    [Fact]
     public async Task DashboardTabs_OverviewShowsTodayAndAwolMutesAWorker()
     {
         var awol = new AwolDashboardSummaryPayload(DateOnly.FromDateTime(DateTime.Today), DateOnly.FromDateTime(DateTime.Today.AddDays(-13)), DateOnly.FromDateTime(DateTime.Today), 1, 1, 12,
@@ -159,6 +190,25 @@ public class FarmPagesTests
     {
         public Task<PunnetPackingSeasonPerformanceWindowRead?> GetSeasonPerformanceAsync(OrgSumm organisation, YummySeason season, CancellationToken cancellationToken = default) =>
             Task.FromResult<PunnetPackingSeasonPerformanceWindowRead?>(read);
+    }
+
+    /// <summary>Stands in for the host's picking sessions query.</summary>
+    private sealed class SessionsQuery(IReadOnlyList<PickSession> sessions, IReadOnlyList<PerfPicker> pickers) : IPickingSessionsPageQuery
+    {
+        public List<(DateOnly Start, DateOnly End)> Ranges { get; } = [];
+        public List<PickSession> Selected { get; } = [];
+
+        public Task<IReadOnlyList<PickSession>> GetSessionsAsync(OrgSumm organisation, DateOnly startDate, DateOnly endDate, CancellationToken cancellationToken = default)
+        {
+            Ranges.Add((startDate, endDate));
+            return Task.FromResult(sessions);
+        }
+
+        public Task<IReadOnlyList<PerfPicker>> GetPickerPerformanceAsync(OrgSumm organisation, PickSession session, CancellationToken cancellationToken = default)
+        {
+            Selected.Add(session);
+            return Task.FromResult(pickers);
+        }
     }
 
     /// <summary>Stands in for the host's FmsBlocksSetupPeriodPlanner.</summary>
