@@ -58,19 +58,19 @@ public sealed class FmsBlocksSetupBoundaryAdjuster : IBlocksSetupBoundaryAdjuste
 
         return new BlocksSetupBoundaryPreview(
             request,
-            fieldNumber: preview.FieldNumber,
-            previousBlockName: preview.PreviousBlockName,
-            targetBlockName: preview.TargetBlockName,
-            transferFrom: DateOnly.FromDateTime(preview.TransferFrom),
-            transferTo: DateOnly.FromDateTime(preview.TransferTo),
-            sourceBlockId: preview.SourceBlockId,
-            destinationBlockId: preview.DestinationBlockId,
-            pickRecordCount: preview.PickRecordCount,
-            structuredPickRecordCount: preview.StructuredPickRecordCount,
-            teamPickCount: preview.TeamPickCount,
-            pieceRecordCount: preview.PieceRecordCount,
-            invalidPickRecordCount: preview.InvalidPickRecordCount,
-            blockers: preview.Blockers?.ToArray() ?? []);
+            FieldNumber: preview.FieldNumber,
+            PreviousBlockName: preview.PreviousBlockName,
+            TargetBlockName: preview.TargetBlockName,
+            TransferFrom: DateOnly.FromDateTime(preview.TransferFrom),
+            TransferTo: DateOnly.FromDateTime(preview.TransferTo),
+            SourceBlockId: preview.SourceBlockId,
+            DestinationBlockId: preview.DestinationBlockId,
+            PickRecordCount: preview.PickRecordCount,
+            StructuredPickRecordCount: preview.StructuredPickRecordCount,
+            TeamPickCount: preview.TeamPickCount,
+            PieceRecordCount: preview.PieceRecordCount,
+            InvalidPickRecordCount: preview.InvalidPickRecordCount,
+            Blockers: preview.Blockers?.ToArray() ?? []);
     }
 
     public async Task<BlocksSetupBoundaryResult> ApplyAsync(

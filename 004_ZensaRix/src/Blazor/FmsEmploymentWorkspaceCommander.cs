@@ -72,10 +72,10 @@ public sealed class FmsEmploymentWorkspaceCommander : IEmploymentWorkspaceComman
                     item.WorkerId!.Value,
                     item.ExpectedEmployerId!.Value,
                     item.HostContractorId!.Value,
-                    item.Resolution == HostAllocationResolution.Link,
-                    item.Resolution is HostAllocationResolution.Reactivate or HostAllocationResolution.ReactivateOrDuplicate,
-                    item.Resolution == HostAllocationResolution.CreateDuplicate,
-                    item.Resolution == HostAllocationResolution.ReactivateOrDuplicate)).ToArray());
+                    item.Resolution == HostAllocationResolution.SwitchExistingHostEmployeeToSelectedContractor,
+                    item.Resolution is HostAllocationResolution.CreateHostEmploymentRecord or HostAllocationResolution.UpdateExistingHostEmployeeAndCreateEmployment,
+                    item.Resolution == HostAllocationResolution.AddAsNewHostEmployee,
+                    item.Resolution == HostAllocationResolution.UpdateExistingHostEmployeeAndCreateEmployment)).ToArray());
             var result = await commander.Queue(command);
             // The returned handle carries the command's MessageGuid and the item count, which are
             // used for later progress polling.
@@ -123,15 +123,15 @@ public sealed class FmsEmploymentWorkspaceCommander : IEmploymentWorkspaceComman
                     homeContractorId,
                     employmentStartDate.Date,
                     employee.WorkerId,
-                    action.Resolution == HostAllocationReverseResolution.LinkExistingHomeEmployee ? action.SelectedWorkerId : null,
-                    action.Resolution == HostAllocationReverseResolution.LinkExistingHomeEmployee ? action.SelectedHomeEmployeeId : null,
-                    action.Resolution is HostAllocationReverseResolution.CreateHomeEmployee or HostAllocationReverseResolution.RelinkWorker,
-                    action.Resolution == HostAllocationReverseResolution.RelinkWorker,
-                    action.Resolution is HostAllocationReverseResolution.CreateHomeEmployee or HostAllocationReverseResolution.RelinkWorker,
-                    action.HomePlacementResolution == HostAllocationResolution.Link,
-                    action.HomePlacementResolution is HostAllocationResolution.Reactivate or HostAllocationResolution.ReactivateOrDuplicate,
-                    action.HomePlacementResolution == HostAllocationResolution.CreateDuplicate,
-                    action.HomePlacementResolution == HostAllocationResolution.ReactivateOrDuplicate)]);
+                    action.Resolution == HostAllocationReverseResolution.LinkExistingWorker ? action.SelectedWorkerId : null,
+                    action.Resolution == HostAllocationReverseResolution.LinkExistingWorker ? action.SelectedHomeEmployeeId : null,
+                    action.Resolution is HostAllocationReverseResolution.CreateWorkerAndHomeEmployee or HostAllocationReverseResolution.CreateSeparateWorkerAndHomeEmployee,
+                    action.Resolution == HostAllocationReverseResolution.CreateSeparateWorkerAndHomeEmployee,
+                    action.Resolution is HostAllocationReverseResolution.CreateWorkerAndHomeEmployee or HostAllocationReverseResolution.CreateSeparateWorkerAndHomeEmployee,
+                    action.HomePlacementResolution == HostAllocationResolution.SwitchExistingHostEmployeeToSelectedContractor,
+                    action.HomePlacementResolution is HostAllocationResolution.CreateHostEmploymentRecord or HostAllocationResolution.UpdateExistingHostEmployeeAndCreateEmployment,
+                    action.HomePlacementResolution == HostAllocationResolution.AddAsNewHostEmployee,
+                    action.HomePlacementResolution == HostAllocationResolution.UpdateExistingHostEmployeeAndCreateEmployment)]);
             var result = await commander.Queue(command);
             return result.Success
                 ? new(true, "Queued the Home allocation action. Monitoring progress...", new(command.MessageGuid, 1))
@@ -241,7 +241,7 @@ public sealed class FmsEmploymentWorkspaceCommander : IEmploymentWorkspaceComman
 
         try
         {
-            var result = await messageStream.SendAsync<RemoveEmploymentPayTransitionCommand>(new(Guid.NewGuid(), employeeId, effectiveDate));
+            var result = await messageStream.SendAsync(new RemoveEmploymentPayTransitionCommand(Guid.NewGuid(), employeeId, effectiveDate));
             return new(result.Success, result.Success ? "The redundant pay transition was removed." : result.Message);
         }
         catch (Exception ex)
@@ -306,8 +306,8 @@ public sealed class FmsEmploymentWorkspaceCommander : IEmploymentWorkspaceComman
 
         try
         {
-            var result = await messageStream.SendAsync<PrepareEmploymentConditionsComparisonCommand>(
-                new(Guid.NewGuid(), homeEmployeeId, expectedEmployerId));
+            var result = await messageStream.SendAsync(
+                new PrepareEmploymentConditionsComparisonCommand(Guid.NewGuid(), homeEmployeeId, expectedEmployerId));
             return new(
                 result.Success,
                 result.Success ? "Legacy employment prerequisites were prepared from each farm's own data." : result.Message);

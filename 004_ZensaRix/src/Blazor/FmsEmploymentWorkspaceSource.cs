@@ -80,7 +80,7 @@ public sealed class FmsEmploymentWorkspaceSource : IEmploymentWorkspaceSource
                 "people/employment/host-allocation/cohort",
                 request,
                 SerializationMethod.SystemTextJson,
-                timeoutSeconds: 120);
+                timeout: 120);
             // SuccessWithValue must be checked before Result is read. Result is only non-null on
             // that branch, so the null-forgiving operator is only applied there. On failure the
             // server's own message is passed through unchanged.
@@ -112,7 +112,7 @@ public sealed class FmsEmploymentWorkspaceSource : IEmploymentWorkspaceSource
                 "people/employment/host-allocation/preview",
                 request,
                 SerializationMethod.SystemTextJson,
-                timeoutSeconds: 120);
+                timeout: 120);
             return result.SuccessWithValue
                 ? result.Result!
                 : new HostAllocationPreviewPayload(string.Empty, request.Cohort.TargetHostOrganisationCode, Array.Empty<HostAllocationPreviewItem>(), result.Message);
@@ -185,7 +185,7 @@ public sealed class FmsEmploymentWorkspaceSource : IEmploymentWorkspaceSource
                 "people/employment/host-allocation/home-gaps/preview",
                 request,
                 SerializationMethod.SystemTextJson,
-                timeoutSeconds: 120);
+                timeout: 120);
             return result.SuccessWithValue
                 ? result.Result!
                 : new HostAllocationReversePreviewPayload(string.Empty, request.HostOrganisationCode, Array.Empty<HostAllocationReversePreviewItem>(), result.Message);
@@ -290,7 +290,7 @@ public sealed class FmsEmploymentWorkspaceSource : IEmploymentWorkspaceSource
         try
         {
             var result = await client.PostAsync<EmploymentBulkPreviewRequest, EmploymentBulkPreviewPayload>(
-                "people/employment/bulk/preview", request, SerializationMethod.SystemTextJson, timeoutSeconds: 60);
+                "people/employment/bulk/preview", request, SerializationMethod.SystemTextJson, timeout: 60);
             // If the server reports failure without a message, a fixed text stands in, so the
             // returned payload always carries a message.
             return result.SuccessWithValue
@@ -317,7 +317,7 @@ public sealed class FmsEmploymentWorkspaceSource : IEmploymentWorkspaceSource
         {
             var result = await client.PostAsync<EmploymentTerminationPreviewRequest, EmploymentTerminationPreviewPayload>(
                 "people/employment/bulk/termination/preview", request,
-                SerializationMethod.SystemTextJson, timeoutSeconds: 60);
+                SerializationMethod.SystemTextJson, timeout: 60);
             return result.SuccessWithValue
                 ? result.Result!
                 : new EmploymentTerminationPreviewPayload(
@@ -346,7 +346,7 @@ public sealed class FmsEmploymentWorkspaceSource : IEmploymentWorkspaceSource
         {
             var result = await client.PostAsync<EmploymentConditionsPreviewRequest, EmploymentConditionsPreviewPayload>(
                 "people/employment/bulk/conditions/preview", request,
-                SerializationMethod.SystemTextJson, timeoutSeconds: 60);
+                SerializationMethod.SystemTextJson, timeout: 60);
             return result.SuccessWithValue
                 ? result.Result!
                 : new EmploymentConditionsPreviewPayload(

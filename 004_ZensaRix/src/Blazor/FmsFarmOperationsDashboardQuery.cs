@@ -879,7 +879,7 @@ public sealed class FmsFarmOperationsDashboardQuery : IFarmOperationsDashboardQu
         // The whole season band is loaded and then filtered to one day, because the query is by
         // season window.
         YummySeason season = YummySeason.FromDate(workDate, runtime.FarmApp!.Org.SeasonStartMonth);
-        var band = await runtime.ProductionQuery!.GetBlockUnitProductionSeasonWindowBandAsync(season, SeasonWindowBandKind.PreSeasonAndPicking, false);
+        var band = await runtime.ProductionQuery!.GetBlockUnitProductionSeasonWindowBandAsync(season, SeasonWindowBandKind.HotToday, false);
         return PickedDashboardSummary.FromBlockUnitRows(FilterRowsForWorkDate(band?.Rows, workDate));
     }
 

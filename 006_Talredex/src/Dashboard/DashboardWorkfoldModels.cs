@@ -15,8 +15,8 @@ namespace Talredex.Dashboard
 	    string   Key,
 		string   Label,
 		decimal? Value,
-		string   Text,
-		string   Unit);
+		string   Text = null,
+		string   Unit = null);
 
 	/// <summary>
 	/// Groups metrics under a label; holds the same metric shape as the summary.
