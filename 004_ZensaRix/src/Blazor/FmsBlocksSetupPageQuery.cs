@@ -352,7 +352,7 @@ public sealed class FmsBlocksSetupPageQuery : IBlocksSetupPageQuery
     private static IReadOnlyList<BlocksSetupRow> CreateRows(Block block, IReadOnlyDictionary<Guid, string> cultivarNames)
     {
         var rows       = block.Rows?.ToArray() ?? Array.Empty<BlockRow>();
-        var rowExpiry  = BlockRow.MatchExpiry(rows).ToDictionary(item => item.Row.RowId, item => item.ExpiryDate);
+        var rowExpiry  = BlockRow.MatchExpiry(rows).ToDictionary(item => item.row.RowId, item => item.ExpiryDate);
         return rows
             .OrderBy(row => row.RowNumber)
             .ThenBy(row => row.EffectiveDate)
