@@ -565,7 +565,7 @@ namespace ZensaRix.People
             }
             // The contractor is dereferenced without a null check, so printing needs a loaded
             // contractor.
-            var (companyName, machineName, defaultMargin, defaultMarginFile) = EmployeeCardPrintOptionsVM.GetCardPrintOptions(
+            var (contractorName, recruiterName, farmName, employerName) = EmployeeCardPrintOptionsVM.GetCardPrintOptions(
                 farmApp.LocalConfig,
                 currentContractor!.ContractorName,
                 currentRecruiter?.ContractorName,
@@ -578,7 +578,7 @@ namespace ZensaRix.People
             }
 
             var vm = new EmployeeCardVM(EmployeeId!.Value, this.WorkerId, this.FirstName, this.LastName, this.KnownAs,
-                companyName, machineName, defaultMarginFile, idCardImage, PassportNumber, defaultMargin, workerFarms);
+                contractorName, recruiterName, farmName, idCardImage, PassportNumber, employerName, workerFarms);
 
             // Maps the chosen layout onto the two layouts the print path uses: FoldableA4 becomes
             // 1 and every other layout 0.

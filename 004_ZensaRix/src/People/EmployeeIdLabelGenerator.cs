@@ -54,7 +54,7 @@ public class EmployeeIdLabelGenerator : IPrintControlGenerator
             userControl = new IdCardSquareFold();
         else if (style == IdCardStyle.HardPassport)
             userControl = new WorkerPassportCR80();
-        else if (style == IdCardStyle.PortraitHard)
+        else if (style == IdCardStyle.HardPortrait)
             userControl = new EmployeeIdCardCR80();
         else if (style == IdCardStyle.Landscape)
             userControl = new IdCardLandscape2();

@@ -1271,8 +1271,8 @@ namespace ZensaRix.People
       {
         // The full-size and thumbnail uploads are sent one after the other. Both must succeed
         // before the row is marked as uploaded.
-        var hdResult = await messageStream.SendAsync(new UploadEmployeePhotoOperation(Guid.NewGuid(), employeeId, hdBytes, Talredex.ImageSize.Hd));
-        var faceResult = await messageStream.SendAsync(new UploadEmployeePhotoOperation(Guid.NewGuid(), employeeId, faceBytes, Talredex.ImageSize.Thumb));
+        var hdResult = await messageStream.SendAsync(new UploadEmployeePhotoOperation(Guid.NewGuid(), employeeId, hdBytes, Talredex.ImageSize.HD));
+        var faceResult = await messageStream.SendAsync(new UploadEmployeePhotoOperation(Guid.NewGuid(), employeeId, faceBytes, Talredex.ImageSize.Thumbnail));
 
         if (hdResult.Success && faceResult.Success)
         {
@@ -1880,7 +1880,7 @@ namespace ZensaRix.People
         row.MarkPhotoUploaded(true);
       }
 
-      var card = new Yummy.Employees.EmployeeCardVM(row.EmployeeId.Value, row.WorkerId, row.FirstName, row.LastName, row.KnownAs, options.title, options.companyName, options.barcodeText, image, row.PassportNumber, options.address, farmIds);
+      var card = new Yummy.Employees.EmployeeCardVM(row.EmployeeId.Value, row.WorkerId, row.FirstName, row.LastName, row.KnownAs, options.contractorName, options.recruiterName, options.farmName, image, row.PassportNumber, options.employerName, farmIds);
       // Any layout other than FoldableA4 prints as HardPortrait.
       var style = IdCardPrintPlanner.ToWpfStyle(SelectedPrintLayout == IdCardLayout.FoldableA4 ? IdCardLayout.FoldableA4 : IdCardLayout.HardPortrait, plan.Encoding.Value);
       await IdCardTool.Print(card, style, farmApp, false);

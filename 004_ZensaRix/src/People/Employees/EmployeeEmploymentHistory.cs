@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Yummy.Employees;
+using EmploymentRecord = Talredex.Workplace.EmploymentRecord;
+using EmploymentVars = Talredex.Workplace.EmploymentVars;
 
 namespace ZensaRix.People.Employees
 {

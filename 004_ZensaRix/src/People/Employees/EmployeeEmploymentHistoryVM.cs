@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using Yummy.Contractors;
 using Yummy.Employees;
+using EmploymentRecord = Talredex.Workplace.EmploymentRecord;
+using EmploymentVars = Talredex.Workplace.EmploymentVars;
 using Yummy.Employees.Employment;
 using Yummy.Types;
 using Yummy.Work.Reporting;
@@ -685,7 +687,7 @@ namespace ZensaRix.People.Employees
 
             this.employeeId = employeeId;
 
-            EmploymentRecord[] persistedRecords = response.Result.Record ?? Array.Empty<EmploymentRecord>();
+            EmploymentRecord[] persistedRecords = response.Result.Records ?? Array.Empty<EmploymentRecord>();
             // With no saved records, a virtual record is built from the employee details so the
             // screen still shows an employer. Its start falls back through the available dates to
             // today, and the employer id is 0 when the contractor is unknown.

@@ -185,7 +185,7 @@ namespace ZensaRix.People.Employees
             }
 
             // Upload face photo
-            var faceOperation = new UploadEmployeePhotoOperation(Guid.NewGuid(), employeeId, newFaceBytes, Talredex.ImageSize.Thumb);
+            var faceOperation = new UploadEmployeePhotoOperation(Guid.NewGuid(), employeeId, newFaceBytes, Talredex.ImageSize.Thumbnail);
             var resFace = await mediator.SendAsync(faceOperation);
 
             if (mes.Success && resFace.Success)
@@ -284,7 +284,7 @@ namespace ZensaRix.People.Employees
                         if (
                             (CameraVM.FaceBytes.Length * 2 < FaceSize)
                             || (CameraVM.FaceWidth > FaceImage?.PixelWidth * 2)
-                            || ((CameraVM.PhotoBytes.Length < PhotoSize) || (FaceImage?.PixelHeight < Talredex.ImageSizeUtils.ImageDimensionsTable[Talredex.ImageSize.Thumb].Item2 && FaceImage?.PixelHeight < CameraVM.FaceHeight))
+                            || ((CameraVM.PhotoBytes.Length < PhotoSize) || (FaceImage?.PixelHeight < Talredex.ImageSizeUtils.ImageDimensionsTable[Talredex.ImageSize.Thumbnail].Item2 && FaceImage?.PixelHeight < CameraVM.FaceHeight))
                             )
                         {
                             Message = "detected a more efficient face";
