@@ -20,7 +20,7 @@ public class PickRankViewModel : BindableBase, IPerfRanking
     /// <summary>
     /// The defaultSort picks which score Load sorts by.
     /// </summary>
-    public PickRankViewModel(Yummy.App.PickingRankingDefaultSort defaultSort = PickingRankingDefaultSort.Qty)
+    public PickRankViewModel(Yummy.App.PickingRankingDefaultSort defaultSort = PickingRankingDefaultSort.ProductivityScore)
     {
         this.defaultSort = defaultSort;
         PerfResults = new ObservableCollection<PerfWorkerPay>();
@@ -48,9 +48,9 @@ public class PickRankViewModel : BindableBase, IPerfRanking
     {
         PerfResults.Clear();
         IOrderedEnumerable<PerfWorkerPay> sorting;
-        // Pickability sorts by total kilograms, and every other sort setting uses the productivity
+        // TotalKilograms (the Pickabilly ranking) sorts by total kilograms, and every other sort setting uses the productivity
         // score, descending in both cases.
-        if (defaultSort == PickingRankingDefaultSort.Pickability)
+        if (defaultSort == PickingRankingDefaultSort.TotalKilograms)
             sorting = perfResults.OrderByDescending(TotalKilograms);
         else
             sorting = perfResults.OrderByDescending(ProductivityScore);

@@ -5,9 +5,9 @@ namespace ZensaRix.Performance;
 public class PickabillyRankViewModel : PickRankViewModel
 {
     /// <summary>
-    /// Passes Pickability to the base view model, which makes it sort by total kilograms.
+    /// Passes TotalKilograms to the base view model, which makes it sort by total kilograms.
     /// </summary>
-    public PickabillyRankViewModel() : base(PickingRankingDefaultSort.Pickability)
+    public PickabillyRankViewModel() : base(PickingRankingDefaultSort.TotalKilograms)
     {
     }
 }
