@@ -230,12 +230,12 @@ namespace ZensaRix.Performance
 				SubmitRateCommand.RaiseCanExecuteChanged();
 
 				var cmd = new SetSessionRatesCommand(
-					commandId: Guid.NewGuid(),
-					sessionId: SelectedSession.SessionId.Value,
-					rates: rates,
-					approvedBy: app.YummyUser.Username,
-					approvedAt: DateTimeOffset.Now,
-					notes: ApprovedNotes);
+					Id: Guid.NewGuid(),
+					SessionId: SelectedSession.SessionId.Value,
+					ApprovedRates: rates,
+					ApprovedBy: app.YummyUser.Username,
+					ApprovedAt: DateTimeOffset.Now,
+					Notes: ApprovedNotes);
 				RateMessage = "setting rate...";
 				OnPropertyChanged("RateMessage");
 				var result = await messageStream.SendAsync(cmd);
@@ -351,7 +351,7 @@ namespace ZensaRix.Performance
 					filteredWorkers = pieceRateWorkers;
 				}
 
-				RateCalculation = calculator.CalculateRate(filteredWorkers, variantName: work.PayableVariantName);
+				RateCalculation = calculator.CalculateRate(filteredWorkers, payableVariantName: work.PayableVariantName);
 
 				// update the value on the unit grids.
 				var loadedReferenceRate = referenceRate.Value * 1.15M;
@@ -386,13 +386,13 @@ namespace ZensaRix.Performance
 				// add the pay mode
 				switch (calculator.RateHandlingMode)
 				{
-					case HortAward2022.RateHandlingModes.Straight:
+					case HortAward2022.RateHandlingModes.StraightRates:
 						PieceRateMode = "[Straight]";
 						break;
-					case HortAward2022.RateHandlingModes.Loaded:
+					case HortAward2022.RateHandlingModes.LoadedRates:
 						PieceRateMode = "[Loaded]";
 						break;
-					case HortAward2022.RateHandlingModes.Levelled:
+					case HortAward2022.RateHandlingModes.LevelledRates:
 						PieceRateMode = "[Levelled]";
 						break;
 					default:

@@ -168,7 +168,7 @@ public class PackPunnetOverviewModel : ObservableObject, IPerfOverview
 				// WorkDate, so today's sessions stay sorted by location and then activity. Only
 				// punnet sessions are kept.
 				foreach (LightSession session in sessionsResult.Result
-					.Where(s => s.Table == WorkSourceTable.Punnet)
+					.Where(s => s.Table == WorkSourceTable.PackingPunnet)
 					.OrderBy(s => s.WorkDate)
 					.ThenBy(s => s.LocationName)
 					.ThenBy(s => s.ActivityName)

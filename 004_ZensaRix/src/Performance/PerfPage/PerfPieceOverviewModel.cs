@@ -96,7 +96,7 @@ namespace ZensaRix.Performance.PerfPage
                 {
                     // Only punnet sessions are kept, sorted by location then activity, so the day
                     // list inherits the same order as the week list.
-                    foreach (var item in r.Result.Where(a => a.Table == WorkSourceTable.Punnets)
+                    foreach (var item in r.Result.Where(a => a.Table == WorkSourceTable.PackingPunnet)
                         .OrderBy(a => a.LocationName).ThenBy(a => a.ActivityName))
                     {
                         // The day list is filled during the week pass, so a new week needs no

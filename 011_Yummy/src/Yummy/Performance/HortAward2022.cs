@@ -325,7 +325,7 @@ public class HortAward2022 : IPayCalculator
 	/// When seeking group display strings.
 	/// Refactored into HortAward2022, logic only required for non-casual handled rates.
 	/// </summary>
-	public (PieceRatePayGroupDisplay Casual, IEnumerable<PieceRatePayGroupDisplay>) GetPayGroupDisplays(
+	public (PieceRatePayGroupDisplay primaryPayGroup, IEnumerable<PieceRatePayGroupDisplay> payGroups) GetPayGroupDisplays(
 		IEnumerable<IPerfWorker> workers)
 	{
 		var orderedPayGroups = GetPayGroups(workers).OrderBy(a =>

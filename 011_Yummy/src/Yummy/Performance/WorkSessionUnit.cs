@@ -90,6 +90,19 @@ public class WorkSessionUnitVM : BindableBase, ISessionStatsUnit
         }
     }
 
+    /// <summary>
+    /// The rate as typed: text that reads as a number sets Rate, anything else clears it.
+    /// </summary>
+    public string? RateInput
+    {
+        get => rate?.ToString("0.00##");
+        set
+        {
+            Rate = decimal.TryParse(value, out var r) ? r : null;
+            OnPropertyChanged(nameof(RateInput));
+        }
+    }
+
     public IObservable<WorkSessionUnitVM> RateChanged => rateChangedSubject.AsObservable();
 
     public decimal PayableQty => PayVariants.FirstOrDefault(a => a.PayById == PayBy)?.Quantity ?? 0;
