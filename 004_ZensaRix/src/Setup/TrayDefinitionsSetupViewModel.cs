@@ -175,7 +175,7 @@ namespace ZensaRix.Setup
             // Cancel any open edit before leaving the editor so unsaved values roll back.
             CancelCurrentEdit();
             SelectedItem = null;
-            TrayBarcodePdfModule.Activate(TrayBarcodePdfKind.PickingTray);
+            TrayBarcodePdfModule.Activate(TrayBarcodePdfKind.Tray);
             Definitions.Filter = null;
             Definitions.Refresh();
             // Cleared after the mode switch begins; it is null so no selection reaches the module.

@@ -31,7 +31,8 @@ public record TimesheetRecord(
     int ActivityId,
     int? LocationId,
     string StationName,
-    bool IsPiecemeal);
+    bool IsPiecemeal,
+    bool Deleted = false);
 
 /// <summary>
 /// Work done on a day: hours and the units recorded (name, measure, quantity and rate), for an

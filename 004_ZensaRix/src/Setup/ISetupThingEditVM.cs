@@ -1,0 +1,9 @@
+namespace ZensaRix.Setup
+{
+    /// <summary>
+    /// The editor of one setup record (see SetupEditVMBase).
+    /// </summary>
+    public interface ISetupThingEditVM
+    {
+    }
+}
