@@ -25,7 +25,7 @@ namespace ZensaRix.Setup
             LocationName = loc.LocationName;
             // Always editable after construction. RecoverFromBackup is what turns editing off.
             IsEditable = true;
-            Archived = loc.IsArchived;
+            Archived = loc.Archived;
 
             StatesList = new ObservableCollection<State>(State.GetAustralianStates());
             SelectedState = loc.State;
@@ -188,7 +188,7 @@ namespace ZensaRix.Setup
         public override void RecoverFromBackup()
         {
             var backup = GetBackup();
-            Archived = backup.IsArchived;
+            Archived = backup.Archived;
             LocationName = backup.LocationName;
             SelectedState = backup.State;
             Region = backup.Region;

@@ -3,7 +3,7 @@ namespace Yummy.Payroll
     /// <summary>
     /// A kind of line that can appear on a payslip; Id is one of PayslipItemTypes.
     /// </summary>
-    public record PayslipItemType(int Id, string Description);
+    public record PayslipItemType(int Id, string Description, bool Archived = false, bool IsCustom = false);
 }
 
 namespace Yummy.Enums
