@@ -184,7 +184,7 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 		sequenceStart = 100;
 		sequenceCount = 1;
 		employee = new EmployeeSummary(1024, "Alex", "Jo", "Sample", sendPayslipAsEmail: true, 1, null, null);
-		pun = new PunnetType(3, "250G Flat Lidded", "250F", 250, 18, broken: false, 3, null, "T18", "250L", new bool?(false), "Punnet", "Tray", "S");
+		pun = new PunnetType(3, "250G Flat Lidded", "250F", 250, 18, false, 3, null, "T18", "250L", new bool?(false), "Punnet", "Tray", "S");
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using Talredex;
+using Talredex.Work;
 
 namespace ZensaRix.Work.Hosts;
 

@@ -13,14 +13,14 @@ public record PunnetType
     {
         PunnetTypeId = punnetTypeId;
         Description = description;
-        Code = code;
+        PayslipDesc = code;
         Weight = weight;
         DefaultTrayCount = defaultTrayCount;
-        IsLayerTray = isLayerTray;
+        IsSeconds = isLayerTray;
         DisplayOrder = displayOrder;
         DefaultPayRate = defaultPayRate;
-        OuterCode = outerCode;
-        InnerCode = innerCode;
+        FreshOuterUnitCode = outerCode;
+        FreshInnerUnitCode = innerCode;
         Archived = archived;
         InnerContainerName = innerContainerName;
         OuterContainerName = outerContainerName;
@@ -36,14 +36,14 @@ public record PunnetType
 
     [ProtoMember(1)] public int PunnetTypeId { get; init; }
     [ProtoMember(2)] public string Description { get; init; }
-    [ProtoMember(3)] public string Code { get; init; }
+    [ProtoMember(3)] public string PayslipDesc { get; init; }
     [ProtoMember(4)] public int Weight { get; init; }
     [ProtoMember(5)] public int DefaultTrayCount { get; init; }
-    [ProtoMember(6)] public bool IsLayerTray { get; init; }
+    [ProtoMember(6)] public bool IsSeconds { get; init; }
     [ProtoMember(7)] public int DisplayOrder { get; init; }
     [ProtoMember(8)] public decimal? DefaultPayRate { get; init; }
-    [ProtoMember(9)] public string OuterCode { get; init; }
-    [ProtoMember(10)] public string InnerCode { get; init; }
+    [ProtoMember(9)] public string FreshOuterUnitCode { get; init; }
+    [ProtoMember(10)] public string FreshInnerUnitCode { get; init; }
     [ProtoMember(11)] public bool? Archived { get; init; }
     [ProtoMember(12)] public string InnerContainerName { get; init; }
     [ProtoMember(13)] public string OuterContainerName { get; init; }

@@ -25,7 +25,7 @@ public class PieceworkBatch
 {
     public PieceworkBatch(Guid batchId, string description, DateTime workDate, string unit, decimal rate, decimal lunchHours,
         int activityId, bool isPiecework, DateTimeOffset startedAt, DateTimeOffset finishedAt, string modifier,
-        string stationName, DateTimeOffset modifiedAt, IEnumerable<CustomPieceworkRecord> records, int? locationId = null)
+        string stationName, DateTimeOffset modifiedAt, IEnumerable<CustomPieceworkRecord> records, int? locationId = null, bool isApproved = false)
     {
         BatchId = batchId;
         Description = description;
@@ -42,6 +42,7 @@ public class PieceworkBatch
         ModifiedAt = modifiedAt;
         Records = records?.ToArray() ?? [];
         LocationId = locationId;
+        IsApproved = isApproved;
     }
 
     public Guid BatchId { get; private set; }
@@ -59,4 +60,5 @@ public class PieceworkBatch
     public DateTimeOffset ModifiedAt { get; private set; }
     public IEnumerable<CustomPieceworkRecord> Records { get; private set; }
     public int? LocationId { get; private set; }
+    public bool IsApproved { get; private set; }
 }
