@@ -116,7 +116,7 @@ namespace Yummy.Client.App
                         offset = saveStream.Position;
 
                         //download client doesn't expand to take the space in the file
-                        var range = new Azure.HttpRange(offset, bufflength);
+                        var range = new global::Azure.HttpRange(offset, bufflength);
 
                         var content = await installerBlob.DownloadAsync(range);
 

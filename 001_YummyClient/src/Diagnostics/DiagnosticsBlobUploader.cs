@@ -110,7 +110,7 @@ public class DiagnosticsBlobUploader : AzureBlobClientBase
         {
             // The client is built before any field changes, so a connection string the constructor
             // rejects leaves the current client and string in place.
-            var newBlobClient = new Azure.Storage.Blobs.BlobServiceClient(newConnectionString);
+            var newBlobClient = new global::Azure.Storage.Blobs.BlobServiceClient(newConnectionString);
             connectionString = newConnectionString;
             blobClient = newBlobClient;
             // Drops the container handle that belonged to the previous account.

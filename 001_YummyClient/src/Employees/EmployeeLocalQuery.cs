@@ -3,6 +3,7 @@ using System.Linq;
 
 using Talredex;
 using Talredex.Worker;
+using EmploymentHistory = Talredex.Workplace.EmploymentHistory;
 
 using Yummy.Client.Azure;
 using Yummy.Client.DataStore;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 
 using Talredex;
 using Talredex.Worker;
+using EmploymentHistory = Talredex.Workplace.EmploymentHistory;
 
 using Yummy.Client.Azure;
 using Yummy.Employees;
@@ -30,6 +31,16 @@ namespace Yummy.Client.Employees
     public async Task<IEnumerable<EmployeeSummary>> GetAllAsync()
     {
       return await this.webapi.GetAsync<IEnumerable<EmployeeSummary>>($"{path}/", 30);
+    }
+
+    public async Task<EmployeeSummary> GetAsync(int employeeId)
+    {
+      return await this.webapi.GetAsync<EmployeeSummary>($"{path}/{employeeId}", 30);
+    }
+
+    public async Task<ResultMessage<byte[]>> GetEmployeePhoto(int id, ImageSize size)
+    {
+      return await this.webapi.GetExpectResultMessageAsync<byte[]>($"{path}/photo/{id}/{size}", 30);
     }
     /// <summary>
     /// A failed server result becomes null, so callers cannot tell a failure from an unknown
@@ -78,7 +89,7 @@ namespace Yummy.Client.Employees
     public async Task<SecondVisaWorkSummary?> GetSecondVisaWorkSummary(int employeeId)
     {
       var result = await this.webapi.GetExpectResultMessageAsync<SecondVisaWorkSummary>(
-        $"{path}/secondvisa/{employeeId}", SerializationMethod.Newton, messageExpirySeconds: 30);
+        $"{path}/secondvisa/{employeeId}", SerializationMethod.Newton, timeout: 30);
       if (result.Success)
         return result.Result;
       return null;

@@ -21,7 +21,14 @@ public record EmployeeAccount(
 /// <summary>
 /// A basis of employment (e.g. casual, full time) that an employee can be employed on.
 /// </summary>
-public record EmploymentBasis(string Code, string Description);
+public record EmploymentBasis(string Code, string Description)
+{
+    /// <summary>
+    /// The bases an employment record may hold: casual, part time and full time.
+    /// </summary>
+    public static EmploymentBasis[] GetStandardList() =>
+        [new("C", "Casual"), new("P", "Part time"), new("F", "Full time")];
+}
 
 /// <summary>
 /// One day an employee worked: the activity and the hours.

@@ -32,12 +32,17 @@ public record EmployeeSummary
     [ProtoMember(2)] public string FirstName { get; init; }
     [ProtoMember(3)] public string LastName { get; init; }
     [ProtoMember(4)] public string KnownAs { get; init; }
-    [ProtoMember(5)] public bool IsActive { get; init; }
+    [ProtoMember(5)] public bool IsActive { get => isActive; init => isActive = value; }
+    private bool isActive;
     [ProtoMember(6)] public int ContractorId { get; init; }
     [ProtoMember(7)] public int? RecruiterId { get; init; }
     [ProtoMember(8)] public long? WorkerId { get; init; }
 
     public string DisplayName => GetDisplayName(FirstName, LastName, KnownAs);
+
+    public void Apply(EmployeeDeactivatedEvent e) => isActive = false;
+
+    public void Apply(EmployeeActivatedEvent e) => isActive = true;
 
     /// <summary>
     /// The same display and short names as a worker's: the known-as name first, the real names

@@ -1,0 +1,51 @@
+using Talredex;
+using Yummy.Central;
+using Yummy.Client.Cloud;
+using Yummy.Logging;
+using Yummy.Types;
+
+namespace Yummy.Client.Azure;
+
+/// <summary>
+/// Employee photos in the organisation's photo blob storage: one blob per employee and image size,
+/// named by the employee id and the size's postfix ("31.jpg", "31-face.jpg").
+/// </summary>
+public class EmployeeAzureClient : AzureBlobClientBase
+{
+    public EmployeeAzureClient(string connectionString, string organisationCode, ILoggerFacade logger)
+        : base(organisationCode, connectionString, "-photos", logger)
+    {
+    }
+
+    public static string PhotoBlobName(int employeeId, ImageSize size) => $"{employeeId}{ImageSizeUtils.ImageSizePostfix[size]}.jpg";
+
+    public Task<ResultMessage<byte[]>> DownloadPhoto(int employeeId, ImageSize size) => DownloadBlobAsync(PhotoBlobName(employeeId, size));
+
+    public Task<ResultMessage<byte[]>> GetFace(int employeeId) => DownloadPhoto(employeeId, ImageSize.Face);
+
+    public Task<ResultMessage<byte[]>> GetPhoto(int employeeId) => DownloadPhoto(employeeId, ImageSize.HD);
+
+    public override Task<ResultMessage> UpdateConnectionsAsync(Connections connections)
+    {
+        var newConnectionString = connections.Get(ConnectionKeys.AzurePhotoBlobStorage);
+        if (newConnectionString == connectionString)
+        {
+            return Task.FromResult(ResultMessage.EmptySuccess);
+        }
+        try
+        {
+            var newBlobClient = new global::Azure.Storage.Blobs.BlobServiceClient(newConnectionString);
+            connectionString = newConnectionString!;
+            blobClient = newBlobClient;
+            blobContainer = null!;
+            containerExists = false;
+            Initialised = true;
+            return Task.FromResult(ResultMessage.EmptySuccess);
+        }
+        catch (Exception ex)
+        {
+            logger.Error(ex);
+            return Task.FromResult(ResultMessage.Fail(ex.Message));
+        }
+    }
+}
