@@ -48,7 +48,7 @@ namespace Yummy.Serialisation
             return res;
         }
 
-        public static IYummySerializer GetSerializer(SerializationMethod method)
+        public static IYummySerializer GetSerializer(SerializationMethod method = SerializationMethod.JSON)
         {
             // Lazy creation without a lock; a race only builds duplicate serializers, each without
             // state.
