@@ -5,7 +5,9 @@
 // ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
 // (connection/{org}), the app command and command-queue posts, the server time, and the
-// location list and block cells that the sync slaves pull, and the customer list.
+// location list and block cells that the sync slaves pull, and the customer list; the employee,
+// pallet and packed-tray pulls of the trackable, timeframe and sequence syncs; and the picking
+// stats, PAYG count and weather reads.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -159,6 +161,39 @@ public static class FarmApiHost
         app.MapGet("/block/cell/since/{since}", (DateTime since) =>
             Result(state.Seed("blockCells").Where(c => (DateTime?)c!["expiryDate"] is not DateTime expiry || expiry > since).ToArray()));
 
+        // 001's employee queries and the employee (change-tracking) sync: the summaries as plain
+        // JSON, or all of them as inserts at the seeded version, protobuf in a ResultMessage.
+        app.MapGet("/employee/", () => Results.Json(state.Seed("employeeSummaries")));
+
+        app.MapGet("/employee/pullall/proto", () =>
+        {
+            var version = state.SeedObject("changeTracking")["employeeVersion"]!.GetValue<long>();
+            var records = state.Seed("employeeSummaries")
+                .Select(e => new Yummy.Sync.ChangeTrackingRecord<Yummy.Employees.EmployeeSummary>(
+                    new Yummy.Employees.EmployeeSummary((int)e!["employeeId"]!, (string)e["firstName"]!, (string)e["lastName"]!, (string)e["knownAs"]!, (bool)e["isActive"]!, (int)e["contractorId"]!),
+                    'I', version))
+                .ToList();
+            return Result(Yummy.Serialisation.Utils.GetSerializer(Yummy.Serialisation.SerializationMethod.Protobuf).Serialize(records));
+        });
+
+        // 001's pallet sync (a timeframe pull) and the packed trays a sequence pull reads: those
+        // packed since a time.
+        app.MapGet("/pallet/since/{since}/{offset}", (DateTime since, double offset) =>
+            Result(Since(state.Seed("pallets"), "packedAt", new DateTimeOffset(since, TimeSpan.FromHours(offset)))));
+
+        app.MapGet("/packedtray/since/{since}", (DateTimeOffset since) =>
+            Result(Since(state.Seed("packedTrays"), "packedAt", since)));
+
+        // 001's picking, payroll and weather reads.
+        app.MapGet("/pickstats/dailystats/{start}/{end}", (DateTime start, DateTime end) =>
+            Result(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
+
+        app.MapGet("/payg/count/{year:int}", (int year) =>
+            Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year)));
+
+        app.MapGet("/weather/allformonth/{year:int}/{month:int}", (int year, int month) =>
+            Results.Json(state.Seed("weather").Where(w => (DateTime)w!["timestamp"]! is var t && t.Year == year && t.Month == month).ToArray()));
+
         app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
         {
             var body = await Body(request);
@@ -181,6 +216,9 @@ public static class FarmApiHost
     /// A success in the shape of 001's ResultMessage (success, message, result).
     /// </summary>
     static IResult Result(object? result) => Results.Json(new { success = true, message = "", result });
+
+    static JsonNode?[] Since(JsonArray seeded, string timeName, DateTimeOffset since) =>
+        seeded.Where(a => DateTimeOffset.Parse((string)a![timeName]!) >= since).ToArray();
 
     static IResult Fail(string message) => Results.Json(new { success = false, message, value = (object?)null });
 

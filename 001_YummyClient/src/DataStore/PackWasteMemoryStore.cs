@@ -1,9 +1,9 @@
 namespace Yummy.Client.DataStore;
 
 /// <summary>
-/// Caches pack waste in memory keyed by PackWasteId, so a repeated id replaces the earlier entry.
+/// Caches pack waste in memory keyed by PackWasteGuid, so a repeated guid replaces the earlier entry.
 /// </summary>
-public class PackWasteMemoryStore(TimeSpan keep) : SeriousMemoryStore<Yummy.Packing.Waste.PackWaste>(packWaste => packWaste.PackWasteId, keep)
+public class PackWasteMemoryStore(TimeSpan keep) : SeriousMemoryStore<Yummy.Packing.Waste.PackWaste>(packWaste => packWaste.PackWasteGuid, packWaste => packWaste.WeighedAt, packWaste => packWaste.EmployeeId, keep)
 {
    
 }
