@@ -186,7 +186,7 @@ public static class FarmApiHost
 
         // 001's picking, payroll and weather reads.
         app.MapGet("/pickstats/dailystats/{start}/{end}", (DateTime start, DateTime end) =>
-            Result(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
+            Results.Json(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
 
         app.MapGet("/payg/count/{year:int}", (int year) =>
             Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year)));
