@@ -9,18 +9,18 @@ namespace Yummy.List;
 [ProtoContract]
 public record PunnetType
 {
-    public PunnetType(int punnetTypeId, string description, string code, int weight, int defaultTrayCount, bool isLayerTray, int displayOrder, decimal? defaultPayRate, string outerCode, string innerCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
+    public PunnetType(int punnetTypeId, string description, string payslipDesc, int weight, int defaultTrayCount, bool isSeconds, int displayOrder, decimal? defaultPayRate, string freshOuterUnitCode, string freshInnerUnitCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
     {
         PunnetTypeId = punnetTypeId;
         Description = description;
-        PayslipDesc = code;
+        PayslipDesc = payslipDesc;
         Weight = weight;
         DefaultTrayCount = defaultTrayCount;
-        IsSeconds = isLayerTray;
+        IsSeconds = isSeconds;
         DisplayOrder = displayOrder;
         DefaultPayRate = defaultPayRate;
-        FreshOuterUnitCode = outerCode;
-        FreshInnerUnitCode = innerCode;
+        FreshOuterUnitCode = freshOuterUnitCode;
+        FreshInnerUnitCode = freshInnerUnitCode;
         Archived = archived;
         InnerContainerName = innerContainerName;
         OuterContainerName = outerContainerName;
@@ -48,8 +48,6 @@ public record PunnetType
     [ProtoMember(12)] public string InnerContainerName { get; init; }
     [ProtoMember(13)] public string OuterContainerName { get; init; }
     [ProtoMember(14)] public string DivisionCode { get; init; }
-    /// <summary>The short name payslips and sales sheets show for this punnet type.</summary>
-    [ProtoMember(15)] public string PayslipDesc { get; init; }
 
     /// <summary>
     /// The name with its first letter in upper case: "trays" gives "Trays"; null or blank is left as it is.
