@@ -106,7 +106,7 @@ namespace ZensaRix.App
         private Yummy.Client.Packing.PalletLocalQuery palletQuery;
         private Yummy.Client.Sales.SaleLocalQuery saleQuery;
         private readonly Yummy.List.ICustomerQuery customerQuery = new CustomerWebQuery(apiClient);
-        private readonly Yummy.Contractors.IContractorQuery contractorQuery = new ContractorWebQuery(apiClient);
+        private readonly Yummy.Contractors.IContractorQuery contractorQuery = new Yummy.Client.Contractors.ContractorWebQuery(apiClient);
         private readonly Yummy.Agronomy.IFieldQuery fieldQuery = new FieldWebQuery(apiClient);
         private readonly Yummy.Agronomy.IFieldQuery fieldWebQuery = new FieldWebQuery(apiClient);
         private SimpleLocalQuery<Yummy.Agronomy.FieldSummary, int> fieldLocalQuery;
@@ -366,7 +366,7 @@ namespace ZensaRix.App
             var (sales, saleSyncer) = saleFactory.Create(messageStream);
             this.saleQuery = sales;
 
-            this.punnetIssueQuery = new PunnetIssueLocalQuery(new PackingPunnetDatastore(dbPath, logger), new PunnetIssueWebQuery(apiClient), new PackingPunnetMemStore());
+            this.punnetIssueQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(new PackingPunnetDatastore(dbPath, logger), new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient), new PackingPunnetMemStore());
             this.fullSessionQuery = new FullSessionQuery(hourlySessionQuery, packPunnetSessionQuery, packTraySessionQuery, pickSessionQuery, pieceSessionQuery);
 
             return CreateFmsPolicySyncItems(divSyncer, gradeSyncer, sizeSyncer, punnetTypeSyncer, activitySyncer, cultSyncer, employeeSyncer,
