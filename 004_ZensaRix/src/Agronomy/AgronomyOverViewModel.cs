@@ -17,7 +17,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Data;
-using LogType = Yummy.Reporter.LogType;
 
 namespace ZensaRix.Agronomy;
 
