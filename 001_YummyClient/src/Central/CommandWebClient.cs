@@ -80,7 +80,7 @@ namespace Yummy.Client.Central
         /// Returns null when the status call fails, so callers can tell "unknown" apart from a real
         /// status.
         /// </summary>
-        public async Task<(bool, bool, string)?> GetCommandStatusAsync(Guid commandGuid)
+        public async Task<(bool, bool completed, string Log)?> GetCommandStatusAsync(Guid commandGuid)
         {
             var result = await webapi.GetResultMessageAsync<(bool, bool, string)>($"{path}/commandstatus/{commandGuid}");
 

@@ -38,8 +38,8 @@ public class CultivarEditViewModel : SetupEditVMBase<Cultivar>
         // reach this editor.
         Divisions = new (divisions);
         Division = Divisions.SingleOrDefault(a => a.DivisionCode == cultivar.DivisionCode);
-        FreshProduceCode = cultivar.FreshProduceCode;
-        Notes = cultivar.Notes;
+        FreshProduceCode = cultivar.Code;
+        Notes = cultivar.Name;
     }
 
     public Guid CultivarGuid
@@ -132,11 +132,11 @@ public class CultivarEditViewModel : SetupEditVMBase<Cultivar>
     /// </summary>
     public override Cultivar ToInstance() => new(cultivarGuid,
         cultivarId,
-        description,
-        notes,
-        Division?.DivisionCode,
-        freshProduceCode,
-        archived);
+        description: description,
+        name: notes,
+        divisionCode: Division?.DivisionCode,
+        code: freshProduceCode,
+        archived: archived ?? false);
 
 
     /// <summary>
@@ -148,7 +148,7 @@ public class CultivarEditViewModel : SetupEditVMBase<Cultivar>
         Description = _backupToRecoverFrom.Description;
         // An empty or null backup code maps to no division rather than a failed lookup.
         Division = string.IsNullOrEmpty(_backupToRecoverFrom.DivisionCode) ? null : Divisions.FirstOrDefault(a => a.DivisionCode == _backupToRecoverFrom.DivisionCode);
-        FreshProduceCode = _backupToRecoverFrom.FreshProduceCode;
-        Notes = _backupToRecoverFrom.Notes;
+        FreshProduceCode = _backupToRecoverFrom.Code;
+        Notes = _backupToRecoverFrom.Name;
     }
 }

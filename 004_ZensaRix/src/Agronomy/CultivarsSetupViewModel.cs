@@ -148,7 +148,7 @@ public class CultivarsSetupViewModel : NavigationViewModelBase, ISetupPage, IDis
     {
         // Id -1 marks an unsaved item, and the placeholder text already passes the two-character
         // save rule.
-        Cultivar blank = new(Guid.NewGuid(), -1, "Fill me", null, null, null, false);
+        Cultivar blank = new(Guid.NewGuid(), -1, null, "Fill me", null, null, false);
         SelectedItem = new CultivarEditViewModel(blank, [.. Divisions], true);
 
         // Drops the previous blank item's subscription so an abandoned draft can no longer trigger

@@ -30,7 +30,7 @@ namespace ZensaRix.Agronomy
         public ObservableCollection<RunnerGrower> Growers { get; } = new ObservableCollection<RunnerGrower>();
         public ObservableCollection<Location> Locations { get; } = new ObservableCollection<Location>();
 
-        public FieldEditViewModel(Field field, IEnumerable<Location> locations, IEnumerable<Cultivar> cultivars, IEnumerable<RunnerGrower> growers, bool canBeChecked, bool editable, bool isBlank) : base(editable, isBlank, false)
+        public FieldEditViewModel(Field field, IEnumerable<Location> locations, IEnumerable<Cultivar> cultivars, IEnumerable<RunnerGrower> growers, bool canMigrateFields, bool canEditFields, bool isBeingEdited = false) : base(canEditFields, isBeingEdited, false)
         {
             FieldYear = field.FieldYear;
             FieldNumber = field.FieldNumber;
@@ -43,7 +43,7 @@ namespace ZensaRix.Agronomy
             // Unlike cultivar and grower, the first matching location wins, so duplicate ids do
             // not throw here.
             Location = locations.FirstOrDefault(a => a.Id == field.Location);
-            Grower = growers.SingleOrDefault(a => field.GrowerId != null && a.GrowerId == field.GrowerId.Value);
+            Grower = growers.SingleOrDefault(a => field.GrowerId != null && a.GrowerGuid == field.GrowerId.Value);
             PlantedAt = field.PlantedAt;
 
             // These replace the collections created by the initializers, so bindings must read
@@ -51,7 +51,7 @@ namespace ZensaRix.Agronomy
             Locations = new ObservableCollection<Location>(locations);
             Cultivars = new ObservableCollection<Cultivar>(cultivars);
             Growers = new ObservableCollection<RunnerGrower>(growers);
-            CanCheck = canBeChecked;
+            CanCheck = canMigrateFields;
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace ZensaRix.Agronomy
         {
             // Year and number are taken as they stand; missing cultivar, grower or location become
             // null ids.
-            return new Field(fieldYear, fieldNumber, Cultivar?.CultivarGuid, plantedAt, numPlants, Grower?.GrowerId, Location?.Id, name);
+            return new Field(fieldYear, fieldNumber, Cultivar?.CultivarGuid, plantedAt, numPlants, Grower?.GrowerGuid, Location?.Id, name);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace ZensaRix.Agronomy
             Cultivar = Cultivars.SingleOrDefault(a => _backupToRecoverFrom.CultivarId != null && a.CultivarGuid == _backupToRecoverFrom.CultivarId.Value);
             PlantedAt = _backupToRecoverFrom.PlantedAt;
             NumPlants = _backupToRecoverFrom.NumPlants;
-            Grower = Growers.SingleOrDefault(a => _backupToRecoverFrom.GrowerId != null && a.GrowerId == _backupToRecoverFrom.GrowerId.Value);
+            Grower = Growers.SingleOrDefault(a => _backupToRecoverFrom.GrowerId != null && a.GrowerGuid == _backupToRecoverFrom.GrowerId.Value);
             // Uses SingleOrDefault, unlike the constructor, so duplicate location ids throw here.
             Location = Locations.SingleOrDefault(a => a.Id == _backupToRecoverFrom.Location);
         }

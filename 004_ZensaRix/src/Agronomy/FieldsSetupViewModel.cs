@@ -197,7 +197,7 @@ public class FieldsSetupViewModel : NavigationViewModelBase, ISetupPage, IDispos
         // The new number is one more than the highest number loaded, not the first unused one. For
         // example, with fields 1, 2 and 7 the new field gets 8. An empty season starts at 1.
         var nextFieldNumber = Fields.Any() ? Fields.Max(f => f.FieldNumber) + 1 : 1;
-        var field = new Field(SelectedYear, nextFieldNumber);
+        var field = new Field(SelectedYear, nextFieldNumber, null, null, null, null, null, null);
 
         // This view model is kept out of Fields until the add succeeds. Until then it is reached
         // only through SelectedField.
@@ -441,11 +441,11 @@ public class FieldsSetupViewModel : NavigationViewModelBase, ISetupPage, IDispos
         foreach (var field in fields)
         {
             // Field numbers are padded to three digits, so 7 is encoded as "007".
-            barcodes.Add(new(field.DisplayName, new Scancode(BarcodeType.Block, field.FieldNumber.ToString("000"))));
-            barcodes2.Add(new(field.DisplayName, cultivars.FirstOrDefault(c => c.CultivarGuid == field.Cultivar?.CultivarGuid)?.Description, new Scancode(BarcodeType.Block, field.FieldNumber.ToString("000"))));
+            barcodes.Add(new(field.DisplayName, new Scancode(BarcodeType.FieldNumber, field.FieldNumber.ToString("000"))));
+            barcodes2.Add(new(field.DisplayName, cultivars.FirstOrDefault(c => c.CultivarGuid == field.Cultivar?.CultivarGuid)?.Description, new Scancode(BarcodeType.FieldNumber, field.FieldNumber.ToString("000"))));
         }
 
-        var reporter = await BarcodeReporter.Create(farmApp.OutputFolder, new VirtualLogger());
+        var reporter = await BarcodeReporter.Create(farmApp.OutputFolder, farmApp.Logger);
         // Only the captioned labels are sent to the 2x5 sheet.
         var outputPath = await reporter.GenerateSheet2x5(barcodes2, "Blocks", fileInNewOrder: false);
 

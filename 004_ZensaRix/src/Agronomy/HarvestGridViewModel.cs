@@ -458,7 +458,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
         var metadata = GetCurrentHarvestMetadata();
         if (metadata == null)
             return;
-        if (metadata.Status == HarvestSeasonWindowReadStatus.Loaded)
+        if (metadata.Status == HarvestSeasonWindowReadStatus.Fresh)
             return;
         if (CurrentHarvestRowsAny())
             return;
@@ -540,7 +540,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
     bool HarvestSeasonReportReady()
     {
         var metadata = GetCurrentHarvestMetadata();
-        return (metadata == null || metadata.Status != HarvestSeasonWindowReadStatus.Loading)
+        return (metadata == null || metadata.Status != HarvestSeasonWindowReadStatus.Assembling)
             && CurrentHarvestRowsAny();
     }
 
@@ -559,7 +559,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
             var season = seasonNavigator.SelectedSeason;
             if (UseBlockUnitHarvestModel)
             {
-                var band = await prodQuery.GetBlockUnitProductionSeasonWindowBandAsync(season, kind, forceRefresh: true);
+                var band = await prodQuery.GetBlockUnitProductionSeasonWindowBandAsync(season, kind, refresh: true);
                 if (version != loadVersion)
                     return true;
                 // The window is rebuilt with just this band swapped in, so the other bands keep
@@ -568,7 +568,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
             }
             else
             {
-                var band = await prodQuery.GetHarvestSeasonWindowBandAsync(season, kind, forceRefresh: true);
+                var band = await prodQuery.GetHarvestSeasonWindowBandAsync(season, kind, refresh: true);
                 if (version != loadVersion)
                     return true;
                 currentSeasonWindow = ReplaceBand(currentSeasonWindow, band);
@@ -962,7 +962,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
         var metadata = GetCurrentHarvestMetadata();
         var warnings = GetDisplayHarvestWarnings(metadata).ToList();
 
-        if (metadata?.Status == HarvestSeasonWindowReadStatus.Loading)
+        if (metadata?.Status == HarvestSeasonWindowReadStatus.Assembling)
         {
             HarvestWarningSummary = metadata.Progress == null
                 ? "Loading..."

@@ -137,7 +137,7 @@ public class PayrollCostViewModel : NavigationViewModelBase, ILoadByDate {
             thesePayPeriods = payPeriods.ToList();
         }
         //Get the More General Info 
-        var businessPayReports = PayrollCosts.ToBusinessReports(PayrollCosts.Combine(thesePayPeriods), contractors!, TimesWeeklyPayForLeadHand: 0.1m, TimesHourlyPayForLeadHand: 0.011m);
+        var businessPayReports = PayrollCosts.ToBusinessReports(PayrollCosts.Combine(thesePayPeriods), contractors!, gstRate: 0.1m, superRate: 0.011m);
         foreach (var costItem in businessPayReports) {
             businessPayrollReports.Add(costItem);
         }

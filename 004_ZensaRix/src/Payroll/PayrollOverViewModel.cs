@@ -571,7 +571,7 @@ public class PayrollOverViewModel:NavigationViewModelBase
 
     if (curr != null)
     {
-      processingCommand = curr.MessageGuid;
+      processingCommand = curr.CommandId;
       IsGenerating = true;
       GenerationMessage = curr.StatusMessage;
     }

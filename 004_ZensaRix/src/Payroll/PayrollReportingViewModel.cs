@@ -26,6 +26,7 @@ using Yummy.Types;
 using Yummy.Work;
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;
+using ZensaRix.Shell.Reports;
 using System.Windows.Documents;
 
 namespace ZensaRix.Payroll;

@@ -1118,6 +1118,25 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
             payRecord.PreviousBmsId = payRecord.BmsId; 
         }
     }
+    /// <summary>
+    /// Adds a row for the STP record with the individual updates of its employer, and hands the
+    /// row's messages, changes, export and details requests on to this screen. Rows of an ad hoc
+    /// run may send its ad hoc updates.
+    /// </summary>
+    private async Task addPayEvent(StpHistory stp, IEnumerable<StpHistory> individualUpdates, bool mostRecent, int attemptNumber = 1, int attemptCount = 1,
+        bool isEffectiveAcceptedTransmission = false, string? previousPayloadSha256 = null, bool hasPreviousAttempt = false)
+    {
+        var employer = EnabledContractors.FirstOrDefault(a => a.Id == stp.ContractorId);
+        var evidence = await payrunQuery.GetStpTransmissionEvidenceAsync(stp.Guid);
+        var vm = new PayEventVM(stp, individualUpdates, stpPayrunService, employeeQuery, payslipQuery, paygQuery, employer, enablePreviousBmsId,
+            mostRecent, attemptNumber, attemptCount, isEffectiveAcceptedTransmission, evidence, previousPayloadSha256, hasPreviousAttempt,
+            canSendAdHoc: StpRun?.IsAdHocUpdate == true);
+        paySubscriptions.Add(vm.MessageReceived.Subscribe(messageSubject.OnNext));
+        paySubscriptions.Add(vm.Changed.Subscribe(onChanged));
+        paySubscriptions.Add(vm.ExportRequested.Subscribe(onExport));
+        paySubscriptions.Add(vm.DetailsRequested.Subscribe(onDetails));
+        PayRecords.Add(vm);
+    }
     private void onDetails(PayEventVM payRecord)
     {
         SelectedPayRecord = payRecord;
@@ -1558,7 +1577,7 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
         if (PayRecords.Count > 0) resetPayEvents();
 
         var mains = stps.Where(a => !a.IsIndividual()).OrderBy(a => a.TradingName).ToArray();
-        var indys = stps.Where(a => a.IsIndividual()).OrderBy(a => a.EventDate);
+        IEnumerable<StpHistory> indys = stps.Where(a => a.IsIndividual()).OrderBy(a => a.EventDate);
         // When every record is for an individual, those records are shown as the main rows and
         // none are attached as individuals.
         if (mains.Length == 0)

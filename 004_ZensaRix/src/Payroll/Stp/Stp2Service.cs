@@ -232,7 +232,7 @@ namespace ZensaRix.Payroll.Stp
             StpHistory replacement;
             try
             {
-                replacement = StpHistory.CreateLinkedFromPayload(payResult.Result, employer, username, stationName, source, StpSubmissionPurpose.FullFileReplacement);
+                replacement = StpHistory.CreateLinkedFromPayload(payResult.Result, employer, username, stationName, source, StpHistory.SubmissionPurpose_FullFileReplacement);
             }
             catch (Exception ex)
             {
@@ -375,7 +375,7 @@ namespace ZensaRix.Payroll.Stp
             StpHistory repeatedFinal;
             try
             {
-                repeatedFinal = StpHistory.CreateLinkedFromPayload(payload, employer, username, stationName, source, StpSubmissionPurpose.EofyFinalUpdate);
+                repeatedFinal = StpHistory.CreateLinkedFromPayload(payload, employer, username, stationName, source, StpHistory.SubmissionPurpose_EofyFinalUpdate);
             }
             catch (Exception ex)
             {
@@ -409,7 +409,7 @@ namespace ZensaRix.Payroll.Stp
             try
             {
                 return ResultMessage.Succeed(StpHistory.CreateAdHocFromPayload(
-                    build.Result, employer, username, stationName, StpSubmissionPurpose.SandboxPriorYearSetup));
+                    build.Result, employer, username, stationName, StpHistory.SubmissionPurpose_SandboxPriorYearSetup));
             }
             catch (Exception ex)
             {
@@ -434,7 +434,7 @@ namespace ZensaRix.Payroll.Stp
             // component exactly "0".
             if (string.IsNullOrWhiteSpace(SignedInUsername)
                 || !string.Equals(SignedInUsername, draft.AcceptedBy, StringComparison.OrdinalIgnoreCase)
-                || draft.SubmissionPurpose != StpSubmissionPurpose.SandboxPriorYearSetup
+                || draft.SubmissionPurpose != StpHistory.SubmissionPurpose_SandboxPriorYearSetup
                 || draft.Status != StpStatus.Initialised || draft.IsEOFYFinal || !draft.IsUpdate || draft.IsReplacement
                 || draft.SourceStpGuid.HasValue || draft.ReportingCaseGuid != draft.Guid
                 || !string.Equals(draft.PayloadSha256, StpHistory.ComputePayloadSha256(draft.Payload), StringComparison.Ordinal)
@@ -476,7 +476,7 @@ namespace ZensaRix.Payroll.Stp
                 var retriedPayeeIds = retriedPayload?.EventRecords.Select(a => a.PayeePayrollID).OrderBy(a => a, StringComparer.Ordinal).ToArray();
                 var preparedPayeeIds = stpPayload.EventRecords.Select(a => a.PayeePayrollID).OrderBy(a => a, StringComparer.Ordinal).ToArray();
                 if (rejectedRetryTarget.Status != StpStatus.Rejected
-                    || rejectedRetryTarget.SubmissionPurpose != StpSubmissionPurpose.SandboxPriorYearSetup
+                    || rejectedRetryTarget.SubmissionPurpose != StpHistory.SubmissionPurpose_SandboxPriorYearSetup
                     || rejectedRetryTarget.ContractorId != draft.ContractorId
                     || rejectedRetryTarget.SourceStpGuid.HasValue
                     || rejectedRetryTarget.ReportingCaseGuid != rejectedRetryTarget.Guid
@@ -512,7 +512,7 @@ namespace ZensaRix.Payroll.Stp
             // A sandbox zeroing can only come from an accepted sandbox prior-year setup belonging
             // to the same employer. A null employer fails the id comparison.
             if (acceptedSource == null || acceptedSource.Status != StpStatus.Accepted
-                || acceptedSource.SubmissionPurpose != StpSubmissionPurpose.SandboxPriorYearSetup
+                || acceptedSource.SubmissionPurpose != StpHistory.SubmissionPurpose_SandboxPriorYearSetup
                 || acceptedSource.ContractorId != employer?.Id)
             {
                 return ResultMessage<StpHistory>.Fail("An accepted sandbox prior-year setup and matching employer are required.");
@@ -549,7 +549,7 @@ namespace ZensaRix.Payroll.Stp
             try
             {
                 return ResultMessage.Succeed(StpHistory.CreateLinkedFromPayload(
-                    build.Result, employer, username, stationName, acceptedSource, StpSubmissionPurpose.AdHocZeroingUpdate));
+                    build.Result, employer, username, stationName, acceptedSource, StpHistory.SubmissionPurpose_AdHocZeroingUpdate));
             }
             catch (Exception ex)
             {
@@ -567,8 +567,8 @@ namespace ZensaRix.Payroll.Stp
             // been held or changed in between. The hash and the signed-in declarer are checked
             // again, and the key must differ from the source's.
             if (acceptedSource == null || draft == null || acceptedSource.Status != StpStatus.Accepted
-                || acceptedSource.SubmissionPurpose != StpSubmissionPurpose.SandboxPriorYearSetup
-                || draft.Status != StpStatus.Initialised || draft.SubmissionPurpose != StpSubmissionPurpose.AdHocZeroingUpdate
+                || acceptedSource.SubmissionPurpose != StpHistory.SubmissionPurpose_SandboxPriorYearSetup
+                || draft.Status != StpStatus.Initialised || draft.SubmissionPurpose != StpHistory.SubmissionPurpose_AdHocZeroingUpdate
                 || draft.SourceStpGuid != acceptedSource.Guid
                 || draft.ReportingCaseGuid != acceptedSource.ReportingCaseGuid
                 || draft.ContractorId != acceptedSource.ContractorId
@@ -621,7 +621,7 @@ namespace ZensaRix.Payroll.Stp
             // nor a replacement, belongs to this employer, and is dated 30 June.
             if (acceptedSource == null || employer == null
                 || acceptedSource.Status != StpStatus.Accepted
-                || acceptedSource.SubmissionPurpose != StpSubmissionPurpose.LegacyUpdate
+                || acceptedSource.SubmissionPurpose != StpHistory.SubmissionPurpose_LegacyUpdate
                 || acceptedSource.ContractorId != employer.Id
                 || !acceptedSource.IsUpdate || acceptedSource.IsEOFYFinal || acceptedSource.IsReplacement)
             {
@@ -671,7 +671,7 @@ namespace ZensaRix.Payroll.Stp
             {
                 return ResultMessage.Succeed(StpHistory.CreateLinkedFromPayload(
                     build.Result, employer, username, stationName,
-                    acceptedSource, StpSubmissionPurpose.AdHocZeroingUpdate));
+                    acceptedSource, StpHistory.SubmissionPurpose_AdHocZeroingUpdate));
             }
             catch (Exception ex)
             {
@@ -689,8 +689,8 @@ namespace ZensaRix.Payroll.Stp
                 return ResultMessage<StpHistory>.Fail("Production zeroing correction is forbidden for a sandbox-routed organisation.");
             }
             if (acceptedSource == null || draft == null || acceptedSource.Status != StpStatus.Accepted
-                || acceptedSource.SubmissionPurpose != StpSubmissionPurpose.LegacyUpdate
-                || draft.Status != StpStatus.Initialised || draft.SubmissionPurpose != StpSubmissionPurpose.AdHocZeroingUpdate
+                || acceptedSource.SubmissionPurpose != StpHistory.SubmissionPurpose_LegacyUpdate
+                || draft.Status != StpStatus.Initialised || draft.SubmissionPurpose != StpHistory.SubmissionPurpose_AdHocZeroingUpdate
                 || draft.SourceStpGuid != acceptedSource.Guid
                 || draft.ReportingCaseGuid != acceptedSource.ReportingCaseGuid
                 || draft.ContractorId != acceptedSource.ContractorId)

@@ -17,6 +17,7 @@ public class CommandRecord
 	public Guid? AggregateId { get; set; }
 	public DateTimeOffset Time { get; set; }
 	public string Data { get; set; }
+	public string? StatusMessage { get; set; }
 	public SerializationMethod SerializationMethod { get; set; }
 
 	public static CommandRecord FromEnvelope(IEnvelope env, SerializationMethod method = SerializationMethod.JSON)

@@ -344,7 +344,7 @@ public class OrgEmployeeDto
     /// Runs every check without stopping at the first failure, and returns all failure messages in
     /// the order the checks are listed. Success returns true with an empty array.
     /// </summary>
-    public static (bool, string[]) ValidateATOInfo(OrgEmployeeDto employee)
+    public static (bool isValid, string[] errors) ValidateATOInfo(OrgEmployeeDto employee)
     {
         // The TFN is cast from decimal to long, which drops any fraction. A value beyond the long
         // range throws OverflowException instead of failing the check.

@@ -14,6 +14,14 @@ public record PayrunSummary(DateTime PaymentDate, YummyWeek PayrollWeek, int Pay
 	public static DateTime GetDefaultPayDate(YummyWeek week) => week.EndDate;
 
 	/// <summary>
+	/// The pay run the pending pays of a week would make, paid on the week's default pay date: a
+	/// payslip for each pending pay, the employees among them, and their rough wages added up (a
+	/// pay with no rough wage adds nothing).
+	/// </summary>
+	public static PayrunSummary FromPaysPending(YummyWeek week, IEnumerable<EmployeePayPendingLocation> pays) =>
+		new(GetDefaultPayDate(week), week, pays.Count(), pays.Select(a => a.EmployeeId).Distinct().Count(), pays.Sum(a => a.ApproxWage ?? 0m));
+
+	/// <summary>
 	/// A placeholder for the end of financial year pay event, paid on 30 June of the year ending,
 	/// with no payslips.
 	/// </summary>

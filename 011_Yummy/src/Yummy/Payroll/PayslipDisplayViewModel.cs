@@ -31,11 +31,13 @@ public class PayslipDisplayViewModel : IPayrollCostSource
 	public string? SuperMemberNumber { get; init; }
 	public string? TaxType { get; init; }
 	public string? EmploymentBasisCode { get; init; }
+	public string? EmploymentBasisDescription { get; init; }
 	public string? ClassificationLevel { get; init; }
 	public List<PayslipItemDisplayViewModel> PayslipItems { get; init; } = [];
 	public IEnumerable<PayeeItemTotal> ItemsYtd { get; init; } = [];
 	public IEnumerable<PayeeEntitlementDisplay> Entitlements { get; init; } = [];
 	public IEnumerable<SessionPieceworkRecord> PieceworkRecords { get; init; } = [];
+	public IEnumerable<EmployeeAccountBalance> AccountBalances { get; init; } = [];
 
 	/// <summary>
 	/// Working holiday makers are taxed under the "whm" tax types.
@@ -94,6 +96,7 @@ public class PayslipDisplayViewModel : IPayrollCostSource
 			ItemsYtd = p.ItemsYtd ?? [],
 			Entitlements = PayeeEntitlementDisplay.From(p.PeriodAccruals ?? [], p.EntitlementTotals ?? []).ToArray(),
 			PieceworkRecords = p.PieceworkRecords ?? [],
+			AccountBalances = p.AccountBalances ?? [],
 		};
 	}
 }
@@ -121,6 +124,13 @@ public class PayslipItemDisplayViewModel : IPayCost
 	decimal ICost.Cost => Amount;
 	int? IPayCost.LocationId => Location?.Id;
 	int? IPayCost.ActivityId => Activity?.Id;
+
+	/// <summary>
+	/// Back to the stored line, its item type, activity and location as ids; a line with no item
+	/// type gets type 0.
+	/// </summary>
+	public PayslipItem ToPayslipItem() => new(PayslipItemId, PayslipId, ItemType?.Id ?? 0, Activity?.Id, Description,
+		Quantity, Rate, Amount, Location?.Id, HoursWorked, WorkDate, SessionId);
 
 	/// <summary>
 	/// The division is the one of the line's activity.
