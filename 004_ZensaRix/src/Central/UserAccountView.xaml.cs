@@ -1,4 +1,5 @@
 #nullable disable
+using System.Windows.Controls;
 
 namespace ZensaRix.Central;
 

@@ -3,6 +3,7 @@ using Yummy.Client.Employees;
 using Yummy.Client.Work;
 using Yummy.Contractors;
 using Contractor = Yummy.Contractors.Contractor; // not Talredex.Workplace.Contractor
+using IEmployeeQuery = Yummy.Employees.IEmployeeQuery; // not Talredex.Workplace.IEmployeeQuery
 using Yummy.Employees;
 using Yummy.Central;
 using Yummy.Logging;

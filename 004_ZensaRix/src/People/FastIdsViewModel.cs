@@ -10,6 +10,7 @@ using Yummy.App;
 using Yummy.Client.UI;
 using Yummy.Contractors;
 using Contractor = Yummy.Contractors.Contractor; // not Talredex.Workplace.Contractor
+using IEmployeeQuery = Yummy.Employees.IEmployeeQuery; // not Talredex.Workplace.IEmployeeQuery
 using Yummy.Employees;
 using Yummy.Types;
 using ZensaRix.App;
@@ -61,7 +62,7 @@ namespace ZensaRix.People
 {
   public class FastIdsViewModel : NavigationViewModelBase, IPeoplePage, IDisposable
   {
-    private readonly YummyApp.FarmAppSettings farmApp;
+    private readonly Yummy.App.FarmAppSettings farmApp;
     private readonly Talredex.Client.Commander commander;
     private readonly IEmployeeQuery employeeQuery;
     private readonly IEmployeeImageQuery employeeImageQuery;
@@ -147,7 +148,7 @@ namespace ZensaRix.People
       photoTakenSubscription = CameraVM.PhotoTaken.Subscribe(_ => HandlePhotoTaken());
     }
 
-    public FastIdsViewModel(YummyApp.FarmAppSettings farmApp, Talredex.Client.Commander commander, IEmployeeQuery employeeQuery, IContractorQuery contractorQuery, IWorkerQuery workerQuery, IMessageStream messageStream)
+    public FastIdsViewModel(Yummy.App.FarmAppSettings farmApp, Talredex.Client.Commander commander, IEmployeeQuery employeeQuery, IContractorQuery contractorQuery, IWorkerQuery workerQuery, IMessageStream messageStream)
       : this()
     {
       this.farmApp = farmApp;

@@ -2,6 +2,7 @@ namespace ZensaRix.People;
 
 using System.Globalization;
 using System.Text;
+using System.IO;
 using Yummy.Hardware;
 using Yummy.Types;
 

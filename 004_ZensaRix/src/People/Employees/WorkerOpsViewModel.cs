@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using Yummy;
 using Yummy.App;
 using Yummy.Central;
+using IOrganisationQuery = Yummy.Central.IOrganisationQuery;
 using Yummy.Client;
 using Yummy.Employees;
 

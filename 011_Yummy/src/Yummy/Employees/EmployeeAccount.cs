@@ -16,7 +16,11 @@ public record EmployeeAccount(
     DateTime? ClosingDate,
     bool IsClosed,
     DateTimeOffset ModifiedAt,
-    int? PayslipId);
+    int? PayslipId)
+{
+    /// <summary>The repayments payslips have taken off the account, as the server lists them.</summary>
+    public EmployeeAccountTransaction[] Transactions { get; init; } = [];
+}
 
 /// <summary>
 /// A basis of employment (e.g. casual, full time) that an employee can be employed on.
