@@ -9,7 +9,6 @@ using Yummy.Picking;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using static System.Linq.Enumerable;
-using static Yummy.Types.YummyHelpers;
 using User = System.String;
 using Yummy.Client.UI;
 using System.Windows.Data;

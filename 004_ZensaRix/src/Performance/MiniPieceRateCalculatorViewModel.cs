@@ -8,6 +8,7 @@ using Yummy.App;
 using Yummy.Performance;
 using Yummy.Types;
 using Yummy.Work;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance;
 
@@ -191,7 +192,7 @@ public sealed class MiniPieceRateCalculatorViewModel : BindableBase, ISessionAct
          false);
       // Only the Worker break source fills the break. Any other source leaves it empty, which
       // blocks saving until a break is entered.
-      this.BreakMinutes = this.configuration.BreakTimeSource == MiniPieceRateBreakSource.Worker
+      this.BreakMinutes = this.configuration.BreakTimeSource == MiniPieceRateBreakSource.WorkerTimesMedian
          ? this.MedianBreakMinutes()
          : null;
       this.adjustingInputs = false;
@@ -547,8 +548,8 @@ public sealed class MiniPieceRateCalculatorViewModel : BindableBase, ISessionAct
          MiniPieceRateTimeAggregation.Average => new DateTime(
             (long)ordered.Average(value => (decimal)value.Ticks),
             ordered[0].Kind),
-         MiniPieceRateTimeAggregation.Earliest => ordered[0],
-         MiniPieceRateTimeAggregation.Latest => ordered[^1],
+         MiniPieceRateTimeAggregation.First => ordered[0],
+         MiniPieceRateTimeAggregation.Last => ordered[^1],
          _ => ordered.Length % 2 == 1
             ? ordered[ordered.Length / 2]
             : new DateTime(

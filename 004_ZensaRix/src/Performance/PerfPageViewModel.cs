@@ -22,6 +22,7 @@ using Yummy.Performance;
 using Yummy.Types;
 using Yummy.Work;
 using ZensaRix.Performance.Pack;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance
 {
@@ -118,7 +119,7 @@ namespace ZensaRix.Performance
             get => screenMode;
             set { screenMode = value; RaisePropertyChanged(nameof(ScreenMode)); }
         }
-        private ScreenStates screenMode = ScreenStates.EMPTY;
+        private ScreenStates screenMode = ScreenStates.GotNothing;
 
         public SessionBodyMode BodyMode
         {
@@ -223,7 +224,7 @@ namespace ZensaRix.Performance
             this.CanHandlePayroll = app.YummyUser.IsInRole("Payroll");
             this.localConfig = app.LocalConfig;
 
-            this.ScreenMode = ScreenStates.LIST_SESSIONS;
+            this.ScreenMode = ScreenStates.Ready;
 
             this.BodyMode = SessionBodyMode.RankingState;
             this.Sessions = new();
@@ -476,11 +477,11 @@ namespace ZensaRix.Performance
             // list state depending on whether the day has sessions.
             ScreenMode = session == null
                 ? this.HasOverview
-                    ? ScreenStates.OVERVIEW
+                    ? ScreenStates.Overview
                     : Sessions.Count == 0
-                        ? ScreenStates.EMPTY
-                        : ScreenStates.LIST_SESSIONS
-                : ScreenStates.LIST_SESSIONS;
+                        ? ScreenStates.GotNothing
+                        : ScreenStates.Ready
+                : ScreenStates.Ready;
             this.SelectedSession = selectedWorkSession;
             ClearSessionBodyError();
             this.HeaderStats.LoadSession(selectedWorkSession);
@@ -508,7 +509,7 @@ namespace ZensaRix.Performance
         {
             if (this.HasOverview)
             {
-                ScreenMode = ScreenStates.OVERVIEW;
+                ScreenMode = ScreenStates.Overview;
             }
         }
 
@@ -567,7 +568,7 @@ namespace ZensaRix.Performance
 
         private bool CanRetrySession()
         {
-            return SelectedSession != null && ScreenMode != ScreenStates.LOADING;
+            return SelectedSession != null && ScreenMode != ScreenStates.Loading;
         }
 
         /// <summary>
@@ -576,7 +577,7 @@ namespace ZensaRix.Performance
         /// </summary>
         private async Task LoadSessions(DateTime date, int? preferredSessionId = null)
         {
-            if (ScreenMode == ScreenStates.LOADING) return;
+            if (ScreenMode == ScreenStates.Loading) return;
             WorkDate = date;
 
             CSessions.Clear();
@@ -586,7 +587,7 @@ namespace ZensaRix.Performance
             this.HeaderStats.Clear();
             this.RateApproval.Clear();
             ClearSessionBodyError();
-            ScreenMode = ScreenStates.LOADING;
+            ScreenMode = ScreenStates.Loading;
             BodyMode = SessionBodyMode.RankingState;
 
             try
@@ -638,15 +639,15 @@ namespace ZensaRix.Performance
 
             if (this.PreferOverview || (Sessions.Count == 0 && this.HasOverview))
             {
-                ScreenMode = ScreenStates.OVERVIEW;
+                ScreenMode = ScreenStates.Overview;
             }
             else if (Sessions.Count == 0)
             {
-                ScreenMode = ScreenStates.EMPTY;
+                ScreenMode = ScreenStates.GotNothing;
             }
             else
             {
-                ScreenMode = ScreenStates.LIST_SESSIONS;
+                ScreenMode = ScreenStates.Ready;
 
                 // Restore the user's selection where it's still available; fall back to the first session.
                 var preferred = preferredSessionId.HasValue

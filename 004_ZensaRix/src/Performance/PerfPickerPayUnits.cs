@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using static Yummy.App.Sowing.SowingCommon;
 using System.Runtime.CompilerServices;
 using SkiaSharp;
 using Yummy.Types;

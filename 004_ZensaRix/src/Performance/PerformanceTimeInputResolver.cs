@@ -37,7 +37,7 @@ internal static class PerformanceTimeInputResolver
 
         // These sources have no fallback to worker records, so without a declared time the result
         // is null.
-        if (source is MiniPieceRateTimeSource.SessionTimestamp or MiniPieceRateTimeSource.Staged)
+        if (source is MiniPieceRateTimeSource.Manual or MiniPieceRateTimeSource.DeclaredSession)
             return null;
 
         var values = new List<DateTime>();
@@ -46,15 +46,15 @@ internal static class PerformanceTimeInputResolver
         {
             try
             {
-                // SelectedEvent gives at most one time per record; EventTimestamps gives every
+                // WorkerTimes gives at most one time per record; PerformanceEvents gives every
                 // event time, which the aggregation then reduces.
-                if (source == MiniPieceRateTimeSource.SelectedEvent)
+                if (source == MiniPieceRateTimeSource.WorkerTimes)
                 {
                     var selected = start ? record?.Perf?.GetStartTime() : record?.Perf?.GetFinishTime();
                     if (selected is not null)
                         values.Add(selected.Value);
                 }
-                else if (source == MiniPieceRateTimeSource.EventTimestamps)
+                else if (source == MiniPieceRateTimeSource.PerformanceEvents)
                 {
                     values.AddRange(record?.Perf?.GetEvents()?
                         .Where(perfEvent => perfEvent is not null)

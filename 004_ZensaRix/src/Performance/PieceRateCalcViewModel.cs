@@ -6,6 +6,7 @@ using Prism.Commands;
 using Yummy.Types;
 using Yummy.List;
 using Yummy.Performance;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance
 {

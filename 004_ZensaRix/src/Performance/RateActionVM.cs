@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Prism.Commands;
 using Yummy.Types;
 using Yummy.Performance;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance
 {

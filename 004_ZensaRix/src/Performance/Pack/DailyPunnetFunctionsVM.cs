@@ -23,6 +23,7 @@ using Yummy.Types;
 using System.Xml.Linq;
 using Yummy.List;
 using Yummy.Packing.PunnetIssue;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance.Pack
 {

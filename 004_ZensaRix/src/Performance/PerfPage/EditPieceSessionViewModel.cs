@@ -15,6 +15,7 @@ using Yummy.List;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Yummy.Types;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance.PerfPage;
 

@@ -157,7 +157,7 @@ namespace ZensaRix.Performance.PerfPage {
         {
             var item = (StationPoint)point.Context.DataSource;
             if (point.Context.Visual == null || item is null) return;
-            point.Context.Visual.Fill = item.Paint;
+            ((dynamic)point.Context.Visual).Fill = item.Paint;
         }
 
         /// <summary>

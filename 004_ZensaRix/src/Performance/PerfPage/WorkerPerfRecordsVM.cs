@@ -10,6 +10,7 @@ using Yummy.List;
 using System.Collections.Generic;
 using Yummy.Central;
 using System.Runtime.CompilerServices;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance.PerfPage
 {

@@ -15,6 +15,7 @@ using Yummy.List;
 using Yummy.Performance;
 using Yummy.Types;
 using Yummy.Work;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance.PerfPage;
 
@@ -857,14 +858,14 @@ public class WorkerSnapTimeVM : BindableBase, IWorkerAction, ISessionAction
                 sessionRecords,
                 configuration.StartTimeSource,
                 configuration.StartTimeAggregation,
-                isStart: true,
+                start: true,
                 out _);
             var finishTime = PerformanceTimeInputResolver.Resolve(
                 session,
                 sessionRecords,
                 configuration.FinishTimeSource,
                 configuration.FinishTimeAggregation,
-                isStart: false,
+                start: false,
                 out _);
 
             this.ClockOnInput = startTime.HasValue ? toTimeStr(startTime.Value) : "";

@@ -73,7 +73,7 @@ namespace ZensaRix.Performance.PerfPeriod
 
 
         // State
-        private ScreenStates screenMode = ScreenStates.Idle;
+        private ScreenStates screenMode = ScreenStates.GotNothing;
 
         // Work unit totals for the period
         public ObservableCollection<WorkSessionUnit> WorkUnitTotals { get; private set; } = new ObservableCollection<WorkSessionUnit>();
@@ -103,7 +103,7 @@ namespace ZensaRix.Performance.PerfPeriod
             this.configQuery = configQuery;
 
             localConfig = app.LocalConfig;
-            ScreenMode = ScreenStates.InProgress;
+            ScreenMode = ScreenStates.Ready;
             BodyMode = SessionBodyMode.RankingState;
 
             Sessions = new ObservableCollection<WorkSessionVM>();
@@ -321,9 +321,9 @@ namespace ZensaRix.Performance.PerfPeriod
         private async Task LoadSessions(IDateRange period)
         {
             // Returns early while a ranking load is running, so the lists it reads are never
-            // cleared mid-load. ScreenMode is set to NoACL just below for the length of the load,
+            // cleared mid-load. ScreenMode is set to Loading just below for the length of the load,
             // so a second period change arriving during it is dropped rather than run alongside.
-            if (IsLoadingRankings || ScreenMode == ScreenStates.NoACL)
+            if (IsLoadingRankings || ScreenMode == ScreenStates.Loading)
                 return;
 
             CSessions.Clear();
@@ -334,10 +334,10 @@ namespace ZensaRix.Performance.PerfPeriod
 
 
             WorkPeriod = period;
-            // NoACL serves here as the busy flag for the guard above. It is always put back to
-            // InProgress after the try block, even when the load throws, so the screen never stays
+            // Loading serves here as the busy flag for the guard above. It is always put back to
+            // Ready after the try block, even when the load throws, so the screen never stays
             // locked.
-            ScreenMode = ScreenStates.NoACL;
+            ScreenMode = ScreenStates.Loading;
             BodyMode = SessionBodyMode.RankingState;
 
             try
@@ -378,7 +378,7 @@ namespace ZensaRix.Performance.PerfPeriod
             {
                 ShowError($"!! {ex.Message}");
             }
-            ScreenMode = ScreenStates.InProgress;
+            ScreenMode = ScreenStates.Ready;
         }
 
         public override void OnNavigatedTo()

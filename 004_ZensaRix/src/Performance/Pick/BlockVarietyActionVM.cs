@@ -14,6 +14,7 @@ using Yummy.List;
 using Yummy.Employees;
 using LiveChartsCore.Themes;
 using LiveChartsCore.Drawing;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance.Pick {
     /// <summary>

@@ -7,6 +7,7 @@ using Yummy.Performance;
 using Yummy.Picking;
 using Yummy.Types;
 using Yummy.Work;
+using ZensaRix.Shell;
 
 namespace ZensaRix.Performance.Pick;
 
