@@ -9,18 +9,18 @@ namespace Yummy.List;
 [ProtoContract]
 public record PunnetType
 {
-    public PunnetType(int punnetTypeId, string description, string code, int weight, int defaultTrayCount, bool isLayerTray, int displayOrder, decimal? defaultPayRate, string outerCode, string innerCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
+    public PunnetType(int punnetTypeId, string description, string payslipDesc, int weight, int defaultTrayCount, bool isSeconds, int displayOrder, decimal? defaultPayRate, string freshOuterUnitCode, string freshInnerUnitCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
     {
         PunnetTypeId = punnetTypeId;
         Description = description;
-        PayslipDesc = code;
+        PayslipDesc = payslipDesc;
         Weight = weight;
         DefaultTrayCount = defaultTrayCount;
-        IsSeconds = isLayerTray;
+        IsSeconds = isSeconds;
         DisplayOrder = displayOrder;
         DefaultPayRate = defaultPayRate;
-        FreshOuterUnitCode = outerCode;
-        FreshInnerUnitCode = innerCode;
+        FreshOuterUnitCode = freshOuterUnitCode;
+        FreshInnerUnitCode = freshInnerUnitCode;
         Archived = archived;
         InnerContainerName = innerContainerName;
         OuterContainerName = outerContainerName;
