@@ -64,4 +64,15 @@ public class PalletLabelJobTests
 
         Assert.False((await labeller.RunReport("svg", Pallet())).SuccessWithValue);
     }
+
+    [Fact]
+    public async Task Shed_label_xaml_as_the_shed_prints_it_names_the_pallet()
+    {
+        var pallet = Pallet();
+
+        var xaml = XDocument.Parse(await ShedPalletReporter.ProducePalletLabelXaml(pallet, null));
+
+        Assert.Equal("FlowDocument", xaml.Root!.Name.LocalName);
+        Assert.Contains("SB " + pallet.DisplayNumber, xaml.Root.Value);
+    }
 }

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Punfai.Report;
-using Punfai.Report.Barcode;
 using Punfai.Report.Wpf;
 
 using ZensaRix.Printing;

@@ -1,0 +1,56 @@
+using System.Globalization;
+using Xunit;
+using Yummy.Performance;
+using Yummy.Picking;
+using Yummy.Work;
+
+namespace Program.Tests;
+
+/// <summary>
+/// The pick performance sheet as 004's performance page starts it, on one day's session.
+/// </summary>
+public class PickPerfReportTests : IDisposable
+{
+    private static readonly DateTime Day = new(2026, 3, 2);
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "pickperf-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
+    public PickPerfReportTests() => CultureInfo.CurrentCulture = new CultureInfo("en-AU");
+
+    public void Dispose()
+    {
+        CultureInfo.CurrentCulture = culture;
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    private static PickSession Session() => new(5, "Block 3 strawberries", Day, "S", "Strawberries", 1, "Home farm", 2, "Picking", null, "",
+        [new PickSessionStatsUnit(1, "Strawberry", "", [new PayVariantQuantity(0, "kg", 0)], "Tray", "Punnet", false, 0, 2m, 0)],
+        2, new DateTimeOffset(Day.AddHours(8)), new DateTimeOffset(Day.AddHours(16)), false, "award", WorkSourceTable.Aggregate);
+
+    private static PerfWorkerPay Picker(WorkSessionVM session, int id, string name, decimal kgsPerBucket)
+    {
+        var events = Enumerable.Range(1, 8)
+            .Select(h => new PickEventRecord(id * 100 + h, Day.AddHours(8 + h), 7, "FIELD-1", "Strawberry", "", kgsPerBucket, 1, 4, false))
+            .ToArray();
+        var picker = new PerfPicker(id, name, 2, null, "Farm Co",
+            [new PerfWorkerUnit(1, "Strawberry", [new PayVariantQuantity(0, "kg", events.Sum(e => e.KgsPicked))], 0, 2m)],
+            events, [new WorkerTime(id, Day.AddHours(8), Day.AddHours(16), 0m, true, true, true)],
+            25m, "C", 0, 0, 100, true, true);
+        picker.SetSession(session);
+        return new PerfWorkerPay(picker, new HortAward2022(25m, HortAward2022.RateHandlingModes.StraightRates, null!));
+    }
+
+    [Fact]
+    public async Task Pick_totals_and_pay_sheet_has_a_row_per_picker_with_their_kgs()
+    {
+        var session = new WorkSessionVM([Session()]);
+        var reporter = await PickPerfReporter.Create(folder, new TestLogger(), null!, null!);
+
+        var path = await reporter.RunReport("Totals & Pay", [Picker(session, 1, "Jane Citizen", 10m), Picker(session, 2, "Ann Smith", 20m)], "pick totals.csv");
+
+        var lines = File.ReadAllLines(path);
+        Assert.True(lines.Length >= 3, string.Join("|", lines));
+        Assert.Contains(lines, l => l.Contains("Jane Citizen") && l.Contains("80"));
+        Assert.Contains(lines, l => l.Contains("Ann Smith") && l.Contains("160"));
+    }
+}
