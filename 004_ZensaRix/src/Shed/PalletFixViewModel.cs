@@ -294,10 +294,10 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
         var palletFixedEvent = new PalletFixedEvent
         (
             Guid.NewGuid(),
-            original: palletGuid,
-            originalSaleGuid: originalPallet.SaleGuid,
+            palletGuid: palletGuid,
+            saleGuid: originalPallet.SaleGuid,
             trays: [.. Trays.Select(a => a.ToPalletTray())],
-            estimatedDeliveryDate: estimatedDeliveryDate,
+            reason: estimatedDeliveryDate,
             packedAt: null,
             palletTypeId: palletType?.PalletTypeId);
 

@@ -800,7 +800,7 @@ namespace ZensaRix.Shed
 
                 // Each simulated pallet uses fresh guids and today's date, so repeated runs
                 // publish distinct pallets.
-                var palletPacked = new PalletPackedEvent(Guid.NewGuid(), pg, palletNumber, DateTimeOffset.Now, DateTime.Today, trays.ToArray(), "testuser");
+                var palletPacked = new PalletPackedEvent(Guid.NewGuid(), pg, palletNumber, DateTimeOffset.Now, DateTime.Today, trays.ToArray(), "testuser", null, null);
 
                 await this.messageStream.SendAsync(palletPacked);
             }

@@ -84,6 +84,21 @@ public class PayrunAndSalesReportTests : IDisposable
     }
 
     [Fact]
+    public async Task Pay_item_sheet_lists_each_workers_earning_lines_but_not_tax()
+    {
+        var reporter = await PayrunReporter.Create(folder, new TestLogger());
+
+        await reporter.GeneratePayItemSheets([Employer()], Slips());
+
+        var lines = File.ReadAllLines(Path.Combine(folder, "Acme pay items.csv"));
+        Assert.Equal("Employee Id,Name,Employer,Work date,Location,Activity,Cost type,Hours,Quantity,Rate,Cost", lines[0]);
+        Assert.Equal(3, lines.Length);
+        Assert.StartsWith("11,Jane Citizen,Acme,02/07/2024,", lines[1]);
+        Assert.EndsWith(",1000", lines[1]);
+        Assert.StartsWith("12,Ann Smith,Acme,", lines[2]);
+    }
+
+    [Fact]
     public async Task Each_payslips_csv_report_of_the_machine_writes_the_workers()
     {
         var machine = await ReportMachine.Create(new TestLogger());

@@ -33,5 +33,5 @@ public record Cultivar
     [ProtoMember(4)] public string Description { get; init; }
     [ProtoMember(5)] public string Code { get; init; }
     [ProtoMember(6)] public string DivisionCode { get; init; }
-    [ProtoMember(7)] public bool Archived { get; init; }
+    [ProtoMember(7)] public bool? Archived { get; init; }
 }

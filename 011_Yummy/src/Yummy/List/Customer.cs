@@ -33,5 +33,5 @@ public record Customer(
     [property: ProtoMember(24)] decimal? DefaultDiscountPercent,
     [property: ProtoMember(25)] decimal? DefaultDiscountPerTray,
     [property: ProtoMember(26)] int? TradingNameTemplate,
-    [property: ProtoMember(27)] bool IsBYM,
-    [property: ProtoMember(28)] bool SoldThroughBYM);
+    [property: ProtoMember(27)] bool? IsBYM,
+    [property: ProtoMember(28)] bool? SoldThroughBYM);

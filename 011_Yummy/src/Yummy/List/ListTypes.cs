@@ -10,7 +10,8 @@ namespace Yummy.List;
 [ProtoContract(SkipConstructor = true)]
 public record FruitGrade(
     [property: ProtoMember(1)] int Id,
-    [property: ProtoMember(2)] string Description);
+    [property: ProtoMember(2)] string Description,
+    [property: ProtoMember(3)] int Order = 0);
 
 /// <summary>
 /// A size class of fruit.
@@ -18,7 +19,8 @@ public record FruitGrade(
 [ProtoContract(SkipConstructor = true)]
 public record FruitSize(
     [property: ProtoMember(1)] string Id,
-    [property: ProtoMember(2)] string Description);
+    [property: ProtoMember(2)] string Description,
+    [property: ProtoMember(3)] int Order = 0);
 
 /// <summary>
 /// A division of the farm's produce (e.g. strawberries), keyed by a short code.

@@ -37,7 +37,7 @@ public class Pallet(// json = PalletId, SQL => CENTRALPALLETNUMBER == CentralNum
     DateTimeOffset? dateContentsConfirmed,
     string? notes,
     PalletTray[] trays,
-    int? palletTypeId)
+    int? palletTypeId = null)
 {
     private int? centralNumber = centralNumber;
     private int? growerPalletId = growerPalletId;

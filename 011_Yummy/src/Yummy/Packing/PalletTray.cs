@@ -24,7 +24,7 @@ namespace Yummy.Packing
             int trayCount,
             decimal? trayPrice,
             decimal? innerCount,
-            int? packageTypeId)
+            int? packageTypeId = null)
         {
             Id = id;
             Guid = guid;
