@@ -309,12 +309,12 @@ public static class HostLabourReconciliationDetailProjector
     /// </summary>
     private static string Outcome(WorkerSessionPayKind kind) => kind switch
     {
-        WorkerSessionPayKind.HourlyWork => "Hourly work",
-        WorkerSessionPayKind.PieceRate => "Piece rate",
+        WorkerSessionPayKind.Hourly => "Hourly work",
+        WorkerSessionPayKind.PieceRateUnit => "Piece rate",
         WorkerSessionPayKind.MinimumFloor => "Minimum floor",
-        WorkerSessionPayKind.ShiftAdjustment => "Shift adjustment",
+        WorkerSessionPayKind.Shift => "Shift adjustment",
         WorkerSessionPayKind.Overtime => "Overtime",
-        WorkerSessionPayKind.ToilFlex => "TOIL / flex",
+        WorkerSessionPayKind.ToilOrFlex => "TOIL / flex",
         WorkerSessionPayKind.OtherEarning => "Other earning",
         _ => kind.ToString()
     };

@@ -32,10 +32,10 @@ namespace Yummy.Reporter.Work
         public decimal? ReferenceRate { get; init; }
 
         /// <summary>
-        /// Rows that never set a basis default to NotCalculable.
+        /// Rows that never set a basis default to Unavailable.
         /// </summary>
         public RecordedWorkAmountBasis CalculationBasis { get; init; }
-            = RecordedWorkAmountBasis.NotCalculable;
+            = RecordedWorkAmountBasis.Unavailable;
 
         public string? CalculationStatus { get; init; }
 

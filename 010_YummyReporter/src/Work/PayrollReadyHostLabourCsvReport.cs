@@ -43,7 +43,7 @@ public static class PayrollReadyHostLabourCsvReport
         // Every stage other than Payslip is labelled a work calculation review, including any
         // stage added later.
         var calculationBasis = report.Source.CalculationStage == WorkerSessionPayCalculationStage.Payslip
-            ? RecordedWorkAmountBasis.PayslipAmount : RecordedWorkAmountBasis.WorkCalculationReview;
+            ? RecordedWorkAmountBasis.CommittedPayroll : RecordedWorkAmountBasis.WorkCalculationReview;
         var calculationStatus = report.Source.CalculationStage == WorkerSessionPayCalculationStage.Payslip ? "Payslip" : "Work calculation";
         foreach (var row in report.Rows)
             await writer.WriteLineAsync(string.Join(",", new[]

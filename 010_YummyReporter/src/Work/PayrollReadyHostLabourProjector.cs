@@ -56,20 +56,20 @@ public static class PayrollReadyHostLabourProjector
     private static WorkerSessionPayIdentity Identity(string orgCode, PayItem item) => new(orgCode, item.ContractorId, item.EmployeeId, item.SessionId, (item.WorkDate ?? default).Date, item.ActivityId, item.LocationId);
     private static string PayOutcome(WorkerSessionPayKind kind) => kind switch
     {
-        WorkerSessionPayKind.MinimumFloorTopUp => "Minimum floor",
-        WorkerSessionPayKind.PieceRate => "Piece rate",
-        WorkerSessionPayKind.HourlyWork => "Hourly work",
-        WorkerSessionPayKind.ShiftAdjustment => "Shift adjustment",
+        WorkerSessionPayKind.MinimumFloor => "Minimum floor",
+        WorkerSessionPayKind.PieceRateUnit => "Piece rate",
+        WorkerSessionPayKind.Hourly => "Hourly work",
+        WorkerSessionPayKind.Shift => "Shift adjustment",
         WorkerSessionPayKind.Overtime => "Overtime",
-        WorkerSessionPayKind.TimeOffInLieuFlex => "TOIL / flex",
-        WorkerSessionPayKind.OtherTimeEarning => "Other earning",
+        WorkerSessionPayKind.ToilOrFlex => "TOIL / flex",
+        WorkerSessionPayKind.OtherEarning => "Other earning",
         _ => kind.ToString()
     };
     /// <summary>
     /// A unit measure wins; without one, time-based kinds read "hours", others fall back to the
     /// unit name or "units".
     /// </summary>
-    private static string QuantityBasis(WorkerSessionPayLine line) => string.IsNullOrWhiteSpace(line.UnitMeasure) ? line.Kind is WorkerSessionPayKind.HourlyWork or WorkerSessionPayKind.MinimumFloorTopUp or WorkerSessionPayKind.ShiftAdjustment or WorkerSessionPayKind.Overtime or WorkerSessionPayKind.TimeOffInLieuFlex ? "hours" : string.IsNullOrWhiteSpace(line.UnitName) ? "units" : line.UnitName.Trim() : line.UnitMeasure.Trim();
+    private static string QuantityBasis(WorkerSessionPayLine line) => string.IsNullOrWhiteSpace(line.UnitMeasure) ? line.Kind is WorkerSessionPayKind.Hourly or WorkerSessionPayKind.MinimumFloor or WorkerSessionPayKind.Shift or WorkerSessionPayKind.Overtime or WorkerSessionPayKind.ToilOrFlex ? "hours" : string.IsNullOrWhiteSpace(line.UnitName) ? "units" : line.UnitName.Trim() : line.UnitMeasure.Trim();
     /// <summary>
     /// Returns null only when every value is null; for example, 2, null and 3 sum to 5, not null.
     /// </summary>

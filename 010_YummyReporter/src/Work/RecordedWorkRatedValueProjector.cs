@@ -73,16 +73,16 @@ public static class RecordedWorkRatedValueProjector
                 : "Not approved";
         // Only a calculated amount gets a basis. Hour-table sources are hourly and every other
         // source is piece work.
-        var basis = calculated is null ? RecordedWorkAmountBasis.Unrated
+        var basis = calculated is null ? RecordedWorkAmountBasis.Unavailable
             : fact.Identity.Source == Yummy.Performance.WorkSourceTable.Hour
-                ? RecordedWorkAmountBasis.Hour
-                : RecordedWorkAmountBasis.Piece;
+                ? RecordedWorkAmountBasis.DirectHourlyRateEstimate
+                : RecordedWorkAmountBasis.DirectUnitRateEstimate;
         // Every estimate carries PayIneligible, and piece work also carries ApprovalStateUnknown.
         // Unrated rows get no outstanding rules.
         var outstanding = basis switch
         {
-            RecordedWorkAmountBasis.Hour => new[] { RecordedWorkOutstandingRule.PayIneligible },
-            RecordedWorkAmountBasis.Piece => new[] { RecordedWorkOutstandingRule.ApprovalStateUnknown, RecordedWorkOutstandingRule.PayIneligible },
+            RecordedWorkAmountBasis.DirectHourlyRateEstimate => new[] { RecordedWorkOutstandingRule.PayIneligible },
+            RecordedWorkAmountBasis.DirectUnitRateEstimate => new[] { RecordedWorkOutstandingRule.ApprovalStateUnknown, RecordedWorkOutstandingRule.PayIneligible },
             _ => Array.Empty<RecordedWorkOutstandingRule>()
         };
         // Any non-null amount proves that quantity and rate were both present, which is why the
@@ -92,7 +92,7 @@ public static class RecordedWorkRatedValueProjector
             ? Array.Empty<RecordedWorkAmountComponent>()
             : new[] { new RecordedWorkAmountComponent(
                 "RecordedWork",
-                basis == RecordedWorkAmountBasis.Hour ? "Hourly" : "UnitRate",
+                basis == RecordedWorkAmountBasis.DirectHourlyRateEstimate ? "Hourly" : "UnitRate",
                 "Best available recorded-work rate estimate",
                 fact.UnitName,
                 quantityBasis,

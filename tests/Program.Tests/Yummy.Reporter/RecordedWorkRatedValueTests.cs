@@ -22,7 +22,7 @@ public class RecordedWorkRatedValueTests
         var approved = RecordedWorkRatedValueProjector.Project(Fact(4.20m, WorkReportValueProvenance.SessionApproved));
         Assert.Equal("Approved", approved.RateStatus);
         Assert.Equal(52.50m, approved.CalculatedAmount);
-        Assert.Equal("Piece", approved.AmountBasis.ToString());
+        Assert.Equal("DirectUnitRateEstimate", approved.AmountBasis.ToString());
         Assert.Equal("Approved", RecordedWorkRatedValueProjector.Project(Fact(4.20m, WorkReportValueProvenance.EmploymentAgreement)).RateStatus);
         Assert.Equal("Not approved", RecordedWorkRatedValueProjector.Project(Fact(4.20m, WorkReportValueProvenance.SessionRecordedRate)).RateStatus);
         var unrated = RecordedWorkRatedValueProjector.Project(Fact(null, WorkReportValueProvenance.SessionApproved));

@@ -43,14 +43,7 @@ public enum WorkerSessionPayKind
     Tax = 8,
     Super = 9,
     Deduction = 10,
-    OtherPayroll = 11,
-    HourlyWork = Hourly,
-    PieceRate = PieceRateUnit,
-    MinimumFloorTopUp = MinimumFloor,
-    ShiftAdjustment = Shift,
-    ToilFlex = ToilOrFlex,
-    TimeOffInLieuFlex = ToilOrFlex,
-    OtherTimeEarning = OtherEarning
+    OtherPayroll = 11
 }
 
 /// <summary>

@@ -15,11 +15,6 @@ public enum RecordedWorkAmountBasis
   BaseSessionPay = 6,
   PayrollReadyEarningsPreview = 7,
   TrustedPayrollTotal = 8,
-  NotCalculable = Unavailable,
-  Unrated = Unavailable,
-  Hour = DirectHourlyRateEstimate,
-  Piece = DirectUnitRateEstimate,
-  PayslipAmount = CommittedPayroll,
   WorkCalculationReview = 9
 }
 
