@@ -14,3 +14,7 @@ public class PunnetTypeMemoryStore() : BasicMemoryStore<PunnetType, int>(a => a.
 public class FruitGradeDataStore(string fullPath, ILoggerFacade logger) : SqliteBasicDatastore<FruitGrade, int>(fullPath, logger, a => a.Id) { }
 
 public class FruitGradeMemoryStore() : BasicMemoryStore<FruitGrade, int>(a => a.Id) { }
+
+public class ActivitiesDatastore(string fullPath, ILoggerFacade logger) : SqliteBasicDatastore<Yummy.Work.TimesheetActivity, int>(fullPath, logger, a => a.Id) { }
+
+public class ActivitiesMemoryStore() : BasicMemoryStore<Yummy.Work.TimesheetActivity, int>(a => a.Id) { }

@@ -16,6 +16,11 @@ public class SeriousLocalQuery<T, PK> : SimpleLocalQuery<T, PK> where T : class 
         this.seriousMemstore = memstore;
     }
 
+    /// <summary>
+    /// The start of what the local datastore keeps: now minus its keep window.
+    /// </summary>
+    protected DateTimeOffset KeepLocalWindowStart => DateTimeOffset.Now - seriousDatastore.KeepWindow;
+
     public async Task<IEnumerable<T>> GetSinceAsync(DateTimeOffset since, int? employeeId = null)
     {
         await initMemstore();

@@ -10,16 +10,16 @@ namespace Yummy.Client.Lists;
 /// <summary>
 /// Pulls timesheet activities for sync from the "work" endpoint.
 /// </summary>
-public class TimesheetActivityWebQuery(YummyWebApiClient api) : Yummy.Sync.IBasicSyncQuery<TimesheetActivityDto>
+public class TimesheetActivityWebQuery(YummyWebApiClient api) : Yummy.Sync.IBasicSyncQuery<TimesheetActivity>
 {
     const string path = "work";
     private readonly YummyWebApiClient webapi = api;
 
 
-    public async Task<ResultMessage<IEnumerable<TimesheetActivityDto>>> PullAllAsync()
+    public async Task<ResultMessage<IEnumerable<TimesheetActivity>>> PullAllAsync()
     {
         var pth = $"{path}/activityp";
         // Uses System.Text.Json, unlike the other list pulls which deserialise with Newtonsoft.
-        return await webapi.GetResultMessageAsync<IEnumerable<TimesheetActivityDto>>(pth, SerializationMethod.SystemTextJson);
+        return await webapi.GetResultMessageAsync<IEnumerable<TimesheetActivity>>(pth, SerializationMethod.SystemTextJson);
     }
 }

@@ -12,7 +12,7 @@ namespace Yummy.Client.Sync
     /// sequence number.
     /// </summary>
     public class ActivitiesSyncSlave :
-        BasicSyncSlave<TimesheetActivityDto, int>
+        BasicSyncSlave<TimesheetActivity, int>
     {
         /// <summary>
         /// Takes no keep window or selectors; all settings pass straight to the base class.
@@ -21,7 +21,7 @@ namespace Yummy.Client.Sync
             ActivitiesDatastore store,
             ActivitiesMemoryStore memstore,
             YummyWebApiClient apiClient,
-            IBasicSyncQuery<TimesheetActivityDto> webQuery,
+            IBasicSyncQuery<TimesheetActivity> webQuery,
             ILoggerFacade logger,
             TimeSpan maxTimeOffline,
             TimeSpan refreshPeriod,

@@ -169,7 +169,7 @@ public class PunnetIssueLocalQuery(PackingPunnetDatastore datastore, PunnetIssue
             msg.EmployeeId
         );
         // An empty week yields an empty array, and both deletes are still called with it.
-        Guid[] guids = localRecords.Select(record => record.PackingPunnetsId).ToArray();
+        Guid[] guids = localRecords.Select(record => record.PackingPunnetId).ToArray();
         await fullDatastore.DeleteAsync(guids);
         fullMemstore.Delete(guids);
     }
@@ -190,7 +190,7 @@ public class PunnetIssueLocalQuery(PackingPunnetDatastore datastore, PunnetIssue
 
         if (msg.TargetPunnetTypeId != null)
         {
-            dels.AddRange((from dbRecord in dbRecords where dbRecord.IsBalance select dbRecord.PackingPunnetsId));
+            dels.AddRange((from dbRecord in dbRecords where dbRecord.IsBalance select dbRecord.PackingPunnetId));
 
             // Materialised so the same instances are changed and then merged; re-enumerating
             // dbRecords would not see the switched type.
@@ -208,7 +208,7 @@ public class PunnetIssueLocalQuery(PackingPunnetDatastore datastore, PunnetIssue
         }
         else
         {
-            dels.AddRange((from dbRecord in dbRecords where dbRecord.IsBalance select dbRecord.PackingPunnetsId));
+            dels.AddRange((from dbRecord in dbRecords where dbRecord.IsBalance select dbRecord.PackingPunnetId));
         }
 
         await fullDatastore.DeleteAsync(dels);

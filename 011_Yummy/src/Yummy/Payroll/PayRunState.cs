@@ -9,5 +9,6 @@ public enum PayRunState
     Uninitialised = 1,
     Initialised = 2,
     Finalised = 3,
-    Paid = 4
+    Paid = 4,
+    Unknown = -1
 }

@@ -21,6 +21,13 @@ public record PackingPunnet(
     bool IsOpen,
     int? LocationId)
 {
+    public int PunnetTypeId { get; private set; } = PunnetTypeId;
+
+    /// <summary>
+    /// Moves an issue onto another punnet type (when a punnet type is erased into another).
+    /// </summary>
+    public void SwitchPunnetType(int punnetTypeId) => PunnetTypeId = punnetTypeId;
+
     public DateTime WorkDate => IssuedAt.Date;
 
     public PunnetIssueType IssueType => !IsBalance ? PunnetIssueType.Issue : IsOpen ? PunnetIssueType.Opening : PunnetIssueType.Closing;
