@@ -394,7 +394,7 @@ public class PickRecordDatastore
           recordSQL += "\n AND EmployeeId = {2}";
         }
 
-        return await db.PickRecord.AsNoTracking().FromSqlRaw(recordSQL, args.ToArray()).ToArrayAsync();
+        return await db.PickRecord.FromSqlRaw(recordSQL, args.ToArray()).AsNoTracking().ToArrayAsync();
       }
     }
   }
@@ -424,7 +424,7 @@ public class PickRecordDatastore
           recordSQL += "\n AND EmployeeId = {1}";
         }
 
-        return await db.PickRecord.AsNoTracking().FromSqlRaw(recordSQL, args.ToArray()).ToArrayAsync();
+        return await db.PickRecord.FromSqlRaw(recordSQL, args.ToArray()).AsNoTracking().ToArrayAsync();
       }
     }
   }
@@ -549,8 +549,8 @@ public class PickRecordDatastore
         sql = sql.Replace("{2}", l);
 
         return db.PickRecord
-          .AsNoTracking()
           .FromSqlRaw(sql, dtofConverter.ConvertToProvider(s), dtofConverter.ConvertToProvider(e))
+          .AsNoTracking()
           .ToArray();
       }
     }
@@ -576,12 +576,12 @@ public class PickRecordDatastore
       using (var db = new ClientDataStoreContext(fullPath))
       {
         return db.Location
-          .AsNoTracking()
           .FromSqlRaw(
             sql,
             dtofConverter.ConvertToProvider(new DateTimeOffset(startDate)),
             dtofConverter.ConvertToProvider(new DateTimeOffset(endDate)),
             stationName)
+          .AsNoTracking()
           .Select(a => a.Id)
           .ToArray();
       }
