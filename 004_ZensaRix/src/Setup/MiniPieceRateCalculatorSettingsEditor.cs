@@ -30,7 +30,7 @@ public sealed class MiniPieceRateCalculatorSettingsEditor : BindableBase, IPerfo
     {
         this.changed = changed;
         TimeSources = [
-            new PerformanceSettingOption<MiniPieceRateTimeSource>(MiniPieceRateTimeSource.None, "Blank / manual"),
+            new PerformanceSettingOption<MiniPieceRateTimeSource>(MiniPieceRateTimeSource.Manual, "Blank / manual"),
             new PerformanceSettingOption<MiniPieceRateTimeSource>(MiniPieceRateTimeSource.DeclaredSession, "Declared session time"),
             new PerformanceSettingOption<MiniPieceRateTimeSource>(MiniPieceRateTimeSource.WorkerTimes, "Worker times"),
             new PerformanceSettingOption<MiniPieceRateTimeSource>(MiniPieceRateTimeSource.PerformanceEvents, "Performance events")];
@@ -40,12 +40,12 @@ public sealed class MiniPieceRateCalculatorSettingsEditor : BindableBase, IPerfo
             new PerformanceSettingOption<MiniPieceRateTimeAggregation>(MiniPieceRateTimeAggregation.First, "First"),
             new PerformanceSettingOption<MiniPieceRateTimeAggregation>(MiniPieceRateTimeAggregation.Last, "Last")];
         BreakSources = [
-            new PerformanceSettingOption<MiniPieceRateBreakSource>(MiniPieceRateBreakSource.None, "Blank / manual"),
-            new PerformanceSettingOption<MiniPieceRateBreakSource>(MiniPieceRateBreakSource.MedianWorkerBreaks, "Median worker break")];
+            new PerformanceSettingOption<MiniPieceRateBreakSource>(MiniPieceRateBreakSource.Manual, "Blank / manual"),
+            new PerformanceSettingOption<MiniPieceRateBreakSource>(MiniPieceRateBreakSource.WorkerTimesMedian, "Median worker break")];
         PayByOptions = [
             new PerformanceSettingOption<MiniPieceRatePayBy>(MiniPieceRatePayBy.Kilograms, "Kilograms"),
-            new PerformanceSettingOption<MiniPieceRatePayBy>(MiniPieceRatePayBy.OuterContainer, "Outer container"),
-            new PerformanceSettingOption<MiniPieceRatePayBy>(MiniPieceRatePayBy.InnerContainer, "Inner container")];
+            new PerformanceSettingOption<MiniPieceRatePayBy>(MiniPieceRatePayBy.Outer, "Outer container"),
+            new PerformanceSettingOption<MiniPieceRatePayBy>(MiniPieceRatePayBy.Inner, "Inner container")];
     }
 
     public string ComponentKey => "action.mini-piece-rate-calculator";
@@ -85,11 +85,11 @@ public sealed class MiniPieceRateCalculatorSettingsEditor : BindableBase, IPerfo
     public void ApplyTo(PerformanceSharedComponentConfiguration configuration) =>
         configuration.MiniPieceRateCalculator = new()
         {
-            StartTimeSource = StartSource?.Value ?? MiniPieceRateTimeSource.None,
+            StartTimeSource = StartSource?.Value ?? MiniPieceRateTimeSource.Manual,
             StartTimeAggregation = StartAggregation?.Value ?? MiniPieceRateTimeAggregation.Average,
-            FinishTimeSource = FinishSource?.Value ?? MiniPieceRateTimeSource.None,
+            FinishTimeSource = FinishSource?.Value ?? MiniPieceRateTimeSource.Manual,
             FinishTimeAggregation = FinishAggregation?.Value ?? MiniPieceRateTimeAggregation.Average,
-            BreakTimeSource = BreakSource?.Value ?? MiniPieceRateBreakSource.None,
+            BreakTimeSource = BreakSource?.Value ?? MiniPieceRateBreakSource.Manual,
             PayBy = PayBy?.Value ?? MiniPieceRatePayBy.Kilograms
         };
 

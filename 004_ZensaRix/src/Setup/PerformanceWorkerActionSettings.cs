@@ -29,8 +29,8 @@ public sealed class WorkerSnapTimeSettingsEditor
         this.changed = changed;
         TimeSources =
         [
-            new(Yummy.App.MiniPieceRateTimeSource.Blank, "Blank / manual"),
-            new(Yummy.App.MiniPieceRateTimeSource.DeclaredSessionTimes, "Declared session time"),
+            new(Yummy.App.MiniPieceRateTimeSource.Manual, "Blank / manual"),
+            new(Yummy.App.MiniPieceRateTimeSource.DeclaredSession, "Declared session time"),
             new(Yummy.App.MiniPieceRateTimeSource.WorkerTimes, "Worker times"),
             new(Yummy.App.MiniPieceRateTimeSource.PerformanceEvents, "Performance events")
         ];

@@ -32,7 +32,7 @@ namespace ZensaRix.Setup
         }
 
         public WarningTypeEditViewModel(WarningType warning, bool isBlank)
-            : base(canDelete: true, isBlank: isBlank, canEdit: false)
+            : base(editable: false, blank: isBlank)
         {
             this.Id = warning.Id;
             this.Description = warning.Description;

@@ -1430,16 +1430,16 @@ namespace ZensaRix.Work.Hosts
                 var issues = group.Select(point => new HostedWorkValidationIssue(
                     point.Code switch
                     {
-                        "HOST_WORKER_ID_MISSING" => HostedWorkValidationIssueKind.HostWorkerIdMissing,
-                        "HOME_EMPLOYEE_MISSING" => HostedWorkValidationIssueKind.HomeEmployeeMissing,
+                        "HOST_WORKER_ID_MISSING" => HostedWorkValidationIssueKind.MissingHostWorkerId,
+                        "HOME_EMPLOYEE_MISSING" => HostedWorkValidationIssueKind.MissingHomeEmployee,
                         "HOST_EMPLOYMENT_TIMELINE_NEEDS_REVIEW" =>
-                            HostedWorkValidationIssueKind.HostEmploymentTimelineNeedsReview,
+                            HostedWorkValidationIssueKind.HostEmploymentTimelineIssue,
                         "HOME_EMPLOYMENT_TIMELINE_NEEDS_REVIEW" =>
-                            HostedWorkValidationIssueKind.HomeEmploymentTimelineNeedsReview,
+                            HostedWorkValidationIssueKind.HomeEmploymentTimelineIssue,
                         _ => HostedWorkValidationIssueKind.HomeHostPayProfileDiffers
                     },
                     point.Message, point.SourceEmployeeId, point.WorkerId,
-                    SourceEmployeeName: employee?.SourceEmployeeName)).ToArray();
+                    EmployeeName: employee?.SourceEmployeeName)).ToArray();
                 validationRows.Add(new HostedWorkValidationRow(
                     employee?.SourceEmployeeName ?? $"Worker {workerId}",
                     workerId,

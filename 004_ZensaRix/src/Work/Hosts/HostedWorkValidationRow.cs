@@ -41,15 +41,15 @@ public sealed class HostedWorkValidationRow : INotifyPropertyChanged
     /// </summary>
     public bool CanCopyHomePaySetup =>
         WorkerId.HasValue &&
-        Issues.All(a => a.Kind != HostedWorkValidationIssueKind.EmploymentTimelineNeedsReview) &&
+        Issues.All(a => a.Kind is not (HostedWorkValidationIssueKind.HostEmploymentTimelineIssue or HostedWorkValidationIssueKind.HomeEmploymentTimelineIssue)) &&
         Issues.Any(a => a.Kind is
             HostedWorkValidationIssueKind.EmploymentBasisMismatch or
-            HostedWorkValidationIssueKind.EmploymentClassificationMismatch or
-            HostedWorkValidationIssueKind.BaseRateMismatch or
-            HostedWorkValidationIssueKind.EffectiveRateMismatch or
+            HostedWorkValidationIssueKind.ClassificationLevelMismatch or
+            HostedWorkValidationIssueKind.BaseHourlyRateMismatch or
+            HostedWorkValidationIssueKind.EffectiveHourlyRateMismatch or
             HostedWorkValidationIssueKind.EmploymentPeriodMismatch or
             HostedWorkValidationIssueKind.InactiveDivisionMismatch or
-            HostedWorkValidationIssueKind.VehicleRateMissing);
+            HostedWorkValidationIssueKind.CustomHourlyRateMismatch);
 
     public string IssueSummary =>
         string.Join("; ", Issues
@@ -63,15 +63,15 @@ public sealed class HostedWorkValidationRow : INotifyPropertyChanged
             // The checks run from most to least fundamental. Identity comes before employment
             // linkage, which comes before timeline review, so the text names the first thing that
             // must be done.
-            if (Issues.Any(a => a.Kind == HostedWorkValidationIssueKind.MissingWorkerId))
+            if (Issues.Any(a => a.Kind == HostedWorkValidationIssueKind.MissingHostWorkerId))
             {
                 return "Resolve this worker's identity before importing.";
             }
-            if (Issues.Any(a => a.Kind == HostedWorkValidationIssueKind.MissingHomeEmployment))
+            if (Issues.Any(a => a.Kind == HostedWorkValidationIssueKind.MissingHomeEmployee))
             {
                 return "Link or create this employee in Home before importing.";
             }
-            if (Issues.Any(a => a.Kind == HostedWorkValidationIssueKind.EmploymentTimelineNeedsReview))
+            if (Issues.Any(a => a.Kind is HostedWorkValidationIssueKind.HostEmploymentTimelineIssue or HostedWorkValidationIssueKind.HomeEmploymentTimelineIssue))
             {
                 return "Correct the Home employment timeline before repairing this Host.";
             }
@@ -123,10 +123,10 @@ public sealed class HostedWorkValidationRow : INotifyPropertyChanged
     private static string Label(HostedWorkValidationIssueKind kind) => kind switch
     {
         HostedWorkValidationIssueKind.EmploymentBasisMismatch => "Employment basis",
-        HostedWorkValidationIssueKind.EmploymentClassificationMismatch => "Classification",
-        HostedWorkValidationIssueKind.BaseRateMismatch => "Base rate",
-        HostedWorkValidationIssueKind.EffectiveRateMismatch => "Effective rate",
-        HostedWorkValidationIssueKind.VehicleRateMissing => "Custom rate",
+        HostedWorkValidationIssueKind.ClassificationLevelMismatch => "Classification",
+        HostedWorkValidationIssueKind.BaseHourlyRateMismatch => "Base rate",
+        HostedWorkValidationIssueKind.EffectiveHourlyRateMismatch => "Effective rate",
+        HostedWorkValidationIssueKind.CustomHourlyRateMismatch => "Custom rate",
         _ => kind.ToString()
     };
 }

@@ -12,8 +12,8 @@ namespace ZensaRix.Work.PunnetIssue
 
             // This relies on the element sitting inside a ListBoxItem that has an ancestor named
             // "mainGrid" whose DataContext holds the sheet view model.
-            var listItem = (ListBoxItem)frameworkElement.FindTemplatedParent<ListBoxItem>();
-            var listItemContainer = (FrameworkElement)listItem.FindAncestor("mainGrid");
+            var listItem = VisualTools.FindTemplatedParent<ListBoxItem>(frameworkElement);
+            var listItemContainer = VisualTools.FindAncestor(listItem, "mainGrid");
             var viewModel = listItemContainer.DataContext as PissuSheetViewModel;
             var isListView = viewModel?.DataCV;
             // Only the list's current item gets the edit template, so moving the current item in

@@ -173,7 +173,7 @@ namespace ZensaRix.Work.PunnetIssue
             return this.RunQuery(week);
         }
 
-        private PayRunState payRunState = PayRunState.Frozen;
+        private PayRunState payRunState = PayRunState.Finalised;
 
         public async Task RunQuery(YummyWeek week)
         {

@@ -95,7 +95,7 @@ public class PissuDayViewModel : NavigationViewModelBase, IDisposable
     }
     void ExecuteBack()
     {
-        stateSubject.OnNext(ScreenStates.PunnetIssue);
+        stateSubject.OnNext(ScreenStates.Done);
     }
     async void ExecuteExport()
     {

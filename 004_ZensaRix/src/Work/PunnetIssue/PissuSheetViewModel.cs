@@ -53,15 +53,15 @@ public class PissuSheetViewModel
 		PunnetType lid250 = new (3, "250g Lidded", "250G_L", 250, 15, false, 1);
 		PackingPunnet[] opening = new PackingPunnet[]
 			{
-				new(Guid.NewGuid(), 14999, w, "dev", lid250.PunnetTypeId, opened, true, true, null, default, default, default)
+				new(Guid.NewGuid(), 14999, w, "dev", lid250.PunnetTypeId, opened, true, true, null)
 					};
 		PackingPunnet[] closing = new PackingPunnet[]
 			{
-				new(Guid.NewGuid(), 14999, mon, "dev", lid250.PunnetTypeId, opened, false, false, null, default, default, default)
+				new(Guid.NewGuid(), 14999, mon, "dev", lid250.PunnetTypeId, opened, false, false, null)
 			};
 		PackingPunnet[] packed = new PackingPunnet[]
 			{
-				new(Guid.NewGuid(), 14999, sun, "dev", lid250.PunnetTypeId, opened, true, false, null, default, default, default)
+				new(Guid.NewGuid(), 14999, sun, "dev", lid250.PunnetTypeId, opened, true, false, null)
 			};
 
 		Data.Add(
@@ -115,7 +115,7 @@ public class PissuSheetViewModel
 
 	private void ExecuteBack()
 	{
-		this.stateSubject.OnNext(Yummy.Client.UI.ScreenStates.SheetMenu);
+		this.stateSubject.OnNext(Yummy.Client.UI.ScreenStates.Done);
 	}
 
 	private async void ExecuteExport()

@@ -232,12 +232,12 @@ namespace ZensaRix.Work.PunnetIssue
         private (bool lockScreen, string message) getStatusMessage()
         {
             // Returns whether the screen is locked and the message to show; only a current week
-            // whose pay run is neither None nor Paid locks it.
+            // whose pay run is neither NotApplicable nor Paid locks it.
             if (WorkWeek == null)
             {
                 return (false, "No current week");
             }
-            if (payRunState == PayRunState.None)
+            if (payRunState == PayRunState.NotApplicable)
             {
                 return (false, "No packing data");
             }

@@ -781,8 +781,8 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
             // stations from the period to choose from.
             var dis =
                 records
-                .Where(a => a.Station != null)
-                .Select(a => a.Station!)
+                .Where(a => a.StationName != null)
+                .Select(a => a.StationName!)
                 .Distinct();
             var stens =
                 from a in dis

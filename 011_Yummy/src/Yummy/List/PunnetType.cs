@@ -9,7 +9,7 @@ namespace Yummy.List;
 [ProtoContract]
 public record PunnetType
 {
-    public PunnetType(int punnetTypeId, string description, string code, int weight, int defaultTrayCount, bool isLayerTray, int displayOrder, decimal? defaultPayRate, string outerCode, string innerCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
+    public PunnetType(int punnetTypeId, string description, string code, int weight, int defaultTrayCount, bool isLayerTray, int displayOrder, decimal? defaultPayRate = null, string outerCode = null, string innerCode = null, bool? archived = null, string innerContainerName = null, string outerContainerName = null, string divisionCode = null)
     {
         PunnetTypeId = punnetTypeId;
         Description = description;

@@ -21,7 +21,7 @@ namespace Yummy.Work
     /// <summary>
     /// Null employee or activity ids are passed as filters that may be left empty.
     /// </summary>
-    Task<IEnumerable<TimesheetRecord>> GetTimesheetAsync(DateTimeOffset startTime, DateTimeOffset endTime, int? employeeId, int? activityId, string station);
+    Task<IEnumerable<TimesheetRecord>> GetTimesheetAsync(DateTimeOffset startTime, DateTimeOffset endTime, int? employeeId, int? activityId, string station = null);
 
     Task<IEnumerable<RawTimesheetRecord>> GetRawTimesheetAsync(DateTimeOffset startTime, DateTimeOffset endTime, int? employeeId, int? activityId, string station);
 

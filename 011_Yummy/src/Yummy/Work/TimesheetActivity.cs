@@ -18,4 +18,16 @@ public record TimesheetActivity(
     [property: ProtoMember(8)] bool Archived,
     [property: ProtoMember(9)] string? Category,
     [property: ProtoMember(10)] bool IsTeam,
-    [property: ProtoMember(11)] int? PayItemTypeId = null);
+    [property: ProtoMember(11)] int? PayItemTypeId = null)
+{
+    /// <summary>
+    /// The activity a worker clocks on to when clocking off.
+    /// </summary>
+    public bool IsClockOff => SystemCode == ActivitySystemCodes.ClockOff;
+
+    /// <summary>
+    /// A blank choice for lists, with id -1 and the given description.
+    /// </summary>
+    public static TimesheetActivity Empty(string description) =>
+        new(-1, null, description, 0, null, null, false, false, null, false);
+}

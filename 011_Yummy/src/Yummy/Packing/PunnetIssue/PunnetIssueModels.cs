@@ -140,4 +140,4 @@ public record PunnetCountRecord(int PunnetTypeId, int Count);
 /// <summary>
 /// A packer's packed punnets over a period, per punnet type.
 /// </summary>
-public record PackerTotal(int EmployeeId, (int PunnetTypeId, int Count)[] PunnetPackTotals);
+public record PackerTotal(int EmployeeId, (int PunnetTypeId, int Count)[] PunnetPackTotals, DateTime LastWorkPeriod = default);

@@ -82,7 +82,10 @@ public enum HostedWorkValidationIssueKind
   HomeEmploymentTimelineIssue = 11,
   TaxTypeMismatch = 12,
   EmployeeMissingOnHost = 13,
-  ConfigurationError = 14
+  ConfigurationError = 14,
+  EmploymentPeriodMismatch = 15,
+  InactiveDivisionMismatch = 16,
+  HomeHostPayProfileDiffers = 17
 }
 
 public enum RecordedWorkFactReviewCode
