@@ -5,27 +5,27 @@ using Yummy.Types;
 namespace Yummy.Packing.PunnetIssue;
 
 /// <summary>
-/// Works out a punnet issue week's set-up from its events: the punnet types in use, the packers
-/// and the seven work days.
+/// Helpers for punnet issue sheets that need no screen.
 /// </summary>
 public static class PissuTools
 {
     /// <summary>
-    /// The punnet types that any event names, in display order, then by description.
+    /// The punnet types that appear in the given punnet issue events, lighter first and then by
+    /// description, as the sheet's columns are ordered. Types without events are left out.
     /// </summary>
     public static PunnetType[] FindActivePunnetTypes(IEnumerable<PunnetType> punnetTypes, IEnumerable<PackingPunnet> events)
     {
-        var ids = events.Select(a => a.PunnetTypeId).ToHashSet();
+        var used = events.Select(e => e.PunnetTypeId).ToHashSet();
         return punnetTypes
-            .Where(a => ids.Contains(a.PunnetTypeId))
-            .OrderBy(a => a.DisplayOrder)
-            .ThenBy(a => a.Description)
+            .Where(p => used.Contains(p.PunnetTypeId))
+            .OrderBy(p => p.Weight)
+            .ThenBy(p => p.Description)
             .ToArray();
     }
 
     /// <summary>
-    /// The packers are the employees with any event in the week, in employee id order; the days run
-    /// Monday to Sunday from the week's start.
+    /// A punnet issue week's set-up from its events: the punnet types in use, the packers (the
+    /// employees with any event in the week, in employee id order) and the days Monday to Sunday.
     /// </summary>
     public static PunnetIssuePayRunConfig ScanForConfig(YummyWeek week, IEnumerable<EmployeeSummary> employees, IEnumerable<PunnetType> punnetTypes, IEnumerable<PackingPunnet> events)
     {
