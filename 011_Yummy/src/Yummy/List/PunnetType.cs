@@ -36,6 +36,7 @@ public record PunnetType
 
     [ProtoMember(1)] public int PunnetTypeId { get; init; }
     [ProtoMember(2)] public string Description { get; init; }
+    /// <summary>The short name payslips and sales sheets show for this punnet type.</summary>
     [ProtoMember(3)] public string PayslipDesc { get; init; }
     [ProtoMember(4)] public int Weight { get; init; }
     [ProtoMember(5)] public int DefaultTrayCount { get; init; }
@@ -48,8 +49,6 @@ public record PunnetType
     [ProtoMember(12)] public string InnerContainerName { get; init; }
     [ProtoMember(13)] public string OuterContainerName { get; init; }
     [ProtoMember(14)] public string DivisionCode { get; init; }
-    /// <summary>The short name payslips and sales sheets show for this punnet type.</summary>
-    [ProtoMember(15)] public string PayslipDesc { get; init; }
 
     /// <summary>
     /// The name with its first letter in upper case: "trays" gives "Trays"; null or blank is left as it is.
