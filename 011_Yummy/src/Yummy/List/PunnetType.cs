@@ -9,7 +9,7 @@ namespace Yummy.List;
 [ProtoContract]
 public record PunnetType
 {
-    public PunnetType(int punnetTypeId, string description, string payslipDesc, int weight, int defaultTrayCount, bool isSeconds, int displayOrder, decimal? defaultPayRate, string freshOuterUnitCode, string freshInnerUnitCode, bool? archived, string innerContainerName, string outerContainerName, string divisionCode)
+    public PunnetType(int punnetTypeId, string description, string payslipDesc, int weight, int defaultTrayCount, bool isSeconds, int displayOrder, decimal? defaultPayRate = null, string freshOuterUnitCode = null, string freshInnerUnitCode = null, bool? archived = null, string innerContainerName = null, string outerContainerName = null, string divisionCode = null)
     {
         PunnetTypeId = punnetTypeId;
         Description = description;
