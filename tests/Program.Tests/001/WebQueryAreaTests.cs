@@ -1,5 +1,6 @@
 using Xunit;
 using Yummy.Client.Employees;
+using Yummy.Client.Finance;
 using Yummy.Client.Payroll;
 using Yummy.Client.Picking;
 using Yummy.Client.Weather;
@@ -8,25 +9,28 @@ using Yummy.Types;
 namespace Program.Tests;
 
 /// <summary>
-/// One web query of each area not covered elsewhere (employees, picking, payroll, weather), as
+/// One web query of each area not covered elsewhere (employees, picking, payroll, finance, weather), as
 /// FarmAppService calls them, against the farm API stand-in.
 /// </summary>
 public class WebQueryAreaTests
 {
     [Fact]
-    public async Task EmployeePickingPayrollAndWeatherQueriesReadTheServer()
+    public async Task EmployeePickingPayrollFinanceAndWeatherQueriesReadTheServer()
     {
         await using var api = await FarmApiSession.StartAsync();
 
         var employees = await new EmployeeWebQuery(api.Client).GetAllAsync();
         var picking = (await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), false)).ToArray();
         var paygCount = await new PaygWebQuery(api.Client).CountForFYAsync(new YummyYear(2026));
+        var pickingPay = await new FinancialWebQuery(api.Client, false).GetDailyPickingPayAsync(new YummySeason(new YummyYear(2025), 7));
         var weather = await new WeatherWebQuery(api.Client).GetMonthAsync(2026, 1);
 
         Assert.Equal(new[] { "Ana", "Ben" }, employees.Select(a => a.FirstName));
         var day = Assert.Single(picking);
         Assert.Equal(("North block", "B", 420.5m), (day.LocationName, day.DivisionCode, Assert.Single(day.UnitStats).KgsPicked));
         Assert.Equal(2, paygCount);
+        var paid = Assert.Single(pickingPay);
+        Assert.Equal((841.0m, true), (paid.Cost, paid.Approved));
         Assert.Equal(18.5, Assert.Single(weather).OutdoorTemperature);
     }
 }
