@@ -7,7 +7,7 @@
 // (connection/{org}), the app command and command-queue posts, the server time, and the
 // location list and block cells that the sync slaves pull, and the customer list; the employee,
 // pallet and packed-tray pulls of the trackable, timeframe and sequence syncs; and the picking
-// stats, daily picking pay, PAYG count and weather reads.
+// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -190,6 +190,11 @@ public static class FarmApiHost
 
         app.MapGet("/finance/dailypickingpay/{season:int}/{refresh:bool}", (int season, bool refresh) =>
             Results.Json(state.Seed("dailyPickingPay").Where(d => (int)d!["season"]! == season).ToArray()));
+
+        app.MapGet("/punnetissue/payrunstate/{weekStart}", (DateTime weekStart) =>
+            (state.SeedObject("punnetPayRunStates")[weekStart.ToString("yyyy-MM-dd")] is JsonNode runState)
+                ? Results.Json(runState.GetValue<int>())
+                : Results.NotFound());
 
         app.MapGet("/payg/count/{year:int}", (int year) =>
             Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year)));
