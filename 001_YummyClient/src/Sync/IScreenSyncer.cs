@@ -42,7 +42,8 @@ namespace Yummy.Client.Sync
 		Reference,    // farm/current reference lookup data
 		Operational,  // live/operational workflow data
 		Heavy,        // large report/reference data
-		Manual        // rare or long-running jobs
+		Manual,       // rare or long-running jobs
+		SmallRequired = Minimum, SmallOptional = Reference, WindowRequired = Operational, Background = Heavy
 	}
 
 	/// <summary>
@@ -75,6 +76,7 @@ namespace Yummy.Client.Sync
 		Sequence,
 		ChangeTracking,
 		Composite,
-		Custom
+		Custom,
+		CleanList = Basic, MixedLiveReferenceList = ChangeTracking, AppendEvidence = Sequence, MutableRecord = Regular
 	}
 }

@@ -10,7 +10,8 @@ public sealed record SyncDomainInfo(
     string Title,
     SyncShape Shape,
     string WindowKind,
-    bool SupportsCancellation = false);
+    bool SupportsCancellation = false,
+    bool AllowsFutureHorizon = false);
 
 /// <summary>
 /// Static app-level sync policy independent from slave implementation.

@@ -4,7 +4,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Prism.Events;
 using Punfai.Report;
 using Punfai.Report.Wpf;
-using Punfai.Report.Wpf.PrintSession;
 using NorraRel;
 using Yummy;
 using Yummy.Alg;
@@ -337,14 +336,20 @@ namespace ZensaRix.App
             var timesheetStore = new TimesheetDatastore(dbPath, logger, TimeSpan.FromDays(28));
             var timesheetMemory = new TimesheetMemoryStore(TimeSpan.FromDays(28));
             var timesheetWebQuery = new TimesheetWebQuery(apiClient);
-            this.timesheetQuery = new WorkLocalQuery(activityStore, activityMemory, timesheetStore, timesheetWebQuery, apiClient);
+            this.timesheetQuery = new WorkLocalQuery(timesheetStore, timesheetWebQuery);
             this.workQuery = this.timesheetQuery;
             this.activityQuery = this.timesheetQuery;
             var timesheetSyncer = new TimesheetSyncSlave(timesheetStore, timesheetMemory, apiClient, timesheetWebQuery, logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Timesheets");
 
             var employeeStore = new EmployeeDataStore(dbPath, logger);
             var employeeMemory = new EmployeeMemoryStore();
-            this.employeeQuery = new EmployeeLocalQuery(employeeStore, employeeMemory, new EmployeeWebQuery(apiClient), null);
+            var employees = new EmployeeLocalQuery(employeeStore, employeeMemory, new EmployeeWebQuery(apiClient), null);
+            messageStream.Subscribe<DeactivateEmployeeCommand>(employees);
+            messageStream.Subscribe<EmployeeActivatedEvent>(employees);
+            messageStream.Subscribe<ExpressEmployeeCreatedOperation>(employees);
+            messageStream.Subscribe<NotifyContractorChangedOperation>(employees);
+            messageStream.Subscribe<NotifySummaryChangedOperation>(employees);
+            this.employeeQuery = employees;
             var employeeSyncer = new FreshEmployeeSyncSlave(employeeStore, employeeMemory, apiClient, new EmployeeSummarySyncBatchWebQuery(apiClient), logger, windowOffline, windowRefresh, "Employees");
             this.peopleSyncerHandle = employeeSyncer.PullChanges;
 
@@ -362,12 +367,11 @@ namespace ZensaRix.App
             this.palletQuery = pallets;
             this.centralNumberStore = palletFactory.CentralNumberStore;
 
-            var saleFactory = new SaleDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, twentyYears);
-            var (sales, saleSyncer) = saleFactory.Create(messageStream);
-            this.saleQuery = sales;
+            this.saleQuery = new SaleLocalQuery(new CentralSaleWebQuery(apiClient), new MemorySaleStore());
+            var saleSyncer = new SaleSyncSlave(this.saleQuery, backgroundOffline, backgroundRefresh, "Sales");
 
             this.punnetIssueQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(new PackingPunnetDatastore(dbPath, logger), new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient), new PackingPunnetMemStore());
-            this.fullSessionQuery = new FullSessionQuery(hourlySessionQuery, packPunnetSessionQuery, packTraySessionQuery, pickSessionQuery, pieceSessionQuery);
+            this.fullSessionQuery = new Yummy.Performance.FullSessionQuery(hourlySessionQuery, packPunnetSessionQuery, packTraySessionQuery, pickSessionQuery, pieceSessionQuery);
 
             return CreateFmsPolicySyncItems(divSyncer, gradeSyncer, sizeSyncer, punnetTypeSyncer, activitySyncer, cultSyncer, employeeSyncer,
                 timesheetSyncer, packedTraySyncer, fieldSummarySyncer, trayDefSyncer, palletSyncer, saleSyncer, blockSyncer);
