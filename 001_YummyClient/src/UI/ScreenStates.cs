@@ -10,6 +10,7 @@ namespace Yummy.Client.UI
 		Done,
 		NeedsInternet,
 		GotNothing,
-		Overview
+		Overview,
+		Main
 	}
 }

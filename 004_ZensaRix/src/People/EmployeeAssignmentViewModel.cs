@@ -211,7 +211,7 @@ namespace ZensaRix.People{
 				else{
 					Assigned=true;
 					Assigning=false;
-					OccupancyId=record.DongaOccupancyId;
+					OccupancyId=record.RecordId;
 					AssignedAt=record.AssignedAt;
 					KeyIssuedOn=record.KeyIssuedOn;
 					KeyReturnedOn=record.KeyReturnedOn;

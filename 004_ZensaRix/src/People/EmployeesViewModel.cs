@@ -1017,7 +1017,7 @@ namespace ZensaRix.People
         /// </summary>
         private async void photo_StateChanged(ScreenStates photoState)
         {
-            if (photoState != ScreenStates.TopState1)
+            if (photoState != ScreenStates.Main)
             {
                 return;
             }

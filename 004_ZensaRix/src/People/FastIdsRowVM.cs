@@ -164,7 +164,7 @@ public class FastIdsRowVM : BindableBase
 	{
 		get
 		{
-			if (WorkerId is not null && Readiness == FastIdReadinessCode.UniversalId) return "Universal ID";
+			if (WorkerId is not null && Readiness == FastIdReadinessCode.ReadyToPrint) return "Universal ID";
 			if (WorkerReadinessCode == WorkerIntakeOutcomeCode.WorkerReady) return "Worker ready";
 			if (WorkerReadinessCode == WorkerIntakeOutcomeCode.WorkerCandidate) return "Worker candidate";
 			if (WorkerReadinessCode == WorkerIntakeOutcomeCode.NeedsHumanDecision) return "Needs decision";
@@ -172,9 +172,9 @@ public class FastIdsRowVM : BindableBase
 
 			return Readiness switch
 			{
-				FastIdReadinessCode.UniversalId => "Identity captured",
-				FastIdReadinessCode.LocalId => "Local ID",
-				FastIdReadinessCode.NeedsHumanDecision => "Needs decision",
+				FastIdReadinessCode.ReadyToPrint => "Identity captured",
+				FastIdReadinessCode.TemporaryIdentity => "Local ID",
+				FastIdReadinessCode.NeedsDecision => "Needs decision",
 				FastIdReadinessCode.Blocked => "Blocked",
 				_ => "Local ID"
 			};
@@ -190,7 +190,7 @@ public class FastIdsRowVM : BindableBase
 		get
 		{
 			var chips = new List<string>();
-			if (WorkerId is not null && Readiness == FastIdReadinessCode.UniversalId) chips.Add("WorkerId linked");
+			if (WorkerId is not null && Readiness == FastIdReadinessCode.ReadyToPrint) chips.Add("WorkerId linked");
 			else if (WorkerReadinessCode == WorkerIntakeOutcomeCode.WorkerReady) chips.Add("Create Worker next");
 			else if (WorkerReadinessCode == WorkerIntakeOutcomeCode.WorkerCandidate) chips.Add("Link Worker next");
 			if (WorkerReadinessCode == WorkerIntakeOutcomeCode.NeedsHumanDecision) chips.Add("Worker match needs review");
@@ -198,7 +198,7 @@ public class FastIdsRowVM : BindableBase
 			// values count as missing.
 			if (DateOfBirth is not null && (!string.IsNullOrWhiteSpace(PassportNumber) || !string.IsNullOrWhiteSpace(Email))) chips.Add("Universal-ready details");
 			if (DateOfBirth is not null && !string.IsNullOrWhiteSpace(Email)) chips.Add("Email captured");
-			if (Readiness == FastIdReadinessCode.LocalId) chips.Add("Needs details");
+			if (Readiness == FastIdReadinessCode.TemporaryIdentity) chips.Add("Needs details");
 			return chips.ToArray();
 		}
 	}
@@ -214,10 +214,10 @@ public class FastIdsRowVM : BindableBase
 		{
 			if (RequiresUniversalId || WorkerId is not null)
 			{
-				return WorkerId is not null && Readiness == FastIdReadinessCode.UniversalId && HostPlacementsCompleteForPrint;
+				return WorkerId is not null && Readiness == FastIdReadinessCode.ReadyToPrint && HostPlacementsCompleteForPrint;
 			}
 
-			return Readiness is FastIdReadinessCode.UniversalId or FastIdReadinessCode.LocalId;
+			return Readiness is FastIdReadinessCode.ReadyToPrint or FastIdReadinessCode.TemporaryIdentity;
 		}
 	}
 
@@ -250,7 +250,7 @@ public class FastIdsRowVM : BindableBase
 		{
 			if (IsWaitingForId) return "Saving";
 			if (IsWorkingOnWorker) return "Updating Worker";
-			if (WorkerId is not null && Readiness == FastIdReadinessCode.UniversalId)
+			if (WorkerId is not null && Readiness == FastIdReadinessCode.ReadyToPrint)
 			{
 				return string.IsNullOrWhiteSpace(HostPlacementSummary) ? "Ready to print" : HostPlacementSummary;
 			}
@@ -262,9 +262,9 @@ public class FastIdsRowVM : BindableBase
 
 			return Readiness switch
 			{
-				FastIdReadinessCode.UniversalId => "Identity captured",
-				FastIdReadinessCode.LocalId => "Local ID only",
-				FastIdReadinessCode.NeedsHumanDecision => "Needs decision",
+				FastIdReadinessCode.ReadyToPrint => "Identity captured",
+				FastIdReadinessCode.TemporaryIdentity => "Local ID only",
+				FastIdReadinessCode.NeedsDecision => "Needs decision",
 				FastIdReadinessCode.Blocked => "Blocked",
 				_ => "Queued"
 			};
@@ -413,7 +413,7 @@ public class FastIdsRowVM : BindableBase
 		WorkerCandidate = readiness.WorkerCandidates is { Length: > 0 } ? readiness.WorkerCandidates[0] : null;
 		if (readiness.Code == WorkerIntakeOutcomeCode.NeedsHumanDecision)
 		{
-			Readiness = FastIdReadinessCode.NeedsHumanDecision;
+			Readiness = FastIdReadinessCode.NeedsDecision;
 		}
 		else if (readiness.Code == WorkerIntakeOutcomeCode.RejectedByValidation)
 		{
@@ -421,7 +421,7 @@ public class FastIdsRowVM : BindableBase
 		}
 		else if (readiness.Code == WorkerIntakeOutcomeCode.UniversalIdReady)
 		{
-			Readiness = FastIdReadinessCode.UniversalId;
+			Readiness = FastIdReadinessCode.ReadyToPrint;
 		}
 
 		// The setters above raise only their own dependents, so every derived property that reads
@@ -500,11 +500,11 @@ public class FastIdsRowVM : BindableBase
 		WorkerCandidate = outcome.WorkerCandidates is { Length: > 0 } ? outcome.WorkerCandidates[0] : null;
 		if (outcome.SafeToPrintIdCard)
 		{
-			Readiness = FastIdReadinessCode.UniversalId;
+			Readiness = FastIdReadinessCode.ReadyToPrint;
 		}
 		else if (outcome.Code == WorkerIntakeOutcomeCode.NeedsHumanDecision)
 		{
-			Readiness = FastIdReadinessCode.NeedsHumanDecision;
+			Readiness = FastIdReadinessCode.NeedsDecision;
 		}
 		else if (outcome.Code == WorkerIntakeOutcomeCode.RejectedByValidation)
 		{
@@ -614,7 +614,7 @@ public class FastIdsRowVM : BindableBase
 			return false;
 		}
 
-		if (WorkerId is not null && Readiness is FastIdReadinessCode.UniversalId)
+		if (WorkerId is not null && Readiness is FastIdReadinessCode.ReadyToPrint)
 		{
 			return false;
 		}

@@ -1198,7 +1198,7 @@ namespace ZensaRix.People
         return;
       }
 
-      var outcome = result.GetWorkerIntakeOutcome();
+      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
 
       // Success is judged by the presence of a home employee id in the outcome. A successful post
       // with no id still marks the row failed, but the closing message below is shown on both
@@ -1596,7 +1596,7 @@ namespace ZensaRix.People
 
     private void HandleServerProblem(Talredex.CommandResult result, FastIdsRowVM row)
     {
-      var outcome = result.GetWorkerIntakeOutcome();
+      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
       if (outcome == null)
       {
         Message = result.Message;
@@ -1655,10 +1655,10 @@ namespace ZensaRix.People
       if (command.DateOfBirth.HasValue && (!string.IsNullOrWhiteSpace(command.PassportNumber) || !string.IsNullOrWhiteSpace(command.Email)))
       {
         // The status describes what was captured: DOB plus passport or email.
-        return (Yummy.Employees.FastIdReadinessCode.LocalIdReady, "Local ID is ready. Identity details were captured for a future Universal ID.");
+        return (Yummy.Employees.FastIdReadinessCode.TemporaryIdentity, "Local ID is ready. Identity details were captured for a future Universal ID.");
       }
 
-      return (Yummy.Employees.FastIdReadinessCode.LocalIdMissingIdentityDetails, "Local farm ID is ready. Add DOB plus passport or email later to prepare for a Universal ID.");
+      return (Yummy.Employees.FastIdReadinessCode.TemporaryIdentity, "Local farm ID is ready. Add DOB plus passport or email later to prepare for a Universal ID.");
     }
 
     /// <summary>
@@ -1927,7 +1927,7 @@ namespace ZensaRix.People
         Guid.NewGuid(),
         row.EmployeeId.Value,
         CreateAnyway: row.ShouldCreateWorkerAnyway));
-      var outcome = result.GetWorkerIntakeOutcome();
+      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
 
       if (result.Success && outcome != null)
       {
@@ -2095,7 +2095,7 @@ namespace ZensaRix.People
         updateSameWorkerHostEmployee,
         replaceWorkerHostEmployee));
 
-      var outcome = result.GetWorkerIntakeOutcome();
+      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
       // An outcome is applied even when the post failed, because it carries the server's own
       // explanation. A success with no outcome is still marked failed, so the operator reloads to
       // confirm.

@@ -38,7 +38,7 @@ public sealed class IdCardPrintItem
 
     public BarcodeType BarcodeType => Encoding == IdCardEncoding.WorkerId
         ? BarcodeType.WorkerId
-        : BarcodeType.AuthorizationCode;
+        : BarcodeType.EmployeeId;
 
     /// <summary>
     /// The employee-ID form of the barcode pads to four digits, so 7 becomes "0007". A missing

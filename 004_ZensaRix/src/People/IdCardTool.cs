@@ -259,7 +259,7 @@ public class IdCardTool
         vm.WorkerId.HasValue
             ? new Yummy.Hardware.Scancode(Yummy.Hardware.BarcodeType.WorkerId, vm.WorkerCode)
             : new Yummy.Hardware.Scancode(
-                Yummy.Hardware.BarcodeType.AuthorizationCode,
+                Yummy.Hardware.BarcodeType.EmployeeId,
                 vm.EmployeeId.GetValueOrDefault().ToString("0000")
             );
 

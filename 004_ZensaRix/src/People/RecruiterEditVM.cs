@@ -1,3 +1,5 @@
+using Yummy.Client.Employees;
+
 namespace ZensaRix.People;
 
 /// <summary>

@@ -1108,19 +1108,19 @@ namespace ZensaRix.People.Employees
                     EmploymentAttentionAction.MaterializeLegacyEmployment,
                     repair.EmploymentStartDate, "Missing explicit employment", "Repair employment"),
                 EmploymentTimelineRepairKind.MissingInitialPayAnchor => (
-                    EmploymentAttentionAction.InitializeInitialPayAnchor,
+                    EmploymentAttentionAction.SetInitialConditions,
                     repair.EmploymentStartDate, "Initial employment conditions are missing", "Initialise conditions"),
                 EmploymentTimelineRepairKind.InitialPayAnchorNeedsCorrection => (
-                    EmploymentAttentionAction.CorrectInitialPayAnchor,
+                    EmploymentAttentionAction.RepairInitialPayAnchor,
                     repair.EmploymentStartDate, "Initial conditions need repair", "Repair initial conditions"),
                 EmploymentTimelineRepairKind.WorkPrecedesEmployment => (
-                    EmploymentAttentionAction.ExpandEmploymentToRecordedWork,
+                    EmploymentAttentionAction.AdjustEmploymentStart,
                     repair.TargetDate, "Employment starts after recorded work", "Adjust employment start"),
                 EmploymentTimelineRepairKind.WorkFollowsTerminiation => (
-                    EmploymentAttentionAction.ExtendEmploymentToRecordedWork,
+                    EmploymentAttentionAction.ExtendEmployment,
                     repair.TargetDate, "Employment ends before recorded work", "Extend employment"),
                 EmploymentTimelineRepairKind.ExactRedundantPayTransition => (
-                    EmploymentAttentionAction.RemovePrimaryRedundantPayTransition,
+                    EmploymentAttentionAction.RemoveRedundantPayTransition,
                     repair.TargetDate, "Redundant condition entry", "Remove redundant entry"),
                 _ => (EmploymentAttentionAction.ReviewEmploymentHistory, null,
                     "Employment needs review", "Review employment history")
@@ -1181,7 +1181,7 @@ namespace ZensaRix.People.Employees
             if (preEmploymentSetups.Length > 0)
             {
                 bool hasFirstEmploymentSetup = payRows.Any(row => row.EffectiveDate.Date == firstEmployment.StartDate.Date);
-                primaryAttentionAction = EmploymentAttentionAction.CorrectInitialPayAnchor;
+                primaryAttentionAction = EmploymentAttentionAction.RepairInitialPayAnchor;
                 primaryAttentionDate = firstEmployment.StartDate.Date;
                 PrimaryAttentionTitle = hasFirstEmploymentSetup
                     ? "Unused conditions precede first employment"
@@ -1203,7 +1203,7 @@ namespace ZensaRix.People.Employees
             // review.
             if (missingInitialSetup.Length == 1)
             {
-                primaryAttentionAction = EmploymentAttentionAction.InitializeInitialPayAnchor;
+                primaryAttentionAction = EmploymentAttentionAction.SetInitialConditions;
                 primaryAttentionDate = missingInitialSetup[0].StartDate.Date;
                 PrimaryAttentionTitle = "Initial employment conditions are missing";
                 PrimaryAttentionMessage = $"Employment beginning {missingInitialSetup[0].StartDate:d MMM yyyy} has no pay setup from its first day.";
@@ -1250,7 +1250,7 @@ namespace ZensaRix.People.Employees
                     original.StartDate.Date == setup.StartDate.Date &&
                     SameSetup(ordered[index - 1], ordered[index]))
                 {
-                    primaryAttentionAction = EmploymentAttentionAction.RemovePrimaryRedundantPayTransition;
+                    primaryAttentionAction = EmploymentAttentionAction.RemoveRedundantPayTransition;
                     primaryAttentionDate = ordered[index].EffectiveDate.Date;
                     PrimaryAttentionTitle = "Redundant condition entry";
                     PrimaryAttentionMessage = $"The entry effective {ordered[index].EffectiveDate:d MMM yyyy} repeats the preceding conditions.";
@@ -1264,26 +1264,26 @@ namespace ZensaRix.People.Employees
         {
             switch (primaryAttentionAction)
             {
-                case EmploymentAttentionAction.StartFirstEmployment:
+                case EmploymentAttentionAction.BeginEmployment:
                     ExecuteAdd(isAdvancedManualAction: false);
                     ShowHistory = true;
                     break;
                 case EmploymentAttentionAction.MaterializeLegacyEmployment:
                     ExecuteMaterializeLegacyEmployment();
                     break;
-                case EmploymentAttentionAction.InitializeInitialPayAnchor:
+                case EmploymentAttentionAction.SetInitialConditions:
                     ExecuteInitializeEmploymentPayAnchor();
                     break;
-                case EmploymentAttentionAction.CorrectInitialPayAnchor:
+                case EmploymentAttentionAction.RepairInitialPayAnchor:
                     ExecuteRepairInitialPayAnchor();
                     break;
-                case EmploymentAttentionAction.RemovePrimaryRedundantPayTransition:
+                case EmploymentAttentionAction.RemoveRedundantPayTransition:
                     ExecuteRemovePrimaryRedundantPayTransition();
                     break;
-                case EmploymentAttentionAction.ExpandEmploymentToRecordedWork:
+                case EmploymentAttentionAction.AdjustEmploymentStart:
                     ExecuteExpandEmploymentToRecordedWork();
                     break;
-                case EmploymentAttentionAction.ExtendEmploymentToRecordedWork:
+                case EmploymentAttentionAction.ExtendEmployment:
                     ExecuteExtendEmploymentToRecordedWork();
                     break;
                 default:
@@ -1979,14 +1979,14 @@ namespace ZensaRix.People.Employees
         private bool CanSaveEditor() => IsFixingContractor ? canModifyEmployment : IsTerminating ? canModifyEmployment : canModifyEmployment && canModifyPay;
         private bool CanExecuteEmploymentAttention() => primaryAttentionAction switch
         {
-            EmploymentAttentionAction.StartFirstEmployment => canModifyEmployment && canModifyPay,
-            EmploymentAttentionAction.InitializeInitialPayAnchor => canModifyPay,
-            EmploymentAttentionAction.ExpandEmploymentToRecordedWork => canModifyEmployment && canModifyPay,
-            EmploymentAttentionAction.ExtendEmploymentToRecordedWork => canModifyEmployment && canModifyPay,
-            EmploymentAttentionAction.CorrectInitialPayAnchor => canModifyPay,
-            EmploymentAttentionAction.RemovePrimaryRedundantPayTransition => canModifyPay,
+            EmploymentAttentionAction.BeginEmployment => canModifyEmployment && canModifyPay,
+            EmploymentAttentionAction.SetInitialConditions => canModifyPay,
+            EmploymentAttentionAction.AdjustEmploymentStart => canModifyEmployment && canModifyPay,
+            EmploymentAttentionAction.ExtendEmployment => canModifyEmployment && canModifyPay,
+            EmploymentAttentionAction.RepairInitialPayAnchor => canModifyPay,
+            EmploymentAttentionAction.RemoveRedundantPayTransition => canModifyPay,
             EmploymentAttentionAction.MaterializeLegacyEmployment => canModifyEmployment && canModifyPay,
-            EmploymentAttentionAction.RepairEmploymentAndPay => canModifyEmployment,
+            EmploymentAttentionAction.CorrectEmploymentAssignment => canModifyEmployment,
             EmploymentAttentionAction.ReviewEmploymentHistory => true,
             _ => false
         };
@@ -2030,7 +2030,7 @@ namespace ZensaRix.People.Employees
         {
             IsChoosingConditionsChange = false;
             // A later change cannot be added while the first anchor is missing.
-            if (primaryAttentionAction == EmploymentAttentionAction.InitializeInitialPayAnchor)
+            if (primaryAttentionAction == EmploymentAttentionAction.SetInitialConditions)
             {
                 FeedbackMessage = "Initial conditions are missing. Initialise them first, then add the later change.";
                 return;

@@ -115,7 +115,7 @@ namespace ZensaRix.People.Employees
             // get the power level selected
             string powerLevelSelected = LevelsCV.CurrentItem as string;
 
-            var command = new SetEmployeeLevelCommand(Guid.NewGuid(), employeeIds, powerLevelSelected, AsOfDate, disableSecurity: false);
+            var command = new SetEmployeeLevelCommand(Guid.NewGuid(), employeeIds, powerLevelSelected, AsOfDate, false);
             Message = "Saving...";
             var r = await mediator.SendAsync(command);
             if (r.Success)
@@ -148,7 +148,7 @@ namespace ZensaRix.People.Employees
             // get the basis selected
             string basisSelected = BasesCV.CurrentItem as string;
 
-            var command = new SetEmployeeBasisCommand(Guid.NewGuid(), employeeIds, basisSelected, AsOfDate, disableSecurity: false);
+            var command = new SetEmployeeBasisCommand(Guid.NewGuid(), employeeIds, basisSelected, AsOfDate, false);
             Message = "Saving...";
             var r = await mediator.SendAsync(command);
             if (r.Success)

@@ -507,7 +507,7 @@ public class WorkerOpsViewModel : BindableBase
         if (res.Success)
         {
             ClearPendingResolution();
-            WorkerIntakeCommandOutcome? outcome = res.GetWorkerIntakeOutcome();
+            WorkerIntakeCommandOutcome? outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(res);
             // The list is updated locally only when the host employee ID came back. Otherwise the
             // org stays under EmployerOrgs until a reload.
             EmployerOrgLink? link = EmployerOrgs.FirstOrDefault((EmployerOrgLink o) => o.OrgCode == hostCode);
@@ -530,7 +530,7 @@ public class WorkerOpsViewModel : BindableBase
 
     private async Task HandlePlaceOnHostProblem(string hostCode, int hostContractorId, CommandResult result)
     {
-        WorkerIntakeCommandOutcome? outcome = result.GetWorkerIntakeOutcome();
+        WorkerIntakeCommandOutcome? outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
         if (outcome == null)
         {
             Message = "problem: " + result.Message;
@@ -656,7 +656,7 @@ public class WorkerOpsViewModel : BindableBase
             Workplaces.Add(item);
         }
 
-        Result<IEnumerable<EmployerOrgLink>> orgsResult = await workerQuery.GetEmployerOrgsAsync(contractor.EmployerId.Value);
+        Result<IEnumerable<EmployerOrgLink>> orgsResult = await workerQuery.GetEmployerOrgsAsync([contractor.EmployerId.Value]);
         if (e.EmployeeId != loadingId)
         {
             return;

@@ -23,9 +23,22 @@ public record EmployeeAccount(
 }
 
 /// <summary>
-/// A basis of employment (e.g. casual, full time) that an employee can be employed on.
+/// A basis of employment (e.g. casual, full time) that an employee can be employed on; an
+/// employee record stores the id, pay setups the code.
 /// </summary>
-public record EmploymentBasis(string Code, string Description);
+public record EmploymentBasis(int Id, string Code, string Description)
+{
+    /// <summary>
+    /// Casual, part time and full time (ids 1 to 3, codes C, P and F), used when a farm has no list
+    /// of its own.
+    /// </summary>
+    public static IEnumerable<EmploymentBasis> GetStandardList() =>
+    [
+        new(1, "C", "Casual"),
+        new(2, "P", "Part time"),
+        new(3, "F", "Full time"),
+    ];
+}
 
 /// <summary>
 /// One day an employee worked: the activity and the hours.

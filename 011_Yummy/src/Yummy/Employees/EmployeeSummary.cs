@@ -49,6 +49,9 @@ public record EmployeeSummary
     public static string GetShortName(string? firstName, string? lastName, string? knownAs = null) =>
         WorkerSumm.GetShortName(firstName, lastName, knownAs);
 
+    /// <summary>The worker's universal code, as WorkerSumm writes it.</summary>
+    public static string GetWorkerCode(long? workerId) => WorkerSumm.GetWorkerCode(workerId);
+
     /// <summary>
     /// The employer is the contractor; a worker placed by a recruiter shows it after, as
     /// "Contractor (Recruiter)". Null when neither is known.

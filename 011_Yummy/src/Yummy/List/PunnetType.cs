@@ -48,8 +48,6 @@ public record PunnetType
     [ProtoMember(12)] public string InnerContainerName { get; init; }
     [ProtoMember(13)] public string OuterContainerName { get; init; }
     [ProtoMember(14)] public string DivisionCode { get; init; }
-    /// <summary>The short name payslips and sales sheets show for this punnet type.</summary>
-    [ProtoMember(15)] public string PayslipDesc { get; init; }
 
     /// <summary>
     /// The name with its first letter in upper case: "trays" gives "Trays"; null or blank is left as it is.

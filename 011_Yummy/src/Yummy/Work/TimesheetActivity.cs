@@ -18,4 +18,11 @@ public record TimesheetActivity(
     [property: ProtoMember(8)] bool Archived,
     [property: ProtoMember(9)] string? Category,
     [property: ProtoMember(10)] bool IsTeam,
-    [property: ProtoMember(11)] int? PayItemTypeId = null);
+    [property: ProtoMember(11)] int? PayItemTypeId = null)
+{
+    /// <summary>
+    /// A placeholder for lists: no activity (id -1), shown with the given text.
+    /// </summary>
+    public static TimesheetActivity Empty(string description) =>
+        new(-1, null, description, -1, null, null, false, false, null, false);
+}
