@@ -29,15 +29,11 @@ public record EmployeeAccount(
 public record EmploymentBasis(int Id, string Code, string Description)
 {
     /// <summary>
-    /// Casual, part time and full time (ids 1 to 3, codes C, P and F), used when a farm has no list
-    /// of its own.
+    /// The bases an employment record may hold: casual, part time and full time (ids 1 to 3,
+    /// codes C, P and F), used when a farm has no list of its own.
     /// </summary>
-    public static IEnumerable<EmploymentBasis> GetStandardList() =>
-    [
-        new(1, "C", "Casual"),
-        new(2, "P", "Part time"),
-        new(3, "F", "Full time"),
-    ];
+    public static EmploymentBasis[] GetStandardList() =>
+        [new(1, "C", "Casual"), new(2, "P", "Part time"), new(3, "F", "Full time")];
 }
 
 /// <summary>

@@ -21,8 +21,13 @@ public record TimesheetActivity(
     [property: ProtoMember(11)] int? PayItemTypeId = null)
 {
     /// <summary>
-    /// A placeholder for lists: no activity (id -1), shown with the given text.
+    /// The activity a worker clocks on to when clocking off.
+    /// </summary>
+    public bool IsClockOff => SystemCode == ActivitySystemCodes.ClockOff;
+
+    /// <summary>
+    /// A blank choice for lists, with id -1 and the given description.
     /// </summary>
     public static TimesheetActivity Empty(string description) =>
-        new(-1, null, description, -1, null, null, false, false, null, false);
+        new(-1, null, description, 0, null, null, false, false, null, false);
 }
