@@ -57,7 +57,7 @@ namespace ZensaRix.Performance
         /// </summary>
         public static Yummy.App.PerformancePageCompositionConfiguration ResolvePicking(
             Yummy.App.PerformancePageCompositionConfiguration? selected,
-            bool restricted)
+            bool restricted = false)
         {
             // Defaults are chosen by access level so that a required slot's fallback is itself one
             // the user may see.

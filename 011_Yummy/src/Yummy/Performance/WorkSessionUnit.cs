@@ -105,6 +105,13 @@ public class WorkSessionUnitVM : BindableBase, ISessionStatsUnit
 
     public IObservable<WorkSessionUnitVM> RateChanged => rateChangedSubject.AsObservable();
 
+    /// <summary>
+    /// The session's pay groups priced at this unit's rate, and the group paid as the primary one;
+    /// the performance page fills them once a unit is loaded.
+    /// </summary>
+    public System.Collections.ObjectModel.ObservableCollection<PieceRatePayGroupDisplay> RatioedPayGroups { get; } = new();
+    public PieceRatePayGroupDisplay? PrimaryPayGroup { get; set; }
+
     public decimal PayableQty => PayVariants.FirstOrDefault(a => a.PayById == PayBy)?.Quantity ?? 0;
     public string? PayableVariantName => PayVariants.FirstOrDefault(a => a.PayById == PayBy)?.Name;
     public decimal Cost => (PayableQty * Rate) ?? 0;
