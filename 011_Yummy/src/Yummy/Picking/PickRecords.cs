@@ -138,15 +138,21 @@ public record TimesheetRecordDto(
     [property: ProtoMember(6)] int? SessionId);
 
 /// <summary>
-/// A picker's first and last weigh-in of a day.
+/// A picker's clock-on and clock-off of a day.
 /// </summary>
-public record PickerTime(int EmployeeId, DateTime FirstWeighIn, DateTime LastWeighIn);
+public record PickerTime(int EmployeeId, DateTime StartedAt, DateTime FinishedAt);
 
 /// <summary>
 /// One weigh-in as shown on the tray weights and detective screens.
 /// </summary>
 public record PickingWeighInStats(int EmployeeId, DateTime WeighedAt, string UnitName, float GrossWeight, float NetWeight,
-    int ContainerCount, string StationName, int FieldNumber);
+    int ContainerCount, string StationName, int FieldNumber, string? DivisionCode = null, int LocationId = 0, int[]? Trays = null)
+{
+    /// <summary>
+    /// The net weight a container, e.g. 22.5 kg over 9 trays gives 2.5; 0 without containers.
+    /// </summary>
+    public decimal TrayNetWeightAvg => ContainerCount == 0 ? 0 : (decimal)NetWeight / ContainerCount;
+}
 
 /// <summary>
 /// The kilograms picked per hour for a division at a location on one day.
