@@ -8,7 +8,6 @@ using Yummy.Picking;
 using Yummy.Types;
 using ZensaRix.CommonViews;
 using ZensaRix.Printing;
-using ZensaRix.Shell.Print;
 using ZensaRix.Utils;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,7 +46,7 @@ namespace ZensaRix.Barcodes
             this.containerQuery = containerQuery;
             // The preview must exist before any property setter runs, because setDisplay writes to
             // Preview.Content and Preview.Caption.
-            Preview = new BarcodePreviewViewModel(BarcodeType.CONTAINER_QUANTITY, new Code128BEncoder());
+            Preview = new BarcodePreviewViewModel(BarcodeType.ContainerQuantity, new Code128BEncoder());
             Preview.Layout.Margin = "3 2";           
             PrintCommand = new DelegateCommand(ExecutePrint, CanPrint);
             ChoosePrinterCommand = new DelegateCommand(ExecuteChoosePrinter);
@@ -202,7 +201,7 @@ namespace ZensaRix.Barcodes
             // Inputs are read before awaiting the queue, so the printed label uses the values
             // present when Print was pressed.
             var inputs = readInput();
-            var queue = await regularPrinter.GetQueue(interact:true);
+            var queue = await regularPrinter.GetQueue(true);
             if (queue == null) return;
             List<(string, string)> data = [];
             // Blocks a second print while this one runs; CanPrint checks isLoading.
@@ -244,7 +243,7 @@ namespace ZensaRix.Barcodes
             hasLoaded = true;
             raise();
 
-            var queue = await regularPrinter.GetQueue(interact: false);
+            var queue = await regularPrinter.GetQueue(false);
             Size dotsPageSize = WpfUnits.MmToDots(new Size(80, 80));
             if (queue != null)
             {

@@ -27,7 +27,7 @@ namespace ZensaRix.Barcodes
         {
             title = "CONFIRM";
             content = "CNFRM";
-            btype = BarcodeType.RETRO;
+            btype = BarcodeType.XLabel;
         }
 
 
@@ -89,7 +89,7 @@ namespace ZensaRix.Barcodes
 
         private RetroEncoder encoder = new RetroEncoder();
 
-        private BarcodeType btype = BarcodeType.RETRO;
+        private BarcodeType btype = BarcodeType.XLabel;
         public BarcodeType BType
         {
             get => btype;

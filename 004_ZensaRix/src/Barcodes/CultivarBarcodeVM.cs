@@ -102,7 +102,7 @@ namespace ZensaRix.Barcodes
 
         private Code128BEncoder encoder = new Code128BEncoder();
 
-        private BarcodeType btype = BarcodeType.CODE_128;
+        private BarcodeType btype = BarcodeType.Cultivar;
 
         private ObservableCollection<Cultivar> cultivars;
         public ListCollectionView Cultivars { get; private set; }

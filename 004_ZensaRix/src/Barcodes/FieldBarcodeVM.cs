@@ -34,7 +34,7 @@ namespace ZensaRix.Barcodes
         bool isLoading = false;
         readonly PlainBarcodeGenerator plainGenerator;
 
-        BarcodeType btype = BarcodeType.CODE128;
+        BarcodeType btype = BarcodeType.FieldNumber;
         Yummy.Hardware.RetroEncoder encoder = new Yummy.Hardware.RetroEncoder();
 
         readonly SimpleLocalQuery<FieldSummary, int> fieldQuery;

@@ -55,7 +55,7 @@ namespace ZensaRix.Barcodes
         readonly RetroEncoder encoder = new RetroEncoder();
 
         string scaleX = "1";
-        BarcodeType btype = BarcodeType.CODE39;
+        BarcodeType btype = BarcodeType.Tray;
 
         /// <summary>
         /// Sample values for the parameterless constructor; Preview and commands stay null on this
@@ -78,7 +78,7 @@ namespace ZensaRix.Barcodes
             this.farmApp = farmApp;
 
             // Preview
-            Preview = new BarcodePreviewViewModel(BarcodeType.CODE39, new RetroEncoder());
+            Preview = new BarcodePreviewViewModel(BarcodeType.Tray, new RetroEncoder());
 
             PrintCommand = new DelegateCommand(ExecutePrint);
             ChoosePrinterCommand = new DelegateCommand(ExecuteChoosePrinter);
@@ -246,7 +246,7 @@ namespace ZensaRix.Barcodes
             // print matches what is shown.
             var genero = new ShortBarcodeGenerator(li,
                 l.ScaleXDouble, l.ScaleYDouble,
-                captionHeightFactor: Preview.CaptionSizeDouble,
+                captionFontSize: Preview.CaptionSizeDouble,
                 l.PaddingThickness, l.Rotation, l.OffsetX, l.OffsetY);
             regularPrinter.Print(genero, q, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
 

@@ -183,7 +183,7 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 		title = "Punnet QR Tag";
 		sequenceStart = 100;
 		sequenceCount = 1;
-		employee = new EmployeeSummary(1024, "Alex", "Jo", "Sample", sendPayslipAsEmail: true, 1, null, null);
+		employee = new EmployeeSummary(1024, "Alex", "Jo", "Sample", true, 1, null, null);
 		pun = new PunnetType(3, "250G Flat Lidded", "250F", 250, 18, false, 3, null, "T18", "250L", new bool?(false), "Punnet", "Tray", "S");
 	}
 
@@ -196,7 +196,7 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 		this.employeeQuery = employeeQuery;
 		punnetQuery = punnetTypeQuery;
 		this.localUserConfig = localUserConfig;
-		Preview = new QRCodePreviewViewModel(BarcodeType.CodeQR, encoder);
+		Preview = new QRCodePreviewViewModel(BarcodeType.PunnetTag, encoder);
 		Preview.Layout.Margin = "3 2";
 		PrintCommand = new DelegateCommand(ExecutePrint, CanPrint);
 		ChoosePrinterCommand = new DelegateCommand(ExecuteChoosePrinter);
@@ -220,7 +220,7 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 	private async void ExecutePrint()
 	{
 		readInput();
-		System.Printing.PrintQueue queue = await regularPrinter.GetQueue(userPrompt: true);
+		System.Printing.PrintQueue queue = await regularPrinter.GetQueue(true);
 		if (queue != null)
 		{
 			List<(byte[] bitmap, string caption)> qrList = new List<(byte[], string)>();

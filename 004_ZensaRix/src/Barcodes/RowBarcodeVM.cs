@@ -44,7 +44,7 @@ public class RowBarcodeVM : BindableBase, IBarcodeModule
     /// </summary>
     private double pageWidth = uiWidth;
     private double pageHeight = uiWidth;
-    private BarcodeType btype = BarcodeType.BaseScanM39;
+    private BarcodeType btype = BarcodeType.FieldRow;
     private readonly RegularPrinter regularPrinter;
     private readonly SimpleLocalQuery<FieldSummary, int> fieldQuery;
     private ObservableCollection<FieldSummary> fieldList;

@@ -36,10 +36,10 @@ public class ShortBarcodeGenerator : IPrintControlGenerator
             double scaleX,
             double scaleY,
             double captionFontSize,
-            Thickness padding,
-            double rotation,
-            double offsetX,
-            double offsetY,
+            Thickness padding = default,
+            double rotation = 0,
+            double offsetX = 0,
+            double offsetY = 0,
             FontFamily? barcodeDisplayFont = null) {
         // The sequence is copied once, so PageCount and the pages stay fixed for this generator.
         this.data = data.ToArray();

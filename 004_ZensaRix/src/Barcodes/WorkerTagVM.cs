@@ -53,7 +53,7 @@ namespace ZensaRix.Barcodes
             this.employeeQuery = employeeQuery;
             this.localUserConfig = localUserConfig;
 
-            Preview = new BarcodePreviewViewModel(BarcodeType.Code128B, new Code128BEncoder());
+            Preview = new BarcodePreviewViewModel(BarcodeType.WorkerTag, new Code128BEncoder());
             Preview.Layout.Margin = "3 2";
 
             PrintCommand = new DelegateCommand(ExecutePrint, CanPrint);

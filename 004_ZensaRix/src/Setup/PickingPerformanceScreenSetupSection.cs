@@ -98,9 +98,9 @@ public sealed class PickingPerformanceScreenSetupSection : PerformanceScreenSetu
         if (includeNone)
         {
             options.Insert(0, new PerformanceComponentOption(
-                key: null,
-                title: "None",
-                description: "Do not show an overview component."));
+                Key: null,
+                Title: "None",
+                Description: "Do not show an overview component."));
         }
 
         return new ObservableCollection<PerformanceComponentOption>(options);

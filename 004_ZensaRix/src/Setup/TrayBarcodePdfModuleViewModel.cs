@@ -314,7 +314,7 @@ public sealed class TrayBarcodePdfModuleViewModel : BindableBase, IDisposable
          ? new BarcodeShortVM(CreateContainerQuantityTitle(item),
             ContainerQuantity.MakeContainerQuantityLabel(item.Definition.Id, item.PayByType ?? (int)TrayContainerQuantityBasis.Outer, item.Value))
          : new BarcodeShortVM($"{item.Value:N0} tray{(item.Value == 1 ? string.Empty : "s")}",
-            new Scancode(BarcodeType.QTY_PICKING_TRAY_NO, item.Value.ToString(CultureInfo.InvariantCulture)));
+            new Scancode(BarcodeType.Quantity, item.Value.ToString(CultureInfo.InvariantCulture)));
 
    private static string CreateContainerQuantityTitle(TrayBarcodePdfPrintItemViewModel item)
    {
