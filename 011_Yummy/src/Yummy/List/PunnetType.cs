@@ -9,18 +9,18 @@ namespace Yummy.List;
 [ProtoContract]
 public record PunnetType
 {
-    public PunnetType(int punnetTypeId, string description, string code, int weight, int defaultTrayCount, bool isLayerTray, int displayOrder, decimal? defaultPayRate = null, string outerCode = null, string innerCode = null, bool? archived = null, string innerContainerName = null, string outerContainerName = null, string divisionCode = null)
+    public PunnetType(int punnetTypeId, string description, string payslipDesc, int weight, int defaultTrayCount, bool isSeconds, int displayOrder, decimal? defaultPayRate = null, string freshOuterUnitCode = null, string freshInnerUnitCode = null, bool? archived = null, string innerContainerName = null, string outerContainerName = null, string divisionCode = null)
     {
         PunnetTypeId = punnetTypeId;
         Description = description;
-        PayslipDesc = code;
+        PayslipDesc = payslipDesc;
         Weight = weight;
         DefaultTrayCount = defaultTrayCount;
-        IsSeconds = isLayerTray;
+        IsSeconds = isSeconds;
         DisplayOrder = displayOrder;
         DefaultPayRate = defaultPayRate;
-        FreshOuterUnitCode = outerCode;
-        FreshInnerUnitCode = innerCode;
+        FreshOuterUnitCode = freshOuterUnitCode;
+        FreshInnerUnitCode = freshInnerUnitCode;
         Archived = archived;
         InnerContainerName = innerContainerName;
         OuterContainerName = outerContainerName;
@@ -36,7 +36,6 @@ public record PunnetType
 
     [ProtoMember(1)] public int PunnetTypeId { get; init; }
     [ProtoMember(2)] public string Description { get; init; }
-    /// <summary>The short name payslips and sales sheets show for this punnet type.</summary>
     [ProtoMember(3)] public string PayslipDesc { get; init; }
     [ProtoMember(4)] public int Weight { get; init; }
     [ProtoMember(5)] public int DefaultTrayCount { get; init; }
