@@ -51,7 +51,7 @@ namespace ZensaRix.Work.WorkReports
 
             RunQueryCommand = new DelegateCommand(RunQuery);
 
-            serializer = Utils.GetSerializer(SerializationMethod.Binary);
+            serializer = Yummy.Serialisation.Utils.GetSerializer(SerializationMethod.Binary);
         }
 
         public WorkReporterViewModel(IEnumerable<Yummy.Work.IWorkSource> workSources,
@@ -77,7 +77,7 @@ namespace ZensaRix.Work.WorkReports
 
             periodVM = new PeriodViewModel();
 
-            serializer = Utils.GetSerializer(SerializationMethod.Binary);
+            serializer = Yummy.Serialisation.Utils.GetSerializer(SerializationMethod.Binary);
 
             WorkSourcesCV = new ListCollectionView(this.workSources);
         }
