@@ -21,6 +21,13 @@ public record PackingPunnet(
     bool IsOpen,
     int? LocationId)
 {
+    public int PunnetTypeId { get; private set; } = PunnetTypeId;
+
+    /// <summary>
+    /// Moves an issue onto another punnet type (when a punnet type is erased into another).
+    /// </summary>
+    public void SwitchPunnetType(int punnetTypeId) => PunnetTypeId = punnetTypeId;
+
     public DateTime WorkDate => IssuedAt.Date;
 
     public PunnetIssueType IssueType => !IsBalance ? PunnetIssueType.Issue : IsOpen ? PunnetIssueType.Opening : PunnetIssueType.Closing;
@@ -140,4 +147,4 @@ public record PunnetCountRecord(int PunnetTypeId, int Count);
 /// <summary>
 /// A packer's packed punnets over a period, per punnet type.
 /// </summary>
-public record PackerTotal(int EmployeeId, (int PunnetTypeId, int Count)[] PunnetPackTotals);
+public record PackerTotal(int EmployeeId, (int PunnetTypeId, int Count)[] PunnetPackTotals, DateTime LastWorkPeriod = default);
