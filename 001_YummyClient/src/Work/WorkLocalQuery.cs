@@ -8,15 +8,15 @@ using Yummy.Work;
 namespace Yummy.Client.Work;
 
 /// <summary>
-/// The farm's work: raw clock records are read from the local timesheet store that the
-/// timesheet syncer keeps for its window, and what the store does not hold (earlier records,
-/// worked periods, deleted and midnight records, piecework batches, activities) from the web.
+/// The farm's work: activities and raw clock records are read from the local stores that their
+/// syncers keep (the timesheet store for its window), and what the stores do not hold (earlier
+/// records, worked periods, deleted and midnight records, piecework batches) from the web.
 /// </summary>
-public class WorkLocalQuery(TimesheetDatastore timesheetStore, TimesheetWebQuery webQuery) : IWorkQuery, IActivityQuery
+public class WorkLocalQuery(Yummy.Types.IBasicQuery<TimesheetActivity, int> activities, TimesheetDatastore timesheetStore, TimesheetWebQuery webQuery) : IWorkQuery, IActivityQuery
 {
-    public Task<IEnumerable<TimesheetActivity>> GetAllAsync() => webQuery.GetActivitiesAsync();
+    public Task<IEnumerable<TimesheetActivity>> GetAllAsync() => activities.GetAllAsync();
 
-    public Task<IEnumerable<TimesheetActivity>> GetActivitiesAsync() => webQuery.GetActivitiesAsync();
+    public Task<IEnumerable<TimesheetActivity>> GetActivitiesAsync() => activities.GetAllAsync();
 
     public Task<IEnumerable<int>> GetWorkersWhoClockedOnAsAsync(DateTime date, int activityId) => webQuery.GetWorkersWhoClockedOnAsAsync(date, activityId);
 

@@ -263,7 +263,10 @@ namespace ZensaRix.App
             this.syncMaster = new PolicySyncMaster(syncItems, connectionManager, logger);
 
             var eventStore = new ClientEventStore(dbPath, logger);
-            var busClient = new Talredex.Client.Azure.AzureServiceBusClientV2(connectionManager.Connections.FieldBusSender, connectionManager.Connections.FieldAppQueueName, logger);
+            // As AzureEventStoreSyncer.UpdateAzureMessenger: AMQP over web sockets, so port 443 suffices.
+            var busOptions = new Azure.Messaging.ServiceBus.ServiceBusClientOptions { TransportType = Azure.Messaging.ServiceBus.ServiceBusTransportType.AmqpWebSockets };
+            var busSender = new Azure.Messaging.ServiceBus.ServiceBusClient(connectionManager.Connections.FieldBusSender, busOptions).CreateSender(connectionManager.Connections.FieldAppQueueName);
+            var busClient = new Talredex.Client.Azure.AzureServiceBusClientV2(Yummy.Serialisation.Utils.GetSerializer(), busSender, logger);
             this.eventSyncer = new AzureEventStoreSyncer(busClient, farmApp.CurrentVersion.ToString(), eventStore, messageStream, logger,
                 Environment.ProcessId, organisation.Code, yu.Username, farmApp.StationName, connectionManager);
             MessageConfig.RegisterMainStreamConsumers(messageStream, eventStore, eventSyncer, organisation, new CommandWebClient(apiClient), logger);
@@ -336,7 +339,7 @@ namespace ZensaRix.App
             var timesheetStore = new TimesheetDatastore(dbPath, logger, TimeSpan.FromDays(28));
             var timesheetMemory = new TimesheetMemoryStore(TimeSpan.FromDays(28));
             var timesheetWebQuery = new TimesheetWebQuery(apiClient);
-            this.timesheetQuery = new WorkLocalQuery(timesheetStore, timesheetWebQuery);
+            this.timesheetQuery = new WorkLocalQuery(new SimpleLocalQuery<Yummy.Work.TimesheetActivity, int>(activityStore, activityMemory), timesheetStore, timesheetWebQuery);
             this.workQuery = this.timesheetQuery;
             this.activityQuery = this.timesheetQuery;
             var timesheetSyncer = new TimesheetSyncSlave(timesheetStore, timesheetMemory, apiClient, timesheetWebQuery, logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Timesheets");
@@ -353,7 +356,8 @@ namespace ZensaRix.App
             var employeeSyncer = new FreshEmployeeSyncSlave(employeeStore, employeeMemory, apiClient, new EmployeeSummarySyncBatchWebQuery(apiClient), logger, windowOffline, windowRefresh, "Employees");
             this.peopleSyncerHandle = employeeSyncer.PullChanges;
 
-            var packedTraySyncer = new PackedTraySyncSlave(new PackedTrayDatastore(dbPath, logger, TimeSpan.FromDays(28)), new PackedTrayMemoryStore(TimeSpan.FromDays(28)), apiClient, new PackedTrayWebQuery(apiClient), logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Packed trays");
+            var packedTraySyncer = new PackedTraySyncSlave(new PackedTrayDatastore(dbPath, logger, TimeSpan.FromDays(28)),
+                new SeriousMemoryStore<Yummy.Packing.PackedTray>(a => a.PackingTrayId, a => a.PackedAt, a => a.EmployeeId, TimeSpan.FromDays(28)), apiClient, (TrayPackingWebQuery)trayPackingQuery, logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Packed trays");
 
             var (blocks, blockSyncer) = new BlockDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, twentyYears).Create();
             this.blockQuery = (BlockLocalQuery)blocks;
@@ -370,7 +374,7 @@ namespace ZensaRix.App
             this.saleQuery = new SaleLocalQuery(new CentralSaleWebQuery(apiClient), new MemorySaleStore());
             var saleSyncer = new SaleSyncSlave(this.saleQuery, backgroundOffline, backgroundRefresh, "Sales");
 
-            this.punnetIssueQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(new PackingPunnetDatastore(dbPath, logger), new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient), new PackingPunnetMemStore());
+            this.punnetIssueQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(new Yummy.Client.Packing.PunnetIssue.PackingPunnetDatastore(dbPath, logger, TimeSpan.FromDays(28)), new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient), new Yummy.Client.Packing.PunnetIssue.PackingPunnetMemStore(TimeSpan.FromDays(28)));
             this.fullSessionQuery = new Yummy.Performance.FullSessionQuery(hourlySessionQuery, packPunnetSessionQuery, packTraySessionQuery, pickSessionQuery, pieceSessionQuery);
 
             return CreateFmsPolicySyncItems(divSyncer, gradeSyncer, sizeSyncer, punnetTypeSyncer, activitySyncer, cultSyncer, employeeSyncer,
