@@ -138,10 +138,10 @@ public class InitialCreate : Migration
                 EffectiveDate = table.Column<DateTime>(type: "TEXT", nullable: false),
                 ExpiryDate = table.Column<DateTime>(type: "TEXT", nullable: true),
                 LocationId = table.Column<int>(type: "INTEGER", nullable: false),
-                CultivarGuid = table.Column<Guid>(type: "TEXT", nullable: true),
+                CultivarGuid = table.Column<Guid>(type: "TEXT", nullable: false),
                 PlantCount = table.Column<int>(type: "INTEGER", nullable: true),
                 PlantedAt = table.Column<DateTime>(type: "TEXT", nullable: true),
-                GrowerId = table.Column<int>(type: "INTEGER", nullable: true),
+                GrowerId = table.Column<Guid>(type: "TEXT", nullable: true),
                 Area = table.Column<decimal>(type: "TEXT", nullable: true),
             },
             constraints: table => table.PrimaryKey("PK_Block", x => x.BlockId));
@@ -174,7 +174,7 @@ public class InitialCreate : Migration
                 CellName = table.Column<string>(type: "TEXT", nullable: true),
                 EffectiveDate = table.Column<DateTime>(type: "TEXT", nullable: false),
                 ExpiryDate = table.Column<DateTime>(type: "TEXT", nullable: true),
-                LengthM = table.Column<int>(type: "INTEGER", nullable: true),
+                LengthM = table.Column<int>(type: "INTEGER", nullable: false),
                 PlantCount = table.Column<int>(type: "INTEGER", nullable: true),
                 // Read by PickTrayDatastore's tray-weight SQL.
                 CultivarGuid = table.Column<Guid>(type: "TEXT", nullable: true),

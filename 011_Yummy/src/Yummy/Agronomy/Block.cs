@@ -10,7 +10,7 @@ namespace Yummy.Agronomy;
 public class Block
 {
     public Block(int blockId, int fieldNumber, string name, DateTime effectiveDate, DateTime? expiryDate, int locationId,
-        Guid? cultivarGuid, int? plantCount, DateTime? plantedAt, int? growerId, decimal? area, string? locationName = null)
+        Guid cultivarGuid, int? plantCount, DateTime? plantedAt, Guid? growerId, decimal? area, string? locationName = null)
     {
         BlockId = blockId;
         FieldNumber = fieldNumber;
@@ -33,10 +33,10 @@ public class Block
     [ProtoMember(4)] public DateTime EffectiveDate { get; private set; }
     [ProtoMember(5)] public DateTime? ExpiryDate { get; private set; }
     [ProtoMember(6)] public int LocationId { get; private set; }
-    [ProtoMember(7)] public Guid? CultivarGuid { get; private set; }
+    [ProtoMember(7)] public Guid CultivarGuid { get; private set; }
     [ProtoMember(8)] public int? PlantCount { get; private set; }
     [ProtoMember(9)] public DateTime? PlantedAt { get; private set; }
-    [ProtoMember(10)] public int? GrowerId { get; private set; }
+    [ProtoMember(10)] public Guid? GrowerId { get; private set; }
     [ProtoMember(11)] public decimal? Area { get; private set; }
     [ProtoMember(12)] public string? LocationName { get; private set; }
     [ProtoMember(13)] public IEnumerable<BlockRow> Rows { get; private set; }
@@ -97,9 +97,17 @@ public record BlockCell(
     [property: ProtoMember(5)] string CellName,
     [property: ProtoMember(6)] DateTime EffectiveDate,
     [property: ProtoMember(7)] DateTime? ExpiryDate,
-    [property: ProtoMember(8)] int? LengthM,
-    [property: ProtoMember(9)] int? PlantCount)
+    [property: ProtoMember(8)] int LengthM,
+    [property: ProtoMember(9)] int? PlantCount,
+    [property: ProtoMember(10)] Guid? CultivarGuid = null)
 {
+    /// <summary>
+    /// Each cell version with the date it actually ends, cells paired by CellNumber as in the
+    /// block cell store.
+    /// </summary>
+    public static IEnumerable<(BlockCell Cell, DateTime? ExpiryDate)> MatchExpiry(IEnumerable<BlockCell> cells) =>
+        Yummy.Types.YummyEffectiveDateUtil.MatchExpiryDates(cells, a => a.EffectiveDate, a => a.CellNumber, a => a.ExpiryDate);
+
     public static string GetDisplayName(string name, int cellNumber) =>
         string.IsNullOrEmpty(name) ? $"Cell {cellNumber}" : name;
 }

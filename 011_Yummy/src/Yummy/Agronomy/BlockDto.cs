@@ -7,7 +7,7 @@ namespace Yummy.Agronomy
     public class BlockDto
     {
         public BlockDto(int blockId, int fieldNumber, string name, DateTime effectiveDate, DateTime? expiryDate, int locationId,
-            Guid? cultivarGuid, int? plantCount, DateTime? plantedAt, int? growerId, decimal? area)
+            Guid cultivarGuid, int? plantCount, DateTime? plantedAt, Guid? growerId, decimal? area)
         {
             BlockId = blockId;
             FieldNumber = fieldNumber;
@@ -29,10 +29,10 @@ namespace Yummy.Agronomy
         public DateTime EffectiveDate { get; private set; }
         public DateTime? ExpiryDate { get; private set; }
         public int LocationId { get; private set; }
-        public Guid? CultivarGuid { get; private set; }
+        public Guid CultivarGuid { get; private set; }
         public int? PlantCount { get; private set; }
         public DateTime? PlantedAt { get; private set; }
-        public int? GrowerId { get; private set; }
+        public Guid? GrowerId { get; private set; }
         public decimal? Area { get; private set; }
         public IEnumerable<BlockRowDto> Rows { get; private set; }
 

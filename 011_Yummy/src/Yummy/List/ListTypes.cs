@@ -86,12 +86,16 @@ public record Location(
 /// </summary>
 [ProtoContract(SkipConstructor = true)]
 public record RunnerGrower(
-    [property: ProtoMember(1)] Guid GrowerGuid,
-    [property: ProtoMember(2)] int GrowerId,
+    [property: ProtoMember(1)] Guid GrowerId,
+    [property: ProtoMember(2)] int GrowerId2,
     [property: ProtoMember(3)] string Description,
     [property: ProtoMember(4)] string? Code,
     [property: ProtoMember(5)] string? Notes,
-    [property: ProtoMember(6)] bool? Archived);
+    [property: ProtoMember(6)] bool? Archived)
+{
+    /// <summary>The grower's Guid under the name the field editor reads it by.</summary>
+    public Guid GrowerGuid => GrowerId;
+}
 
 /// <summary>
 /// A grower whose fruit is packed under contract.
