@@ -146,8 +146,14 @@ public record PickerTime(int EmployeeId, DateTime StartedAt, DateTime FinishedAt
 /// One weigh-in as shown on the tray weights and detective screens.
 /// </summary>
 public record PickingWeighInStats(int EmployeeId, DateTime WeighedAt, string UnitName, float GrossWeight, float NetWeight,
-    int ContainerCount, string StationName, int FieldNumber, string? DivisionCode = null, int LocationId = 0, int[]? Trays = null)
+    int ContainerCount, string StationName, int FieldNumber, string? DivisionCode = null, int LocationId = 0, int[]? Trays = null,
+    bool IsRubbish = false)
 {
+    /// <summary>
+    /// The numbers of the trays weighed in; none when the weigh-in has no tray numbers.
+    /// </summary>
+    public IEnumerable<int> GetTrays() => Trays ?? [];
+
     /// <summary>
     /// The net weight a container, e.g. 22.5 kg over 9 trays gives 2.5; 0 without containers.
     /// </summary>
