@@ -11,6 +11,7 @@ using Punfai.Report;
 using Punfai.Report.Wpf;
 
 using ZensaRix.Printing;
+using ZensaRix.Shell.Reports.Dongas;
 
 using Yummy.App;
 using Yummy.Employees;

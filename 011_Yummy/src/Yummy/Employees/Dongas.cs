@@ -22,7 +22,7 @@ public class DongaOccupancyRecord
     {
         RecordId = recordId;
         DongaId = dongaId;
-        EmployeeId = employeeId;
+        PersonId = employeeId;
         AssignedAt = assignedAt;
         UnassignedAt = unassignedAt;
         WeeklyRent = weeklyRent;
@@ -34,7 +34,7 @@ public class DongaOccupancyRecord
 
     public int RecordId { get; set; }
     public int DongaId { get; set; }
-    public int EmployeeId { get; set; }
+    public int PersonId { get; set; }
     public DateTime AssignedAt { get; set; }
     public DateTime? UnassignedAt { get; set; }
     public decimal WeeklyRent { get; set; }

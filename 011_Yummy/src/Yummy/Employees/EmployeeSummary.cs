@@ -29,20 +29,41 @@ public record EmployeeSummary
     }
 
     [ProtoMember(1)] public int EmployeeId { get; init; }
-    [ProtoMember(2)] public string FirstName { get; init; }
-    [ProtoMember(3)] public string LastName { get; init; }
-    [ProtoMember(4)] public string KnownAs { get; init; }
+    [ProtoMember(2)] public string FirstName { get => firstName; init => firstName = value; }
+    private string firstName;
+    [ProtoMember(3)] public string LastName { get => lastName; init => lastName = value; }
+    private string lastName;
+    [ProtoMember(4)] public string KnownAs { get => knownAs; init => knownAs = value; }
+    private string knownAs;
     [ProtoMember(5)] public bool IsActive { get => isActive; init => isActive = value; }
     private bool isActive;
-    [ProtoMember(6)] public int ContractorId { get; init; }
-    [ProtoMember(7)] public int? RecruiterId { get; init; }
-    [ProtoMember(8)] public long? WorkerId { get; init; }
+    [ProtoMember(6)] public int ContractorId { get => contractorId; init => contractorId = value; }
+    private int contractorId;
+    [ProtoMember(7)] public int? RecruiterId { get => recruiterId; init => recruiterId = value; }
+    private int? recruiterId;
+    [ProtoMember(8)] public long? WorkerId { get => workerId; init => workerId = value; }
+    private long? workerId;
 
     public string DisplayName => GetDisplayName(FirstName, LastName, KnownAs);
 
     public void Apply(EmployeeDeactivatedEvent e) => isActive = false;
 
     public void Apply(EmployeeActivatedEvent e) => isActive = true;
+
+    /// <summary>
+    /// A saved employee's row takes the names, state and employer the saved record holds.
+    /// </summary>
+    public void Apply(UpdateEmployeeDtoCommand cmd)
+    {
+        var saved = cmd.Employee.ToSummary();
+        firstName = saved.FirstName;
+        lastName = saved.LastName;
+        knownAs = saved.KnownAs;
+        isActive = saved.IsActive;
+        contractorId = saved.ContractorId;
+        recruiterId = saved.RecruiterId;
+        workerId = saved.WorkerId;
+    }
 
     /// <summary>
     /// The same display and short names as a worker's: the known-as name first, the real names
