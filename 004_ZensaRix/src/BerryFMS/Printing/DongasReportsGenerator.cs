@@ -11,7 +11,6 @@ using Punfai.Report;
 using Punfai.Report.Wpf;
 
 using ZensaRix.Printing;
-using ZensaRix.Shell.Reports.Dongas;
 
 using Yummy.App;
 using Yummy.Employees;
