@@ -996,7 +996,7 @@ namespace ZensaRix.App
             var fieldBarcodeSheet = new FieldBarcodeVM(plainBarcodeGenerator, fieldLocalQuery, cultivarQuery);
             var rowBarcodeSheet = new RowBarcodeVM(prov, fieldLocalQuery);
             var plantingBoxSheet = new PlantingBoxVM(prov, cultivarQuery, runnerGrowerQuery, farmApp);
-            var cageBarcodeSheet = new PickingTrayBarcodeVM(prov, (SimpleLocalQuery<TrayDefinition, int>)trayDefinitionLocalQuery, this.farmApp);
+            var cageBarcodeSheet = new PickingTrayBarcodeVM(prov, (SimpleLocalQuery<Yummy.Picking.TrayDefinition, int>)trayDefinitionLocalQuery, this.farmApp);
             var containerSheet = new ContainerQuantityVM(prov, punnetQuery, trayDefinitionLocalQuery);
 
             List<IBarcodeModule> screens = new();
