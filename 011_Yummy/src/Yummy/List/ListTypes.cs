@@ -10,7 +10,8 @@ namespace Yummy.List;
 [ProtoContract(SkipConstructor = true)]
 public record FruitGrade(
     [property: ProtoMember(1)] int Id,
-    [property: ProtoMember(2)] string Description);
+    [property: ProtoMember(2)] string Description,
+    [property: ProtoMember(3)] int Order = 0);
 
 /// <summary>
 /// A size class of fruit.
@@ -18,7 +19,8 @@ public record FruitGrade(
 [ProtoContract(SkipConstructor = true)]
 public record FruitSize(
     [property: ProtoMember(1)] string Id,
-    [property: ProtoMember(2)] string Description);
+    [property: ProtoMember(2)] string Description,
+    [property: ProtoMember(3)] int Order = 0);
 
 /// <summary>
 /// A division of the farm's produce (e.g. strawberries), keyed by a short code.
@@ -86,12 +88,16 @@ public record Location(
 /// </summary>
 [ProtoContract(SkipConstructor = true)]
 public record RunnerGrower(
-    [property: ProtoMember(1)] Guid GrowerGuid,
-    [property: ProtoMember(2)] int GrowerId,
+    [property: ProtoMember(1)] Guid GrowerId,
+    [property: ProtoMember(2)] int GrowerId2,
     [property: ProtoMember(3)] string Description,
     [property: ProtoMember(4)] string? Code,
     [property: ProtoMember(5)] string? Notes,
-    [property: ProtoMember(6)] bool? Archived);
+    [property: ProtoMember(6)] bool? Archived)
+{
+    /// <summary>The grower's Guid under the name the field editor reads it by.</summary>
+    public Guid GrowerGuid => GrowerId;
+}
 
 /// <summary>
 /// A grower whose fruit is packed under contract.
