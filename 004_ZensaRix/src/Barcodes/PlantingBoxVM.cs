@@ -331,7 +331,7 @@ public class PlantingBoxVM : BindableBase, IBarcodeModule
 		var (from, to, plants, cultivar, runner, scalex, scaley, rest) = readInput();
 		try
 		{
-			PlantingBox pb = new PlantingBox(plants, from, cultivar?.CultivarId, runner?.GrowerId);
+			PlantingBox pb = new PlantingBox(plants, from, cultivar?.CultivarId, runner?.GrowerId2);
 			Scancode barcode = pb.GetBarcode();
 			Content = barcode.Value;
 			Caption = $"{pb.PlantCount}|{cultivar?.Description}|{runner?.Description}|{pb.BoxSequence}";
@@ -390,7 +390,7 @@ public class PlantingBoxVM : BindableBase, IBarcodeModule
 		// The "None" entries inserted by LoadAsync carry id -1 and are turned into null so they
 		// never reach the barcode.
 		cultivar = ((cultivar?.CultivarId == -1) ? null : cultivar);
-		runner = ((runner?.GrowerId == -1) ? null : runner);
+		runner = ((runner?.GrowerId2 == -1) ? null : runner);
 		// Margins accept spaces or commas as separators; one value applies to all sides, four are
 		// read in the order top, left, bottom, right, and any other count gives zero margins.
 		string[] margins = sMargin.Split(new char[2] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -497,7 +497,7 @@ public class PlantingBoxVM : BindableBase, IBarcodeModule
 			List<(string barcode, string caption)> qrList = new List<(string, string)>();
 			for (int s = from; s <= to; s++)
 			{
-				PlantingBox pb = new PlantingBox(plants, s, cultivar?.CultivarId, runner?.GrowerId);
+				PlantingBox pb = new PlantingBox(plants, s, cultivar?.CultivarId, runner?.GrowerId2);
 				Scancode barcode = pb.GetBarcode();
 				// When neither a cultivar nor a runner supplier is chosen, the caption drops the
 				// two empty fields.
