@@ -1198,7 +1198,7 @@ namespace ZensaRix.People
         return;
       }
 
-      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
+      var outcome = result.GetWorkerIntakeOutcome();
 
       // Success is judged by the presence of a home employee id in the outcome. A successful post
       // with no id still marks the row failed, but the closing message below is shown on both
@@ -1596,7 +1596,7 @@ namespace ZensaRix.People
 
     private void HandleServerProblem(Talredex.CommandResult result, FastIdsRowVM row)
     {
-      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
+      var outcome = result.GetWorkerIntakeOutcome();
       if (outcome == null)
       {
         Message = result.Message;
@@ -1927,7 +1927,7 @@ namespace ZensaRix.People
         Guid.NewGuid(),
         row.EmployeeId.Value,
         CreateAnyway: row.ShouldCreateWorkerAnyway));
-      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
+      var outcome = result.GetWorkerIntakeOutcome();
 
       if (result.Success && outcome != null)
       {
@@ -2095,7 +2095,7 @@ namespace ZensaRix.People
         updateSameWorkerHostEmployee,
         replaceWorkerHostEmployee));
 
-      var outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
+      var outcome = result.GetWorkerIntakeOutcome();
       // An outcome is applied even when the post failed, because it carries the server's own
       // explanation. A success with no outcome is still marked failed, so the operator reloads to
       // confirm.

@@ -97,15 +97,3 @@ public record WorkerIntakeCommandOutcome(
 			EmployerId: employerId,
 			SafeToPrintIdCard: false);
 }
-
-public static class WorkerIntakeCommandOutcomeExtensions
-{
-	/// <summary>
-	/// The intake outcome a worker command's result carries (see ToCommandResult), or null when the
-	/// result carries another payload or none.
-	/// </summary>
-	public static WorkerIntakeCommandOutcome? GetWorkerIntakeOutcome(this CommandResult result)
-		=> result.ResponseType == typeof(WorkerIntakeCommandOutcome).FullName
-			? result.GetPayloadAs<WorkerIntakeCommandOutcome>()
-			: null;
-}

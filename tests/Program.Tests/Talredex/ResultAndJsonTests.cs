@@ -1,6 +1,7 @@
 using System.Text.Json;
 using Talredex;
 using Talredex.Central;
+using Talredex.Client;
 using Talredex.Worker;
 using Xunit;
 

@@ -507,7 +507,7 @@ public class WorkerOpsViewModel : BindableBase
         if (res.Success)
         {
             ClearPendingResolution();
-            WorkerIntakeCommandOutcome? outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(res);
+            WorkerIntakeCommandOutcome? outcome = res.GetWorkerIntakeOutcome();
             // The list is updated locally only when the host employee ID came back. Otherwise the
             // org stays under EmployerOrgs until a reload.
             EmployerOrgLink? link = EmployerOrgs.FirstOrDefault((EmployerOrgLink o) => o.OrgCode == hostCode);
@@ -530,7 +530,7 @@ public class WorkerOpsViewModel : BindableBase
 
     private async Task HandlePlaceOnHostProblem(string hostCode, int hostContractorId, CommandResult result)
     {
-        WorkerIntakeCommandOutcome? outcome = WorkerIntakeCommandOutcomeExtensions.GetWorkerIntakeOutcome(result);
+        WorkerIntakeCommandOutcome? outcome = result.GetWorkerIntakeOutcome();
         if (outcome == null)
         {
             Message = "problem: " + result.Message;
