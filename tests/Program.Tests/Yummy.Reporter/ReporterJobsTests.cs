@@ -1,4 +1,8 @@
 using System.Globalization;
+using System.Reflection;
+using Punfai.Report;
+using Punfai.Report.ReportTypes;
+using Yummy.Reporter;
 using Xunit;
 using Yummy.Contractors;
 using Yummy.Payroll;
@@ -161,5 +165,24 @@ public class ReporterJobsTests : IDisposable
     public async Task ReconciliationDetailCsv_refuses_an_incomplete_report()
     {
         await Assert.ThrowsAsync<InvalidOperationException>(() => HostLabourReconciliationDetailCsvReport.CreateAsync(DetailReport() with { Rows = null! }));
+    }
+
+    // The row 004's punnet-issue history hands in (its PackingPunnetDisplayVM, which lives in the WPF program).
+    private sealed record PunnetIssueRow(DateTime IssuedAt, int EmployeeId, string EmployeeName, string PunnetType, int Quantity);
+
+    [Fact]
+    public async Task PunnetIssueHistorySheet_writes_a_line_per_issue_from_the_embedded_template()
+    {
+        // Set up as 004's PissueReporter.CreateService and HistorySheet do.
+        var csvType = new CsvReportType();
+        var service = await ReportingService.CreateAssemblyEmbedded([csvType], Assembly.GetAssembly(typeof(DicTool)),
+            [new ReportInfo("Punnet Issue History", csvType.Name, "PassThrough", null) { TemplateFileName = "Yummy.Reporter.Pack.pissue_history_sheet.txt" }], null);
+        var rows = new[] { new PunnetIssueRow(new DateTime(2024, 7, 2, 7, 5, 0), 11, "Jane Citizen", "250g", 40) }.Select(a => DicTool.ToDic(a));
+        var path = FileTool.PrepareOutputFilePath("pissues.csv", folder, null);
+        using (var output = new FileStream(path, FileMode.Create, FileAccess.Write))
+            await service.GenerateReportAsync("Punnet Issue History", new Dictionary<string, object> { ["rows"] = rows }, output, null, true);
+
+        var lines = File.ReadAllLines(path).Where(l => l.Length > 0).ToArray();
+        Assert.Equal(["Issued at,Employee Id,Employee,Punnet type", "2024-07-02 07:05,11,Jane Citizen,250g"], lines);
     }
 }
