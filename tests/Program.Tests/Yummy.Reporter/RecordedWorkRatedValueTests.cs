@@ -29,4 +29,27 @@ public class RecordedWorkRatedValueTests
         Assert.Equal("Not set", unrated.RateStatus);
         Assert.Null(unrated.CalculatedAmount);
     }
+
+    private static RecordedWorkReportResult Result(WorkReportLens lens, params RecordedWorkFact[] facts)
+    {
+        var observed = new DateTimeOffset(Day.AddDays(1));
+        var capabilities = new WorkReportCapabilityEnvelope(new WorkReportCapabilityContext("FARM", Day, Day, "work", "v1", observed), []);
+        var factSet = new RecordedWorkFactSet(new RecordedWorkFactContext("FARM", Day, Day, "work", "v1", "hours-v1", observed),
+            facts.Select(f => f with { HoursGrain = RecordedWorkFactProjector.HoursGrainWorkerSession }).ToArray());
+        return RecordedWorkReportResultBuilder.Build(new RecordedWorkReportRequest(new RecordedWorkReportScope("FARM", Day, Day, [7]), lens),
+            new WorkReportIntent(lens, [lens]), new RecordedWorkReportSourceResult(capabilities, factSet));
+    }
+
+    private static string[] Lines(Stream stream) => new StreamReader(stream).ReadToEnd().Split("\r\n");
+
+    [Fact]
+    public async Task Labour_hire_invoice_breakdown_csv_prints_the_rated_line_after_its_metadata()
+    {
+        var lines = Lines(await LabourHireInvoiceBreakdownCsvReport.CreateAsync(Result(WorkReportLens.ContractorInvoice, Fact(4.20m, WorkReportValueProvenance.SessionApproved))));
+
+        Assert.Equal("#artifact,labour-hire-invoice-breakdown-csv-v4", lines[0]);
+        Assert.Equal(string.Join(",", LabourHireInvoiceBreakdownCsvReport.Headers), lines.First(l => l.StartsWith("SourceStage,")));
+        Assert.Equal("RecordedWork,2026-03-02,FARM,7,Acme,BB,2,Picking,9,Block 9,Strawberry,kg,,4.20,4.20,SessionApproved,Approved,true,1,1,1,12.5,52.500,"
+            + "DirectUnitRateEstimate,Estimate,ApprovalStateUnknown|PayIneligible,52.500,52.500,,", lines[7]);
+    }
 }
