@@ -52,4 +52,16 @@ public class RecordedWorkRatedValueTests
         Assert.Equal("RecordedWork,2026-03-02,FARM,7,Acme,BB,2,Picking,9,Block 9,Strawberry,kg,,4.20,4.20,SessionApproved,Approved,true,1,1,1,12.5,52.500,"
             + "DirectUnitRateEstimate,Estimate,ApprovalStateUnknown|PayIneligible,52.500,52.500,,", lines[7]);
     }
+
+    [Fact]
+    public async Task Worker_session_csv_prints_one_row_per_worker_session()
+    {
+        var lines = Lines(await RecordedWorkWorkerSessionCsvReport.CreateAsync(Result(WorkReportLens.ProductionDetail, Fact(4.20m, WorkReportValueProvenance.SessionApproved))));
+
+        Assert.Equal("#artifact,recorded-work-worker-session-csv-v5", lines[0]);
+        Assert.Equal(string.Join(",", RecordedWorkWorkerSessionCsvReport.Headers), lines[6]);
+        Assert.StartsWith("2026-03-02,FARM,7,Acme,11,Jane Citizen,5,Aggregate,8,8,0.5,1,1,1,BB,Picking,Block 9,12.5 kgs Strawberry,4.20,Approved,52.500,"
+            + "DirectUnitRateEstimate,Estimate,ApprovalStateUnknown | PayIneligible,52.500,52.500,true,true,false,\"[{\"\"UnitName\"\":\"\"Strawberry\"\"", lines[7]);
+        Assert.Equal("", lines[8]);
+    }
 }
