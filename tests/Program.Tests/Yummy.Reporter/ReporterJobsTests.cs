@@ -185,4 +185,25 @@ public class ReporterJobsTests : IDisposable
         var lines = File.ReadAllLines(path).Where(l => l.Length > 0).ToArray();
         Assert.Equal(["Issued at,Employee Id,Employee,Punnet type", "2024-07-02 07:05,11,Jane Citizen,250g"], lines);
     }
+
+    [Fact]
+    public async Task PayrollReadyHostLabourCsv_prints_a_row_per_pay_outcome()
+    {
+        var scope = new RecordedWorkReportScope("FARM", new DateTime(2024, 7, 1), new DateTime(2024, 7, 7), [7]);
+        var item = new HostLabourCostPayItem(new PayItem(7, 42, 3, new DateTime(2024, 7, 2), 1, 5, 9, "Picking", "Strawberry", "kg", 20m, 1.5m, 30m, 4m),
+            "Jane Citizen", "Acme", "BB", "Picking", "Block 9", "HOST");
+        var source = new HostLabourCostSourceResult(scope, "payslips", "v1", new DateTimeOffset(2024, 7, 8, 0, 0, 0, TimeSpan.Zero), [item])
+        {
+            CalculationStage = WorkerSessionPayCalculationStage.Payslip
+        };
+
+        using var stream = await PayrollReadyHostLabourCsvReport.CreateAsync(PayrollReadyHostLabourProjector.Project(source));
+
+        var lines = new StreamReader(stream).ReadToEnd().Split("\r\n");
+        Assert.Equal("#artifact,host-labour-costs-csv-v1", lines[0]);
+        Assert.Equal(string.Join(",", PayrollReadyHostLabourCsvReport.Headers), lines[8]);
+        Assert.Equal("payslips,2024-07-02,FARM,HOST,7,Acme,BB,5,Picking,9,Block 9,Hourly work,1,HourlyWage,Strawberry,kg,1.5,1.5,Payroll calculated,1,1,1,20,4,30,"
+            + "CommittedPayroll,Payslip,,0.0,false,30,,", lines[9]);
+        Assert.Equal("", lines[10]);
+    }
 }
