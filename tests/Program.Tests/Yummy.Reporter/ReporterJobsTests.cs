@@ -186,24 +186,40 @@ public class ReporterJobsTests : IDisposable
         Assert.Equal(["Issued at,Employee Id,Employee,Punnet type", "2024-07-02 07:05,11,Jane Citizen,250g"], lines);
     }
 
+    private static readonly RecordedWorkReportScope HostScope = new("FARM", new DateTime(2024, 7, 1), new DateTime(2024, 7, 7), [7]);
+
+    private static HostLabourCostSourceResult HostSource(WorkerSessionPayCalculationStage stage, decimal amount) => new(HostScope, stage.ToString(), "v1", new DateTimeOffset(2024, 7, 8, 0, 0, 0, TimeSpan.Zero),
+        [new HostLabourCostPayItem(new PayItem(7, 42, 3, new DateTime(2024, 7, 2), 1, 5, 9, "Picking", "Strawberry", "kg", 20m, 1.5m, amount, 4m),
+            "Jane Citizen", "Acme", "BB", "Picking", "Block 9", "HOST")])
+    {
+        CalculationStage = stage
+    };
+
     [Fact]
     public async Task PayrollReadyHostLabourCsv_prints_a_row_per_pay_outcome()
     {
-        var scope = new RecordedWorkReportScope("FARM", new DateTime(2024, 7, 1), new DateTime(2024, 7, 7), [7]);
-        var item = new HostLabourCostPayItem(new PayItem(7, 42, 3, new DateTime(2024, 7, 2), 1, 5, 9, "Picking", "Strawberry", "kg", 20m, 1.5m, 30m, 4m),
-            "Jane Citizen", "Acme", "BB", "Picking", "Block 9", "HOST");
-        var source = new HostLabourCostSourceResult(scope, "payslips", "v1", new DateTimeOffset(2024, 7, 8, 0, 0, 0, TimeSpan.Zero), [item])
-        {
-            CalculationStage = WorkerSessionPayCalculationStage.Payslip
-        };
+        var source = HostSource(WorkerSessionPayCalculationStage.Payslip, 30m);
 
         using var stream = await PayrollReadyHostLabourCsvReport.CreateAsync(PayrollReadyHostLabourProjector.Project(source));
 
         var lines = new StreamReader(stream).ReadToEnd().Split("\r\n");
         Assert.Equal("#artifact,host-labour-costs-csv-v1", lines[0]);
         Assert.Equal(string.Join(",", PayrollReadyHostLabourCsvReport.Headers), lines[8]);
-        Assert.Equal("payslips,2024-07-02,FARM,HOST,7,Acme,BB,5,Picking,9,Block 9,Hourly work,1,HourlyWage,Strawberry,kg,1.5,1.5,Payroll calculated,1,1,1,20,4,30,"
+        Assert.Equal("CommittedPayroll,2024-07-02,FARM,HOST,7,Acme,BB,5,Picking,9,Block 9,Hourly work,1,HourlyWage,Strawberry,kg,1.5,1.5,Payroll calculated,1,1,1,20,4,30,"
             + "CommittedPayroll,Payslip,,0.0,false,30,,", lines[9]);
         Assert.Equal("", lines[10]);
+    }
+
+    [Fact]
+    public async Task ReconciliationSummaryCsv_shows_the_payslip_difference_for_the_work()
+    {
+        var report = HostLabourReconciliationProjector.Project(new HostLabourCostReconciliationSource(HostScope, HostSource(WorkerSessionPayCalculationStage.PayrollReady, 30m), HostSource(WorkerSessionPayCalculationStage.Payslip, 28m)));
+
+        using var stream = await HostLabourReconciliationCsvReport.CreateAsync(report);
+
+        var lines = new StreamReader(stream).ReadToEnd().Split("\r\n");
+        Assert.Equal("#artifact,host-labour-reconciliation-csv-v3", lines[0]);
+        Assert.StartsWith("WorkDate,OrgCode,HostOrgCode,", lines[7]);
+        Assert.Equal("2024-07-02,FARM,HOST,7,Acme,,2024-07-02|HOST|ACME|BB|PICKING|BLOCK 9,BB,5,Picking,9,Block 9,Hourly work,,1.5,1.5,,30,,28,-2,Different,0,1,1", lines[8]);
     }
 }
