@@ -7,7 +7,7 @@ using Yummy.Work;
 namespace Program.Tests;
 
 /// <summary>
-/// The pick performance sheet as 004's performance page starts it, on one day's session.
+/// The pick and pack performance sheets as 004's performance page starts them, on one day's session.
 /// </summary>
 public class PickPerfReportTests : IDisposable
 {
@@ -23,8 +23,8 @@ public class PickPerfReportTests : IDisposable
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
-    private static PickSession Session() => new(5, "Block 3 strawberries", Day, "S", "Strawberries", 1, "Home farm", 2, "Picking", null, "",
-        [new PickSessionStatsUnit(1, "Strawberry", "", [new PayVariantQuantity(0, "kg", 0)], "Tray", "Punnet", false, 0, 2m, 0)],
+    private static PickSession Session(params PayVariantQuantity[] variants) => new(5, "Block 3 strawberries", Day, "S", "Strawberries", 1, "Home farm", 2, "Picking", null, "",
+        [new PickSessionStatsUnit(1, "Strawberry", "", variants.Length > 0 ? variants : [new PayVariantQuantity(0, "kg", 0)], "Tray", "Punnet", false, 0, 2m, 0)],
         2, new DateTimeOffset(Day.AddHours(8)), new DateTimeOffset(Day.AddHours(16)), false, "award", WorkSourceTable.Aggregate);
 
     private static PerfWorkerPay Picker(WorkSessionVM session, int id, string name, decimal kgsPerBucket)
@@ -52,5 +52,22 @@ public class PickPerfReportTests : IDisposable
         Assert.True(lines.Length >= 3, string.Join("|", lines));
         Assert.Contains(lines, l => l.Contains("Jane Citizen") && l.Contains("80"));
         Assert.Contains(lines, l => l.Contains("Ann Smith") && l.Contains("160"));
+    }
+
+    [Fact]
+    public async Task Pack_totals_sheet_has_a_row_per_packer_with_their_punnets_and_kgs()
+    {
+        PayVariantQuantity[] Variants(decimal kgs, decimal trays, decimal punnets) => [new(0, "kg", kgs), new(1, "Tray", trays), new(2, "Punnet", punnets)];
+        var session = new WorkSessionVM([Session(Variants(0, 0, 0))]);
+        var packer = new PerfPacker(3, "Jo Packer", 2, null, "Farm Co", [new PerfWorkerUnit(1, "Strawberry", Variants(10, 5, 40), 2, 2m)],
+            [], [], [new WorkerTime(3, Day.AddHours(8), Day.AddHours(16), 0m, true, true, true)], 25m, "C", 0, 100, true, true);
+        packer.SetSession(session);
+        var reporter = await PackPunnetPerfReporter.Create(folder, new TestLogger());
+
+        var path = await reporter.RunReport("Totals", [new PerfWorkerPay(packer, new HortAward2022(25m, HortAward2022.RateHandlingModes.StraightRates, null!))], "pack totals.csv");
+
+        var lines = File.ReadAllLines(path).Where(l => l.Length > 0).ToArray();
+        Assert.Equal(["Date,ID,Name,Hours,Trays,Punnets,Punnets/hr,Punnets (Strawberry),Warnings,Waste kgs,Packed kgs,Employer",
+            "02/03/2026,3,Jo Packer,8,5,40,5,40,0,0,10,Farm Co"], lines);
     }
 }
