@@ -158,6 +158,27 @@ public record PickingWeighInStats(int EmployeeId, DateTime WeighedAt, string Uni
     /// The net weight a container, e.g. 22.5 kg over 9 trays gives 2.5; 0 without containers.
     /// </summary>
     public decimal TrayNetWeightAvg => ContainerCount == 0 ? 0 : (decimal)NetWeight / ContainerCount;
+
+    /// <summary>
+    /// The table the weigh-in was recorded in: tray numbers, worker tags or team tags.
+    /// </summary>
+    public PickTable Table { get; init; }
+
+    /// <summary>
+    /// The worker tags scanned with the weigh-in.
+    /// </summary>
+    public string[] WorkerTags { get; init; } = [];
+
+    /// <summary>
+    /// The team tags scanned with the weigh-in.
+    /// </summary>
+    public string[] TeamTags { get; init; } = [];
+
+    /// <summary>
+    /// Full picking numbers each tray; true when any of the weigh-ins holds tray numbers.
+    /// </summary>
+    public static bool IsProbablyFullPicking(IEnumerable<PickingWeighInStats> weighins) =>
+        weighins.Any(w => w.GetTrays().Any());
 }
 
 /// <summary>

@@ -10,6 +10,8 @@ namespace Yummy.Picking
     PickBox = 2,
     Teams = 3,
     PickRecord = 4,
+    Trays = 5,
+    Workers = 6,
   }
 
   /// <summary>
