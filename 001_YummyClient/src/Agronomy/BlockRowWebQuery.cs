@@ -1,107 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using Yummy.Agronomy;
 using Yummy.Logging;
-using Yummy.Serialisation;
-using Yummy.Sync;
-using Yummy.Types;
 
 namespace Yummy.Client.Agronomy
 {
 	/// <summary>
 	/// The server's block rows (the block/row endpoint), as the block row sync pulls them.
 	/// </summary>
-	public class BlockRowWebQuery : IRegularQuery<BlockRow, int>, ITimeframeQuery<BlockRow>
-	{
-		private const string path = "block/row";
-		private readonly YummyWebApiClient webapi;
-		private readonly ILoggerFacade logger;
-
-		public BlockRowWebQuery(YummyWebApiClient apiClient, ILoggerFacade logger)
-		{
-			this.webapi = apiClient;
-			this.logger = logger;
-		}
-
-		public async Task<ResultMessage<IEnumerable<int>>> GetDeletedAsync(DateTimeOffset sinceModifiedTime)
-		{
-			try
-			{
-
-				//IRI IDateTime is serialized with JsonConvert.IsoDateFormat, which has fractional seconds
-				//					like this:  		2017-06-07T20:07:00.123
-				//However sometimes it falls on a full second, eg. 2017-06-07T20:07:00, and will yield:
-				//																bad request: missing fractional seconds.
-				//so we include the fractional seconds.
-				//When the modifiedTime is requested in another time zone,
-				//should not be converted back to UTC, as then we would be out of kilter.
-				//for that reason we send the offset, and construct a new DateTimeOffset from the string, and the offset
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<int>>($"{path}/deleted/{sinceModifiedTime:yyyy-MM-ddTHH:mm:ss.fff}/{sinceModifiedTime.Offset.TotalHours}", SerializationMethod.IRI);
-			}
-			catch (Exception ex)
-			{
-				logger.Error(ex);
-				return ResultMessage<IEnumerable<int>>.Fail(ex.Message);
-			}
-		}
-
-		public async Task<ResultMessage<IEnumerable<BlockRow>>> GetPeriodAsync(DateTime start, DateTime end)
-		{
-			try
-			{
-				//IRI IDateTime is serialized with JsonConvert.IsoDateFormat, which has fractional seconds
-				//					like this:  		2017-06-07T20:07:00.123
-				//However sometimes it falls on a full second, eg. 2017-06-07T20:07:00, and will yield:
-				//																bad request: missing fractional seconds.
-				//so we include the fractional seconds.
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<BlockRow>>($"{path}/period/{start:yyyy-MM-ddTHH:mm:ss.fff}/{end:yyyy-MM-ddTHH:mm:ss.fff}", SerializationMethod.IRI);
-			}
-			catch (Exception ex)
-			{
-				logger.Error(ex);
-				return ResultMessage<IEnumerable<BlockRow>>.Fail(ex.Message);
-			}
-		}
-
-		public async Task<ResultMessage<IEnumerable<BlockRow>>> PullChangesAsync(DateTimeOffset sinceModifiedTime, DateTimeOffset windowStart)
-		{
-			try
-			{
-				//IRI IDateTime is serialized with JsonConvert.IsoDateFormat, which has fractional seconds
-				//					like this:  		2017-06-07T20:07:00.123
-				//However sometimes it falls on a full second, eg. 2017-06-07T20:07:00, and will yield:
-				//																bad request: missing fractional seconds.
-				//so we include the fractional seconds.
-				//When the modifiedTime is requested in another time zone,
-				//should not be converted back to UTC, as then we would be out of kilter.
-				//for that reason we send the offset, and construct a new DateTimeOffset from the string, and the offset
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<BlockRow>>($"{path}/pullchanges/{sinceModifiedTime:yyyy-MM-ddTHH:mm:ss.fff}/{sinceModifiedTime.Offset.TotalHours}/{windowStart:yyyy-MM-ddTHH:mm:ss.fff}/{windowStart.Offset.TotalHours}", SerializationMethod.IRI);
-			}
-			catch (Exception ex)
-			{
-				logger.Error(ex);
-				return ResultMessage<IEnumerable<BlockRow>>.Fail(ex.Message);
-			}
-		}
-
-		public async Task<ResultMessage<IEnumerable<BlockRow>>> PullSinceAsync(DateTimeOffset since)
-		{
-			try
-			{
-				//IRI IDateTime is serialized with JsonConvert.IsoDateFormat, which has fractional seconds
-				//					like this:  		2017-06-07T20:07:00.123
-				//However sometimes it falls on a full second, eg. 2017-06-07T20:07:00, and will yield:
-				//																bad request: missing fractional seconds.
-				//so we include the fractional seconds.
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<BlockRow>>($"{path}/since/{since:yyyy-MM-ddTHH:mm:ss.fff}", SerializationMethod.IRI);
-			}
-			catch (Exception ex)
-			{
-				logger.Error(ex);
-				return ResultMessage<IEnumerable<BlockRow>>.Fail(ex.Message);
-			}
-		}
-	}
+	public class BlockRowWebQuery(YummyWebApiClient apiClient, ILoggerFacade logger) : BlockPartWebQuery<BlockRow>(apiClient, logger, "block/row");
 }

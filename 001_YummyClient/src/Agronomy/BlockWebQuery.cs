@@ -13,16 +13,23 @@ namespace Yummy.Client.Agronomy
 	/// <summary>
 	/// The server's blocks (the block endpoint), as the block sync pulls them.
 	/// </summary>
-	public class BlockWebQuery : IRegularQuery<Block, int>, ITimeframeQuery<Block>
+	public class BlockWebQuery(YummyWebApiClient apiClient, ILoggerFacade logger) : BlockPartWebQuery<Block>(apiClient, logger, "block");
+
+	/// <summary>
+	/// One kind of block record under its endpoint (block, block/row), with the deleted, period, changes and since
+	/// reads that BlockCellWebQuery makes for the cells.
+	/// </summary>
+	public class BlockPartWebQuery<T> : IRegularQuery<T, int>, ITimeframeQuery<T> where T : class
 	{
-		private const string path = "block";
+		private readonly string path;
 		private readonly YummyWebApiClient webapi;
 		private readonly ILoggerFacade logger;
 
-		public BlockWebQuery(YummyWebApiClient apiClient, ILoggerFacade logger)
+		public BlockPartWebQuery(YummyWebApiClient apiClient, ILoggerFacade logger, string path)
 		{
 			this.webapi = apiClient;
 			this.logger = logger;
+			this.path = path;
 		}
 
 		public async Task<ResultMessage<IEnumerable<int>>> GetDeletedAsync(DateTimeOffset sinceModifiedTime)
@@ -47,7 +54,7 @@ namespace Yummy.Client.Agronomy
 			}
 		}
 
-		public async Task<ResultMessage<IEnumerable<Block>>> GetPeriodAsync(DateTime start, DateTime end)
+		public async Task<ResultMessage<IEnumerable<T>>> GetPeriodAsync(DateTime start, DateTime end)
 		{
 			try
 			{
@@ -56,16 +63,16 @@ namespace Yummy.Client.Agronomy
 				//However sometimes it falls on a full second, eg. 2017-06-07T20:07:00, and will yield:
 				//																bad request: missing fractional seconds.
 				//so we include the fractional seconds.
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<Block>>($"{path}/period/{start:yyyy-MM-ddTHH:mm:ss.fff}/{end:yyyy-MM-ddTHH:mm:ss.fff}", SerializationMethod.IRI);
+				return await webapi.GetExpectResultMessageAsync<IEnumerable<T>>($"{path}/period/{start:yyyy-MM-ddTHH:mm:ss.fff}/{end:yyyy-MM-ddTHH:mm:ss.fff}", SerializationMethod.IRI);
 			}
 			catch (Exception ex)
 			{
 				logger.Error(ex);
-				return ResultMessage<IEnumerable<Block>>.Fail(ex.Message);
+				return ResultMessage<IEnumerable<T>>.Fail(ex.Message);
 			}
 		}
 
-		public async Task<ResultMessage<IEnumerable<Block>>> PullChangesAsync(DateTimeOffset sinceModifiedTime, DateTimeOffset windowStart)
+		public async Task<ResultMessage<IEnumerable<T>>> PullChangesAsync(DateTimeOffset sinceModifiedTime, DateTimeOffset windowStart)
 		{
 			try
 			{
@@ -77,16 +84,16 @@ namespace Yummy.Client.Agronomy
 				//When the modifiedTime is requested in another time zone,
 				//should not be converted back to UTC, as then we would be out of kilter.
 				//for that reason we send the offset, and construct a new DateTimeOffset from the string, and the offset
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<Block>>($"{path}/pullchanges/{sinceModifiedTime:yyyy-MM-ddTHH:mm:ss.fff}/{sinceModifiedTime.Offset.TotalHours}/{windowStart:yyyy-MM-ddTHH:mm:ss.fff}/{windowStart.Offset.TotalHours}", SerializationMethod.IRI);
+				return await webapi.GetExpectResultMessageAsync<IEnumerable<T>>($"{path}/pullchanges/{sinceModifiedTime:yyyy-MM-ddTHH:mm:ss.fff}/{sinceModifiedTime.Offset.TotalHours}/{windowStart:yyyy-MM-ddTHH:mm:ss.fff}/{windowStart.Offset.TotalHours}", SerializationMethod.IRI);
 			}
 			catch (Exception ex)
 			{
 				logger.Error(ex);
-				return ResultMessage<IEnumerable<Block>>.Fail(ex.Message);
+				return ResultMessage<IEnumerable<T>>.Fail(ex.Message);
 			}
 		}
 
-		public async Task<ResultMessage<IEnumerable<Block>>> PullSinceAsync(DateTimeOffset since)
+		public async Task<ResultMessage<IEnumerable<T>>> PullSinceAsync(DateTimeOffset since)
 		{
 			try
 			{
@@ -95,12 +102,12 @@ namespace Yummy.Client.Agronomy
 				//However sometimes it falls on a full second, eg. 2017-06-07T20:07:00, and will yield:
 				//																bad request: missing fractional seconds.
 				//so we include the fractional seconds.
-				return await webapi.GetExpectResultMessageAsync<IEnumerable<Block>>($"{path}/since/{since:yyyy-MM-ddTHH:mm:ss.fff}", SerializationMethod.IRI);
+				return await webapi.GetExpectResultMessageAsync<IEnumerable<T>>($"{path}/since/{since:yyyy-MM-ddTHH:mm:ss.fff}", SerializationMethod.IRI);
 			}
 			catch (Exception ex)
 			{
 				logger.Error(ex);
-				return ResultMessage<IEnumerable<Block>>.Fail(ex.Message);
+				return ResultMessage<IEnumerable<T>>.Fail(ex.Message);
 			}
 		}
 	}
