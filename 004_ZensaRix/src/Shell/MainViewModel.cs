@@ -479,8 +479,14 @@ namespace ZensaRix.Shell
             Application.Current.Shutdown();
         }
 
+        /// <summary>
+        /// Closing the program's window saves its state, disposes the farm and shuts the app down
+        /// (Launcher.MainWindow_Closed).
+        /// </summary>
         private void AppExit()
-        { }
+        {
+            Application.Current?.MainWindow?.Close();
+        }
 
         private void ExecuteCloseFarm()
         {
