@@ -143,7 +143,10 @@ namespace ZensaRix.Payroll
         {
             base.OnNavigatedTo();
             // Selecting the first page fires CurrentChanged, which loads it for the current date.
+            // The collection view already makes the first page current when it is built, so that
+            // page gets no CurrentChanged: it is told and loaded here.
             if (PagesCV.CurrentItem == null) PagesCV.MoveCurrentToFirst();
+            else PagesCV_CurrentChanged(PagesCV, EventArgs.Empty);
         }
         void raise()
         {
