@@ -200,11 +200,103 @@ public class BrowsePayslipsViewModel : NavigationViewModelBase
 }
 
 /// <summary>
-/// The payroll screen's stats page, as the farm composes it; it has no view yet.
+/// The payroll screen's stats page: for the chosen period, each employee's pay from their payslips
+/// (gross, tax, super, net and hours), as EmployeePayStat sums them.
 /// </summary>
-public class PayrollStatsViewModel(IPayslipQuery payslipQuery, IActivityQuery activityQuery, IContractorQuery contractorQuery,
-    ILocationQuery locationQuery, IEmployeeClient employeeQuery, IMessageStream messageStream, FarmAppSettings farmApp,
-    IDivisionQuery divisionQuery, IOrgConfigQuery orgConfigQuery) : NavigationViewModelBase
+public class PayrollStatsViewModel : NavigationViewModelBase
 {
+    private readonly IPayslipQuery payslipQuery;
+    private readonly IActivityQuery activityQuery;
+    private readonly IContractorQuery contractorQuery;
+    private readonly ILocationQuery locationQuery;
+    private readonly IDivisionQuery divisionQuery;
+    private readonly ILoggerFacade logger;
+    private Contractor[] contractors;
+    private PayslipItemType[] itemTypes;
+    private TimesheetActivity[] activities;
+    private Location[] locations;
+    private Division[] divisions;
+    private bool hasBegun;
+    private string message;
+
+    public PayrollStatsViewModel(IPayslipQuery payslipQuery, IActivityQuery activityQuery, IContractorQuery contractorQuery,
+        ILocationQuery locationQuery, IEmployeeClient employeeQuery, IMessageStream messageStream, FarmAppSettings farmApp,
+        IDivisionQuery divisionQuery, IOrgConfigQuery orgConfigQuery)
+    {
+        this.payslipQuery = payslipQuery;
+        this.activityQuery = activityQuery;
+        this.contractorQuery = contractorQuery;
+        this.locationQuery = locationQuery;
+        this.divisionQuery = divisionQuery;
+        logger = farmApp.Logger;
+
+        PeriodVM = new PeriodViewModel { Add24HoursToEndTime = false, ShowDay = false, ShowMonth = true };
+        PeriodVM.PeriodChanged.Subscribe(p => _ = LoadAsync(p.StartTime, p.EndTime));
+    }
+
     public override string Title { get; protected set; } = "Stats";
+
+    public PeriodViewModel PeriodVM { get; }
+
+    public ObservableCollection<EmployeePayStat> Stats { get; } = new();
+
+    public string Message
+    {
+        get => message;
+        private set
+        {
+            message = value;
+            OnPropertyChanged(nameof(Message));
+        }
+    }
+
+    public override void OnNavigatedTo()
+    {
+        base.OnNavigatedTo();
+        if (hasBegun) return;
+        hasBegun = true;
+        var week = YummyWeek.FromDate(DateTime.Today);
+        PeriodVM.SetPeriod(week.Date, week.Date.AddDays(6));
+        _ = LoadAsync(PeriodVM.FromDate, PeriodVM.ToDate);
+    }
+
+    private async Task LoadAsync(DateTime from, DateTime to)
+    {
+        if (PeriodVM.IsWorking) return;
+        PeriodVM.IsWorking = true;
+        Message = "Loading...";
+        Stats.Clear();
+        try
+        {
+            if (contractors == null)
+            {
+                var tcons = contractorQuery.GetAllAsync();
+                var titemtypes = payslipQuery.GetPayslipItemTypes();
+                var tacts = activityQuery.GetAllAsync();
+                var tlocs = locationQuery.GetAllAsync();
+                var tdivs = divisionQuery.GetAllAsync();
+                await Task.WhenAll(tcons, titemtypes, tacts, tlocs, tdivs);
+                if ((await titemtypes).FailedOrNull) throw new Exception((await titemtypes).Message);
+                itemTypes = (await titemtypes).Result.ToArray();
+                activities = (await tacts).ToArray();
+                locations = (await tlocs).ToArray();
+                divisions = (await tdivs).ToArray();
+                contractors = (await tcons).ToArray();
+            }
+
+            var slips = await payslipQuery.GetPayslipYtds(from, to);
+            if (slips.FailedOrNull) throw new Exception(slips.Message);
+            var display = slips.Result.Select(p => PayslipDisplayViewModel.FromPayslip(p, contractors, itemTypes, activities, locations, divisions));
+            // In the order of the employee pay stats report: by employer, then employee.
+            foreach (var stat in EmployeePayStat.StatsByEmployee(display).OrderBy(a => a.ContractorName).ThenBy(a => a.EmployeeId))
+                Stats.Add(stat);
+            Message = $"{Stats.Count} employees";
+        }
+        catch (Exception e)
+        {
+            logger.Error(e);
+            Message = "ERROR!! " + e.Message;
+        }
+        PeriodVM.IsWorking = false;
+    }
 }
