@@ -423,8 +423,7 @@ namespace ZensaRix.People
 		}
 
 		/// <summary>
-		/// Replaces both the collection and the view, but EmployeesView raises no property change
-		/// here, so a binding holds the view it read first.
+		/// Replaces both the collection and the view, and tells the bindings of the new view.
 		/// </summary>
 		public async Task LoadAsync()
 		{
@@ -437,6 +436,7 @@ namespace ZensaRix.People
 			Employees = new ObservableCollection<EmployeeSummary>(e);
 			EmployeesView = new ListCollectionView(Employees);
 			EmployeesView.Filter = new Predicate<object>(FindMatches);
+			OnPropertyChanged(nameof(EmployeesView));
 		}
 	}
 }
