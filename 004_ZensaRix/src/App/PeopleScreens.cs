@@ -113,14 +113,51 @@ public class ExpressViewModel : NavigationViewModelBase, IPeoplePage
 }
 
 /// <summary>
-/// The people screen's tag number page: loading it pulls the workers' tag numbers.
+/// The people screen's tag number page: loading it pulls the workers' tag numbers; the selected
+/// one opens in the tag editor, whose add, edit and remove come back into the list.
 /// </summary>
-public class TagNumberSetupVM(FarmAppSettings farmApp, IMessageStream messageStream, TagNumberWebQuery tagNumberQuery,
-    ILocationQuery locationQuery, IEmployeeClient employeeQuery) : NavigationViewModelBase, IPeoplePage
+public class TagNumberSetupVM : NavigationViewModelBase, IPeoplePage
 {
+    private readonly TagNumberWebQuery tagNumberQuery;
+    private readonly IEmployeeClient employeeQuery;
+    private TagNumberDisplayVM? selectedTag;
+
+    public TagNumberSetupVM(FarmAppSettings farmApp, IMessageStream messageStream, TagNumberWebQuery tagNumberQuery,
+        ILocationQuery locationQuery, IEmployeeClient employeeQuery)
+    {
+        this.tagNumberQuery = tagNumberQuery;
+        this.employeeQuery = employeeQuery;
+        EditVM = new TagNumberEditVM(employeeQuery);
+        EditVM.TagAdded.Subscribe(tag => TagNumbers.Add(TagNumberDisplayVM.From(tag, EditVM.EmployeeName)));
+        EditVM.TagUpdated.Subscribe(tag => TagNumbers.FirstOrDefault(a => a.Id == tag.Id)?.Update(tag.EmployeeId, EditVM.EmployeeName));
+        EditVM.TagRemoved.Subscribe(tag =>
+        {
+            var row = TagNumbers.FirstOrDefault(a => a.Id == tag.Id);
+            if (row != null) TagNumbers.Remove(row);
+            EditVM.Clear();
+        });
+    }
+
     public override string Title { get; protected set; } = "Tag numbers";
 
-    public ObservableCollection<TagNumber> TagNumbers { get; } = new();
+    public ObservableCollection<TagNumberDisplayVM> TagNumbers { get; } = new();
+
+    public TagNumberEditVM EditVM { get; }
+
+    /// <summary>
+    /// Opens the tag in the editor; no selection empties it.
+    /// </summary>
+    public TagNumberDisplayVM? SelectedTag
+    {
+        get => selectedTag;
+        set
+        {
+            selectedTag = value;
+            RaisePropertyChanged();
+            if (value is null) EditVM.Clear();
+            else EditVM.Edit(value);
+        }
+    }
 
     public string? Message { get; private set; }
 
@@ -139,7 +176,8 @@ public class TagNumberSetupVM(FarmAppSettings farmApp, IMessageStream messageStr
         TagNumbers.Clear();
         foreach (var tag in result.Result.OrderBy(a => a.Region).ThenBy(a => a.Number))
         {
-            TagNumbers.Add(tag);
+            var employee = await employeeQuery.GetAsync(tag.EmployeeId);
+            TagNumbers.Add(TagNumberDisplayVM.From(tag, employee?.DisplayName));
         }
         Message = null;
         RaisePropertyChanged(nameof(Message));
