@@ -6,6 +6,7 @@ using Yummy.Packing.PunnetIssue;
 using Yummy.Picking;
 using Yummy.Types;
 using Yummy.Work;
+using ZensaRix.Work.LabourReports;
 
 namespace Program.Tests;
 
@@ -86,5 +87,22 @@ public class WorkRulesTests
         Assert.Equal([3], config.PunnetTypes.Select(a => a.PunnetTypeId));
         Assert.Equal(7, config.DaySet.Length);
         Assert.Equal(week.StartDate.Date, config.DaySet[0]);
+    }
+
+    [Fact]
+    public void Labour_report_csv_skips_metadata_and_fills_the_rows_by_column_name()
+    {
+        // Laid out as 010's host labour reconciliation CSV writes it.
+        var csv = "#artifact,host-labour-reconciliation-csv-v3\r\n#org,FARM\r\n"
+            + "WorkDate,HostOrgCode,ContractorId,ContractorName,ComparisonKey,ActivityName,LocationName,HostRates,PayslipDifference,Status\r\n"
+            + "2024-07-02,HOST,7,\"Acme, Inc\",k1,Picking,Block 9,25|27.5,-2,Different\r\n"
+            + "2024-07-03,HOST,8,Beta,k2,Pruning,,,,Match\r\n";
+
+        var rows = LabourReportCsv.Read<LabourReportRow>(new StringReader(csv));
+
+        Assert.Equal(2, rows.Count);
+        Assert.Equal((new DateTime(2024, 7, 2), 7, "Acme, Inc", "Picking", "Block 9", "25|27.5", -2m, "Different"),
+            (rows[0].WorkDate, rows[0].ContractorId, rows[0].ContractorName, rows[0].Activity, rows[0].Location, rows[0].HostRatesDisplay, rows[0].PayslipDifference, rows[0].ComparisonStatus));
+        Assert.Equal(("Pruning", "", null, "Match"), (rows[1].Activity, rows[1].Location, rows[1].PayslipDifference, rows[1].ComparisonStatus));
     }
 }

@@ -19,7 +19,7 @@ namespace ZensaRix.Work.LabourReports
 {
     /// <summary>
     /// The labour reports page: the user picks a report, a host, a contractor and a period, and the
-    /// page downloads that recorded-work CSV and saves it where the user chooses.
+    /// page downloads that recorded-work CSV, saves it where the user chooses and shows its rows.
     /// </summary>
     public class LabourReportsViewModel : NavigationViewModelBase
     {
@@ -68,6 +68,10 @@ namespace ZensaRix.Work.LabourReports
 
         public ObservableCollection<LabourReportContractorOption> Contractors { get; } = new ObservableCollection<LabourReportContractorOption>();
 
+        public ObservableCollection<LabourReportRow> Rows { get; } = new ObservableCollection<LabourReportRow>();
+
+        public ObservableCollection<LabourComparisonDetailRow> DetailRows { get; } = new ObservableCollection<LabourComparisonDetailRow>();
+
         public DelegateCommand RunQueryCommand { get; }
 
         public LabourReportDefinition SelectedDefinition
@@ -108,6 +112,8 @@ namespace ZensaRix.Work.LabourReports
         private async void RunQuery()
         {
             IsLoading = true;
+            Rows.Clear();
+            DetailRows.Clear();
             try
             {
                 // The "all contractors" option stands for every contractor in the list.
@@ -134,6 +140,13 @@ namespace ZensaRix.Work.LabourReports
                 }
                 await using (var file = File.Create(dialog.FileName))
                     await download.Content.CopyToAsync(file);
+                using (var saved = File.OpenText(dialog.FileName))
+                {
+                    if (SelectedDefinition.Kind == LabourReportKind.HostLabourReconciliationDetail)
+                        LabourReportCsv.Read<LabourComparisonDetailRow>(saved).ForEach(DetailRows.Add);
+                    else
+                        LabourReportCsv.Read<LabourReportRow>(saved).ForEach(Rows.Add);
+                }
                 Message = $"Saved {download.Descriptor.FileName} ({download.Descriptor.RowCount} rows) to {dialog.FileName}.";
             }
             catch (Exception ex)
