@@ -9,7 +9,7 @@ namespace ZensaRix.Work.WorkReports
     {
 
         /// <summary>
-        /// Controls are only named here; no binding is set in this view.
+        /// Code-behind only; the markup binds the view model, where all behaviour lives.
         /// </summary>
         public WorkReportsView()
         {
