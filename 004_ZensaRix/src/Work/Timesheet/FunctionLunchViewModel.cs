@@ -58,6 +58,7 @@ namespace ZensaRix.Work.Timesheet
             this.localUserConfig = localUserConfig;
 
             SaveCommand = new DelegateCommand(ExecuteSave, CanSave);
+            CancelCommand = new DelegateCommand(() => Load(DateTime.Today));
             setDefaults(DateTime.Today);
             raise();
         }
@@ -108,6 +109,7 @@ namespace ZensaRix.Work.Timesheet
         #endregion
 
         public DelegateCommand SaveCommand { get; private set; }
+        public DelegateCommand CancelCommand { get; private set; }
         /// <summary>
         /// Save needs both values parsed and no save in progress.
         /// </summary>
