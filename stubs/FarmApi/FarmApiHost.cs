@@ -209,6 +209,7 @@ public static class FarmApiHost
             return Results.File(zip, "application/zip", $"work-report-{body["startDate"]}.zip");
         });
 
+        app.MapPaydaySuper(state);
         return app;
     }
 
