@@ -175,6 +175,11 @@ public record PickingWeighInStats(int EmployeeId, DateTime WeighedAt, string Uni
     public string[] TeamTags { get; init; } = [];
 
     /// <summary>
+    /// The inner containers (punnets) weighed in; 0 for a unit picked without them.
+    /// </summary>
+    public int InnerCount { get; init; }
+
+    /// <summary>
     /// Full picking numbers each tray; true when any of the weigh-ins holds tray numbers.
     /// </summary>
     public static bool IsProbablyFullPicking(IEnumerable<PickingWeighInStats> weighins) =>
