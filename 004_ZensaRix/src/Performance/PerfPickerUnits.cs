@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Yummy.Agronomy;
+using Yummy.Contractors;
+using Yummy.Employees;
+using Yummy.Performance;
+using Yummy.Picking;
 
 namespace ZensaRix.Performance
 {
@@ -58,6 +63,31 @@ namespace ZensaRix.Performance
         public void SetLunch(float lunch)
         {
             LunchTime = lunch;
+        }
+
+        /// <summary>
+        /// One picker day for each employee who weighed in on the day: what was picked of each unit
+        /// in each field from the weigh-ins that are not rubbish, rubbish kilograms from those that
+        /// are, clocked hours from the picker times, and the day's warnings counted. Lunch starts
+        /// at 0 until set.
+        /// </summary>
+        public static IEnumerable<PerfPickerUnits> FromWeighIns(DateTime workDate, IEnumerable<PickingWeighInStats> weighins,
+            IEnumerable<PickerTime> times, IEnumerable<EmployeeSummary> employees, IEnumerable<Contractor> contractors,
+            IEnumerable<Field> fields, IEnumerable<Warning> warnings)
+        {
+            return weighins.GroupBy(w => w.EmployeeId).Select(picker =>
+            {
+                var employee = employees.FirstOrDefault(e => e.EmployeeId == picker.Key);
+                var contractor = contractors.FirstOrDefault(c => c.Id == employee?.ContractorId);
+                var units = picker.Where(w => !w.IsRubbish)
+                    .GroupBy(w => (w.FieldNumber, w.UnitName))
+                    .Select(g => new PerfPickerUnit(Field.GetDisplayName(g.Key.FieldNumber, fields), g.Key.UnitName,
+                        g.Sum(w => (decimal)w.NetWeight), g.Sum(w => w.ContainerCount), g.Sum(w => w.InnerCount)));
+                return new PerfPickerUnits(picker.Key, employee?.DisplayName, employee?.ContractorId, contractor?.ContractorName, workDate,
+                    times.Where(t => t.EmployeeId == picker.Key && t.FinishedAt > t.StartedAt).Sum(t => (t.FinishedAt - t.StartedAt).TotalHours),
+                    0, picker.Where(w => w.IsRubbish).Sum(w => (decimal)w.NetWeight),
+                    warnings.Count(a => a.EmployeeId == picker.Key), units);
+            }).OrderBy(p => p.EmployeeName).ToArray();
         }
     }
 

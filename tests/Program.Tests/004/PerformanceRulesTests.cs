@@ -3,6 +3,11 @@ using Yummy.List;
 using Yummy.Packing;
 using Yummy.Packing.PunnetIssue;
 using Yummy.Performance;
+using Yummy.Picking;
+using Yummy.Agronomy;
+using Yummy.Contractors;
+using Yummy.Employees;
+using ZensaRix.Performance;
 
 namespace Program.Tests;
 
@@ -68,5 +73,29 @@ public class PerformanceRulesTests
         Assert.Equal((130, 0), (packer.Closings[0].Count, packer.Packed[0].Count));
         var closed = Assert.IsType<PunnetBalanceClosedEvent>(Assert.Single(envelopes).GetMessage());
         Assert.Equal((7, 130), (closed.EmployeeId, closed.Quantity));
+    }
+
+    [Fact]
+    public void PickerDaysFromWeighInsTotalEachUnitByFieldKeepRubbishApartAndTakeLunchOffTheClock()
+    {
+        var day = new DateTime(2025, 3, 5);
+        PickingWeighInStats WeighIn(int employeeId, int field, float net, int trays, bool rubbish = false, int inners = 0)
+            => new(employeeId, day.AddHours(9), "Strawberry", net + 1, net, trays, "S1", field, IsRubbish: rubbish) { InnerCount = inners };
+        var jamie = new EmployeeSummary(7, "Jamie", "Doe", "", true, 2);
+
+        var pickers = PerfPickerUnits.FromWeighIns(day,
+            [WeighIn(7, 3, 10, 4), WeighIn(7, 3, 8, 3), WeighIn(7, 4, 5, 2), WeighIn(7, 3, 2, 1, rubbish: true), WeighIn(9, 3, 6, 0, inners: 12)],
+            [new PickerTime(7, day.AddHours(8), day.AddHours(16.5)), new PickerTime(7, day.AddHours(17), day.AddHours(16))],
+            [jamie], [Contractor.CreateEmpty(2, "Acme")], [new Field(2025, 3, null, null, null, null, null, "North")],
+            [new Warning(Guid.NewGuid(), 7, day, 1, "late", null, day, "boss")]).ToDictionary(p => p.EmployeeId);
+
+        var picker = pickers[7];
+        Assert.Equal([new PerfPickerUnit("North", "Strawberry", 18, 7, 0), new PerfPickerUnit("Field 4", "Strawberry", 5, 2, 0)], picker.PickUnits);
+        Assert.Equal((jamie.DisplayName, "Acme", 1, 2m, 8.5), (picker.EmployeeName, picker.ContractorName, picker.NumWarnings, picker.RubbishWeight, picker.HoursClocked));
+        Assert.Equal((2m / 23, 23m / 9), (picker.RubbishRatio, picker.KgsPerTray));
+        picker.SetLunch(0.5f);
+        Assert.Equal(8, picker.HoursPicking);
+
+        Assert.Equal((0d, 12f, 0m), (pickers[9].HoursPicking, pickers[9].InnerCount, pickers[9].KgsPerTray));
     }
 }
