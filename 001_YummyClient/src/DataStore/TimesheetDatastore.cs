@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore.Storage;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using Nito.AsyncEx;
 using Yummy.Client.DataStore;
 using Yummy.Logging;
@@ -24,6 +25,10 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
     private readonly ILoggerFacade logger;
     private readonly AsyncLock mutex = new AsyncLock();
     private const string syncEntryName = "timesheet";
+    /// <summary>
+    /// Turns a DateTimeOffset into the stored binary form that raw SQL parameters must use for Timestamp.
+    /// </summary>
+    private readonly DateTimeOffsetToBinaryConverter dtofConverter = new DateTimeOffsetToBinaryConverter();
 
     public TimeSpan KeepWindow { get; private set; }
 
@@ -85,7 +90,7 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
                                 f.SequenceId,
                                 f.TimeSheetId,
                                 f.EmployeeId,
-                                f.Timestamp,
+                                dtofConverter.ConvertToProvider(f.Timestamp),
                                 f.StationName,
                                 f.ActivityId,
                                 f.LunchTime,
@@ -165,7 +170,7 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
                                 , f.TimeSheetId
                                 , f.SequenceId
                                 , f.EmployeeId
-                                , f.Timestamp
+                                , dtofConverter.ConvertToProvider(f.Timestamp)
                                 , f.StationName
                                 , f.ActivityId
                                 , f.LunchTime
@@ -295,8 +300,7 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
         {
             using (ClientDataStoreContext db = new ClientDataStoreContext(fullPath))
             {
-                // Both ends are inclusive. Only the DateTime part of each offset is passed, so the
-                // offset is dropped and the comparison uses the stored local values.
+                // Both ends are inclusive. Each end is passed in the stored binary form of Timestamp.
                 string sql = @"
                 Select *
                 From [TimeSheet]
@@ -310,12 +314,12 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
                     // queries.
                     sql += "and EmployeeId = {2}";
                     return await db.TimeSheet
-                        .FromSqlRaw(sql, start.DateTime, end.DateTime, employeeId.Value)
+                        .FromSqlRaw(sql, dtofConverter.ConvertToProvider(start), dtofConverter.ConvertToProvider(end), employeeId.Value)
                         .AsNoTracking()
                         .ToArrayAsync();
                 }
                 return await db.TimeSheet
-                    .FromSqlRaw(sql, start.DateTime, end.DateTime)
+                    .FromSqlRaw(sql, dtofConverter.ConvertToProvider(start), dtofConverter.ConvertToProvider(end))
                     .AsNoTracking()
                     .ToArrayAsync();
             }
@@ -338,8 +342,8 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
                     // Rows older than now minus KeepWindow are deleted. For example, with a
                     // seven-day window, a run at 12:00 on the 10th removes everything stamped
                     // before 12:00 on the 3rd.
-                    var dt = DateTime.Now - KeepWindow;
-                    await db.Database.ExecuteSqlRawAsync(sql, dt);
+                    var dt = DateTimeOffset.Now - KeepWindow;
+                    await db.Database.ExecuteSqlRawAsync(sql, dtofConverter.ConvertToProvider(dt));
                     await db.SaveChangesAsync();
                     return true;
                 }

@@ -3,6 +3,7 @@ using Yummy.Agronomy;
 using Yummy.Client.DataStore;
 using Yummy.List;
 using Yummy.Picking;
+using Yummy.Work;
 using Xunit;
 
 namespace Program.Tests;
@@ -107,6 +108,24 @@ public class LocalStoreTests : IDisposable
         Assert.Equal(tray.PickedAt, picker31.PickedAt);
         Assert.True(await store.DeleteAsync(new[] { other.PickTrayGuid }));
         Assert.Single(await store.GetSinceAsync(now.AddDays(-1)));
+    }
+
+    [Fact]
+    public async Task TimesheetTimesAreKeptAndReadByPeriodAndCleared()
+    {
+        var store = new TimesheetDatastore(await Migrated(), new TestLogger(), TimeSpan.FromDays(28));
+        var now = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.Now.ToUnixTimeSeconds()).ToLocalTime();
+        RawTimesheetRecord Clock(int id, int employee, DateTimeOffset at) =>
+            new() { TimeSheetId = id, SequenceId = id, EmployeeId = employee, Timestamp = at, StationName = "S1", ActivityId = 3 };
+
+        Assert.True(await store.InsertManyAsync(new[] { Clock(1, 31, now.AddHours(-3)), Clock(2, 32, now.AddHours(-2)), Clock(3, 31, now.AddDays(-30)) }));
+        Assert.True(await store.MergeAsync(new[] { Clock(1, 31, now.AddHours(-4)), Clock(4, 31, now.AddHours(-1)) }));
+
+        var picker31 = (await store.GetPeriodAsync(now.AddDays(-1), now, 31))!.OrderBy(a => a.TimeSheetId).ToArray();
+        Assert.Equal(new[] { now.AddHours(-4), now.AddHours(-1) }, picker31.Select(a => a.Timestamp));
+        Assert.Equal(3, (await store.GetSinceAsync(now.AddDays(-1)))!.Count());
+        Assert.True(await store.ClearOldAsync());
+        Assert.Equal(new[] { 1, 2, 4 }, (await store.GetAllAsync()).Select(a => a.TimeSheetId).OrderBy(a => a));
     }
 
     [Fact]
