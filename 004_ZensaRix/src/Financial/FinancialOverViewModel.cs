@@ -770,6 +770,9 @@ namespace ZensaRix.Financial
                 DateTime fyEnd = fyStart.AddYears(1).AddDays(-1);
 
                 var conts = await contractorQuery.GetAllAsync();
+                // The business reports read each contractor's gross-only options, which the query
+                // leaves unset.
+                Contractor.SetOptions(conts, (await settingsQuery.GetGlobalAppSettings(DateTime.Today)).Result);
 
                 // The pay-period query covers both the season and the financial year, so a single
                 // fetch feeds all three report sets.

@@ -501,6 +501,9 @@ public class PayrollReportingViewModel : NavigationViewModelBase
                 var tdivs = divisionQuery.GetAllAsync();
                 await Task.WhenAll(tcons, tacts, tlocs, titemtypes, temps, tdivs);
                 var cons = (await tcons).OrderBy(a => a.ContractorName);
+                // The employer reports read each contractor's gross-only options, which the query
+                // leaves unset.
+                Contractor.SetOptions(await tcons, (await settingsQuery.GetGlobalAppSettings(DateTime.Today)).Result);
                 var acts = (await tacts).OrderBy(a => a.Category).ThenBy(b => b.Order).ThenBy(c => c.Description)
                     .Where(a => !a.Archived);
                 // The "All" entry with Id -1 goes in first, so it heads the list.
