@@ -34,6 +34,27 @@ public class PayrollJobsTests
     }
 
     [Fact]
+    public void CombinedPayPeriods_KeepEachBusinesssCostCentreRows()
+    {
+        PayrollCosts Week(string type, int id, DateTime start, decimal wage) => new(type, id, start, start.AddDays(6),
+            [new BasicCost("Packing", 1, 3, "PK", wage)], [Wage(1, "Packing", wage, 40m)]);
+        var contractors = new[] { Employer(5, true, payrollTax: 0.05m), Employer(6, false, payrollTax: 0.05m) };
+        contractors[1].SetOptions(false, false);
+        var start = new DateTime(2026, 3, 2);
+        var weeks = new[] { Week(PayrollCosts.ReportTypeInHouse, 5, start, 1000m), Week(PayrollCosts.ReportTypeContractor, 6, start, 800m),
+            Week(PayrollCosts.ReportTypeInHouse, 5, start.AddDays(7), 500m), Week(PayrollCosts.ReportTypeContractor, 6, start.AddDays(7), 200m) };
+
+        var season = PayrollCosts.ToBusinessReports(PayrollCosts.Combine(weeks), contractors, 0.1m, 0.12m).ToArray();
+
+        Assert.Equal(new[] { 5, 6 }, season.Select(a => a.ContractorId));
+        Assert.Equal(new[] { 1500m, 1000m }, season.Select(a => a.GrossWage));
+        // Payroll tax on the season's gross in house, on gross and super for the contractor.
+        Assert.Contains(season[0].CostCentres.Costs, a => a.CostTypeId == (int)PayCostType.PayrollTax && a.Cost == 75m);
+        Assert.Contains(season[1].CostCentres.Costs, a => a.CostTypeId == (int)PayCostType.PayrollTax && a.Cost == 56m);
+        Assert.Equal(PayrollCosts.ToBusinessReports(weeks, contractors, 0.1m, 0.12m).Sum(a => a.CostExGst), season.Sum(a => a.CostExGst));
+    }
+
+    [Fact]
     public void LabourCostProjections_AreReconciled()
     {
         var legacy = new[] { Wage(1, "Packing", 600m, 24m), Wage(1, "Packing", 400m, 16m) };

@@ -164,6 +164,8 @@ public class PayrollCosts : IPayCosts
                     reportcosts.MergeCost(cost);
                 }
             }
+            // Cost-centre rows with the same dimensions and cost type are added together.
+            reportcosts.CostCentreCosts = CostCentreCost.Combine(reportcosts.CostCentreCosts.Concat(report.CostCentreCosts ?? [])).ToList();
         }
 
         return reports;
