@@ -26,7 +26,7 @@ public static class RecordedWorkReportArtifactCatalog
             "production-detail",
             "text/csv; charset=utf-8",
             ".csv",
-            WorkReportLens.Inventory),
+            WorkReportLens.ProductionDetail),
         new(
             RecordedWorkReportArtifactId.RecordedWorkWorkerSessionSummary,
             "recorded-work-worker-session-csv-v5",
@@ -34,7 +34,7 @@ public static class RecordedWorkReportArtifactCatalog
             "worker-session-summary",
             "text/csv; charset=utf-8",
             ".csv",
-            WorkReportLens.Inventory),
+            WorkReportLens.ProductionDetail),
         new(
             RecordedWorkReportArtifactId.LabourHireInvoiceBreakdown,
             "labour-hire-invoice-breakdown-csv-v4",
@@ -42,7 +42,7 @@ public static class RecordedWorkReportArtifactCatalog
             "labour-hire-invoice-breakdown",
             "text/csv; charset=utf-8",
             ".csv",
-            WorkReportLens.Financial),
+            WorkReportLens.ContractorInvoice),
         new(
             RecordedWorkReportArtifactId.HostLabourCosts,
             "host-labour-costs-csv-v1",

@@ -19,12 +19,14 @@ public sealed class RecordedWorkReportArtifactService
         deliveryPolicy.Validate();
     }
 
-    /// <summary>The worker-session summary or the labour-hire invoice breakdown of a Work-report result.</summary>
+    /// <summary>The production detail, the worker-session summary or the labour-hire invoice breakdown of a Work-report result.</summary>
     public Task<RecordedWorkReportArtifact> CreateAsync(RecordedWorkReportArtifactRequest request, RecordedWorkReportResult result, CancellationToken cancellationToken = default)
     {
         ArgumentNullException.ThrowIfNull(result);
         return request?.ArtifactId switch
         {
+            RecordedWorkReportArtifactId.RecordedWorkProductionDetail => CreateAsync(request, result.Request.Scope, result.Report.ProductionDetail.Count,
+                () => RecordedWorkProductionDetailCsvReport.CreateAsync(result, cancellationToken), cancellationToken),
             RecordedWorkReportArtifactId.RecordedWorkWorkerSessionSummary => CreateAsync(request, result.Request.Scope, result.Report.WorkerSessions.Count,
                 () => RecordedWorkWorkerSessionCsvReport.CreateAsync(result, cancellationToken), cancellationToken),
             RecordedWorkReportArtifactId.LabourHireInvoiceBreakdown => CreateAsync(request, result.Request.Scope, LabourHireInvoiceBreakdownCsvReport.Rows(result).Count,

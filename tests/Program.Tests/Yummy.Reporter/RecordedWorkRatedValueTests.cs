@@ -64,4 +64,40 @@ public class RecordedWorkRatedValueTests
             + "DirectUnitRateEstimate,Estimate,ApprovalStateUnknown | PayIneligible,52.500,52.500,true,true,false,\"[{\"\"UnitName\"\":\"\"Strawberry\"\"", lines[7]);
         Assert.Equal("", lines[8]);
     }
+
+    private sealed class Source(RecordedWorkReportSourceResult result) : IRecordedWorkReportSource, IRecordedWorkOrganisationPolicySource
+    {
+        public Task<RecordedWorkReportSourceResult> QueryAsync(RecordedWorkReportScope scope, RecordedWorkRateUsePolicy rateUsePolicy, CancellationToken cancellationToken = default)
+            => Task.FromResult(result);
+        public Task<RecordedWorkOrganisationPolicy> GetAsync(string orgCode, CancellationToken cancellationToken = default)
+            => Task.FromResult(RecordedWorkOrganisationPolicy.Conservative(orgCode));
+    }
+
+    [Fact]
+    public async Task Each_recorded_work_csv_of_the_catalogue_is_made_for_its_lens()
+    {
+        var jane = Fact(4.20m, WorkReportValueProvenance.SessionApproved) with { HoursGrain = RecordedWorkFactProjector.HoursGrainWorkerSession };
+        var ann = jane with { Identity = jane.Identity with { EmployeeId = 12, SessionId = 6 }, EmployeeName = "Ann Smith" };
+        var observed = new DateTimeOffset(Day.AddDays(1));
+        var source = new Source(new RecordedWorkReportSourceResult(
+            new WorkReportCapabilityEnvelope(new WorkReportCapabilityContext("FARM", Day, Day, "work", "v1", observed), []),
+            new RecordedWorkFactSet(new RecordedWorkFactContext("FARM", Day, Day, "work", "v1", "hours-v1", observed), [jane, ann])));
+        var service = new RecordedWorkReportApplicationService(
+            new RecordedWorkApplicationPolicyAdapter((_, _) => Task.FromResult(RecordedWorkApplicationPolicyDecision.Allowed), source),
+            new RecordedWorkReportService(source), new RecordedWorkReportArtifactDeliveryPolicy(RecordedWorkReportArtifactDeliveryPolicy.DefaultMaximumBytes));
+        var scope = new RecordedWorkReportScope("FARM", Day, Day, [7]);
+
+        var detail = await service.CreateArtifactAsync(new(scope, RecordedWorkReportArtifactId.RecordedWorkProductionDetail));
+        var sessions = await service.CreateArtifactAsync(new(scope, RecordedWorkReportArtifactId.RecordedWorkWorkerSessionSummary));
+        var invoice = await service.CreateArtifactAsync(new(scope, RecordedWorkReportArtifactId.LabourHireInvoiceBreakdown));
+
+        Assert.Equal((WorkReportLens.ProductionDetail, 2), (detail.Artifact.Descriptor.Lens, detail.Artifact.Descriptor.RowCount));
+        Assert.Equal((WorkReportLens.ProductionDetail, 2), (sessions.Artifact.Descriptor.Lens, sessions.Artifact.Descriptor.RowCount));
+        // Both workers' lines share one invoice row.
+        Assert.Equal((WorkReportLens.ContractorInvoice, 1), (invoice.Artifact.Descriptor.Lens, invoice.Artifact.Descriptor.RowCount));
+        var lines = Lines(detail.Artifact.Content);
+        Assert.Equal(string.Join(",", RecordedWorkProductionDetailCsvReport.Headers), lines[6]);
+        Assert.Equal("2026-03-02,FARM,7,Acme,11,Jane Citizen,5,Aggregate,unit-1,BB,2,Picking,9,Block 9,Strawberry,kg,12.5,12.5,,,true,8,8,0.5,4.20,SessionApproved,Approved,52.500,DirectUnitRateEstimate,Estimate,,", lines[7]);
+        Assert.StartsWith("2026-03-02,FARM,7,Acme,12,Ann Smith,6,", lines[8]);
+    }
 }
