@@ -99,6 +99,19 @@ public class PayrunAndSalesReportTests : IDisposable
     }
 
     [Fact]
+    public async Task Contractor_rcti_prints_each_cost_line_to_the_cent()
+    {
+        var reporter = await PayrunReporter.Create(folder, new TestLogger());
+        var contractor = Employer();
+        contractor.SetOptions(false, false);
+
+        var path = await reporter.ContractorRCTI(Yummy.Types.YummyWeek.FromDate(new DateTime(2024, 7, 7)), contractor, Slips(), Employer(), 0.1m, 0.115m, []);
+
+        var text = PdfText(path);
+        Assert.Contains("1500.00 172.50 1672.50 167.25 1839.75", text);
+    }
+
+    [Fact]
     public async Task Each_payslips_csv_report_of_the_machine_writes_the_workers()
     {
         var machine = await ReportMachine.Create(new TestLogger());

@@ -177,13 +177,14 @@ public class ReporterJobsTests : IDisposable
         var csvType = new CsvReportType();
         var service = await ReportingService.CreateAssemblyEmbedded([csvType], Assembly.GetAssembly(typeof(DicTool)),
             [new ReportInfo("Punnet Issue History", csvType.Name, "PassThrough", null) { TemplateFileName = "Yummy.Reporter.Pack.pissue_history_sheet.txt" }], null);
-        var rows = new[] { new PunnetIssueRow(new DateTime(2024, 7, 2, 7, 5, 0), 11, "Jane Citizen", "250g", 40) }.Select(a => DicTool.ToDic(a));
+        var rows = new[] { new PunnetIssueRow(new DateTime(2024, 7, 2, 7, 5, 0), 11, "Jane Citizen", "250g", 40),
+            new PunnetIssueRow(new DateTime(2024, 7, 2, 7, 9, 0), 12, "Ann Smith", "500g", 24) }.Select(a => DicTool.ToDic(a));
         var path = FileTool.PrepareOutputFilePath("pissues.csv", folder, null);
         using (var output = new FileStream(path, FileMode.Create, FileAccess.Write))
             await service.GenerateReportAsync("Punnet Issue History", new Dictionary<string, object> { ["rows"] = rows }, output, null, true);
 
         var lines = File.ReadAllLines(path).Where(l => l.Length > 0).ToArray();
-        Assert.Equal(["Issued at,Employee Id,Employee,Punnet type", "2024-07-02 07:05,11,Jane Citizen,250g"], lines);
+        Assert.Equal(["Issued at,Employee Id,Employee,Punnet type,Quantity", "2024-07-02 07:05,11,Jane Citizen,250g,40", "2024-07-02 07:09,12,Ann Smith,500g,24"], lines);
     }
 
     private static readonly RecordedWorkReportScope HostScope = new("FARM", new DateTime(2024, 7, 1), new DateTime(2024, 7, 7), [7]);
