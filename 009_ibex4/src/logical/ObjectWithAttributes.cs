@@ -505,6 +505,16 @@ namespace ibex4.logical
 			{
 				value = value.Trim();
 			}
+			// On a table row, height is its block-progression-dimension; a block-progression-dimension
+			// given as well is the one kept.
+			if (name == "height" && this is FOTableRow)
+			{
+				if (GetHasPropertyNotInherited(Ids.BLOCK_PROGRESSION_DIMENSION))
+				{
+					return;
+				}
+				name = PropertyNames.BLOCK_PROGRESSION_DIMENSION;
+			}
 			if (!factory.nameToId.ContainsKey(name))
 			{
 				if (name.IndexOf(':') < 0)

@@ -28,6 +28,10 @@ public class BarcodeSheetTests
         Assert.Equal(2, pdf.NumberOfPages);
         // Each label's QR code is drawn, module by module.
         Assert.NotEmpty(pdf.GetPage(2).ExperimentalAccess.Paths);
+        // Each row is the label stock's 55 mm tall, whatever its content.
+        var titles = pdf.GetPage(1).GetWords().Where(w => w.Text.StartsWith("Field")).ToDictionary(w => w.Text, w => w.Letters[0].StartBaseLine.Y);
+        Assert.Equal(55 * 72 / 25.4, titles["Field1"] - titles["Field3"], 1);
+        Assert.Equal(4 * 55 * 72 / 25.4, titles["Field1"] - titles["Field9"], 1);
         var text = string.Concat(pdf.GetPages().Select(p => p.Text));
         foreach (var b in barcodes)
         {
