@@ -53,6 +53,8 @@ public class BlazorWebView : Border, IAsyncDisposable
 
         var hostPagePath = Path.GetFullPath(hostPage, AppContext.BaseDirectory);
         var contentRoot = Path.GetDirectoryName(hostPagePath)!;
+        // The served WebViewManager puts the static web assets manifest beside the program (_framework and each
+        // part's _content files) in front of this folder.
         webViewManager = new WebView2WebViewManager(
             webView.CoreWebView2,
             services,
