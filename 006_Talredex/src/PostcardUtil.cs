@@ -100,7 +100,7 @@ public class PostcardUtil
         return body;
     }
 
-    public static Postcard RehydrateEventPostcard(EventRecord record)
+    public static IPostcard RehydrateEventPostcard(EventRecord record)
     {
         var type = EventTypes.FirstOrDefault(a => a.Name == record.MessageType);
         if (type == null)
@@ -110,7 +110,7 @@ public class PostcardUtil
         var methodinfo = typeof(PostcardUtil).GetMethod("RehydrateEventPostcardGeneric");
         var method = methodinfo.MakeGenericMethod(type);
         var any = method.Invoke(null, new object[] { record });
-        return (Postcard)any;
+        return (IPostcard)any;
     }
 
     public static Task<IResult> RehydratePostcardAndSend(string json, IMediator ms, Postcard? card)

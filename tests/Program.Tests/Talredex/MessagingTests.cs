@@ -47,6 +47,17 @@ public class MessagingTests
     }
 
     [Fact]
+    public void RehydrateEventPostcard_GivesTheStoredEventBackAsItsCard()
+    {
+        var command = new UpgradeToWorkerCommand(Guid.NewGuid(), 42, CreateAnyway: true);
+        var eventCard = Postcard.Create(command.Accept(7, Guid.NewGuid()), Postcard.Create(command, "ORG1", Guid.NewGuid(), DateTimeOffset.Now));
+
+        var back = (IPostcard<WorkerUpgradedEvent>)PostcardUtil.RehydrateEventPostcard(EventRecord.FromPostcard(eventCard));
+
+        Assert.Equal((eventCard.MessageGuid, eventCard.OrgCode, eventCard.Body), (back.MessageGuid, back.OrgCode, back.Body));
+    }
+
+    [Fact]
     public async Task Mediator_ReturnsTheConsumersFailureAndOkWhenNoneListens()
     {
         var mediator = new Mediator(NullLogger<Mediator>.Instance);
