@@ -1,5 +1,6 @@
 using Talredex.Client.Auth;
 using Microsoft.Extensions.Logging;
+using OpenIddict.Abstractions;
 using OpenIddict.Client;
 using static OpenIddict.Client.OpenIddictClientModels;
 
@@ -61,6 +62,12 @@ public sealed class PasswordGrantTalredexAuthenticator : ITalredexAuthenticator
 			// Cancellation propagates; all other exceptions become a failed result and are logged.
 			throw;
 		}
+		catch (OpenIddictExceptions.ProtocolException ex)
+		{
+			// The server refused the grant (for example a wrong password): the protocol error and
+			// its description are the failure message.
+			return Result.Fail<ClientTokenInfo>(BuildTokenFailureMessage(ex.Error, ex.ErrorDescription));
+		}
 		catch (Exception ex)
 		{
 			logger.LogError(ex, "Password sign-in failed.");
@@ -96,6 +103,10 @@ public sealed class PasswordGrantTalredexAuthenticator : ITalredexAuthenticator
 		catch (OperationCanceledException)
 		{
 			throw;
+		}
+		catch (OpenIddictExceptions.ProtocolException ex)
+		{
+			return Result.Fail<ClientTokenInfo>(BuildTokenFailureMessage(ex.Error, ex.ErrorDescription));
 		}
 		catch (Exception ex)
 		{

@@ -20,7 +20,7 @@ public class TalredexLoginTests
 
         var wrong = await authenticator.SignInAsync("picker@farm.test", "nope");
         Assert.False(wrong.Success);
-        Assert.Contains("invalid_grant", wrong.Message);
+        Assert.StartsWith("invalid_grant ", wrong.Message);
 
         var signedIn = await authenticator.SignInAsync("picker@farm.test", "punnets");
         Assert.True(signedIn.SuccessWithValue, signedIn.Message);
