@@ -2,7 +2,8 @@
 // queries call: the signed-in user, command posts, the command queue and its status and log, and
 // the worker, workplace, work-activity, timesheet and report-bundle reads. It keeps what is posted
 // and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
-// ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
+// ("base64url(user).expiryUnixSeconds.random.signature", signed with the TokenSigningKey both
+// hold); a missing, unsigned, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
 // (connection/{org}), the app command and command-queue posts, the server time, and the
 // location list and block cells that the sync slaves pull, and the customer list; the employee,
@@ -11,6 +12,7 @@
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -38,7 +40,7 @@ public static class FarmApiHost
         builder.Configuration.AddCommandLine(args);
         builder.Logging.ClearProviders();
         var seed = JsonNode.Parse(File.ReadAllText(seedFile), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
-        builder.Services.AddSingleton(new FarmApiState(seed));
+        builder.Services.AddSingleton(new FarmApiState(seed, builder.Configuration["TokenSigningKey"]!));
 
         var app = builder.Build();
         var state = app.Services.GetRequiredService<FarmApiState>();
@@ -62,6 +64,13 @@ public static class FarmApiHost
         {
             var card = await Body(request);
             state.Posted.Enqueue(card);
+            var guid = card["messageGuid"]!.GetValue<Guid>();
+            state.Log.Enqueue(new JsonObject
+            {
+                ["id"] = (long)state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
+                ["level"] = 0, ["phase"] = "Command", ["eventCode"] = "Handled", ["message"] = "Handled " + card["messageType"],
+                ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
+            });
             return Results.Json(new { success = true, message = "ok", responsePayload = (object?)null, responseType = (string?)null });
         });
 
@@ -82,7 +91,9 @@ public static class FarmApiHost
         app.MapGet("/command/status/{guid:guid}", (Guid guid) =>
             state.Queued.ContainsKey(guid)
                 ? Ok(new { handled = false, failed = false, message = "queued" })
-                : Fail("not found"));
+                : state.Posted.Any(c => (Guid?)c["messageGuid"] == guid)
+                    ? Ok(new { handled = true, failed = false, message = "handled" })
+                    : Fail("not found"));
 
         app.MapGet("/command/processing", (string? orgCode, string? commandType) =>
             Ok(state.Queued.Values
@@ -236,7 +247,7 @@ public static class FarmApiHost
 /// <summary>
 /// What the stand-in holds: the seed, and the command cards posted and queued since it started.
 /// </summary>
-public sealed class FarmApiState(JsonObject seed)
+public sealed class FarmApiState(JsonObject seed, string signingKey)
 {
     public ConcurrentQueue<JsonObject> Posted { get; } = new();
     public ConcurrentDictionary<Guid, JsonObject> Queued { get; } = new();
@@ -253,12 +264,14 @@ public sealed class FarmApiState(JsonObject seed)
         const string prefix = "Bearer ";
         if (!authorization.StartsWith(prefix, StringComparison.Ordinal)) return null;
         var parts = authorization[prefix.Length..].Split('.');
-        if (parts.Length != 3 || !long.TryParse(parts[1], out var expires)) return null;
+        if (parts.Length != 4 || !long.TryParse(parts[1], out var expires)) return null;
         if (DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= expires) return null;
         try
         {
-            var name = Encoding.UTF8.GetString(Convert.FromBase64String(Pad(parts[0].Replace('-', '+').Replace('_', '/'))));
-            return SeedObject("users")[name];
+            var signature = HMACSHA256.HashData(Encoding.UTF8.GetBytes(signingKey), Encoding.UTF8.GetBytes(string.Join('.', parts[..3])));
+            if (!CryptographicOperations.FixedTimeEquals(signature, FromBase64Url(parts[3]))) return null;
+            var name = Encoding.UTF8.GetString(FromBase64Url(parts[0]));
+            return SeedObject("users").FirstOrDefault(u => string.Equals(u.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
         }
         catch (FormatException)
         {
@@ -309,6 +322,8 @@ public sealed class FarmApiState(JsonObject seed)
         }
         return output.ToArray();
     }
+
+    static byte[] FromBase64Url(string text) => Convert.FromBase64String(Pad(text.Replace('-', '+').Replace('_', '/')));
 
     static string Pad(string base64) => base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '=');
 }

@@ -18,8 +18,10 @@ public class TalredexCommanderTests
         using var _ = client;
         var commander = client.GetRequiredService<ITalredexCommanderFactory>().Create(session);
 
-        var posted = await commander.Post(new CountBins(Guid.NewGuid(), 4));
+        var bins = new CountBins(Guid.NewGuid(), 4);
+        var posted = await commander.Post(bins);
         Assert.True(posted.Success, posted.Message);
+        Assert.True((await commander.GetQueueStatus(bins.MessageGuid)).Value.Handled);
         var card = standIns.Api.Posted.Last();
         Assert.Equal("CountBins", (string?)card["messageType"]);
         Assert.Equal("BERRY1", (string?)card["orgCode"]);
@@ -37,5 +39,6 @@ public class TalredexCommanderTests
         Assert.Equal(queued.MessageGuid, Assert.Single(processing.Value).MessageGuid);
         var log = await queries.GetLogAsync(queued.MessageGuid);
         Assert.Equal("Queued", Assert.Single(log.Value).EventCode);
+        Assert.Equal("Handled", Assert.Single((await queries.GetLogAsync(bins.MessageGuid)).Value).EventCode);
     }
 }

@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using System.Text.Json.Nodes;
 using Talredex;
+using Talredex.Client;
 using Talredex.Client.Auth;
 using Talredex.Client.Login;
 using Xunit;
@@ -31,6 +32,25 @@ public class TalredexLoginTests
         var stored = await client.GetRequiredService<ITalredexLoginStore>().GetTokenAsync();
         Assert.Equal(refreshed, stored!.AccessToken);
         Assert.NotEqual(signedIn.Value.RefreshToken, stored.RefreshToken);
+    }
+
+    [Fact]
+    public async Task Api_TakesTheIssuedTokenOfAUserSignedInInAnyCase_AndRefusesAMadeUpOne()
+    {
+        await using var standIns = await TalredexStandIns.StartAsync();
+        using var client = standIns.Client();
+        var tokens = client.GetRequiredService<ITalredexTokenService>();
+        var users = new UserWebQuery(client.GetRequiredService<ApiClient>());
+
+        await tokens.StoreTokenAsync((await client.GetRequiredService<ITalredexAuthenticator>().SignInAsync("Picker@Farm.test", "punnets")).Value);
+        Assert.Equal("picker@farm.test", (await users.GetCurrent()).Value.Username);
+
+        // The same user and expiry under a signature the sign-in server did not make: refused, so
+        // the client drops the token.
+        var issued = (await tokens.GetAccessTokenAsync()).Split('.');
+        await tokens.StoreTokenAsync(new ClientTokenInfo($"{issued[0]}.{issued[1]}.{issued[2]}.bWFkZS11cA", "", DateTimeOffset.UtcNow.AddHours(1)));
+        Assert.False((await users.GetCurrent()).Success);
+        Assert.Null(await client.GetRequiredService<ITalredexLoginStore>().GetTokenAsync());
     }
 
     [Fact]
