@@ -6,20 +6,23 @@
 // hold); a missing, unsigned, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
 // (connection/{org}), the app command and command-queue posts, the server time, and the
-// location list and block cells that the sync slaves pull, and the customer list; the employee,
-// pallet and packed-tray pulls of the trackable, timeframe and sequence syncs; and the picking
-// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads.
-// Binds to 127.0.0.1 only.
+// location list and block cells that the sync slaves pull, and the customer list; the employee
+// and pallet pulls of the trackable and timeframe syncs; and the picking
+// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads. The other
+// paths of the program's clients are in the FarmApiHost.*.cs files beside this one. A seeded date
+// written "{today}" or "{today-N}" is the date today or N days ago, for the records a sync keeps
+// only over its last days. Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace FarmApi;
 
-public static class FarmApiHost
+public static partial class FarmApiHost
 {
     public static void Main(string[] args) => Create(args).Run();
 
@@ -39,7 +42,8 @@ public static class FarmApiHost
         builder.Configuration.AddJsonFile(seedFile, optional: false);
         builder.Configuration.AddCommandLine(args);
         builder.Logging.ClearProviders();
-        var seed = JsonNode.Parse(File.ReadAllText(seedFile), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
+        var seedText = Regex.Replace(File.ReadAllText(seedFile), @"\{today(-\d+)?\}", m => DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-dd"));
+        var seed = JsonNode.Parse(seedText, documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
         builder.Services.AddSingleton(new FarmApiState(seed, builder.Configuration["TokenSigningKey"]!));
 
         var app = builder.Build();
@@ -187,13 +191,9 @@ public static class FarmApiHost
             return Result(Yummy.Serialisation.Utils.GetSerializer(Yummy.Serialisation.SerializationMethod.Protobuf).Serialize(records));
         });
 
-        // 001's pallet sync (a timeframe pull) and the packed trays a sequence pull reads: those
-        // packed since a time.
+        // 001's pallet sync (a timeframe pull): the pallets packed since a time.
         app.MapGet("/pallet/since/{since}/{offset}", (DateTime since, double offset) =>
             Result(Since(state.Seed("pallets"), "packedAt", new DateTimeOffset(since, TimeSpan.FromHours(offset)))));
-
-        app.MapGet("/packedtray/since/{since}", (DateTimeOffset since) =>
-            Result(Since(state.Seed("packedTrays"), "packedAt", since)));
 
         // 001's picking, payroll and weather reads.
         app.MapGet("/pickstats/dailystats/{start}/{end}", (DateTime start, DateTime end) =>
@@ -219,6 +219,10 @@ public static class FarmApiHost
             var zip = state.ReportBundle(body);
             return Results.File(zip, "application/zip", $"work-report-{body["startDate"]}.zip");
         });
+
+        MapWorkerAndWorkplaceRoutes(app, state);
+        MapListAndSyncRoutes(app, state);
+        MapQueryRoutes(app, state);
 
         return app;
     }

@@ -22,18 +22,6 @@ public class SyncSlaveJobsTests
     static PolicySyncItem Item(ISyncSlave slave, string domain, SyncShape shape) =>
         new(slave, new SyncDomainInfo(domain, slave.Title, shape, "All"), new AppSyncPolicy(domain, SyncPhase.Reference, TimeSpan.FromMinutes(5), TimeSpan.FromDays(1)));
 
-    /// <summary>
-    /// The packed-tray pull a sequence slave runs on. No packed-tray web query is shipped, so the
-    /// test reads the stand-in's packed trays through the web client itself.
-    /// </summary>
-    sealed class PackedTrayFeed(YummyWebApiClient api) : ISequenceQuery<PackedTray>
-    {
-        public Task<ResultMessage<IEnumerable<PackedTray>>> PullSinceAsync(DateTimeOffset since) =>
-            api.GetExpectResultMessageAsync<IEnumerable<PackedTray>>($"packedtray/since/{Uri.EscapeDataString(since.ToString("O"))}", SerializationMethod.Json);
-        public Task<ResultMessage<IEnumerable<PackedTray>>> PullAfterAsync(int afterSequenceId, DateTime? since = null) => throw new NotSupportedException();
-        public Task<ResultMessage<IEnumerable<PackedTray>>> GetPeriodAsync(DateTime start, DateTime end) => throw new NotSupportedException();
-    }
-
     [Fact]
     public async Task TimeframeTrackableAndSequenceSlavesPullIntoTheirStores()
     {
@@ -48,7 +36,7 @@ public class SyncSlaveJobsTests
         {
             Item(new PalletSyncSlave(pallets, palletMemory, api.Client, new PalletWebQuery(api.Client), api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), keep, "Pallets"), "pallets", SyncShape.Timeframe),
             Item(new EmployeeSyncSlave(employees, employeeMemory, api.Client, new EmployeeSummaryWebQuery(api.Client), api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), "Employees"), "employees", SyncShape.ChangeTracking),
-            Item(new PackedTraySyncSlave(trays, trayMemory, api.Client, new PackedTrayFeed(api.Client), api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), keep, "Packed trays"), "packedtrays", SyncShape.Sequence),
+            Item(new PackedTraySyncSlave(trays, trayMemory, api.Client, new TrayPackingWebQuery(api.Client), api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), keep, "Packed trays"), "packedtrays", SyncShape.Sequence),
         }, null!, api.Logger);
 
         var result = await master.PullAll();

@@ -6,6 +6,9 @@ using Yummy.Payroll;
 using Yummy.Client.Payroll;
 using Yummy.Client.Picking;
 using Yummy.Client.Weather;
+using Yummy.Client.Central;
+using Yummy.Client.Performance;
+using Yummy.Performance;
 using Yummy.Types;
 
 namespace Program.Tests;
@@ -39,5 +42,32 @@ public class WebQueryAreaTests
         Assert.Equal((841.0m, true), (paid.Cost, paid.Approved));
         Assert.Equal((PayRunState.Finalised, PayRunState.Unknown), (runState, unknownRun));
         Assert.Equal(18.5, Assert.Single(weather).OutdoorTemperature);
+    }
+
+    [Fact]
+    public async Task WageCostPerformanceReleaseAndRefreshedStatsQueriesReadTheServer()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (start, end) = (new DateTime(2026, 1, 1), new DateTime(2026, 1, 10));
+
+        var liveWages = new LiveWageCostWebQuery(api.Client);
+        Assert.Equal(1250m, Assert.Single(Assert.Single(await liveWages.GetPayPeriodsAsync(start, end)).Costs).Cost);
+        Assert.Equal(new DateTime(2026, 1, 5), Assert.Single(await liveWages.GetDailyAsync(start, end)).FirstDay);
+
+        // A session's workers (their events left out when asked) and rates, named by its vars.
+        var hourly = new HourlySessionWebQuery(api.Client);
+        var session = Assert.Single((await hourly.GetSessionsAsync(new DateTime(2026, 1, 5))).Result!);
+        var worker = (PerfWorker)Assert.Single((await hourly.GetSessionDataAsync(session.GetVars(), trimEvents: true)).Result!);
+        Assert.Equal(("Ana Lopez", 0), (worker.EmployeeName, worker.Events.Count()));
+        Assert.Equal(30.5m, Assert.Single((await hourly.GetRatesAsync(session.GetVars())).Result!).Rate);
+        Assert.Equal("BERRY1", Assert.Single((await new LightSessionWebQuery(api.Client).GetSessionsAsync(start, end)).Result).OrgCode);
+
+        // The newest release for every organisation, or one meant for the caller's.
+        var releases = new AppReleaseManifestWebQuery(api.Client, "agrapi");
+        Assert.Equal("9.1.0", (await releases.GetLatestEligibleAsync("FMS", null, "9.0.0", "BERRY1")).Value.Version);
+        Assert.Equal("9.2.0", (await releases.GetLatestEligibleAsync("FMS", null, "9.0.0", "HILL2")).Value.Version);
+        Assert.False((await releases.GetLatestEligibleAsync("FMS", null, "9.1.0", "BERRY1")).Success);
+
+        Assert.Single(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(start, end, refresh: true));
     }
 }

@@ -6,6 +6,8 @@ using Talredex.Client.Workplace;
 using Talredex.Work.Activity;
 using Talredex.Work.Reports;
 using Talredex.Work.Timesheets;
+using Talredex.Worker;
+using Talredex.Work;
 using Xunit;
 
 namespace Program.Tests;
@@ -41,6 +43,31 @@ public class TalredexWebQueryTests
     }
 
     [Fact]
+    public async Task WorkerAndWorkplaceQueries_ReadLinksEmploymentReadinessContractorsAndImportCandidates()
+    {
+        await using var standIns = await TalredexStandIns.StartAsync();
+        var (client, _) = await standIns.ReadyAsync();
+        using var _c = client;
+        var api = client.GetRequiredService<ApiClient>();
+        var worker = new WorkerWebQuery(api);
+
+        Assert.Equal(["BERRY1", "HILL2"], (await worker.GetEmployerOrgsAsync([7])).Value.Select(l => l.OrgCode));
+        Assert.Equal(31, Assert.Single((await worker.FindCurrentEmployment(501, 7)).Value.Workplaces).LocalEmployeeId);
+        // The readiness for the home farm alone, for a host farm, and for a host's contractor.
+        Assert.True((await worker.GetReadinessAsync("BERRY1", 31)).Value.SafeToPrintIdCard);
+        Assert.Equal(3, Assert.Single((await worker.GetReadinessAsync("BERRY1", 31, "HILL2")).Value.HostContractorOptions).LocalContractorId);
+        Assert.Equal(WorkerIntakeNextActionCode.CreateHostEmploymentRecord, Assert.Single((await worker.GetReadinessAsync("BERRY1", 31, "HILL2", 3)).Value.NextActions));
+
+        var contractors = new WorkplaceWebQueryFactory(api).CreateEmployeeQuery(new Org("BERRY1", "Berry Farm", "BF", "FarmDb"));
+        Assert.Equal([7, 8], (await contractors.GetContractors()).Value.Select(c => c.ContractorId));
+        Assert.Equal(7, Assert.Single((await contractors.GetContractors(7)).Value).ContractorId);
+
+        var hostedWork = new HostedWorkWebQuery(api, new Org("HILL2", "Hill Farm", "HF", "FarmDb"));
+        Assert.Equal(4001, Assert.Single((await hostedWork.GetImportCandidatesAsync("BERRY1", new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), [7])).Value).SessionId);
+        Assert.Empty((await hostedWork.GetImportCandidatesAsync("BERRY1", new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), [9])).Value);
+    }
+
+    [Fact]
     public async Task ActivityAndTimesheetQueries_PostTheRequestAndReadTheSnapshot()
     {
         await using var standIns = await TalredexStandIns.StartAsync();
@@ -53,6 +80,10 @@ public class TalredexWebQueryTests
         var activity = await new WorkActivityWebQuery(api).GetActivityAsync(new WorkActivityRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] });
         Assert.Equal(end, activity.Value.EndDate);
         Assert.Equal(["Berry Farm", "Hill Farm"], activity.Value.Organisations.Select(o => o.Name));
+
+        Assert.Equal(["Berry Farm", "Hill Farm"], (await new WorkActivityWebQuery(api).GetCachedActivityAsync(new WorkActivityRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] })).Value.Organisations.Select(o => o.Name));
+        var workers = await new WorkActivityWebQuery(api).GetSessionWorkersAsync(new WorkSessionWorkersRequest { SessionKey = new WorkSessionKey { OrganisationCode = "HILL2", SessionId = 4001 }, HomeOrgCode = "BERRY1" });
+        Assert.Equal(["Ana Lopez", "Ben Ito"], workers.Value.Workers.Select(w => w.Name));
 
         var timesheets = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "HILL2" });
         Assert.Equal("HILL2", Assert.Single(timesheets.Value.Hosts).Organisation.Code);
