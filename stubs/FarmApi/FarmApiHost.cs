@@ -7,8 +7,8 @@
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
 // (connection/{org}), the app command and command-queue posts, the server time, and the
 // location list and block cells that the sync slaves pull, and the customer list; the employee
-// and pallet pulls of the trackable and timeframe syncs; and the picking
-// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads. The other
+// and pallet pulls of the trackable and timeframe syncs; and the picking stats, daily picking
+// pay, punnet issue pay run state, PAYG count and weather reads. The other
 // paths of the program's clients are in the FarmApiHost.*.cs files beside this one. A seeded date
 // written "{today}" or "{today-N}" is the date today or N days ago, for the records a sync keeps
 // only over its last days. Binds to 127.0.0.1 only.

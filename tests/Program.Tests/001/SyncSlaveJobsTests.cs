@@ -50,5 +50,10 @@ public class SyncSlaveJobsTests
         Assert.Equal(new int?[] { 101, 102 }, (await trays.GetAllAsync()).Select(a => a.SequenceNumber).OrderBy(a => a));
         Assert.Equal(102, await trays.GetSyncVersionAsync());
         Assert.Equal(2, trayMemory.Count);
+
+        // The next pull asks the employee tracking status, already up to date at the seeded version.
+        var next = await master.PullChanges();
+        Assert.True(next.Success && next.Message == "", next.Message);
+        Assert.Equal(1207, await employees.GetSyncVersionAsync());
     }
 }
