@@ -2,22 +2,27 @@
 // queries call: the signed-in user, command posts, the command queue and its status and log, and
 // the worker, workplace, work-activity, timesheet and report-bundle reads. It keeps what is posted
 // and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
-// ("base64url(user).expiryUnixSeconds.random"); a missing, unknown or expired one gets 401.
+// ("base64url(user).expiryUnixSeconds.random.signature", signed with the TokenSigningKey both
+// hold); a missing, unsigned, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
 // (connection/{org}), the app command and command-queue posts, the server time, and the
-// location list and block cells that the sync slaves pull, and the customer list; the employee,
-// pallet and packed-tray pulls of the trackable, timeframe and sequence syncs; and the picking
-// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads.
-// Binds to 127.0.0.1 only.
+// location list and block cells that the sync slaves pull, and the customer list; the employee
+// and pallet pulls of the trackable and timeframe syncs; and the picking stats, daily picking
+// pay, punnet issue pay run state, PAYG count and weather reads. The other
+// paths of the program's clients are in the FarmApiHost.*.cs files beside this one. A seeded date
+// written "{today}" or "{today-N}" is the date today or N days ago, for the records a sync keeps
+// only over its last days. Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace FarmApi;
 
-public static class FarmApiHost
+public static partial class FarmApiHost
 {
     public static void Main(string[] args) => Create(args).Run();
 
@@ -37,8 +42,9 @@ public static class FarmApiHost
         builder.Configuration.AddJsonFile(seedFile, optional: false);
         builder.Configuration.AddCommandLine(args);
         builder.Logging.ClearProviders();
-        var seed = JsonNode.Parse(File.ReadAllText(seedFile), documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
-        builder.Services.AddSingleton(new FarmApiState(seed));
+        var seedText = Regex.Replace(File.ReadAllText(seedFile), @"\{today(-\d+)?\}", m => DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-dd"));
+        var seed = JsonNode.Parse(seedText, documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
+        builder.Services.AddSingleton(new FarmApiState(seed, builder.Configuration["TokenSigningKey"]!));
 
         var app = builder.Build();
         var state = app.Services.GetRequiredService<FarmApiState>();
@@ -62,6 +68,13 @@ public static class FarmApiHost
         {
             var card = await Body(request);
             state.Posted.Enqueue(card);
+            var guid = card["messageGuid"]!.GetValue<Guid>();
+            state.Log.Enqueue(new JsonObject
+            {
+                ["id"] = (long)state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
+                ["level"] = 0, ["phase"] = "Command", ["eventCode"] = "Handled", ["message"] = "Handled " + card["messageType"],
+                ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
+            });
             return Results.Json(new { success = true, message = "ok", responsePayload = (object?)null, responseType = (string?)null });
         });
 
@@ -82,7 +95,9 @@ public static class FarmApiHost
         app.MapGet("/command/status/{guid:guid}", (Guid guid) =>
             state.Queued.ContainsKey(guid)
                 ? Ok(new { handled = false, failed = false, message = "queued" })
-                : Fail("not found"));
+                : state.Posted.Any(c => (Guid?)c["messageGuid"] == guid)
+                    ? Ok(new { handled = true, failed = false, message = "handled" })
+                    : Fail("not found"));
 
         app.MapGet("/command/processing", (string? orgCode, string? commandType) =>
             Ok(state.Queued.Values
@@ -176,13 +191,9 @@ public static class FarmApiHost
             return Result(Yummy.Serialisation.Utils.GetSerializer(Yummy.Serialisation.SerializationMethod.Protobuf).Serialize(records));
         });
 
-        // 001's pallet sync (a timeframe pull) and the packed trays a sequence pull reads: those
-        // packed since a time.
+        // 001's pallet sync (a timeframe pull): the pallets packed since a time.
         app.MapGet("/pallet/since/{since}/{offset}", (DateTime since, double offset) =>
             Result(Since(state.Seed("pallets"), "packedAt", new DateTimeOffset(since, TimeSpan.FromHours(offset)))));
-
-        app.MapGet("/packedtray/since/{since}", (DateTimeOffset since) =>
-            Result(Since(state.Seed("packedTrays"), "packedAt", since)));
 
         // 001's picking, payroll and weather reads.
         app.MapGet("/pickstats/dailystats/{start}/{end}", (DateTime start, DateTime end) =>
@@ -209,7 +220,11 @@ public static class FarmApiHost
             return Results.File(zip, "application/zip", $"work-report-{body["startDate"]}.zip");
         });
 
+        MapWorkerAndWorkplaceRoutes(app, state);
+        MapListAndSyncRoutes(app, state);
+        MapQueryRoutes(app, state);
         app.MapPaydaySuper(state);
+
         return app;
     }
 
@@ -237,7 +252,7 @@ public static class FarmApiHost
 /// <summary>
 /// What the stand-in holds: the seed, and the command cards posted and queued since it started.
 /// </summary>
-public sealed class FarmApiState(JsonObject seed)
+public sealed class FarmApiState(JsonObject seed, string signingKey)
 {
     public ConcurrentQueue<JsonObject> Posted { get; } = new();
     public ConcurrentDictionary<Guid, JsonObject> Queued { get; } = new();
@@ -254,12 +269,14 @@ public sealed class FarmApiState(JsonObject seed)
         const string prefix = "Bearer ";
         if (!authorization.StartsWith(prefix, StringComparison.Ordinal)) return null;
         var parts = authorization[prefix.Length..].Split('.');
-        if (parts.Length != 3 || !long.TryParse(parts[1], out var expires)) return null;
+        if (parts.Length != 4 || !long.TryParse(parts[1], out var expires)) return null;
         if (DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= expires) return null;
         try
         {
-            var name = Encoding.UTF8.GetString(Convert.FromBase64String(Pad(parts[0].Replace('-', '+').Replace('_', '/'))));
-            return SeedObject("users")[name];
+            var signature = HMACSHA256.HashData(Encoding.UTF8.GetBytes(signingKey), Encoding.UTF8.GetBytes(string.Join('.', parts[..3])));
+            if (!CryptographicOperations.FixedTimeEquals(signature, FromBase64Url(parts[3]))) return null;
+            var name = Encoding.UTF8.GetString(FromBase64Url(parts[0]));
+            return SeedObject("users").FirstOrDefault(u => string.Equals(u.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
         }
         catch (FormatException)
         {
@@ -310,6 +327,8 @@ public sealed class FarmApiState(JsonObject seed)
         }
         return output.ToArray();
     }
+
+    static byte[] FromBase64Url(string text) => Convert.FromBase64String(Pad(text.Replace('-', '+').Replace('_', '/')));
 
     static string Pad(string base64) => base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '=');
 }
