@@ -1011,11 +1011,10 @@ namespace Yummy.Client
 
         public HttpClient CreateHttpClient(MediaTypeWithQualityHeaderValue accept)
         {
-            // Blocks on the token task. Clear then removes every default header before only the
-            // given Accept is added.
+            // Blocks on the token task. Only the Accept header is replaced; the bearer token stays.
             string token = tokenProvider.GetAccessTokenAsync().GetAwaiter().GetResult();
             HttpClient client = CreateHttpClient(baseAddress, () => token);
-            client.DefaultRequestHeaders.Clear();
+            client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(accept);
             return client;
         }

@@ -31,6 +31,18 @@ public static class TalredexLoginServiceCollectionExtensions
                 openIdOptions.AddEphemeralEncryptionKey()
                     .AddEphemeralSigningKey();
 
+                // A refused grant keeps the server's own error description (for example a wrong
+                // password), which the client's built-in handler would replace with its own text.
+                openIdOptions.AddEventHandler<OpenIddictClientEvents.HandleTokenResponseContext>(handler => handler
+                    .UseInlineHandler(context =>
+                    {
+                        if (!string.IsNullOrEmpty(context.Response.Error))
+                            context.Reject(context.Response.Error, context.Response.ErrorDescription, context.Response.ErrorUri);
+                        return default;
+                    })
+                    .SetOrder(OpenIddictClientHandlers.Exchange.HandleErrorResponse.Descriptor.Order - 1)
+                    .SetType(OpenIddictClientHandlerType.Custom));
+
                 openIdOptions.UseSystemNetHttp()
                     .SetProductInformation(typeof(TalredexLoginServiceCollectionExtensions).Assembly);
 

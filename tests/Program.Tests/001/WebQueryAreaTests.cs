@@ -10,6 +10,8 @@ using Yummy.Client.Central;
 using Yummy.Client.Performance;
 using Yummy.Performance;
 using Yummy.Types;
+using Yummy.Client.Work;
+using Yummy.Work.Reporting;
 
 namespace Program.Tests;
 
@@ -69,5 +71,18 @@ public class WebQueryAreaTests
         Assert.False((await releases.GetLatestEligibleAsync("FMS", null, "9.1.0", "BERRY1")).Success);
 
         Assert.Single(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(start, end, refresh: true));
+    }
+
+    [Fact]
+    public async Task LabourReportDownloadSendsTheSignedInUsersTokenAndGetsThePeriodsRows()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+
+        var scope = new RecordedWorkReportScope("BERRY1", new DateTime(2026, 1, 1), new DateTime(2026, 1, 10), [7, 8]);
+        var result = await new RecordedWorkReportWebQuery(api.Client, "BERRY1")
+            .DownloadAsync(new RecordedWorkReportDownloadRequest(scope, RecordedWorkReportArtifactId.ProductionDetailCsv));
+
+        Assert.True(result.Succeeded, result.Error?.Message);
+        Assert.Equal(2, result.Download!.Descriptor.RowCount);
     }
 }

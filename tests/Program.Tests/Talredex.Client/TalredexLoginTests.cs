@@ -21,7 +21,7 @@ public class TalredexLoginTests
 
         var wrong = await authenticator.SignInAsync("picker@farm.test", "nope");
         Assert.False(wrong.Success);
-        Assert.StartsWith("invalid_grant ", wrong.Message);
+        Assert.Equal("invalid_grant The user name or password is wrong.", wrong.Message);
 
         var signedIn = await authenticator.SignInAsync("picker@farm.test", "punnets");
         Assert.True(signedIn.SuccessWithValue, signedIn.Message);
