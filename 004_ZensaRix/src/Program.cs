@@ -72,6 +72,9 @@ class Program
                 services.AddSingleton<IPackingProductionSeasonQuery, FmsPackingProductionSeasonQuery>();
                 services.AddSingleton<IHarvestProductionSeasonQuery, FmsHarvestProductionSeasonQuery>();
                 services.AddSingleton<IProductionPredictionActivityQuery, FmsProductionPredictionActivityQuery>();
+                services.AddSingleton<IPickingSessionsPageQuery, FmsPickingSessionsPageQuery>();
+                services.AddSingleton<IPickingResourcesPageQuery, FmsPickingResourcesPageQuery>();
+                services.AddSingleton<IPickingHistoryCache, FmsPickingHistoryCache>();
                 services.AddSingleton<IFarmAwolDashboardQuery, FmsFarmAwolDashboardQuery>();
                 services.AddSingleton<FmsReleaseNotesService>();
                 services.AddSingleton<IAwolSuppressionManagementService, FmsAwolSuppressionManagementService>();

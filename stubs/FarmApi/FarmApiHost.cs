@@ -7,7 +7,8 @@
 // (connection/{org}), the app command and command-queue posts, the server time, and the
 // location list and block cells that the sync slaves pull, and the customer list; the employee,
 // pallet and packed-tray pulls of the trackable, timeframe and sequence syncs; and the picking
-// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads.
+// stats, daily picking pay, punnet issue pay run state, PAYG count and weather reads; and the picking
+// and light sessions, session pickers, pay-bys, pick rates and weigh-ins that the Blazor dashboard reads.
 // Binds to 127.0.0.1 only.
 using System.Collections.Concurrent;
 using System.IO.Compression;
@@ -201,6 +202,32 @@ public static class FarmApiHost
 
         app.MapGet("/weather/allformonth/{year:int}/{month:int}", (int year, int month) =>
             Results.Json(state.Seed("weather").Where(w => (DateTime)w!["timestamp"]! is var t && t.Year == year && t.Month == month).ToArray()));
+
+        // 001's session and picking reads that the Blazor dashboard makes: a day's picking sessions,
+        // the light sessions of every kind of work over a range, a session's pickers (the session
+        // named by its vars), the pay-bys, the daily pick rates of a period and a day's weigh-ins.
+        app.MapGet("/performance/pick/sessions/{day}", (DateTime day) =>
+            Results.Json(state.Seed("pickSessions").Where(s => ((DateTime)s!["workDate"]!).Date == day.Date).ToArray()));
+
+        app.MapGet("/performance/sessions/light/{start}/{end}", (DateTime start, DateTime end) =>
+            Results.Json(state.Seed("lightSessions").Where(s => ((DateTime)s!["workDate"]!).Date >= start.Date && ((DateTime)s["workDate"]!).Date <= end.Date).ToArray()));
+
+        app.MapPost("/performance/pick/session/workers", async (HttpRequest request) =>
+        {
+            var vars = await Body(request);
+            var session = state.Seed("perfPickers").FirstOrDefault(s => ((DateTime)s!["workDate"]!).Date == ((DateTime)vars["workDate"]!).Date
+                && (int?)s["sessionId"] == (int?)vars["sessionId"] && Same(s["divisionCode"], (string?)vars["divisionCode"])
+                && (int)s["locationId"]! == (int)vars["locationId"]! && (int)s["activityId"]! == (int)vars["activityId"]!);
+            return Result(session?["pickers"] ?? new JsonArray());
+        });
+
+        app.MapGet("/picking/paybys", () => Results.Json(state.Seed("payBys")));
+
+        app.MapGet("/picking/rate/{start}/{end}", (DateTime start, DateTime end) =>
+            Results.Json(state.Seed("pickRates").Where(r => (DateTime)r!["date"]! >= start && (DateTime)r["date"]! <= end).ToArray()));
+
+        app.MapGet("/picking/weighins/{day}", (DateTime day) =>
+            Results.Json(state.Seed("weighIns").Where(w => ((DateTime)w!["weighedAt"]!).Date == day.Date).ToArray()));
 
         app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
         {
