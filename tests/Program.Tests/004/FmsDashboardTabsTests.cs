@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using NorraRel.Farm.Components.Picking;
+using NorraRel.Farm.Pages;
 using NorraRel.Farm.Contracts;
 using NorraRel.Farm.Registration;
 using NorraRel.Services;
@@ -53,6 +54,9 @@ public class FmsDashboardTabsTests
         context.Services.AddSingleton<IPickingSessionsPageQuery, FmsPickingSessionsPageQuery>();
         context.Services.AddSingleton<IPickingResourcesPageQuery, FmsPickingResourcesPageQuery>();
         context.Services.AddSingleton<IPickingHistoryCache, FmsPickingHistoryCache>();
+        context.Services.AddSingleton<IFmsDashboardSnapshotDiskCache>(sp => new FmsDashboardSnapshotDiskCache(Path.GetDirectoryName(api.DbPath)!, api.Logger));
+        context.Services.AddSingleton<FmsFarmOperationsDashboardQuery>();
+        context.Services.AddSingleton<IFarmOperationsDashboardQuery>(sp => sp.GetRequiredService<FmsFarmOperationsDashboardQuery>());
         context.Services.GetRequiredService<OrganisationSelectionState>().Select(Farm);
         return (api, context);
     }
@@ -129,6 +133,21 @@ public class FmsDashboardTabsTests
         Assert.Equal(["Picker 2", "Picker 1"], rows.Select(cells => cells[0]));
         Assert.Contains("20", rows[0][2]);
         Assert.Contains("10", rows[1][2]);
+    }
+
+    [Fact]
+    public async Task Overview_ShowsTheAssembledSnapshotOnceTheRefreshEnds()
+    {
+        var (api, context) = await StartAsync();
+        await using var _ = api;
+        await using var __ = context;
+
+        var overview = context.Render<HomeOverview>();
+        overview.WaitForAssertion(() => Assert.Contains("Dashboard assembling", overview.Markup));
+
+        overview.WaitForAssertion(() => Assert.Contains("1 active", overview.Find(".home-overview-metrics").TextContent), TimeSpan.FromSeconds(10));
+        Assert.Contains("3", overview.FindAll(".home-overview-metric strong")[1].TextContent);
+        Assert.DoesNotContain("Dashboard assembling", overview.Markup);
     }
 
     [Fact]

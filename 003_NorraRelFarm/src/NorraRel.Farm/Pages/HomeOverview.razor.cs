@@ -22,6 +22,8 @@ public partial class HomeOverview : ComponentBase, IDisposable
 
     private FarmOperationsDashboardSnapshot? snapshot;
     private string? status;
+    private readonly CancellationTokenSource disposed = new();
+    private bool reloadPending;
 
     protected override async Task OnInitializedAsync()
     {
@@ -44,6 +46,13 @@ public partial class HomeOverview : ComponentBase, IDisposable
         {
             snapshot = await DashboardQuery.GetTodayAsync(organisation);
             status = null;
+            // While the host is still assembling the snapshot, load again after the delay it
+            // suggests (as the Production page polls), one pending reload at a time.
+            if (snapshot.RefreshInProgress && !reloadPending)
+            {
+                reloadPending = true;
+                _ = ReloadAfterAsync(snapshot.SuggestedRetryDelay ?? TimeSpan.FromSeconds(3));
+            }
         }
         catch (Exception ex)
         {
@@ -58,5 +67,27 @@ public partial class HomeOverview : ComponentBase, IDisposable
         StateHasChanged();
     });
 
-    public void Dispose() => OrganisationSelection.Changed -= HandleOrganisationChanged;
+    private async Task ReloadAfterAsync(TimeSpan delay)
+    {
+        try
+        {
+            await Task.Delay(delay, disposed.Token);
+        }
+        catch (OperationCanceledException)
+        {
+            return;
+        }
+        await InvokeAsync(async () =>
+        {
+            reloadPending = false;
+            await LoadAsync();
+            StateHasChanged();
+        });
+    }
+
+    public void Dispose()
+    {
+        OrganisationSelection.Changed -= HandleOrganisationChanged;
+        disposed.Cancel();
+    }
 }
