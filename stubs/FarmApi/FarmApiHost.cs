@@ -8,7 +8,8 @@
 // (connection/{org}), the app command and command-queue posts, the server time, and the
 // location list and block cells that the sync slaves pull, and the customer list; the employee
 // and pallet pulls of the trackable and timeframe syncs; and the picking stats, daily picking
-// pay, punnet issue pay run state, PAYG count and weather reads. The other
+// pay, punnet issue pay run state, PAYG count and weather reads; and the pay-bys, pick rates and
+// weigh-ins that the Blazor dashboard reads. The other
 // paths of the program's clients are in the FarmApiHost.*.cs files beside this one. A seeded date
 // written "{today}" or "{today-N}" is the date today or N days ago, for the records a sync keeps
 // only over its last days. Binds to 127.0.0.1 only.
@@ -212,6 +213,17 @@ public static partial class FarmApiHost
 
         app.MapGet("/weather/allformonth/{year:int}/{month:int}", (int year, int month) =>
             Results.Json(state.Seed("weather").Where(w => (DateTime)w!["timestamp"]! is var t && t.Year == year && t.Month == month).ToArray()));
+
+        // 001's picking reads that the Blazor dashboard makes (its sessions and pickers are the
+        // performance sessions of FarmApiHost.Queries.cs): the pay-bys, the daily pick rates of a
+        // period and a day's weigh-ins.
+        app.MapGet("/picking/paybys", () => Results.Json(state.Seed("payBys")));
+
+        app.MapGet("/picking/rate/{start}/{end}", (DateTime start, DateTime end) =>
+            Results.Json(state.Seed("pickRates").Where(r => (DateTime)r!["date"]! >= start && (DateTime)r["date"]! <= end).ToArray()));
+
+        app.MapGet("/picking/weighins/{day}", (DateTime day) =>
+            Results.Json(state.Seed("weighIns").Where(w => ((DateTime)w!["weighedAt"]!).Date == day.Date).ToArray()));
 
         app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
         {
