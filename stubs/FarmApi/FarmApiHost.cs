@@ -43,8 +43,15 @@ public static partial class FarmApiHost
         builder.Configuration.AddJsonFile(seedFile, optional: false);
         builder.Configuration.AddCommandLine(args);
         builder.Logging.ClearProviders();
-        var seedText = Regex.Replace(File.ReadAllText(seedFile), @"\{today(-\d+)?\}", m => DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-dd"));
-        var seed = JsonNode.Parse(seedText, documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject();
+        // The seed is farmapi-seed.json's "Seed" and those of the area files in seed/, each name in one file only.
+        var seed = new JsonObject();
+        var seedFolder = Path.Combine(AppContext.BaseDirectory, "seed");
+        foreach (var file in (Directory.Exists(seedFolder) ? Directory.GetFiles(seedFolder, "*.json") : []).Order().Prepend(seedFile))
+        {
+            var seedText = Regex.Replace(File.ReadAllText(file), @"\{today(-\d+)?\}", m => DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value) : 0).ToString("yyyy-MM-dd"));
+            foreach (var (name, value) in JsonNode.Parse(seedText, documentOptions: new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })!["Seed"]!.AsObject().ToArray())
+                seed.Add(name, value?.DeepClone());
+        }
         builder.Services.AddSingleton(new FarmApiState(seed, builder.Configuration["TokenSigningKey"]!));
 
         var app = builder.Build();
@@ -65,18 +72,14 @@ public static partial class FarmApiHost
 
         app.MapGet("/user", (HttpContext context) => Ok(context.Items["user"]));
 
+        // 008's Commander: a posted command is applied at once and answers its outcome; a queued one
+        // is applied as it arrives and reaches handled, its outcome in the command log.
         app.MapPost("/command", async (HttpRequest request) =>
         {
             var card = await Body(request);
             state.Posted.Enqueue(card);
-            var guid = card["messageGuid"]!.GetValue<Guid>();
-            state.Log.Enqueue(new JsonObject
-            {
-                ["id"] = (long)state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
-                ["level"] = 0, ["phase"] = "Command", ["eventCode"] = "Handled", ["message"] = "Handled " + card["messageType"],
-                ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
-            });
-            return Results.Json(new { success = true, message = "ok", responsePayload = (object?)null, responseType = (string?)null });
+            var (outcome, failure) = state.ApplyCard(card, "Command");
+            return Results.Json(new { success = failure is null, message = failure ?? "ok", responsePayload = outcome?.Payload, responseType = outcome?.PayloadType });
         });
 
         app.MapPost("/command/queue", async (HttpRequest request) =>
@@ -84,24 +87,21 @@ public static partial class FarmApiHost
             var card = await Body(request);
             var guid = card["messageGuid"]!.GetValue<Guid>();
             state.Queued[guid] = card;
-            state.Log.Enqueue(new JsonObject
-            {
-                ["id"] = (long)state.Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
-                ["level"] = 0, ["phase"] = "Queue", ["eventCode"] = "Queued", ["message"] = "Queued " + card["messageType"],
-                ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1
-            });
+            state.AddLog(guid, card, "Queue", "Queued", "Queued " + card["messageType"]);
+            state.ApplyCard(card, "Queue");
             return Ok(null);
         });
 
         app.MapGet("/command/status/{guid:guid}", (Guid guid) =>
-            state.Queued.ContainsKey(guid)
-                ? Ok(new { handled = false, failed = false, message = "queued" })
-                : state.Posted.Any(c => (Guid?)c["messageGuid"] == guid)
-                    ? Ok(new { handled = true, failed = false, message = "handled" })
-                    : Fail("not found"));
+            state.Queued.ContainsKey(guid) || state.Posted.Any(c => (Guid?)c["messageGuid"] == guid)
+                ? Ok(state.Failures.TryGetValue(guid, out var failure)
+                    ? new { handled = false, failed = true, message = failure }
+                    : new { handled = true, failed = false, message = "handled" })
+                : Fail("not found"));
 
         app.MapGet("/command/processing", (string? orgCode, string? commandType) =>
             Ok(state.Queued.Values
+                .Where(c => !state.Handled((Guid)c["messageGuid"]!))
                 .Where(c => orgCode is null || (string?)c["orgCode"] == orgCode)
                 .Where(c => commandType is null || (string?)c["messageType"] == commandType)
                 .Select(c => new { messageGuid = (Guid)c["messageGuid"]!, commandType = (string?)c["messageType"], statusMessage = "queued", orgCode = (string?)c["orgCode"], createdAt = (DateTimeOffset)c["createdAt"]! })
@@ -153,16 +153,20 @@ public static partial class FarmApiHost
             return Results.Json(Convert.ToBase64String(bytes.ToArray()));
         });
 
-        // 001's CommandWebClient: command records run at once or queued, kept as posted.
+        // 001's CommandWebClient: command records run at once or queued, kept as posted and applied.
         app.MapPost("/app/command", async (HttpRequest request) =>
         {
-            state.AppCommands.Enqueue(await Body(request));
-            return Ok(null);
+            var record = await Body(request);
+            state.AppCommands.Enqueue(record);
+            var failure = state.ApplyRecord(record);
+            return failure is null ? Ok(null) : Results.Json(new { success = false, message = failure });
         });
 
         app.MapPost("/app/commandQueue", async (HttpRequest request) =>
         {
-            state.AppCommandQueue.Enqueue(await Body(request));
+            var record = await Body(request);
+            state.AppCommandQueue.Enqueue(record);
+            state.ApplyRecord(record);
             return Ok(null);
         });
 
@@ -272,6 +276,65 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
     public ConcurrentQueue<JsonObject> AppCommands { get; } = new();
     public ConcurrentQueue<JsonObject> AppCommandQueue { get; } = new();
 
+    /// <summary>
+    /// What a posted command does here, by its type's short name: it changes what the state holds
+    /// and gives the outcome its caller reads back (null when it reads none). The command is the
+    /// card's body (008) or the record's JSON data (001); the organisation is the card's or record's.
+    /// </summary>
+    public ConcurrentDictionary<string, Func<JsonObject, string, CommandOutcome?>> Appliers { get; } = new();
+
+    /// <summary>The failure message of each command whose applying threw, by its guid.</summary>
+    public ConcurrentDictionary<Guid, string> Failures { get; } = new();
+
+    readonly Lock applying = new();
+
+    /// <summary>
+    /// Applies a 008 card and logs it handled (its outcome as the entry's payload) or failed.
+    /// </summary>
+    public (CommandOutcome? Outcome, string? Failure) ApplyCard(JsonObject card, string phase)
+    {
+        var guid = card["messageGuid"]!.GetValue<Guid>();
+        var (outcome, failure) = Apply((string?)card["messageType"], card["body"] as JsonObject ?? [], (string?)card["orgCode"] ?? "");
+        if (failure is not null) Failures[guid] = failure;
+        AddLog(guid, card, phase, failure is null ? "Handled" : "Failed", failure ?? "Handled " + card["messageType"], outcome);
+        return (outcome, failure);
+    }
+
+    /// <summary>
+    /// Applies a 001 command record whose data is JSON; the result is the failure message, or null.
+    /// </summary>
+    public string? ApplyRecord(JsonObject record)
+    {
+        var data = (int?)record["serializationMethod"] == 1 && (string?)record["data"] is string json ? JsonNode.Parse(json) as JsonObject : null;
+        var (_, failure) = data is null ? (null, null) : Apply((string?)record["commandType"], data, (string?)record["orgCode"] ?? "");
+        if (failure is not null && (Guid?)record["commandId"] is Guid guid) Failures[guid] = failure;
+        return failure;
+    }
+
+    (CommandOutcome?, string?) Apply(string? type, JsonObject command, string orgCode)
+    {
+        if (type is null || !Appliers.TryGetValue(type, out var apply)) return (null, null);
+        try
+        {
+            lock (applying) return (apply(command, orgCode), null);
+        }
+        catch (Exception e) when (e is InvalidOperationException or ArgumentException or FormatException or NullReferenceException)
+        {
+            return (null, e.Message);
+        }
+    }
+
+    public bool Handled(Guid guid) => Log.Any(e => (Guid)e["messageGuid"]! == guid && (string?)e["eventCode"] != "Queued");
+
+    public void AddLog(Guid guid, JsonObject card, string phase, string eventCode, string message, CommandOutcome? outcome = null) =>
+        Log.Enqueue(new JsonObject
+        {
+            ["id"] = (long)Log.Count + 1, ["messageGuid"] = guid, ["createdAt"] = DateTimeOffset.UtcNow,
+            ["level"] = eventCode == "Failed" ? 2 : 0, ["phase"] = phase, ["eventCode"] = outcome?.EventCode ?? eventCode, ["message"] = message,
+            ["subjectType"] = card["messageType"]?.DeepClone(), ["subjectKey"] = guid.ToString(), ["payloadVersion"] = 1,
+            ["payloadType"] = outcome?.PayloadType, ["payloadJson"] = outcome?.Payload?.ToJsonString()
+        });
+
     public JsonArray Seed(string name) => seed[name]!.AsArray();
 
     public JsonObject SeedObject(string name) => seed[name]!.AsObject();
@@ -344,3 +407,9 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
 
     static string Pad(string base64) => base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '=');
 }
+
+/// <summary>
+/// A command's outcome as its caller reads it: the payload, its type's short name, and the log's
+/// event code where the caller looks for one.
+/// </summary>
+public sealed record CommandOutcome(JsonNode? Payload, string PayloadType, string? EventCode = null);

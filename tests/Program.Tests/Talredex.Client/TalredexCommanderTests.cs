@@ -32,13 +32,12 @@ public class TalredexCommanderTests
         Assert.True((await commander.Queue(queued)).Success);
         var status = await commander.GetQueueStatus(queued.MessageGuid);
         Assert.True(status.SuccessWithValue, status.Message);
-        Assert.True(status.Value.IsRunning);
+        Assert.True(status.Value.Handled);
 
         var queries = new QueuedCommandWebQuery(commander.ApiClient);
-        var processing = await queries.PeekProcessingAsync("BERRY1", "CountBins");
-        Assert.Equal(queued.MessageGuid, Assert.Single(processing.Value).MessageGuid);
+        Assert.Empty((await queries.PeekProcessingAsync("BERRY1", "CountBins")).Value);
         var log = await queries.GetLogAsync(queued.MessageGuid);
-        Assert.Equal("Queued", Assert.Single(log.Value).EventCode);
+        Assert.Equal(["Queued", "Handled"], log.Value.Select(e => e.EventCode));
         Assert.Equal("Handled", Assert.Single((await queries.GetLogAsync(bins.MessageGuid)).Value).EventCode);
     }
 }
