@@ -57,9 +57,16 @@ public static partial class FarmApiHost
         var app = builder.Build();
         var state = app.Services.GetRequiredService<FarmApiState>();
 
-        // Every path needs a bearer token of a seeded user that has not expired.
+        // Every path needs a bearer token of a seeded user that has not expired. A farm's own paths
+        // may stand under "farm/{org}/" (that farm's ApiFarm address in its seeded connections);
+        // FarmOf gives the farm, BERRY1 for the paths at the root.
         app.Use(async (context, next) =>
         {
+            if (Regex.Match(context.Request.Path.Value ?? "", "^/farm/([^/]+)(/.*)$") is { Success: true } farm)
+            {
+                context.Items["farm"] = farm.Groups[1].Value;
+                context.Request.Path = farm.Groups[2].Value;
+            }
             var user = state.UserOf(context.Request.Headers.Authorization.ToString());
             if (user is null)
             {
@@ -69,6 +76,7 @@ public static partial class FarmApiHost
             context.Items["user"] = user;
             await next(context);
         });
+        app.UseRouting();
 
         app.MapGet("/user", (HttpContext context) => Ok(context.Items["user"]));
 
@@ -246,6 +254,9 @@ public static partial class FarmApiHost
 
     static async Task<JsonObject> Body(HttpRequest request) =>
         (await JsonNode.ParseAsync(request.Body))!.AsObject();
+
+    /// <summary>The farm whose data a farm path asks for.</summary>
+    static string FarmOf(HttpContext context) => context.Items["farm"] as string ?? "BERRY1";
 
     static bool Same(JsonNode? node, string? value) =>
         !string.IsNullOrEmpty(value) && string.Equals((string?)node, value, StringComparison.OrdinalIgnoreCase);
