@@ -1,6 +1,6 @@
 // Stands in for the farm REST API (the agrapi base address) that 008's ApiClient, Commander and web
 // queries call: the signed-in user, command posts, the command queue and its status and log, and
-// the worker, workplace, work-activity, timesheet and report-bundle reads. It keeps what is posted
+// the worker, workplace and work-activity reads. It keeps what is posted
 // and answers from that and from farmapi-seed.json. Bearer tokens are the SignInServer stand-in's
 // ("base64url(user).expiryUnixSeconds.random.signature", signed with the TokenSigningKey both
 // hold); a missing, unsigned, unknown or expired one gets 401.
@@ -139,16 +139,6 @@ public static partial class FarmApiHost
             return Ok(new { startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(), organisations = state.Organisations(body) });
         });
 
-        app.MapPost("/work/timesheets/snapshot", async (HttpRequest request) =>
-        {
-            var body = await Body(request);
-            return Ok(new
-            {
-                startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(),
-                hosts = state.Organisations(body).Select(o => new { organisation = o, status = 0 }).ToArray()
-            });
-        });
-
         // 001's connection discovery: the organisation's connections as protobuf bytes in a JSON
         // string; "{self}" in the seeded values becomes this server's own address.
         app.MapGet("/connection/{org}", (string org, HttpRequest request) =>
@@ -237,16 +227,10 @@ public static partial class FarmApiHost
         app.MapGet("/picking/weighins/{day}", (DateTime day) =>
             Results.Json(state.Seed("weighIns").Where(w => ((DateTime)w!["weighedAt"]!).Date == day.Date).ToArray()));
 
-        app.MapPost("/work/reports/artifacts/bundle", async (HttpRequest request) =>
-        {
-            var body = await Body(request);
-            var zip = state.ReportBundle(body);
-            return Results.File(zip, "application/zip", $"work-report-{body["startDate"]}.zip");
-        });
-
         MapWorkerAndWorkplaceRoutes(app, state);
         MapListAndSyncRoutes(app, state);
         MapQueryRoutes(app, state);
+        MapWorkRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;
@@ -377,41 +361,6 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
     {
         var codes = (request["organisationCodes"] as JsonArray ?? []).Select(c => (string?)c).Append((string?)request["homeOrgCode"]).ToHashSet();
         return Seed("organisations").Where(o => codes.Contains((string?)o!["code"])).Select(o => o!.DeepClone()).ToArray();
-    }
-
-    /// <summary>
-    /// A ZIP of one CSV per requested organisation with report rows, and a manifest.json naming
-    /// each host's file, row count and length.
-    /// </summary>
-    public byte[] ReportBundle(JsonObject request)
-    {
-        var rows = SeedObject("reportRows");
-        var hosts = new JsonArray();
-        using var output = new MemoryStream();
-        using (var zip = new ZipArchive(output, ZipArchiveMode.Create, leaveOpen: true))
-        {
-            foreach (var organisation in Organisations(request))
-            {
-                var code = (string)organisation["code"]!;
-                if (rows[code] is not JsonArray lines) continue;
-                var csv = Encoding.UTF8.GetBytes(string.Join("\n", lines.Select(l => (string?)l)) + "\n");
-                var fileName = code + ".csv";
-                using (var entry = zip.CreateEntry(fileName).Open()) entry.Write(csv);
-                hosts.Add(new JsonObject
-                {
-                    ["organisation"] = organisation, ["visibility"] = 1, ["employerCount"] = 1, ["status"] = 0,
-                    ["artifactVersion"] = "v1", ["fileName"] = fileName, ["rowCount"] = lines.Count - 1, ["contentLength"] = csv.Length, ["message"] = ""
-                });
-            }
-            var manifest = new JsonObject
-            {
-                ["contractVersion"] = "work-report-bundle-v1", ["startDate"] = request["startDate"]?.DeepClone(), ["endDate"] = request["endDate"]?.DeepClone(),
-                ["artifactKind"] = request["artifactKind"]?.DeepClone(), ["generatedAt"] = DateTimeOffset.UtcNow, ["hosts"] = hosts
-            };
-            using var manifestEntry = zip.CreateEntry("manifest.json").Open();
-            manifestEntry.Write(Encoding.UTF8.GetBytes(manifest.ToJsonString()));
-        }
-        return output.ToArray();
     }
 
     static byte[] FromBase64Url(string text) => Convert.FromBase64String(Pad(text.Replace('-', '+').Replace('_', '/')));

@@ -16,6 +16,7 @@ sealed class FarmApiSession : IAsyncDisposable
     readonly string folder = Directory.CreateTempSubdirectory("yummy-001-").FullName;
     public TalredexStandIns StandIns { get; private set; } = null!;
     public YummyWebApiClient Client { get; private set; } = null!;
+    public UserTokenService Tokens { get; private set; } = null!;
     public TestLogger Logger { get; } = new();
     public string DbPath => Path.Combine(folder, "farm.db");
 
@@ -25,7 +26,7 @@ sealed class FarmApiSession : IAsyncDisposable
         session.StandIns = await TalredexStandIns.StartAsync();
         var config = new LocalConfig(session.folder, "userConfig", session.Logger);
         await config.LoadAsync();
-        var tokens = new UserTokenService(config, new Uri(session.StandIns.Issuer, "connect/token"), session.Logger);
+        var tokens = session.Tokens = new UserTokenService(config, new Uri(session.StandIns.Issuer, "connect/token"), session.Logger);
         tokens.SetCredentials("grower@farm.test", "berries", rememberPassword: true);
         await tokens.RequestTokenAsync();
         session.Client = new YummyWebApiClient(session.StandIns.ApiBase, session.Logger, new PrePostFailMediator("BERRY1", "grower@farm.test", "office", session.Logger), tokens);

@@ -63,7 +63,7 @@ public class TalredexWebQueryTests
         Assert.Equal(7, Assert.Single((await contractors.GetContractors(7)).Value).ContractorId);
 
         var hostedWork = new HostedWorkWebQuery(api, new Org("HILL2", "Hill Farm", "HF", "FarmDb"));
-        Assert.Equal(4001, Assert.Single((await hostedWork.GetImportCandidatesAsync("BERRY1", new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), [7])).Value).SessionId);
+        Assert.Equal(4001, Assert.Single((await hostedWork.GetImportCandidatesAsync("BERRY1", new DateTime(2026, 1, 1), new DateTime(2026, 1, 6), [7])).Value).SessionId);
         Assert.Empty((await hostedWork.GetImportCandidatesAsync("BERRY1", new DateTime(2026, 1, 1), new DateTime(2026, 1, 31), [9])).Value);
     }
 
@@ -85,8 +85,11 @@ public class TalredexWebQueryTests
         var workers = await new WorkActivityWebQuery(api).GetSessionWorkersAsync(new WorkSessionWorkersRequest { SessionKey = new WorkSessionKey { OrganisationCode = "HILL2", SessionId = 4001 }, HomeOrgCode = "BERRY1" });
         Assert.Equal(["Ana Lopez", "Ben Ito"], workers.Value.Workers.Select(w => w.Name));
 
-        var timesheets = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "HILL2" });
-        Assert.Equal("HILL2", Assert.Single(timesheets.Value.Hosts).Organisation.Code);
+        // Each organisation's records of the dates, deleted ones only when asked for.
+        var timesheets = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] });
+        Assert.Equal([(2, 13.5m), (2, 13m)], timesheets.Value.Hosts.Select(h => (h.Summary.RecordCount, h.Summary.HoursWorked)));
+        var withDeleted = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", IncludeDeleted = true });
+        Assert.Equal(1, withDeleted.Value.Summary.DeletedRecordCount);
     }
 
     [Fact]
@@ -109,6 +112,13 @@ public class TalredexWebQueryTests
         Assert.True(result.Succeeded, result.Failure?.Message);
         Assert.Equal("work-report-2026-01-05.zip", result.Bundle!.FileName);
         Assert.Equal(["BERRY1.csv", "HILL2.csv"], result.Bundle.Manifest.Hosts.Select(h => h.FileName));
-        Assert.Equal(2, result.Bundle.Manifest.Hosts[0].RowCount);
+        Assert.Equal([2, 2], result.Bundle.Manifest.Hosts.Select(h => h.RowCount));
+
+        // The worker-session artifact of the same days: Hill Farm keeps none, so it has no file.
+        var sessions = await bundles.DownloadAsync(new WorkReportBundleRequest
+        {
+            HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"], StartDate = new DateOnly(2026, 1, 6), EndDate = new DateOnly(2026, 1, 6), ArtifactKind = WorkReportArtifactKind.WorkerSessionCsv
+        });
+        Assert.Equal([("BERRY1.csv", 1, WorkReportHostStatus.Loaded), (null, 0, WorkReportHostStatus.Unsupported)], sessions.Bundle!.Manifest.Hosts.Select(h => (h.FileName, h.RowCount, h.Status)));
     }
 }
