@@ -162,7 +162,8 @@ namespace ZensaRix.App
         /// reference lists (division, activity, cultivar, punnet type, field summary) are full
         /// clean lists needed before work starts. SmallOptional lists (grade, size, tray
         /// definition) are also full lists. Employees, timesheets and packed trays run in the
-        /// WindowRequired phase with their own window kinds. Blocks, pallets and sales are mutable
+        /// WindowRequired phase with their own window kinds, and so do the packing punnets (mutable
+        /// records of the last 28 days). Blocks, pallets and sales are mutable
         /// records synced in the background over long windows. The window kind strings are passed
         /// on as given.
         /// </summary>
@@ -180,7 +181,8 @@ namespace ZensaRix.App
             ISyncSlave trayDefSyncSlave,
             ISyncSlave palletSyncSlave,
             ISyncSlave saleSyncSlave,
-            ISyncSlave blockSyncSlave)
+            ISyncSlave blockSyncSlave,
+            ISyncSlave packingPunnetSyncSlave)
         {
             return
             [
@@ -195,6 +197,7 @@ namespace ZensaRix.App
                 CreatePolicySyncItem(employeeSyncSlave, "employee", SyncShape.MixedLiveReferenceList, "modified-time-fresh", SyncPhase.WindowRequired),
                 CreatePolicySyncItem(timesheetSyncSlave, "timesheet", SyncShape.AppendEvidence, "28-day-window-after-sequence", SyncPhase.WindowRequired),
                 CreatePolicySyncItem(packedTraySyncSlave, "packed-tray", SyncShape.AppendEvidence, "28-day-window-after-sequence", SyncPhase.WindowRequired),
+                CreatePolicySyncItem(packingPunnetSyncSlave, "packing-punnet", SyncShape.MutableRecord, "28-day-window", SyncPhase.WindowRequired),
                 CreatePolicySyncItem(blockSyncSlave, "block", SyncShape.MutableRecord, "20-year-window", SyncPhase.Background),
                 CreatePolicySyncItem(palletSyncSlave, "pallet", SyncShape.MutableRecord, "2-year-window", SyncPhase.Background),
                 CreatePolicySyncItem(saleSyncSlave, "sale", SyncShape.MutableRecord, "20-year-window", SyncPhase.Background)
@@ -374,11 +377,19 @@ namespace ZensaRix.App
             this.saleQuery = new SaleLocalQuery(new CentralSaleWebQuery(apiClient), new MemorySaleStore());
             var saleSyncer = new SaleSyncSlave(this.saleQuery, backgroundOffline, backgroundRefresh, "Sales");
 
-            this.punnetIssueQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(new Yummy.Client.Packing.PunnetIssue.PackingPunnetDatastore(dbPath, logger, TimeSpan.FromDays(28)), new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient), new Yummy.Client.Packing.PunnetIssue.PackingPunnetMemStore(TimeSpan.FromDays(28)));
+            var punnetStore = new Yummy.Client.Packing.PunnetIssue.PackingPunnetDatastore(dbPath, logger, TimeSpan.FromDays(28));
+            var punnetMemory = new Yummy.Client.Packing.PunnetIssue.PackingPunnetMemStore(TimeSpan.FromDays(28));
+            var punnetWebQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient);
+            var punnets = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(punnetStore, punnetWebQuery, punnetMemory);
+            messageStream.Subscribe<Yummy.Packing.PunnetIssue.PunnetBalanceOpenedEvent>(punnets);
+            messageStream.Subscribe<Yummy.Packing.PunnetIssue.PunnetsIssuedEvent>(punnets);
+            messageStream.Subscribe<Yummy.Packing.PunnetIssue.PunnetBalanceClosedEvent>(punnets);
+            this.punnetIssueQuery = punnets;
+            var packingPunnetSyncer = new PackingPunnetSyncSlave(punnetStore, punnetMemory, apiClient, punnetWebQuery, logger, windowOffline, windowRefresh, TimeSpan.FromDays(28), "Packing punnets");
             this.fullSessionQuery = new Yummy.Performance.FullSessionQuery(hourlySessionQuery, packPunnetSessionQuery, packTraySessionQuery, pickSessionQuery, pieceSessionQuery);
 
             return CreateFmsPolicySyncItems(divSyncer, gradeSyncer, sizeSyncer, punnetTypeSyncer, activitySyncer, cultSyncer, employeeSyncer,
-                timesheetSyncer, packedTraySyncer, fieldSummarySyncer, trayDefSyncer, palletSyncer, saleSyncer, blockSyncer);
+                timesheetSyncer, packedTraySyncer, fieldSummarySyncer, trayDefSyncer, palletSyncer, saleSyncer, blockSyncer, packingPunnetSyncer);
         }
         /// <summary>
         /// Builds the navigation menu for the signed-in user. Home is always added. Financial,
