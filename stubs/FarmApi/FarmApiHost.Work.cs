@@ -1,12 +1,13 @@
 // Stands in for the farm REST API's work paths that 004's Work, Setup and Barcodes screens read through 001's
 // queries and 008's work queries: a farm's consolidated timesheets (listed and filtered, deleted, possible
-// midnight clock-offs) and the locations worked in a period; custom piece-work batches by week or id (and the
-// batch an AddPiecemealBatchCommand adds); work details by kind; live pay items (protobuf); the packing punnet
-// movements by week, period, change time and deletion, packed against sold and packer totals; the punnet-type
-// base rates, runner growers, warning types and block boundary previews; 008's timesheet snapshot and report
-// bundle of the organisations asked for; and the hosted-work scan, validation and import commands queued from
-// the Host farms screen, their results in the command log. Each answers from the seed (seed/work.json and the
-// lists of farmapi-seed.json), filtered by the request and the farm (FarmOf) where rows carry an orgCode.
+// midnight clock-offs, and the lunch a SetLunchTimeCommand sets) and the locations worked in a period; custom
+// piece-work batches by week or id (and the batch an AddPiecemealBatchCommand adds); work details by kind; live
+// pay items (protobuf); the packing punnet movements by week, period, change time and deletion, packed against
+// sold and packer totals; the punnet-type base rates, runner growers, warning types and block boundary
+// previews; 008's timesheet snapshot and report bundle of the organisations asked for; and the hosted-work
+// scan, validation and import commands queued from the Host farms screen, their results in the command log.
+// Each answers from the seed (seed/work.json and the lists of farmapi-seed.json), filtered by the request and
+// the farm (FarmOf) where rows carry an orgCode.
 using System.IO.Compression;
 using System.Text;
 using System.Text.Json;
@@ -172,6 +173,15 @@ public static partial class FarmApiHost
             var body = await Body(request);
             return Results.File(ReportBundle(state, body), "application/zip", $"work-report-{body["startDate"]}.zip");
         });
+
+        // Lunch set on the Timesheet screen's rows, which its next load reads.
+        state.Appliers["SetLunchTimeCommand"] = (command, orgCode) =>
+        {
+            var ids = command["recordIds"]!.AsArray().Select(id => (int)id!).ToHashSet();
+            foreach (var timesheet in state.Seed("timesheets").Where(t => Same(t!["orgCode"], orgCode) && ids.Contains((int)t["timesheetRecordId"]!)))
+                timesheet!["lunchTime"] = (float)command["lunchTime"]!;
+            return null;
+        };
 
         // A piece-work batch added from the Piece work screen, which reads it back by id.
         state.Appliers["AddPiecemealBatchCommand"] = (command, orgCode) =>

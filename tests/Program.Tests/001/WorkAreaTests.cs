@@ -38,6 +38,8 @@ public class WorkAreaTests
         Assert.Equal(8002, Assert.Single(await work.GetTimesheetAsync(yesterday, today, null, 1, "field")).TimesheetRecordId);
         Assert.Equal(8006, Assert.Single(await work.GetTimesheetDeletedAsync(new DateTime(2026, 1, 1), new DateTime(2026, 2, 1))).TimesheetRecordId);
         Assert.Equal([1, 2], await new LocationWebQuery(api.Client).GetActiveAsync(today.AddDays(-30), today.AddDays(1)));
+        await new CommandWebClient(api.Client).ExecuteAsync(CommandRecord.FromEnvelope(new SetLunchTimeCommand(Guid.NewGuid(), 0.75f, [8001]).Envelop("BERRY1", "grower@farm.test", "office")));
+        Assert.Equal(0.75f, (await work.GetTimesheetAsync(yesterday, today, 31, null)).First().LunchTime);
 
         // Ana's night shift left open at 22:00 meets her open record at 02:30 within eight hours, not two.
         Assert.Equal([8004, 8005], (await work.GetPossibleMidnightClockOffMatchesAsync(today.AddDays(-2), 8)).Select(t => t.TimesheetRecordId));
