@@ -88,8 +88,8 @@ public class WorkAreaTests
         var (store, memory, web) = (new PackingPunnetDatastore(api.DbPath, api.Logger, TimeSpan.FromDays(28)), new PackingPunnetMemStore(TimeSpan.FromDays(28)), new PunnetIssueWebQuery(api.Client));
         var punnets = new PunnetIssueLocalQuery(store, web, memory);
         var syncer = new PackingPunnetSyncSlave(store, memory, api.Client, web, api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), TimeSpan.FromDays(28), "Packing punnets");
-        var current = YummyWeek.FromDate(DateTime.Today.AddDays(-1));
-        var expected = new[] { ("201", -2), ("202", -1), ("203", -1) }.Where(p => DateTime.Today.AddDays(p.Item2) >= current.Date).Select(p => p.Item1).ToArray();
+        var current = YummyWeek.FromDate(DateTime.Today);
+        var expected = new[] { ("201", -2), ("202", -1), ("203", -1), ("204", 0) }.Where(p => DateTime.Today.AddDays(p.Item2) >= current.Date).Select(p => p.Item1).ToArray();
 
         Assert.Empty(await punnets.GetPackingPunnetsAsync(current));
         foreach (var round in new[] { syncer.PullAll, syncer.PullChanges })
