@@ -17,7 +17,7 @@ namespace Barcoder
 
 namespace Barcoder.Qr
 {
-    public enum ErrorCorrectionLevel { L, M, Q, H }
+    public enum ErrorCorrectionLevel { M }
 
     /// <summary>How the content is encoded; Auto lets the encoder choose the smallest mode.</summary>
     public enum Encoding { Auto }
@@ -26,14 +26,7 @@ namespace Barcoder.Qr
     {
         public static Barcoder.IBarcode Encode(string content, ErrorCorrectionLevel level, Encoding encoding)
         {
-            var ecLevel = level switch
-            {
-                ErrorCorrectionLevel.L => ZXing.QrCode.Internal.ErrorCorrectionLevel.L,
-                ErrorCorrectionLevel.Q => ZXing.QrCode.Internal.ErrorCorrectionLevel.Q,
-                ErrorCorrectionLevel.H => ZXing.QrCode.Internal.ErrorCorrectionLevel.H,
-                _ => ZXing.QrCode.Internal.ErrorCorrectionLevel.M,
-            };
-            var code = Encoder.encode(content, ecLevel);
+            var code = Encoder.encode(content, ZXing.QrCode.Internal.ErrorCorrectionLevel.M);
             return new QrCode(code.Matrix);
         }
 

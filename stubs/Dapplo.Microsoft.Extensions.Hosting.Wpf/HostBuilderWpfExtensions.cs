@@ -22,7 +22,6 @@ public static class HostBuilderWpfExtensions
             var context = new WpfContext { IsLifetimeLinked = hostContext.Properties.ContainsKey(LifetimeLinkedKey) };
             services.TryAddSingleton<IWpfBuilder>(builder);
             services.TryAddSingleton(context);
-            services.TryAddSingleton<IWpfContext>(context);
             if (builder.ApplicationType is { } applicationType)
             {
                 services.TryAddSingleton(applicationType);

@@ -2,8 +2,8 @@
 // composes it: the reference lists (divisions, cultivars, punnet types, fruit grades and sizes,
 // tray definitions, activities, current field summaries) whole; the employee summaries as a
 // snapshot or the changes since a time (protobuf SyncBatch) and their change-tracking status; the
-// raw timesheets and packed trays recorded since a time or after a sequence number; the blocks and
-// block cells active since a time, changed since a time or deleted since a time; and the sales.
+// raw timesheets and packed trays recorded since a time or after a sequence number; the blocks
+// active since a time, changed since a time or deleted since a time; and the sales.
 // Each answers from farmapi-seed.json in the shape its 001 web query reads.
 using System.Text;
 using System.Text.Json.Nodes;
@@ -45,18 +45,15 @@ public static partial class FarmApiHost
                 Results.Json(state.Seed(name).Where(r => (int)r![sequenceName]! > afterId && (since is not DateTime day || DateTimeOffset.Parse((string)r[timeName]!) >= day)).ToArray()));
         }
 
-        // Blocks and block cells as JSON ResultMessages: those not expired by a time; those
-        // changed since a time and not expired by the window start; the ids deleted since a time.
+        // Blocks as JSON ResultMessages: those not expired by a time; those changed since a time
+        // and not expired by the window start; the ids deleted since a time.
         app.MapGet("/block/since/{since}", (DateTime since) => Result(NotExpired(state.Seed("blocks"), since)));
-        foreach (var (path, name) in new[] { ("block", "blocks"), ("block/cell", "blockCells") })
-        {
-            app.MapGet($"/{path}/pullchanges/{{since}}/{{offset:double}}/{{windowStart}}/{{windowOffset:double}}", (DateTime since, double offset, DateTime windowStart, double windowOffset) =>
-                Result(NotExpired(state.Seed(name), windowStart).Where(r => DateTimeOffset.Parse((string)r!["modifiedAt"]!) >= new DateTimeOffset(since, TimeSpan.FromHours(offset))).ToArray()));
-            app.MapGet($"/{path}/deleted/{{since}}/{{offset:double}}", (DateTime since, double offset) =>
-                Result((state.SeedObject("deletions")[name] as JsonArray ?? [])
-                    .Where(d => DateTimeOffset.Parse((string)d!["deletedAt"]!) >= new DateTimeOffset(since, TimeSpan.FromHours(offset)))
-                    .Select(d => (int)d!["id"]!).ToArray()));
-        }
+        app.MapGet("/block/pullchanges/{since}/{offset:double}/{windowStart}/{windowOffset:double}", (DateTime since, double offset, DateTime windowStart, double windowOffset) =>
+            Result(NotExpired(state.Seed("blocks"), windowStart).Where(r => DateTimeOffset.Parse((string)r!["modifiedAt"]!) >= new DateTimeOffset(since, TimeSpan.FromHours(offset))).ToArray()));
+        app.MapGet("/block/deleted/{since}/{offset:double}", (DateTime since, double offset) =>
+            Result(state.Seed("blockDeletions")
+                .Where(d => DateTimeOffset.Parse((string)d!["deletedAt"]!) >= new DateTimeOffset(since, TimeSpan.FromHours(offset)))
+                .Select(d => (int)d!["id"]!).ToArray()));
 
         app.MapGet("/sale/", () => Results.Json(state.Seed("sales")));
     }

@@ -5,10 +5,9 @@
 // ("base64url(user).expiryUnixSeconds.random.signature", signed with the TokenSigningKey both
 // hold); a missing, unsigned, unknown or expired one gets 401.
 // It also stands in for the paths of 001's YummyWebApiClient: the organisation's connections
-// (connection/{org}), the app command and command-queue posts, the server time, and the
-// location list and block cells that the sync slaves pull, and the customer list; the employee
-// and pallet pulls of the trackable and timeframe syncs; and the picking stats, daily picking
-// pay, punnet issue pay run state, PAYG count and weather reads; and the pay-bys, pick rates and
+// (connection/{org}), the app command and command-queue posts, the server time, the location
+// and customer lists; the employee and pallet pulls of the trackable and timeframe syncs; the
+// picking stats, punnet issue pay run state and PAYG count reads; and the pay-bys, pick rates and
 // weigh-ins that the Blazor dashboard reads. The other
 // paths of the program's clients are in the FarmApiHost.*.cs files beside this one. A seeded date
 // written "{today}" or "{today-N}" is the date today or N days ago, for the records a sync keeps
@@ -118,20 +117,10 @@ public static partial class FarmApiHost
         app.MapGet("/command/{guid:guid}/log", (Guid guid, long? afterId, int? take) =>
             Ok(state.Log.Where(e => (Guid)e["messageGuid"]! == guid && (long)e["id"]! > (afterId ?? 0)).Take(take ?? 200).ToArray()));
 
-        app.MapGet("/worker/identity", (string? email, string? passportNumber, string? tfn) =>
-            Found(state.Seed("workers").FirstOrDefault(w =>
-                Same(w!["email"], email) || Same(w["passportNumber"], passportNumber) || Same(w["taxFileNumber"], tfn))));
-
-        app.MapGet("/worker/identity/by-id/{id:long}", (long id) =>
-            Found(state.Seed("workers").FirstOrDefault(w => (long)w!["workerId"]! == id)));
-
         app.MapGet("/worker/employers", () => Ok(state.Seed("employers")));
 
         app.MapPost("/worker/employers/by-ids", (int[] ids) =>
             Ok(state.Seed("employers").Where(e => ids.Contains((int)e!["employerId"]!)).ToArray()));
-
-        app.MapGet("/workplace/{org}/employees/{id:int}", (string org, int id) =>
-            Found((state.SeedObject("employees")[org] as JsonArray ?? []).FirstOrDefault(e => (int)e!["employeeId"]! == id)));
 
         app.MapPost("/work/activity/hosts/snapshot", async (HttpRequest request) =>
         {
@@ -180,19 +169,13 @@ public static partial class FarmApiHost
 
         app.MapGet("/app/serverTime", () => Results.Json(DateTimeOffset.Now));
 
-        // A basic list (the whole list, plain JSON) and the block cells active since a time
-        // (a JSON ResultMessage), as the 001 sync slaves pull them.
+        // The basic lists (the whole list, plain JSON).
         app.MapGet("/location", () => Results.Json(state.Seed("locations")));
 
         app.MapGet("/customer/", () => Results.Json(state.Seed("customers")));
 
-        app.MapGet("/block/cell/since/{since}", (DateTime since) =>
-            Result(state.Seed("blockCells").Where(c => (DateTime?)c!["expiryDate"] is not DateTime expiry || expiry > since).ToArray()));
-
-        // 001's employee queries and the employee (change-tracking) sync: the summaries as plain
-        // JSON, or all of them as inserts at the seeded version, protobuf in a ResultMessage.
-        app.MapGet("/employee/", () => Results.Json(state.Seed("employeeSummaries")));
-
+        // 001's employee (change-tracking) sync: all the summaries as inserts at the seeded version,
+        // protobuf in a ResultMessage.
         app.MapGet("/employee/pullall/proto", () =>
         {
             var version = state.SeedObject("changeTracking")["employeeVersion"]!.GetValue<long>();
@@ -212,9 +195,6 @@ public static partial class FarmApiHost
         app.MapGet("/pickstats/dailystats/{start}/{end}", (DateTime start, DateTime end) =>
             Results.Json(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
 
-        app.MapGet("/finance/dailypickingpay/{season:int}/{refresh:bool}", (int season, bool refresh) =>
-            Results.Json(state.Seed("dailyPickingPay").Where(d => (int)d!["season"]! == season).ToArray()));
-
         app.MapGet("/punnetissue/payrunstate/{weekStart}", (DateTime weekStart) =>
             (state.SeedObject("punnetPayRunStates")[weekStart.ToString("yyyy-MM-dd")] is JsonNode runState)
                 ? Results.Json(runState.GetValue<int>())
@@ -222,9 +202,6 @@ public static partial class FarmApiHost
 
         app.MapGet("/payg/count/{year:int}", (int year) =>
             Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year)));
-
-        app.MapGet("/weather/allformonth/{year:int}/{month:int}", (int year, int month) =>
-            Results.Json(state.Seed("weather").Where(w => (DateTime)w!["timestamp"]! is var t && t.Year == year && t.Month == month).ToArray()));
 
         // 001's picking reads that the Blazor dashboard makes (its sessions and pickers are the
         // performance sessions of FarmApiHost.Queries.cs): the pay-bys, the daily pick rates of a

@@ -11,7 +11,7 @@ using Microsoft.Web.WebView2.Wpf;
 
 namespace Microsoft.AspNetCore.Components.WebView.Wpf;
 
-public class BlazorWebView : Border, IAsyncDisposable
+public class BlazorWebView : Border
 {
     private WebView2WebViewManager? webViewManager;
     private bool started;
@@ -48,7 +48,7 @@ public class BlazorWebView : Border, IAsyncDisposable
 
         var webView = new WebView2();
         Child = webView;
-        var environment = await CoreWebView2Environment.CreateAsync(initializing.BrowserExecutableFolder, initializing.UserDataFolder);
+        var environment = await CoreWebView2Environment.CreateAsync(null, initializing.UserDataFolder);
         await webView.EnsureCoreWebView2Async(environment);
 
         var hostPagePath = Path.GetFullPath(hostPage, AppContext.BaseDirectory);
@@ -68,17 +68,8 @@ public class BlazorWebView : Border, IAsyncDisposable
 
         foreach (var root in RootComponents)
         {
-            var parameters = root.Parameters is null ? ParameterView.Empty : ParameterView.FromDictionary(root.Parameters);
-            await webViewManager.AddRootComponentAsync(root.ComponentType, root.Selector, parameters);
+            await webViewManager.AddRootComponentAsync(root.ComponentType, root.Selector, ParameterView.Empty);
         }
         webViewManager.Navigate("/");
-    }
-
-    public async ValueTask DisposeAsync()
-    {
-        if (webViewManager is not null)
-            await webViewManager.DisposeAsync();
-        (Child as IDisposable)?.Dispose();
-        GC.SuppressFinalize(this);
     }
 }

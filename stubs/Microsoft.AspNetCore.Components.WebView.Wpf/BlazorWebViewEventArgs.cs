@@ -9,8 +9,6 @@ public class BlazorWebViewInitializingEventArgs : EventArgs
 {
     /// <summary>The WebView2 profile folder; null keeps WebView2's default beside the program.</summary>
     public string? UserDataFolder { get; set; }
-
-    public string? BrowserExecutableFolder { get; set; }
 }
 
 public class BlazorWebViewInitializedEventArgs : EventArgs

@@ -9,8 +9,6 @@ public class RootComponent
     public string Selector { get; set; } = string.Empty;
 
     public Type ComponentType { get; set; } = null!;
-
-    public IDictionary<string, object?>? Parameters { get; set; }
 }
 
 public class RootComponentsCollection : ObservableCollection<RootComponent>

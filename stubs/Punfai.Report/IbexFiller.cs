@@ -4,10 +4,10 @@ namespace Punfai.Report.Ibex
 {
     public static class IbexFiller
     {
-        private static string? runtimeKey;
-
-        /// <summary>Keeps the key it is given and hands it to nothing: the PDF engine's trial check stays in
+        /// <summary>Neither keeps the key it is given nor hands it on: the PDF engine's trial check stays in
         /// force, and renders run as the trial.</summary>
-        public static void SetIbexRuntimeKey(string key) => runtimeKey = key;
+        public static void SetIbexRuntimeKey(string key)
+        {
+        }
     }
 }

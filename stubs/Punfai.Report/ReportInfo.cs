@@ -5,19 +5,18 @@ namespace Punfai.Report
     public class ReportInfo
     {
         /// <summary>The script the caller names ("PassThrough": the data is handed to the template as it is).
-        /// The stand-in runs no scripts; the callers prepare their data in C# before generating.</summary>
+        /// The stand-in runs no scripts and no output transformation (the callers name none); the callers
+        /// prepare their data in C# before generating.</summary>
         public ReportInfo(string name, string reporttypename, string? script = null, string? outputTransformationName = null)
         {
             Name = name;
             ReportTypeName = reporttypename;
             Script = script;
-            OutputTransformationName = outputTransformationName;
         }
 
         public string Name { get; }
         public string ReportTypeName { get; }
         public string? Script { get; set; }
-        public string? OutputTransformationName { get; }
 
         /// <summary>The manifest resource name of the template, or null for a report with none.</summary>
         public string? TemplateFileName { get; set; }

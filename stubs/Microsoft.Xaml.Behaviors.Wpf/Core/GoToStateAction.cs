@@ -13,9 +13,6 @@ public class GoToStateAction : TriggerAction
     public static readonly DependencyProperty StateNameProperty =
         DependencyProperty.Register(nameof(StateName), typeof(string), typeof(GoToStateAction), new PropertyMetadata(null));
 
-    public static readonly DependencyProperty UseTransitionsProperty =
-        DependencyProperty.Register(nameof(UseTransitions), typeof(bool), typeof(GoToStateAction), new PropertyMetadata(true));
-
     public string? TargetName
     {
         get => (string?)GetValue(TargetNameProperty);
@@ -28,12 +25,6 @@ public class GoToStateAction : TriggerAction
         set => SetValue(StateNameProperty, value);
     }
 
-    public bool UseTransitions
-    {
-        get => (bool)GetValue(UseTransitionsProperty);
-        set => SetValue(UseTransitionsProperty, value);
-    }
-
     protected override void Invoke(DependencyObject associatedObject, object? parameter)
     {
         if (string.IsNullOrEmpty(StateName) || associatedObject is not FrameworkElement element)
@@ -42,8 +33,8 @@ public class GoToStateAction : TriggerAction
         if (target is null)
             return;
         // A control takes the states of its template; any other element the states set on itself.
-        if (target is Control control && VisualStateManager.GoToState(control, StateName, UseTransitions))
+        if (target is Control control && VisualStateManager.GoToState(control, StateName, true))
             return;
-        VisualStateManager.GoToElementState(target, StateName, UseTransitions);
+        VisualStateManager.GoToElementState(target, StateName, true);
     }
 }

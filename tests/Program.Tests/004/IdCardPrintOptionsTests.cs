@@ -22,11 +22,8 @@ public class IdCardPrintOptionsTests
         config.Set(EmployeeCardPrintOptionsVM.ShowRecruiterKey, false);
         config.Set(EmployeeCardPrintOptionsVM.ShowFarmNameKey, false);
         var (contractor, recruiter, farm, employer) = EmployeeCardPrintOptionsVM.GetCardPrintOptions(config, "Acme Labour", "Backpacker Jobs", "Home farm");
+        Assert.Equal((null, null, "Acme Labour"), (recruiter, farm, employer));
         var card = new EmployeeCardVM(7, null, "Ann", "Lee", "Annie", contractor, recruiter, farm, employerName: employer);
-
-        Assert.Null(card.RecruiterName);
-        Assert.Null(card.FarmName);
-        Assert.Equal("Acme Labour", card.EmployerName);
         Assert.Equal("0007", card.IdDisplay);
     }
 }

@@ -25,13 +25,26 @@ public class FarmModuleTests
         context.Services.GetRequiredService<OrganisationSelectionState>().Select(farm);
 
         var module = Assert.Single(context.Services.GetServices<INorraRelModule>().OfType<NorraRelFarmModule>());
+        // What each shows from the chosen farm and the module's own services, with no host's.
+        var expected = new Dictionary<string, string>
+        {
+            ["FarmOverview"] = "Farm One: organisation and farm-level operational metrics",
+            ["BlocksSetup"] = "Block setup loading is not implemented for this host yet.",
+            ["PeopleGroups"] = "\"Created date\" has no data source in this host.",
+            ["Employment"] = "Bulk employment is unavailable in this host.",
+            ["PickingSessionsContent"] = "Loaded 0 Picking sessions.",
+            ["Production"] = "<h1 b-mdv7wjxkqv>Production</h1><p b-mdv7wjxkqv>Ready.</p>",
+            ["PickingResourcesContent"] = "Loaded through the current authenticated session for Farm One.",
+            ["PickingHistorySyncContent"] = "Picking history cache is not implemented for this host yet.",
+            ["PickingHistoryReportsContent"] = "Picking history cache is not implemented for this host yet.",
+        };
         var components = module.GetScreens().Select(screen => screen.ComponentType)
             .Concat(module.GetPages().Select(page => page.ComponentType)).ToList();
-        Assert.Equal(9, components.Count);
+        Assert.Equal(expected.Keys.Order(), components.Select(type => type.Name).Order());
         foreach (var type in components)
         {
             var rendered = context.Render(builder => { builder.OpenComponent(0, type); builder.CloseComponent(); });
-            Assert.False(string.IsNullOrWhiteSpace(rendered.Markup), type.Name);
+            Assert.Contains(expected[type.Name], rendered.Markup);
         }
     }
 }

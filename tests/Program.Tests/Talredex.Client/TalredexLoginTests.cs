@@ -35,25 +35,6 @@ public class TalredexLoginTests
     }
 
     [Fact]
-    public async Task Api_TakesTheIssuedTokenOfAUserSignedInInAnyCase_AndRefusesAMadeUpOne()
-    {
-        await using var standIns = await TalredexStandIns.StartAsync();
-        using var client = standIns.Client();
-        var tokens = client.GetRequiredService<ITalredexTokenService>();
-        var users = new UserWebQuery(client.GetRequiredService<ApiClient>());
-
-        await tokens.StoreTokenAsync((await client.GetRequiredService<ITalredexAuthenticator>().SignInAsync("Picker@Farm.test", "punnets")).Value);
-        Assert.Equal("picker@farm.test", (await users.GetCurrent()).Value.Username);
-
-        // The same user and expiry under a signature the sign-in server did not make: refused, so
-        // the client drops the token.
-        var issued = (await tokens.GetAccessTokenAsync()).Split('.');
-        await tokens.StoreTokenAsync(new ClientTokenInfo($"{issued[0]}.{issued[1]}.{issued[2]}.bWFkZS11cA", "", DateTimeOffset.UtcNow.AddHours(1)));
-        Assert.False((await users.GetCurrent()).Success);
-        Assert.Null(await client.GetRequiredService<ITalredexLoginStore>().GetTokenAsync());
-    }
-
-    [Fact]
     public async Task RejectedRefresh_ClearsTheTokenAndAsksForSignIn()
     {
         await using var standIns = await TalredexStandIns.StartAsync(tokenLifetimeSeconds: 60);

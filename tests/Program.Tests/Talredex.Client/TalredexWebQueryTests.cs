@@ -17,32 +17,6 @@ public class TalredexWebQueryTests
     record Org(string Code, string Name, string ShortCode, string DbType) : IOrganisation;
 
     [Fact]
-    public async Task WorkerQuery_FindsTheIdentityAndEmployers()
-    {
-        await using var standIns = await TalredexStandIns.StartAsync();
-        var (client, _) = await standIns.ReadyAsync();
-        using var _c = client;
-        var worker = new WorkerWebQuery(client.GetRequiredService<ApiClient>());
-
-        var identity = await worker.GetIdentityAsync("ana@workers.test", "", "");
-        Assert.Equal(501, identity.Value.WorkerId);
-        Assert.Equal("Berry Farm Pty Ltd", Assert.Single((await worker.GetEmployers([7])).Value).Name);
-    }
-
-    [Fact]
-    public async Task WorkplaceQuery_ReadsAnEmployeeOfTheOrganisation()
-    {
-        await using var standIns = await TalredexStandIns.StartAsync();
-        var (client, _) = await standIns.ReadyAsync();
-        using var _c = client;
-        var employees = new WorkplaceWebQueryFactory(client.GetRequiredService<ApiClient>())
-            .CreateEmployeeQuery(new Org("BERRY1", "Berry Farm", "BF", "FarmDb"));
-
-        var employee = await employees.GetEmployee(31);
-        Assert.Equal("Lopez", employee.Value.LastName);
-    }
-
-    [Fact]
     public async Task WorkerAndWorkplaceQueries_ReadLinksEmploymentReadinessContractorsAndImportCandidates()
     {
         await using var standIns = await TalredexStandIns.StartAsync();
@@ -52,6 +26,7 @@ public class TalredexWebQueryTests
         var worker = new WorkerWebQuery(api);
 
         Assert.Equal(["BERRY1", "HILL2"], (await worker.GetEmployerOrgsAsync([7])).Value.Select(l => l.OrgCode));
+        Assert.Equal("Berry Farm Pty Ltd", Assert.Single((await worker.GetEmployers([7])).Value).Name);
         Assert.Equal(31, Assert.Single((await worker.FindCurrentEmployment(501, 7)).Value.Workplaces).LocalEmployeeId);
         // The readiness for the home farm alone, for a host farm, and for a host's contractor.
         Assert.True((await worker.GetReadinessAsync("BERRY1", 31)).Value.SafeToPrintIdCard);

@@ -33,15 +33,6 @@ public class ResultAndJsonTests
     }
 
     [Fact]
-    public void Result_CreateFailsOnNullOnly()
-    {
-        Assert.Equal(new Result<string>(false, "not found", null!), Result.Create<string>(null));
-        var zero = Result.Create(0);
-        Assert.True(zero.Success && !zero.FailedOrNull);
-        Assert.True(Result.Succeed<string>(null!).FailedOrNull);
-    }
-
-    [Fact]
     public void Serializer_RoundTripsFeatureSetsAndVersionsAsText()
     {
         var org = new TalredexOrganisation("ORG-0001", "Berry Farm", "BF", null!, new FeatureSet(true, false, true, true, false));

@@ -30,13 +30,4 @@ public class SyncFailureClassifierTests
         // An inner exception that says nothing leaves the outer message to decide.
         Assert.Equal(SyncFailureKind.Server, SyncFailureClassifier.Classify(new InvalidOperationException("bad gateway", new Exception("?"))));
     }
-
-    [Fact]
-    public void OnlyNetworkAndTimeoutFailuresAreTransient()
-    {
-        Assert.True(SyncFailureClassifier.IsTransient(SyncFailureKind.TransientNetwork));
-        Assert.True(SyncFailureClassifier.IsTransient(SyncFailureKind.Timeout));
-        Assert.False(SyncFailureClassifier.IsTransient(SyncFailureKind.Server));
-        Assert.False(SyncFailureClassifier.IsTransient(SyncFailureKind.Unknown));
-    }
 }

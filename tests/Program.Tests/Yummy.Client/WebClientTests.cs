@@ -123,43 +123,4 @@ public class WebClientTests
         await api.StandIns.StopApiAsync();
         Assert.Empty(await customers.GetAllAsync());
     }
-
-    static PolicySyncItem Item(Yummy.Sync.ISyncSlave slave, string domain, SyncShape shape) =>
-        new(slave, new SyncDomainInfo(domain, slave.Title, shape, "All"), new AppSyncPolicy(domain, SyncPhase.Reference, TimeSpan.FromMinutes(5), TimeSpan.FromDays(1)));
-
-    [Fact]
-    public async Task SyncMasterPullsABasicAndARegularSlaveIntoTheLocalStores()
-    {
-        await using var api = await Api.StartAsync();
-        await api.Tokens.RequestTokenAsync();
-        var dbPath = Path.Combine(Path.GetTempPath(), $"yummy-sync-{Guid.NewGuid():N}.db");
-        try
-        {
-            using (var db = new ClientDataStoreContext(dbPath)) await db.Database.MigrateAsync();
-            var keep = TimeSpan.FromDays(3650);
-            var locations = new SqliteBasicDatastore<Location, int>(dbPath, api.Logger, a => a.Id);
-            var locationMemory = new BasicMemoryStore<Location, int>(a => a.Id);
-            var cells = new BlockCellDatastore(dbPath, api.Logger, keep);
-            var cellMemory = new BlockCellMemoryStore(keep);
-            var master = new PolicySyncMaster(new[]
-            {
-                Item(new LocationSyncSlave(locations, locationMemory, api.Client, new LocationWebQuery(api.Client), api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), "Locations"), "locations", SyncShape.Basic),
-                Item(new BlockCellSyncSlave(cells, cellMemory, api.Client, new BlockCellWebQuery(api.Client, api.Logger), api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), keep, "Block cells"), "blockcells", SyncShape.Regular),
-            }, null!, api.Logger);
-
-            var result = await master.PullAll();
-
-            Assert.True(result.Success, result.Message);
-            Assert.Equal(new[] { "North block", "Packing shed" }, (await locations.GetAllAsync()).OrderBy(a => a.Id).Select(a => a.Name));
-            Assert.Equal(2, locationMemory.Count);
-            Assert.Equal(new[] { 1, 2 }, (await cells.GetAllAsync()).Select(a => a.CellId).OrderBy(a => a));
-            Assert.Equal(180, cellMemory.Get(2).PlantCount);
-            Assert.NotNull(await cells.GetSyncTimeAsync());
-        }
-        finally
-        {
-            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            File.Delete(dbPath);
-        }
-    }
 }

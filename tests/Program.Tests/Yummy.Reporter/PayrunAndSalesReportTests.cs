@@ -116,7 +116,19 @@ public class PayrunAndSalesReportTests : IDisposable
     {
         var machine = await ReportMachine.Create(new TestLogger());
         var reports = machine.Reports.OfType<ITalredexPayslipsReport>().Where(r => r.Formats.Contains("csv")).ToArray();
-        Assert.NotEmpty(reports);
+        // A line each report writes from the two slips (wages 1000 and 500, tax 150 and 40, super at 11.5%).
+        var expected = new Dictionary<string, string>
+        {
+            ["Payroll Employer Weeks"] = "Acme,2024-07-01,2,2,76,1500,-190,1310.000,172.500",
+            ["Employee Pay Stats"] = "1/7/2024,7/7/2024,12,Ann Smith,Acme,500,460.000,38,500,57.5,-40,,",
+            ["Payroll Accounting Control"] = "payroll-accounting-control-v1,PaymentDate,2024-07-01,2024-07-07,7,Acme,,2,2,1500,0,0,1500,1500,190,190,1310.000,172.500,0,172.500,0,0",
+            ["Pay Details"] = "11,Jane Citizen,Acme,2/7/2024,,,,Picking,,Picking,38,38,,1000,0,1000,,",
+            ["Pay Entitlements"] = "EmployeeId,EmployeeName,EmployerName,PayPeriodEnd,Description,Accrued,Taken,Balance",
+            ["State Payroll"] = ",2,76,1500",
+            ["Monthly Production Costs"] = "2024-07,,Picking,76,76,1500",
+            ["Weekly Costs"] = "2024-07-01,,Picking,76,76,1500",
+        };
+        Assert.Equal(expected.Keys.Order(), reports.Select(r => r.ReportName).Order());
 
         foreach (var report in reports)
         {
@@ -124,8 +136,8 @@ public class PayrunAndSalesReportTests : IDisposable
 
             Assert.True(result.SuccessWithValue, report.ReportName + ": " + result.Message);
             result.Result!.Position = 0;
-            var text = new StreamReader(result.Result).ReadToEnd();
-            Assert.True(text.Split('\n').Length > 1, report.ReportName + " wrote no rows");
+            var lines = new StreamReader(result.Result).ReadToEnd().Split('\n').Select(l => l.TrimEnd('\r'));
+            Assert.Contains(expected[report.ReportName], lines);
         }
     }
 

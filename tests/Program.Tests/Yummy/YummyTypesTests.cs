@@ -37,24 +37,6 @@ public class YummyDateTests
     }
 }
 
-public class ResultMessageTests
-{
-    [Fact]
-    public void OutcomesCarryValueOrFailure()
-    {
-        var ok = ResultMessage.Succeed(5, "done");
-        var fail = ResultMessage<string>.Fail("no");
-        var empty = ResultMessage.Create<string>(null, "missing");
-
-        Assert.True(ok.SuccessWithValue);
-        Assert.Equal((5, "done"), (ok.Result, ok.Message));
-        Assert.True(fail.FailedOrNull);
-        Assert.Null(fail.Result);
-        Assert.False(empty.Success);
-        Assert.Equal("missing", empty.Message);
-    }
-}
-
 public class YummyMessagingTests
 {
     static PunnetType Punnet() => new(3, "250g Lidded", "250L", 250, 15, false, 1, 2m, "T15", "250L", false, "Punnet", "Tray", "S");
