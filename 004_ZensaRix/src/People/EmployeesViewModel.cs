@@ -343,6 +343,7 @@ namespace ZensaRix.People
             {
                 PageSettingsVM = new SettingsHolderVM(new EmployeeCardPrintOptionsVM(true, true, true), localUserConfig);
                 pageSettingsSubscription = PageSettingsVM.Closed.Subscribe(config_Closed);
+                OnPropertyChanged(nameof(PageSettingsVM));
             }
 
             PageSettingsVM.OnNavigatedTo();
