@@ -37,8 +37,8 @@ namespace ZensaRix.People
             this.employeeQuery = employeeQuery;
             this.Id = null;
             AddCommand = new(ExecuteAdd);
-            EditCommand = new(ExecuteEdit);
-            RemoveCommand = new(ExecuteRemove);
+            EditCommand = new(ExecuteEdit, () => IsEditing);
+            RemoveCommand = new(ExecuteRemove, () => IsEditing);
         }
 
         public bool IsLoaded => Id.HasValue;
@@ -133,6 +133,8 @@ namespace ZensaRix.People
             RaisePropertyChanged(nameof(IsEditing));
             RaisePropertyChanged(nameof(IsAdding));
             RaisePropertyChanged(nameof(IsLoaded));
+            EditCommand.RaiseCanExecuteChanged();
+            RemoveCommand.RaiseCanExecuteChanged();
         }
         #endregion
         #region validation/verification
@@ -218,7 +220,7 @@ namespace ZensaRix.People
             bool result;
             if ((result = readNumber()) && (result = await readEmployeeId()))
             {
-                // Id.Value throws if no tag is loaded.
+                // The command runs only while a tag is edited, so Id has a value.
                 var newTag = new TagNumber(this.Id.Value, number.Value, employeeId.Value, this.Region);
                 editSubject.OnNext(newTag);
             }

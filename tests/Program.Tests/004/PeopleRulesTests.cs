@@ -1,5 +1,7 @@
 using Xunit;
 using Yummy.Employees;
+using ZensaRix.App;
+using ZensaRix.People;
 
 namespace Program.Tests;
 
@@ -18,5 +20,19 @@ public class PeopleRulesTests
 
         Assert.Equal(saved.ToSummary(), row);
         Assert.Equal(EmployeeSummary.GetDisplayName(saved.FirstName, saved.LastName, saved.KnownAs), row.DisplayName);
+    }
+
+    [Fact]
+    public void The_tag_editor_saves_and_removes_only_a_tag_it_edits()
+    {
+        var page = new TagNumberSetupVM(null!, null!, null!, null!, null!);
+        var edit = page.EditVM;
+        Assert.False(edit.EditCommand.CanExecute() || edit.RemoveCommand.CanExecute());
+
+        page.SelectedTag = new TagNumberDisplayVM(12, 105, 31, "Ana Lopez", "North block");
+        Assert.True(edit.EditCommand.CanExecute() && edit.RemoveCommand.CanExecute());
+
+        edit.Add(106, "North block");
+        Assert.False(edit.EditCommand.CanExecute() || edit.RemoveCommand.CanExecute());
     }
 }
