@@ -295,6 +295,7 @@ public class ContractorVM : NavigationViewModelBase, IPeoplePage, INavigationAwa
         }
 
         OnPropertyChanged("CurrentContractor");
+        OnPropertyChanged("GotContractor");
     }
     private void Recruiters_CurrentChanged(object sender, EventArgs e)
     {
@@ -311,7 +312,8 @@ public class ContractorVM : NavigationViewModelBase, IPeoplePage, INavigationAwa
             CurrentRecruiter = null;
         }
 
-        OnPropertyChanged("CurrentContractor");
+        OnPropertyChanged("CurrentRecruiter");
+        OnPropertyChanged("GotRecruiter");
     }
 
     /// <summary>
