@@ -109,7 +109,7 @@ namespace ZensaRix.Work
 			if (description.Length > 30) description = description.Substring(0, 27) + "...";
 			var batchId = Guid.NewGuid();
 			var records = new List<CustomPieceworkRecord>();
-			foreach (var entry in Entries.Where(a => a.EmployeeId != 0 && a.Name != "Not found"))
+			foreach (var entry in Entries.Where(a => a.EmployeeId != 0))
 			{
 				entry.BatchId = batchId;
 				entry.Description = description;
