@@ -70,6 +70,7 @@ namespace ZensaRix.Barcodes
 		}
 		public bool IsLoading => isLoading;
 		
+		public string Name => "Box label";
 		public string Title { get => title; set { title = value; OnPropertyChanged(); } }
 		public int? Quantity { get => quantity; set { quantity = value; OnPropertyChanged(); raise(); } }
 		

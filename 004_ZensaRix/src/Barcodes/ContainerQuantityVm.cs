@@ -60,6 +60,7 @@ namespace ZensaRix.Barcodes
         public bool IsLoading => isLoading;
 
         private string title;
+        public string Name => "Container quantity";
         public string Title
         {
             get => title;

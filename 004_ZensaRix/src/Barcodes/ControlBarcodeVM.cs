@@ -64,6 +64,7 @@ namespace ZensaRix.Barcodes
         public bool IsLoading => isLoading;
 
         private string title;
+        public string Name => "Control";
         public string Title
         {
             get => title;

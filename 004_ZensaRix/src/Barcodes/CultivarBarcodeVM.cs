@@ -61,6 +61,7 @@ namespace ZensaRix.Barcodes
         public bool IsLoading => isLoading;
 
         private string title;
+        public string Name => "Cultivar";
         public string Title
         {
             get => title;

@@ -102,6 +102,7 @@ namespace ZensaRix.Barcodes
         // @UI
 
         public new bool IsLoading { get => isLoading; }
+        public string Name => "Field";
         public string Title
         {
             get => title;

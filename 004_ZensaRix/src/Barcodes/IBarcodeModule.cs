@@ -7,7 +7,10 @@ namespace ZensaRix.Barcodes
     /// </summary>
     public interface IBarcodeModule
     {
-        string Title { get; }
+        /// <summary>
+        /// The module's fixed name, shown on its tab; Title is the label's own editable title.
+        /// </summary>
+        string Name { get; }
 
         Task LoadAsync();
     }

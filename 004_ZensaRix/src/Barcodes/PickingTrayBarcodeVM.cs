@@ -162,6 +162,7 @@ namespace ZensaRix.Barcodes
                 setDisplay();
             }
         }
+        public string Name => "Picking tray";
         public string Title
         {
             get => title;

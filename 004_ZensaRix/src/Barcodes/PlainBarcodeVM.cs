@@ -47,6 +47,7 @@ namespace ZensaRix.Barcodes
         // @UI
 
         public new bool IsLoading { get => isLoading; }
+        public string Name => "Plain";
         public string Title
         {
             get => title;

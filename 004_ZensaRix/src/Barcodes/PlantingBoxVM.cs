@@ -115,6 +115,7 @@ public class PlantingBoxVM : BindableBase, IBarcodeModule
 		}
 	}
 
+	public string Name => "Planting box";
 	public string Title
 	{
 		get

@@ -55,6 +55,7 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 
 	public bool IsLoading => isLoading;
 
+	public string Name => "Punnet QR";
 	public string Title
 	{
 		get

@@ -262,6 +262,7 @@ public class RowBarcodeVM : BindableBase, IBarcodeModule
         }
     }
 
+    public string Name => "Row";
     public string Title {
         get => title;
         set {

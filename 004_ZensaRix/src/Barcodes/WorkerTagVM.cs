@@ -65,6 +65,7 @@ namespace ZensaRix.Barcodes
 
         public bool IsLoading => isLoading;
 
+        public string Name => "Worker tag";
         public string Title
         {
             get { return title; }
