@@ -21,9 +21,6 @@ namespace ZensaRix.Work
 	/// </summary>
 	public class AddBatchVM : BindableBase
 	{
-		private const int startingRows = 3;
-		private const int trailingEmptyRows = 2;
-
 		private readonly FarmAppSettings appSettings;
 		private readonly Subject<PieceworkBatch> savedSubject = new();
 		private readonly List<IDisposable> entrySubscriptions = new();
@@ -63,9 +60,9 @@ namespace ZensaRix.Work
 		public string StartTime { get => startTime; set { startTime = value; OnPropertyChanged(nameof(StartTime)); raise(); } }
 		public string FinishTime { get => finishTime; set { finishTime = value; OnPropertyChanged(nameof(FinishTime)); raise(); } }
 		/// <summary>
-		/// In minutes; a value up to 1 is taken as hours, so 0.5 becomes 30 minutes.
+		/// In minutes.
 		/// </summary>
-		public decimal LunchTime { get => lunchTimeMinutes; set { lunchTimeMinutes = value > 1.0m ? value : value * 60.0m; OnPropertyChanged(nameof(LunchTime)); raise(); } }
+		public decimal LunchTime { get => lunchTimeMinutes; set { lunchTimeMinutes = value; OnPropertyChanged(nameof(LunchTime)); raise(); } }
 		public string ErrorMessage { get => errorMessage; private set { errorMessage = value; OnPropertyChanged(nameof(ErrorMessage)); } }
 
 		public IObservable<PieceworkBatch> Saved => savedSubject.AsObservable();
@@ -90,11 +87,11 @@ namespace ZensaRix.Work
 		private void ExecuteCancel()
 		{
 			Entries.Clear();
-			for (int i = 0; i < startingRows; i++) addEntry();
+			addEntry();
 			Unit = "";
 			Rate = 0m;
-			StartTime = "06:00";
-			FinishTime = "18:00";
+			StartTime = null;
+			FinishTime = null;
 			LunchTime = 0m;
 		}
 
@@ -105,8 +102,6 @@ namespace ZensaRix.Work
 			var activity = (TimesheetActivity)Activities.CurrentItem;
 			var location = Locations.CurrentItem as Location;
 			var description = activity.Description + " (per " + Unit + ")";
-			// Descriptions are kept to 30 characters.
-			if (description.Length > 30) description = description.Substring(0, 27) + "...";
 			var batchId = Guid.NewGuid();
 			var records = new List<CustomPieceworkRecord>();
 			foreach (var entry in Entries.Where(a => a.EmployeeId != 0))
@@ -160,7 +155,7 @@ namespace ZensaRix.Work
 		}
 
 		/// <summary>
-		/// Names each row from the employee list and keeps two empty rows at the end.
+		/// Names each row from the employee list and keeps an empty row at the end.
 		/// </summary>
 		private void checkEntries(bool changed)
 		{
@@ -169,7 +164,7 @@ namespace ZensaRix.Work
 				var emp = employees.FirstOrDefault(a => a.EmployeeId == entry.EmployeeId);
 				entry.Name = emp == null ? "Not found" : emp.DisplayName;
 			}
-			if (Entries.Count(a => a.EmployeeId != 0) > Entries.Count - trailingEmptyRows) addEntry();
+			if (Entries.All(a => a.EmployeeId != 0)) addEntry();
 			raise();
 		}
 
