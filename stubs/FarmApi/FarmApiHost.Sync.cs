@@ -3,7 +3,7 @@
 // tray definitions, activities, current field summaries) whole; the employee summaries as a
 // snapshot or the changes since a time (protobuf SyncBatch) and their change-tracking status; the
 // raw timesheets and packed trays recorded since a time or after a sequence number; the blocks and
-// block cells active since a time, changed since a time or deleted since a time; and the sales.
+// block cells active since a time, changed since a time or deleted since a time; and the farm's sales.
 // Each answers from farmapi-seed.json in the shape its 001 web query reads.
 using System.Text;
 using System.Text.Json.Nodes;
@@ -58,7 +58,7 @@ public static partial class FarmApiHost
                     .Select(d => (int)d!["id"]!).ToArray()));
         }
 
-        app.MapGet("/sale/", () => Results.Json(state.Seed("sales")));
+        app.MapGet("/sale/", (HttpContext context) => Results.Json(state.Seed("sales").Where(s => (string?)s!["orgCode"] == FarmOf(context)).ToArray()));
     }
 
     /// <summary>

@@ -914,7 +914,7 @@ namespace ZensaRix.App
             var saleSearchBlade = new SaleSearchBladeModel(this.saleQuery, this.messageStream, organisation.SeasonStartMonth);
             var shedSalesSheet = new ShedSalesViewModel(this.saleQuery, organisation);
             var saleOpenSheet = new SaleOpenViewModel(this.customerQuery, this.farmApp, this.messageStream, this.saleQuery);
-            var saleWorkSheet = new SaleWorkViewModel(this.messageStream, this.punnetQuery, this.cultivarQuery, this.palletQuery, this.customerQuery, this.contractorQuery, this.farmApp, this.saleNoteGenerator, localUserConfig,logger);
+            var saleWorkSheet = new SaleWorkViewModel(this.messageStream, this.punnetQuery, this.cultivarQuery, this.palletQuery, this.farmApp, this.saleNoteGenerator);
             // 10000 and 50 are passed to the config sheet unchanged.
             var shedConfigSheet = new ShedConfigViewModel(this.messageStream, this.palletQuery, this.farmApp, 10000, 50, isPalletMaster);
            

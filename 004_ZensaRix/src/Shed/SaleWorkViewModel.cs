@@ -9,9 +9,7 @@ using System.Threading.Tasks;
 using Yummy.App;
 using Yummy.Client.Packing;
 using Yummy.Client.UI;
-using Yummy.Contractors;
 using Yummy.List;
-using Yummy.Logging;
 using Yummy.Packing;
 using Yummy.Sales;
 using Yummy.Types;
@@ -29,12 +27,8 @@ namespace ZensaRix.Shed
         private readonly IPunnetTypeQuery punnetQuery;
         private readonly ICultivarQuery cultivarQuery;
         private readonly PalletLocalQuery palletQuery;
-        private readonly ICustomerQuery customerQuery;
-        private readonly IContractorQuery contractorQuery;
         private readonly FarmAppSettings farmApp;
         private readonly SaleNoteLocalGenerator saleNoteGenerator;
-        private readonly IAppConfig localUserConfig;
-        private readonly ILoggerFacade logger;
         private readonly Subject<Guid?> doneSubject = new Subject<Guid?>();
         private Sale? sale;
         private string message = "";
@@ -48,19 +42,14 @@ namespace ZensaRix.Shed
         }
 
         public SaleWorkViewModel(IMessageStream messageStream, IPunnetTypeQuery punnetQuery, ICultivarQuery cultivarQuery,
-            PalletLocalQuery palletQuery, ICustomerQuery customerQuery, IContractorQuery contractorQuery, FarmAppSettings farmApp,
-            SaleNoteLocalGenerator saleNoteGenerator, IAppConfig localUserConfig, ILoggerFacade logger)
+            PalletLocalQuery palletQuery, FarmAppSettings farmApp, SaleNoteLocalGenerator saleNoteGenerator)
         {
             this.messageStream = messageStream;
             this.punnetQuery = punnetQuery;
             this.cultivarQuery = cultivarQuery;
             this.palletQuery = palletQuery;
-            this.customerQuery = customerQuery;
-            this.contractorQuery = contractorQuery;
             this.farmApp = farmApp;
             this.saleNoteGenerator = saleNoteGenerator;
-            this.localUserConfig = localUserConfig;
-            this.logger = logger;
             Pallets = new ObservableCollection<Pallet>();
             PrintNoteCommand = new DelegateCommand(ExecutePrintNote, () => sale != null);
             DoneCommand = new DelegateCommand(() => doneSubject.OnNext(SaleGuid));

@@ -119,7 +119,7 @@ public class WebClientTests
         await api.Tokens.RequestTokenAsync();
         var customers = new CustomerWebQuery(api.Client);
 
-        Assert.Equal("Fresh Market", Assert.Single(await customers.GetAllAsync()).Name);
+        Assert.Equal(["Fresh Market", "Coast Wholesale"], (await customers.GetAllAsync()).Select(a => a.Name));
         await api.StandIns.StopApiAsync();
         Assert.Empty(await customers.GetAllAsync());
     }

@@ -35,6 +35,8 @@ public class ClaimCentralPalletNumbersForClientAppCommand : IYummyCommand
 
     public Guid Id => id;
     public string OrgCode => orgCode;
+    public string Username => username;
+    public string StationName => stationName;
     /// <summary>
     /// The limit is passed through unchanged, with no check for zero or negative values.
     /// </summary>

@@ -1,0 +1,138 @@
+using ServiceBusQueue;
+using Talredex.Client.Azure;
+using Xunit;
+using Yummy.App;
+using Yummy.Central;
+using Yummy.Client.Central;
+using Yummy.Client.EventStore;
+using Yummy.Client.Lists;
+using Yummy.Client.Packing;
+using Yummy.Client.Sales;
+using Yummy.List;
+using Yummy.List.Messages;
+using Yummy.Packing;
+using Yummy.Reporter;
+using Yummy.Sales;
+using Yummy.Serialisation;
+using Yummy.Types;
+using ZensaRix.Sales;
+
+namespace Program.Tests;
+
+/// <summary>
+/// The Shed and Sales jobs as 004's FarmAppService composes them against the farm API stand-in: the
+/// farm's message stream with its command client and event store (MessageConfig, the Service Bus
+/// namespace not there), the pallet factory's local query and central number store, the sale and
+/// customer queries, the sale office's charge and payment, and 010's pallet label and delivery note.
+/// </summary>
+public class SalesAndShedTests
+{
+    sealed record Farm(Mediator Stream, PalletLocalQuery Pallets, IClientCentralPalletNumberStore Numbers, SaleLocalQuery Sales, Organisation Org);
+
+    static Farm Compose(FarmApiSession api)
+    {
+        var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
+        var user = new YummyUser(1, "grower@farm.test", "Grower", "grower@farm.test", [], [], []);
+        var farmApp = new FarmAppSettings(org, user, null!, "office", "", null!, null!, "", api.Logger, null!, null!);
+        var stream = new Mediator(org.Code, user.Username, farmApp.StationName, api.Logger);
+        var bus = new ServiceBusQueueStandIn();
+        bus.Refuse("fieldapp");
+        var eventStore = new ClientEventStore(api.DbPath, api.Logger);
+        var syncer = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Utils.GetSerializer(), bus.CreateSender("fieldapp"), api.Logger), "2.1.0",
+            eventStore, stream, api.Logger, 1, org.Code, user.Username, farmApp.StationName, null!);
+        ZensaRix.MessageConfig.RegisterMainStreamConsumers(stream, eventStore, syncer, org, new CommandWebClient(api.Client), api.Logger);
+        var factory = new PalletDataFactory(api.DbPath, api.Client, api.Logger, TimeSpan.FromDays(7), TimeSpan.FromMinutes(10), TimeSpan.FromDays(730), TimeSpan.FromDays(730), org.Code);
+        var (pallets, _) = factory.Create(stream, farmApp, () => syncer);
+        factory.RegisterEvents(stream);
+        return new Farm(stream, pallets, factory.CentralNumberStore, new SaleLocalQuery(new CentralSaleWebQuery(api.Client), new MemorySaleStore()), org);
+    }
+
+    [Fact]
+    public async Task PalletIsBuiltOnAClaimedNumberFoundOpenedWithItsLabelAndFixed()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var farm = Compose(api);
+
+        // The station has no numbers yet: it claims the user's limit from the farm's range.
+        Assert.True((await farm.Numbers.EnsurePlenty()).Success);
+        Assert.Equal(Enumerable.Range(90011, FarmAppSettings.UserClaimLimit), await farm.Pallets.GetClaimedUnusedAsync("BERRY1", "grower@farm.test", "office"));
+        var number = farm.Numbers.GrabNextCentralPalletNumber()!.Value;
+
+        var preset = (await farm.Pallets.GetTrayPresetsAsync()).First();
+        var types = (await farm.Pallets.GetPalletTypesAsync()).Result.ToArray();
+        var tray = new PalletTray(null, Guid.NewGuid(), preset.PunnetTypeId, preset.CultivarGuid!.Value, preset.Size, preset.Grade, preset.Quantity!.Value, null, 12m);
+        var packed = new PalletPackedEvent(Guid.NewGuid(), Guid.NewGuid(), number, DateTimeOffset.Now, DateTime.Today, [tray], "grower@farm.test", null, 2);
+        Assert.True((await farm.Stream.SendAsync(packed)).Success);
+
+        var pallet = Assert.Single(await farm.Pallets.SearchAsync(number.ToString()));
+        var label = await ShedPalletReporter.ProducePalletLabelXaml(PalletDisplayViewModel.FromPallet(pallet, farm.Org, await new PunnetTypeWebQuery(api.Client).GetAllAsync(), [], types, PackageType.GetDefaultPackageTypes()), api.Logger);
+        Assert.Contains(number.ToString(), label);
+
+        var fix = new PalletFixedEvent(Guid.NewGuid(), pallet.PalletGuid, null, [new PalletTray(null, tray.Guid, 4, tray.CultivarId, "Medium", "Seconds", 60, null, 12m)], "", null, 1);
+        await farm.Stream.SendAsync(fix);
+        var fixedPallet = await farm.Pallets.GetAsync(pallet.PalletGuid);
+        Assert.Equal((1, 60), (fixedPallet.PalletTypeId, Assert.Single(fixedPallet.Trays).TrayCount));
+
+        // A pallet this station does not hold is searched for on the server.
+        Assert.Equal(2, Assert.Single(await farm.Pallets.SearchAsync("90002")).PalletTypeId);
+    }
+
+    [Fact]
+    public async Task SaleIsCreatedAndOpenedAndGetsAPalletAChargeAPaymentAndItsDeliveryNote()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var farm = Compose(api);
+        var saleGuid = Guid.NewGuid();
+
+        var info = new SalePrimeInfo(-1, saleGuid, 2, "grower@farm.test", 2, null, "PO-88", DateTime.Today, null, DateTime.Today.AddDays(1));
+        Assert.True((await farm.Stream.SendAsync(new CreateSaleCommand(saleGuid, info))).Success);
+        Assert.Equal(5002, (await farm.Sales.GetSaleIdAsync(saleGuid)).Result);
+        var sale = Assert.Single(await farm.Sales.SearchAsync("5002"));
+
+        var pallet = await farm.Pallets.GetAsync(Guid.Parse("6f1c1f0e-3d39-4b5e-9a43-0d8a7c6c1a02"));
+        Assert.True((await farm.Stream.SendAsync(new PalletAddedToSaleEvent(Guid.NewGuid(), pallet.PalletGuid, saleGuid, sale.GrowerSaleId))).Success);
+        Assert.Equal(5002, (await farm.Pallets.GetAsync(pallet.PalletGuid)).SaleId);
+
+        // The sale office's pending charge and payment, as its add commands publish and apply them.
+        var charge = new SaleChargeVM(new SaleCharge(Guid.NewGuid(), null, sale.GrowerSaleId, 1, "", 0m, false), saleGuid, SaleChargeType.GetDefaultList()) { ChargeTypeId = 1, Description = "Freight", Amount = 80m };
+        var payment = new SalePaymentVM(new SalePayment(null, sale.GrowerSaleId, DateTime.Today, 0m, "", DateTimeOffset.Now), saleGuid) { Amount = 50m };
+        var (chargeAdded, paymentAdded) = (charge.Save(), payment.Save());
+        Assert.True((await farm.Stream.SendAsync(chargeAdded)).Success && (await farm.Stream.SendAsync(paymentAdded)).Success);
+        sale.Apply(chargeAdded.Envelop());
+        sale.Apply(paymentAdded.Envelop());
+        Assert.Equal((80m, 50m, -130m), (sale.TotalCharges, sale.AmountPaid, sale.AmountOwing));
+
+        var note = await SalesReporter.ProduceConNoteXaml(SaleDisplayViewModel.FromSale(sale, [], []), api.Logger);
+        Assert.Contains("PO-88", note);
+    }
+
+    [Fact]
+    public async Task ShedConfigReadsEachFarmsRangeAndAReservedRangeFollowsTheHighest()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var farm = Compose(api);
+
+        Assert.False(await farm.Pallets.IsCurrentRangeMaxingOutAsync("BERRY1"));
+        Assert.True(await farm.Pallets.IsCurrentRangeMaxingOutAsync("HILL2"));
+
+        Assert.True((await farm.Stream.SendAsync(new ReserveCentralPalletNumbersForOrgCommand(Guid.NewGuid(), "HILL2", FarmAppSettings.OrgRangeLimit))).Success);
+        var range = await farm.Pallets.GetCurrentReservedRangeAsync("HILL2");
+        Assert.Equal((91000, 100999), (range.RangeStart, range.RangeEnd));
+        Assert.False(await farm.Pallets.IsCurrentRangeMaxingOutAsync("HILL2"));
+    }
+
+    [Fact]
+    public async Task SavedCustomerIsListedWithANewIdAndADeletedOneIsNot()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var farm = Compose(api);
+        var customers = new CustomerWebQuery(api.Client);
+        var added = (await customers.GetAllAsync()).First() with { CustomerId = null, Name = "Hill Grocers" };
+
+        Assert.True((await farm.Stream.SendAsync(new AddOrUpdateCustomerCommand(Guid.NewGuid(), added))).Success);
+        Assert.Equal(3, (await customers.GetAllAsync()).Single(a => a.Name == "Hill Grocers").CustomerId);
+
+        Assert.True((await farm.Stream.SendAsync(new DeleteCustomerCommand(Guid.NewGuid(), 1))).Success);
+        Assert.Equal(["Coast Wholesale", "Hill Grocers"], (await customers.GetAllAsync()).Select(a => a.Name));
+    }
+}
