@@ -4,10 +4,10 @@ using Yummy.Types;
 namespace Yummy.Client.Sales;
 
 /// <summary>
-/// Answers sale lookups from a memory store, filled from the central sales on first use and again
-/// on each RefreshAsync.
+/// Answers sale lookups from a memory store, filled from the central sales, named from the
+/// customers, on first use and again on each RefreshAsync.
 /// </summary>
-public class SaleLocalQuery(ICentralSaleRepository centralSales, MemorySaleStore memstore) : ISaleQuery
+public class SaleLocalQuery(ICentralSaleRepository centralSales, MemorySaleStore memstore, Yummy.List.ICustomerQuery customers) : ISaleQuery
 {
     private bool loaded;
 
@@ -16,6 +16,7 @@ public class SaleLocalQuery(ICentralSaleRepository centralSales, MemorySaleStore
     /// </summary>
     public async Task RefreshAsync()
     {
+        memstore.LoadCustomers(await customers.GetAllAsync());
         memstore.ReplaceAll(await centralSales.GetAllAsync());
         loaded = true;
     }

@@ -371,7 +371,7 @@ namespace ZensaRix.App
             this.palletQuery = pallets;
             this.centralNumberStore = palletFactory.CentralNumberStore;
 
-            this.saleQuery = new SaleLocalQuery(new CentralSaleWebQuery(apiClient), new MemorySaleStore());
+            this.saleQuery = new SaleLocalQuery(new CentralSaleWebQuery(apiClient), new MemorySaleStore(), this.customerQuery);
             var saleSyncer = new SaleSyncSlave(this.saleQuery, backgroundOffline, backgroundRefresh, "Sales");
 
             this.punnetIssueQuery = new Yummy.Client.Packing.PunnetIssue.PunnetIssueLocalQuery(new Yummy.Client.Packing.PunnetIssue.PackingPunnetDatastore(dbPath, logger, TimeSpan.FromDays(28)), new Yummy.Client.Packing.PunnetIssue.PunnetIssueWebQuery(apiClient), new Yummy.Client.Packing.PunnetIssue.PackingPunnetMemStore(TimeSpan.FromDays(28)));

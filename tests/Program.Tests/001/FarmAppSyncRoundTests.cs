@@ -60,7 +60,7 @@ public class FarmAppSyncRoundTests
         var palletFactory = new PalletDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, TimeSpan.FromDays(365 * 2), TimeSpan.FromDays(365 * 2), "BERRY1");
         var (pallets, palletSyncer) = palletFactory.Create(new PrePostFailMediator("BERRY1", "grower@farm.test", "office", logger), null!, () => null!);
         var sales = new MemorySaleStore();
-        var saleSyncer = new SaleSyncSlave(new SaleLocalQuery(new CentralSaleWebQuery(apiClient), sales), backgroundOffline, backgroundRefresh, "Sales");
+        var saleSyncer = new SaleSyncSlave(new SaleLocalQuery(new CentralSaleWebQuery(apiClient), sales, new CustomerWebQuery(apiClient)), backgroundOffline, backgroundRefresh, "Sales");
 
         var master = new PolicySyncMaster(
         [

@@ -44,7 +44,7 @@ public class SalesAndShedTests
         var factory = new PalletDataFactory(api.DbPath, api.Client, api.Logger, TimeSpan.FromDays(7), TimeSpan.FromMinutes(10), TimeSpan.FromDays(730), TimeSpan.FromDays(730), org.Code);
         var (pallets, _) = factory.Create(stream, farmApp, () => syncer);
         factory.RegisterEvents(stream);
-        return new Farm(stream, pallets, factory.CentralNumberStore, new SaleLocalQuery(new CentralSaleWebQuery(api.Client), new MemorySaleStore()), org);
+        return new Farm(stream, pallets, factory.CentralNumberStore, new SaleLocalQuery(new CentralSaleWebQuery(api.Client), new MemorySaleStore(), new CustomerWebQuery(api.Client)), org);
     }
 
     [Fact]
@@ -88,6 +88,7 @@ public class SalesAndShedTests
         Assert.True((await farm.Stream.SendAsync(new CreateSaleCommand(saleGuid, info))).Success);
         Assert.Equal(5002, (await farm.Sales.GetSaleIdAsync(saleGuid)).Result);
         var sale = Assert.Single(await farm.Sales.SearchAsync("5002"));
+        Assert.Equal("Coast Wholesale", sale.CustomerName);
 
         var pallet = await farm.Pallets.GetAsync(Guid.Parse("6f1c1f0e-3d39-4b5e-9a43-0d8a7c6c1a02"));
         Assert.True((await farm.Stream.SendAsync(new PalletAddedToSaleEvent(Guid.NewGuid(), pallet.PalletGuid, saleGuid, sale.GrowerSaleId))).Success);
