@@ -2,7 +2,7 @@
 // queries call for 004's people and hosted-work screens and 007's host activity page: an
 // employer's organisation links, a worker's current employment, a home employee's intake
 // readiness, an organisation's contractors and hosted sessions offered for import, the cached
-// activity snapshot and a session's workers. Each answers from farmapi-seed.json, filtered by the
+// activity snapshot (FarmApiHost.Dashboard.cs builds it) and a session's workers. Each answers from farmapi-seed.json, filtered by the
 // request, in the Result shape (success, message, value) that 008's ApiClient reads.
 using System.Text.Json.Nodes;
 
@@ -46,10 +46,7 @@ public static partial class FarmApiHost
 
         // 007 reads the activity snapshot from here when Program.cs sets UseCachedSnapshots.
         app.MapPost("/work/activity/hosts/cached-snapshot", async (HttpRequest request) =>
-        {
-            var body = await Body(request);
-            return Ok(new { startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(), organisations = state.Organisations(body) });
-        });
+            Ok(ActivitySnapshot(state, await Body(request), Talredex.ReadModels.ReadModelDeliveryMode.Cached)));
 
         // The workers seeded for the session that the request's key names, under the request's
         // identity and key.

@@ -134,10 +134,7 @@ public static partial class FarmApiHost
             Found((state.SeedObject("employees")[org] as JsonArray ?? []).FirstOrDefault(e => (int)e!["employeeId"]! == id)));
 
         app.MapPost("/work/activity/hosts/snapshot", async (HttpRequest request) =>
-        {
-            var body = await Body(request);
-            return Ok(new { startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(), organisations = state.Organisations(body) });
-        });
+            Ok(ActivitySnapshot(state, await Body(request), Talredex.ReadModels.ReadModelDeliveryMode.Live)));
 
         app.MapPost("/work/timesheets/snapshot", async (HttpRequest request) =>
         {
@@ -248,6 +245,8 @@ public static partial class FarmApiHost
         MapListAndSyncRoutes(app, state);
         MapQueryRoutes(app, state);
         MapPerformanceRoutes(app, state);
+        MapHarvestRoutes(app, state);
+        MapDashboardRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;
