@@ -98,7 +98,7 @@ public class FarmAppSyncRoundTests
             Assert.Equal([(31, true), (32, false)], (await employeeStore.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
             Assert.Equal([301, 302], (await timesheetStore.GetAllAsync()).Select(a => a.SequenceId).Order());
             Assert.Equal(302, await timesheetStore.GetSyncVersionAsync());
-            Assert.Equal([101, 102], (await trayStore.GetAllAsync()).Select(a => a.SequenceNumber ?? 0).Order());
+            Assert.Equal([101, 102, 103, 104, 104], (await trayStore.GetAllAsync()).Select(a => a.SequenceNumber ?? 0).Order());
             Assert.Equal([100, 101], (await blocks.GetAllAsync()).Select(a => a.BlockId).Order());
             Assert.Equal([90001, 90002], (await pallets.GetAllAsync()).Select(a => a.CentralNumber ?? 0).Order());
             Assert.Equal("INV-5001", Assert.Single(sales.GetAll()).InvoiceNumber);

@@ -47,9 +47,9 @@ public class SyncSlaveJobsTests
         Assert.Equal(new[] { (31, true), (32, false) }, (await employees.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
         Assert.Equal(1207, await employees.GetSyncVersionAsync());
         Assert.Equal("Ben", employeeMemory.Get(32).FirstName);
-        Assert.Equal(new int?[] { 101, 102 }, (await trays.GetAllAsync()).Select(a => a.SequenceNumber).OrderBy(a => a));
-        Assert.Equal(102, await trays.GetSyncVersionAsync());
-        Assert.Equal(2, trayMemory.Count);
+        Assert.Equal(new int?[] { 101, 102, 103, 104, 104, 201, 202, 203 }, (await trays.GetAllAsync()).Select(a => a.SequenceNumber).OrderBy(a => a));
+        Assert.Equal(203, await trays.GetSyncVersionAsync());
+        Assert.Equal(8, trayMemory.Count);
 
         // The next pull asks the employee tracking status, already up to date at the seeded version.
         var next = await master.PullChanges();

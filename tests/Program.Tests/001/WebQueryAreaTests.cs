@@ -62,7 +62,7 @@ public class WebQueryAreaTests
         var worker = (PerfWorker)Assert.Single((await hourly.GetSessionDataAsync(session.GetVars(), trimEvents: true)).Result!);
         Assert.Equal(("Ana Lopez", 0), (worker.EmployeeName, worker.Events.Count()));
         Assert.Equal(30.5m, Assert.Single((await hourly.GetRatesAsync(session.GetVars())).Result!).Rate);
-        Assert.Equal("BERRY1", Assert.Single((await new LightSessionWebQuery(api.Client).GetSessionsAsync(start, end)).Result).OrgCode);
+        Assert.Equal(["BERRY1"], (await new LightSessionWebQuery(api.Client).GetSessionsAsync(start, end)).Result.Select(s => s.OrgCode).Distinct());
 
         // The newest release for every organisation, or one meant for the caller's.
         var releases = new AppReleaseManifestWebQuery(api.Client, "agrapi");

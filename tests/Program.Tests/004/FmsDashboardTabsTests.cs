@@ -24,7 +24,7 @@ namespace Program.Tests;
 /// The dashboard's tabs rendered with the program's own adapters, registered as Program.cs
 /// registers them, over the farm API stand-in: yesterday's picking session with two pickers on
 /// one 8-hour day, Picker 1 at 10 kg/h and Picker 2 at 20 kg/h, and today's ongoing session of
-/// three workers.
+/// three workers, in place of the seeded sessions, pay-bys, pick rates and weigh-ins.
 /// </summary>
 public class FmsDashboardTabsTests
 {
@@ -34,6 +34,7 @@ public class FmsDashboardTabsTests
     private static async Task<(FarmApiSession Api, BunitContext Context)> StartAsync()
     {
         var api = await FarmApiSession.StartAsync();
+        foreach (var list in new[] { "performanceSessions", "payBys", "pickRates", "weighIns" }) api.StandIns.Api.Seed(list).Clear();
         var session = new PickSession(5, "Block 3 strawberries", Day, "S", "Strawberries", 1, "Home farm", 2, "Picking", null, "",
             [new PickSessionStatsUnit(1, "Strawberry", "", [new PayVariantQuantity(0, "kg", 0)], "Tray", "Punnet", false, 0, 2m, 0)],
             2, new DateTimeOffset(Day.AddHours(8)), new DateTimeOffset(Day.AddHours(16)), false, "award", WorkSourceTable.PickRecord);
