@@ -123,10 +123,7 @@ public static partial class FarmApiHost
             Ok(state.Seed("employers").Where(e => ids.Contains((int)e!["employerId"]!)).ToArray()));
 
         app.MapPost("/work/activity/hosts/snapshot", async (HttpRequest request) =>
-        {
-            var body = await Body(request);
-            return Ok(new { startDate = body["startDate"]?.DeepClone(), endDate = body["endDate"]?.DeepClone(), organisations = state.Organisations(body) });
-        });
+            Ok(ActivitySnapshot(state, await Body(request), Talredex.ReadModels.ReadModelDeliveryMode.Live)));
 
         app.MapPost("/work/timesheets/snapshot", async (HttpRequest request) =>
         {
@@ -225,6 +222,9 @@ public static partial class FarmApiHost
         MapListAndSyncRoutes(app, state);
         MapQueryRoutes(app, state);
         MapSalesRoutes(app, state);
+        MapPerformanceRoutes(app, state);
+        MapHarvestRoutes(app, state);
+        MapDashboardRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;
