@@ -91,8 +91,9 @@ public static partial class FarmApiHost
                 .ToList())));
 
         // Packing punnet movements: a week's and a period's (issued in [start, end)), those
-        // changed since a time and issued since the window start, and those deleted since a time
-        // (protobuf bytes of their guids, as the sync reads them).
+        // changed (or, with no change time, issued) since a time and issued since the window
+        // start, and those deleted since a time (protobuf bytes of their guids, as the sync reads
+        // them).
         app.MapGet("/punnetissue/packingpunnetweek/{weekStart}", (HttpContext context, DateTime weekStart) =>
             Result(Punnets(state, context, weekStart.Date, weekStart.Date.AddDays(7)).ToArray()));
 
@@ -101,7 +102,7 @@ public static partial class FarmApiHost
 
         app.MapGet("/punnetissue/pullchanges/{since}/{offset:double}/{windowStart}", (HttpContext context, DateTime since, double offset, DateTime windowStart) =>
             Result(Punnets(state, context, windowStart, DateTime.MaxValue)
-                .Where(p => DateTimeOffset.Parse((string)p["modifiedAt"]!) >= new DateTimeOffset(since, TimeSpan.FromHours(offset))).ToArray()));
+                .Where(p => (p["modifiedAt"] is JsonNode modified ? DateTimeOffset.Parse((string)modified!) : (DateTime)p["issuedAt"]!) >= new DateTimeOffset(since, TimeSpan.FromHours(offset))).ToArray()));
 
         app.MapGet("/punnetissue/deletions/{since}/{offset:double}", (HttpContext context, DateTime since, double offset) =>
             Results.Json(Utils.GetSerializer(SerializationMethod.Protobuf).Serialize(Rows(state, context, "packingPunnetDeletions")
@@ -240,8 +241,9 @@ public static partial class FarmApiHost
         };
     }
 
+    /// <summary>The farm's rows of a seed list: those of its orgCode, and those that carry none.</summary>
     static IEnumerable<JsonObject> Rows(FarmApiState state, HttpContext context, string name) =>
-        state.Seed(name).Select(r => r!.AsObject()).Where(r => Same(r["orgCode"], FarmOf(context)));
+        state.Seed(name).Select(r => r!.AsObject()).Where(r => r["orgCode"] is null || Same(r["orgCode"], FarmOf(context)));
 
     /// <summary>The farm's timesheets (deleted or not) whose work date is in [start, end) by the client's clock.</summary>
     static IEnumerable<JsonObject> Timesheets(FarmApiState state, HttpContext context, DateTimeOffset start, DateTimeOffset end, bool deleted) =>

@@ -60,7 +60,7 @@ public class FarmAppSyncRoundTests
         var palletFactory = new PalletDataFactory(dbPath, apiClient, logger, backgroundOffline, backgroundRefresh, TimeSpan.FromDays(365 * 2), TimeSpan.FromDays(365 * 2), "BERRY1");
         var (pallets, palletSyncer) = palletFactory.Create(new PrePostFailMediator("BERRY1", "grower@farm.test", "office", logger), null!, () => null!);
         var sales = new MemorySaleStore();
-        var saleSyncer = new SaleSyncSlave(new SaleLocalQuery(new CentralSaleWebQuery(apiClient), sales), backgroundOffline, backgroundRefresh, "Sales");
+        var saleSyncer = new SaleSyncSlave(new SaleLocalQuery(new CentralSaleWebQuery(apiClient), sales, new CustomerWebQuery(apiClient)), backgroundOffline, backgroundRefresh, "Sales");
 
         var master = new PolicySyncMaster(
         [
@@ -98,7 +98,7 @@ public class FarmAppSyncRoundTests
             Assert.Equal([(31, true), (32, false)], (await employeeStore.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
             Assert.Equal([301, 302], (await timesheetStore.GetAllAsync()).Select(a => a.SequenceId).Order());
             Assert.Equal(302, await timesheetStore.GetSyncVersionAsync());
-            Assert.Equal([101, 102], (await trayStore.GetAllAsync()).Select(a => a.SequenceNumber ?? 0).Order());
+            Assert.Equal([101, 102, 103, 104, 104], (await trayStore.GetAllAsync()).Select(a => a.SequenceNumber ?? 0).Order());
             Assert.Equal([100, 101], (await blocks.GetAllAsync()).Select(a => a.BlockId).Order());
             Assert.Equal([90001, 90002], (await pallets.GetAllAsync()).Select(a => a.CentralNumber ?? 0).Order());
             Assert.Equal("INV-5001", Assert.Single(sales.GetAll()).InvoiceNumber);

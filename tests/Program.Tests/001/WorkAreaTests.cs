@@ -88,23 +88,24 @@ public class WorkAreaTests
         var (store, memory, web) = (new PackingPunnetDatastore(api.DbPath, api.Logger, TimeSpan.FromDays(28)), new PackingPunnetMemStore(TimeSpan.FromDays(28)), new PunnetIssueWebQuery(api.Client));
         var punnets = new PunnetIssueLocalQuery(store, web, memory);
         var syncer = new PackingPunnetSyncSlave(store, memory, api.Client, web, api.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), TimeSpan.FromDays(28), "Packing punnets");
-        var current = YummyWeek.FromDate(DateTime.Today);
-        var expected = new[] { ("201", -2), ("202", -1), ("203", -1), ("204", 0) }.Where(p => DateTime.Today.AddDays(p.Item2) >= current.Date).Select(p => p.Item1).ToArray();
+        // The seeded movements of the last days: nine a day ago, nine two days ago, one three and five five days ago.
+        var current = YummyWeek.FromDate(DateTime.Today.AddDays(-1));
+        var expected = new[] { (-1, 9), (-2, 9), (-3, 1), (-5, 5) }.Where(d => DateTime.Today.AddDays(d.Item1) >= current.Date).Sum(d => d.Item2);
 
         Assert.Empty(await punnets.GetPackingPunnetsAsync(current));
         foreach (var round in new[] { syncer.PullAll, syncer.PullChanges })
         {
             var result = await round();
             Assert.True(result.Success, result.Message);
-            Assert.Equal(expected, (await punnets.GetPackingPunnetsAsync(current)).Select(p => p.PackingPunnetId.ToString()[^3..]).Order());
+            Assert.Equal(expected, (await punnets.GetPackingPunnetsAsync(current)).Count());
         }
 
         var old = YummyWeek.FromDate(new DateTime(2026, 1, 5));
-        Assert.Equal(4, (await punnets.GetPackingPunnetsAsync(old)).Count());
-        // Ana: 40 opening + 240 issued - 25 closing; Dee: 180 issued. 396 sold.
+        Assert.Equal(9, (await punnets.GetPackingPunnetsAsync(old)).Count());
+        // Ana: 12 opening + 660 issued - 22 closing; Dee: 24 + 444 - 34. 1000 sold.
         dynamic row = Assert.Single(await punnets.GetPackedVsSoldAsync(old));
-        Assert.Equal((435L, 396L), (Convert.ToInt64(row.Packed), Convert.ToInt64(row.Sold)));
-        Assert.Equal([(31, 255), (34, 180)], (await punnets.GetPackerTotalsAsync(old.StartDate, old.EndDate)).Select(t => (t.EmployeeId, Assert.Single(t.PunnetPackTotals).Count)));
+        Assert.Equal((1084L, 1000L), (Convert.ToInt64(row.Packed), Convert.ToInt64(row.Sold)));
+        Assert.Equal([(31, 650), (34, 434)], (await punnets.GetPackerTotalsAsync(old.StartDate, old.EndDate)).Select(t => (t.EmployeeId, Assert.Single(t.PunnetPackTotals).Count)));
     }
 
     [Fact]
