@@ -17,6 +17,8 @@ internal static class NorraRelTestHost
 {
     public static BunitContext Create(TestWorkspaceSession session, params OrgSumm[] organisations)
     {
+        // The pages wait on the stand-ins over HTTP: on a busy machine that takes longer than bUnit's 1 s default.
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         var context = new BunitContext();
         context.JSInterop.Mode = JSRuntimeMode.Loose;
         context.Services.AddNorraRelWorkModule();
