@@ -540,6 +540,10 @@ namespace Yummy.Client
                             return ResultMessage<TResult>.Fail(results.Message);
                         }
                     }
+                    else if (serializationMethod == SerializationMethod.SystemTextJson)
+                    {
+                        return ResultMessage<TResult>.Succeed(System.Text.Json.JsonSerializer.Deserialize<TResult>(message, new System.Text.Json.JsonSerializerOptions(System.Text.Json.JsonSerializerDefaults.Web)));
+                    }
                 }
 
                 logger.Error(path + " " + response.ReasonPhrase);

@@ -247,6 +247,7 @@ public static partial class FarmApiHost
         MapWorkerAndWorkplaceRoutes(app, state);
         MapListAndSyncRoutes(app, state);
         MapQueryRoutes(app, state);
+        MapPeopleRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;

@@ -1,5 +1,6 @@
 using Talredex;
 using Yummy.Central;
+using Yummy.Employees;
 using Yummy.Client.Cloud;
 using Yummy.Logging;
 using Yummy.Types;
@@ -8,9 +9,10 @@ namespace Yummy.Client.Azure;
 
 /// <summary>
 /// Employee photos in the organisation's photo blob storage: one blob per employee and image size,
-/// named by the employee id and the size's postfix ("31.jpg", "31-face.jpg").
+/// named by the employee id and the size's postfix ("31.jpg", "31-face.jpg"). It stores each uploaded
+/// photo sent on the message stream.
 /// </summary>
-public class EmployeeAzureClient : AzureBlobClientBase
+public class EmployeeAzureClient : AzureBlobClientBase, IAsyncMessageConsumer<UploadEmployeePhotoOperation>
 {
     public EmployeeAzureClient(string connectionString, string organisationCode, ILoggerFacade logger)
         : base(organisationCode, connectionString, "-photos", logger)
@@ -24,6 +26,15 @@ public class EmployeeAzureClient : AzureBlobClientBase
     public Task<ResultMessage<byte[]>> GetFace(int employeeId) => DownloadPhoto(employeeId, ImageSize.Face);
 
     public Task<ResultMessage<byte[]>> GetPhoto(int employeeId) => DownloadPhoto(employeeId, ImageSize.HD);
+
+    /// <summary>
+    /// A failed upload throws, so the send that carried the photo reports the failure.
+    /// </summary>
+    public async Task ConsumeAsync(IEnvelope<UploadEmployeePhotoOperation> message)
+    {
+        var stored = await UploadBlobAsync(PhotoBlobName(message.TBody.EmployeeId, message.TBody.Size), message.TBody.Blob);
+        if (!stored.Success) throw new InvalidOperationException(stored.Message);
+    }
 
     public override Task<ResultMessage> UpdateConnectionsAsync(Connections connections)
     {

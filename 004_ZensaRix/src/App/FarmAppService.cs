@@ -346,7 +346,9 @@ namespace ZensaRix.App
 
             var employeeStore = new EmployeeDataStore(dbPath, logger);
             var employeeMemory = new EmployeeMemoryStore();
-            var employees = new EmployeeLocalQuery(employeeStore, employeeMemory, new EmployeeWebQuery(apiClient), null);
+            var employeePhotos = new Yummy.Client.Azure.EmployeeAzureClient(connectionManager.Connections.Get(ConnectionKeys.AzurePhotoBlobStorage), organisation.Code, logger);
+            messageStream.Subscribe<UploadEmployeePhotoOperation>(employeePhotos);
+            var employees = new EmployeeLocalQuery(employeeStore, employeeMemory, new EmployeeWebQuery(apiClient), employeePhotos);
             messageStream.Subscribe<DeactivateEmployeeCommand>(employees);
             messageStream.Subscribe<EmployeeActivatedEvent>(employees);
             messageStream.Subscribe<ExpressEmployeeCreatedOperation>(employees);

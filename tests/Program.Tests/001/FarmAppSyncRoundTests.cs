@@ -95,7 +95,7 @@ public class FarmAppSyncRoundTests
             Assert.Equal(["L", "M"], (await sizeStore.GetAllAsync()).Select(a => a.Id).Order());
             Assert.Equal(4999, Assert.Single(await trayDefStore.GetAllAsync()).RangeEnd);
             Assert.Equal(["Picking", "Pruning"], (await activityStore.GetAllAsync()).Select(a => a.Description).Order());
-            Assert.Equal([(31, true), (32, false)], (await employeeStore.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
+            Assert.Equal([(31, true), (32, false), (33, true), (34, true)], (await employeeStore.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
             Assert.Equal([301, 302], (await timesheetStore.GetAllAsync()).Select(a => a.SequenceId).Order());
             Assert.Equal(302, await timesheetStore.GetSyncVersionAsync());
             Assert.Equal([101, 102], (await trayStore.GetAllAsync()).Select(a => a.SequenceNumber ?? 0).Order());

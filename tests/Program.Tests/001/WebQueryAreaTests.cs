@@ -36,7 +36,7 @@ public class WebQueryAreaTests
         var unknownRun = await punnets.GetPayRunStateAsync(YummyWeek.FromDate(new DateTime(2026, 3, 2)));
         var weather = await new WeatherWebQuery(api.Client).GetMonthAsync(2026, 1);
 
-        Assert.Equal(new[] { "Ana", "Ben" }, employees.Select(a => a.FirstName));
+        Assert.Equal(new[] { "Ana", "Ben", "Cal", "Dee" }, employees.Select(a => a.FirstName));
         var day = Assert.Single(picking);
         Assert.Equal(("North block", "B", 420.5m), (day.LocationName, day.DivisionCode, Assert.Single(day.UnitStats).KgsPicked));
         Assert.Equal(2, paygCount);

@@ -16,10 +16,14 @@ public record EmployeeAccount(
     DateTime? ClosingDate,
     bool IsClosed,
     DateTimeOffset ModifiedAt,
-    int? PayslipId)
+    int? PayslipId,
+    EmployeeAccountTransaction[]? Transactions = null)
 {
-    /// <summary>The repayments payslips have taken off the account, as the server lists them.</summary>
-    public EmployeeAccountTransaction[] Transactions { get; init; } = [];
+    /// <summary>
+    /// The repayments payslips have taken off the account, as the server lists them; a parameter
+    /// too, so that the server's protobuf list (every member a constructor parameter) can be read.
+    /// </summary>
+    public EmployeeAccountTransaction[] Transactions { get; init; } = Transactions ?? [];
 }
 
 /// <summary>

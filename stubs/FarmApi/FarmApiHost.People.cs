@@ -1,0 +1,796 @@
+// Stands in for the farm REST API's people paths that 001's employee, employee report, donga, tag
+// number and BSB queries and 004's Fms* Blazor adapters call for the People screens: an employee's
+// full record, last worked days, visas, tax tables, second-visa days, work days, accounts,
+// employment history, leave, worker farms, searches and hour reports; dongas with their occupants
+// and rent; tag numbers and BSBs; the six people groups and their counts and the super fund
+// catalogue; the host pay and employment timeline checks; and the employment workspace's hosts,
+// cohorts, candidates and previews. Each answers from seed/people.json and the shared seed (the
+// employee summaries, contractors, employments and activities), for the farm the path names, in the
+// shape its caller reads. It also applies the commands these pages read back: a Fast ID's local
+// employee, the group fixes and super fund changes, the workspace's queued employment changes and
+// the repair of a linked Host's employment and pay.
+using System.Globalization;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Talredex;
+using IResult = Microsoft.AspNetCore.Http.IResult;
+using Talredex.Worker;
+using Talredex.Workplace;
+using Talredex.Workplace.Employment;
+using Yummy.Employees;
+using Yummy.Employees.Employment;
+using Yummy.Employees.Groups;
+using Yummy.Payroll;
+using Yummy.Serialisation;
+using Yummy.Types;
+
+namespace FarmApi;
+
+public static partial class FarmApiHost
+{
+    static readonly JsonSerializerOptions Web = new(JsonSerializerDefaults.Web);
+
+    static void MapPeopleRoutes(WebApplication app, FarmApiState state)
+    {
+        // --- Employee records (001 EmployeeWebQuery) ---
+        app.MapGet("/employee/employeedto/{id:int}", (HttpContext context, int id) =>
+            Results.Json(People(state, FarmOf(context)).FirstOrDefault(e => Id(e) == id) is { } e ? Dto(state, FarmOf(context), e) : null));
+
+        app.MapPost("/employee/employeedtos", (HttpContext context, [Microsoft.AspNetCore.Mvc.FromBody] int[] ids) =>
+            Result(People(state, FarmOf(context)).Where(e => ids.Contains(Id(e))).Select(e => Dto(state, FarmOf(context), e)).ToArray()));
+
+        // The contractor's employees who worked in the pay week.
+        app.MapGet("/employee/dtosforcontractor/{contractorId:int}/{year:int}/{week:int}", (HttpContext context, int contractorId, int year, int week) =>
+        {
+            var (org, pay) = (FarmOf(context), new YummyWeek(year, week));
+            return Results.Json(People(state, org)
+                .Where(e => (int?)e["contractorId"] == contractorId && WorkDays(state, org, Id(e)).Any(d => Day(d) >= pay.StartDate && Day(d) <= pay.EndDate))
+                .Select(e => Dto(state, org, e)).ToArray());
+        });
+
+        app.MapGet("/employee/lastworked", (HttpContext context) =>
+            Proto(People(state, FarmOf(context)).Select(e => new LastWorkedInfo(Id(e), LastWorked(state, FarmOf(context), Id(e)))).ToList()));
+
+        // Every active employee holding a visa; the screens pick those close to expiry.
+        app.MapGet("/employee/expiringvisas", (HttpContext context) =>
+            Result(People(state, FarmOf(context)).Where(e => (bool)e["isActive"]! && e["visaExpiry"] is not null)
+                .Select(e => new WorkerVisaInfo(Id(e), StartOf(state, FarmOf(context), Id(e)), LastWorked(state, FarmOf(context), Id(e)), (DateTime)e["visaExpiry"]!)).ToArray()));
+
+        app.MapGet("/employee/taxtypes", () =>
+            Proto(state.Seed("taxTableTypes").Select(t => new TaxTableType((string)t!["taxType"]!, (string)t["description"]!)).ToList()));
+
+        // A working holiday maker's days worked since starting, towards a second visa.
+        app.MapGet("/employee/secondvisa/{id:int}", (HttpContext context, int id) =>
+        {
+            var org = FarmOf(context);
+            if (People(state, org).FirstOrDefault(e => Id(e) == id) is not { } e) return Fail($"Employee {id} not found");
+            if ((string?)e["taxType"] != TaxTableType.WorkingHolidayMaker) return Fail($"Employee {id} is not a working holiday maker");
+            var days = WorkDays(state, org, id).Select(Day).Distinct().ToArray();
+            var start = StartOf(state, org, id) ?? (days.Length == 0 ? DateTime.Today : days.Min());
+            return Result(new SecondVisaWorkSummary(start, DateTime.Today, days.Count(d => d >= start && d <= DateTime.Today), id));
+        });
+
+        app.MapGet("/employee/workdays/{id:int}", (HttpContext context, int id) =>
+            Proto(WorkDays(state, FarmOf(context), id).Select(d => new EmployeeWorkDay(id, Day(d), (int)d["activityId"]!, ActivityName(state, (int)d["activityId"]!), (decimal)d["hoursWorked"]!)).ToList()));
+
+        app.MapGet("/employee/accounts/{id:int}", (HttpContext context, int id) =>
+            Proto(Rows(state, "employeeAccounts", FarmOf(context)).Where(a => Id(a) == id).Select(a => a.Deserialize<EmployeeAccount>(Web)!).ToList()));
+
+        app.MapGet("/employee/employmenthistory/{id:int}", (HttpContext context, int id) =>
+        {
+            var org = FarmOf(context);
+            return Proto(new EmploymentHistory(
+                Periods(state, org, id).Select(p => new EmploymentRecord(id, (int)p["contractorId"]!, (int?)p["employerId"] ?? 0, (DateTime)p["startDate"]!, (DateTime?)p["terminationDate"])).ToArray(),
+                Transitions(state, org, id).Select(t => new EmploymentVars(id, (DateTime)t["effectiveDate"]!, (string)t["taxType"]!, (string)t["employmentBasis"]!, (string)t["classificationLevel"]!, (decimal?)t["hourlyRateBase"])).ToArray()));
+        });
+
+        app.MapGet("/employee/accruals/{id:int}", (HttpContext context, int id) =>
+            Proto(Accruals(state, FarmOf(context), id).ToList()));
+
+        // Each entitlement's balance, what was accrued and what was taken, from the accruals.
+        app.MapGet("/employee/entitlements/{id:int}", (HttpContext context, int id) =>
+            Proto(Accruals(state, FarmOf(context), id).GroupBy(a => (a.ContractorId, a.EntitlementTypeId)).Select(g => new PayeeEntitlementDisplay(id, g.Key.ContractorId, g.Key.EntitlementTypeId,
+                EntitlementType.GetEntitlements().First(t => t.Id == g.Key.EntitlementTypeId).Description, g.Sum(a => a.Quantity), g.Where(a => a.Quantity > 0).Sum(a => a.Quantity), g.Where(a => a.Quantity < 0).Sum(a => a.Quantity)))
+                .OrderBy(e => e.Description).ToList()));
+
+        // The farms where the worker is employed, from the worker's workplaces.
+        app.MapGet("/employee/workerfarms/{workerId:long}", (long workerId) =>
+            Results.Json(state.Seed("employments").Where(e => (long)e!["workerId"]! == workerId).SelectMany(e => e!["workplaces"]!.AsArray())
+                .Select(w => new { farmCode = (string?)w!["organisationCode"], farmShortCode = (string?)w["orgShortCode"], employeeId = ((int)w["localEmployeeId"]!).ToString() }).ToArray()));
+
+        // The employees who worked in the period, at the activity when one is named.
+        app.MapGet("/employee/search/{start:datetime}/{end:datetime}/{activityId:int?}", (HttpContext context, DateTime start, DateTime end, int? activityId) =>
+            Result(Rows(state, "employeeWorkDays", FarmOf(context))
+                .Where(d => Day(d) >= start && Day(d) <= end && (activityId is null || (int)d["activityId"]! == activityId)).Select(Id).Distinct().Order().ToArray()));
+
+        app.MapGet("/people/employment/employees/{id:int}/deep-scan", (HttpContext context, int id) =>
+            People(state, FarmOf(context)).FirstOrDefault(e => Id(e) == id) is { } e ? Results.Json(DeepScan(state, FarmOf(context), e)) : Results.NotFound());
+
+        // --- Employee reports (001 EmployeeReportWebQuery) ---
+        // Hours each employee worked in the days up to the date, against the hour limit.
+        app.MapGet("/employeereport/accumulatedhours/{asOf:datetime}/{hourLimit:int}/{days:int}", (HttpContext context, DateTime asOf, int hourLimit, int days) =>
+        {
+            var org = FarmOf(context);
+            var windowStart = asOf.AddDays(1 - days);
+            return Proto(People(state, org).Select(e => (Employee: e, Days: WorkDays(state, org, Id(e)).Where(d => Day(d) >= windowStart && Day(d) <= asOf).ToArray()))
+                .Where(x => x.Days.Length > 0).Select(x =>
+                {
+                    var all = WorkDays(state, org, Id(x.Employee)).Where(d => Day(d) <= asOf).Select(Day).ToArray();
+                    var start = StartOf(state, org, Id(x.Employee)) ?? all.Min();
+                    var hours = x.Days.Sum(d => (decimal)d["hoursWorked"]!);
+                    return new AccumulatedHoursRecord(Id(x.Employee), Name(x.Employee), ContractorName(state, org, (int)x.Employee["contractorId"]!), start, all.Max(), Monday(all.Min()),
+                        (asOf - start).Days, x.Days.Select(Day).Distinct().Count(), windowStart, asOf, 0, hours, hours, Math.Round(hours / hourLimit, 4), Math.Round(hours / days, 4));
+                }).ToList());
+        });
+
+        // Each active employee's pay conditions on the date and the hourly rate they give.
+        app.MapGet("/employeereport/payvars/{asOf:datetime}", (HttpContext context, DateTime asOf) =>
+        {
+            var org = FarmOf(context);
+            return Result(People(state, org).Where(e => (bool)e["isActive"]!).Select(e => (Employee: e, Pay: Transitions(state, org, Id(e)).LastOrDefault(t => (DateTime)t["effectiveDate"]! <= asOf)))
+                .Where(x => x.Pay is not null).Select(x =>
+                {
+                    var level = (string)x.Pay!["classificationLevel"]!;
+                    var basis = (string)x.Pay["employmentBasis"]!;
+                    var awardBase = (decimal)state.Seed("classificationRates").First(r => (string?)r!["classificationLevel"] == level)!["hourlyRateBase"]!;
+                    var custom = (decimal?)x.Pay["hourlyRateBase"];
+                    var loading = basis == "C" ? 1.25m : 1m;
+                    return new EmployeePayVarsReport(Id(x.Employee), Name(x.Employee), ContractorName(state, org, (int)x.Employee["contractorId"]!), StartOf(state, org, Id(x.Employee)) ?? (DateTime)x.Pay["effectiveDate"]!,
+                        WorkDays(state, org, Id(x.Employee)).Where(d => Day(d) <= asOf).Select(Day).Distinct().Count(), null, (string)x.Pay["taxType"]!, basis, level, (DateTime)x.Pay["effectiveDate"]!,
+                        custom ?? awardBase, Math.Round((custom ?? awardBase) * loading, 2), Math.Round(awardBase * loading, 2), custom, asOf);
+                }).ToArray());
+        });
+
+        // Hours per employee and week (from Monday): hourly and piecework, beyond 38 as overtime.
+        app.MapPost("/employeereport/weeklyhours/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end, [Microsoft.AspNetCore.Mvc.FromBody] int[] ids) =>
+        {
+            var org = FarmOf(context);
+            return Result(People(state, org).Where(e => ids.Contains(Id(e))).SelectMany(e => WorkDays(state, org, Id(e)).Where(d => Day(d) >= start && Day(d) <= end)
+                .GroupBy(d => Monday(Day(d))).OrderBy(g => g.Key).Select(g =>
+                {
+                    var piece = g.Where(d => IsPiecework(state, (int)d["activityId"]!)).Sum(d => (decimal)d["hoursWorked"]!);
+                    var total = g.Sum(d => (decimal)d["hoursWorked"]!);
+                    return new EmployeeWeeklyHoursRecord(Id(e), Name(e), ContractorName(state, org, (int)e["contractorId"]!), g.Key, total, total - piece, piece, Math.Max(0, total - 38));
+                })).ToArray());
+        });
+
+        // --- Tag numbers and BSBs ---
+        app.MapGet("/tagnumber", (HttpContext context) =>
+            Results.Json(Rows(state, "tagNumbers", FarmOf(context)).Select(t => new Yummy.Work.TagNumber((int)t["id"]!, (int)t["number"]!, Id(t), (string)t["region"]!)).ToArray()));
+
+        // The bank's code for a BSB (digits only, so "062-000" is "062000"), or "Invalid".
+        app.MapGet("/bsb/validate/{bsb}", (string bsb) =>
+        {
+            var digits = new string(bsb.Where(char.IsAsciiDigit).ToArray());
+            return Results.Json((string?)state.Seed("bsbTable").FirstOrDefault(b => (string?)b!["bsb"] == digits)?["bank"] ?? "Invalid");
+        });
+
+        // --- Dongas (001 DongasWebQuery) ---
+        app.MapGet("/donga/", (HttpContext context) =>
+            Results.Json(Rows(state, "dongas", FarmOf(context)).Select(d => d.Deserialize<Donga>(Web)).ToList()));
+
+        app.MapGet("/donga/occupancy/employee/{id:int}", (HttpContext context, int id) =>
+            Results.Json(Occupancy(state, FarmOf(context)).Where(o => o.PersonId == id).FirstOrDefault(o => o.UnassignedAt is null)));
+
+        app.MapGet("/donga/occupancy/employee/{id:int}/previous", (HttpContext context, int id) =>
+            Results.Json(Occupancy(state, FarmOf(context)).Where(o => o.PersonId == id && o.UnassignedAt is not null).OrderByDescending(o => o.AssignedAt).ToList()));
+
+        app.MapGet("/donga/{id:int}/occupants", (HttpContext context, int id) =>
+        {
+            var occupants = Occupancy(state, FarmOf(context)).Where(o => o.DongaId == id && o.UnassignedAt is null).Select(o => o.PersonId).ToHashSet();
+            return Results.Json(state.Seed("employeeSummaries").Where(e => occupants.Contains(Id(e!))).ToArray());
+        });
+
+        app.MapGet("/donga/occupancy/overview", (HttpContext context) =>
+            Results.Json(Occupancy(state, FarmOf(context)).Where(o => o.UnassignedAt is null).ToList()));
+
+        // What each current occupant owes: a week's rent for each week begun since moving in, less
+        // the rent taken from pay.
+        app.MapGet("/donga/rent/current", (HttpContext context) =>
+            Results.Json(Occupancy(state, FarmOf(context)).Where(o => o.UnassignedAt is null)
+                .Select(o => new RentInfoRecord(o.PersonId, RentWeeks(state, FarmOf(context), o).LastOrDefault()?.Owing ?? 0)).ToList()));
+
+        app.MapGet("/donga/rent/audit/{id:int}", (HttpContext context, int id) =>
+            Results.Json(Occupancy(state, FarmOf(context)).Where(o => o.PersonId == id && o.UnassignedAt is null).SelectMany(o => RentWeeks(state, FarmOf(context), o)).ToList()));
+
+        // --- People groups (004 FmsWebGroupSource, FmsWebGroupBadgeQuery, FmsPeopleGroupFundEditor) ---
+        app.MapGet("/people/groups/counts", (HttpContext context, string ids) =>
+            Results.Json(ids.Split(',', StringSplitOptions.RemoveEmptyEntries).Where(id => GroupRows(state, FarmOf(context), id, DefaultGroupWindow(id)) is not null)
+                .Select(id => new PeopleGroupBadge(id, GroupRows(state, FarmOf(context), id, DefaultGroupWindow(id))!.Count, DateTimeOffset.Now)).ToList()));
+
+        app.MapGet("/people/groups/{groupId}", (HttpContext context, string groupId, DateTime? from, DateTime? to) =>
+            GroupRows(state, FarmOf(context), groupId, (from, to)) is { } rows ? Results.Json(new { rows, statusMessage = (string?)null }) : Results.NotFound());
+
+        app.MapGet("/super/funds/search", (string? text, int? max) =>
+            Results.Json(state.Seed("superFundCatalogue").Select(f => f.Deserialize<Talredex.Super.SuperFundCatalogRow>(Web)!)
+                .Where(f => string.IsNullOrWhiteSpace(text) || f.Usi.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase) || (f.Name ?? "").Contains(text.Trim(), StringComparison.OrdinalIgnoreCase))
+                .OrderBy(f => f.Name).Take(max ?? 20).ToList()));
+
+        // --- Host pay differences: the linked Hosts, and each Host employee whose pay differs from Home ---
+        app.MapGet("/people/groups/host-pay-discrepancies/hosts", (HttpContext context, DateTime from, DateTime to) =>
+            Results.Json(new HostPayHostListPayload(Hosts(state, FarmOf(context)).Select(h => new HostPayHostOption(h.Code, h.Name, h.EmployerIds.Length)).ToList())));
+
+        app.MapGet("/people/groups/host-pay-discrepancies/host-counts", (HttpContext context, DateTime from, DateTime to) =>
+            Results.Json(new HostPayHostCountPayload(Hosts(state, FarmOf(context))
+                .Select(h => new HostPayHostCount(h.Code, HostPayRows(state, FarmOf(context), h.Code, from, to).Select(r => r.EmployeeId).Distinct().Count(), DateTimeOffset.Now)).ToList())));
+
+        app.MapGet("/people/groups/host-pay-discrepancies", (HttpContext context, string host, DateTime from, DateTime to) =>
+            Results.Json(new PeopleGroupListPayload<HostPayDiscrepancyRow>(HostPayRows(state, FarmOf(context), host, from, to))));
+
+        // --- Employment timeline issues of this farm and its linked Hosts ---
+        app.MapGet("/people/groups/employment-timeline-issues/scopes", (HttpContext context, DateTime from, DateTime to) =>
+            Results.Json(new EmploymentAlignmentScopeListPayload(Scopes(state, FarmOf(context))
+                .Select(s => new EmploymentAlignmentScopeOption(s.Code, s.Name, s.Code == FarmOf(context), s.EmployerIds.Length)).ToList())));
+
+        app.MapGet("/people/groups/employment-timeline-issues/scope-counts", (HttpContext context, DateTime from, DateTime to) =>
+            Results.Json(new EmploymentAlignmentScopeCountPayload(Scopes(state, FarmOf(context))
+                .Select(s => new EmploymentAlignmentScopeCount(s.Code, TimelineIssues(state, s.Code, from, to).Count, DateTimeOffset.Now)).ToList())));
+
+        app.MapGet("/people/groups/employment-timeline-issues", (HttpContext context, string scopeCode, DateTime from, DateTime to) =>
+            Scopes(state, FarmOf(context)).Any(s => s.Code == scopeCode)
+                ? Results.Json(new PeopleGroupListPayload<EmploymentTimelineIssueRow>(TimelineIssues(state, scopeCode, from, to)))
+                : Results.Json(new PeopleGroupListPayload<EmploymentTimelineIssueRow>([], $"{scopeCode} is not linked to this farm.")));
+
+        // --- Employment workspace (004 FmsEmploymentWorkspaceSource) ---
+        app.MapGet("/people/employment/host-allocation/options", (HttpContext context) =>
+        {
+            var org = FarmOf(context);
+            return Results.Json(new HostAllocationOptionsPayload(Hosts(state, org).Select(h => new HostAllocationHostOption(h.Code, h.Name, h.EmployerIds,
+                People(state, org).Count(e => HostEmployee(state, h.Code, e) is not null), HomeGaps(state, org, h.Code, DateTime.MinValue).Count)).ToList(), null, org));
+        });
+
+        app.MapPost("/people/employment/host-allocation/cohort", async (HttpContext context) =>
+        {
+            var request = (await context.Request.ReadFromJsonAsync<HostAllocationCohortRequest>(Web))!;
+            return Results.Json(new HostAllocationCohortPayload(Cohort(state, FarmOf(context), request), request.From, DateTime.Today));
+        });
+
+        app.MapPost("/people/employment/host-allocation/preview", async (HttpContext context) =>
+        {
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<HostAllocationPreviewRequest>(Web))!);
+            var target = request.Cohort.TargetHostOrganisationCode ?? "";
+            var candidates = Cohort(state, org, request.Cohort with { From = DateTime.MinValue, RequireRecentActivity = false });
+            return Results.Json(new HostAllocationPreviewPayload(org, target, request.Employees.Select(s => AllocationPreview(state, org, target, request.EmploymentStartDate, s, candidates.FirstOrDefault(c => c.HomeEmployeeId == s.HomeEmployeeId))).ToList()));
+        });
+
+        app.MapGet("/people/employment/host-allocation/home-gaps/counts", (HttpContext context, DateTime from) =>
+            Results.Json(new HostAllocationHomeGapCountsPayload(Hosts(state, FarmOf(context)).Select(h => (h.Code, Gaps: HomeGaps(state, FarmOf(context), h.Code, from))).Select(h =>
+                new HostAllocationHomeGapCount(h.Code, h.Gaps.Count, h.Gaps.Count(g => g.Kinds.Contains(HostAllocationHomeGapKind.MissingCentralLink)),
+                    h.Gaps.Count(g => g.Kinds.Contains(HostAllocationHomeGapKind.MissingHomeEmployee)), h.Gaps.Count(g => g.Kinds.Contains(HostAllocationHomeGapKind.MissingWorkerId)), 0)).ToList(), DateTime.Now)));
+
+        app.MapGet("/people/employment/host-allocation/home-gaps/{host}", (HttpContext context, string host, DateTime from) =>
+            Results.Json(new HostAllocationHomeGapScanPayload(host, HomeGaps(state, FarmOf(context), host, from), DateTime.Now)));
+
+        app.MapGet("/people/employment/bulk/options", (HttpContext context) =>
+        {
+            var org = FarmOf(context);
+            return Results.Json(new EmploymentBulkOptionsPayload(Contractors(state, org).Select(c => new EmploymentBulkContractorOption((int)c["contractorId"]!, (string)c["contractorName"]!, (int?)c["employerId"], (bool?)c["archived"] ?? false,
+                Rows(state, "employeeWorkDays", org).Where(d => (int?)d["contractorId"] == (int)c["contractorId"]!).Select(Day).DefaultIfEmpty().Max() is var last && last != default ? last : null,
+                People(state, org).Where(e => (int?)e["contractorId"] == (int)c["contractorId"]!).Select(e => Created(e).Date).DefaultIfEmpty().Max() is var made && made != default ? made : null)).ToList()));
+        });
+
+        app.MapGet("/people/employment/bulk/candidates", (HttpContext context, EmploymentBulkCohort cohort, DateTime from, string? sourceContractorId) =>
+            Results.Json(new EmploymentBulkCandidatesPayload(BulkCandidates(state, FarmOf(context), cohort, from, IntOrNull(sourceContractorId), null))));
+
+        app.MapGet("/people/employment/bulk/conditions/candidates", (HttpContext context, DateTime periodFrom, DateTime periodThrough, DateTime effectiveDate, string? sourceContractorId) =>
+            Results.Json(new EmploymentConditionsCandidatesPayload(ConditionsCandidates(state, FarmOf(context), periodFrom, periodThrough, effectiveDate, IntOrNull(sourceContractorId)), periodFrom, periodThrough, effectiveDate)));
+
+        app.MapPost("/people/employment/bulk/preview", async (HttpContext context) =>
+        {
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentBulkPreviewRequest>(Web))!);
+            var target = Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == request.TargetContractorId);
+            if (target is null) return Results.Json(new EmploymentBulkPreviewPayload([], $"Contractor {request.TargetContractorId} not found."));
+            return Results.Json(new EmploymentBulkPreviewPayload(BulkCandidates(state, org, request.Cohort, request.From, request.SourceContractorId, request.EmployeeIds).Select(c =>
+            {
+                var pay = PayAt(state, org, c.EmployeeId, request.StartDate) ?? new EmploymentPaySetup((string?)Person(state, org, c.EmployeeId)["taxType"] ?? "res", "C", "Level 1");
+                var already = c.CurrentContractorId == request.TargetContractorId && c.CurrentEmploymentStartDate <= request.StartDate;
+                List<string> blockers = c.CurrentEmploymentStartDate > request.StartDate ? [$"Current employment starts {c.CurrentEmploymentStartDate:d MMM yyyy}, after the new start."] : [];
+                return new EmploymentBulkPreviewItem(c.EmployeeId, c.DisplayName, c.CurrentContractorId, c.CurrentContractorName ?? "", request.TargetContractorId, (string)target["contractorName"]!, (int?)target["employerId"],
+                    request.StartDate, pay.TaxType, pay.EmploymentBasis, pay.ClassificationLevel, pay.HourlyRateBase, !already && blockers.Count == 0, already,
+                    already ? $"Already employed under {target["contractorName"]}." : $"Begin under {target["contractorName"]} from {request.StartDate:d MMM yyyy}.", blockers);
+            }).ToList()));
+        });
+
+        app.MapPost("/people/employment/bulk/termination/preview", async (HttpContext context) =>
+        {
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentTerminationPreviewRequest>(Web))!);
+            return Results.Json(new EmploymentTerminationPreviewPayload(BulkCandidates(state, org, request.Cohort, request.From, request.SourceContractorId, request.EmployeeIds).Select(c =>
+            {
+                var period = Periods(state, org, c.EmployeeId).LastOrDefault();
+                var end = request.TerminationDate ?? LastWorked(state, org, c.EmployeeId) ?? DateTime.Today;
+                List<string> blockers = period is null ? ["No employment to end."] : (DateTime)period["startDate"]! > end ? ["Termination is before the employment starts."] : [];
+                var already = period is not null && (DateTime?)period["terminationDate"] == end;
+                return new EmploymentTerminationPreviewItem(c.EmployeeId, c.DisplayName, (int?)period?["contractorId"] ?? 0, c.CurrentContractorName ?? "", (int?)period?["employerId"],
+                    (DateTime?)period?["startDate"] ?? default, end, !already && blockers.Count == 0, already, already ? "Already terminated." : $"End employment on {end:d MMM yyyy}.", blockers);
+            }).ToList()));
+        });
+
+        app.MapPost("/people/employment/bulk/conditions/preview", async (HttpContext context) =>
+        {
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentConditionsPreviewRequest>(Web))!);
+            var candidates = ConditionsCandidates(state, org, request.From, request.PeriodThrough ?? request.EffectiveDate, request.EffectiveDate, request.SourceContractorId)
+                .Where(c => request.EmployeeIds is null || request.EmployeeIds.Contains(c.EmployeeId));
+            return Results.Json(new EmploymentConditionsPreviewPayload(candidates.Select(c =>
+            {
+                var (tax, basis, level) = (request.Amendment?.TaxType ?? request.TaxType ?? c.TaxType, request.Amendment?.EmploymentBasis ?? request.EmploymentBasis ?? c.EmploymentBasis, request.Amendment?.ClassificationLevel ?? request.ClassificationLevel ?? c.ClassificationLevel);
+                var rate = request.Amendment?.CustomHourlyRateBase ?? request.HourlyRateBase ?? c.CustomHourlyRateBase;
+                var already = (tax, basis, level, rate) == (c.TaxType, c.EmploymentBasis, c.ClassificationLevel, c.CustomHourlyRateBase);
+                List<string> blockers = c.MissingEmploymentRecord ? ["No employment record covers the effective date."] : [];
+                return new EmploymentConditionsPreviewItem(c.EmployeeId, c.DisplayName, c.ContractorId, c.ContractorName, c.EmployerId, c.EmploymentStartDate ?? c.ResolvedEffectiveDate, request.EffectiveDate, c.ResolvedEffectiveDate,
+                    c.PaySetupEffectiveDate, c.TaxType, c.EmploymentBasis, c.ClassificationLevel, c.CustomHourlyRateBase, tax, basis, level, rate, !already && blockers.Count == 0, already,
+                    already ? "Conditions already match." : $"{c.ClassificationLevel} {c.EmploymentBasis} to {level} {basis} from {c.ResolvedEffectiveDate:d MMM yyyy}.", blockers);
+            }).ToList()));
+        });
+
+        MapPeopleAppliers(state);
+    }
+
+    // --- Commands these pages read back ---
+    static void MapPeopleAppliers(FarmApiState state)
+    {
+        // Fast IDs: a local employee under the contractor, employed from the start date; a possible
+        // duplicate (same names and birth date, email or passport) is refused unless created anyway.
+        state.Appliers[nameof(CreateFastIdLocalEmployeeCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<CreateFastIdLocalEmployeeCommand>(TalredexJsonSerializer.Options)!;
+            if (string.IsNullOrWhiteSpace(command.FirstName) || string.IsNullOrWhiteSpace(command.LastName)) throw new ArgumentException("First and last name are required.");
+            var contractor = Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == command.ContractorId) ?? throw new ArgumentException($"Contractor {command.ContractorId} not found.");
+            var duplicate = People(state, org).FirstOrDefault(e => Same(e["email"], command.Email) || Same(e["passportNumber"], command.PassportNumber)
+                || (Same(e["firstName"], command.FirstName) && Same(e["lastName"], command.LastName) && (DateTime?)e["dateOfBirth"] == command.DateOfBirth));
+            if (duplicate is not null && !command.CreateAnyway) throw new InvalidOperationException($"{Name(duplicate)} (employee {Id(duplicate)}) may be the same person; create anyway to add another.");
+            var id = state.Seed("employeeSummaries").Select(e => Id(e!)).Concat(state.Seed("employeeDetails").Select(e => Id(e!))).Max() + 1;
+            var employerId = (int?)contractor["employerId"];
+            state.Seed("employeeSummaries").Add(new JsonObject { ["employeeId"] = id, ["firstName"] = command.FirstName, ["lastName"] = command.LastName, ["knownAs"] = command.KnownAs ?? "", ["isActive"] = true, ["contractorId"] = command.ContractorId, ["modifiedAt"] = DateTimeOffset.Now, ["orgCode"] = org });
+            state.Seed("employeeDetails").Add(new JsonObject
+            {
+                ["orgCode"] = org, ["employeeId"] = id, ["workerId"] = null, ["firstName"] = command.FirstName, ["lastName"] = command.LastName, ["knownAs"] = command.KnownAs ?? "",
+                ["dateOfBirth"] = command.DateOfBirth, ["email"] = command.Email, ["passportNumber"] = command.PassportNumber, ["contractorId"] = command.ContractorId, ["isActive"] = true,
+                ["taxType"] = command.TaxType, ["employmentBasis"] = Array.IndexOf(new[] { "", "C", "P", "F" }, command.EmploymentBasis), ["classificationLevel"] = int.TryParse(command.ClassificationLevel?.Replace("Level", "").Trim(), out var level) ? level : null,
+                ["taxFileNumber"] = null, ["superFundName"] = null, ["superFundUSI"] = null, ["superFundMemberNumber"] = null, ["phoneMobile"] = null, ["notes"] = "", ["created"] = DateTimeOffset.Now, ["creator"] = "fast-ids"
+            });
+            state.Seed("employmentPeriods").Add(new JsonObject { ["orgCode"] = org, ["employeeId"] = id, ["contractorId"] = command.ContractorId, ["employerId"] = employerId, ["startDate"] = command.StartDate.Date, ["terminationDate"] = null });
+            AddTransition(state, org, id, command.StartDate.Date, new EmploymentPaySetup(command.TaxType, command.EmploymentBasis, command.ClassificationLevel));
+            var name = $"{command.FirstName} {command.LastName}";
+            return Outcome(new WorkerIntakeCommandOutcome(WorkerIntakeOutcomeCode.ReadyToPrintIdCard, WorkerIntakeSeverity.Success, $"{name} is employee {id} under {contractor["contractorName"]}; the ID card can be printed.",
+                [WorkerIntakeNextActionCode.PrintIdCard], [], [], [], [], null, id, null, org, null, employerId, true));
+        };
+
+        // The group fixes: each employee's TFN, email, birth date or member number, each checked on its own.
+        state.Appliers[nameof(SetPayrollProfileFieldsCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<SetPayrollProfileFieldsCommand>(TalredexJsonSerializer.Options)!;
+            return Outcome(new SetPayrollProfileFieldsOutcome(command.Updates.Select(update =>
+            {
+                if (People(state, org).FirstOrDefault(e => Id(e) == update.EmployeeId) is not JsonObject employee) return new PayrollProfileFieldOutcome(update.EmployeeId, false, $"Employee {update.EmployeeId} not found.");
+                if (!update.HasAnyField) return new PayrollProfileFieldOutcome(update.EmployeeId, false, "Nothing to save.");
+                var check = new[]
+                {
+                    update.Tfn is null ? (true, "") : Employee.ValidateTFN(update.Tfn),
+                    update.Email is null ? (true, "") : Employee.ValidateEmail(update.Email),
+                    update.DateOfBirth is null ? (true, "") : Employee.ValidateDoB(update.DateOfBirth),
+                }.FirstOrDefault(c => !c.Item1);
+                if (check.Item2 is { Length: > 0 } error) return new PayrollProfileFieldOutcome(update.EmployeeId, false, error);
+                if (update.Tfn is not null) employee["taxFileNumber"] = decimal.Parse(new string(update.Tfn.Where(char.IsAsciiDigit).ToArray()), CultureInfo.InvariantCulture);
+                if (update.Email is not null) employee["email"] = update.Email.Trim();
+                if (update.DateOfBirth is not null) employee["dateOfBirth"] = update.DateOfBirth.Value.Date;
+                if (!string.IsNullOrWhiteSpace(update.SuperMemberNumber)) employee["superFundMemberNumber"] = update.SuperMemberNumber.Trim();
+                return new PayrollProfileFieldOutcome(update.EmployeeId, true);
+            }).ToArray()));
+        };
+
+        state.Appliers[nameof(SetEmployeeSuperFundCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<SetEmployeeSuperFundCommand>(TalredexJsonSerializer.Options)!;
+            var fund = state.Seed("superFundCatalogue").FirstOrDefault(f => Same(f!["usi"], command.Usi)) ?? throw new ArgumentException($"Fund {command.Usi} is not in the catalogue.");
+            var updated = People(state, org).Where(e => command.EmployeeIds.Contains(Id(e))).Count(e => SetFund(e, fund));
+            return Outcome(new SetEmployeeSuperFundOutcome((string)fund["usi"]!, (string?)fund["name"], updated));
+        };
+
+        // Each employee's employer's default fund; employees whose employer has none are reported.
+        state.Appliers[nameof(ApplyDefaultSuperFundCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<ApplyDefaultSuperFundCommand>(TalredexJsonSerializer.Options)!;
+            var without = new List<int>();
+            var updated = 0;
+            foreach (var employee in People(state, org).Where(e => command.EmployeeIds.Contains(Id(e))))
+            {
+                var employerId = EmployerOf(state, org, (int)employee["contractorId"]!);
+                var usi = (string?)state.Seed("employerDefaultSuperFunds").FirstOrDefault(d => (int?)d!["employerId"] == employerId)?["usi"];
+                if (usi is null || state.Seed("superFundCatalogue").FirstOrDefault(f => Same(f!["usi"], usi)) is not { } fund) without.Add(Id(employee));
+                else if (SetFund(employee, fund)) updated++;
+            }
+            return Outcome(new ApplyDefaultSuperFundOutcome(updated, without.ToArray()));
+        };
+
+        // The employment workspace's queued changes, each answered with its items' results.
+        state.Appliers[nameof(BeginEmployeesUnderContractorCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<BeginEmployeesUnderContractorCommand>(TalredexJsonSerializer.Options)!;
+            var target = Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == command.TargetContractorId) ?? throw new ArgumentException($"Contractor {command.TargetContractorId} not found.");
+            return BulkResult(command.Employees.Select(item =>
+            {
+                if (People(state, org).FirstOrDefault(e => Id(e) == item.EmployeeId) is not JsonObject employee) return Item(item.EmployeeId, item.DisplayName, false, false, "Employee not found.");
+                var open = Periods(state, org, item.EmployeeId).LastOrDefault(p => p["terminationDate"] is null);
+                if (open is not null && (int)open["contractorId"]! == command.TargetContractorId && (DateTime)open["startDate"]! <= command.StartDate) return Item(item.EmployeeId, item.DisplayName, true, true, "Already employed under this contractor.");
+                if (open is not null && (int?)open["contractorId"] != item.ExpectedSourceContractorId) return Item(item.EmployeeId, item.DisplayName, false, false, "The current contractor changed since the preview.");
+                if (open is not null) open["terminationDate"] = command.StartDate.Date.AddDays(-1);
+                state.Seed("employmentPeriods").Add(new JsonObject { ["orgCode"] = org, ["employeeId"] = item.EmployeeId, ["contractorId"] = command.TargetContractorId, ["employerId"] = (int?)target["employerId"], ["startDate"] = command.StartDate.Date, ["terminationDate"] = null });
+                AddTransition(state, org, item.EmployeeId, command.StartDate.Date, item.InitialPaySetup);
+                employee["contractorId"] = command.TargetContractorId;
+                if (state.Seed("employeeSummaries").FirstOrDefault(e => Id(e!) == item.EmployeeId) is JsonObject summary) summary["contractorId"] = command.TargetContractorId;
+                return Item(item.EmployeeId, item.DisplayName, true, false, $"Employed under {target["contractorName"]} from {command.StartDate:d MMM yyyy}.");
+            }));
+        };
+
+        state.Appliers[nameof(TerminateEmployeesCommand)] = (body, org) =>
+            BulkResult(body.Deserialize<TerminateEmployeesCommand>(TalredexJsonSerializer.Options)!.Employees.Select(item =>
+            {
+                if (Periods(state, org, item.EmployeeId).FirstOrDefault(p => (int)p["contractorId"]! == item.ExpectedContractorId && ((DateTime)p["startDate"]!).Date == item.ExpectedEmploymentStartDate.Date) is not JsonObject period)
+                    return Item(item.EmployeeId, item.DisplayName, false, false, "The employment changed since the preview.");
+                if ((DateTime?)period["terminationDate"] == item.TerminationDate.Date) return Item(item.EmployeeId, item.DisplayName, true, true, "Already terminated.");
+                period["terminationDate"] = item.TerminationDate.Date;
+                return Item(item.EmployeeId, item.DisplayName, true, false, $"Employment ends {item.TerminationDate:d MMM yyyy}.");
+            }));
+
+        state.Appliers[nameof(ChangeEmployeesPayConditionsCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<ChangeEmployeesPayConditionsCommand>(TalredexJsonSerializer.Options)!;
+            return BulkResult(command.Employees.Select(item =>
+            {
+                var (date, pay) = ((item.EffectiveDate ?? command.EffectiveDate).Date, item.PaySetup ?? command.PaySetup);
+                if (!Periods(state, org, item.EmployeeId).Any(p => (int)p["contractorId"]! == item.ExpectedContractorId && ((DateTime)p["startDate"]!).Date == item.ExpectedEmploymentStartDate.Date))
+                    return Item(item.EmployeeId, item.DisplayName, false, false, "The employment changed since the preview.");
+                if (PayAt(state, org, item.EmployeeId, date)?.Normalize() == pay.Normalize()) return Item(item.EmployeeId, item.DisplayName, true, true, "Conditions already match.");
+                AddTransition(state, org, item.EmployeeId, date, pay);
+                return Item(item.EmployeeId, item.DisplayName, true, false, $"{pay.ClassificationLevel} {pay.EmploymentBasis} from {date:d MMM yyyy}.");
+            }));
+        };
+
+        // A linked Host's employment and pay timeline made the same as Home's from the date.
+        state.Appliers[nameof(Talredex.Work.RepairHostedEmployeeEmploymentAndPayCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<Talredex.Work.RepairHostedEmployeeEmploymentAndPayCommand>(TalredexJsonSerializer.Options)!;
+            var items = command.WorkerIds.Select(workerId =>
+            {
+                var home = People(state, command.HomeDb).FirstOrDefault(e => (long?)e["workerId"] == workerId);
+                var host = People(state, command.HostDb).FirstOrDefault(e => (long?)e["workerId"] == workerId);
+                if (home is null || host is null) return new Yummy.Work.Reporting.HostedWorkPayProfileSyncItem(workerId, home is null ? 0 : Id(home), host is null ? 0 : Id(host), home is null ? "" : Name(home), null, null, null, false, $"Worker {workerId} is not employed at both farms.");
+                var date = command.EffectiveDate.Date;
+                var homePay = Transitions(state, command.HomeDb, Id(home)).Select(t => (Date: (DateTime)t["effectiveDate"]!, Pay: Pay(t))).ToArray();
+                var wanted = homePay.Where(t => t.Date <= date).TakeLast(1).Select(t => (Date: date, t.Pay)).Concat(homePay.Where(t => t.Date > date)).ToArray();
+                var hostPay = Transitions(state, command.HostDb, Id(host)).Where(t => (DateTime)t["effectiveDate"]! >= date).ToArray();
+                var covered = Periods(state, command.HostDb, Id(host)).Any(p => (int?)p["employerId"] == command.EmployerId && (DateTime)p["startDate"]! <= date && ((DateTime?)p["terminationDate"] ?? DateTime.MaxValue) >= date);
+                var last = wanted.LastOrDefault().Pay;
+                if (covered && hostPay.Select(t => ((DateTime)t["effectiveDate"]!, Pay(t).Normalize())).SequenceEqual(wanted.Select(t => (t.Date, t.Pay.Normalize()))))
+                    return new Yummy.Work.Reporting.HostedWorkPayProfileSyncItem(workerId, Id(home), Id(host), Name(host), last?.EmploymentBasis, last?.ClassificationLevel, last?.HourlyRateBase, true, "Already matches Home.", true);
+                if (!covered) state.Seed("employmentPeriods").Add(new JsonObject { ["orgCode"] = command.HostDb, ["employeeId"] = Id(host), ["contractorId"] = (int)host["contractorId"]!, ["employerId"] = command.EmployerId, ["startDate"] = date, ["terminationDate"] = null });
+                foreach (var t in hostPay) state.Seed("employmentPayTransitions").Remove(t);
+                foreach (var t in wanted) AddTransition(state, command.HostDb, Id(host), t.Date, t.Pay);
+                return new Yummy.Work.Reporting.HostedWorkPayProfileSyncItem(workerId, Id(home), Id(host), Name(host), last?.EmploymentBasis, last?.ClassificationLevel, last?.HourlyRateBase, true, $"Pay aligned with Home from {date:d MMM yyyy}.");
+            }).ToList();
+            return Outcome(new Yummy.Work.Reporting.HostedWorkPayProfileSyncResult(command.HomeDb, command.HostDb, command.EmployerId, command.EffectiveDate, items));
+        };
+    }
+
+    // --- The people the stand-in holds ---
+    static IEnumerable<JsonNode> Rows(FarmApiState state, string name, string org) => state.Seed(name).Where(r => Same(r!["orgCode"], org))!;
+
+    static IEnumerable<JsonNode> People(FarmApiState state, string org) => Rows(state, "employeeDetails", org);
+
+    static JsonNode Person(FarmApiState state, string org, int id) => People(state, org).First(e => Id(e) == id);
+
+    static int Id(JsonNode row) => (int)row["employeeId"]!;
+
+    static string Name(JsonNode e) => EmployeeSummary.GetDisplayName((string?)e["firstName"], (string?)e["lastName"], (string?)e["knownAs"]);
+
+    static DateTime Day(JsonNode row) => ((DateTime)row["workDate"]!).Date;
+
+    static DateTime Created(JsonNode e) => ((DateTimeOffset?)e["created"])?.LocalDateTime ?? DateTime.MinValue;
+
+    static DateTime Monday(DateTime day) => day.Date.AddDays(-(((int)day.DayOfWeek + 6) % 7));
+
+    static int? IntOrNull(string? text) => int.TryParse(text, out var value) ? value : null;
+
+    static IEnumerable<JsonNode> WorkDays(FarmApiState state, string org, int id) => Rows(state, "employeeWorkDays", org).Where(d => Id(d) == id).OrderBy(Day);
+
+    static IEnumerable<JsonNode> Periods(FarmApiState state, string org, int id) => Rows(state, "employmentPeriods", org).Where(p => Id(p) == id).OrderBy(p => (DateTime)p["startDate"]!);
+
+    static IEnumerable<JsonNode> Transitions(FarmApiState state, string org, int id) => Rows(state, "employmentPayTransitions", org).Where(t => Id(t) == id).OrderBy(t => (DateTime)t["effectiveDate"]!);
+
+    static EmploymentPaySetup Pay(JsonNode t) => new((string)t["taxType"]!, (string)t["employmentBasis"]!, (string)t["classificationLevel"]!, (decimal?)t["hourlyRateBase"]);
+
+    static EmploymentPaySetup? PayAt(FarmApiState state, string org, int id, DateTime date) =>
+        Transitions(state, org, id).LastOrDefault(t => (DateTime)t["effectiveDate"]! <= date) is { } t ? Pay(t) : null;
+
+    /// <summary>Sets the pay from the date, replacing a transition already on that date.</summary>
+    static void AddTransition(FarmApiState state, string org, int id, DateTime date, EmploymentPaySetup pay)
+    {
+        foreach (var same in Transitions(state, org, id).Where(t => (DateTime)t["effectiveDate"]! == date).ToArray()) state.Seed("employmentPayTransitions").Remove(same);
+        state.Seed("employmentPayTransitions").Add(new JsonObject { ["orgCode"] = org, ["employeeId"] = id, ["effectiveDate"] = date, ["taxType"] = pay.TaxType, ["employmentBasis"] = pay.EmploymentBasis, ["classificationLevel"] = pay.ClassificationLevel, ["hourlyRateBase"] = pay.HourlyRateBase });
+    }
+
+    static DateTime? LastWorked(FarmApiState state, string org, int id) => WorkDays(state, org, id).Select(Day).Cast<DateTime?>().LastOrDefault();
+
+    static DateTime? StartOf(FarmApiState state, string org, int id) => Periods(state, org, id).Select(p => (DateTime?)p["startDate"]).FirstOrDefault();
+
+    static IEnumerable<JsonNode> Contractors(FarmApiState state, string org) => (state.SeedObject("contractors")[org] as JsonArray ?? []).Select(c => c!);
+
+    static string ContractorName(FarmApiState state, string org, int contractorId) =>
+        (string?)Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == contractorId)?["contractorName"] ?? "";
+
+    static int? EmployerOf(FarmApiState state, string org, int contractorId) => (int?)Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == contractorId)?["employerId"];
+
+    static string ActivityName(FarmApiState state, int activityId) => (string?)state.Seed("activities").FirstOrDefault(a => (int)a!["id"]! == activityId)?["description"] ?? "";
+
+    static bool IsPiecework(FarmApiState state, int activityId) => (bool?)state.Seed("activities").FirstOrDefault(a => (int)a!["id"]! == activityId)?["isPiecemeal"] ?? false;
+
+    /// <summary>The employee's full record, its contractor's name, start and last worked day added.</summary>
+    static JsonObject Dto(FarmApiState state, string org, JsonNode e)
+    {
+        var dto = e.DeepClone().AsObject();
+        dto["contractorName"] = ContractorName(state, org, (int)e["contractorId"]!);
+        dto["startDate"] = StartOf(state, org, Id(e));
+        dto["employmentStartDate"] = StartOf(state, org, Id(e));
+        dto["lastWorked"] = LastWorked(state, org, Id(e));
+        dto["dateFirstWorked"] = WorkDays(state, org, Id(e)).Select(Day).Cast<DateTime?>().FirstOrDefault();
+        dto["cessationDate"] = Periods(state, org, Id(e)).LastOrDefault() is { } last ? (DateTime?)last["terminationDate"] : null;
+        return dto;
+    }
+
+    static IEnumerable<PayeeAccrualRecordFull> Accruals(FarmApiState state, string org, int id) =>
+        Rows(state, "payeeAccruals", org).Where(a => Id(a) == id).Select(a => a.Deserialize<PayeeAccrualRecordFull>(Web)!);
+
+    static bool SetFund(JsonNode employee, JsonNode fund)
+    {
+        if (Same(employee["superFundUSI"], (string?)fund["usi"])) return false;
+        employee["superFundUSI"] = (string?)fund["usi"];
+        employee["superFundName"] = (string?)fund["name"];
+        employee["superFundMemberNumber"] = null;
+        return true;
+    }
+
+    static CommandOutcome Outcome<T>(T outcome) => new(JsonSerializer.SerializeToNode(outcome, TalredexJsonSerializer.Options), typeof(T).Name);
+
+    static LocalEmploymentBulkResultItem Item(int id, string name, bool success, bool already, string message) => new(id, name, success, already, message);
+
+    static CommandOutcome BulkResult(IEnumerable<LocalEmploymentBulkResultItem> items)
+    {
+        var list = items.ToList();
+        return Outcome(new LocalEmploymentBulkResult(list.Count(i => i.Success && !i.AlreadyApplied), list.Count(i => i.AlreadyApplied), list.Count(i => !i.Success), list));
+    }
+
+    static IResult Proto<T>(T value) => Result(Utils.GetSerializer(SerializationMethod.Protobuf).Serialize(value));
+
+    // --- Dongas ---
+    static IEnumerable<DongaOccupancyRecord> Occupancy(FarmApiState state, string org) =>
+        Rows(state, "dongaOccupancy", org).Select(o => new DongaOccupancyRecord((int)o["recordId"]!, (int)o["dongaId"]!, Id(o), (DateTime)o["assignedAt"]!, (DateTime?)o["unassignedAt"],
+            (decimal)o["weeklyRent"]!, (decimal)o["bondRentToCollect"]!, (bool)o["rentalAgreementSigned"]!, (DateTime?)o["keyIssuedOn"], (DateTime?)o["keyReturnedOn"]));
+
+    /// <summary>Each week of the stay up to today: the rent taken that week, and the totals due, paid and owing.</summary>
+    static List<WeeklyRentReport> RentWeeks(FarmApiState state, string org, DongaOccupancyRecord stay)
+    {
+        var payments = Rows(state, "dongaRentPayments", org).Where(p => Id(p) == stay.PersonId && (DateTime)p["paidOn"]! >= stay.AssignedAt).ToArray();
+        var weeks = new List<WeeklyRentReport>();
+        decimal due = 0, paid = 0;
+        for (var week = stay.AssignedAt.Date; week <= (stay.UnassignedAt ?? DateTime.Today); week = week.AddDays(7))
+        {
+            var thisWeek = payments.Where(p => (DateTime)p["paidOn"]! >= week && (DateTime)p["paidOn"]! < week.AddDays(7)).Sum(p => (decimal)p["amount"]!);
+            (due, paid) = (due + stay.WeeklyRent, paid + thisWeek);
+            weeks.Add(new WeeklyRentReport(week, thisWeek, paid, due, due - paid));
+        }
+        return weeks;
+    }
+
+    // --- People groups ---
+    /// <summary>The created-on group counts from yesterday (its default); the others take no dates.</summary>
+    static (DateTime?, DateTime?) DefaultGroupWindow(string groupId) => groupId == "created-on" ? (DateTime.Today.AddDays(-1), null) : (null, null);
+
+    /// <summary>
+    /// The rows of a group of this farm's active employees: created in the window, or, among those
+    /// of contractors with an employer (who report to the ATO), missing a TFN, an email, a birth date,
+    /// a fund member number or a fund the catalogue holds as active. Null for a group it does not know.
+    /// </summary>
+    static List<object>? GroupRows(FarmApiState state, string org, string groupId, (DateTime? From, DateTime? To) window)
+    {
+        var active = People(state, org).Where(e => (bool)e["isActive"]!).ToArray();
+        var reporting = active.Where(e => EmployerOf(state, org, (int)e["contractorId"]!) is not null).ToArray();
+        string Contractor(JsonNode e) => ContractorName(state, org, (int)e["contractorId"]!);
+        (int, string, string, string, string, string, long?) Who(JsonNode e) => (Id(e), (string)e["firstName"]!, (string)e["lastName"]!, (string?)e["knownAs"] ?? "", Contractor(e), (string?)e["recruiterName"] ?? "", (long?)e["workerId"]);
+        string? FundStatus(JsonNode e) => (string?)e["superFundUSI"] is not string usi ? "Missing"
+            : (string?)state.Seed("superFundCatalogue").FirstOrDefault(f => Same(f!["usi"], usi))?["status"] is not string status ? "Not in catalogue" : status == "Active" ? null : status;
+        IEnumerable<object> rows = groupId switch
+        {
+            "created-on" => active.Where(e => (window.From is null || Created(e).Date >= window.From.Value.Date) && (window.To is null || Created(e).Date <= window.To.Value.Date))
+                .Select(e => { var w = Who(e); return new NewStarterRow(w.Item1, w.Item2, w.Item3, w.Item4, w.Item5, w.Item6, w.Item7, (DateTimeOffset?)e["created"]); }),
+            "missing-tfn" => reporting.Where(e => e["taxFileNumber"] is null).Select(e => { var w = Who(e); return new MissingTfnRow(w.Item1, w.Item2, w.Item3, w.Item4, w.Item5, w.Item6, w.Item7,
+                (string?)state.Seed("taxTableTypes").FirstOrDefault(t => Same(t!["taxType"], (string?)e["taxType"]))?["description"] ?? "", (string?)e["email"] ?? "", (string?)e["phoneMobile"] ?? ""); }),
+            "missing-email" => reporting.Where(e => string.IsNullOrWhiteSpace((string?)e["email"])).Select(e => { var w = Who(e); return new MissingEmailRow(w.Item1, w.Item2, w.Item3, w.Item4, w.Item5, w.Item6, w.Item7, (string?)e["phoneMobile"] ?? ""); }),
+            "missing-dob" => reporting.Where(e => e["dateOfBirth"] is null).Select(e => { var w = Who(e); return new MissingDobRow(w.Item1, w.Item2, w.Item3, w.Item4, w.Item5, w.Item6, w.Item7, (string?)e["email"] ?? "", (string?)e["phoneMobile"] ?? ""); }),
+            "missing-member-number" => reporting.Where(e => e["superFundUSI"] is not null && string.IsNullOrWhiteSpace((string?)e["superFundMemberNumber"]))
+                .Select(e => { var w = Who(e); return new MissingMemberNumberRow(w.Item1, w.Item2, w.Item3, w.Item4, w.Item5, w.Item6, w.Item7, (string?)e["superFundName"] ?? "", (string?)e["superFundUSI"] ?? ""); }),
+            "missing-super-fund" => reporting.Where(e => FundStatus(e) is not null).Select(e => { var w = Who(e); return new MissingSuperFundRow(w.Item1, w.Item2, w.Item3, w.Item4, w.Item5, w.Item6, w.Item7,
+                (string?)e["superFundName"] ?? "", (string?)e["superFundMemberNumber"] ?? "", (string?)e["email"] ?? "", (string?)e["phoneMobile"] ?? "", FundStatus(e)!); }),
+            _ => null!
+        };
+        return rows?.ToList();
+    }
+
+    // --- Hosts: the other farms an employer of this farm is linked to ---
+    static (string Code, string Name, int[] EmployerIds)[] Hosts(FarmApiState state, string org)
+    {
+        var employers = state.Seed("employerOrgLinks").Where(l => Same(l!["orgCode"], org)).Select(l => (int)l!["employerId"]!).ToHashSet();
+        return state.Seed("employerOrgLinks").Where(l => !Same(l!["orgCode"], org) && employers.Contains((int)l["employerId"]!))
+            .GroupBy(l => (string)l!["orgCode"]!).Select(g => (g.Key, OrgName(state, g.Key), g.Select(l => (int)l!["employerId"]!).Distinct().ToArray())).ToArray();
+    }
+
+    static (string Code, string Name, int[] EmployerIds)[] Scopes(FarmApiState state, string org) =>
+        [(org, OrgName(state, org), state.Seed("employerOrgLinks").Where(l => Same(l!["orgCode"], org)).Select(l => (int)l!["employerId"]!).Distinct().ToArray()), .. Hosts(state, org)];
+
+    static string OrgName(FarmApiState state, string org) => (string?)state.Seed("organisations").FirstOrDefault(o => Same(o!["code"], org))?["name"] ?? org;
+
+    /// <summary>The host farm's employee of the same worker, if any.</summary>
+    static JsonNode? HostEmployee(FarmApiState state, string host, JsonNode homeEmployee) =>
+        (long?)homeEmployee["workerId"] is long workerId ? People(state, host).FirstOrDefault(e => (long?)e["workerId"] == workerId) : null;
+
+    /// <summary>The workspace view of an employee's employment on a farm: periods, pay, and the work each contractor's periods do not cover.</summary>
+    static EmploymentWorkspaceDetailPayload Detail(FarmApiState state, string org, JsonNode e)
+    {
+        var id = Id(e);
+        var periods = Periods(state, org, id).Select(p => new EmploymentWorkspacePeriod((int)p["contractorId"]!, ContractorName(state, org, (int)p["contractorId"]!), (int?)p["employerId"], (DateTime)p["startDate"]!, (DateTime?)p["terminationDate"])).ToArray();
+        var pay = Transitions(state, org, id).Select(t => new EmploymentWorkspacePayTransition((DateTime)t["effectiveDate"]!, (string)t["taxType"]!, (string)t["employmentBasis"]!, (string?)t["classificationLevel"], (decimal?)t["hourlyRateBase"])).ToArray();
+        var evidence = WorkDays(state, org, id).GroupBy(d => (int)d["contractorId"]!).Select(g =>
+        {
+            var days = g.Select(Day).Distinct().ToArray();
+            var uncovered = days.Where(d => !periods.Any(p => p.ContractorId == g.Key && p.StartDate.Date <= d && (p.TerminationDate is null || p.TerminationDate.Value.Date >= d))).ToArray();
+            return new EmploymentWorkspaceEvidence(EmployerOf(state, org, g.Key), g.Key, days.Min(), days.Max(), days.Length, uncovered.Length == 0 ? null : uncovered.Min(), uncovered.Length == 0 ? null : uncovered.Max(), uncovered.Length,
+                Monday(days.Min()), Monday(days.Max()), 0);
+        }).ToArray();
+        var findings = evidence.Where(x => x.UncoveredWorkDayCount > 0).Select(x => new EmploymentWorkspaceFinding(nameof(EmploymentTimelineIssueCode.RecordedWorkOutsideEmployment), "Warning",
+            $"{x.UncoveredWorkDayCount} day(s) worked under {ContractorName(state, org, x.ContractorId!.Value)} fall outside employment, from {x.FirstUncoveredWorkDate:d MMM yyyy}.", x.FirstUncoveredWorkDate)).ToArray();
+        var contractorId = (int)e["contractorId"]!;
+        var current = PayAt(state, org, id, DateTime.Today);
+        var legacy = periods.Length == 0;
+        return new EmploymentWorkspaceDetailPayload(org, new EmploymentWorkspaceEmployee(id, (long?)e["workerId"], (string?)e["firstName"], (string?)e["lastName"], (string?)e["knownAs"], contractorId,
+                EmployerOf(state, org, contractorId), ContractorName(state, org, contractorId), legacy, current?.TaxType ?? (string?)e["taxType"], current?.EmploymentBasis ?? "C", current?.ClassificationLevel ?? $"Level {(int?)e["classificationLevel"] ?? 1}",
+                current?.HourlyRateBase, legacy ? WorkDays(state, org, id).Select(Day).Cast<DateTime?>().FirstOrDefault() ?? Created(e).Date : null),
+            periods, pay, evidence, findings);
+    }
+
+    /// <summary>The employee here and at each Host where the same worker is employed, with the Host's pay differences from Home.</summary>
+    static EmployeeEmploymentDeepScanPayload DeepScan(FarmApiState state, string org, JsonNode e)
+    {
+        var local = Detail(state, org, e);
+        var hosts = Hosts(state, org).SelectMany(h => h.EmployerIds.Select(employerId => (Host: h, EmployerId: employerId, Employee: HostEmployee(state, h.Code, e))))
+            .Where(x => x.Employee is not null).Select(x =>
+            {
+                var detail = Detail(state, x.Host.Code, x.Employee!);
+                return new EmployeeEmploymentHostScan(x.Host.Code, x.Host.Name, x.EmployerId, (string?)state.Seed("employers").FirstOrDefault(m => (int)m!["employerId"]! == x.EmployerId)?["name"] ?? "",
+                    Id(x.Employee!), detail, EmploymentWorkspacePayTimelineComparer.Compare(local, detail, x.EmployerId));
+            }).ToList();
+        return new EmployeeEmploymentDeepScanPayload(local, hosts, DateTimeOffset.Now);
+    }
+
+    /// <summary>Host employees who worked in the period and whose pay there differs from Home's.</summary>
+    static List<HostPayDiscrepancyRow> HostPayRows(FarmApiState state, string org, string host, DateTime from, DateTime to) =>
+        People(state, org).Select(e => (Home: e, Host: HostEmployee(state, host, e))).Where(x => x.Host is not null)
+            .Select(x => (x.Home, Host: x.Host!, Worked: WorkDays(state, host, Id(x.Host!)).Select(Day).Where(d => d >= from && d <= to).ToArray()))
+            .Where(x => x.Worked.Length > 0).SelectMany(x => Hosts(state, org).Where(h => h.Code == host).SelectMany(h => h.EmployerIds).Select(employerId =>
+            {
+                var (home, hostDetail) = (Detail(state, org, x.Home), Detail(state, host, x.Host));
+                var shared = hostDetail.Evidence.Where(v => v.EmployerId == employerId && v.WorkDayCount > 0).Select(v => v.ContractorId!.Value).ToHashSet();
+                var differences = EmploymentPayTimelineComparer.Compare(State(home), State(hostDetail), employerId, shared);
+                var employerName = (string?)state.Seed("employers").FirstOrDefault(m => (int)m!["employerId"]! == employerId)?["name"] ?? "";
+                return differences.Count == 0 ? null : new HostPayDiscrepancyRow(host, Id(x.Host), (long?)x.Host["workerId"], Name(x.Host), employerId, employerName, x.Worked.Max(),
+                    string.Join("; ", differences.Select(d => $"{d.Code} from {d.EffectiveDate:d MMM yyyy}")), differences[0].HostValue, differences[0].HomeValue, differences.Count, true, Id(x.Home),
+                    differences.Select(d => new HostPayConditionDifference(d.EffectiveDate, d.EffectiveThrough, d.Code, d.HostValue, d.HomeValue)).ToList());
+            }).Where(r => r is not null).Select(r => r!)).ToList();
+
+    static EmploymentTimelineState State(EmploymentWorkspaceDetailPayload detail) => new(
+        detail.Periods.Select(p => new EmploymentTimelinePeriod(detail.Employee.EmployeeId, p.ContractorId, p.EmployerId, p.StartDate, p.TerminationDate)).ToArray(),
+        detail.PayTransitions.Select(t => new EmploymentPayTransition(detail.Employee.EmployeeId, t.EffectiveDate, new EmploymentPaySetup(t.TaxType, t.EmploymentBasis, t.ClassificationLevel ?? "", t.HourlyRateBase))).ToArray());
+
+    /// <summary>The farm's employees who worked in the period with work outside their employment.</summary>
+    static List<EmploymentTimelineIssueRow> TimelineIssues(FarmApiState state, string org, DateTime from, DateTime to) =>
+        People(state, org).Where(e => WorkDays(state, org, Id(e)).Any(d => Day(d) >= from && Day(d) <= to)).Select(e => (Employee: e, Detail: Detail(state, org, e)))
+            .Where(x => x.Detail.Findings.Count > 0).Select(x =>
+            {
+                var first = x.Detail.Evidence.Where(v => v.UncoveredWorkDayCount > 0).MinBy(v => v.FirstUncoveredWorkDate)!;
+                var legacy = x.Detail.Employee.UsesLegacyFallback;
+                return new EmploymentTimelineIssueRow(org, Id(x.Employee), (string)x.Employee["firstName"]!, (string)x.Employee["lastName"]!, (string?)x.Employee["knownAs"] ?? "", ContractorName(state, org, (int)x.Employee["contractorId"]!),
+                    (string?)x.Employee["recruiterName"] ?? "", (long?)x.Employee["workerId"], string.Join(" ", x.Detail.Findings.Select(f => f.Message)), first.FirstUncoveredWorkDate,
+                    x.Detail.Periods.FirstOrDefault()?.StartDate, x.Detail.PayTransitions.LastOrDefault()?.EffectiveDate, x.Detail.Findings.Count, first.EmployerId, first.LastUncoveredWorkDate,
+                    false, string.Join(",", x.Detail.Findings.Select(f => f.Code).Distinct()), first.FirstUncoveredWorkDate, legacy ? "Begin employment from the first day worked." : "Start the employment on the first day worked.",
+                    legacy, !legacy, first.ContractorId);
+            }).ToList();
+
+    // --- Employment workspace ---
+    /// <summary>Home employees created or active since the date (as asked), from the source hosts when named, and whether each is already at the target host.</summary>
+    static List<HostAllocationCandidate> Cohort(FarmApiState state, string org, HostAllocationCohortRequest request) =>
+        People(state, org).Where(e => (bool)e["isActive"]!).Select(e => (Employee: e, Last: LastWorked(state, org, Id(e)), Hosts: request.SourceHostOrganisationCodes.Where(h => HostEmployee(state, h, e) is not null).ToArray()))
+            .Where(x => (request.IncludeRecentlyCreatedHome && Created(x.Employee).Date >= request.From) || (request.IncludeRecentlyActiveHome && x.Last >= request.From) || x.Hosts.Length > 0)
+            .Where(x => !request.RequireRecentActivity || x.Last >= request.From)
+            .Select(x =>
+            {
+                var target = request.TargetHostOrganisationCode is string code ? HostEmployee(state, code, x.Employee) : null;
+                string[] sources = [.. Created(x.Employee).Date >= request.From ? new[] { "Recently created" } : [], .. x.Last >= request.From ? new[] { "Recently active" } : [], .. x.Hosts];
+                return new HostAllocationCandidate(Id(x.Employee), (long?)x.Employee["workerId"], Name(x.Employee), EmployerOf(state, org, (int)x.Employee["contractorId"]!), Created(x.Employee).Date, x.Last, sources,
+                    target is not null, target is null ? null : Id(target), target is null ? null : (bool)target["isActive"]! ? "Active" : "Inactive");
+            }).ToList();
+
+    /// <summary>Whether a home employee can be placed on the target host under its contractor of the same employer.</summary>
+    static HostAllocationPreviewItem AllocationPreview(FarmApiState state, string org, string target, DateTime start, HostAllocationPreviewSelection selection, HostAllocationCandidate? candidate)
+    {
+        var employee = People(state, org).FirstOrDefault(e => Id(e) == selection.HomeEmployeeId);
+        var employerId = employee is null ? null : EmployerOf(state, org, (int)employee["contractorId"]!);
+        var options = Contractors(state, target).Where(c => (int?)c["employerId"] == employerId && employerId is not null).Select(c => new HostContractorOption(target, (int)c["contractorId"]!, employerId,
+            (string)c["contractorName"]!, (string?)c["businessName"], (string?)c["abn"], (bool?)c["archived"] ?? false, true, ["Same employer"])).ToArray();
+        var contractor = selection.HostContractorId ?? (options.Length == 1 ? options[0].LocalContractorId : null);
+        var workerId = (long?)employee?["workerId"];
+        string[] blocking = [.. employee is null ? new[] { "Not an employee of this farm." } : [], .. workerId is null ? new[] { "Not yet a worker; upgrade to a worker first." } : [],
+            .. options.Length == 0 ? new[] { $"{OrgName(state, target)} has no contractor of this employer." } : []];
+        var already = candidate?.AlreadyOnTarget ?? false;
+        var (code, severity, message) = already ? (WorkerIntakeOutcomeCode.NoActionRequired, WorkerIntakeSeverity.Info, "Already employed at the host.")
+            : blocking.Length > 0 ? (WorkerIntakeOutcomeCode.IdentityCorrectionRequired, WorkerIntakeSeverity.Blocked, blocking[0])
+            : contractor is null ? (WorkerIntakeOutcomeCode.DestinationContractorRequired, WorkerIntakeSeverity.Warning, "Choose the host contractor.")
+            : (WorkerIntakeOutcomeCode.WorkerReady, WorkerIntakeSeverity.Success, $"Can start at {OrgName(state, target)} on {start:d MMM yyyy}.");
+        var readiness = new WorkerIntakeReadiness(code, severity, message, [], [], blocking, [], [], options, workerId, selection.HomeEmployeeId, candidate?.TargetHostEmployeeId, org, target, employerId, severity == WorkerIntakeSeverity.Success);
+        return new HostAllocationPreviewItem(selection.HomeEmployeeId, workerId, employee is null ? "" : Name(employee), employerId, contractor, start, already, !already && blocking.Length == 0 && contractor is not null,
+            selection.Resolution, message, readiness);
+    }
+
+    /// <summary>Host employees of this farm's employers, working or started since the date, with no Home employee of the same worker.</summary>
+    static List<HostAllocationHomeGap> HomeGaps(FarmApiState state, string org, string host, DateTime from)
+    {
+        var employers = Hosts(state, org).FirstOrDefault(h => h.Code == host).EmployerIds ?? [];
+        return People(state, host).Where(e => (bool)e["isActive"]! && EmployerOf(state, host, (int)e["contractorId"]!) is int employer && employers.Contains(employer))
+            .Where(e => WorkDays(state, host, Id(e)).Any(d => Day(d) >= from) || StartOf(state, host, Id(e)) >= from)
+            .Where(e => (long?)e["workerId"] is not long workerId || !People(state, org).Any(h => (long?)h["workerId"] == workerId)).Select(e =>
+            {
+                HostAllocationHomeGapKind[] kinds = (long?)e["workerId"] is null ? [HostAllocationHomeGapKind.MissingWorkerId, HostAllocationHomeGapKind.MissingHomeEmployee] : [HostAllocationHomeGapKind.MissingHomeEmployee];
+                return new HostAllocationHomeGap(host, Id(e), Name(e), (string?)e["firstName"], (string?)e["lastName"], (string?)e["knownAs"], (int)e["contractorId"]!, ContractorName(state, host, (int)e["contractorId"]!),
+                    EmployerOf(state, host, (int)e["contractorId"]!)!.Value, null, (long?)e["workerId"], (DateTime?)e["dateOfBirth"], (string?)e["email"], (string?)e["passportNumber"], StartOf(state, host, Id(e)),
+                    WorkDays(state, host, Id(e)).Select(Day).Cast<DateTime?>().FirstOrDefault(), kinds, [], $"{Name(e)} works at {OrgName(state, host)} with no employee here.");
+            }).ToList();
+    }
+
+    /// <summary>The cohort's employees (recently active or created since the date, or those chosen), of the source contractor when named.</summary>
+    static List<EmploymentBulkCandidate> BulkCandidates(FarmApiState state, string org, EmploymentBulkCohort cohort, DateTime from, int? sourceContractorId, int[]? employeeIds) =>
+        People(state, org).Where(e => (bool)e["isActive"]! && (sourceContractorId is null || (int)e["contractorId"]! == sourceContractorId))
+            .Where(e => (employeeIds is null || employeeIds.Length == 0 || employeeIds.Contains(Id(e))) && cohort switch
+            {
+                EmploymentBulkCohort.RecentlyActive => WorkDays(state, org, Id(e)).Any(d => Day(d) >= from),
+                EmploymentBulkCohort.RecentlyCreated => Created(e).Date >= from,
+                _ => employeeIds?.Contains(Id(e)) ?? false
+            }).Select(e =>
+            {
+                var id = Id(e);
+                var open = Periods(state, org, id).LastOrDefault(p => p["terminationDate"] is null);
+                var days = WorkDays(state, org, id).Select(Day).ToArray();
+                var inPeriod = days.Where(d => d >= from).ToArray();
+                return new EmploymentBulkCandidate(id, (long?)e["workerId"], Name(e), (int?)open?["contractorId"] ?? (int)e["contractorId"]!, ContractorName(state, org, (int?)open?["contractorId"] ?? (int)e["contractorId"]!),
+                    (int?)open?["employerId"], (DateTime?)open?["startDate"], open is null, days.Length > 0 ? days.Min() : Created(e).Date, Created(e).Date, days.Length > 0 ? days.Min() : null,
+                    inPeriod.Length > 0 ? inPeriod.Min() : null, inPeriod.Length > 0 ? inPeriod.Max() : null, inPeriod.Distinct().Count());
+            }).ToList();
+
+    /// <summary>Employees who worked, started or were created in the period, with the conditions in force on the effective date.</summary>
+    static List<EmploymentConditionsCandidate> ConditionsCandidates(FarmApiState state, string org, DateTime from, DateTime through, DateTime effective, int? sourceContractorId) =>
+        People(state, org).Where(e => (bool)e["isActive"]! && (sourceContractorId is null || (int)e["contractorId"]! == sourceContractorId)).Select(e =>
+        {
+            var id = Id(e);
+            var period = Periods(state, org, id).LastOrDefault(p => (DateTime)p["startDate"]! <= through);
+            var start = (DateTime?)period?["startDate"];
+            var reason = (WorkDays(state, org, id).Any(d => Day(d) >= from && Day(d) <= through) ? EmploymentConditionsCohortReason.Worked : 0)
+                | (start >= from && start <= through ? EmploymentConditionsCohortReason.Started : 0)
+                | (Created(e).Date >= from && Created(e).Date <= through ? EmploymentConditionsCohortReason.Created : 0);
+            var resolved = start > effective ? start.Value : effective;
+            var pay = Transitions(state, org, id).LastOrDefault(t => (DateTime)t["effectiveDate"]! <= resolved);
+            var level = (string?)pay?["classificationLevel"] ?? $"Level {(int?)e["classificationLevel"] ?? 1}";
+            var basis = (string?)pay?["employmentBasis"] ?? "C";
+            var configured = (decimal?)state.Seed("classificationRates").FirstOrDefault(r => (string?)r!["classificationLevel"] == level)?["hourlyRateBase"];
+            var custom = (decimal?)pay?["hourlyRateBase"];
+            var review = level == "Level 1" && start is not null && start.Value.AddMonths(3) < resolved;
+            return (Reason: reason, Candidate: new EmploymentConditionsCandidate(id, Name(e), reason, (int?)period?["contractorId"] ?? (int)e["contractorId"]!, ContractorName(state, org, (int?)period?["contractorId"] ?? (int)e["contractorId"]!),
+                (int?)period?["employerId"], start, (DateTime?)period?["terminationDate"], start, period is null, effective, resolved, (DateTime?)pay?["effectiveDate"], (string?)pay?["taxType"] ?? (string?)e["taxType"] ?? "",
+                basis, level, custom, configured, (custom ?? configured) * (basis == "C" ? 1.25m : 1m), review, review ? "Level 1 for more than three months." : ""));
+        }).Where(x => x.Reason != 0).Select(x => x.Candidate).ToList();
+}
