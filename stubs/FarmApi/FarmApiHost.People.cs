@@ -338,7 +338,7 @@ public static partial class FarmApiHost
             var duplicate = People(state, org).FirstOrDefault(e => Same(e["email"], command.Email) || Same(e["passportNumber"], command.PassportNumber)
                 || (Same(e["firstName"], command.FirstName) && Same(e["lastName"], command.LastName) && (DateTime?)e["dateOfBirth"] == command.DateOfBirth));
             if (duplicate is not null && !command.CreateAnyway) throw new InvalidOperationException($"{Name(duplicate)} (employee {Id(duplicate)}) may be the same person; create anyway to add another.");
-            var id = state.Seed("employeeSummaries").Select(e => Id(e!)).Concat(state.Seed("employeeDetails").Select(e => Id(e!))).Max() + 1;
+            var id = People(state, org).Concat(state.Seed("employeeSummaries").Where(e => (string?)e!["orgCode"] is null || Same(e["orgCode"], org))!).Select(Id).DefaultIfEmpty().Max() + 1;
             var employerId = (int?)contractor["employerId"];
             state.Seed("employeeSummaries").Add(new JsonObject { ["employeeId"] = id, ["firstName"] = command.FirstName, ["lastName"] = command.LastName, ["knownAs"] = command.KnownAs ?? "", ["isActive"] = true, ["contractorId"] = command.ContractorId, ["modifiedAt"] = DateTimeOffset.Now, ["orgCode"] = org });
             state.Seed("employeeDetails").Add(new JsonObject
@@ -485,7 +485,8 @@ public static partial class FarmApiHost
 
     static DateTime Day(JsonNode row) => ((DateTime)row["workDate"]!).Date;
 
-    static DateTime Created(JsonNode e) => ((DateTimeOffset?)e["created"])?.LocalDateTime ?? DateTime.MinValue;
+    /// <summary>When the employee was created, in the farm's own clock time as recorded.</summary>
+    static DateTime Created(JsonNode e) => ((DateTimeOffset?)e["created"])?.DateTime ?? DateTime.MinValue;
 
     static DateTime Monday(DateTime day) => day.Date.AddDays(-(((int)day.DayOfWeek + 6) % 7));
 
