@@ -248,6 +248,7 @@ public static partial class FarmApiHost
         app.MapPost("/people/employment/host-allocation/preview", async (HttpContext context) =>
         {
             var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<HostAllocationPreviewRequest>(Web))!);
+            if (request.Cohort is null) return Results.BadRequest("The preview names no cohort.");
             var target = request.Cohort.TargetHostOrganisationCode ?? "";
             var candidates = Cohort(state, org, request.Cohort with { From = DateTime.MinValue, RequireRecentActivity = false });
             return Results.Json(new HostAllocationPreviewPayload(org, target, request.Employees.Select(s => AllocationPreview(state, org, target, request.EmploymentStartDate, s, candidates.FirstOrDefault(c => c.HomeEmployeeId == s.HomeEmployeeId))).ToList()));
@@ -707,7 +708,7 @@ public static partial class FarmApiHost
     // --- Employment workspace ---
     /// <summary>Home employees created or active since the date (as asked), from the source hosts when named, and whether each is already at the target host.</summary>
     static List<HostAllocationCandidate> Cohort(FarmApiState state, string org, HostAllocationCohortRequest request) =>
-        People(state, org).Where(e => (bool)e["isActive"]!).Select(e => (Employee: e, Last: LastWorked(state, org, Id(e)), Hosts: request.SourceHostOrganisationCodes.Where(h => HostEmployee(state, h, e) is not null).ToArray()))
+        People(state, org).Where(e => (bool)e["isActive"]!).Select(e => (Employee: e, Last: LastWorked(state, org, Id(e)), Hosts: (request.SourceHostOrganisationCodes ?? []).Where(h => HostEmployee(state, h, e) is not null).ToArray()))
             .Where(x => (request.IncludeRecentlyCreatedHome && Created(x.Employee).Date >= request.From) || (request.IncludeRecentlyActiveHome && x.Last >= request.From) || x.Hosts.Length > 0)
             .Where(x => !request.RequireRecentActivity || x.Last >= request.From)
             .Select(x =>

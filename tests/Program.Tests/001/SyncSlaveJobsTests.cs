@@ -44,7 +44,7 @@ public class SyncSlaveJobsTests
         Assert.True(result.Success, result.Message);
         Assert.Equal(new int?[] { 90001, 90002 }, (await pallets.GetAllAsync()).Select(a => a.CentralNumber).OrderBy(a => a));
         Assert.Equal(2, palletMemory.Count);
-        Assert.Equal(new[] { (31, true), (32, false) }, (await employees.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
+        Assert.Equal(new[] { (31, true), (32, false), (33, true), (34, true) }, (await employees.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
         Assert.Equal(1207, await employees.GetSyncVersionAsync());
         Assert.Equal("Ben", employeeMemory.Get(32).FirstName);
         Assert.Equal(new int?[] { 101, 102 }, (await trays.GetAllAsync()).Select(a => a.SequenceNumber).OrderBy(a => a));

@@ -52,7 +52,7 @@ public class TalredexWebQueryTests
         var worker = new WorkerWebQuery(api);
 
         Assert.Equal(["BERRY1", "HILL2"], (await worker.GetEmployerOrgsAsync([7])).Value.Select(l => l.OrgCode));
-        Assert.Equal(31, Assert.Single((await worker.FindCurrentEmployment(501, 7)).Value.Workplaces).LocalEmployeeId);
+        Assert.Equal([31, 231], (await worker.FindCurrentEmployment(501, 7)).Value.Workplaces.Select(w => w.LocalEmployeeId));
         // The readiness for the home farm alone, for a host farm, and for a host's contractor.
         Assert.True((await worker.GetReadinessAsync("BERRY1", 31)).Value.SafeToPrintIdCard);
         Assert.Equal(3, Assert.Single((await worker.GetReadinessAsync("BERRY1", 31, "HILL2")).Value.HostContractorOptions).LocalContractorId);
