@@ -225,6 +225,7 @@ public static partial class FarmApiHost
         MapPerformanceRoutes(app, state);
         MapHarvestRoutes(app, state);
         MapDashboardRoutes(app, state);
+        MapPeopleRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;
