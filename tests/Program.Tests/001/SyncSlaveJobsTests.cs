@@ -34,7 +34,7 @@ public class SyncSlaveJobsTests
         var result = await master.PullAll();
 
         Assert.True(result.Success, result.Message);
-        Assert.Equal(new[] { (31, true), (32, false) }, (await employees.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
+        Assert.Equal(new[] { (31, true), (32, false), (33, true), (34, true) }, (await employees.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
         Assert.Equal(1207, await employees.GetSyncVersionAsync());
         Assert.Equal("Ben", employeeMemory.Get(32).FirstName);
 
