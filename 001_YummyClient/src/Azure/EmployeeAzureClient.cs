@@ -9,7 +9,8 @@ namespace Yummy.Client.Azure;
 
 /// <summary>
 /// Employee photos in the organisation's photo blob storage: one blob per employee and image size,
-/// named by the employee id and the size's postfix ("31.jpg", "31-face.jpg"). It stores each uploaded
+/// named by the employee id and the size's postfix ("31.jpg", "31-thumbnail.jpg"); the face is the
+/// thumbnail that the photo pages upload. It stores each uploaded
 /// photo sent on the message stream.
 /// </summary>
 public class EmployeeAzureClient : AzureBlobClientBase, IAsyncMessageConsumer<UploadEmployeePhotoOperation>
@@ -23,7 +24,7 @@ public class EmployeeAzureClient : AzureBlobClientBase, IAsyncMessageConsumer<Up
 
     public Task<ResultMessage<byte[]>> DownloadPhoto(int employeeId, ImageSize size) => DownloadBlobAsync(PhotoBlobName(employeeId, size));
 
-    public Task<ResultMessage<byte[]>> GetFace(int employeeId) => DownloadPhoto(employeeId, ImageSize.Face);
+    public Task<ResultMessage<byte[]>> GetFace(int employeeId) => DownloadPhoto(employeeId, ImageSize.Thumbnail);
 
     public Task<ResultMessage<byte[]>> GetPhoto(int employeeId) => DownloadPhoto(employeeId, ImageSize.HD);
 

@@ -31,6 +31,10 @@ public class EmployeePhotoTests(AzuriteBlobs azurite) : IClassFixture<AzuriteBlo
 
         Assert.True((await stream.SendAsync(new UploadEmployeePhotoOperation(Guid.NewGuid(), 31, jpeg, ImageSize.HD))).Success);
         Assert.Equal(jpeg, (await employees.GetPhoto(31)).Result);
+        // The photo pages upload the face as the thumbnail.
+        var face = new byte[] { 0xFF, 0xD8, 9, 0xFF, 0xD9 };
+        Assert.True((await stream.SendAsync(new UploadEmployeePhotoOperation(Guid.NewGuid(), 31, face, ImageSize.Thumbnail))).Success);
+        Assert.Equal(face, (await employees.GetFace(31)).Result);
         Assert.False((await employees.GetPhoto(32)).Success);
     }
 
