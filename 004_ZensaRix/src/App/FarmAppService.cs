@@ -252,9 +252,9 @@ namespace ZensaRix.App
         }
         /// <summary>
         /// Builds the farm's local queries with the syncers that fill them, starts the policy sync
-        /// master and the event syncer, hands the farm to the Blazor host, loads the performance
-        /// screen settings and composes the screens into the main view model. The main view model
-        /// runs the first sync when it is initialised.
+        /// master, builds the event syncer (SyncStatusViewModel starts it), hands the farm to the
+        /// Blazor host, loads the performance screen settings and composes the screens into the main
+        /// view model. The main view model runs the first sync when it is initialised.
         /// </summary>
         public async Task<MainViewModel> Compose()
         {
@@ -282,7 +282,6 @@ namespace ZensaRix.App
             var updater = new FMSUpdateService(farmApp, connectionManager.Connections, logger,
                 System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString().ToLowerInvariant(), this.CreateReleaseManifestQuery());
 
-            this.eventSyncer.Start();
             this.mainVM = new MainViewModel(syncMaster, eventSyncer, screens, updater, messageStream, logger, logFilePath);
             return this.mainVM;
         }
