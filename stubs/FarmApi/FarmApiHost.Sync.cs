@@ -1,10 +1,11 @@
 // Stands in for the farm REST API's paths that the sync of 001 pulls, as 004's FarmAppService
 // composes it: the reference lists (divisions, cultivars, punnet types, fruit grades and sizes,
 // tray definitions, activities, current field summaries) whole; the employee summaries as a
-// snapshot or the changes since a time (protobuf SyncBatch) and their change-tracking status; the
-// raw timesheets and packed trays recorded since a time or after a sequence number; the blocks and
-// block cells active since a time, changed since a time or deleted since a time; and the sales.
-// Each answers from farmapi-seed.json in the shape its 001 web query reads.
+// snapshot or the changes since a time (protobuf SyncBatch); the raw timesheets and packed trays
+// recorded since a time or after a sequence number; the blocks active since a time, changed since a
+// time or deleted since a time; and the sales. For 001's sync tests (FarmAppService pulls neither)
+// it also answers the employees' change-tracking status and the block cells changed or deleted
+// since a time. Each answers from farmapi-seed.json in the shape its 001 web query reads.
 using System.Text;
 using System.Text.Json.Nodes;
 using Yummy.Employees;

@@ -122,9 +122,6 @@ public static partial class FarmApiHost
             Found(state.Seed("workers").FirstOrDefault(w =>
                 Same(w!["email"], email) || Same(w["passportNumber"], passportNumber) || Same(w["taxFileNumber"], tfn))));
 
-        app.MapGet("/worker/identity/by-id/{id:long}", (long id) =>
-            Found(state.Seed("workers").FirstOrDefault(w => (long)w!["workerId"]! == id)));
-
         app.MapGet("/worker/employers", () => Ok(state.Seed("employers")));
 
         app.MapPost("/worker/employers/by-ids", (int[] ids) =>
