@@ -217,8 +217,8 @@ public static partial class FarmApiHost
                 ? Results.Json(runState.GetValue<int>())
                 : Results.NotFound());
 
-        app.MapGet("/payg/count/{year:int}", (int year) =>
-            Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year)));
+        app.MapGet("/payg/count/{year:int}", (HttpContext context, int year) =>
+            Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year && (string?)p["orgCode"] == FarmOf(context))));
 
         app.MapGet("/weather/allformonth/{year:int}/{month:int}", (int year, int month) =>
             Results.Json(state.Seed("weather").Where(w => (DateTime)w!["timestamp"]! is var t && t.Year == year && t.Month == month).ToArray()));
@@ -244,6 +244,9 @@ public static partial class FarmApiHost
         MapWorkerAndWorkplaceRoutes(app, state);
         MapListAndSyncRoutes(app, state);
         MapQueryRoutes(app, state);
+        MapCentralRoutes(app, state);
+        MapPayrollRoutes(app, state);
+        MapFinanceRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;
