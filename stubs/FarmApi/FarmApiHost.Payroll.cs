@@ -35,7 +35,7 @@ public static partial class FarmApiHost
             Results.Json(Payslips(state, context).Any(p => WeekOf(p) == new YummyWeek(year, week)) && PaysPending(state, context, new YummyWeek(year, week)).Length == 0));
 
         app.MapGet("/payrun/stphistory/{year:int}/{week:int}", (HttpContext context, int year, int week) =>
-            Results.Json(Stps(state, context).Where(s => !(bool)s["isEOFYFinal"]! && YummyWeek.FromDate((DateTime)s["payPeriodStart"]!) == new YummyWeek(year, week)).ToArray()));
+            Results.Json(Stps(state, context).Where(s => !(bool)s["isEOFYFinal"]! && !IsAdHoc((string?)s["submissionPurpose"]) && YummyWeek.FromDate((DateTime)s["payPeriodStart"]!) == new YummyWeek(year, week)).ToArray()));
 
         app.MapGet("/payrun/stpfinals/{fyEnding:int}", (HttpContext context, int fyEnding) =>
             Results.Json(Stps(state, context).Where(s => (bool)s["isEOFYFinal"]! && FinancialYearStart((DateTime)s["paymentDate"]!).Year == fyEnding - 1).ToArray()));
@@ -262,20 +262,23 @@ public static partial class FarmApiHost
     static List<StpRunVM> StpRuns(FarmApiState state, HttpContext context, DateTime start, DateTime end, bool adHoc)
     {
         var stps = Stps(state, context).Select(s => Newtonsoft.Json.JsonConvert.DeserializeObject<StpHistory>(s.ToJsonString(), Utils.JsonSettings)!).ToArray();
-        var isAdHoc = (StpHistory s) => s.SubmissionPurpose is StpHistory.SubmissionPurpose_AdHocYtdUpdate or StpHistory.SubmissionPurpose_AdHocZeroingUpdate;
         var runs = PayRuns(state, context, start, end).Select(run =>
         {
-            var week = stps.Where(s => !s.IsEOFYFinal && !isAdHoc(s) && YummyWeek.FromDate(s.PayPeriodStart) == run.PayrollWeek).ToArray();
+            var week = stps.Where(s => !s.IsEOFYFinal && !IsAdHoc(s.SubmissionPurpose) && YummyWeek.FromDate(s.PayPeriodStart) == run.PayrollWeek).ToArray();
             return new StpRunVM(run, StpRunVM.GetStatus(week), false) { ReportingCaseGuid = week.FirstOrDefault()?.ReportingCaseGuid, SubmissionPurpose = StpHistory.SubmissionPurpose_Regular };
         }).ToList();
         runs.AddRange(stps.Where(s => s.IsEOFYFinal && s.PaymentDate >= start && s.PaymentDate <= end)
             .Select(s => new StpRunVM(PayrunSummary.CreateEmptyEofyRun(s.PaymentDate.Year), StpRunVM.GetStatus([s]), true) { ReportingCaseGuid = s.ReportingCaseGuid, SubmissionPurpose = s.SubmissionPurpose }));
         if (adHoc)
-            runs.AddRange(stps.Where(s => isAdHoc(s) && s.PaymentDate >= start && s.PaymentDate <= end)
+            runs.AddRange(stps.Where(s => IsAdHoc(s.SubmissionPurpose) && s.PaymentDate >= start && s.PaymentDate <= end)
                 .Select(s => new StpRunVM(new PayrunSummary(s.PaymentDate, YummyWeek.FromDate(s.PaymentDate), 0, 0, 0), StpRunVM.GetStatus([s]), false)
                     { TimelineKind = StpRunVM.TimelineKind_AdHocUpdate, ReportingCaseGuid = s.ReportingCaseGuid, SubmissionPurpose = s.SubmissionPurpose }));
         return runs.OrderBy(r => r.TimelineDate).ToList();
     }
+
+    /// <summary>An ad-hoc update is reported apart from the pay runs, on the timeline only.</summary>
+    static bool IsAdHoc(string? submissionPurpose) =>
+        submissionPurpose is StpHistory.SubmissionPurpose_AdHocYtdUpdate or StpHistory.SubmissionPurpose_AdHocZeroingUpdate;
 
     /// <summary>A plain JSON answer written as 001 reads it (Newtonsoft, camelCase).</summary>
     static IResult Newton(object value) => Results.Content(Newtonsoft.Json.JsonConvert.SerializeObject(value, Utils.JsonSettings), "application/json");
