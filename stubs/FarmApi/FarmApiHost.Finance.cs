@@ -20,7 +20,7 @@ public static partial class FarmApiHost
             app.MapGet(path, (HttpContext context, int year) =>
             {
                 var season = SeasonOf(state, context, year);
-                return Results.Json(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= season.StartDate && (DateTime)d["workDate"]! <= season.EndDate).ToArray());
+                return Results.Json(FarmRows(state, context, "dailyPickingStats").Where(d => (DateTime)d["workDate"]! >= season.StartDate && (DateTime)d["workDate"]! <= season.EndDate).ToArray());
             });
 
         app.MapGet("/sales/reporting/punnets/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>

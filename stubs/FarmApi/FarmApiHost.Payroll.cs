@@ -135,7 +135,8 @@ public static partial class FarmApiHost
             return Result(Utils.GetSerializer(SerializationMethod.Protobuf).Serialize(ytds));
         });
 
-        // The finished pay runs' costs, one PayrollCosts per contractor and pay period overlapping the range.
+        // The finished pay runs' costs, one PayrollCosts per contractor and pay period overlapping the range
+        // (items with no location, as tax and super, under location 0).
         app.MapGet("/payrollcost/periods/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>
             Results.Json(Payslips(state, context).Where(p => (DateTime)p["payPeriodStart"]! <= end && (DateTime)p["payPeriodEnd"]! >= start)
                 .GroupBy(p => ((int)p["contractorId"]!, (DateTime)p["payPeriodStart"]!, (DateTime)p["payPeriodEnd"]!))
@@ -144,7 +145,7 @@ public static partial class FarmApiHost
                     reportType = (bool?)Contractors(state, context).FirstOrDefault(c => (int)c!["id"]! == g.Key.Item1)?["isInternal"] == true ? PayrollCosts.ReportTypeInHouse : PayrollCosts.ReportTypeContractor,
                     entityId = g.Key.Item1, firstDay = g.Key.Item2, lastDay = g.Key.Item3,
                     costs = g.SelectMany(Items)
-                        .Select(i => (Type: (int)i["payslipItemTypeId"]!, Location: (int?)i["locationId"], Division: (string?)state.Seed("activities").FirstOrDefault(a => (int)a!["id"]! == (int?)i["activityId"])?["divisionCode"], Amount: (decimal)i["amount"]!))
+                        .Select(i => (Type: (int)i["payslipItemTypeId"]!, Location: (int?)i["locationId"] ?? 0, Division: (string?)state.Seed("activities").FirstOrDefault(a => (int)a!["id"]! == (int?)i["activityId"])?["divisionCode"], Amount: (decimal)i["amount"]!))
                         .GroupBy(i => (i.Type, i.Location, i.Division))
                         .Select(c => new { label = ItemTypeName(state, c.Key.Type), costTypeId = c.Key.Type, locationId = c.Key.Location, divisionCode = c.Key.Division, cost = c.Sum(i => i.Amount) }),
                     costCentreCosts = Array.Empty<object>()

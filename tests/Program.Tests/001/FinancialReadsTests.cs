@@ -1,0 +1,44 @@
+using Xunit;
+using Yummy.Client.Agronomy;
+using Yummy.Client.Central;
+using Yummy.Client.Contractors;
+using Yummy.Client.Finance;
+using Yummy.Client.Payroll;
+using Yummy.Client.Picking;
+using Yummy.Client.Sales;
+using Yummy.Payroll;
+using Yummy.Types;
+
+namespace Program.Tests;
+
+/// <summary>
+/// The Financial screen's reads of a season through the 001 queries FarmAppService composes: the
+/// farm's cultivar income, picking stats, punnet sales, field production and finished pay runs' costs.
+/// </summary>
+public class FinancialReadsTests
+{
+    [Fact]
+    public async Task ASeasonsCostsIncomeAndPickingAreTheFarmsOfThatSeason()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var season = new YummySeason(new YummyYear(2025), 7);
+
+        Assert.Equal(18420m, Assert.Single(await new FinancialWebQuery(api.Client, false).GetCultivarIncomeAsync(season)).Sales);
+        Assert.Equal(15310.50m, Assert.Single(await new FinancialWebQuery(api.Client, true).GetCultivarIncomeAsync(season.GetLastSeason())).Sales);
+        Assert.Equal(2, (await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, false)).Count());
+        Assert.Equal(new[] { 120, 95 }, (await new SalesReportingWebQuery(api.Client).GetPunnetSalesAsync(season)).Select(s => s.TrayCount));
+        Assert.Equal(new[] { 188, 195 }, (await new ProductionWebQuery(api.Client).GetFieldProductionAsync(season)).Select(d => d.Day));
+
+        // The finished pay runs' costs make the contractors' business reports, as the Financial tab builds them.
+        var costs = (await new PayrollCostWebQuery(api.Client).GetPayPeriodsAsync(season.StartDate, season.EndDate)).ToArray();
+        Assert.Equal(new[] { (7, 2704.00m - 915.00m), (8, 915.00m), (7, 976.00m) }, costs.Take(3).Select(c => (c.EntityId, c.GetGrossCosts().Sum(e => e.Cost))));
+        var reports = PayrollCosts.ToBusinessReports(costs, await new ContractorWebQuery(api.Client).GetAllAsync(), 0.1M, 0.11M);
+        Assert.Equal(costs.Length, reports.Count());
+        Assert.True(await new PayrunWebQuery(api.Client).IsPayrunDoneAsync(YummyWeek.FromDate(new DateTime(2026, 1, 5))));
+
+        await api.Client.UpdateBaseAddress(await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("HILL2"));
+        Assert.Equal(8960m, Assert.Single(await new FinancialWebQuery(api.Client, false).GetCultivarIncomeAsync(season)).Sales);
+        Assert.Equal(40, Assert.Single(await new SalesReportingWebQuery(api.Client).GetPunnetSalesAsync(season)).TrayCount);
+        Assert.Empty(await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, true));
+    }
+}
