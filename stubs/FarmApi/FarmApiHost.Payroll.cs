@@ -7,9 +7,12 @@
 // payment summary year-to-dates; and the finished pay runs' costs. All are worked out from seed/payroll.json
 // (and the farm's contractors, activities, divisions and locations), filtered by the request and the farm.
 // The pay run's Generate (ProcessPayrollCommand, or ProcessSomePayslipsCommand for some employees), queued as
-// an app command, turns the week's pending pays into payslips.
+// an app command, turns the week's pending pays into payslips; the STP tab's create, regenerate and update
+// commands change the submissions; the Super page's default fund command (a 008 card) sets the contractor's fund.
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using Talredex.Workplace;
 using Yummy.Payroll;
 using Yummy.Payroll.Reconciliation;
 using Yummy.Payroll.Reporting;
@@ -155,6 +158,52 @@ public static partial class FarmApiHost
         state.Appliers[nameof(ProcessPayrollCommand)] = (command, orgCode) => Generate(state, command, orgCode, null);
         state.Appliers[nameof(ProcessSomePayslipsCommand)] = (command, orgCode) =>
             Generate(state, command, orgCode, command["employeeIds"]!.AsArray().Select(e => (int)e!).ToHashSet());
+
+        // The STP tab's submissions: a new one is kept as created; a regenerated or updated one takes the new
+        // payload (StpHistory's own rule refuses a sent or accepted one).
+        state.Appliers[nameof(CreateStpCommand)] = state.Appliers[nameof(CreateStpFinalUpdateCommand)] = (command, orgCode) =>
+        {
+            var stp = (JsonObject)command["stp"]!.DeepClone();
+            var submissions = state.Seed("stpHistory");
+            if (submissions.Any(s => (Guid)s!["guid"]! == (Guid)stp["guid"]!)) throw new InvalidOperationException($"STP {stp["guid"]} already exists.");
+            stp["orgCode"] = orgCode;
+            stp["id"] = submissions.Max(s => (int)s!["id"]!) + 1;
+            submissions.Add(stp);
+            return null;
+        };
+        state.Appliers[nameof(RegenerateStpCommand)] = (command, orgCode) => Regenerate(state, command, orgCode, null);
+        state.Appliers[nameof(UpdateStpEventCommand)] = (command, orgCode) => Regenerate(state, command, orgCode, (DateTimeOffset)command["regenDate"]!);
+
+        // The Super page's default fund: a fund the farm knows by its USI (a contractor's default or a payee's).
+        state.Appliers[nameof(SetContractorDefaultSuperFundCommand)] = (command, orgCode) =>
+        {
+            var (contractorId, usi) = ((int)command["contractorId"]!, (string)command["usi"]!);
+            var name = (string?)state.Seed("defaultSuperFunds").FirstOrDefault(f => (string?)f!["usi"] == usi)?["superFundName"]
+                ?? (string?)state.Seed("payees").FirstOrDefault(p => (string?)p!["fundIdentifier"] == usi)?["superFundName"]
+                ?? throw new InvalidOperationException($"No super fund has USI {usi}.");
+            var funds = state.Seed("defaultSuperFunds");
+            if (funds.FirstOrDefault(f => (string?)f!["orgCode"] == orgCode && (int)f["contractorId"]! == contractorId) is JsonNode old) funds.Remove(old);
+            funds.Add(new JsonObject { ["orgCode"] = orgCode, ["contractorId"] = contractorId, ["id"] = funds.Max(f => (int)f!["id"]!) + 1, ["superFundName"] = name, ["productName"] = null, ["usi"] = usi });
+            return new CommandOutcome(JsonSerializer.SerializeToNode(new SetContractorDefaultSuperFundOutcome(contractorId, usi, name), JsonSerializerOptions.Web), nameof(SetContractorDefaultSuperFundOutcome));
+        };
+    }
+
+    /// <summary>
+    /// Gives the farm's STP submission the command's payload as StpHistory applies a regeneration (a sent,
+    /// pending or accepted one refuses it); an update also takes its date as the event date.
+    /// </summary>
+    static CommandOutcome? Regenerate(FarmApiState state, JsonObject command, string orgCode, DateTimeOffset? updatedAt)
+    {
+        var guid = (Guid)command["stpGuid"]!;
+        var submissions = state.Seed("stpHistory");
+        var row = submissions.FirstOrDefault(s => (string?)s!["orgCode"] == orgCode && (Guid)s["guid"]! == guid) ?? throw new InvalidOperationException($"STP {guid} not found.");
+        var stp = Newtonsoft.Json.JsonConvert.DeserializeObject<StpHistory>(row.ToJsonString(), Utils.JsonSettings)!;
+        stp.Apply(new StpRegeneratedEvent(Guid.NewGuid(), guid, DateTimeOffset.Now), (string?)command["payload"]);
+        var regenerated = JsonNode.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(stp, Utils.JsonSettings))!.AsObject();
+        regenerated["orgCode"] = orgCode;
+        if (updatedAt is DateTimeOffset at) regenerated["eventDate"] = at.DateTime;
+        submissions[submissions.IndexOf(row)] = regenerated;
+        return null;
     }
 
     /// <summary>

@@ -1,3 +1,7 @@
+using Microsoft.Extensions.DependencyInjection;
+using Talredex.Client;
+using Talredex.Client.Login;
+using Talredex.Workplace;
 using Xunit;
 using Yummy.Client.Central;
 using Yummy.Client.Payroll;
@@ -91,5 +95,33 @@ public class PayrollReadsTests
         var failed = await commands.GetCommandStatusAsync(again.Id);
         Assert.Equal((false, true), (failed!.Value.Item1, failed.Value.completed));
         Assert.Contains("No pays are pending", failed.Value.Log);
+    }
+
+    [Fact]
+    public async Task StpSubmissionsAndTheDefaultFundChangeAsPostedAndReadBack()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        var payruns = new PayrunWebQuery(api.Client);
+        var week = YummyWeek.FromDate(new DateTime(2026, 11, 30));
+
+        var draft = new StpHistory(null, Guid.NewGuid(), week.StartDate, week.EndDate, "53004085616", "Berry Farm Pty Ltd", "001", 7, "bms", DateTime.Now, week.EndDate.AddDays(3),
+            "BERRY1-7-2027-23", "grower@farm.test", "office", null, null, StpHistory.SubmitStatus_Initialised, null, null, null, "Berry Farm", false, false, false);
+        Assert.True((await stream.SendAsync(new CreateStpCommand(Guid.NewGuid(), draft))).Success);
+        Assert.True((await stream.SendAsync(new RegenerateStpCommand(Guid.NewGuid(), draft.Guid, "{}"))).Success);
+        var kept = Assert.Single(await payruns.GetStpHistoryAsync(week));
+        Assert.Equal((draft.Guid, StpHistory.SubmitStatus_Regenerated, "{}"), (kept.Guid, kept.Status, kept.Payload));
+        // An accepted submission's payload cannot change.
+        var refused = new RegenerateStpCommand(Guid.NewGuid(), new Guid("5a7d0000-0000-4000-8000-000000000501"), "{}");
+        await stream.SendAsync(refused);
+        Assert.Contains("immutable", (await new CommandWebQuery(api.Client).GetCommandStatusAsync(refused.Id))!.Value.Log);
+
+        var (client, session) = await api.StandIns.ReadyAsync();
+        using var _ = client;
+        var commander = client.GetRequiredService<ITalredexCommanderFactory>().Create(session);
+        Assert.True((await commander.Post(new SetContractorDefaultSuperFundCommand(Guid.NewGuid(), 8, "STA0100AU"))).Success);
+        Assert.Equal(("AustralianSuper", "STA0100AU"), ((await new SuperWebQuery(api.Client).GetDefaultSuperFund(8)).SuperFundName, (await new SuperWebQuery(api.Client).GetDefaultSuperFund(8)).USI));
+        Assert.False((await commander.Post(new SetContractorDefaultSuperFundCommand(Guid.NewGuid(), 8, "NOPE0000AU"))).Success);
     }
 }
