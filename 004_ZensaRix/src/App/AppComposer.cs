@@ -287,7 +287,8 @@ namespace ZensaRix.App
             var yummyTokenProvider = new TalredexYummyApiTokenProvider(services.GetRequiredService<Talredex.Client.Login.ITalredexTokenService>());
             this.conman = new ConnectionManager(organisationCode, localUserConfig, logger, ms, yummyTokenProvider);
             var ysc = new YummyWebApiClient(new Uri(conman.Connections.ApiFarm), logger, ms, yummyTokenProvider);
-            conman.SetUpdateMethods([]);
+            // The farm client follows the farm's live ApiFarm when it differs from the saved or built-in one.
+            conman.SetUpdateMethods([ysc.UpdateBaseAddress]);
 
             logger.LogInfo("FMS farm open: ensuring valid farm connections");
             await conman.EnsureValidConnections();
