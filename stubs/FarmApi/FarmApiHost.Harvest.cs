@@ -57,7 +57,7 @@ public static partial class FarmApiHost
     /// <summary>The first and last day of the farm's season of a year.</summary>
     static (DateTime Start, DateTime End) SeasonOf(FarmApiState state, string orgCode, int year)
     {
-        var start = new DateTime(year, (int)state.SeedObject("seasonStartMonths")[orgCode]!, 1);
+        var start = new DateTime(year, (int)OrganisationOf(state, orgCode)!["seasonStartMonth"]!, 1);
         return (start, start.AddYears(1).AddDays(-1));
     }
 

@@ -187,8 +187,8 @@ public static partial class FarmApiHost
                 ? Results.Json(runState.GetValue<int>())
                 : Results.NotFound());
 
-        app.MapGet("/payg/count/{year:int}", (int year) =>
-            Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year)));
+        app.MapGet("/payg/count/{year:int}", (HttpContext context, int year) =>
+            Results.Json(state.Seed("paygSummaries").Count(p => (int)p!["financialYearEnd"]! == year && (string?)p["orgCode"] == FarmOf(context))));
 
         // 001's picking reads that the Blazor dashboard makes (its sessions and pickers are the
         // performance sessions of FarmApiHost.Queries.cs): the pay-bys, the daily pick rates of a
@@ -210,6 +210,9 @@ public static partial class FarmApiHost
         MapHarvestRoutes(app, state);
         MapDashboardRoutes(app, state);
         MapPeopleRoutes(app, state);
+        MapCentralRoutes(app, state);
+        MapPayrollRoutes(app, state);
+        MapFinanceRoutes(app, state);
         app.MapPaydaySuper(state);
 
         return app;
