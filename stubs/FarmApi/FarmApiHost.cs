@@ -153,7 +153,8 @@ public static partial class FarmApiHost
             var record = await Body(request);
             state.AppCommands.Enqueue(record);
             var failure = state.ApplyRecord(record);
-            return failure is null ? Ok(null) : Results.Json(new { success = false, message = failure });
+            // A failed command answers 500 with the serialized exception, which the client reads for its message.
+            return failure is null ? Ok(null) : Results.Content(Newtonsoft.Json.JsonConvert.SerializeObject(new InvalidOperationException(failure)), "application/json", statusCode: 500);
         });
 
         app.MapPost("/app/commandQueue", async (HttpRequest request) =>

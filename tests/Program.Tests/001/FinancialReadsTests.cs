@@ -27,7 +27,7 @@ public class FinancialReadsTests
         Assert.Equal(15310.50m, Assert.Single(await new FinancialWebQuery(api.Client, true).GetCultivarIncomeAsync(season.GetLastSeason())).Sales);
         Assert.Equal(2, (await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, false)).Count());
         Assert.Equal(new[] { 120, 95 }, (await new SalesReportingWebQuery(api.Client).GetPunnetSalesAsync(season)).Select(s => s.TrayCount));
-        Assert.Equal(new[] { 188, 195 }, (await new ProductionWebQuery(api.Client).GetFieldProductionAsync(season)).Select(d => d.Day));
+        Assert.Equal(new[] { 167, 174, 181, 188, 195 }, (await new ProductionWebQuery(api.Client).GetFieldProductionAsync(season)).Select(d => d.Day));
 
         // The finished pay runs' costs make the contractors' business reports, as the Financial tab builds them.
         var costs = (await new PayrollCostWebQuery(api.Client).GetPayPeriodsAsync(season.StartDate, season.EndDate)).ToArray();
