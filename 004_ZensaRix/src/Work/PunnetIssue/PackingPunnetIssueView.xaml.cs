@@ -229,7 +229,7 @@ namespace ZensaRix.Work.PunnetIssue
                 this.ActiveLocations.Add(this.allLocations.First(l => l.Id == locationEvents.LocationId.Value));
             }
 
-            // When the week has no located events, SelectedLocation becomes null.
+            // When the week has no located events, SelectedLocation becomes null and no punnets show.
             this.SelectedLocation = this.ActiveLocations.FirstOrDefault();
             this.StatusMessage = null;
             await this.ReDisplay();
@@ -252,7 +252,7 @@ namespace ZensaRix.Work.PunnetIssue
             // This depends on weekPackingPunnets and SelectedLocation already being set by
             // RunQuery. The pay config and packer weeks are built only from the selected
             // location's events.
-            var packingPunnets = this.weekPackingPunnets.Where(a=>a.LocationId == this.SelectedLocation.Id).ToArray();
+            var packingPunnets = this.weekPackingPunnets.Where(a=>a.LocationId == this.SelectedLocation?.Id).ToArray();
 
             //Create the pay run
             PunnetIssuePayRunConfig payconfig = PissuTools.ScanForConfig(this.WorkWeek, this.allEmployees, this.allPunnetTypes, packingPunnets);
