@@ -19,8 +19,8 @@ namespace ZensaRix.Payroll
 
         private void SingleTouchView_Loaded(object sender, RoutedEventArgs e)
         {
-            // Subscribes each time Loaded fires; if the control is unloaded and loaded again,
-            // every message is appended once per subscription.
+            // Subscribes once, on the first Loaded, so each message is appended once.
+            Loaded -= SingleTouchView_Loaded;
             VM.MessageReceived.Subscribe(newMessage);
         }
 
