@@ -62,6 +62,7 @@ public class PayrollReadsTests
 
         var payg = new PaygWebQuery(api.Client);
         Assert.Equal(new[] { 31, 32 }, (await payg.GetForContractorAsync(new YummyYear(2026), 7)).Select(p => p.EmployeeId));
+        Assert.Equal(2, await payg.CountForFYAsync(new YummyYear(2026)));
         var ytds = (await payg.GetYtdForContractorAsync(new DateTime(2025, 7, 1), new DateTime(2026, 6, 30), 7)).Result;
         Assert.Equal(new[] { (31, 2405m, -354m), (34, 360m, -36m) }, ytds.Select(y => (y.EmployeeId, y.GrossYtd, y.TaxYtd)));
 

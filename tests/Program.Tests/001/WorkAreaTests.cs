@@ -7,6 +7,7 @@ using Yummy.Client.DataStore;
 using Yummy.Client.Lists;
 using Yummy.Client.Packing.PunnetIssue;
 using Yummy.Client.Payroll;
+using Yummy.Payroll;
 using Yummy.Client.Performance;
 using Yummy.Client.Sync;
 using Yummy.Client.Work;
@@ -102,6 +103,8 @@ public class WorkAreaTests
 
         var old = YummyWeek.FromDate(new DateTime(2026, 1, 5));
         Assert.Equal(9, (await punnets.GetPackingPunnetsAsync(old)).Count());
+        // The week's pay run state; a week with none is unknown.
+        Assert.Equal((PayRunState.Finalised, PayRunState.Unknown), (await punnets.GetPayRunStateAsync(old), await punnets.GetPayRunStateAsync(YummyWeek.FromDate(new DateTime(2026, 3, 2)))));
         // Ana: 12 opening + 660 issued - 22 closing; Dee: 24 + 444 - 34. 1000 sold.
         dynamic row = Assert.Single(await punnets.GetPackedVsSoldAsync(old));
         Assert.Equal((1084L, 1000L), (Convert.ToInt64(row.Packed), Convert.ToInt64(row.Sold)));
