@@ -7,8 +7,9 @@
 // cohorts, candidates and previews. Each answers from seed/people.json and the shared seed (the
 // employee summaries, contractors, employments and activities), for the farm the path names, in the
 // shape its caller reads. It also applies the commands these pages read back: a Fast ID's local
-// employee, the group fixes and super fund changes, the workspace's queued employment changes and
-// the repair of a linked Host's employment and pay.
+// employee, the group fixes and super fund changes, the workspace's queued employment changes, Host
+// and Home allocations, Host identity corrections and links, its conditions comparison and
+// reconciliation, and the repair of a linked Host's employment and pay.
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -471,6 +472,137 @@ public static partial class FarmApiHost
             }).ToList();
             return Outcome(new Yummy.Work.Reporting.HostedWorkPayProfileSyncResult(command.HomeDb, command.HostDb, command.EmployerId, command.EffectiveDate, items));
         };
+
+        // Host allocation: each Home worker made an employee of the Host under its contractor of the
+        // same employer from the start date, with Home's pay; one already there is left as it is.
+        state.Appliers[nameof(AllocateEmployeesToHostCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<AllocateEmployeesToHostCommand>(TalredexJsonSerializer.Options)!;
+            var (host, start) = (command.TargetHostOrgCode, command.EmploymentStartDate.Date);
+            return BulkResult(command.Employees.Select(item =>
+            {
+                if (People(state, org).FirstOrDefault(e => Id(e) == item.HomeEmployeeId) is not { } home) return Item(item.HomeEmployeeId, item.DisplayName, false, false, "Employee not found.");
+                if ((long?)home["workerId"] != item.ExpectedWorkerId) return Item(item.HomeEmployeeId, item.DisplayName, false, false, "The worker changed since the preview.");
+                if (HostEmployee(state, host, home) is { } hosted) return Item(item.HomeEmployeeId, item.DisplayName, true, true, $"Already employee {Id(hosted)} at {OrgName(state, host)}.");
+                if (Contractors(state, host).FirstOrDefault(c => (int)c["contractorId"]! == item.HostContractorId && (int?)c["employerId"] == item.ExpectedEmployerId) is not { } contractor)
+                    return Item(item.HomeEmployeeId, item.DisplayName, false, false, $"{OrgName(state, host)} has no contractor {item.HostContractorId} of this employer.");
+                var id = NewEmployee(state, host, home, item.HostContractorId, false);
+                Employ(state, host, id, item.HostContractorId, item.ExpectedEmployerId, start, PayAt(state, org, Id(home), start) ?? RecordPay(home));
+                AddWorkplace(state, item.ExpectedWorkerId, item.ExpectedEmployerId, org, Id(home), Name(home));
+                AddWorkplace(state, item.ExpectedWorkerId, item.ExpectedEmployerId, host, id, Name(home));
+                return Item(item.HomeEmployeeId, item.DisplayName, true, false, $"Employee {id} at {OrgName(state, host)} under {contractor["contractorName"]} from {start:d MMM yyyy}.");
+            }));
+        };
+
+        // Home allocation: each Host employee given a Home employee of the same worker (the one
+        // chosen, the worker's own, or a new one under the Home contractor; a new worker when asked),
+        // employed under the employer from the date unless already.
+        state.Appliers[nameof(ReverseAllocateHostEmployeesCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<ReverseAllocateHostEmployeesCommand>(TalredexJsonSerializer.Options)!;
+            return BulkResult(command.Employees.Select(item =>
+            {
+                if (People(state, command.HostOrgCode).FirstOrDefault(e => Id(e) == item.HostEmployeeId) is not { } hosted) return Item(item.HostEmployeeId, item.DisplayName, false, false, "Host employee not found.");
+                if ((long?)hosted["workerId"] != item.ExpectedWorkerId) return Item(item.HostEmployeeId, item.DisplayName, false, false, "The Host employee's worker changed since the scan.");
+                if (Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == item.HomeContractorId && (int?)c["employerId"] == item.ExpectedEmployerId) is not { } contractor)
+                    return Item(item.HostEmployeeId, item.DisplayName, false, false, "Choose a Home contractor of this employer.");
+                var chosen = item.SelectedHomeEmployeeId is int chosenId ? People(state, org).FirstOrDefault(e => Id(e) == chosenId) : null;
+                if (item.SelectedHomeEmployeeId is not null && chosen is null) return Item(item.HostEmployeeId, item.DisplayName, false, false, $"Home employee {item.SelectedHomeEmployeeId} not found.");
+                var workerId = item.CreateWorkerAnyway ? null : item.SelectedWorkerId ?? (long?)chosen?["workerId"] ?? item.ExpectedWorkerId;
+                if (workerId is null && !(item.CreateWorker && item.IdentityCreationConfirmed)) return Item(item.HostEmployeeId, item.DisplayName, false, false, "The Host employee has no worker: link one or create one.");
+                workerId ??= NewWorkerId(state);
+                var home = chosen ?? People(state, org).FirstOrDefault(e => (long?)e["workerId"] == workerId);
+                var already = home is not null && (long?)home["workerId"] == workerId && (long?)hosted["workerId"] == workerId;
+                home ??= Person(state, org, NewEmployee(state, org, hosted, item.HomeContractorId!.Value, true));
+                (home["workerId"], hosted["workerId"]) = (workerId, workerId);
+                var date = item.EmploymentStartDate.Date;
+                if (!Periods(state, org, Id(home)).Any(p => (int?)p["employerId"] == item.ExpectedEmployerId && (DateTime)p["startDate"]! <= date && ((DateTime?)p["terminationDate"] ?? DateTime.MaxValue) >= date))
+                {
+                    Employ(state, org, Id(home), item.HomeContractorId!.Value, item.ExpectedEmployerId, date, PayAt(state, command.HostOrgCode, Id(hosted), date) ?? RecordPay(hosted));
+                    already = false;
+                }
+                AddWorkplace(state, workerId.Value, item.ExpectedEmployerId, org, Id(home), Name(home));
+                AddWorkplace(state, workerId.Value, item.ExpectedEmployerId, command.HostOrgCode, Id(hosted), Name(hosted));
+                return Item(item.HostEmployeeId, item.DisplayName, true, already, already ? "Already allocated at Home." : $"Home employee {Id(home)} under {contractor["contractorName"]} from {date:d MMM yyyy}, worker {workerId}.");
+            }));
+        };
+
+        // A Host employee's identity as corrected, unless it changed since it was read.
+        state.Appliers[nameof(CorrectHostAllocationIdentityCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<CorrectHostAllocationIdentityCommand>(TalredexJsonSerializer.Options)!;
+            var name = $"{command.FirstName} {command.LastName}";
+            if (People(state, command.HostOrgCode).FirstOrDefault(e => Id(e) == command.HostEmployeeId) is not { } hosted) return BulkResult([Item(command.HostEmployeeId, name, false, false, "Host employee not found.")]);
+            bool Unchanged(string field, string? expected) => string.Equals(((string?)hosted[field] ?? "").Trim(), (expected ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
+            if (!Unchanged("firstName", command.ExpectedFirstName) || !Unchanged("lastName", command.ExpectedLastName) || !Unchanged("knownAs", command.ExpectedKnownAs)
+                || !Unchanged("email", command.ExpectedEmail) || !Unchanged("passportNumber", command.ExpectedPassportNumber) || ((DateTime?)hosted["dateOfBirth"])?.Date != command.ExpectedDateOfBirth?.Date)
+                return BulkResult([Item(command.HostEmployeeId, name, false, false, "The Host employee's details changed since they were read; scan again.")]);
+            var check = new[] { Employee.ValidateName(command.FirstName, true), Employee.ValidateName(command.LastName, true), Employee.ValidateEmail(command.Email) }.FirstOrDefault(c => !c.Item1);
+            if (check.Item2 is { Length: > 0 } error) return BulkResult([Item(command.HostEmployeeId, name, false, false, error)]);
+            (hosted["firstName"], hosted["lastName"], hosted["knownAs"]) = (command.FirstName.Trim(), command.LastName.Trim(), command.KnownAs?.Trim() ?? "");
+            (hosted["dateOfBirth"], hosted["email"], hosted["passportNumber"]) = (command.DateOfBirth?.Date, string.IsNullOrWhiteSpace(command.Email) ? null : command.Email.Trim(), string.IsNullOrWhiteSpace(command.PassportNumber) ? null : command.PassportNumber.Trim());
+            return BulkResult([Item(command.HostEmployeeId, name, true, false, $"{name}'s details at {OrgName(state, command.HostOrgCode)} corrected.")]);
+        };
+
+        // A Host employee linked to a Home employee as the same worker (a new worker when neither has one).
+        state.Appliers[nameof(LinkHostEmployeeToHomeWorkerCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<LinkHostEmployeeToHomeWorkerCommand>(TalredexJsonSerializer.Options)!;
+            var hosted = People(state, command.HostOrgCode).FirstOrDefault(e => Id(e) == command.HostEmployeeId);
+            var home = People(state, org).FirstOrDefault(e => Id(e) == command.HomeEmployeeId);
+            if (hosted is null || home is null) return BulkResult([Item(command.HostEmployeeId, hosted is null ? "" : Name(hosted), false, false, hosted is null ? "Host employee not found." : $"Home employee {command.HomeEmployeeId} not found.")]);
+            if (EmployerOf(state, command.HostOrgCode, (int)hosted["contractorId"]!) != command.ExpectedEmployerId) return BulkResult([Item(Id(hosted), Name(hosted), false, false, "The Host employee is not of this employer.")]);
+            long?[] linked = [(long?)home["workerId"], (long?)hosted["workerId"]];
+            if (linked.Any(w => w is not null && w != command.ExpectedWorkerId)) return BulkResult([Item(Id(hosted), Name(hosted), false, false, "The worker links changed since the scan.")]);
+            if (linked.All(w => w is not null)) return BulkResult([Item(Id(hosted), Name(hosted), true, true, "Already linked.")]);
+            var workerId = command.ExpectedWorkerId ?? NewWorkerId(state);
+            (home["workerId"], hosted["workerId"]) = (workerId, workerId);
+            AddWorkplace(state, workerId, command.ExpectedEmployerId, org, Id(home), Name(home));
+            AddWorkplace(state, workerId, command.ExpectedEmployerId, command.HostOrgCode, Id(hosted), Name(hosted));
+            return BulkResult([Item(Id(hosted), Name(hosted), true, false, $"Linked to Home employee {Id(home)} as worker {workerId}.")]);
+        };
+
+        // The message stream's conditions commands (001 records). Before a comparison: a pay anchor on
+        // each start of the employer's employment, Home's and its Hosts', from each farm's own data.
+        state.Appliers[nameof(PrepareEmploymentConditionsComparisonCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<PrepareEmploymentConditionsComparisonCommand>(Web)!;
+            var home = People(state, org).FirstOrDefault(e => Id(e) == command.HomeEmployeeId) ?? throw new ArgumentException($"Employee {command.HomeEmployeeId} not found.");
+            var employees = Hosts(state, org).Where(h => h.EmployerIds.Contains(command.ExpectedEmployerId)).Select(h => (Farm: h.Code, Employee: HostEmployee(state, h.Code, home))).Prepend((Farm: org, Employee: (JsonNode?)home));
+            foreach (var (farm, e) in employees.Where(x => x.Employee is not null).ToArray())
+                foreach (var start in Periods(state, farm, Id(e!)).Where(p => (int?)p["employerId"] == command.ExpectedEmployerId).Select(p => ((DateTime)p["startDate"]!).Date).ToArray())
+                    if (!Transitions(state, farm, Id(e!)).Any(t => ((DateTime)t["effectiveDate"]!).Date == start))
+                        AddTransition(state, farm, Id(e!), start, PayAt(state, farm, Id(e!), start) ?? Transitions(state, farm, Id(e!)).Where(t => (DateTime)t["effectiveDate"]! > start).Select(Pay).FirstOrDefault() ?? RecordPay(e!));
+            return null;
+        };
+
+        // Home's conditions within the employment made the desired timeline, then each linked Host's
+        // employment of the employer made the same from its start.
+        state.Appliers[nameof(ReconcileEmploymentPayTimelineCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<ReconcileEmploymentPayTimelineCommand>(Web)!;
+            var home = People(state, org).FirstOrDefault(e => Id(e) == command.EmployeeId) ?? throw new ArgumentException($"Employee {command.EmployeeId} not found.");
+            var (periods, start) = (Periods(state, org, command.EmployeeId).ToArray(), command.EmploymentStartDate.Date);
+            var period = periods.FirstOrDefault(p => (int?)p["employerId"] == command.ExpectedEmployerId && ((DateTime)p["startDate"]!).Date == start)
+                ?? throw new InvalidOperationException("The employment changed since it was read; check again.");
+            var end = (DateTime?)period["terminationDate"] ?? periods.Select(p => (DateTime?)((DateTime)p["startDate"]!).Date).FirstOrDefault(d => d > start)?.AddDays(-1);
+            var desired = command.DesiredTransitions.Select(t => (Date: t.EffectiveDate.Date, Pay: t.Setup)).OrderBy(t => t.Date).ToArray();
+            if (desired.FirstOrDefault().Date != start) throw new ArgumentException("The conditions must start on the employment start.");
+            if (desired.Any(t => t.Date > (end ?? DateTime.MaxValue))) throw new ArgumentException("A transition falls outside the employment.");
+            SetTimeline(state, org, command.EmployeeId, start, end, desired);
+            foreach (var host in Hosts(state, org).Where(h => h.EmployerIds.Contains(command.ExpectedEmployerId)))
+            {
+                if (HostEmployee(state, host.Code, home) is not { } hosted) continue;
+                foreach (var hostPeriod in Periods(state, host.Code, Id(hosted)).Where(p => (int?)p["employerId"] == command.ExpectedEmployerId).ToArray())
+                {
+                    var (from, through) = (((DateTime)hostPeriod["startDate"]!).Date, (DateTime?)hostPeriod["terminationDate"]);
+                    if (through < start || from > (end ?? DateTime.MaxValue)) continue;
+                    SetTimeline(state, host.Code, Id(hosted), from, through, desired.Where(t => t.Date > from && t.Date <= (through ?? DateTime.MaxValue))
+                        .Prepend((from, PayAt(state, org, command.EmployeeId, from > start ? from : start)!)).ToArray());
+                }
+            }
+            return null;
+        };
     }
 
     // --- The people the stand-in holds ---
@@ -509,6 +641,56 @@ public static partial class FarmApiHost
     {
         foreach (var same in Transitions(state, org, id).Where(t => (DateTime)t["effectiveDate"]! == date).ToArray()) state.Seed("employmentPayTransitions").Remove(same);
         state.Seed("employmentPayTransitions").Add(new JsonObject { ["orgCode"] = org, ["employeeId"] = id, ["effectiveDate"] = date, ["taxType"] = pay.TaxType, ["employmentBasis"] = pay.EmploymentBasis, ["classificationLevel"] = pay.ClassificationLevel, ["hourlyRateBase"] = pay.HourlyRateBase });
+    }
+
+    /// <summary>Makes the employee's pay transitions from the start through the end (open when null) the given ones.</summary>
+    static void SetTimeline(FarmApiState state, string org, int id, DateTime start, DateTime? end, (DateTime Date, EmploymentPaySetup Pay)[] transitions)
+    {
+        foreach (var t in Transitions(state, org, id).Where(t => (DateTime)t["effectiveDate"]! >= start && (DateTime)t["effectiveDate"]! <= (end ?? DateTime.MaxValue)).ToArray()) state.Seed("employmentPayTransitions").Remove(t);
+        foreach (var (date, pay) in transitions) AddTransition(state, org, id, date, pay);
+    }
+
+    /// <summary>The pay the employee's own record gives where no transition does.</summary>
+    static EmploymentPaySetup RecordPay(JsonNode e) =>
+        new((string?)e["taxType"] ?? "res", (int?)e["employmentBasis"] is int basis and >= 1 and <= 3 ? "CPF"[basis - 1].ToString() : "C", $"Level {(int?)e["classificationLevel"] ?? 1}");
+
+    /// <summary>Employs the employee under the contractor from the date, with the pay from then.</summary>
+    static void Employ(FarmApiState state, string org, int id, int contractorId, int? employerId, DateTime start, EmploymentPaySetup pay)
+    {
+        state.Seed("employmentPeriods").Add(new JsonObject { ["orgCode"] = org, ["employeeId"] = id, ["contractorId"] = contractorId, ["employerId"] = employerId, ["startDate"] = start, ["terminationDate"] = null });
+        AddTransition(state, org, id, start, pay);
+    }
+
+    /// <summary>
+    /// A new employee of the farm under the contractor, with the person's details copied from their
+    /// record on another farm, and in the farm's employee list when listed (Home's, as a Fast ID's). Its id.
+    /// </summary>
+    static int NewEmployee(FarmApiState state, string org, JsonNode from, int contractorId, bool listed)
+    {
+        var id = People(state, org).Concat(state.Seed("employeeSummaries").Where(e => (string?)e!["orgCode"] is null || Same(e["orgCode"], org))!).Select(Id).DefaultIfEmpty().Max() + 1;
+        var employee = from.DeepClone().AsObject();
+        (employee["orgCode"], employee["employeeId"], employee["contractorId"], employee["isActive"]) = (org, id, contractorId, true);
+        (employee["accessCard"], employee["payrollId"], employee["created"], employee["creator"], employee["modified"], employee["modifier"]) = (null, null, DateTimeOffset.Now, "host-allocation", null, null);
+        state.Seed("employeeDetails").Add(employee);
+        if (listed) state.Seed("employeeSummaries").Add(new JsonObject { ["employeeId"] = id, ["firstName"] = employee["firstName"]?.DeepClone(), ["lastName"] = employee["lastName"]?.DeepClone(), ["knownAs"] = employee["knownAs"]?.DeepClone(), ["isActive"] = true, ["contractorId"] = contractorId, ["modifiedAt"] = DateTimeOffset.Now, ["orgCode"] = org });
+        return id;
+    }
+
+    static long NewWorkerId(FarmApiState state) => (state.Seed("employeeDetails").Concat(state.Seed("employments")).Select(r => (long?)r!["workerId"]).Max() ?? 500) + 1;
+
+    /// <summary>The employee as the worker's workplace at the farm under the employer (the worker's farms), the worker's employment made when new.</summary>
+    static void AddWorkplace(FarmApiState state, long workerId, int employerId, string org, int employeeId, string name)
+    {
+        var employments = state.Seed("employments");
+        var employer = state.Seed("employers").FirstOrDefault(m => (int)m!["employerId"]! == employerId);
+        if (employments.FirstOrDefault(e => (long)e!["workerId"]! == workerId && (int)e["employerId"]! == employerId) is not { } employment)
+            employments.Add(employment = new JsonObject { ["id"] = employments.Max(e => (int?)e!["id"]) + 1 ?? 1, ["workerId"] = workerId, ["employerId"] = employerId, ["employerName"] = (string?)employer?["name"],
+                ["employerShortCode"] = (string?)employer?["shortCode"], ["homeDb"] = (string?)employer?["homeDb"], ["created"] = DateTimeOffset.UtcNow, ["creator"] = "host-allocation", ["modified"] = null, ["modifier"] = "", ["workplaces"] = new JsonArray() });
+        var workplaces = employment["workplaces"]!.AsArray();
+        if (workplaces.Any(w => Same(w!["organisationCode"], org))) return;
+        workplaces.Add(new JsonObject { ["id"] = employments.SelectMany(e => e!["workplaces"]!.AsArray()).Max(w => (int?)w!["id"]) + 1 ?? 1, ["workerId"] = workerId, ["employerId"] = employerId, ["organisationCode"] = org,
+            ["orgShortCode"] = (string?)state.Seed("organisations").FirstOrDefault(o => Same(o!["code"], org))?["shortCode"], ["orgName"] = OrgName(state, org), ["workerName"] = name,
+            ["employerShortCode"] = (string?)employer?["shortCode"], ["employerName"] = (string?)employer?["name"], ["localEmployeeId"] = employeeId });
     }
 
     static DateTime? LastWorked(FarmApiState state, string org, int id) => WorkDays(state, org, id).Select(Day).Cast<DateTime?>().LastOrDefault();
@@ -749,11 +931,30 @@ public static partial class FarmApiHost
             .Where(e => (long?)e["workerId"] is not long workerId || !People(state, org).Any(h => (long?)h["workerId"] == workerId)).Select(e =>
             {
                 HostAllocationHomeGapKind[] kinds = (long?)e["workerId"] is null ? [HostAllocationHomeGapKind.MissingWorkerId, HostAllocationHomeGapKind.MissingHomeEmployee] : [HostAllocationHomeGapKind.MissingHomeEmployee];
+                // Too little identity to create a worker from: the page offers its correction.
+                if ((long?)e["workerId"] is null && (e["dateOfBirth"] is null || string.IsNullOrWhiteSpace((string?)e["email"]) || !Employee.ValidateEmail((string?)e["email"]).success)) kinds = [.. kinds, HostAllocationHomeGapKind.IdentityReviewRequired];
                 return new HostAllocationHomeGap(host, Id(e), Name(e), (string?)e["firstName"], (string?)e["lastName"], (string?)e["knownAs"], (int)e["contractorId"]!, ContractorName(state, host, (int)e["contractorId"]!),
                     EmployerOf(state, host, (int)e["contractorId"]!)!.Value, null, (long?)e["workerId"], (DateTime?)e["dateOfBirth"], (string?)e["email"], (string?)e["passportNumber"], StartOf(state, host, Id(e)),
-                    WorkDays(state, host, Id(e)).Select(Day).Cast<DateTime?>().FirstOrDefault(), kinds, [], $"{Name(e)} works at {OrgName(state, host)} with no employee here.");
+                    WorkDays(state, host, Id(e)).Select(Day).Cast<DateTime?>().FirstOrDefault(), kinds, IdentityCandidates(state, org, host, e, EmployerOf(state, host, (int)e["contractorId"]!)!.Value), $"{Name(e)} works at {OrgName(state, host)} with no employee here.");
             }).ToList();
     }
+
+    /// <summary>Home's active employees, not yet at the Host, who may be the Host employee: the same email, passport, or names and birth date.</summary>
+    static List<HostAllocationIdentityCandidate> IdentityCandidates(FarmApiState state, string org, string host, JsonNode hosted, int employerId) =>
+        People(state, org).Where(h => (bool)h["isActive"]! && HostEmployee(state, host, h) is null).Select(h => (Home: h, Reasons: new[]
+        {
+            Same(h["email"], (string?)hosted["email"]) ? "Same email" : null,
+            Same(h["passportNumber"], (string?)hosted["passportNumber"]) ? "Same passport" : null,
+            Same(h["firstName"], (string?)hosted["firstName"]) && Same(h["lastName"], (string?)hosted["lastName"]) && h["dateOfBirth"] is not null && (DateTime?)h["dateOfBirth"] == (DateTime?)hosted["dateOfBirth"] ? "Same name and date of birth" : null
+        }.OfType<string>().ToList())).Where(x => x.Reasons.Count > 0).Select(x =>
+        {
+            List<string> conflicts = x.Home["dateOfBirth"] is not null && hosted["dateOfBirth"] is not null && (DateTime?)x.Home["dateOfBirth"] != (DateTime?)hosted["dateOfBirth"] ? ["Different date of birth"] : [];
+            var (canLink, strong) = (conflicts.Count == 0, x.Reasons.Count > 1);
+            return new HostAllocationIdentityCandidate(Id(x.Home), (long?)x.Home["workerId"], (int)x.Home["contractorId"]!, Name(x.Home), (DateTime?)x.Home["dateOfBirth"], (string?)x.Home["email"] ?? "", (string?)x.Home["passportNumber"] ?? "",
+                (long?)x.Home["workerId"] is null ? HostAllocationIdentityCandidateSource.HomeEmployee : HostAllocationIdentityCandidateSource.HomeAndWorker,
+                !canLink ? WorkerIdentityMatchKind.Conflict : strong ? WorkerIdentityMatchKind.Exact : WorkerIdentityMatchKind.Probable, x.Reasons.Count, canLink,
+                EmployerOf(state, org, (int)x.Home["contractorId"]!) == employerId, canLink && strong, x.Reasons, conflicts);
+        }).ToList();
 
     /// <summary>The cohort's employees (recently active or created since the date, or those chosen), of the source contractor when named.</summary>
     static List<EmploymentBulkCandidate> BulkCandidates(FarmApiState state, string org, EmploymentBulkCohort cohort, DateTime from, int? sourceContractorId, int[]? employeeIds) =>

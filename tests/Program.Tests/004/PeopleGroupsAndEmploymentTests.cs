@@ -2,12 +2,15 @@ using Microsoft.Extensions.DependencyInjection;
 using NorraRel.Farm.Contracts;
 using Talredex.Client;
 using Talredex.Client.Login;
+using Talredex.Worker;
 using Xunit;
 using Yummy.App;
 using Yummy.Central;
+using Yummy.Client.Central;
 using Yummy.Client.Employees;
 using Yummy.Employees.Employment;
 using Yummy.Employees.Groups;
+using Yummy.Types;
 using Yummy.Work.Reporting;
 using ZensaRix.Blazor;
 
@@ -37,8 +40,11 @@ public class PeopleGroupsAndEmploymentTests
         var commander = client.GetRequiredService<ITalredexCommanderFactory>().Create(session);
         var host = new FmsBlazorHostState();
         var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
+        // The farm's message stream posts its commands to the server, as MessageConfig registers it.
+        var stream = new Mediator(org.Code, "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
         host.SetFarm(new FarmAppSettings(org, null!, null!, "", "", null!, null!, "", api.Logger, null!, null!), api.Client,
-            null!, null!, null!, null!, null!, null!, null!, commander, null!, null!, null!, null!, null!, null);
+            null!, null!, null!, null!, null!, null!, stream, commander, null!, null!, null!, null!, null!, null);
         return new Farm(api, client, commander, host);
     }
 
@@ -90,7 +96,7 @@ public class PeopleGroupsAndEmploymentTests
         var cohort = new HostAllocationCohortRequest(Today.AddDays(-7), [], false, true, true, "HILL2");
         Assert.Equal([(31, true), (33, false), (34, false)], (await workspace.GetHostAllocationCohortAsync(cohort)).Employees.Select(c => (c.HomeEmployeeId, c.AlreadyOnTarget)));
         // Only a worker employed under a contractor of an employer the host shares can be placed.
-        var placement = await workspace.PreviewHostAllocationAsync(new(cohort, Today, [new(31, null), new(34, null)]));
+        var placement = await workspace.PreviewHostAllocationAsync(new(cohort, Today, [new(31, null), new(33, null)]));
         Assert.Equal([(true, false), (false, false)], placement.Items.Select(i => (i.AlreadyAllocated, i.CanQueue)));
 
         var move = await workspace.PreviewBulkTransitionAsync(new(EmploymentBulkCohort.RecentlyActive, Today.AddDays(-7), 8, 7, Today, []));
@@ -154,5 +160,112 @@ public class PeopleGroupsAndEmploymentTests
         Assert.Equal(36, (await farm.Commander.Post(Fay(true))).GetWorkerIntakeOutcome().HomeEmployeeId);
         var fay = (await new EmployeeWebQuery(farm.Api.Client).GetEmployeeDto(35))!;
         Assert.Equal(("Coast Crew", Today), (fay.ContractorName, fay.StartDate));
+    }
+
+    /// <summary>The queued command's progress once it has run: not failed, with its log and failed items' messages.</summary>
+    static async Task<IReadOnlyList<string>> RunAsync(FmsEmploymentWorkspaceCommander commands, EmploymentBulkQueueResult queued)
+    {
+        Assert.True(queued.Success, queued.Message);
+        var progress = await commands.GetBulkProgressAsync(queued.Command!);
+        Assert.False(progress.IsRunning || progress.Failed, progress.Message);
+        return progress.NewLogMessages;
+    }
+
+    [Fact]
+    public async Task HostAllocationEmploysAHomeWorkerAtTheHost()
+    {
+        await using var farm = await StartAsync();
+        var (workspace, commands) = (new FmsEmploymentWorkspaceSource(farm.Host, farm.Api.Logger), new FmsEmploymentWorkspaceCommander(farm.Host, farm.Api.Logger));
+        var cohort = new HostAllocationCohortRequest(Today.AddDays(-7), [], false, false, true, "HILL2");
+
+        await RunAsync(commands, await commands.QueueHostAllocationAsync(await workspace.PreviewHostAllocationAsync(new(cohort, Today, [new(34, null)]))));
+        var dee = Assert.Single((await workspace.GetHostAllocationCohortAsync(cohort)).Employees, c => c.HomeEmployeeId == 34);
+        Assert.Equal((true, 233), (dee.AlreadyOnTarget, dee.TargetHostEmployeeId));
+        var employees = new EmployeeWebQuery(farm.Api.Client);
+        Assert.Equal((Today, "Level 1"), Assert.Single((await employees.DeepScanEmploymentAsync(34))!.Hosts).Detail.PayTransitions.Select(t => (t.EffectiveDate, t.ClassificationLevel)).Single());
+        Assert.Equal([("BERRY1", "34"), ("HILL2", "233")], (await employees.GetWorkerFarms(503)).Select(f => (f.FarmCode, f.EmployeeId)));
+    }
+
+    [Fact]
+    public async Task HomeGapIsClosedWithANewWorkerAndHomeEmployee()
+    {
+        await using var farm = await StartAsync();
+        var (workspace, commands) = (new FmsEmploymentWorkspaceSource(farm.Host, farm.Api.Logger), new FmsEmploymentWorkspaceCommander(farm.Host, farm.Api.Logger));
+
+        var eli = Assert.Single((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees);
+        var create = new HostAllocationReverseSelection(232, 7, HostAllocationReverseResolution.CreateIdentityAndLink);
+        await RunAsync(commands, await commands.QueueReverseHostAllocationAsync(eli, create, eli.SourceEmploymentStartDate!.Value));
+        Assert.Empty((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees);
+        var home = (await new EmployeeWebQuery(farm.Api.Client).GetEmployeeDto(35))!;
+        Assert.Equal(("Eli", 504L, "Berry Farm Pty Ltd", Today.AddDays(-6)), (home.FirstName, home.WorkerId, home.ContractorName, home.StartDate));
+    }
+
+    [Fact]
+    public async Task HostIdentityCorrectionIsSavedUnlessTheDetailsChangedSinceRead()
+    {
+        await using var farm = await StartAsync();
+        var (workspace, commands) = (new FmsEmploymentWorkspaceSource(farm.Host, farm.Api.Logger), new FmsEmploymentWorkspaceCommander(farm.Host, farm.Api.Logger));
+        var eli = Assert.Single((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees);
+        CorrectHostAllocationIdentityCommand Correct(string email) =>
+            new(Guid.NewGuid(), "HILL2", 232, eli.FirstName!, eli.LastName!, eli.KnownAs!, eli.DateOfBirth, eli.Email!, eli.PassportNumber ?? "", "Eli", "Grant", "Eli", eli.DateOfBirth, email, "NZ778899");
+
+        await RunAsync(commands, await commands.QueueHostIdentityCorrectionAsync(Correct("eli.grant@workers.test")));
+        var corrected = Assert.Single((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees);
+        Assert.Equal(("eli.grant@workers.test", "NZ778899"), (corrected.Email, corrected.PassportNumber));
+        // A correction made from the details as first read no longer matches them.
+        Assert.Contains("Eli Grant: The Host employee's details changed since they were read; scan again.", await RunAsync(commands, await commands.QueueHostIdentityCorrectionAsync(Correct("eli@other.test"))));
+    }
+
+    [Fact]
+    public async Task HostEmployeeIsLinkedToTheMatchingHomeEmployee()
+    {
+        await using var farm = await StartAsync();
+        var (workspace, commands) = (new FmsEmploymentWorkspaceSource(farm.Host, farm.Api.Logger), new FmsEmploymentWorkspaceCommander(farm.Host, farm.Api.Logger));
+        // The office gives Eli a Fast ID at Home; the Host's gap then finds him there.
+        await farm.Commander.Post(new Talredex.Workplace.CreateFastIdLocalEmployeeCommand(Guid.NewGuid(), "Eli", "Grant", "Eli", 7, new DateTime(1998, 2, 14), "eli@workers.test", null, Today, "C", "Level 1", "res", false));
+
+        var match = Assert.Single(Assert.Single((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees).Candidates);
+        Assert.Equal((35, true, true), (match.HomeEmployeeId, match.CanLink, match.Recommended));
+        await RunAsync(commands, await commands.QueueHostEmployeeIdentityLinkAsync(new(Guid.NewGuid(), "HILL2", 232, 35, 7, match.WorkerId)));
+        Assert.Empty((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees);
+        Assert.Equal([("BERRY1", "35"), ("HILL2", "232")], (await new EmployeeWebQuery(farm.Api.Client).GetWorkerFarms(504)).Select(f => (f.FarmCode, f.EmployeeId)));
+    }
+
+    [Fact]
+    public async Task ConditionsComparisonIsPreparedWithAnAnchorAtTheHost()
+    {
+        await using var farm = await StartAsync();
+        var (workspace, commands) = (new FmsEmploymentWorkspaceSource(farm.Host, farm.Api.Logger), new FmsEmploymentWorkspaceCommander(farm.Host, farm.Api.Logger));
+        var eli = Assert.Single((await workspace.ScanHomeGapsAsync("HILL2", Today.AddDays(-7))).Employees);
+        await RunAsync(commands, await commands.QueueReverseHostAllocationAsync(eli, new(232, 7, HostAllocationReverseResolution.CreateIdentityAndLink), Today.AddDays(-6)));
+        // Eli's Hill Farm employment has no conditions on its start.
+        Assert.Empty(Assert.Single((await workspace.DeepScanEmployeeAsync(35)).Hosts).Detail.PayTransitions);
+
+        var prepared = await commands.PrepareConditionsComparisonAsync(35, 7);
+        Assert.True(prepared.Success, prepared.Message);
+        var anchor = Assert.Single(Assert.Single((await workspace.DeepScanEmployeeAsync(35)).Hosts).Detail.PayTransitions);
+        Assert.Equal((Today.AddDays(-6), "res", "Level 1"), (anchor.EffectiveDate, anchor.TaxType, anchor.ClassificationLevel));
+    }
+
+    [Fact]
+    public async Task ReconciledHomeConditionsAreSavedAndTheHostAligned()
+    {
+        await using var farm = await StartAsync();
+        var commands = new FmsEmploymentWorkspaceCommander(farm.Host, farm.Api.Logger);
+        var hostPay = new FmsHostPayAlignmentSource(farm.Host, farm.Api.Logger);
+        var (from, to) = (new DateOnly(2025, 7, 1), DateOnly.FromDateTime(Today));
+        Assert.Single((await hostPay.ScanHostAsync("HILL2", from, to)).Rows);
+        EmploymentWorkspacePayTransition Level(int year, int month, int level) => new(new DateTime(year, month, 1), "whm", "C", $"Level {level}", null);
+
+        var saved = await commands.ReconcilePayTimelineAsync(new(31, 7, new DateTime(2024, 2, 1), [Level(2024, 2, 1), Level(2025, 7, 2), Level(2026, 1, 3)]));
+        Assert.True(saved.Success, saved.Message);
+        Assert.Empty((await hostPay.ScanHostAsync("HILL2", from, to)).Rows);
+        var scan = (await new EmployeeWebQuery(farm.Api.Client).DeepScanEmploymentAsync(31))!;
+        Assert.Equal(["Level 1", "Level 2", "Level 3"], scan.Local.PayTransitions.Select(t => t.ClassificationLevel));
+        Assert.Equal(["Level 2", "Level 3"], Assert.Single(scan.Hosts).Detail.PayTransitions.Select(t => t.ClassificationLevel));
+        // Conditions that leave the employment's start without any are refused.
+        var unanchored = await commands.ReconcilePayTimelineAsync(new(31, 7, new DateTime(2024, 2, 1), [Level(2025, 7, 2)]));
+        Assert.False(unanchored.Success);
+        Assert.Contains("must start on the employment start", unanchored.Message);
     }
 }
