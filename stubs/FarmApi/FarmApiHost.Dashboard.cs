@@ -18,7 +18,6 @@ namespace FarmApi;
 
 public static partial class FarmApiHost
 {
-    static readonly JsonSerializerOptions WebJson = new(JsonSerializerDefaults.Web);
 
     static readonly Lock muteRules = new();
 
@@ -34,7 +33,7 @@ public static partial class FarmApiHost
 
         app.MapPost("/dashboard/awol/mute-rules", async (HttpContext context) =>
         {
-            var request = (await JsonSerializer.DeserializeAsync<AwolCreateSuppressionRuleRequest>(context.Request.Body, WebJson))!;
+            var request = (await JsonSerializer.DeserializeAsync<AwolCreateSuppressionRuleRequest>(context.Request.Body, JsonSerializerOptions.Web))!;
             var rule = new AwolSuppressionRule(Guid.NewGuid(), request.Scope, request.ContractorId, request.EmployeeId, request.Reason, request.StartsOn,
                 (string)(context.Items["user"] as JsonNode)!["username"]!, DateTimeOffset.Now, null, null)
             {
@@ -52,10 +51,10 @@ public static partial class FarmApiHost
     }
 
     static AwolSuppressionPreferences MuteRules(FarmApiState state, string orgCode) =>
-        state.SeedObject("awolMuteRules")[orgCode].Deserialize<AwolSuppressionPreferences>(WebJson) ?? AwolSuppressionPreferences.Empty;
+        state.SeedObject("awolMuteRules")[orgCode].Deserialize<AwolSuppressionPreferences>(JsonSerializerOptions.Web) ?? AwolSuppressionPreferences.Empty;
 
     static void KeepMuteRules(FarmApiState state, string orgCode, AwolSuppressionPreferences preferences) =>
-        state.SeedObject("awolMuteRules")[orgCode] = JsonSerializer.SerializeToNode(preferences, WebJson);
+        state.SeedObject("awolMuteRules")[orgCode] = JsonSerializer.SerializeToNode(preferences, JsonSerializerOptions.Web);
 
     /// <summary>
     /// The AWOL analysis of the two weeks to the day over the farm's attendance, leaving out the
@@ -178,7 +177,7 @@ public static partial class FarmApiHost
     /// <summary>A session-worker record as the session of an activity snapshot, its hours worked to now while active.</summary>
     static WorkSessionSummary ActivitySession(JsonNode record, DateTimeOffset now)
     {
-        var key = record["sessionKey"].Deserialize<WorkSessionKey>(WebJson)!;
+        var key = record["sessionKey"].Deserialize<WorkSessionKey>(JsonSerializerOptions.Web)!;
         var session = record["session"]!;
         var (startedAt, finishedAt) = ((DateTime)session["startedAt"]!, (DateTime?)session["finishedAt"]);
         var workers = record["workers"]!.AsArray().Count;

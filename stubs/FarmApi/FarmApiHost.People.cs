@@ -29,7 +29,6 @@ namespace FarmApi;
 
 public static partial class FarmApiHost
 {
-    static readonly JsonSerializerOptions Web = new(JsonSerializerDefaults.Web);
 
     static void MapPeopleRoutes(WebApplication app, FarmApiState state)
     {
@@ -75,7 +74,7 @@ public static partial class FarmApiHost
             Proto(WorkDays(state, FarmOf(context), id).Select(d => new EmployeeWorkDay(id, Day(d), (int)d["activityId"]!, ActivityName(state, (int)d["activityId"]!), (decimal)d["hoursWorked"]!)).ToList()));
 
         app.MapGet("/employee/accounts/{id:int}", (HttpContext context, int id) =>
-            Proto(Rows(state, "employeeAccounts", FarmOf(context)).Where(a => Id(a) == id).Select(a => a.Deserialize<EmployeeAccount>(Web)!).ToList()));
+            Proto(Rows(state, "employeeAccounts", FarmOf(context)).Where(a => Id(a) == id).Select(a => a.Deserialize<EmployeeAccount>(JsonSerializerOptions.Web)!).ToList()));
 
         app.MapGet("/employee/employmenthistory/{id:int}", (HttpContext context, int id) =>
         {
@@ -168,7 +167,7 @@ public static partial class FarmApiHost
 
         // --- Dongas (001 DongasWebQuery) ---
         app.MapGet("/donga/", (HttpContext context) =>
-            Results.Json(Rows(state, "dongas", FarmOf(context)).Select(d => d.Deserialize<Donga>(Web)).ToList()));
+            Results.Json(Rows(state, "dongas", FarmOf(context)).Select(d => d.Deserialize<Donga>(JsonSerializerOptions.Web)).ToList()));
 
         app.MapGet("/donga/occupancy/employee/{id:int}", (HttpContext context, int id) =>
             Results.Json(Occupancy(state, FarmOf(context)).Where(o => o.PersonId == id).FirstOrDefault(o => o.UnassignedAt is null)));
@@ -203,7 +202,7 @@ public static partial class FarmApiHost
             GroupRows(state, FarmOf(context), groupId, (from, to)) is { } rows ? Results.Json(new { rows, statusMessage = (string?)null }) : Results.NotFound());
 
         app.MapGet("/super/funds/search", (string? text, int? max) =>
-            Results.Json(state.Seed("superFundCatalogue").Select(f => f.Deserialize<Talredex.Super.SuperFundCatalogRow>(Web)!)
+            Results.Json(state.Seed("superFundCatalogue").Select(f => f.Deserialize<Talredex.Super.SuperFundCatalogRow>(JsonSerializerOptions.Web)!)
                 .Where(f => string.IsNullOrWhiteSpace(text) || f.Usi.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase) || (f.Name ?? "").Contains(text.Trim(), StringComparison.OrdinalIgnoreCase))
                 .OrderBy(f => f.Name).Take(max ?? 20).ToList()));
 
@@ -242,13 +241,13 @@ public static partial class FarmApiHost
 
         app.MapPost("/people/employment/host-allocation/cohort", async (HttpContext context) =>
         {
-            var request = (await context.Request.ReadFromJsonAsync<HostAllocationCohortRequest>(Web))!;
+            var request = (await context.Request.ReadFromJsonAsync<HostAllocationCohortRequest>(JsonSerializerOptions.Web))!;
             return Results.Json(new HostAllocationCohortPayload(Cohort(state, FarmOf(context), request), request.From, DateTime.Today));
         });
 
         app.MapPost("/people/employment/host-allocation/preview", async (HttpContext context) =>
         {
-            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<HostAllocationPreviewRequest>(Web))!);
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<HostAllocationPreviewRequest>(JsonSerializerOptions.Web))!);
             if (request.Cohort is null) return Results.BadRequest("The preview names no cohort.");
             var target = request.Cohort.TargetHostOrganisationCode ?? "";
             var candidates = Cohort(state, org, request.Cohort with { From = DateTime.MinValue, RequireRecentActivity = false });
@@ -279,7 +278,7 @@ public static partial class FarmApiHost
 
         app.MapPost("/people/employment/bulk/preview", async (HttpContext context) =>
         {
-            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentBulkPreviewRequest>(Web))!);
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentBulkPreviewRequest>(JsonSerializerOptions.Web))!);
             var target = Contractors(state, org).FirstOrDefault(c => (int)c["contractorId"]! == request.TargetContractorId);
             if (target is null) return Results.Json(new EmploymentBulkPreviewPayload([], $"Contractor {request.TargetContractorId} not found."));
             return Results.Json(new EmploymentBulkPreviewPayload(BulkCandidates(state, org, request.Cohort, request.From, request.SourceContractorId, request.EmployeeIds).Select(c =>
@@ -295,7 +294,7 @@ public static partial class FarmApiHost
 
         app.MapPost("/people/employment/bulk/termination/preview", async (HttpContext context) =>
         {
-            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentTerminationPreviewRequest>(Web))!);
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentTerminationPreviewRequest>(JsonSerializerOptions.Web))!);
             return Results.Json(new EmploymentTerminationPreviewPayload(BulkCandidates(state, org, request.Cohort, request.From, request.SourceContractorId, request.EmployeeIds).Select(c =>
             {
                 var period = Periods(state, org, c.EmployeeId).LastOrDefault();
@@ -309,7 +308,7 @@ public static partial class FarmApiHost
 
         app.MapPost("/people/employment/bulk/conditions/preview", async (HttpContext context) =>
         {
-            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentConditionsPreviewRequest>(Web))!);
+            var (org, request) = (FarmOf(context), (await context.Request.ReadFromJsonAsync<EmploymentConditionsPreviewRequest>(JsonSerializerOptions.Web))!);
             var candidates = ConditionsCandidates(state, org, request.From, request.PeriodThrough ?? request.EffectiveDate, request.EffectiveDate, request.SourceContractorId)
                 .Where(c => request.EmployeeIds is null || request.EmployeeIds.Contains(c.EmployeeId));
             return Results.Json(new EmploymentConditionsPreviewPayload(candidates.Select(c =>
@@ -566,7 +565,7 @@ public static partial class FarmApiHost
         // each start of the employer's employment, Home's and its Hosts', from each farm's own data.
         state.Appliers[nameof(PrepareEmploymentConditionsComparisonCommand)] = (data, org) =>
         {
-            var command = data.Deserialize<PrepareEmploymentConditionsComparisonCommand>(Web)!;
+            var command = data.Deserialize<PrepareEmploymentConditionsComparisonCommand>(JsonSerializerOptions.Web)!;
             var home = People(state, org).FirstOrDefault(e => Id(e) == command.HomeEmployeeId) ?? throw new ArgumentException($"Employee {command.HomeEmployeeId} not found.");
             var employees = Hosts(state, org).Where(h => h.EmployerIds.Contains(command.ExpectedEmployerId)).Select(h => (Farm: h.Code, Employee: HostEmployee(state, h.Code, home))).Prepend((Farm: org, Employee: (JsonNode?)home));
             foreach (var (farm, e) in employees.Where(x => x.Employee is not null).ToArray())
@@ -580,7 +579,7 @@ public static partial class FarmApiHost
         // employment of the employer made the same from its start.
         state.Appliers[nameof(ReconcileEmploymentPayTimelineCommand)] = (data, org) =>
         {
-            var command = data.Deserialize<ReconcileEmploymentPayTimelineCommand>(Web)!;
+            var command = data.Deserialize<ReconcileEmploymentPayTimelineCommand>(JsonSerializerOptions.Web)!;
             var home = People(state, org).FirstOrDefault(e => Id(e) == command.EmployeeId) ?? throw new ArgumentException($"Employee {command.EmployeeId} not found.");
             var (periods, start) = (Periods(state, org, command.EmployeeId).ToArray(), command.EmploymentStartDate.Date);
             var period = periods.FirstOrDefault(p => (int?)p["employerId"] == command.ExpectedEmployerId && ((DateTime)p["startDate"]!).Date == start)
@@ -722,7 +721,7 @@ public static partial class FarmApiHost
     }
 
     static IEnumerable<PayeeAccrualRecordFull> Accruals(FarmApiState state, string org, int id) =>
-        Rows(state, "payeeAccruals", org).Where(a => Id(a) == id).Select(a => a.Deserialize<PayeeAccrualRecordFull>(Web)!);
+        Rows(state, "payeeAccruals", org).Where(a => Id(a) == id).Select(a => a.Deserialize<PayeeAccrualRecordFull>(JsonSerializerOptions.Web)!);
 
     static bool SetFund(JsonNode employee, JsonNode fund)
     {

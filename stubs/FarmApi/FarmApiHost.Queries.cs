@@ -1,7 +1,7 @@
 // Stands in for the farm REST API's paths that 001's queries read for 004's screens: the live wage
 // costs by pay period or by day, the performance sessions of each kind of work with their workers
 // and rates and the light sessions of a period, the recorded-work labour report downloads (CSV),
-// the latest app release the update check may take, and the refreshed daily picking stats. Each
+// and the latest app release the update check may take. Each
 // answers from farmapi-seed.json, filtered by the request, in the shape its 001 query reads.
 using System.Text;
 using System.Text.Json.Nodes;
@@ -74,10 +74,6 @@ public static partial class FarmApiHost
                 .Where(r => (r.Version.Major, r.Version.Minor, r.Version.Patch).CompareTo((current.Major, current.Minor, current.Patch)) > 0)
                 .OrderByDescending(r => (r.Version.Major, r.Version.Minor, r.Version.Patch)).FirstOrDefault().Release);
         });
-
-        // The stand-in keeps no stats cache, so a refresh reads the same seeded stats.
-        app.MapGet("/pickstats/dailystats/{start}/{end}/refresh", (DateTime start, DateTime end) =>
-            Results.Json(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
     }
 
     /// <summary>

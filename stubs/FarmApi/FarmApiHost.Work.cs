@@ -259,14 +259,12 @@ public static partial class FarmApiHost
     /// issues less the latest closing.
     /// </summary>
     static (int EmployeeId, int PunnetTypeId, int Count)[] Packed(IEnumerable<JsonObject> punnets) =>
-        punnets.GroupBy(p => ((int)p["employeeId"]!, (int)p["punnetTypeId"]!, WeekOf((DateTime)p["issuedAt"]!)))
+        punnets.GroupBy(p => ((int)p["employeeId"]!, (int)p["punnetTypeId"]!, Yummy.Types.YummyWeek.GetMondayBack((DateTime)p["issuedAt"]!)))
             .Select(g =>
             {
                 int Balance(bool open) => g.Where(p => (bool)p["isBalance"]! && (bool)p["isOpen"]! == open).MaxBy(p => (DateTime)p["issuedAt"]!) is JsonObject b ? (int)b["quantity"]! : 0;
                 return (g.Key.Item1, g.Key.Item2, Balance(true) + g.Where(p => !(bool)p["isBalance"]!).Sum(p => (int)p["quantity"]!) - Balance(false));
             }).ToArray();
-
-    static DateTime WeekOf(DateTime day) => day.Date.AddDays(-(((int)day.DayOfWeek + 6) % 7));
 
     /// <summary>
     /// The move of the boundary between a block and the block that follows it in the same field

@@ -180,8 +180,10 @@ public static partial class FarmApiHost
             Result(Since(state.Seed("pallets"), "packedAt", new DateTimeOffset(since, TimeSpan.FromHours(offset)))));
 
         // 001's picking, payroll and weather reads.
-        app.MapGet("/pickstats/dailystats/{start}/{end}", (DateTime start, DateTime end) =>
-            Results.Json(state.Seed("dailyPickingStats").Where(d => (DateTime)d!["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
+        // The farm's daily picking stats of the period; the stand-in keeps no stats cache, so a refresh reads the same.
+        foreach (var path in new[] { "/pickstats/dailystats/{start}/{end}", "/pickstats/dailystats/{start}/{end}/refresh" })
+            app.MapGet(path, (HttpContext context, DateTime start, DateTime end) =>
+                Results.Json(Rows(state, context, "dailyPickingStats").Where(d => (DateTime)d["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
 
         app.MapGet("/punnetissue/payrunstate/{weekStart}", (DateTime weekStart) =>
             (state.SeedObject("punnetPayRunStates")[weekStart.ToString("yyyy-MM-dd")] is JsonNode runState)
