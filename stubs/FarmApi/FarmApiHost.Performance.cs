@@ -105,6 +105,7 @@ public static partial class FarmApiHost
         app.MapPost("/punnetissue/dashboard", async (HttpContext context) =>
         {
             var request = await Body(context.Request);
+            if (request["startDate"] is null || request["endDate"] is null) return Results.BadRequest("startDate and endDate are required");
             return Result(PunnetPackingDashboardDays(state, FarmOf(context), request)
                 .GroupBy(d => ((int)d["employeeId"]!, (int)d["contractorId"]!, (int)d["locationId"]!, (int)d["punnetTypeId"]!))
                 .Select(g => g.First() is var first ? new
@@ -119,14 +120,18 @@ public static partial class FarmApiHost
         });
 
         app.MapPost("/punnetissue/dashboard/detail", async (HttpContext context) =>
-            Result(PunnetPackingDashboardDays(state, FarmOf(context), await Body(context.Request)).Select(d => new
+        {
+            var request = await Body(context.Request);
+            if (request["startDate"] is null || request["endDate"] is null) return Results.BadRequest("startDate and endDate are required");
+            return Result(PunnetPackingDashboardDays(state, FarmOf(context), request).Select(d => new
             {
                 workDate = d["workDate"]!.DeepClone(), employeeId = (int)d["employeeId"]!, employeeName = (string?)d["employeeName"], contractorId = (int)d["contractorId"]!,
                 contractorName = (string?)d["contractorName"], employerId = (int?)d["employerId"], locationId = (int)d["locationId"]!, locationName = (string?)d["locationName"],
                 activityId = (int)d["activityId"]!, activityName = (string?)d["activityName"], sessionId = (int?)d["sessionId"], sessionTitle = (string?)d["sessionTitle"],
                 punnetTypeId = (int)d["punnetTypeId"]!, punnetTypeName = (string?)d["punnetTypeName"], unitMeasure = (string?)d["payUnitMeasure"], quantity = (decimal)d["payQuantity"]!,
                 rate = (decimal)d["rate"]!, hoursWorked = (decimal)d["hoursWorked"]!, rawPieceAmount = (decimal)d["rawPieceAmount"]!, payslipId = (int?)null
-            }).ToArray()));
+            }).ToArray());
+        });
     }
 
     /// <summary>The seeded sessions of a kind on a work date.</summary>
