@@ -4,7 +4,8 @@
 // piece-work batches by week or id (and the batch an AddPiecemealBatchCommand adds); work details by kind; live
 // pay items (protobuf); the packing punnet movements by week, period, change time and deletion, packed against
 // sold and packer totals; the punnet-type base rates, runner growers, warning types and block boundary
-// previews; 008's timesheet snapshot and report bundle of the organisations asked for; and the hosted-work
+// previews (and the Blocks setup page's planned periods and boundary moves, applied to the blocks and their
+// records); 008's timesheet snapshot and report bundle of the organisations asked for; and the hosted-work
 // scan, validation and import commands queued from the Host farms screen, their results in the command log.
 // Each answers from the seed (seed/work.json and the lists of farmapi-seed.json), filtered by the request and
 // the farm (FarmOf) where rows carry an orgCode.
@@ -148,7 +149,9 @@ public static partial class FarmApiHost
         app.MapGet("/performance/warningtypes", (HttpContext context) => Results.Json(Rows(state, context, "warningTypes").ToArray()));
 
         app.MapGet("/block/boundary-preview/{previousBlockId:int}/{targetBlockId:int}/{proposed}", (HttpContext context, int previousBlockId, int targetBlockId, DateTime proposed) =>
-            BoundaryPreview(state, context, previousBlockId, targetBlockId, proposed.Date));
+            BoundaryPreview(state, FarmOf(context), previousBlockId, targetBlockId, proposed.Date) is { } preview
+                ? Result(preview)
+                : Results.Json(new { success = false, message = $"Block {previousBlockId} or {targetBlockId} was not found.", result = (object?)null }));
 
         // 008's timesheets of the organisations asked for (the home one included), as each
         // organisation's records of the dates (deleted ones when asked) with their summaries.
@@ -175,13 +178,15 @@ public static partial class FarmApiHost
             return Results.File(ReportBundle(state, body), "application/zip", $"work-report-{body["startDate"]}.zip");
         });
 
-        // Lunch set on the Timesheet screen's rows, which its next load reads.
+        // Lunch set on the Timesheet screen's rows, which its next load reads, and on the
+        // Performance sessions' workers' time rows.
         state.Appliers["SetLunchTimeCommand"] = (command, orgCode) =>
         {
             var ids = command["recordIds"]!.AsArray().Select(id => (int)id!).ToHashSet();
             foreach (var timesheet in state.Seed("timesheets").Where(t => Same(t!["orgCode"], orgCode) && ids.Contains((int)t["timesheetRecordId"]!)))
                 timesheet!["lunchTime"] = (float)command["lunchTime"]!;
-            return null;
+            var lunch = FromJson<Yummy.Work.SetLunchTimeCommand>(command).Accept();
+            return ApplyToTimes(state, orgCode, null, worker => worker.Apply(lunch));
         };
 
         // A piece-work batch added from the Piece work screen, which reads it back by id.
@@ -190,6 +195,50 @@ public static partial class FarmApiHost
             var batch = command["batch"]!.DeepClone().AsObject();
             batch["orgCode"] = orgCode;
             state.Seed("pieceworkBatches").Add(batch);
+            return null;
+        };
+
+        // The Blocks setup page's next periods: each source block ends where its field's new block
+        // starts, unless the field already has a block from that date; values left empty are the
+        // source block's.
+        state.Appliers["PlanNextBlockPeriodsCommand"] = (command, orgCode) =>
+        {
+            var plan = FromJson<Yummy.Agronomy.PlanNextBlockPeriodsCommand>(command);
+            var blocks = state.Seed("blocks");
+            foreach (var item in plan.Items)
+            {
+                var source = blocks.FirstOrDefault(b => (int)b!["blockId"]! == item.SourceBlockId) ?? throw new InvalidOperationException($"Block {item.SourceBlockId} was not found.");
+                if (blocks.Any(b => (int)b!["fieldNumber"]! == item.FieldNumber && (DateTime)b["effectiveDate"]! == plan.TargetEffectiveDate.Date)) continue;
+                (source["expiryDate"], source["modifiedAt"]) = (ToJson(plan.TargetEffectiveDate.Date), ToJson(DateTimeOffset.Now));
+                var values = item.Values;
+                blocks.Add(ToJson(new
+                {
+                    orgCode, blockId = blocks.Max(b => (int)b!["blockId"]!) + 1, fieldNumber = item.FieldNumber, name = values.Name,
+                    effectiveDate = plan.TargetEffectiveDate.Date, expiryDate = plan.TargetExpiryDate?.Date, locationId = values.LocationId, cultivarGuid = values.CultivarGuid,
+                    plantCount = values.PlantCount > 0 ? values.PlantCount : (int?)source["plantCount"], plantedAt = values.PlantedAt ?? (DateTime?)source["plantedAt"],
+                    growerId = values.GrowerId ?? (Guid?)source["growerId"], area = values.Area > 0 ? values.Area : (float?)source["area"],
+                    locationName = (string?)state.Seed("locations").FirstOrDefault(l => (int)l!["id"]! == values.LocationId)?["name"], modifiedAt = DateTimeOffset.Now
+                }));
+            }
+            return null;
+        };
+
+        // A boundary moved as its preview shows, refused while the preview has blockers: the
+        // previous block ends and the target starts on the new date, and the records between the
+        // two dates change block.
+        state.Appliers["AdjustBlockBoundaryCommand"] = (command, orgCode) =>
+        {
+            var adjust = FromJson<Yummy.Agronomy.AdjustBlockBoundaryCommand>(command);
+            var preview = BoundaryPreview(state, orgCode, adjust.PreviousBlockId, adjust.TargetBlockId, adjust.ProposedBoundary.Date) ?? throw new InvalidOperationException($"Block {adjust.PreviousBlockId} or {adjust.TargetBlockId} was not found.");
+            if (preview.CurrentBoundary != adjust.ExpectedBoundary.Date) throw new InvalidOperationException($"The boundary is {preview.CurrentBoundary:d}, not {adjust.ExpectedBoundary:d}.");
+            if (preview.Blockers.Count > 0) throw new InvalidOperationException(string.Join(" ", preview.Blockers));
+            foreach (var block in state.Seed("blocks").Where(b => (int)b!["blockId"]! == adjust.PreviousBlockId || (int)b!["blockId"]! == adjust.TargetBlockId))
+            {
+                block![(int)block["blockId"]! == adjust.PreviousBlockId ? "expiryDate" : "effectiveDate"] = ToJson(preview.ProposedBoundary);
+                block["modifiedAt"] = ToJson(DateTimeOffset.Now);
+            }
+            foreach (var record in FarmRows(state, orgCode, "blockRecords").Where(r => (int)r["blockId"]! == preview.SourceBlockId && (DateTime)r["workDate"]! >= preview.TransferFrom && (DateTime)r["workDate"]! <= preview.TransferTo))
+                record["blockId"] = preview.DestinationBlockId;
             return null;
         };
 
@@ -271,14 +320,14 @@ public static partial class FarmApiHost
     /// (the previous block ends where the target starts): the dates whose records change block,
     /// the records of each kind on the block they leave, and what stops the move.
     /// </summary>
-    static IResult BoundaryPreview(FarmApiState state, HttpContext context, int previousBlockId, int targetBlockId, DateTime proposed)
+    static Yummy.Agronomy.BlockBoundaryAdjustmentPreview? BoundaryPreview(FarmApiState state, string orgCode, int previousBlockId, int targetBlockId, DateTime proposed)
     {
         var (previous, target) = (state.Seed("blocks").FirstOrDefault(b => (int)b!["blockId"]! == previousBlockId), state.Seed("blocks").FirstOrDefault(b => (int)b!["blockId"]! == targetBlockId));
-        if (previous is null || target is null) return Results.Json(new { success = false, message = $"Block {(previous is null ? previousBlockId : targetBlockId)} was not found.", result = (object?)null });
+        if (previous is null || target is null) return null;
         var current = (DateTime)target["effectiveDate"]!;
         var (from, to) = proposed < current ? (proposed, current) : (current, proposed);
         var (source, destination) = proposed < current ? (previousBlockId, targetBlockId) : (targetBlockId, previousBlockId);
-        var records = Rows(state, context, "blockRecords").Where(r => (int)r["blockId"]! == source && (DateTime)r["workDate"]! >= from && (DateTime)r["workDate"]! < to).ToArray();
+        var records = FarmRows(state, orgCode, "blockRecords").Where(r => (int)r["blockId"]! == source && (DateTime)r["workDate"]! >= from && (DateTime)r["workDate"]! < to).ToArray();
         int Count(string kind) => records.Count(r => (string?)r["kind"] == kind);
         var blockers = new List<string>();
         if ((int)previous["fieldNumber"]! != (int)target["fieldNumber"]!) blockers.Add($"{previous["name"]} and {target["name"]} are in different fields.");
@@ -286,13 +335,13 @@ public static partial class FarmApiHost
         if (proposed == current) blockers.Add("The proposed boundary is the current boundary.");
         if (proposed <= (DateTime)previous["effectiveDate"]!) blockers.Add($"{previous["name"]} would have no dates left.");
         if ((DateTime?)target["expiryDate"] is DateTime targetEnd && proposed >= targetEnd) blockers.Add($"{target["name"]} would have no dates left.");
-        return Result(new Yummy.Agronomy.BlockBoundaryAdjustmentPreview
+        return new Yummy.Agronomy.BlockBoundaryAdjustmentPreview
         {
             PreviousBlockId = previousBlockId, TargetBlockId = targetBlockId, FieldNumber = (int)target["fieldNumber"]!, CurrentBoundary = current, ProposedBoundary = proposed,
             TransferFrom = from, TransferTo = to.AddDays(-1), SourceBlockId = source, DestinationBlockId = destination,
             PickRecordCount = Count("pick"), StructuredPickRecordCount = Count("structured"), TeamPickCount = Count("team"), PieceRecordCount = Count("piece"), InvalidPickRecordCount = Count("invalid"),
             Blockers = blockers, PreviousBlockName = (string)previous["name"]!, TargetBlockName = (string)target["name"]!
-        });
+        };
     }
 
     /// <summary>

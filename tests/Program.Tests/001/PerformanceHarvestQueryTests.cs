@@ -1,14 +1,23 @@
 using Xunit;
 using Yummy.Agronomy;
+using Yummy.Client;
+using Yummy.Client.Central;
 using Yummy.Client.Agronomy;
 using Yummy.Client.Lists;
 using Yummy.Client.Packing;
 using Yummy.Client.Packing.PunnetIssue;
 using Yummy.Client.Performance;
 using Yummy.Client.Picking;
+using Yummy.List;
+using Yummy.Packing;
+using Yummy.Packing.PunnetIssue;
+using Yummy.Packing.TrayPacking;
+using Yummy.Payroll;
+using Yummy.Payroll.Sessions;
 using Yummy.Performance;
 using Yummy.Picking;
 using Yummy.Types;
+using Yummy.Work;
 
 namespace Program.Tests;
 
@@ -20,6 +29,20 @@ namespace Program.Tests;
 public class PerformanceHarvestQueryTests
 {
     static readonly DateTime Yesterday = DateTime.Today.AddDays(-1);
+
+    /// <summary>The farm's message stream with its command client, as FarmAppService registers it.</summary>
+    static Mediator Stream(FarmApiSession api)
+    {
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        return stream;
+    }
+
+    static async Task Sent(Task<ResultMessage> send)
+    {
+        var sent = await send;
+        Assert.True(sent.Success, sent.Message);
+    }
 
     [Fact]
     public async Task PickSessionOfADay_HasItsPickersWeighInsClockTimesAndStoredRecords()
@@ -120,5 +143,89 @@ public class PerformanceHarvestQueryTests
         var dee = window.WarmRecent.Rows.Single(r => r.WorkDate == Yesterday && r.EmployeeId == 34);
         Assert.Equal((84m, 56m, 672m, 235.2m), (dee.KgsPacked, dee.OuterCount, dee.InnerCount, dee.RawPieceAmount));
         Assert.Equal(5, window.Rows.Count());
+    }
+
+    [Fact]
+    public async Task SessionTimesLunchFlagsRatesAndLocation_ReadBackWhenTheSessionReloads()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = Stream(api);
+        var pick = new PickSessionWebQuery(api.Client);
+        var vars = Assert.Single((await pick.GetSessionsAsync(Yesterday)).Result!).GetVars();
+
+        // The whole session starts at 6:30 with 45 minutes' lunch; then Ana finishes at 14:00, Cal takes an hour's lunch and Dee is paid hourly.
+        await Sent(stream.SendAsync(new SnapSessionOnCommand(Guid.NewGuid(), 9103, Yesterday.AddHours(6.5))));
+        await Sent(stream.SendAsync(new SetSessionLunchCommand(Guid.NewGuid(), 9103, 0.75f)));
+        await Sent(stream.SendAsync(new SnapOffCommand(Guid.NewGuid(), Yesterday.AddHours(14), [1018])));
+        await Sent(stream.SendAsync(new SetLunchTimeCommand(Guid.NewGuid(), 1f, [1022])));
+        await Sent(stream.SendAsync(new FlipTimesheetPieceworkFlagCommand(Guid.NewGuid(), false, [1025])));
+        await Sent(stream.SendAsync(new SetSessionRatesCommand(Guid.NewGuid(), 9103, [new UnitPayRate("Bucket", 9.99m, 0)], "grower@farm.test", DateTimeOffset.Now, "wet")));
+        await Sent(stream.SendAsync(new FixPieceSessionLocationCommand(Guid.NewGuid(), 9402, 2)));
+
+        Assert.Equal(Yesterday.AddHours(6.5), Assert.Single((await pick.GetSessionsAsync(Yesterday)).Result!).StartTime.DateTime);
+        var workers = (await pick.GetSessionDataAsync(vars)).Result!.ToArray();
+        Assert.Equal([(6.75, false), (7, false), (5.75, true)], workers.Select(w => (w.HoursWorked, w.IsPaidHourly)));
+        var rate = Assert.Single((await pick.GetRatesAsync(vars)).Result!);
+        Assert.Equal((9.99m, 2.0m), (rate.Rate, rate.BaseRate));
+        Assert.Equal("Packing shed", Assert.Single((await new PieceSessionWebQuery(api.Client).GetSessionsAsync(DateTime.Today.AddDays(-2))).Result!).LocationName);
+        Assert.False((await stream.SendAsync(new SetSessionLunchCommand(Guid.NewGuid(), 9999, 0.5f))).Success);
+    }
+
+    [Fact]
+    public async Task PickRecordEditsAndADayTransfer_ReadBackInTheSessionAndItsRecords()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = Stream(api);
+        var (pick, records) = (new PickSessionWebQuery(api.Client), new PickRecordWebQuery(api.Client, api.Logger));
+        var vars = Assert.Single((await pick.GetSessionsAsync(Yesterday)).Result!).GetVars();
+        async Task<Guid> GuidOf(int id) => (await records.GetOne(id)).Result!.PickRecordGuid;
+
+        // Ana's first weigh-in goes, her second weighs 50 kg in another container and her third was Dee's; then Cal's day was Dee's too.
+        await Sent(stream.SendAsync(new ClientDeletePickRecordCommand(Guid.NewGuid(), await GuidOf(1015))));
+        await Sent(stream.SendAsync(new UpdatePickRecordWeightCommand(Guid.NewGuid(), await GuidOf(1016), 50f, 4f)));
+        await Sent(stream.SendAsync(new UpdatePickRecordContainerTypeCommand(Guid.NewGuid(), await GuidOf(1016), 5000)));
+        await Sent(stream.SendAsync(new UpdatePickRecordEmployeeCommand(Guid.NewGuid(), await GuidOf(1017), 34)));
+        await Sent(stream.SendAsync(new TransferPickingWorkerDayCommand(Guid.NewGuid(), 9103, Yesterday, 33, 34)));
+
+        var pickers = (await pick.GetSessionDataAsync(vars)).Result!.Cast<PerfPicker>().ToArray();
+        Assert.Equal([("Ana Lopez", 1, 50m), ("Dee Park", 6, 331m)], pickers.Select(p => (p.EmployeeName, p.Events.Count(), p.Kgs)));
+        Assert.Equal([1025, 1022], pickers[1].Times.Select(t => t.TimesheetConsolidatedId));
+        Assert.False((await records.GetOne(1015)).Success);
+        var edited = (await records.GetOne(1016)).Result!;
+        Assert.Equal((50f, 5000), (edited.NetWeight, edited.UnitId));
+        Assert.Empty((await records.GetWorkerDayTransferPreviewAsync(9103, Yesterday, 33)).Result!.PickRecords);
+    }
+
+    [Fact]
+    public async Task PunnetPackingDay_RollsOverClosesTheAbsentAndLosesARemovedPacker()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = Stream(api);
+        var day = DateTime.Today.AddDays(-3);
+        var (sessions, punnets) = (new PackPunnetSessionWebQuery(api.Client), new PunnetIssueWebQuery(api.Client));
+        var vars = Assert.Single((await sessions.GetSessionsAsync(day)).Result!).GetVars();
+
+        // Ana was on the roster but packed nothing: she opens at the 22 she closed with last and closes at what she holds.
+        await Sent(stream.SendAsync(new RollOverBalancesCommand(Guid.NewGuid(), day, 2, Hard: true)));
+        await Sent(stream.SendAsync(new SetBulkAbsentCommand(Guid.NewGuid(), day, 2)));
+        Assert.Equal([(PunnetIssueType.Opening, 22), (PunnetIssueType.Closing, 22)], (await punnets.GetPackingPunnetsAsync(vars)).Result!.OrderBy(p => p.IssuedAt).Select(p => (p.IssueType, p.Quantity)));
+
+        await Sent(stream.SendAsync(new RemovePackerCommand(Guid.NewGuid(), 31, 2, day)));
+        Assert.Empty((await punnets.GetPackingPunnetsAsync(vars)).Result!);
+        Assert.Empty((await sessions.GetSessionDataAsync(vars)).Result!);
+    }
+
+    [Fact]
+    public async Task PackedTrays_SwappedAndDeletedAtAScanTime()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = Stream(api);
+        var trays = new TrayPackingWebQuery(api.Client);
+
+        await Sent(stream.SendAsync(new SwapPackedTrayTypeCommand(Guid.NewGuid(), 4, 5, Yesterday.AddHours(8))));
+        await Sent(stream.SendAsync(new DeletePackedTraysCommand(Guid.NewGuid(), Yesterday.AddHours(8).AddMinutes(2), 4)));
+
+        var scans = PackedScanSummary.Summarise((await trays.GetPeriodAsync(Yesterday, Yesterday)).Result, await new PunnetTypeWebQuery(api.Client).GetAllAsync());
+        Assert.Equal(["#5", "125g punnet", "125g punnet", "125g punnet"], scans.Select(s => s.PunnetType));
     }
 }

@@ -1,4 +1,6 @@
+using NorraRel.Farm.Contracts;
 using Xunit;
+using Yummy.App;
 using Yummy.Client;
 using Yummy.Central;
 using Yummy.Client.Agronomy;
@@ -128,5 +130,30 @@ public class WorkAreaTests
         Assert.Equal((100, 101, 1, 1), (preview.SourceBlockId, preview.DestinationBlockId, preview.PickRecordCount, preview.PieceRecordCount));
         Assert.False(preview.CanApply);
         Assert.False((await new BlockBoundaryAdjustmentWebQuery(api.Client, api.Logger).GetPreviewAsync(101, 999, new DateTime(2025, 6, 15))).Success);
+    }
+
+    [Fact]
+    public async Task BlocksSetup_APlannedPeriodAndAMovedBoundaryShowInTheBlockReads()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        var host = new ZensaRix.Blazor.FmsBlazorHostState();
+        var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
+        host.SetFarm(new FarmAppSettings(org, null!, null!, "office", "", null!, null!, "", api.Logger, null!, null!), api.Client, null!, null!, null!, null!, null!, null!, stream, null!, null!, null!, null!, null!, null!, null);
+        var (blocks, since, next) = (new BlockWebQuery(api.Client, api.Logger), DateTimeOffset.Now, new DateOnly(2027, 1, 1));
+        async Task<(int, DateTime, DateTime?)[]> Changed() => (await blocks.PullChangesAsync(since, since.AddYears(-5))).Result!.Select(b => (b.BlockId, b.EffectiveDate, b.ExpiryDate)).OrderBy(b => b.BlockId).ToArray();
+
+        // North 1 ends where next year's North 1 starts, with its plant count; then that boundary moves a month earlier, once.
+        var plan = new BlocksSetupPlanRequest(new(2025, 1, 1), null, next, null, [new(100, 100, new("North 1 next", 1, Guid.NewGuid(), null, null, null, null))]);
+        Assert.True((await new ZensaRix.Blazor.FmsBlocksSetupPeriodPlanner(host, api.Logger).ApplyAsync(plan)).Success);
+        Assert.Equal([(100, new DateTime(2025, 1, 1), new DateTime(2027, 1, 1)), (102, new DateTime(2027, 1, 1), null)], await Changed());
+
+        var adjuster = new ZensaRix.Blazor.FmsBlocksSetupBoundaryAdjuster(host, api.Logger);
+        var move = new BlocksSetupBoundaryRequest(100, 102, next, next.AddMonths(-1));
+        Assert.True((await adjuster.PreviewAsync(move))!.CanApply);
+        Assert.True((await adjuster.ApplyAsync(move)).Success);
+        Assert.False((await adjuster.ApplyAsync(move)).Success);
+        Assert.Equal([(100, new DateTime(2025, 1, 1), new DateTime(2026, 12, 1)), (102, new DateTime(2026, 12, 1), null)], await Changed());
     }
 }
