@@ -146,6 +146,7 @@ public static partial class FarmApiHost
         });
 
         MapPerformanceAppliers(state);
+        MapPerformanceEventAppliers(state);
     }
 
     /// <summary>The seeded sessions of a kind on a work date.</summary>
@@ -379,6 +380,59 @@ public static partial class FarmApiHost
         {
             var delete = FromJson<DeletePackedTraysCommand>(c);
             foreach (var tray in TraysScanned(state, org, delete.PackedAt, delete.PunnetTypeId)) state.Seed("packedTrays").Remove(tray);
+            return null;
+        };
+    }
+
+    /// <summary>
+    /// The weigh-ins and cage weighings that the stations send as events: a picker's weigh-in
+    /// joins the pick session of its block's location on its day (one made like the location's
+    /// last when there is none) and the day's weigh-ins; a cage weighing joins Tracking's.
+    /// </summary>
+    static void MapPerformanceEventAppliers(FarmApiState state)
+    {
+        state.Appliers["PickerWeighInEvent"] = (e, org) =>
+        {
+            var weighIn = FromJson<PickerWeighInEvent>(e);
+            var day = weighIn.WeighedAt.DateTime;
+            var block = FarmRows(state, org, "blocks").FirstOrDefault(b => (int)b["fieldNumber"]! == weighIn.FieldNumber && (DateTime)b["effectiveDate"]! <= day.Date && ((DateTime?)b["expiryDate"] ?? DateTime.MaxValue) > day.Date)
+                ?? throw new InvalidOperationException($"No block of field {weighIn.FieldNumber} on {day:d}.");
+            var container = state.Seed("trayDefinitions").FirstOrDefault(t => weighIn.TrayNumbers.Any(n => n >= (int)t!["rangeStart"]! && n <= (int)t["rangeEnd"]!))
+                ?? throw new InvalidOperationException($"No container has tray number {string.Join(", ", weighIn.TrayNumbers)}.");
+            var (locationId, trays) = ((int)block["locationId"]!, weighIn.TrayNumbers.Length);
+            var net = (decimal)(weighIn.GrossWeight ?? 0) - trays * (decimal)container["emptyWeight"]!;
+            var sessions = FarmRows(state, org, "performanceSessions").Where(s => (string?)s["kind"] == "pick" && Same(s["session"]!["orgCode"], org) && (int)s["session"]!["locationId"]! == locationId).ToArray();
+            var entry = sessions.FirstOrDefault(s => ((DateTime)s["session"]!["workDate"]!).Date == day.Date);
+            var last = sessions.MaxBy(s => (DateTime)s["session"]!["workDate"]!) ?? throw new InvalidOperationException($"No pick session at location {locationId}.");
+            if (entry is null)
+            {
+                entry = last.DeepClone().AsObject();
+                var session = entry["session"]!;
+                session["sessionId"] = FarmRows(state, org, "performanceSessions").Max(s => (int)s["session"]!["sessionId"]!) + 1;
+                (session["workDate"], session["startTime"], session["finishTime"], session["isOngoing"]) = (ToJson(day.Date), ToJson(weighIn.WeighedAt), null, day.Date == DateTime.Today);
+                (entry["workers"], entry["rates"]) = (new JsonArray(), new JsonArray());
+                state.Seed("performanceSessions").Add(entry);
+            }
+            var picker = Picker(state, org, entry, weighIn.EmployeeId, last["workers"]!.AsArray().First()!);
+            var nextId = FarmRows(state, org, "performanceSessions").SelectMany(s => s["workers"]!.AsArray()).SelectMany(w => w!["events"]!.AsArray()).Max(p => (int?)p!["recordId"]) ?? 0;
+            picker["events"]!.AsArray().Add(ToJson(new
+            {
+                recordId = nextId + 1, recordedAt = day, blockId = (int)block["blockId"]!, stationName = weighIn.StationName, unitId = (int)container["rangeStart"]!, unitName = (string)container["description"]!,
+                unitDetail = "", kgsPicked = net, outerCount = trays, innerCount = 0, isRubbish = (bool)container["isRubbish"]!
+            }));
+            state.Seed("weighIns").Add(ToJson(new
+            {
+                orgCode = org, employeeId = weighIn.EmployeeId, weighedAt = day, unitName = (string)container["description"]!, grossWeight = weighIn.GrossWeight, netWeight = net, containerCount = trays,
+                stationName = weighIn.StationName, fieldNumber = weighIn.FieldNumber, divisionCode = (string?)entry["session"]!["divisionCode"], locationId, trays = (object?)null, isRubbish = (bool)container["isRubbish"]!
+            }));
+            return Recount(entry);
+        };
+
+        state.Appliers["CageWeighedEvent"] = (e, org) =>
+        {
+            var weighed = ToJson(FromJson<CageWeighedEvent>(e));
+            weighed["orgCode"] = org;
+            state.Seed("cageWeighs").Add(weighed);
             return null;
         };
     }

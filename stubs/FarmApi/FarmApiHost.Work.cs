@@ -207,8 +207,8 @@ public static partial class FarmApiHost
             var blocks = state.Seed("blocks");
             foreach (var item in plan.Items)
             {
-                var source = blocks.FirstOrDefault(b => (int)b!["blockId"]! == item.SourceBlockId) ?? throw new InvalidOperationException($"Block {item.SourceBlockId} was not found.");
-                if (blocks.Any(b => (int)b!["fieldNumber"]! == item.FieldNumber && (DateTime)b["effectiveDate"]! == plan.TargetEffectiveDate.Date)) continue;
+                var source = FarmRows(state, orgCode, "blocks").FirstOrDefault(b => (int)b["blockId"]! == item.SourceBlockId) ?? throw new InvalidOperationException($"Block {item.SourceBlockId} was not found.");
+                if (FarmRows(state, orgCode, "blocks").Any(b => (int)b["fieldNumber"]! == item.FieldNumber && (DateTime)b["effectiveDate"]! == plan.TargetEffectiveDate.Date)) continue;
                 (source["expiryDate"], source["modifiedAt"]) = (ToJson(plan.TargetEffectiveDate.Date), ToJson(DateTimeOffset.Now));
                 var values = item.Values;
                 blocks.Add(ToJson(new
