@@ -6,10 +6,16 @@
 // these screens read back: a created sale (then in "sale/"), a saved or deleted customer (then in
 // "customer/"), a reserved range (after the highest range reserved for any organisation) and a
 // claim (topping the user's and station's unused numbers up to the limit, from the range).
-// Pallets are packed, fixed and added to sales by events, which go to the Service Bus and not
-// here, so the pallets are the seeded ones. Each answers from farmapi-seed.json and seed/sales.json
-// in the JSON ResultMessage shape that its 001 query reads.
+// It applies the Shed and Sales events that arrive over the Service Bus, each read into its 011
+// type and changed by the domain's own Apply: a packed, fixed or deleted pallet (then in the pallet
+// reads, its number used), a sale opened, a pallet added to it, the sale office's charges,
+// payments, comment and tray prices (then in "sale/" and the sale's pallets), and a saved tray
+// preset (replacing the farm's preset of that name). Each answers from farmapi-seed.json and
+// seed/sales.json in the JSON ResultMessage shape that its 001 query reads.
 using System.Text.Json.Nodes;
+using Yummy.Packing;
+using Yummy.Sales;
+using Yummy.Types;
 
 namespace FarmApi;
 
@@ -58,6 +64,51 @@ public static partial class FarmApiHost
             return null;
         };
 
+        // The opened sale was made by its create command; one not made yet is made as that does.
+        state.Appliers["SaleOpenedEvent"] = (opened, orgCode) => Rows(state, "sales", orgCode).Any(s => (Guid?)s["saleGuid"] == (Guid?)opened["info"]!["saleGuid"]) ? null
+            : state.Appliers["CreateSaleCommand"](new JsonObject { ["saleGuid"] = opened["info"]!["saleGuid"]!.DeepClone(), ["info"] = opened["info"]!.DeepClone() }, orgCode);
+
+        state.Appliers["PalletPackedEvent"] = (packed, orgCode) =>
+        {
+            var e = As<PalletPackedEvent>(packed);
+            return SavePallet(state, orgCode, e.PalletGuid, new Pallet(e.CentralNumber, null, e.PalletGuid, e.PackedAt, null, e.Packer, null, null, null,
+                e.EstimatedDeliveryDate, null, null, null, null, e.Trays, e.PalletTypeId));
+        };
+
+        state.Appliers["PalletFixedEvent"] = (fix, orgCode) =>
+            ChangePallet(state, orgCode, (Guid)fix["palletGuid"]!, p => p.Apply(Envelope<PalletFixedEvent>.Create(As<PalletFixedEvent>(fix), orgCode, "", "")));
+
+        state.Appliers["PalletDeletedEvent"] = (deleted, orgCode) => SavePallet(state, orgCode, (Guid)deleted["palletGuid"]!, null);
+
+        // The pallet takes the sale, and the sale lists the pallet.
+        state.Appliers["PalletAddedToSaleEvent"] = (added, orgCode) =>
+        {
+            var e = As<PalletAddedToSaleEvent>(added);
+            return ChangePallet(state, orgCode, e.PalletGuid, p => p.Apply(Envelope<PalletAddedToSaleEvent>.Create(e, orgCode, "", "")));
+        };
+
+        // The sale office's edits, applied by Sale.Apply; priced trays are priced on the pallets too.
+        foreach (var type in new[] { typeof(SaleChargeAddedEvent), typeof(SaleChargeDeletedEvent), typeof(SalePaymentAddedEvent), typeof(SalePaymentDeletedEvent), typeof(SaleCommentChangedEvent), typeof(SaleTraysPricedEvent) })
+            state.Appliers[type.Name] = (edit, orgCode) =>
+            {
+                var row = SaleRow(state, orgCode, (Guid)edit["saleGuid"]!);
+                var sale = As<Sale>(row);
+                sale.Apply(((IYummyEvent)Json.Deserialize(edit.ToJsonString(), type)!).Envelop(orgCode, "", ""));
+                (row["charges"], row["payments"], row["comment"]) = (Node(sale.Charges), Node(sale.Payments), sale.Comment);
+                foreach (var pallet in sale.Pallets) SavePallet(state, orgCode, pallet.PalletGuid, pallet);
+                return null;
+            };
+
+        state.Appliers["TrayPresetSavedEvent"] = (saved, orgCode) =>
+        {
+            var preset = Node(As<TrayPresetSavedEvent>(saved).Preset)!.AsObject();
+            preset["orgCode"] = orgCode;
+            var presets = state.Seed("trayPresets");
+            presets.Remove(Rows(state, "trayPresets", orgCode).FirstOrDefault(p => (string?)p["presetName"] == (string?)preset["presetName"]));
+            presets.Add(preset);
+            return null;
+        };
+
         // A customer without an id is new and gets the next one; one with an id replaces its row.
         state.Appliers["AddOrUpdateCustomerCommand"] = (command, orgCode) =>
         {
@@ -99,6 +150,44 @@ public static partial class FarmApiHost
             });
             return null;
         };
+    }
+
+    static readonly Yummy.Serialisation.IYummySerializer Json = Yummy.Serialisation.Utils.GetSerializer();
+
+    /// <summary>A row or event read into its 011 type, as the program's JSON serializer reads it.</summary>
+    static T As<T>(JsonNode row) => Json.Deserialize<T>(row.ToJsonString());
+
+    static JsonNode? Node(object value) => JsonNode.Parse(Json.SerializeToString(value));
+
+    static JsonNode SaleRow(FarmApiState state, string orgCode, Guid saleGuid) =>
+        Rows(state, "sales", orgCode).FirstOrDefault(s => (Guid?)s["saleGuid"] == saleGuid) ?? throw new InvalidOperationException($"No sale {saleGuid}");
+
+    /// <summary>The farm's pallet read as a 011 Pallet, changed by its Apply, and saved.</summary>
+    static CommandOutcome? ChangePallet(FarmApiState state, string orgCode, Guid palletGuid, Action<Pallet> apply)
+    {
+        var pallet = As<Pallet>(Rows(state, "pallets", orgCode).FirstOrDefault(p => (Guid?)p["palletGuid"] == palletGuid) ?? throw new InvalidOperationException($"No pallet {palletGuid}"));
+        apply(pallet);
+        return SavePallet(state, orgCode, palletGuid, pallet);
+    }
+
+    /// <summary>
+    /// Puts the pallet (none when deleted) in place of the farm's pallet with its guid, in the
+    /// farm's pallets and in the pallets of the farm's sales: of the sale it is on, and of no other.
+    /// </summary>
+    static CommandOutcome? SavePallet(FarmApiState state, string orgCode, Guid palletGuid, Pallet? pallet)
+    {
+        var row = pallet is null ? null : Node(pallet)!.AsObject();
+        if (row is not null) row["orgCode"] = orgCode;
+        var pallets = state.Seed("pallets");
+        pallets.Remove(Rows(state, "pallets", orgCode).FirstOrDefault(p => (Guid?)p["palletGuid"] == palletGuid));
+        if (row is not null) pallets.Add(row.DeepClone());
+        foreach (var sale in Rows(state, "sales", orgCode))
+        {
+            var listed = sale["pallets"]!.AsArray();
+            listed.Remove(listed.FirstOrDefault(p => (Guid?)p!["palletGuid"] == palletGuid));
+            if (row is not null && (Guid?)sale["saleGuid"] == pallet!.SaleGuid) listed.Add(row.DeepClone());
+        }
+        return null;
     }
 
     /// <summary>The range last reserved for the organisation, or null.</summary>

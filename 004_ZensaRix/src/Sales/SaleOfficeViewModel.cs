@@ -757,12 +757,13 @@ namespace ZensaRix.Sales
         }
 
         /// <summary>
-        /// A tray price change is published, then the pallets are rebuilt and the totals re-raised,
-        /// so the view reflects the new prices.
+        /// A tray price change is published and applied to the sale, then the pallets are rebuilt and
+        /// the totals re-raised, so the view reflects the new prices.
         /// </summary>
         private async void saleItem_PriceChanged(SaleTraysPricedEvent msg)
         {
             await mediator.SendAsync(msg);
+            currentSale.Apply(msg.Envelop(currentSale.OrgCode, "", ""));
             loadPallets();
             recalculate();
         }

@@ -128,6 +128,7 @@ namespace ZensaRix.Shed
             if (sale == null) return;
             var punnets = await punnetQuery.GetAllAsync();
             var cultivars = await cultivarQuery.GetAllAsync();
+            sale.ApplyPallets(Pallets);
             var display = SaleDisplayViewModel.FromSale(sale, punnets, cultivars);
             var result = await saleNoteGenerator.PrintAsync(display);
             Message = result.Success ? "" : "Printing failed: " + result.Message;

@@ -7,10 +7,11 @@ using Yummy.Types;
 namespace Yummy.Client.Packing;
 
 /// <summary>
-/// The central pallet numbers this user and station have claimed and not used yet. A packed pallet
-/// takes its number out of the pool; EnsurePlenty claims more (a claim command, pushed at once by the
-/// event syncer) when fewer than a quarter of the user's claim limit are left, then reads back the
-/// numbers the server holds as claimed and unused.
+/// The central pallet numbers this user and station have claimed and not used yet. The lowest is the
+/// next pallet's number, shown and built on alike; a packed pallet takes its number out of the pool;
+/// EnsurePlenty claims more (a claim command, pushed at once by the event syncer) when fewer than a
+/// quarter of the user's claim limit are left, then reads back the numbers the server holds as
+/// claimed and unused.
 /// </summary>
 public class ClientCachedCentralPalletNumberStore : IClientCentralPalletNumberStore
 {
@@ -39,9 +40,7 @@ public class ClientCachedCentralPalletNumberStore : IClientCentralPalletNumberSt
         lock (poolLock)
         {
             if (pool.Count == 0) { return null; }
-            var next = pool.Min;
-            pool.Remove(next);
-            return next;
+            return pool.Min;
         }
     }
 

@@ -5,8 +5,8 @@ namespace Yummy.Sales;
 public partial class Sale
 {
     /// <summary>
-    /// Applies the sale office's edits (charges, payments, comment) to this sale; other messages
-    /// leave it as it is.
+    /// Applies the sale office's edits (charges, payments, comment, tray prices) to this sale; other
+    /// messages leave it as it is.
     /// </summary>
     public void Apply(IEnvelope env)
     {
@@ -27,6 +27,14 @@ public partial class Sale
             case SaleCommentChangedEvent e:
                 Comment = e.Comment;
                 break;
+            case SaleTraysPricedEvent e:
+                foreach (var tray in Trays) tray.Apply(e);
+                break;
         }
     }
+
+    /// <summary>
+    /// The pallets the shed has put on this sale.
+    /// </summary>
+    public void ApplyPallets(IEnumerable<Yummy.Packing.Pallet> pallets) => Pallets = pallets.ToArray();
 }
