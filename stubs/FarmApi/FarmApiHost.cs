@@ -11,7 +11,8 @@
 // weigh-ins that the Blazor dashboard reads. The other
 // paths of the program's clients are in the FarmApiHost.*.cs files beside this one. A seeded date
 // written "{today}" or "{today-N}" is the date today or N days ago, for the records a sync keeps
-// only over its last days. Binds to 127.0.0.1 only.
+// only over its last days. Binds to 127.0.0.1 only. The Service Bus namespace that the connections
+// name (stubs/ServiceBusQueue) listens on the same port; the records that reach it are applied here.
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -55,6 +56,14 @@ public static partial class FarmApiHost
 
         var app = builder.Build();
         var state = app.Services.GetRequiredService<FarmApiState>();
+
+        // The Service Bus namespace that the connections' FieldBusSender names: its web socket on
+        // this server's port, the events and commands that arrive kept and applied as app commands are.
+        var bus = new ServiceBusQueue.ServiceBusNamespace((queue, body, contentType, subject) => state.ApplyBusMessage(body, contentType, subject));
+        app.Lifetime.ApplicationStopping.Register(bus.Dispose);
+        app.UseWebSockets();
+        app.Map("/$servicebus/websocket", branch => branch.Run(async context =>
+            await bus.Accept(await context.WebSockets.AcceptWebSocketAsync("amqp"))));
 
         // Every path needs a bearer token of a seeded user that has not expired. A farm's own paths
         // may stand under "farm/{org}/" (that farm's ApiFarm address in its seeded connections);
@@ -131,7 +140,7 @@ public static partial class FarmApiHost
         {
             if (state.SeedObject("connections")[org] is not JsonObject seeded) return Results.NotFound();
             var self = $"{request.Scheme}://{request.Host}/";
-            var connections = seeded.ToDictionary(kv => kv.Key, kv => ((string)kv.Value!).Replace("{self}", self));
+            var connections = seeded.ToDictionary(kv => kv.Key, kv => ((string)kv.Value!).Replace("{self}", self).Replace("{host}", request.Host.ToString()));
             using var bytes = new MemoryStream();
             ProtoBuf.Serializer.Serialize(bytes, connections);
             return Results.Json(Convert.ToBase64String(bytes.ToArray()));
@@ -255,6 +264,7 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
     public ConcurrentQueue<JsonObject> Log { get; } = new();
     public ConcurrentQueue<JsonObject> AppCommands { get; } = new();
     public ConcurrentQueue<JsonObject> AppCommandQueue { get; } = new();
+    public ConcurrentQueue<JsonObject> BusRecords { get; } = new();
 
     /// <summary>
     /// What a posted command does here, by its type's short name: it changes what the state holds
@@ -281,14 +291,27 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
     }
 
     /// <summary>
-    /// Applies a 001 command record whose data is JSON; the result is the failure message, or null.
+    /// Applies a 001 command or event record whose data is JSON; the result is the failure message, or null.
     /// </summary>
     public string? ApplyRecord(JsonObject record)
     {
         var data = (int?)record["serializationMethod"] == 1 && (string?)record["data"] is string json ? JsonNode.Parse(json) as JsonObject : null;
-        var (_, failure) = data is null ? (null, null) : Apply((string?)record["commandType"], data, (string?)record["orgCode"] ?? "");
-        if (failure is not null && (Guid?)record["commandId"] is Guid guid) Failures[guid] = failure;
+        var (_, failure) = data is null ? (null, null) : Apply((string?)(record["commandType"] ?? record["eventType"]), data, (string?)record["orgCode"] ?? "");
+        if (failure is not null && (Guid?)(record["commandId"] ?? record["eventId"]) is Guid guid) Failures[guid] = failure;
         return failure;
+    }
+
+    /// <summary>
+    /// A message that came over the Service Bus: an EventRecord or CommandRecord (its subject) in the
+    /// serializer its content type names, kept in order and applied.
+    /// </summary>
+    public void ApplyBusMessage(byte[] body, string? contentType, string? subject)
+    {
+        var serializer = Yummy.Serialisation.Utils.GetSerializer(contentType);
+        object? record = subject == nameof(Yummy.Central.EventRecord) ? serializer.Deserialize<Yummy.Central.EventRecord>(body) : serializer.Deserialize<Yummy.Central.CommandRecord>(body);
+        var json = System.Text.Json.JsonSerializer.SerializeToNode(record, JsonSerializerOptions.Web)!.AsObject();
+        BusRecords.Enqueue(json);
+        ApplyRecord(json);
     }
 
     (CommandOutcome?, string?) Apply(string? type, JsonObject command, string orgCode)

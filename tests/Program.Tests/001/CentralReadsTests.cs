@@ -52,11 +52,11 @@ public class CentralReadsTests
         Assert.Equal(new[] { ("BERRY1", "Berry Farm"), ("HILL2", "Hill Farm") },
             (await new OrganisationWebQuery(api.Client).GetSummsAsync(["BERRY1", "HILL2"])).Select(a => (a.Code, a.Name)));
 
-        // Compose's event sender, built from the seeded bus; the namespace is not there, so a send fails.
+        // Compose's event sender, built from the farm's connections, reaches the farm server's Service Bus namespace.
         var options = new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets, RetryOptions = new ServiceBusRetryOptions { MaxRetries = 0 } };
         await using var bus = new ServiceBusClient(connections.FieldBusSender, options);
         var sender = new AzureServiceBusClientV2(Utils.GetSerializer(), bus.CreateSender(connections.FieldAppQueueName), api.Logger);
-        Assert.False((await sender.SendMessageAsync(new CommandRecord { CommandId = Guid.NewGuid(), CommandType = "MarkStationAsSyncedCommand", OrgCode = org, Data = "{}" })).Success);
+        Assert.True((await sender.SendMessageAsync(new CommandRecord { CommandId = Guid.NewGuid(), CommandType = "MarkStationAsSyncedCommand", OrgCode = org, Data = "{}" })).Success);
         Assert.Null(await new OrganisationWebQuery(api.Client).GetAsync("NOFARM"));
     }
 

@@ -1,10 +1,8 @@
-using System.Text;
-using ServiceBusQueue;
+using Azure.Messaging.ServiceBus;
 using Talredex.Client.Azure;
-using Microsoft.EntityFrameworkCore;
 using Xunit;
-using Yummy.Client.DataStore;
 using Yummy.Central;
+using Yummy.Client.Central;
 using Yummy.Client.EventStore;
 using Yummy.Employees;
 using Yummy.Serialisation;
@@ -13,39 +11,40 @@ using Yummy.Types;
 namespace Program.Tests;
 
 /// <summary>
-/// The event-store job: the station's unsynced events, in the program's local event store, sent through AzureServiceBusClientV2 to the
-/// field app queue (the Service Bus stand-in), marked synced, and the station marked as synced.
+/// The event-store job: the station's unsynced events, in the program's local event store, sent through AzureServiceBusClientV2 on a
+/// Service Bus client made as FarmAppService makes it from the farm's connections, reach the farm server's namespace in order, are
+/// marked synced, and the station is marked as synced.
 /// </summary>
 public class EventStoreSyncTests
 {
+    static AzureEventStoreSyncer Syncer(ServiceBusSender sender, ClientEventStore store, TestLogger logger) =>
+        new(new AzureServiceBusClientV2(Utils.GetSerializer(), sender, logger), "2.1.0", store, new PrePostFailMediator("BERRY1", "grower@farm.test", "office", logger), logger, 1, "BERRY1", "grower@farm.test", "office", null!);
+
     [Fact]
-    public async Task UnsyncedEventsGoToTheQueueInOrderAndAFailedSendKeepsThemUnsynced()
+    public async Task UnsyncedEventsReachTheFarmServerInOrderAndAFailedSendKeepsThemUnsynced()
     {
-        var logger = new TestLogger();
+        await using var api = await FarmApiSession.StartAsync();
         var events = new[] { new EmployeeActivatedEvent(Guid.NewGuid(), 31), new EmployeeActivatedEvent(Guid.NewGuid(), 32) }
             .Select(e => EventRecord.FromEnvelope(e.Envelop("BERRY1", "grower@farm.test", "office"))).ToArray();
-        var dbPath = Path.Combine(Path.GetTempPath(), $"yummy-events-{Guid.NewGuid():N}.db");
-        using (var db = new ClientDataStoreContext(dbPath)) await db.Database.MigrateAsync();
-        var store = new ClientEventStore(dbPath, logger);
+        var store = new ClientEventStore(api.DbPath, api.Logger);
         foreach (var e in events) await store.Save(e);
-        var bus = new ServiceBusQueueStandIn();
-        var client = new AzureServiceBusClientV2(Utils.GetSerializer(), bus.CreateSender("fieldapp"), logger);
-        var syncer = new AzureEventStoreSyncer(client, "2.1.0", store, new PrePostFailMediator("BERRY1", "grower@farm.test", "office", logger), logger, 1, "BERRY1", "grower@farm.test", "office", null!);
+        var connections = await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("BERRY1");
 
-        bus.Refuse("fieldapp");
-        Assert.False((await syncer.SyncAllNow()).Success);
+        // A namespace that does not answer: the send fails and the events stay unsynced.
+        var closed = connections.FieldBusSender.Replace(api.StandIns.ApiBase.Authority, "127.0.0.1:9");
+        var unreachable = new ServiceBusClient(closed, new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets, RetryOptions = new ServiceBusRetryOptions { MaxRetries = 0 } });
+        Assert.False((await Syncer(unreachable.CreateSender(connections.FieldAppQueueName), store, api.Logger).SyncAllNow()).Success);
         Assert.Equal(2, (await store.GetUnsynchronisedEvents()).Count());
 
-        bus.Refuse("fieldapp", false);
+        var options = new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets };
+        await using var bus = new ServiceBusClient(connections.FieldBusSender, options);
+        var syncer = Syncer(bus.CreateSender(connections.FieldAppQueueName), store, api.Logger);
         Assert.True((await syncer.SyncAllNow()).Success);
 
-        var sent = bus.Messages("fieldapp");
-        Assert.Equal(events.Select(a => a.EventId.ToString()), sent.Where(a => a.Subject == "EventRecord").Select(a => a.MessageId));
+        var received = api.StandIns.Api.BusRecords.ToArray();
+        Assert.Equal(events.Select(a => a.EventId.ToString()), received.Where(a => a["eventType"] is not null).Select(a => (string?)a["eventId"]));
+        Assert.Equal(("MarkStationAsSyncedCommand", "office"), ((string?)received.Last()["commandType"], (string?)received.Last()["stationName"]));
         Assert.Empty(await store.GetUnsynchronisedEvents());
         Assert.Equal(0, syncer.Unsynced);
-        var marked = Utils.GetSerializer().Deserialize<CommandRecord>(Encoding.UTF8.GetString(sent.Single(a => a.Subject == "CommandRecord").Body.ToArray()));
-        Assert.Equal(("MarkStationAsSyncedCommand", "office"), (marked.CommandType, marked.StationName));
-        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        File.Delete(dbPath);
     }
 }

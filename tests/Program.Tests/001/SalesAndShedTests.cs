@@ -1,4 +1,3 @@
-using ServiceBusQueue;
 using Talredex.Client.Azure;
 using Xunit;
 using Yummy.App;
@@ -35,8 +34,7 @@ public class SalesAndShedTests
         var user = new YummyUser(1, "grower@farm.test", "Grower", "grower@farm.test", [], [], []);
         var farmApp = new FarmAppSettings(org, user, null!, "office", "", null!, null!, "", api.Logger, null!, null!);
         var stream = new Mediator(org.Code, user.Username, farmApp.StationName, api.Logger);
-        var bus = new ServiceBusQueueStandIn();
-        bus.Refuse("fieldapp");
+        var bus = new Azure.Messaging.ServiceBus.ServiceBusClient("Endpoint=sb://127.0.0.1:9;SharedAccessKeyName=k;SharedAccessKey=aw==;UseDevelopmentEmulator=true");
         var eventStore = new ClientEventStore(api.DbPath, api.Logger);
         var syncer = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Utils.GetSerializer(), bus.CreateSender("fieldapp"), api.Logger), "2.1.0",
             eventStore, stream, api.Logger, 1, org.Code, user.Username, farmApp.StationName, null!);
