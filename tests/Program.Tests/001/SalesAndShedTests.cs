@@ -1,3 +1,4 @@
+using Azure.Messaging.ServiceBus;
 using Talredex.Client.Azure;
 using Xunit;
 using Yummy.App;
@@ -13,6 +14,7 @@ using Yummy.Packing;
 using Yummy.Reporter;
 using Yummy.Sales;
 using Yummy.Serialisation;
+using Yummy.Sync;
 using Yummy.Types;
 using ZensaRix.Sales;
 
@@ -20,36 +22,38 @@ namespace Program.Tests;
 
 /// <summary>
 /// The Shed and Sales jobs as 004's FarmAppService composes them against the farm API stand-in: the
-/// farm's message stream with its command client and event store (MessageConfig, the Service Bus
-/// namespace not there), the pallet factory's local query and central number store, the sale and
-/// customer queries, the sale office's charge and payment, and 010's pallet label and delivery note.
+/// farm's message stream with its command client, event store and event syncer on the Service Bus
+/// namespace its connections name (MessageConfig), the pallet factory's local query, sync and central
+/// number store, the sale and customer queries, the sale office's edits, and 010's pallet label and
+/// delivery note.
 /// </summary>
 public class SalesAndShedTests
 {
-    sealed record Farm(Mediator Stream, PalletLocalQuery Pallets, IClientCentralPalletNumberStore Numbers, SaleLocalQuery Sales, Organisation Org);
+    sealed record Farm(Mediator Stream, PalletLocalQuery Pallets, IClientCentralPalletNumberStore Numbers, SaleLocalQuery Sales, Organisation Org, ISyncSlave PalletSync, AzureEventStoreSyncer Events);
 
-    static Farm Compose(FarmApiSession api)
+    static async Task<Farm> Compose(FarmApiSession api)
     {
         var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
         var user = new YummyUser(1, "grower@farm.test", "Grower", "grower@farm.test", [], [], []);
         var farmApp = new FarmAppSettings(org, user, null!, "office", "", null!, null!, "", api.Logger, null!, null!);
         var stream = new Mediator(org.Code, user.Username, farmApp.StationName, api.Logger);
-        var bus = new Azure.Messaging.ServiceBus.ServiceBusClient("Endpoint=sb://127.0.0.1:9;SharedAccessKeyName=k;SharedAccessKey=aw==;UseDevelopmentEmulator=true");
+        var connections = await new ConnectionsWebQuery(api.Client).GetConnectionsAsync(org.Code);
+        var bus = new ServiceBusClient(connections.FieldBusSender, new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets });
         var eventStore = new ClientEventStore(api.DbPath, api.Logger);
-        var syncer = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Utils.GetSerializer(), bus.CreateSender("fieldapp"), api.Logger), "2.1.0",
+        var syncer = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Utils.GetSerializer(), bus.CreateSender(connections.FieldAppQueueName), api.Logger), "2.1.0",
             eventStore, stream, api.Logger, 1, org.Code, user.Username, farmApp.StationName, null!);
         ZensaRix.MessageConfig.RegisterMainStreamConsumers(stream, eventStore, syncer, org, new CommandWebClient(api.Client), api.Logger);
         var factory = new PalletDataFactory(api.DbPath, api.Client, api.Logger, TimeSpan.FromDays(7), TimeSpan.FromMinutes(10), TimeSpan.FromDays(730), TimeSpan.FromDays(730), org.Code);
-        var (pallets, _) = factory.Create(stream, farmApp, () => syncer);
+        var (pallets, palletSync) = factory.Create(stream, farmApp, () => syncer);
         factory.RegisterEvents(stream);
-        return new Farm(stream, pallets, factory.CentralNumberStore, new SaleLocalQuery(new CentralSaleWebQuery(api.Client), new MemorySaleStore(), new CustomerWebQuery(api.Client)), org);
+        return new Farm(stream, pallets, factory.CentralNumberStore, new SaleLocalQuery(new CentralSaleWebQuery(api.Client), new MemorySaleStore(), new CustomerWebQuery(api.Client)), org, palletSync, syncer);
     }
 
     [Fact]
-    public async Task PalletIsBuiltOnAClaimedNumberFoundOpenedWithItsLabelAndFixed()
+    public async Task PalletIsBuiltOnTheShownNumberFixedAndKeptBySyncAndItsNumberIsNotHandedOutAgain()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var farm = Compose(api);
+        var farm = await Compose(api);
 
         // The station has no numbers yet: it claims the user's limit from the farm's range.
         Assert.True((await farm.Numbers.EnsurePlenty()).Success);
@@ -66,20 +70,33 @@ public class SalesAndShedTests
         var label = await ShedPalletReporter.ProducePalletLabelXaml(PalletDisplayViewModel.FromPallet(pallet, farm.Org, await new PunnetTypeWebQuery(api.Client).GetAllAsync(), [], types, PackageType.GetDefaultPackageTypes()), api.Logger);
         Assert.Contains(number.ToString(), label);
 
+        // Shed shows the next number after the pack; the next build is built on that number.
+        var shown = farm.Numbers.GrabNextCentralPalletNumber();
+        Assert.Equal((number + 1, shown), (shown, farm.Numbers.GrabNextCentralPalletNumber()));
+
         var fix = new PalletFixedEvent(Guid.NewGuid(), pallet.PalletGuid, null, [new PalletTray(null, tray.Guid, 4, tray.CultivarId, "Medium", "Seconds", 60, null, 12m)], "", null, 1);
         await farm.Stream.SendAsync(fix);
         var fixedPallet = await farm.Pallets.GetAsync(pallet.PalletGuid);
         Assert.Equal((1, 60), (fixedPallet.PalletTypeId, Assert.Single(fixedPallet.Trays).TrayCount));
+
+        // Once the events are on the bus, a pallet sync round keeps the fixed pallet, and Shed
+        // opened again does not hand its number out.
+        Assert.True((await farm.Events.SyncAllNow()).Success);
+        Assert.True((await farm.PalletSync.PullAll()).Success);
+        Assert.Equal(60, Assert.Single(await farm.Pallets.GetSinceAsync(DateTime.Today)).Trays.Single().TrayCount);
+        var reopened = await Compose(api);
+        Assert.True((await reopened.Numbers.EnsurePlenty()).Success);
+        Assert.Equal(shown, reopened.Numbers.GrabNextCentralPalletNumber());
 
         // A pallet this station does not hold is searched for on the server.
         Assert.Equal(2, Assert.Single(await farm.Pallets.SearchAsync("90002")).PalletTypeId);
     }
 
     [Fact]
-    public async Task SaleIsCreatedAndOpenedAndGetsAPalletAChargeAPaymentAndItsDeliveryNote()
+    public async Task SaleGetsAPalletItsDeliveryNoteChargesPaymentsACommentAndTrayPricesThatAReloadKeeps()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var farm = Compose(api);
+        var farm = await Compose(api);
         var saleGuid = Guid.NewGuid();
 
         var info = new SalePrimeInfo(-1, saleGuid, 2, "grower@farm.test", 2, null, "PO-88", DateTime.Today, null, DateTime.Today.AddDays(1));
@@ -92,24 +109,36 @@ public class SalesAndShedTests
         Assert.True((await farm.Stream.SendAsync(new PalletAddedToSaleEvent(Guid.NewGuid(), pallet.PalletGuid, saleGuid, sale.GrowerSaleId))).Success);
         Assert.Equal(5002, (await farm.Pallets.GetAsync(pallet.PalletGuid)).SaleId);
 
-        // The sale office's pending charge and payment, as its add commands publish and apply them.
+        // The work sheet's delivery note is of the pallets the sheet added.
+        sale.ApplyPallets([pallet]);
+        var note = await SalesReporter.ProduceConNoteXaml(SaleDisplayViewModel.FromSale(sale, [], []), api.Logger);
+        Assert.Contains("1 pallets · 60 trays", note);
+
+        // The sale office's pending charge and payment, comment and a tray price, as its commands publish and apply them.
         var charge = new SaleChargeVM(new SaleCharge(Guid.NewGuid(), null, sale.GrowerSaleId, 1, "", 0m, false), saleGuid, SaleChargeType.GetDefaultList()) { ChargeTypeId = 1, Description = "Freight", Amount = 80m };
         var payment = new SalePaymentVM(new SalePayment(null, sale.GrowerSaleId, DateTime.Today, 0m, "", DateTimeOffset.Now), saleGuid) { Amount = 50m };
-        var (chargeAdded, paymentAdded) = (charge.Save(), payment.Save());
-        Assert.True((await farm.Stream.SendAsync(chargeAdded)).Success && (await farm.Stream.SendAsync(paymentAdded)).Success);
-        sale.Apply(chargeAdded.Envelop());
-        sale.Apply(paymentAdded.Envelop());
-        Assert.Equal((80m, 50m, -130m), (sale.TotalCharges, sale.AmountPaid, sale.AmountOwing));
+        var pricing = Assert.Single(TrayPricingVM.FromRecords(sale.GetTrayPricings([], []), saleGuid));
+        var priced = new List<SaleTraysPricedEvent>();
+        using (pricing.PriceChanged.Subscribe(priced.Add)) pricing.TrayPrice = 20m;
+        foreach (var edit in new IYummyEvent[] { charge.Save(), payment.Save(), new SaleCommentChangedEvent(Guid.NewGuid(), saleGuid, "Cold room 2"), priced.Single() })
+        {
+            Assert.True((await farm.Stream.SendAsync(edit)).Success);
+            sale.Apply(edit.Envelop("BERRY1", "", ""));
+        }
+        Assert.Equal((1200m, 80m, 50m, 1070m), (sale.SalesGross, sale.TotalCharges, sale.AmountPaid, sale.AmountOwing));
 
-        var note = await SalesReporter.ProduceConNoteXaml(SaleDisplayViewModel.FromSale(sale, [], []), api.Logger);
-        Assert.Contains("PO-88", note);
+        // A sales reload opens the sale again with its pallet, charge, payment, comment and prices.
+        Assert.True((await farm.Events.SyncAllNow()).Success);
+        await farm.Sales.RefreshAsync();
+        var reloaded = Assert.Single(await farm.Sales.SearchAsync("5002"));
+        Assert.Equal((pallet.PalletGuid, 1200m, 80m, 50m, "Cold room 2"), (Assert.Single(reloaded.Pallets).PalletGuid, reloaded.SalesGross, reloaded.TotalCharges, reloaded.AmountPaid, reloaded.Comment));
     }
 
     [Fact]
     public async Task ShedConfigReadsEachFarmsRangeAndAReservedRangeFollowsTheHighest()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var farm = Compose(api);
+        var farm = await Compose(api);
 
         Assert.False(await farm.Pallets.IsCurrentRangeMaxingOutAsync("BERRY1"));
         Assert.True(await farm.Pallets.IsCurrentRangeMaxingOutAsync("HILL2"));
@@ -124,7 +153,7 @@ public class SalesAndShedTests
     public async Task SavedCustomerIsListedWithANewIdAndADeletedOneIsNot()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var farm = Compose(api);
+        var farm = await Compose(api);
         var customers = new CustomerWebQuery(api.Client);
         var added = (await customers.GetAllAsync()).First() with { CustomerId = null, Name = "Hill Grocers" };
 
