@@ -8,7 +8,8 @@
 // contractors of farmapi-seed.json), filtered by the request, in the shape its 001 query reads.
 // It applies the Performance pages' commands to them: snaps, session times, lunches, piecework
 // flags, rates and piece-session locations; pick record edits, deletes and day transfers; punnet
-// balance roll-overs, bulk absences and packer removals; packed tray swaps and deletes.
+// balance roll-overs, bulk absences and packer removals; packed tray swaps and deletes; and the
+// weigh-in and cage weighing events that arrive over the Service Bus.
 using System.Text.Json.Nodes;
 using Newtonsoft.Json;
 using Yummy.Packing.PunnetIssue;

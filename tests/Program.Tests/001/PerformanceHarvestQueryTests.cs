@@ -1,7 +1,10 @@
+using Azure.Messaging.ServiceBus;
+using Talredex.Client.Azure;
 using Xunit;
 using Yummy.Agronomy;
 using Yummy.Client;
 using Yummy.Client.Central;
+using Yummy.Client.EventStore;
 using Yummy.Client.Agronomy;
 using Yummy.Client.Lists;
 using Yummy.Client.Packing;
@@ -227,5 +230,32 @@ public class PerformanceHarvestQueryTests
 
         var scans = PackedScanSummary.Summarise((await trays.GetPeriodAsync(Yesterday, Yesterday)).Result, await new PunnetTypeWebQuery(api.Client).GetAllAsync());
         Assert.Equal(["#5", "125g punnet", "125g punnet", "125g punnet"], scans.Select(s => s.PunnetType));
+    }
+
+    [Fact]
+    public async Task WeighInsAndCageWeighings_ReachTheSessionAndTrackingOverTheBus()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        // The farm's message stream, event store and event syncer on its Service Bus, as FarmAppService composes them.
+        var org = new Yummy.Central.Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
+        var stream = new Mediator(org.Code, "grower@farm.test", "office", api.Logger);
+        var connections = await new ConnectionsWebQuery(api.Client).GetConnectionsAsync(org.Code);
+        var bus = new ServiceBusClient(connections.FieldBusSender, new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets });
+        var eventStore = new ClientEventStore(api.DbPath, api.Logger);
+        var syncer = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Yummy.Serialisation.Utils.GetSerializer(), bus.CreateSender(connections.FieldAppQueueName), api.Logger), "2.1.0",
+            eventStore, stream, api.Logger, 1, org.Code, "grower@farm.test", "office", null!);
+        ZensaRix.MessageConfig.RegisterMainStreamConsumers(stream, eventStore, syncer, org, new CommandWebClient(api.Client), api.Logger);
+
+        // Cal's bucket entered by hand at 15:00 (20 kg of fruit), and cage 12 weighed at the shed.
+        await Sent(stream.SendAsync(new PickerWeighInEvent(Guid.NewGuid(), 33, new DateTimeOffset(Yesterday.AddHours(15)), "office", 100, null, 20.4f, [1], [])));
+        await Sent(stream.SendAsync(new CageWeighedEvent(Guid.NewGuid(), 12, 1, new DateTimeOffset(Yesterday.AddHours(15)), 150m, "shed")));
+        await Sent(syncer.SyncAllNow());
+
+        var pick = new PickSessionWebQuery(api.Client);
+        var cal = (await pick.GetSessionDataAsync(Assert.Single((await pick.GetSessionsAsync(Yesterday)).Result!).GetVars())).Result!.Cast<PerfPicker>().Single(p => p.EmployeeId == 33);
+        Assert.Equal((4, 207.5m), (cal.Events.Count(), cal.Kgs));
+        Assert.Equal(20m, (decimal)(await new PickingWebQuery(api.Client).GetWeighInStatsAsync(Yesterday)).Last().NetWeight);
+        var scans = (await new CageWebQuery(api.Client, api.Logger).GetScansAsync(Yesterday, Yesterday.AddDays(1))).Result!;
+        Assert.Equal([181.0m, 150m], scans.Weighs!.Select(w => w.GrossWeight));
     }
 }
