@@ -1,11 +1,16 @@
 // Stands in for the farm REST API's work paths that 004's Work, Setup and Barcodes screens read through 001's
 // queries and 008's work queries: a farm's consolidated timesheets (listed and filtered, deleted, possible
 // midnight clock-offs, and the lunch a SetLunchTimeCommand sets) and the locations worked in a period; custom
-// piece-work batches by week or id (and the batch an AddPiecemealBatchCommand adds); work details by kind; live
-// pay items (protobuf); the packing punnet movements by week, period, change time and deletion, packed against
-// sold and packer totals; the punnet-type base rates, runner growers, warning types and block boundary
-// previews; 008's timesheet snapshot and report bundle of the organisations asked for; and the hosted-work
-// scan, validation and import commands queued from the Host farms screen, their results in the command log.
+// piece-work batches by week or id; work details by kind; live pay items (protobuf); the packing punnet
+// movements by week, period, change time and deletion, packed against sold and packer totals; the punnet-type
+// base rates, runner growers, warning types and block boundary previews; 008's timesheet snapshot and report
+// bundle of the organisations asked for; and the hosted-work scan, validation, import and delete commands queued
+// from the Host farms screen, their results in the command log.
+// It applies what those screens change, as app commands or as events arriving over the bus: timesheet rows
+// edited, deleted, restored, matched across midnight and submitted in a batch; piece-work batches added,
+// approved, edited and deleted and their records deleted; the Setup lists (fields, cultivars, activities,
+// warning types, locations, custom deductions and accounts, punnet types and their base rates, tray
+// definitions); saved settings; and the punnet issue openings, issues and closings.
 // Each answers from the seed (seed/work.json and the lists of farmapi-seed.json), filtered by the request and
 // the farm (FarmOf) where rows carry an orgCode.
 using System.IO.Compression;
@@ -41,15 +46,7 @@ public static partial class FarmApiHost
         // The records left open on the work date, each with the open records of the same employee
         // that start after it, up to maxHours later: clock-offs made after midnight.
         app.MapGet("/work/timesheet/midnightmatches/{workDate}/{maxHours:int}", (HttpContext context, DateTime workDate, int maxHours) =>
-        {
-            var open = Timesheets(state, context, workDate.Date, workDate.Date.AddDays(2), deleted: false).Where(t => t["finishTime"] is null).ToArray();
-            return Results.Json(open.Where(t => (DateTime)t["workDate"]! == workDate.Date).SelectMany(t =>
-            {
-                var matches = open.Where(m => (int)m["employeeId"]! == (int)t["employeeId"]!
-                    && Start(m) > Start(t) && Start(m) <= Start(t).AddHours(maxHours)).ToArray();
-                return matches.Length == 0 ? [] : matches.Prepend(t);
-            }).Distinct().ToArray());
-        });
+            Results.Json(MidnightMatches(Rows(state, context, "timesheets"), workDate, maxHours).SelectMany(m => m.Matches.Prepend(m.Record)).Distinct().ToArray()));
 
         // The locations the farm's timesheets were worked at from start to end.
         app.MapGet("/location/active/{start}/{end}", (HttpContext context, DateTime start, DateTime end) =>
@@ -187,9 +184,7 @@ public static partial class FarmApiHost
         // A piece-work batch added from the Piece work screen, which reads it back by id.
         state.Appliers["AddPiecemealBatchCommand"] = (command, orgCode) =>
         {
-            var batch = command["batch"]!.DeepClone().AsObject();
-            batch["orgCode"] = orgCode;
-            state.Seed("pieceworkBatches").Add(batch);
+            PutBatch(state, command["batch"]!.AsObject(), orgCode);
             return null;
         };
 
@@ -239,11 +234,247 @@ public static partial class FarmApiHost
             }
             return new CommandOutcome(JsonSerializer.SerializeToNode(import.Accept(), TalredexJsonSerializer.Options), nameof(HostWorkImportedEvent));
         };
+
+        // A delete of imported work (a week's, or one session's) puts the host's sessions back to not imported.
+        state.Appliers["DeleteImportedWorkCommand"] = (command, _) =>
+        {
+            var delete = command.Deserialize<DeleteImportedWorkCommand>(TalredexJsonSerializer.Options)!;
+            foreach (var candidate in HostedSessions(state, delete.HomeDb, delete.HostDb, delete.EmployerId, delete.StartDate, delete.EndDate, delete.SourceSessionId, delete.SourceTable))
+            {
+                candidate["status"] = (int)HostedWorkImportStatus.NotImported;
+                candidate["importedSessionId"] = null;
+                candidate["importedSessionCount"] = 0;
+            }
+            return new CommandOutcome(JsonSerializer.SerializeToNode(delete.Accept(), TalredexJsonSerializer.Options), nameof(ImportedWorkDeletedEvent));
+        };
+
+        MapWorkAppliers(state);
+    }
+
+    /// <summary>
+    /// The Timesheet, Piece work, Setup and Punnet issue screens' changes (app commands, and events over the bus),
+    /// each kept in the seed list whose read shows it. Where a screen sends a command and then the event of the same
+    /// change, the command makes the change and the event is only kept.
+    /// </summary>
+    static void MapWorkAppliers(FarmApiState state)
+    {
+        void Apply(string type, Action<JsonObject, string> apply) => state.Appliers[type] = (data, orgCode) => { apply(data, orgCode); return null; };
+
+        // Timesheet rows: an edit or delete (events), a restore, midnight clock-offs matched (the open record
+        // finishes when the next one starts, which was the clock-off) and a submitted batch (a row each).
+        Apply("WorkRecordChangedEvent", (changed, orgCode) =>
+        {
+            foreach (var t in Timesheet(state, orgCode, changed))
+                foreach (var name in new[] { "startTime", "finishTime", "lunchTime", "activityId", "locationId" })
+                    t[name] = changed[name]?.DeepClone();
+        });
+        Apply("WorkRecordDeletedEvent", (deleted, orgCode) => { foreach (var t in Timesheet(state, orgCode, deleted)) t["deleted"] = true; });
+        Apply("RestoreWorkRecordCommand", (restore, orgCode) => { foreach (var t in Timesheet(state, orgCode, restore)) t["deleted"] = false; });
+        Apply("MatchMidnightClockOffsCommand", (match, orgCode) =>
+        {
+            foreach (var (record, matches) in MidnightMatches(FarmRows(state, orgCode, "timesheets"), (DateTime)match["workDate"]!, (double)match["maximumWorkHours"]!).ToArray())
+            {
+                record["finishTime"] = matches[0]["startTime"]!.DeepClone();
+                matches[0]["deleted"] = true;
+            }
+        });
+        Apply("SubmitTimesheetRecordsCommand", (submit, orgCode) =>
+        {
+            var (start, activity) = (DateTimeOffset.Parse((string)submit["startedAt"]!), state.Seed("activities").FirstOrDefault(a => (int)a!["id"]! == (int)submit["activityId"]!));
+            foreach (var employeeId in submit["employeeIds"]!.AsArray().Select(e => (int)e!))
+            {
+                var employee = state.Seed("employeeSummaries").FirstOrDefault(e => (int)e!["employeeId"]! == employeeId);
+                Put(state, "timesheets", orgCode, _ => false, new JsonObject
+                {
+                    ["timesheetRecordId"] = NextId(state, "timesheets", "timesheetRecordId"), ["employeeId"] = employeeId,
+                    ["employeeName"] = $"{employee?["firstName"]} {employee?["lastName"]}".Trim(), ["workDate"] = start.Date.ToString("s"),
+                    ["startTime"] = submit["startedAt"]!.DeepClone(), ["finishTime"] = submit["finishedAt"]!.DeepClone(), ["lunchTime"] = submit["lunchTime"]!.DeepClone(),
+                    ["activityId"] = submit["activityId"]!.DeepClone(), ["locationId"] = submit["locationId"]?.DeepClone(), ["stationName"] = null,
+                    ["isPiecemeal"] = (bool?)activity?["isPiecemeal"] ?? false, ["deleted"] = false
+                });
+            }
+        });
+
+        // Piece-work batches: approved, edited (its new records get ids), deleted, and a record deleted.
+        bool SameBatch(JsonObject b, JsonNode? batchId) => (Guid)b["batchId"]! == (Guid)batchId!;
+        Apply("ApprovePiecemealBatchCommand", (approve, orgCode) => { foreach (var b in FarmRows(state, orgCode, "pieceworkBatches").Where(b => SameBatch(b, approve["batch"]!["batchId"]))) b["isApproved"] = true; });
+        Apply("EditPiecemealBatchCommand", (edit, orgCode) => PutBatch(state, edit["batch"]!.AsObject(), orgCode));
+        Apply("DeletePiecemealBatchCommand", (delete, orgCode) => Put(state, "pieceworkBatches", orgCode, b => SameBatch(b, delete["batch"]!["batchId"]), null));
+        Apply("DeletePiecemealRecordCommand", (delete, orgCode) =>
+        {
+            foreach (var records in FarmRows(state, orgCode, "pieceworkBatches").Where(b => SameBatch(b, delete["batchId"])).Select(b => b["records"]!.AsArray()))
+                foreach (var record in records.Where(r => (int)r!["id"]! == (int)delete["record"]!["id"]!).ToArray()) records.Remove(record);
+        });
+
+        // Setup lists. Fields are a season's (the current summaries follow the years they hold); a migration copies
+        // the chosen fields to the next season.
+        bool SameField(JsonObject f, JsonNode field) => (int)f["fieldYear"]! == (int)field["fieldYear"]! && (int)f["fieldNumber"]! == (int)field["fieldNumber"]!;
+        void PutField(string orgCode, JsonNode key, JsonNode? field)
+        {
+            Put(state, "fields", orgCode, f => SameField(f, key), field);
+            if (field is null || FarmRows(state, orgCode, "fieldSummaries").Any(f => (int)f["fieldYear"]! == (int)field["fieldYear"]!))
+                Put(state, "fieldSummaries", orgCode, f => SameField(f, key), field);
+        }
+        Apply("AddFieldCommand", (add, orgCode) => PutField(orgCode, add["field"]!, add["field"]));
+        Apply("EditFieldCommand", (edit, orgCode) => PutField(orgCode, edit["oldFieldData"]!, edit["newFieldData"]));
+        Apply("DeleteFieldCommand", (delete, orgCode) => PutField(orgCode, delete["field"]!, null));
+        Apply("MigrateFieldsCommand", (migrate, orgCode) =>
+        {
+            var (year, numbers) = ((int)migrate["year"]!, migrate["fields"]!.AsArray().Select(n => (int)n!).ToHashSet());
+            foreach (var field in FarmRows(state, orgCode, "fields").Where(f => (int)f["fieldYear"]! == year && numbers.Contains((int)f["fieldNumber"]!)).ToArray())
+            {
+                var next = field.DeepClone().AsObject();
+                next["fieldYear"] = year + 1;
+                if (!FarmRows(state, orgCode, "fields").Any(f => SameField(f, next))) PutField(orgCode, next, next);
+            }
+        });
+
+        // Cultivars and activities: an added one gets the next id; the rest are kept by guid or id.
+        Apply("AddCultivarCommand", (add, orgCode) => Put(state, "cultivars", orgCode, _ => false, With(add["cultivar"]!, "cultivarId", NextId(state, "cultivars", "cultivarId"))));
+        Apply("EditCultivarCommand", (edit, orgCode) => Put(state, "cultivars", orgCode, c => Same(c["cultivarGuid"], (string?)edit["oldCultivar"]!["cultivarGuid"]), edit["newCultivar"]));
+        Apply("DeleteCultivarCommand", (delete, orgCode) => Put(state, "cultivars", orgCode, c => Same(c["cultivarGuid"], (string?)delete["cultivar"]!["cultivarGuid"]), null));
+        Apply("AddActivityCommand", (add, orgCode) => Put(state, "activities", orgCode, _ => false, With(add["activity"]!, "id", NextId(state, "activities", "id"))));
+        Apply("EditActivityCommand", (edit, orgCode) => Put(state, "activities", orgCode, a => (int)a["id"]! == (int)edit["oldActivity"]!["id"]!, edit["newActivity"]));
+        Apply("DeleteActivityCommand", (delete, orgCode) => Put(state, "activities", orgCode, a => (int)a["id"]! == (int)delete["activity"]!["id"]!, null));
+
+        // Warning types, locations (archived and brought back, never deleted) and the custom deductions and
+        // accounts of the pay item types.
+        Apply("AddWarningTypeCommand", (add, orgCode) => Put(state, "warningTypes", orgCode, _ => false, With(add["warningType"]!, "id", NextId(state, "warningTypes", "id"))));
+        Apply("EditWarningTypeCommand", (edit, orgCode) => Put(state, "warningTypes", orgCode, w => (int)w["id"]! == (int)edit["oldWarningType"]!["id"]!, edit["newWarningType"]));
+        Apply("DeleteWarningTypeCommand", (delete, orgCode) => Put(state, "warningTypes", orgCode, w => (int)w["id"]! == (int)delete["warningType"]!["id"]!, null));
+        Apply("CreateLocationCommand", (create, orgCode) => Put(state, "locations", orgCode, _ => false, new JsonObject
+        {
+            ["id"] = NextId(state, "locations", "id"), ["name"] = create["locationName"]!.DeepClone(), ["timezone"] = create["timezone"]?.DeepClone(), ["region"] = create["region"]?.DeepClone(),
+            ["state"] = create["state"]?.DeepClone(), ["costCentreCode"] = create["costCentreCode"]?.DeepClone(), ["archived"] = false
+        }));
+        Apply("UpdateLocationCommand", (update, orgCode) =>
+        {
+            foreach (var location in FarmRows(state, orgCode, "locations").Where(l => (int)l["id"]! == (int)update["locationId"]!))
+                foreach (var (name, from) in new[] { ("name", "locationName"), ("timezone", "timezone"), ("region", "region"), ("state", "state"), ("costCentreCode", "costCentreCode") })
+                    location[name] = update[from]?.DeepClone();
+        });
+        void Archive(string list, string orgCode, JsonNode id, bool archived) { foreach (var row in FarmRows(state, orgCode, list).Where(r => (int)r["id"]! == (int)id)) row["archived"] = archived; }
+        Apply("ArchiveLocationCommand", (archive, orgCode) => Archive("locations", orgCode, archive["locationId"]!, true));
+        Apply("ExhumeLocationCommand", (exhume, orgCode) => Archive("locations", orgCode, exhume["locationId"]!, false));
+        Apply("AddCustomDeductionCommand", (add, orgCode) => Put(state, "payslipItemTypes", orgCode, _ => false, new JsonObject
+        {
+            ["id"] = NextId(state, "payslipItemTypes", "id"), ["description"] = add["description"]!.DeepClone(), ["archived"] = false, ["isCustom"] = true
+        }));
+        Apply("RenameAccountCommand", (rename, orgCode) =>
+        {
+            foreach (var type in FarmRows(state, orgCode, "payslipItemTypes").Where(t => (int)t["id"]! == (int)rename["accountId"]!)) type["description"] = rename["newName"]!.DeepClone();
+        });
+        Apply("ArchiveAccountCommand", (archive, orgCode) => Archive("payslipItemTypes", orgCode, archive["accountId"]!, (bool)archive["archive"]!));
+
+        // Punnet types and their base rates (a rate set again for the same day replaces that day's), and tray definitions.
+        Apply("CreatePunnetTypeCommand", (create, orgCode) => Put(state, "punnetTypes", orgCode, _ => false, With(create["punnetType"]!, "punnetTypeId", NextId(state, "punnetTypes", "punnetTypeId"))));
+        Apply("UpdatePunnetTypeInfoCommand", (update, orgCode) => Put(state, "punnetTypes", orgCode, p => (int)p["punnetTypeId"]! == (int)update["oldPunnetType"]!["punnetTypeId"]!, update["newPunnetType"]));
+        Apply("DeletePunnetTypeCommand", (delete, orgCode) => Put(state, "punnetTypes", orgCode, p => (int)p["punnetTypeId"]! == (int)delete["punnetType"]!["punnetTypeId"]!, null));
+        Apply("SetPunnetTypeBaseRateCommand", (rate, orgCode) =>
+        {
+            var (type, day) = ((int)rate["punnetTypeId"]!, ((DateTime)rate["effectiveDate"]!).Date);
+            var rates = FarmRows(state, orgCode, "punnetTypeBaseRates").Where(r => (int)r["punnetTypeId"]! == type).ToArray();
+            Put(state, "punnetTypeBaseRates", orgCode, r => (int)r["punnetTypeId"]! == type && (DateTime)r["effectiveDate"]! == day, new JsonObject
+            {
+                ["punnetTypeId"] = type, ["rate"] = rate["rate"]!.DeepClone(), ["effectiveDate"] = day.ToString("s"),
+                ["payBy"] = (int?)rates.MaxBy(r => (DateTime)r["effectiveDate"]!)?["payBy"] ?? 1
+            });
+        });
+        Apply("UpdateTrayDefinitionCommand", (update, orgCode) => Put(state, "trayDefinitions", orgCode, t => (int)t["id"]! == (int)update["trayDefinition"]!["id"]!, update["trayDefinition"]));
+
+        // Settings saved (Myob mappings, performance screens) in force from their date; a second save of a key on
+        // the same date replaces the first.
+        Apply("SettingsSavedEvent", (saved, orgCode) =>
+        {
+            var date = ((DateTime)saved["effectiveDate"]!).Date;
+            foreach (var (key, value) in saved["settings"]!.AsArray().Select(s => ((string)s!["item1"]!, s["item2"]!.DeepClone())))
+            {
+                var domain = Yummy.App.GlobalAppSettings.GetAllKnownSettings().FirstOrDefault(i => i.Key == key)?.Domain == Yummy.App.ApplicationDomain.Global ? "global" : "fms";
+                Put(state, "appSettings", orgCode, s => (string?)s["domain"] == domain && (string?)s["key"] == key && (DateTime)s["effectiveDate"]! == date,
+                    new JsonObject { ["domain"] = domain, ["key"] = key, ["effectiveDate"] = date.ToString("s"), ["value"] = value });
+            }
+        });
+
+        // A packer's opening, issue or closing as the punnet movement that the punnet issue reads list, dated for
+        // the change pulls when it arrived.
+        foreach (var type in new[] { typeof(Yummy.Packing.PunnetIssue.PunnetBalanceOpenedEvent), typeof(Yummy.Packing.PunnetIssue.PunnetsIssuedEvent), typeof(Yummy.Packing.PunnetIssue.PunnetBalanceClosedEvent) })
+            Apply(type.Name, (data, orgCode) =>
+            {
+                var message = (Yummy.Types.IYummyEvent)Newtonsoft.Json.JsonConvert.DeserializeObject(data.ToJsonString(), type, Utils.JsonSettings)!;
+                var punnet = Yummy.Packing.PunnetIssue.PackingPunnet.From(message.Envelop(orgCode, "", ""));
+                var row = JsonNode.Parse(JsonSerializer.Serialize(new
+                {
+                    punnet.PackingPunnetId, punnet.EmployeeId, IssuedAt = punnet.IssuedAt.ToString("s"), punnet.Username, punnet.PunnetTypeId, punnet.Quantity, punnet.IsBalance, punnet.IsOpen,
+                    punnet.LocationId, ModifiedAt = DateTimeOffset.Now
+                }, JsonSerializerOptions.Web))!;
+                Put(state, "packingPunnets", orgCode, p => (Guid)p["packingPunnetId"]! == punnet.PackingPunnetId, row);
+            });
     }
 
     /// <summary>The farm's rows of a seed list: those of its orgCode, and those that carry none.</summary>
     static IEnumerable<JsonObject> Rows(FarmApiState state, HttpContext context, string name) =>
         state.Seed(name).Select(r => r!.AsObject()).Where(r => r["orgCode"] is null || Same(r["orgCode"], FarmOf(context)));
+
+    /// <summary>A farm's rows of a seed list, as Rows gives them for a request.</summary>
+    static IEnumerable<JsonObject> FarmRows(FarmApiState state, string orgCode, string name) =>
+        state.Seed(name).Select(r => r!.AsObject()).Where(r => r["orgCode"] is null || Same(r["orgCode"], orgCode));
+
+    /// <summary>
+    /// Puts a row, with the farm's orgCode, in the place of the farm's rows of a seed list that match (at the end
+    /// when none does); a null row only removes them.
+    /// </summary>
+    static void Put(FarmApiState state, string name, string orgCode, Func<JsonObject, bool> match, JsonNode? row)
+    {
+        var list = state.Seed(name);
+        var old = FarmRows(state, orgCode, name).Where(match).ToArray();
+        var at = old.Length == 0 ? list.Count : list.IndexOf(old[0]);
+        foreach (var r in old) list.Remove(r);
+        if (row is null) return;
+        // Parsed again, so that each value reads as the seeded ones do (a date from its text).
+        var added = JsonNode.Parse(row.ToJsonString())!.AsObject();
+        added["orgCode"] = orgCode;
+        list.Insert(at, added);
+    }
+
+    static JsonObject With(JsonNode row, string name, JsonNode value)
+    {
+        var copy = row.DeepClone().AsObject();
+        copy[name] = value;
+        return copy;
+    }
+
+    static int NextId(FarmApiState state, string name, string id) => (state.Seed(name).Max(r => (int?)r![id]) ?? 0) + 1;
+
+    static IEnumerable<JsonObject> Timesheet(FarmApiState state, string orgCode, JsonObject change) =>
+        FarmRows(state, orgCode, "timesheets").Where(t => (int)t["timesheetRecordId"]! == (int)change["timesheetRecordId"]!);
+
+    /// <summary>
+    /// A piece-work batch kept as sent in the place of its earlier copy: its new records (no id yet) get the next
+    /// record ids, and every record the batch's id.
+    /// </summary>
+    static void PutBatch(FarmApiState state, JsonObject sent, string orgCode)
+    {
+        var batch = sent.DeepClone().AsObject();
+        var nextId = state.Seed("pieceworkBatches").SelectMany(b => b!["records"]!.AsArray()).Max(r => (int?)r!["id"]) ?? 0;
+        foreach (var record in batch["records"]!.AsArray().Select(r => r!.AsObject()))
+        {
+            if ((int)record["id"]! <= 0) record["id"] = ++nextId;
+            record["batchId"] = batch["batchId"]!.DeepClone();
+        }
+        Put(state, "pieceworkBatches", orgCode, b => (Guid)b["batchId"]! == (Guid)batch["batchId"]!, batch);
+    }
+
+    /// <summary>
+    /// The records left open on the work date, each with the open records of the same employee that start after
+    /// it, up to maxHours later: clock-offs made after midnight.
+    /// </summary>
+    static IEnumerable<(JsonObject Record, JsonObject[] Matches)> MidnightMatches(IEnumerable<JsonObject> timesheets, DateTime workDate, double maxHours)
+    {
+        var open = timesheets.Where(t => !(bool)t["deleted"]! && t["finishTime"] is null && (DateTime)t["workDate"]! >= workDate.Date && (DateTime)t["workDate"]! < workDate.Date.AddDays(2)).ToArray();
+        return open.Where(t => (DateTime)t["workDate"]! == workDate.Date)
+            .Select(t => (t, open.Where(m => (int)m["employeeId"]! == (int)t["employeeId"]! && Start(m) > Start(t) && Start(m) <= Start(t).AddHours(maxHours)).ToArray()))
+            .Where(m => m.Item2.Length > 0);
+    }
 
     /// <summary>The farm's timesheets (deleted or not) whose work date is in [start, end) by the client's clock.</summary>
     static IEnumerable<JsonObject> Timesheets(FarmApiState state, HttpContext context, DateTimeOffset start, DateTimeOffset end, bool deleted) =>

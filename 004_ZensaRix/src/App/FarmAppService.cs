@@ -139,6 +139,7 @@ namespace ZensaRix.App
         private readonly Yummy.Client.Performance.LightSessionWebQuery lightSessionQuery = new LightSessionWebQuery(apiClient);
         private Func<Task<Yummy.Types.ResultMessage>> punnetTypeSyncerHandle;
         private Func<Task<Yummy.Types.ResultMessage>> cultivarSyncerHandle;
+        private Func<Task<Yummy.Types.ResultMessage>> activitySyncerHandle;
         private Func<Task<Yummy.Types.ResultMessage>> trayDefinitionSyncerHandle;
         private Func<Task<Yummy.Types.ResultMessage>> peopleSyncerHandle;
         private readonly IPayrollCostQuery payrollCostQuery = new PayrollCostWebQuery(apiClient);
@@ -338,6 +339,7 @@ namespace ZensaRix.App
             var activityStore = new ActivitiesDatastore(dbPath, logger);
             var activityMemory = new ActivitiesMemoryStore();
             var activitySyncer = new ActivitiesSyncSlave(activityStore, activityMemory, apiClient, new TimesheetActivityWebQuery(apiClient), logger, listOffline, listRefresh, "Activities");
+            this.activitySyncerHandle = activitySyncer.PullAll;
             var timesheetStore = new TimesheetDatastore(dbPath, logger, TimeSpan.FromDays(28));
             var timesheetMemory = new TimesheetMemoryStore(TimeSpan.FromDays(28));
             var timesheetWebQuery = new TimesheetWebQuery(apiClient);
@@ -1074,7 +1076,7 @@ namespace ZensaRix.App
             var blocksSheet = new ZensaRix.Setup.Blocks.BlocksSetupPageViewModel(blazorHostState);
             var fieldsSheet = new ZensaRix.Agronomy.FieldsSetupViewModel( this.fieldWebQuery, this.runnerGrowerQuery, this.locationQuery, this.cultivarQuery, this.farmApp, messageStream);
             // Only SuperUsers get the extra activity editing this flag turns on.
-            var activitiesSheet = new ZensaRix.Work.ActivitiesSetupViewModel(this.workQuery, this.divisionQuery, this.messageStream, this.ou.IsInRole("SuperUser"));
+            var activitiesSheet = new ZensaRix.Work.ActivitiesSetupViewModel(this.workQuery, this.divisionQuery, this.messageStream, this.ou.IsInRole("SuperUser"), this.activitySyncerHandle);
             var warningSheet = new ZensaRix.Setup.WarningsSetupViewModel(this.performanceQuery, this.messageStream);
             // The syncer handles let the setup pages trigger a fresh sync of the list they edit.
             // They are read when the pages are composed.

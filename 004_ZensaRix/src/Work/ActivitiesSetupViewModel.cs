@@ -25,6 +25,7 @@ namespace ZensaRix.Work
         private readonly IWorkQuery workQuery;
         private readonly IMessageStream mediator;
         private readonly IDivisionQuery divisionQuery;
+        private readonly Func<Task<ResultMessage>> activitySyncHandle;
 
         private bool isDisposed;
         private bool isLoading;
@@ -34,9 +35,10 @@ namespace ZensaRix.Work
         public LoadingViewModel LoadingVM { get; } = new LoadingViewModel();
         public override string Title => "Activities";
 
-        public ActivitiesSetupViewModel(IWorkQuery workQuery,IDivisionQuery divisionQuery,IMessageStream messageStream,bool isSuperUser)
+        public ActivitiesSetupViewModel(IWorkQuery workQuery,IDivisionQuery divisionQuery,IMessageStream messageStream,bool isSuperUser, Func<Task<ResultMessage>> activitySyncHandle)
         {
             this.workQuery = workQuery;
+            this.activitySyncHandle = activitySyncHandle;
             this.divisionQuery = divisionQuery;
             this.mediator = messageStream;
             this.IsSuperUser = isSuperUser;
@@ -182,7 +184,8 @@ namespace ZensaRix.Work
                 try
                 {
                     // The new activity's id is not returned, so it is found again by description
-                    // and division; this match is case-sensitive.
+                    // and division in the local list, synced first; this match is case-sensitive.
+                    await activitySyncHandle();
                     var activities = await workQuery.GetActivitiesAsync();
                     activity = activities.SingleOrDefault(a => a.Description == activity.Description && a.DivisionCode == activity.DivisionCode);
                     // If the saved activity cannot be found, the page reloads and the accepted

@@ -13,6 +13,12 @@ using Yummy.Client.Sync;
 using Yummy.Client.Work;
 using Yummy.Types;
 using Yummy.Work;
+using Yummy.Agronomy;
+using Yummy.List;
+using Yummy.Packing;
+using Yummy.Performance;
+using Yummy.Picking;
+using Yummy.Work.Timesheet;
 
 namespace Program.Tests;
 
@@ -45,6 +51,22 @@ public class WorkAreaTests
         // Ana's night shift left open at 22:00 meets her open record at 02:30 within eight hours, not two.
         Assert.Equal([8004, 8005], (await work.GetPossibleMidnightClockOffMatchesAsync(today.AddDays(-2), 8)).Select(t => t.TimesheetRecordId));
         Assert.Empty(await work.GetPossibleMidnightClockOffMatchesAsync(today.AddDays(-2), 2));
+
+        // Matched, the night shift finishes when the 02:30 record started, and that record goes; a restored row is back;
+        // a submitted batch gives each of its workers a row.
+        await Send(api, new MatchMidnightClockOffsCommand(Guid.NewGuid(), today.AddDays(-2), 8));
+        Assert.Equal(today.AddDays(-1).AddHours(2.5), Assert.Single(await work.GetTimesheetAsync(today.AddDays(-2), yesterday, 31, null), t => t.TimesheetRecordId == 8004).FinishTime?.DateTime);
+        Assert.Equal(8005, Assert.Single(await work.GetTimesheetDeletedAsync(yesterday, today)).TimesheetRecordId);
+        await Send(api, new RestoreWorkRecordCommand(Guid.NewGuid(), 8006));
+        Assert.Empty(await work.GetTimesheetDeletedAsync(new DateTime(2026, 1, 1), new DateTime(2026, 2, 1)));
+        await Send(api, new SubmitTimesheetRecordsCommand(Guid.NewGuid(), 2, today.AddHours(7), today.AddHours(12), 0.5, [31, 33, 34], 1));
+        Assert.Equal([31, 33, 34], (await work.GetTimesheetAsync(today, today.AddDays(1), null, null)).Select(t => t.EmployeeId).Order());
+    }
+
+    static async Task Send(FarmApiSession api, IYummyCommand command)
+    {
+        var sent = await new CommandWebClient(api.Client).ExecuteAsync(CommandRecord.FromEnvelope(command.Envelop("BERRY1", "grower@farm.test", "office")));
+        Assert.True(sent.Success, sent.Message);
     }
 
     [Fact]
@@ -57,12 +79,23 @@ public class WorkAreaTests
         Assert.Equal(["Netting", "Pruning rows 1-12"], week.Select(b => b.Description).Order());
         Assert.Equal([31, 34], (await work.GetCustomPiecemealBatchAsync(week.Single(b => b.IsApproved).BatchId)).Records.Select(r => r.EmployeeId));
 
-        var batch = new PieceworkBatch(Guid.NewGuid(), "Weeding", new DateTime(2026, 1, 8), "row", 3m, 0m, 2, true, DateTimeOffset.Now, DateTimeOffset.Now, "grower@farm.test", "office", DateTimeOffset.Now,
-            [new CustomPieceworkRecord(0, Guid.Empty, null, 31, "Rows 1-3", 3m, null)], 1);
-        var sent = await new CommandWebClient(api.Client).ExecuteAsync(CommandRecord.FromEnvelope(new AddPiecemealBatchCommand(Guid.NewGuid(), batch).Envelop("BERRY1", "grower@farm.test", "office")));
-        Assert.True(sent.Success, sent.Message);
-        Assert.Equal("Rows 1-3", Assert.Single((await work.GetCustomPiecemealBatchAsync(batch.BatchId)).Records).Description);
+        var batchId = Guid.NewGuid();
+        PieceworkBatch Weeding(params CustomPieceworkRecord[] records) => new(batchId, "Weeding", new DateTime(2026, 1, 8), "row", 3m, 0m, 2, true, DateTimeOffset.Now, DateTimeOffset.Now, "grower@farm.test", "office", DateTimeOffset.Now, records, 1);
+        await Send(api, new AddPiecemealBatchCommand(Guid.NewGuid(), Weeding(new CustomPieceworkRecord(-1, Guid.Empty, null, 31, "Rows 1-3", 3m, null))));
+        var added = Assert.Single((await work.GetCustomPiecemealBatchAsync(batchId)).Records);
+        Assert.Equal(("Rows 1-3", 5, batchId), (added.Description, added.Id, added.BatchId));
         Assert.Equal(3, (await work.GetCustomPiecemealBatchesForWeekAsync(new DateTime(2026, 1, 5))).Count());
+
+        // An edit keeps its new record under its own id, so one record can then be deleted; an approval and a
+        // deleted batch read back.
+        await Send(api, new EditPiecemealBatchCommand(Guid.NewGuid(), Weeding(added, new CustomPieceworkRecord(0, batchId, null, 34, "Rows 4-6", 3m, null))));
+        Assert.Equal([5, 6], (await work.GetCustomPiecemealBatchAsync(batchId)).Records.Select(r => r.Id));
+        await Send(api, new DeletePiecemealRecordCommand(Guid.NewGuid(), batchId, added));
+        Assert.Equal(34, Assert.Single((await work.GetCustomPiecemealBatchAsync(batchId)).Records).EmployeeId);
+        await Send(api, new ApprovePiecemealBatchCommand(Guid.NewGuid(), Weeding()));
+        Assert.True((await work.GetCustomPiecemealBatchAsync(batchId)).IsApproved);
+        await Send(api, new DeletePiecemealBatchCommand(Guid.NewGuid(), Weeding()));
+        Assert.Equal(2, (await work.GetCustomPiecemealBatchesForWeekAsync(new DateTime(2026, 1, 5))).Count());
     }
 
     [Fact]
@@ -109,6 +142,73 @@ public class WorkAreaTests
         dynamic row = Assert.Single(await punnets.GetPackedVsSoldAsync(old));
         Assert.Equal((1084L, 1000L), (Convert.ToInt64(row.Packed), Convert.ToInt64(row.Sold)));
         Assert.Equal([(31, 650), (34, 434)], (await punnets.GetPackerTotalsAsync(old.StartDate, old.EndDate)).Select(t => (t.EmployeeId, Assert.Single(t.PunnetPackTotals).Count)));
+    }
+
+    [Fact]
+    public async Task SetupChanges_ReadBackAsTheirScreensFindThem()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        Task<IEnumerable<Field>> Fields(int year) => new FieldWebQuery(api.Client).GetFieldsAsync(new YummySeason(new YummyYear(year), 7));
+
+        // Fields: added, renamed, migrated to the next season, deleted.
+        await Send(api, new AddFieldCommand(Guid.NewGuid(), new Field(2026, 102, null, null, 10, null, 1, "North 3")));
+        await Send(api, new EditFieldCommand(Guid.NewGuid(), new Field(2026, 102, null, null, 10, null, 1, "North 3"), new Field(2026, 102, null, null, 12, null, 1, "North Three")));
+        Assert.Equal(["North 1", "North Three"], (await Fields(2026)).Select(f => f.Name));
+        await Send(api, new MigrateFieldsCommand(Guid.NewGuid(), 2026, [102]));
+        await Send(api, new DeleteFieldCommand(Guid.NewGuid(), new Field(2026, 102, null, null, 12, null, 1, "North Three")));
+        Assert.Equal((100, 102), (Assert.Single(await Fields(2026)).FieldNumber, Assert.Single(await Fields(2027)).FieldNumber));
+
+        // Each add is found again by its description (or name) with the next id; edits, archives and deletes hold.
+        await Send(api, new AddCultivarCommand(Guid.NewGuid(), new Cultivar(Guid.NewGuid(), -1, null, "Duke", "DUK", "B", false)));
+        var duke = Assert.Single(await new CultivarWebQuery(api.Client).GetAllAsync(), c => c.Description == "Duke");
+        await Send(api, new EditCultivarCommand(Guid.NewGuid(), duke, duke with { Archived = true }));
+        Assert.Equal((2, true), (duke.CultivarId, Assert.Single(await new CultivarWebQuery(api.Client).GetAllAsync(), c => c.CultivarGuid == duke.CultivarGuid).Archived));
+
+        var activities = new TimesheetActivityWebQuery(api.Client);
+        await Send(api, new AddActivityCommand(Guid.NewGuid(), new TimesheetActivity(-1, null, "Weeding", 3, "B", null, true, false, "Maintenance", false)));
+        var weeding = Assert.Single((await activities.PullAllAsync()).Result, a => a.Description == "Weeding");
+        await Send(api, new DeleteActivityCommand(Guid.NewGuid(), weeding));
+        Assert.Equal([1, 2], (await activities.PullAllAsync()).Result.Select(a => a.Id));
+        Assert.Equal(3, weeding.Id);
+
+        var warnings = new PerformanceWebQuery(api.Client);
+        await Send(api, new AddWarningTypeCommand(Guid.NewGuid(), new WarningType(-1, "Bruised fruit")));
+        var bruised = Assert.Single(await warnings.GetWarningTypesAsync(), w => w.Description == "Bruised fruit");
+        await Send(api, new EditWarningTypeCommand(Guid.NewGuid(), bruised, new WarningType(bruised.Id, "Soft fruit")));
+        Assert.Equal("Soft fruit", Assert.Single(await warnings.GetWarningTypesAsync(), w => w.Id == bruised.Id).Description);
+        await Send(api, new DeleteWarningTypeCommand(Guid.NewGuid(), new WarningType(bruised.Id, "Soft fruit")));
+        Assert.Equal(3, (await warnings.GetWarningTypesAsync()).Count());
+
+        var locations = new LocationWebQuery(api.Client);
+        await Send(api, new CreateLocationCommand(Guid.NewGuid(), "Top paddock", null, null, null, null, null));
+        var paddock = Assert.Single(await locations.GetAllAsync(), l => l.LocationName == "Top paddock");
+        await Send(api, new UpdateLocationCommand(Guid.NewGuid(), paddock.Id, "Top block", null, "QLD", null, null, "CC1"));
+        await Send(api, new ArchiveLocationCommand(Guid.NewGuid(), paddock.Id));
+        Assert.Equal(("Top block", "QLD", true), Assert.Single(await locations.GetAllAsync(), l => l.Id == paddock.Id) is var top ? (top.Name, top.State, top.Archived) : default);
+        await Send(api, new ExhumeLocationCommand(Guid.NewGuid(), paddock.Id));
+        Assert.False(Assert.Single(await locations.GetAllAsync(), l => l.Id == paddock.Id).Archived);
+
+        var payTypes = new PayslipWebQuery(api.Client);
+        await Send(api, new AddCustomDeductionCommand(Guid.NewGuid(), "Boots"));
+        var boots = Assert.Single((await payTypes.GetPayslipItemTypes()).Result, t => t.Description == "Boots");
+        await Send(api, new RenameAccountCommand(Guid.NewGuid(), boots.Id, "Boots", "Work boots"));
+        await Send(api, new ArchiveAccountCommand(Guid.NewGuid(), boots.Id, true));
+        Assert.Equal(boots with { Description = "Work boots", Archived = true }, Assert.Single((await payTypes.GetPayslipItemTypes()).Result, t => t.Id == boots.Id));
+
+        var punnetTypes = new PunnetTypeWebQuery(api.Client);
+        await Send(api, new CreatePunnetTypeCommand(Guid.NewGuid(), new PunnetType(-1, "250g punnet", "250g", 250, 10, false, 2), 0m));
+        var big = Assert.Single(await punnetTypes.GetAllAsync(), p => p.Description == "250g punnet");
+        await Send(api, new SetPunnetTypeBaseRateCommand(Guid.NewGuid(), big.PunnetTypeId, 0.5m, DateTime.Today));
+        await Send(api, new UpdatePunnetTypeInfoCommand(Guid.NewGuid(), big, big with { PayslipDesc = "250 g" }));
+        Assert.Equal("250 g", Assert.Single(await punnetTypes.GetAllAsync(), p => p.PunnetTypeId == big.PunnetTypeId).PayslipDesc);
+        Assert.Equal(0.5m, Assert.Single((await punnetTypes.GetBaseRatesAsync()).Result, r => r.PunnetTypeId == big.PunnetTypeId).Rate);
+        await Send(api, new DeletePunnetTypeCommand(Guid.NewGuid(), big));
+        Assert.Single(await punnetTypes.GetAllAsync());
+
+        var trays = new TrayDefinitionWebQuery(api.Client);
+        var bucket = Assert.Single((await trays.PullAllAsync()).Result);
+        await Send(api, new UpdateTrayDefinitionCommand(Guid.NewGuid(), new TrayDefinition(bucket.Id, 1, 5999, "Bucket", "Bucket", 0.4f, false, 8, null, null, 6.5m, "B", "bucket", false)));
+        Assert.Equal(5999, Assert.Single((await trays.PullAllAsync()).Result).RangeEnd);
     }
 
     [Fact]

@@ -57,5 +57,9 @@ public class HostedWorkCommandTests
         var again = import with { MessageGuid = Guid.NewGuid() };
         await commander.Queue(again);
         Assert.True((await queries.GetStatusAsync(again.MessageGuid)).Value.Failed);
+
+        // The week's imported work deleted, its session is no longer imported.
+        await commander.Queue(new DeleteImportedWorkCommand(Guid.NewGuid(), "BERRY1", "HILL2", 7, week.StartDate, week.EndDate));
+        Assert.Equal(HostedWorkImportStatus.NotImported, Assert.Single((await new HostedWorkWebQuery(commander.ApiClient, new Org("HILL2", "Hill Farm", "HF", "FarmDb")).GetImportCandidatesAsync("BERRY1", week.StartDate, week.EndDate, [7])).Value).Status);
     }
 }

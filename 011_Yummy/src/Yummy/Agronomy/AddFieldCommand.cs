@@ -13,7 +13,7 @@ namespace Yummy.Agronomy
         public Guid Id { get { return id; } }
 
         /// the field to add
-        public Field Field { get { return field; } }
+        public Field Field { get { return this.field; } }
 
         /// <summary>
         /// addFieldcommand constructor

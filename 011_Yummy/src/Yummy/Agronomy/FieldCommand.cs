@@ -13,7 +13,7 @@ namespace Yummy.Agronomy
 
         public Guid Id => id;
 
-        public Field Field => field;
+        public Field Field => this.field;
 
         public DeleteFieldCommand(Guid id, Field field)
         {
