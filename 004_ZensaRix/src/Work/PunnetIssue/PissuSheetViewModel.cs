@@ -31,6 +31,8 @@ public class PissuSheetViewModel
 
 	private IEnumerable<IDisposable?>? subscriptions;
 	private bool isDisposed;
+	private EmployeePunnetIssueWeek? previousCurrent;
+	private bool rebuildingRows;
 
 	/// <summary>
 	/// Parameterless constructor fills two sample packers and a config so the sheet has data
@@ -95,6 +97,8 @@ public class PissuSheetViewModel
 
 		this.BackCommand = new DelegateCommand(this.ExecuteBack);
 		this.ExportCommand = new(this.ExecuteExport);
+		this.DataCV.CurrentChanging += this.DataCV_CurrentChanging;
+		this.DataCV.CurrentChanged += this.DataCV_CurrentChanged;
 	}
 
 	public PunnetIssuePayRunConfig Config { get; private set; }
@@ -112,6 +116,32 @@ public class PissuSheetViewModel
 	public DelegateCommand AddPackerCommand { get; private set; }
 
 	public DelegateCommand ExportCommand { get; private set; }
+
+	private void DataCV_CurrentChanging(object? sender, System.ComponentModel.CurrentChangingEventArgs e)
+	{
+		if (!this.rebuildingRows) this.previousCurrent = this.DataCV.CurrentItem as EmployeePunnetIssueWeek;
+	}
+
+	/// <summary>
+	/// The template selector picks a row's template when the row is made, so the row that stops and
+	/// the row that starts being current are made again (removed and put back in place) to switch
+	/// between the read and edit templates; the current row is then restored.
+	/// </summary>
+	private void DataCV_CurrentChanged(object? sender, EventArgs e)
+	{
+		if (this.rebuildingRows) return;
+		this.rebuildingRows = true;
+		var current = this.DataCV.CurrentItem;
+		foreach (var row in new[] { this.previousCurrent, current as EmployeePunnetIssueWeek }.Distinct())
+		{
+			var index = row is null ? -1 : this.Data.IndexOf(row);
+			if (index < 0) continue;
+			this.Data.RemoveAt(index);
+			this.Data.Insert(index, row!);
+		}
+		this.DataCV.MoveCurrentTo(current);
+		this.rebuildingRows = false;
+	}
 
 	private void ExecuteBack()
 	{
@@ -344,6 +374,8 @@ public class PissuSheetViewModel
 			this.subscriptions = null;
 		}
 
+		this.DataCV.CurrentChanging -= this.DataCV_CurrentChanging;
+		this.DataCV.CurrentChanged -= this.DataCV_CurrentChanged;
 		this.goDaySubject.OnCompleted();
 		this.goDaySubject.Dispose();
 	}
