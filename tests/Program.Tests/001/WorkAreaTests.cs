@@ -1,4 +1,13 @@
+using Azure.Messaging.ServiceBus;
+using Talredex.Client.Azure;
 using Xunit;
+using Yummy.App;
+using Yummy.Client.App;
+using Yummy.Client.EventStore;
+using Yummy.Employees;
+using Yummy.Packing.PunnetIssue;
+using Yummy.Serialisation;
+using ZensaRix.Work.WorkReports;
 using Yummy.Client;
 using Yummy.Central;
 using Yummy.Client.Agronomy;
@@ -57,10 +66,33 @@ public class WorkAreaTests
         await Send(api, new MatchMidnightClockOffsCommand(Guid.NewGuid(), today.AddDays(-2), 8));
         Assert.Equal(today.AddDays(-1).AddHours(2.5), Assert.Single(await work.GetTimesheetAsync(today.AddDays(-2), yesterday, 31, null), t => t.TimesheetRecordId == 8004).FinishTime?.DateTime);
         Assert.Equal(8005, Assert.Single(await work.GetTimesheetDeletedAsync(yesterday, today)).TimesheetRecordId);
+        // A row edited and another deleted on the screen reach the farm server as events over the bus.
+        var farm = await Farm(api);
+        await farm.Stream.SendAsync(new WorkRecordChangedEvent(Guid.NewGuid(), 8001, yesterday.AddHours(6), yesterday.AddHours(14), 0.25f, 1, 2));
+        await farm.Stream.SendAsync(new WorkRecordDeletedEvent(Guid.NewGuid(), 8002));
+        Assert.True((await farm.Syncer.SyncAllNow()).Success);
+        var edited = Assert.Single(await work.GetTimesheetAsync(yesterday, today, null, null));
+        Assert.Equal((8001, yesterday.AddHours(14), 0.25f, 1, 2), (edited.TimesheetRecordId, edited.FinishTime?.DateTime, edited.LunchTime, edited.ActivityId, edited.LocationId));
+        Assert.Equal([8002, 8005], (await work.GetTimesheetDeletedAsync(yesterday, today)).Select(t => t.TimesheetRecordId).Order());
         await Send(api, new RestoreWorkRecordCommand(Guid.NewGuid(), 8006));
         Assert.Empty(await work.GetTimesheetDeletedAsync(new DateTime(2026, 1, 1), new DateTime(2026, 2, 1)));
         await Send(api, new SubmitTimesheetRecordsCommand(Guid.NewGuid(), 2, today.AddHours(7), today.AddHours(12), 0.5, [31, 33, 34], 1));
         Assert.Equal([31, 33, 34], (await work.GetTimesheetAsync(today, today.AddDays(1), null, null)).Select(t => t.EmployeeId).Order());
+    }
+
+    /// <summary>
+    /// The farm's message stream as FarmAppService composes it: commands to the farm server's app command path, events
+    /// kept in the event store and sent by the syncer to the farm's Service Bus namespace.
+    /// </summary>
+    static async Task<(Mediator Stream, AzureEventStoreSyncer Syncer)> Farm(FarmApiSession api)
+    {
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        var connections = await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("BERRY1");
+        var sender = new ServiceBusClient(connections.FieldBusSender, new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets }).CreateSender(connections.FieldAppQueueName);
+        var eventStore = new ClientEventStore(api.DbPath, api.Logger);
+        var syncer = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Utils.GetSerializer(), sender, api.Logger), "2.1.0", eventStore, stream, api.Logger, 1, "BERRY1", "grower@farm.test", "office", null!);
+        ZensaRix.MessageConfig.RegisterMainStreamConsumers(stream, eventStore, syncer, new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], ""), new CommandWebClient(api.Client), api.Logger);
+        return (stream, syncer);
     }
 
     static async Task Send(FarmApiSession api, IYummyCommand command)
@@ -142,6 +174,37 @@ public class WorkAreaTests
         dynamic row = Assert.Single(await punnets.GetPackedVsSoldAsync(old));
         Assert.Equal((1084L, 1000L), (Convert.ToInt64(row.Packed), Convert.ToInt64(row.Sold)));
         Assert.Equal([(31, 650), (34, 434)], (await punnets.GetPackerTotalsAsync(old.StartDate, old.EndDate)).Select(t => (t.EmployeeId, Assert.Single(t.PunnetPackTotals).Count)));
+
+        // Ana's Tuesday issues typed over on the sheet (660 to 700) go over the bus as an issue of 40, which the farm
+        // server's totals and packed against sold then count.
+        var farm = await Farm(api);
+        var config = new PunnetIssuePayRunConfig(old.StartDate, [Assert.Single(await new PunnetTypeWebQuery(api.Client).GetAllAsync())], [new EmployeeSummary(31, "Ana", "Lopez", "Ana", true, 7)],
+            Enumerable.Range(0, 7).Select(d => old.StartDate.AddDays(d)).ToArray());
+        var ana = Assert.Single(EmployeePunnetIssueWeek.FromEvents(config, await punnets.GetPackingPunnetsAsync(old), [], "grower@farm.test", "office", "BERRY1"));
+        var changes = new List<IEnvelope<IYummyEvent>>();
+        using (ana.Changed.Subscribe(changes.Add)) ana.IssueDays[1].Issues[0].Override = 700;
+        await farm.Stream.SendAsync((IEnvelope<PunnetsIssuedEvent>)Assert.Single(changes));
+        Assert.True((await farm.Syncer.SyncAllNow()).Success);
+        Assert.Equal((31, 690), (await punnets.GetPackerTotalsAsync(old.StartDate, old.EndDate)).Select(t => (t.EmployeeId, Assert.Single(t.PunnetPackTotals).Count)).First());
+        dynamic after = Assert.Single(await punnets.GetPackedVsSoldAsync(old));
+        Assert.Equal(1124L, Convert.ToInt64(after.Packed));
+    }
+
+    [Fact]
+    public async Task MyobMappings_SaveOverTheBus_VerifyAndLoadAgain()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var farm = await Farm(api);
+        var settings = new AppSettingsWebQuery(api.Client, farm.Stream, api.Logger);
+        // As the Work reports screen composes it; between reads the syncer sends the queued event, as its loop does once woken.
+        var persistence = new MyobExportTemplatePersistence(e => farm.Stream.SendAsync(e),
+            async asOf => await settings.GetFMSSettings(asOf) is { SuccessWithValue: true } read ? ResultMessage<MyobExportTemplate>.Succeed(read.Result.MyobExportTemplate) : ResultMessage<MyobExportTemplate>.Fail("no settings"),
+            delay: _ => farm.Syncer.SyncAllNow());
+        var template = new MyobExportTemplate("Pick {0}", "Pack {0}", "Piece {0}", "Hours {0}", "{1}", "{\"1\":\"NTH\"}", "{}", "{}", "{}");
+
+        var saved = await persistence.SaveAndVerifyAsync(template, SettingTool.ToSettingString(template));
+        Assert.True(saved.Success, saved.Message);
+        Assert.Equal(template, (await settings.GetFMSSettings(DateTime.Today)).Result.MyobExportTemplate);
     }
 
     [Fact]

@@ -408,9 +408,9 @@ namespace ZensaRix.Work.WorkReports
                 serializer.SerializeToString(divs),
                 serializer.SerializeToString(activitiesDict),
                 serializer.SerializeToString(activitiesJobDict));
-            // The template is serialized once more as a whole so the persistence layer can compare
-            // it against what it reads back.
-            var templJson = serializer.SerializeToString(template);
+            // The template as a whole is saved in the form the settings read it back in (SettingTool's
+            // object form), so the persistence layer can compare it against what it reads back.
+            var templJson = Yummy.App.SettingTool.ToSettingString(template);
             return myobTemplatePersistence.SaveAndVerifyAsync(template, templJson);
         }
 
