@@ -442,10 +442,6 @@ public static partial class FarmApiHost
 
     static JsonNode ToJson(object value) => JsonNode.Parse(JsonConvert.SerializeObject(value, Utils.JsonSettings))!;
 
-    /// <summary>The farm's rows of a seed list: those of its orgCode, and those that carry none.</summary>
-    static IEnumerable<JsonObject> FarmRows(FarmApiState state, string orgCode, string name) =>
-        state.Seed(name).Select(r => r!.AsObject()).Where(r => r["orgCode"] is null || Same(r["orgCode"], orgCode));
-
     static JsonObject SessionById(FarmApiState state, string orgCode, int sessionId) =>
         FarmRows(state, orgCode, "performanceSessions").FirstOrDefault(s => Same(s["session"]!["orgCode"], orgCode) && (int?)s["session"]!["sessionId"] == sessionId)
             ?? throw new InvalidOperationException($"Session {sessionId} was not found.");
