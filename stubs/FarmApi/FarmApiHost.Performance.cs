@@ -15,13 +15,13 @@ public static partial class FarmApiHost
     static void MapPerformanceRoutes(WebApplication app, FarmApiState state)
     {
         // Each tray packer of the day's tray packing sessions, before the trays are counted in.
-        app.MapGet("/performance/emptytraypackers/{day:datetime}", (DateTime day) =>
-            Results.Json(SessionsOn(state, "packtray", day).SelectMany(s => s["workers"]!.AsArray()).Select(w => new
+        app.MapGet("/performance/emptytraypackers/{day:datetime}", (HttpContext context, DateTime day) =>
+            Results.Json(SessionsOn(state, context, "packtray", day).SelectMany(s => s["workers"]!.AsArray()).Select(w => new
             {
                 workDate = day.Date,
                 employeeId = (int)w!["employeeId"]!,
                 hoursPacking = w["times"]!.AsArray().Sum(t => ((DateTime)t!["finishedAt"]! - (DateTime)t["startedAt"]!).TotalHours - (double)t["lunchTime"]!),
-                warningsReceived = WarningsOn(state, day).Count(x => (int)x!["employeeId"]! == (int)w["employeeId"]!),
+                warningsReceived = WarningsOn(state, context, day).Count(x => (int)x!["employeeId"]! == (int)w["employeeId"]!),
                 warningsIssued = 0,
                 experience = (int?)w["experience"],
                 contractorName = (string?)w["employerName"],
@@ -30,29 +30,29 @@ public static partial class FarmApiHost
             }).ToArray()));
 
         // The trays each packer packed on the day, by punnet type.
-        app.MapGet("/performance/traypackers/{day:datetime}", (DateTime day) =>
-            Results.Json(TraysPacked(state, day, day)
+        app.MapGet("/performance/traypackers/{day:datetime}", (HttpContext context, DateTime day) =>
+            Results.Json(TraysPacked(state, context, day, day)
                 .GroupBy(t => ((int)t!["employeeId"]!, (int)t["punnetTypeId"]!))
                 .Select(g => new { employeeId = g.Key.Item1, punnetTypeId = g.Key.Item2, trayCount = g.Count() }).ToArray()));
 
-        app.MapGet("/performance/warnings/{day:datetime}", (DateTime day) => Results.Json(WarningsOn(state, day)));
+        app.MapGet("/performance/warnings/{day:datetime}", (HttpContext context, DateTime day) => Results.Json(WarningsOn(state, context, day)));
 
         // The clock-on and clock-off of each picker of the day's pick sessions.
-        app.MapGet("/picking/pickertimes/{day:datetime}", (DateTime day) =>
-            Results.Json(SessionsOn(state, "pick", day).SelectMany(s => s["workers"]!.AsArray())
+        app.MapGet("/picking/pickertimes/{day:datetime}", (HttpContext context, DateTime day) =>
+            Results.Json(SessionsOn(state, context, "pick", day).SelectMany(s => s["workers"]!.AsArray())
                 .SelectMany(w => w!["times"]!.AsArray().Select(t => new { employeeId = (int)w["employeeId"]!, startedAt = t!["startedAt"]!.DeepClone(), finishedAt = t["finishedAt"]!.DeepClone() }))
                 .ToArray()));
 
         // A pick record is a weigh-in of a picker in a pick session (its event), as stored.
-        app.MapGet("/pickrecords/{id:int}", (int id) =>
-            state.Seed("performanceSessions").Where(s => (string?)s!["kind"] == "pick")
+        app.MapGet("/pickrecords/{id:int}", (HttpContext context, int id) =>
+            state.Seed("performanceSessions").Where(s => (string?)s!["kind"] == "pick" && FarmSession(s, context))
                 .SelectMany(s => s!["workers"]!.AsArray().SelectMany(w => w!["events"]!.AsArray().Select(e => PickRecord(w, e!))))
                 .FirstOrDefault(r => (int)r["pickRecordId"]! == id) is JsonObject record ? Result(record) : Fail("not found"));
 
         // The picker's weigh-ins and time rows in the session on the day.
-        app.MapGet("/pickrecords/transferpreview/{sessionId:int}/{day:datetime}/{employeeId:int}", (int sessionId, DateTime day, int employeeId) =>
+        app.MapGet("/pickrecords/transferpreview/{sessionId:int}/{day:datetime}/{employeeId:int}", (HttpContext context, int sessionId, DateTime day, int employeeId) =>
         {
-            var worker = SessionsOn(state, "pick", day).Where(s => (int?)s["session"]!["sessionId"] == sessionId)
+            var worker = SessionsOn(state, context, "pick", day).Where(s => (int?)s["session"]!["sessionId"] == sessionId)
                 .SelectMany(s => s["workers"]!.AsArray()).FirstOrDefault(w => (int)w!["employeeId"]! == employeeId);
             return Result(new
             {
@@ -66,37 +66,40 @@ public static partial class FarmApiHost
             });
         });
 
-        app.MapGet("/cage", () => Result(state.SeedObject("cages")));
+        app.MapGet("/cage", (HttpContext context) => Result(new JsonObject
+        {
+            ["cages"] = new JsonArray(Rows(state, context, "cages").Select(c => c.DeepClone()).ToArray()), ["cageTypes"] = new JsonArray(Rows(state, context, "cageTypes").Select(c => c.DeepClone()).ToArray())
+        }));
 
         // The cage scans and weighings made in the period, by the clock time they were made at.
-        app.MapGet("/cage/{start:datetime}/{end:datetime}", (DateTime start, DateTime end) =>
+        app.MapGet("/cage/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>
         {
             bool Within(JsonNode? scan) => DateTimeOffset.Parse((string)scan!["scannedAt"]!).DateTime is var at && at >= start && at <= end;
-            return Result(new { scans = state.Seed("cageScans").Where(Within).ToArray(), weighs = state.Seed("cageWeighs").Where(Within).ToArray() });
+            return Result(new { scans = Rows(state, context, "cageScans").Where(Within).ToArray(), weighs = Rows(state, context, "cageWeighs").Where(Within).ToArray() });
         });
 
         // The trays scanned more than once (the same sequence number) in the period.
-        app.MapGet("/packing/trays/doublescans/{start:datetime}/{end:datetime}", (DateTime start, DateTime end) =>
-            Results.Json(TraysPacked(state, start, end).GroupBy(t => (int?)t!["sequenceNumber"]).Where(g => g.Key is not null && g.Count() > 1).SelectMany(g => g).ToArray()));
+        app.MapGet("/packing/trays/doublescans/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>
+            Results.Json(TraysPacked(state, context, start, end).GroupBy(t => (int?)t!["sequenceNumber"]).Where(g => g.Key is not null && g.Count() > 1).SelectMany(g => g).ToArray()));
 
-        app.MapGet("/packing/trays/{start:datetime}/{end:datetime}", (DateTime start, DateTime end) => Results.Json(TraysPacked(state, start, end)));
+        app.MapGet("/packing/trays/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) => Results.Json(TraysPacked(state, context, start, end)));
 
         // The punnet issues of the session's packers on its day at its location.
-        app.MapPost("/punnetissue/packingpunnetsession", async (HttpRequest request) =>
+        app.MapPost("/punnetissue/packingpunnetsession", async (HttpContext context) =>
         {
-            var vars = await Body(request);
-            var packers = PackersOf(state, vars);
-            return Result(state.Seed("packingPunnets").Where(p => ((DateTime)p!["issuedAt"]!).Date == ((DateTime)vars["workDate"]!).Date
+            var vars = await Body(context.Request);
+            var packers = PackersOf(state, context, vars);
+            return Result(Rows(state, context, "packingPunnets").Where(p => ((DateTime)p["issuedAt"]!).Date == ((DateTime)vars["workDate"]!).Date
                 && (int?)p["locationId"] == (int)vars["locationId"]! && packers.Contains((int)p["employeeId"]!)).ToArray());
         });
 
         // Each of the session's packers' latest closing balance of each punnet type before its day.
-        app.MapPost("/punnetissue/sessionpreviousclosings", async (HttpRequest request) =>
+        app.MapPost("/punnetissue/sessionpreviousclosings", async (HttpContext context) =>
         {
-            var vars = await Body(request);
-            var packers = PackersOf(state, vars);
-            return Result(state.Seed("packingPunnets")
-                .Where(p => (bool)p!["isBalance"]! && !(bool)p["isOpen"]! && ((DateTime)p["issuedAt"]!).Date < ((DateTime)vars["workDate"]!).Date && packers.Contains((int)p["employeeId"]!))
+            var vars = await Body(context.Request);
+            var packers = PackersOf(state, context, vars);
+            return Result(Rows(state, context, "packingPunnets")
+                .Where(p => (bool)p["isBalance"]! && !(bool)p["isOpen"]! && ((DateTime)p["issuedAt"]!).Date < ((DateTime)vars["workDate"]!).Date && packers.Contains((int)p["employeeId"]!))
                 .GroupBy(p => ((int)p!["employeeId"]!, (int)p["punnetTypeId"]!))
                 .Select(g => g.MaxBy(p => (DateTime)p!["issuedAt"]!)).ToArray());
         });
@@ -134,16 +137,19 @@ public static partial class FarmApiHost
         });
     }
 
-    /// <summary>The seeded sessions of a kind on a work date.</summary>
-    static IEnumerable<JsonNode> SessionsOn(FarmApiState state, string kind, DateTime day) =>
-        state.Seed("performanceSessions").Where(s => (string?)s!["kind"] == kind && ((DateTime)s["session"]!["workDate"]!).Date == day.Date).Select(s => s!);
+    /// <summary>The farm's seeded sessions of a kind on a work date.</summary>
+    static IEnumerable<JsonNode> SessionsOn(FarmApiState state, HttpContext context, string kind, DateTime day) =>
+        state.Seed("performanceSessions").Where(s => (string?)s!["kind"] == kind && FarmSession(s, context) && ((DateTime)s["session"]!["workDate"]!).Date == day.Date).Select(s => s!);
 
-    static JsonNode?[] WarningsOn(FarmApiState state, DateTime day) =>
-        state.Seed("warnings").Where(w => ((DateTime)w!["workDate"]!).Date == day.Date).ToArray();
+    /// <summary>Whether a seeded session is the farm's; one that names no farm is every farm's, as Rows reads them.</summary>
+    static bool FarmSession(JsonNode seeded, HttpContext context) => seeded["session"]!["orgCode"] is not JsonNode org || Same(org, FarmOf(context));
 
-    /// <summary>The trays packed on the days from start to end.</summary>
-    static JsonNode?[] TraysPacked(FarmApiState state, DateTime start, DateTime end) =>
-        state.Seed("packedTrays").Where(t => ((DateTime)t!["packedAt"]!).Date >= start.Date && ((DateTime)t["packedAt"]!).Date <= end.Date).ToArray();
+    static JsonNode?[] WarningsOn(FarmApiState state, HttpContext context, DateTime day) =>
+        Rows(state, context, "warnings").Where(w => ((DateTime)w["workDate"]!).Date == day.Date).ToArray();
+
+    /// <summary>The farm's trays packed on the days from start to end.</summary>
+    static JsonNode?[] TraysPacked(FarmApiState state, HttpContext context, DateTime start, DateTime end) =>
+        Rows(state, context, "packedTrays").Where(t => ((DateTime)t["packedAt"]!).Date >= start.Date && ((DateTime)t["packedAt"]!).Date <= end.Date).ToArray();
 
     /// <summary>A picker's weigh-in (an event of a pick session) as the pick record it was stored as.</summary>
     static JsonObject PickRecord(JsonNode worker, JsonNode pick) => new()
@@ -156,8 +162,8 @@ public static partial class FarmApiHost
     };
 
     /// <summary>The packers of the punnet packing session that the posted WorkSessionVars name.</summary>
-    static HashSet<int> PackersOf(FarmApiState state, JsonObject vars) =>
-        (SessionOf(state, "packpunnet", vars)?["workers"]!.AsArray() ?? []).Select(w => (int)w!["employeeId"]!).ToHashSet();
+    static HashSet<int> PackersOf(FarmApiState state, HttpContext context, JsonObject vars) =>
+        (SessionOf(state, context, "packpunnet", vars)?["workers"]!.AsArray() ?? []).Select(w => (int)w!["employeeId"]!).ToHashSet();
 
     /// <summary>
     /// Each packer's day in each punnet packing session of the farm, per punnet type: the kilos,

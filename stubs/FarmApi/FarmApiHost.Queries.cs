@@ -14,34 +14,32 @@ public static partial class FarmApiHost
     static void MapQueryRoutes(WebApplication app, FarmApiState state)
     {
         // The costs of the pay periods or days ("periods" or "daily") that overlap the range.
-        app.MapGet("/payrollcost/live/{kind}/{start:datetime}/{end:datetime}", (string kind, DateTime start, DateTime end) =>
+        app.MapGet("/payrollcost/live/{kind}/{start:datetime}/{end:datetime}", (HttpContext context, string kind, DateTime start, DateTime end) =>
             state.SeedObject("livePayrollCosts")[kind] is JsonArray costs
-                ? Results.Json(costs.Where(c => (DateTime)c!["firstDay"]! <= end && (DateTime)c["lastDay"]! >= start).ToArray())
+                ? Results.Json(costs.Where(c => Same(c!["orgCode"], FarmOf(context)) && (DateTime)c["firstDay"]! <= end && (DateTime)c["lastDay"]! >= start).ToArray())
                 : Results.NotFound());
 
         // The sessions of a kind of work ("pick", "packpunnet", "packtray", "piece", "hourly") on
         // a work date, plain JSON; a session's workers and rates, named by its WorkSessionVars,
         // as JSON ResultMessages.
-        app.MapGet("/performance/{kind}/sessions/{workDate:datetime}", (string kind, DateTime workDate) =>
-            Results.Json(state.Seed("performanceSessions")
-                .Where(s => (string?)s!["kind"] == kind && ((DateTime)s["session"]!["workDate"]!).Date == workDate.Date)
-                .Select(s => s!["session"]).ToArray()));
+        app.MapGet("/performance/{kind}/sessions/{workDate:datetime}", (HttpContext context, string kind, DateTime workDate) =>
+            Results.Json(SessionsOn(state, context, kind, workDate).Select(s => s["session"]).ToArray()));
 
-        app.MapPost("/performance/{kind}/session/workers", async (string kind, bool? trimEvents, HttpRequest request) =>
+        app.MapPost("/performance/{kind}/session/workers", async (HttpContext context, string kind, bool? trimEvents) =>
         {
-            if (SessionOf(state, kind, await Body(request)) is not JsonNode seeded) return Fail("not found");
+            if (SessionOf(state, context, kind, await Body(context.Request)) is not JsonNode seeded) return Fail("not found");
             var workers = seeded["workers"]!.DeepClone().AsArray();
             if (trimEvents == true)
                 foreach (var worker in workers) worker!["events"] = new JsonArray();
             return Result(workers);
         });
 
-        app.MapPost("/performance/{kind}/session/rates", async (string kind, HttpRequest request) =>
-            SessionOf(state, kind, await Body(request)) is JsonNode seeded ? Result(seeded["rates"]) : Fail("not found"));
+        app.MapPost("/performance/{kind}/session/rates", async (HttpContext context, string kind) =>
+            SessionOf(state, context, kind, await Body(context.Request)) is JsonNode seeded ? Result(seeded["rates"]) : Fail("not found"));
 
         // Every kind's sessions of the period, read as light sessions.
-        app.MapGet("/performance/sessions/light/{start:datetime}/{end:datetime}", (DateTime start, DateTime end) =>
-            Results.Json(state.Seed("performanceSessions").Select(s => s!["session"]!)
+        app.MapGet("/performance/sessions/light/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>
+            Results.Json(state.Seed("performanceSessions").Where(s => FarmSession(s!, context)).Select(s => s!["session"]!)
                 .Where(s => (DateTime)s["workDate"]! >= start && (DateTime)s["workDate"]! <= end).ToArray()));
 
         // A recorded-work report of the host organisation: the seeded rows (WorkDate, ContractorId
@@ -77,14 +75,14 @@ public static partial class FarmApiHost
     }
 
     /// <summary>
-    /// The seeded session of the kind that the posted WorkSessionVars name: by id when both have
+    /// The farm's seeded session of the kind that the posted WorkSessionVars name: by id when both have
     /// one, otherwise by title, work date, division, location, activity and table.
     /// </summary>
-    static JsonNode? SessionOf(FarmApiState state, string kind, JsonObject vars) =>
+    static JsonNode? SessionOf(FarmApiState state, HttpContext context, string kind, JsonObject vars) =>
         state.Seed("performanceSessions").FirstOrDefault(s =>
         {
             var session = s!["session"]!;
-            if ((string?)s["kind"] != kind) return false;
+            if ((string?)s["kind"] != kind || !FarmSession(s, context)) return false;
             if ((int?)vars["sessionId"] is int id && (int?)session["sessionId"] is int seededId) return id == seededId;
             return (string?)session["sessionTitle"] == (string?)vars["sessionTitle"] && (DateTime)session["workDate"]! == (DateTime)vars["workDate"]!
                 && (string?)session["divisionCode"] == (string?)vars["divisionCode"] && (int)session["locationId"]! == (int)vars["locationId"]!

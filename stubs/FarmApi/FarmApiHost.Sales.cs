@@ -22,11 +22,11 @@ public static partial class FarmApiHost
         app.MapGet("/pallet/traypresets", (HttpContext context) =>
             Result(state.Seed("trayPresets").Where(p => (string?)p!["orgCode"] == FarmOf(context)).ToArray()));
 
-        app.MapGet("/pallet/search/{text}", (string text) =>
-            Result(state.Seed("pallets").Where(p => ((int?)p!["centralNumber"])?.ToString().Contains(text) == true).ToArray()));
+        app.MapGet("/pallet/search/{text}", (HttpContext context, string text) =>
+            Result(Rows(state, context, "pallets").Where(p => ((int?)p["centralNumber"])?.ToString().Contains(text) == true).ToArray()));
 
-        app.MapGet("/pallet/{guid:guid}", (Guid guid) =>
-            state.Seed("pallets").FirstOrDefault(p => (Guid)p!["palletGuid"]! == guid) is JsonNode pallet ? Result(pallet) : Fail("not found"));
+        app.MapGet("/pallet/{guid:guid}", (HttpContext context, Guid guid) =>
+            Rows(state, context, "pallets").FirstOrDefault(p => (Guid)p["palletGuid"]! == guid) is JsonNode pallet ? Result(pallet) : Fail("not found"));
 
         app.MapGet("/centralpallet/claimed/{org}/{user}/{station}", (string org, string user, string station) =>
             Result(ClaimedUnused(state, org, user, station)));

@@ -428,7 +428,7 @@ public static partial class FarmApiHost
                 points.Add(new("MISSING_RATE", strict ? HostedWorkScanSeverity.Blocker : HostedWorkScanSeverity.Warning, HostedWorkScanScope.Rate, $"{missingRates} piece row(s) of {title} have no rate.", "Approve the session's rates at the host.", key, id, null, null, hostOrg, homeOrg));
             if (mapped == 0)
                 points.Add(new("NO_MAPPED_WORKERS", HostedWorkScanSeverity.Blocker, HostedWorkScanScope.Session, $"No worker of {title} has an employee at {homeOrg}.", "Map the session's workers first.", key, id, null, null, hostOrg, homeOrg));
-            var metadataReady = state.Seed("locations").Any(l => Same(l!["name"], (string?)session["locationName"])) && state.Seed("activities").Any(a => (int)a!["id"]! == (int)session["activityId"]!);
+            var metadataReady = state.Seed("locations").Any(l => Same(l!["orgCode"], homeOrg) && Same(l["name"], (string?)session["locationName"])) && state.Seed("activities").Any(a => (int)a!["id"]! == (int)session["activityId"]!);
             if (!metadataReady)
                 points.Add(new("DESTINATION_METADATA_MISSING", HostedWorkScanSeverity.Info, HostedWorkScanScope.Metadata, $"{session["locationName"]} / {session["activityName"]} will be set up at {homeOrg}.", "Check the new location and activity after import.", key, id, null, null, hostOrg, homeOrg));
             var readiness = points.Any(p => p.Severity == HostedWorkScanSeverity.Blocker) ? HostedWorkScanReadiness.Blocked

@@ -158,16 +158,16 @@ public static partial class FarmApiHost
         app.MapGet("/app/serverTime", () => Results.Json(DateTimeOffset.Now));
 
         // The basic lists (the whole list, plain JSON).
-        app.MapGet("/location", () => Results.Json(state.Seed("locations")));
+        app.MapGet("/location", (HttpContext context) => Results.Json(Rows(state, context, "locations").ToArray()));
 
         app.MapGet("/customer/", () => Results.Json(state.Seed("customers")));
 
         // 001's employee (change-tracking) sync: all the summaries as inserts at the seeded version,
         // protobuf in a ResultMessage.
-        app.MapGet("/employee/pullall/proto", () =>
+        app.MapGet("/employee/pullall/proto", (HttpContext context) =>
         {
             var version = state.SeedObject("changeTracking")["employeeVersion"]!.GetValue<long>();
-            var records = state.Seed("employeeSummaries")
+            var records = Rows(state, context, "employeeSummaries")
                 .Select(e => new Yummy.Sync.ChangeTrackingRecord<Yummy.Employees.EmployeeSummary>(
                     new Yummy.Employees.EmployeeSummary((int)e!["employeeId"]!, (string)e["firstName"]!, (string)e["lastName"]!, (string)e["knownAs"]!, (bool)e["isActive"]!, (int)e["contractorId"]!),
                     'I', version))
@@ -176,8 +176,8 @@ public static partial class FarmApiHost
         });
 
         // 001's pallet sync (a timeframe pull): the pallets packed since a time.
-        app.MapGet("/pallet/since/{since}/{offset}", (DateTime since, double offset) =>
-            Result(Since(state.Seed("pallets"), "packedAt", new DateTimeOffset(since, TimeSpan.FromHours(offset)))));
+        app.MapGet("/pallet/since/{since}/{offset}", (HttpContext context, DateTime since, double offset) =>
+            Result(Since(Rows(state, context, "pallets"), "packedAt", new DateTimeOffset(since, TimeSpan.FromHours(offset)))));
 
         // 001's picking, payroll and weather reads.
         // The farm's daily picking stats of the period; the stand-in keeps no stats cache, so a refresh reads the same.
@@ -185,8 +185,8 @@ public static partial class FarmApiHost
             app.MapGet(path, (HttpContext context, DateTime start, DateTime end) =>
                 Results.Json(Rows(state, context, "dailyPickingStats").Where(d => (DateTime)d["workDate"]! >= start && (DateTime)d["workDate"]! <= end).ToArray()));
 
-        app.MapGet("/punnetissue/payrunstate/{weekStart}", (DateTime weekStart) =>
-            (state.SeedObject("punnetPayRunStates")[weekStart.ToString("yyyy-MM-dd")] is JsonNode runState)
+        app.MapGet("/punnetissue/payrunstate/{weekStart}", (HttpContext context, DateTime weekStart) =>
+            (state.SeedObject("punnetPayRunStates")[FarmOf(context)]?[weekStart.ToString("yyyy-MM-dd")] is JsonNode runState)
                 ? Results.Json(runState.GetValue<int>())
                 : Results.NotFound());
 
@@ -198,11 +198,11 @@ public static partial class FarmApiHost
         // period and a day's weigh-ins.
         app.MapGet("/picking/paybys", () => Results.Json(state.Seed("payBys")));
 
-        app.MapGet("/picking/rate/{start}/{end}", (DateTime start, DateTime end) =>
-            Results.Json(state.Seed("pickRates").Where(r => (DateTime)r!["date"]! >= start && (DateTime)r["date"]! <= end).ToArray()));
+        app.MapGet("/picking/rate/{start}/{end}", (HttpContext context, DateTime start, DateTime end) =>
+            Results.Json(Rows(state, context, "pickRates").Where(r => (DateTime)r["date"]! >= start && (DateTime)r["date"]! <= end).ToArray()));
 
-        app.MapGet("/picking/weighins/{day}", (DateTime day) =>
-            Results.Json(state.Seed("weighIns").Where(w => ((DateTime)w!["weighedAt"]!).Date == day.Date).ToArray()));
+        app.MapGet("/picking/weighins/{day}", (HttpContext context, DateTime day) =>
+            Results.Json(Rows(state, context, "weighIns").Where(w => ((DateTime)w["weighedAt"]!).Date == day.Date).ToArray()));
 
         MapWorkerAndWorkplaceRoutes(app, state);
         MapListAndSyncRoutes(app, state);
@@ -237,8 +237,8 @@ public static partial class FarmApiHost
     /// </summary>
     static IResult Result(object? result) => Results.Json(new { success = true, message = "", result });
 
-    static JsonNode?[] Since(JsonArray seeded, string timeName, DateTimeOffset since) =>
-        seeded.Where(a => DateTimeOffset.Parse((string)a![timeName]!) >= since).ToArray();
+    static JsonNode?[] Since(IEnumerable<JsonNode?> seeded, string timeName, DateTimeOffset since) =>
+        seeded.Where(a => (DateTimeOffset)a![timeName]! >= since).ToArray();
 
     static IResult Fail(string message) => Results.Json(new { success = false, message, value = (object?)null });
 

@@ -10,6 +10,9 @@ using Yummy.Performance;
 using Yummy.Types;
 using Yummy.Client.Work;
 using Yummy.Work.Reporting;
+using Yummy.Client.Lists;
+using Yummy.Client.Packing;
+using Yummy.Employees;
 
 namespace Program.Tests;
 
@@ -44,6 +47,24 @@ public class WebQueryAreaTests
         Assert.False((await releases.GetLatestEligibleAsync("FMS", null, "9.1.0", "BERRY1")).Success);
 
         Assert.Single(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(start, end, refresh: true));
+    }
+
+    [Fact]
+    public async Task HillFarmsSessionsRatesLocationsPalletsAndSyncRowsAreItsOwn()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        await api.Client.UpdateBaseAddress(await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("HILL2"));
+        var (yesterday, monthAgo) = (DateTime.Today.AddDays(-1), DateTimeOffset.Now.AddDays(-30));
+
+        var picks = new PickSessionWebQuery(api.Client);
+        var session = Assert.Single((await picks.GetSessionsAsync(yesterday)).Result!);
+        Assert.Equal(1.2m, Assert.Single((await picks.GetRatesAsync(session.GetVars())).Result!).Rate);
+        Assert.Equal(["HILL2"], (await new LightSessionWebQuery(api.Client).GetSessionsAsync(monthAgo.Date, DateTime.Today)).Result.Select(s => s.OrgCode).Distinct());
+        Assert.Equal([5], (await new LocationWebQuery(api.Client).GetAllAsync()).Select(l => l.Id));
+        Assert.Equal([80000], (await new PalletWebQuery(api.Client).PullSinceAsync(monthAgo)).Result.Select(p => p.CentralNumber ?? 0));
+        Assert.Equal([231, 232], (await new EmployeeSummarySyncBatchWebQuery(api.Client).PullSnapshotAsync(false, DateTimeOffset.Now)).Result.Changes.Select(c => c.Key).Order());
+        Assert.Equal([401], (await new TimesheetWebQuery(api.Client).PullAfterAsync(0)).Result.Select(t => t.SequenceId));
+        Assert.Empty((await new TrayPackingWebQuery(api.Client).PullSinceAsync(monthAgo)).Result);
     }
 
     [Fact]

@@ -160,6 +160,9 @@ public class PeopleGroupsAndEmploymentTests
         Assert.Equal(36, (await farm.Commander.Post(Fay(true))).GetWorkerIntakeOutcome().HomeEmployeeId);
         var fay = (await new EmployeeWebQuery(farm.Api.Client).GetEmployeeDto(35))!;
         Assert.Equal(("Coast Crew", Today), (fay.ContractorName, fay.StartDate));
+        // The employee sync lists her among the changes since before she was created.
+        var changes = await new Yummy.Employees.EmployeeSummarySyncBatchWebQuery(farm.Api.Client).PullChangesAsync(DateTimeOffset.Now.AddMinutes(-1), false, DateTimeOffset.Now);
+        Assert.Equal([35, 36], changes.Result.Changes.Select(c => c.Key));
     }
 
     /// <summary>The queued command's progress once it has run: not failed, with its log and failed items' messages.</summary>
