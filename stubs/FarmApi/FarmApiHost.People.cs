@@ -799,7 +799,7 @@ public static partial class FarmApiHost
     }
 
     // --- Hosts: the other farms an employer of this farm is linked to ---
-    static (string Code, string Name, int[] EmployerIds)[] Hosts(FarmApiState state, string org)
+    internal static (string Code, string Name, int[] EmployerIds)[] Hosts(FarmApiState state, string org)
     {
         var employers = state.Seed("employerOrgLinks").Where(l => Same(l!["orgCode"], org)).Select(l => (int)l!["employerId"]!).ToHashSet();
         return state.Seed("employerOrgLinks").Where(l => !Same(l!["orgCode"], org) && employers.Contains((int)l["employerId"]!))

@@ -340,11 +340,14 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
     }
 
     /// <summary>
-    /// The seeded organisations named by a request's homeOrgCode and organisationCodes.
+    /// The seeded organisations named by a request's homeOrgCode and organisationCodes; with no
+    /// organisationCodes, the home one and the hosts linked to its employers.
     /// </summary>
     public JsonNode[] Organisations(JsonObject request)
     {
-        var codes = (request["organisationCodes"] as JsonArray ?? []).Select(c => (string?)c).Append((string?)request["homeOrgCode"]).ToHashSet();
+        var home = (string?)request["homeOrgCode"];
+        var named = (request["organisationCodes"] as JsonArray ?? []).Select(c => (string?)c).ToArray();
+        var codes = (named.Length > 0 || home is null ? named : FarmApiHost.Hosts(this, home).Select(h => h.Code)).Append(home).ToHashSet();
         return Seed("organisations").Where(o => codes.Contains((string?)o!["code"])).Select(o => o!.DeepClone()).ToArray();
     }
 

@@ -52,16 +52,17 @@ public class TalredexWebQueryTests
         var start = new DateOnly(2026, 1, 5);
         var end = new DateOnly(2026, 1, 11);
 
-        var activity = await new WorkActivityWebQuery(api).GetActivityAsync(new WorkActivityRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] });
+        // With no organisations named, as the Work pages ask, the hosts linked to the farm's employers come too.
+        var activity = await new WorkActivityWebQuery(api).GetActivityAsync(new WorkActivityRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1" });
         Assert.Equal(end, activity.Value.EndDate);
-        Assert.Equal(["Berry Farm", "Hill Farm"], activity.Value.Organisations.Select(o => o.Name));
+        Assert.Equal([("Berry Farm", 0), ("Hill Farm", 1)], activity.Value.Hosts.Select(h => (h.Organisation.Name, h.Sessions.Length)));
 
         Assert.Equal(["Berry Farm", "Hill Farm"], (await new WorkActivityWebQuery(api).GetCachedActivityAsync(new WorkActivityRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] })).Value.Organisations.Select(o => o.Name));
         var workers = await new WorkActivityWebQuery(api).GetSessionWorkersAsync(new WorkSessionWorkersRequest { SessionKey = new WorkSessionKey { OrganisationCode = "HILL2", SessionId = 4001 }, HomeOrgCode = "BERRY1" });
         Assert.Equal(["Ana Lopez", "Ben Ito"], workers.Value.Workers.Select(w => w.Name));
 
         // Each organisation's records of the dates, deleted ones only when asked for.
-        var timesheets = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] });
+        var timesheets = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1" });
         Assert.Equal([(2, 13.5m), (2, 13m)], timesheets.Value.Hosts.Select(h => (h.Summary.RecordCount, h.Summary.HoursWorked)));
         var withDeleted = await new WorkTimesheetWebQuery(api).GetTimesheetsAsync(new WorkTimesheetRequest { StartDate = start, EndDate = end, HomeOrgCode = "BERRY1", IncludeDeleted = true });
         Assert.Equal(1, withDeleted.Value.Summary.DeletedRecordCount);
@@ -78,7 +79,6 @@ public class TalredexWebQueryTests
         var result = await bundles.DownloadAsync(new WorkReportBundleRequest
         {
             HomeOrgCode = "BERRY1",
-            OrganisationCodes = ["BERRY1", "HILL2"],
             StartDate = new DateOnly(2026, 1, 5),
             EndDate = new DateOnly(2026, 1, 6),
             ArtifactKind = WorkReportArtifactKind.ProductionDetailCsv
