@@ -11,9 +11,13 @@ public static partial class FarmApiHost
 {
     static void MapFinanceRoutes(WebApplication app, FarmApiState state)
     {
-        // The stand-in keeps no cache, so a refresh reads the same seed.
+        // The season's rows are those whose seasonDay is in it; the stand-in keeps no cache, so a refresh reads the same seed.
         app.MapGet("/finance/cultivarincome/{year:int}/{refresh:bool}", (HttpContext context, int year, bool refresh) =>
-            Results.Json(Rows(state, context, "cultivarIncome").Where(c => (int)c["season"]! == year).ToArray()));
+        {
+            var season = SeasonOf(state, FarmOf(context), year);
+            return Results.Json(Rows(state, context, "cultivarIncome").Where(c => (DateTime)c["seasonDay"]! >= season.Start && (DateTime)c["seasonDay"]! <= season.End)
+                .Select(c => { var row = c.DeepClone(); row["season"] = year; return row; }).ToArray());
+        });
 
         foreach (var path in new[] { "/pickstats/dailystatsseason/{year:int}", "/pickstats/dailystatsseason/{year:int}/refresh" })
             app.MapGet(path, (HttpContext context, int year) =>

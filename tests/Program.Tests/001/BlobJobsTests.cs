@@ -67,6 +67,37 @@ public class BlobJobsTests(AzuriteBlobs azurite) : IClassFixture<AzuriteBlobs>
     }
 
     [Fact]
+    public async Task TheFarmsConnectionsNameTheStorageWhereTheManifestsUpdateAndItsNotesAreFound()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        // The seeded storage is the emulator's development account; this emulator listens on its own port.
+        var seeded = api.StandIns.Api.SeedObject("connections")["BERRY1"]!.AsObject();
+        seeded["InstallerBlobStorage"] = ((string)seeded["InstallerBlobStorage"]!).Replace("http://127.0.0.1:10000/devstoreaccount1", new Azure.Storage.Blobs.BlobServiceClient(azurite.ConnectionString).Uri.ToString().TrimEnd('/'));
+        var connections = await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("BERRY1");
+        await (await azurite.ContainerAsync("releases")).UploadBlobAsync("fms-9.1.0-x64.msi", new BinaryData(new byte[4096]));
+        await (await azurite.ContainerAsync("fms")).UploadBlobAsync("release-notes/FMSReleaseNotes9.1.0.json", BinaryData.FromString("""{ "appCode": "FMS", "version": "9.1.0", "cuteName": "Autumn", "summary": "Faster sync." }"""));
+        var appData = Directory.CreateTempSubdirectory("fms-update-").FullName;
+        try
+        {
+            // As FarmAppService composes the updater: the farm's connections and the release manifest.
+            var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, SemVersion.Parse("9.1.0"), null!, "", 7, null!, [], "");
+            var farmApp = new FarmAppSettings(org, null!, null!, "office", appData, SemVersion.Parse("9.0.0"), null!, appData, api.Logger, null!, null!);
+            var updates = new FMSUpdateService(farmApp, connections, api.Logger, "x64", new AppReleaseManifestWebQuery(api.Client, "agrapi"));
+            var ready = updates.ReadyToInstall.Merge(updates.GotAProblem.Select(a => "problem: " + a)).FirstAsync().ToTask();
+
+            await updates.CheckForUpdatesAsync();
+            await updates.BeginDownloadAsync();
+
+            Assert.Equal(Path.Combine(appData, "fms-9.1.0-x64.msi"), await ready.WaitAsync(TimeSpan.FromSeconds(30)));
+            Assert.Equal("Autumn", (await new AppReleaseNotesBlobQuery(connections).GetFmsReleaseNotesAsync(updates.TargetVersion.ToString())).Result.CuteName);
+        }
+        finally
+        {
+            Directory.Delete(appData, recursive: true);
+        }
+    }
+
+    [Fact]
     public async Task DiagnosticsNoteAndLogFilesAreUploadedUnderTheStation()
     {
         var log = Path.GetTempFileName();

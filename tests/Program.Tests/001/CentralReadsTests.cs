@@ -48,7 +48,8 @@ public class CentralReadsTests
         Assert.Equal((name, 7), (organisation.Name, organisation.SeasonStartMonth));
         Assert.EndsWith(org == "BERRY1" ? ":" + api.StandIns.ApiBase.Port + "/" : "/farm/HILL2/", connections.ApiFarm);
         Assert.True(settings.SuccessWithValue, settings.Message);
-        Assert.Equal(startWithOverview, settings.Result.PerformanceScreens.StartWithOverview);
+        // The screens read the flags of the configuration's Base.
+        Assert.Equal((startWithOverview, startWithOverview), (settings.Result.PerformanceScreens.Base.StartWithOverview, settings.Result.PerformanceScreens.Base.ShowTimeline));
         Assert.Equal(new[] { ("BERRY1", "Berry Farm"), ("HILL2", "Hill Farm") },
             (await new OrganisationWebQuery(api.Client).GetSummsAsync(["BERRY1", "HILL2"])).Select(a => (a.Code, a.Name)));
 
@@ -67,6 +68,9 @@ public class CentralReadsTests
         var contractors = new ContractorWebQuery(api.Client);
 
         Assert.Equal(new[] { 7, 8 }, (await contractors.GetAllAsync()).Select(c => c.Id));
+        // The Super tab opens on the week of seven days ago and offers the employers active since its start.
+        var superWeek = YummyWeek.FromDate(DateTime.Today.AddDays(-7));
+        Assert.All(await contractors.GetAllAsync(), c => Assert.True(c.LastActive >= superWeek.StartDate));
         Assert.Equal(("Coast Crew", true), ((await contractors.GetAsync(8))!.ContractorName, (await contractors.GetAsync(8))!.IsRecruiter));
         Assert.Equal(7, (await contractors.GetPrimaryCompanyAsync())!.Id);
         Assert.Equal(new[] { 7, 8 }, (await contractors.GetPaidAsync(new YummyYear(2026))).Select(c => c.Id));
@@ -81,8 +85,10 @@ public class CentralReadsTests
         Assert.Equal(0.115m, (await settings.GetGlobalAppSettings(new DateTime(2025, 3, 1))).Result.SuperRate);
         var fms = (await settings.GetFMSSettings(new DateTime(2026, 1, 5))).Result;
         Assert.Equal(("B", 0.12m), (Assert.Single(fms.FinancialFilterDefault.DivisionCodes), fms.GlobalAppSettings.SuperRate));
+        // The sale office's Royalty (per kilo of the cultivar) and Loan (a share of gross sales) charges.
+        Assert.Equal((0.2m, 0.05m), (fms.GlobalAppSettings.GetRoyalty("Eureka"), fms.SalesLoanRepaymentDefault));
 
         await api.Client.UpdateBaseAddress(await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("HILL2"));
-        Assert.Equal(3, Assert.Single(await contractors.GetAllAsync()).Id);
+        Assert.Equal((3, true), (Assert.Single(await contractors.GetAllAsync()).Id, (await contractors.GetAsync(3))!.LastActive >= superWeek.StartDate));
     }
 }

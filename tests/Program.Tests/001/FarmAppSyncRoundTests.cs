@@ -94,14 +94,16 @@ public class FarmAppSyncRoundTests
             Assert.Equal([1, 2], (await gradeStore.GetAllAsync()).Select(a => a.Id).Order());
             Assert.Equal(["L", "M"], (await sizeStore.GetAllAsync()).Select(a => a.Id).Order());
             Assert.Equal(4999, Assert.Single(await trayDefStore.GetAllAsync()).RangeEnd);
-            Assert.Equal(["Picking", "Pruning"], (await activityStore.GetAllAsync()).Select(a => a.Description).Order());
+            Assert.Equal(["Clock off", "Packing", "Picking", "Pruning"], (await activityStore.GetAllAsync()).Select(a => a.Description).Order());
             Assert.Equal([(31, true), (32, false), (33, true), (34, true)], (await employeeStore.GetAllAsync()).OrderBy(a => a.EmployeeId).Select(a => (a.EmployeeId, a.IsActive)));
             Assert.Equal([301, 302], (await timesheetStore.GetAllAsync()).Select(a => a.SequenceId).Order());
             Assert.Equal(302, await timesheetStore.GetSyncVersionAsync());
             Assert.Equal([101, 102, 103, 104, 104], (await trayStore.GetAllAsync()).Select(a => a.SequenceNumber ?? 0).Order());
-            Assert.Equal([100, 101], (await blocks.GetAllAsync()).Select(a => a.BlockId).Order());
+            Assert.Equal([100, 101, 102], (await blocks.GetAllAsync()).Select(a => a.BlockId).Order());
             Assert.Equal([90001, 90002], (await pallets.GetAllAsync()).Select(a => a.CentralNumber ?? 0).Order());
-            Assert.Equal("INV-5001", Assert.Single(sales.GetAll()).InvoiceNumber);
+            // The Shed and Sales blades open on the season's sales and the last 48 hours' pallets.
+            Assert.Equal([90002], (await pallets.GetSinceAsync(DateTime.Now.AddDays(-2))).Select(a => a.CentralNumber ?? 0));
+            Assert.Equal("INV-5001", Assert.Single(sales.GetSeason(YummySeason.FromDate(DateTime.Today, 7))).InvoiceNumber);
         }
     }
 }

@@ -21,16 +21,18 @@ public class FinancialReadsTests
     public async Task ASeasonsCostsIncomeAndPickingAreTheFarmsOfThatSeason()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var season = new YummySeason(new YummyYear(2025), 7);
+        // The screen opens on the season of today.
+        var season = YummySeason.FromDate(DateTime.Today, 7);
 
         Assert.Equal(18420m, Assert.Single(await new FinancialWebQuery(api.Client, false).GetCultivarIncomeAsync(season)).Sales);
         Assert.Equal(15310.50m, Assert.Single(await new FinancialWebQuery(api.Client, true).GetCultivarIncomeAsync(season.GetLastSeason())).Sales);
         Assert.Equal(2, (await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, false)).Count());
         Assert.Equal(new[] { 120, 95 }, (await new SalesReportingWebQuery(api.Client).GetPunnetSalesAsync(season)).Select(s => s.TrayCount));
-        Assert.Equal(new[] { 167, 174, 181, 188, 195 }, (await new ProductionWebQuery(api.Client).GetFieldProductionAsync(season)).Select(d => d.Day));
+        Assert.Equal(new[] { 9, 5, 2, 1, 0 }.Select(n => (DateTime.Today.AddDays(-n) - season.StartDate).Days), (await new ProductionWebQuery(api.Client).GetFieldProductionAsync(season)).Select(d => d.Day));
 
         // The finished pay runs' costs make the contractors' business reports, as the Financial tab builds them.
-        var costs = (await new PayrollCostWebQuery(api.Client).GetPayPeriodsAsync(season.StartDate, season.EndDate)).ToArray();
+        var paySeason = new YummySeason(new YummyYear(2025), 7);
+        var costs = (await new PayrollCostWebQuery(api.Client).GetPayPeriodsAsync(paySeason.StartDate, paySeason.EndDate)).ToArray();
         Assert.Equal(new[] { (7, 2704.00m - 915.00m), (8, 915.00m), (7, 976.00m) }, costs.Take(3).Select(c => (c.EntityId, c.GetGrossCosts().Sum(e => e.Cost))));
         var reports = PayrollCosts.ToBusinessReports(costs, await new ContractorWebQuery(api.Client).GetAllAsync(), 0.1M, 0.11M);
         Assert.Equal(costs.Length, reports.Count());
@@ -39,6 +41,8 @@ public class FinancialReadsTests
         await api.Client.UpdateBaseAddress(await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("HILL2"));
         Assert.Equal(8960m, Assert.Single(await new FinancialWebQuery(api.Client, false).GetCultivarIncomeAsync(season)).Sales);
         Assert.Equal(40, Assert.Single(await new SalesReportingWebQuery(api.Client).GetPunnetSalesAsync(season)).TrayCount);
-        Assert.Empty(await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, true));
+        Assert.Equal(151m, Assert.Single(await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, true)).UnitStats.Sum(u => u.KgsPicked));
+        // The Production tab's first week of Hill Farm's first season starts before July; its config is in force then.
+        Assert.Equal(0.1m, await new OrgConfigWebQuery(api.Client).GetGSTRateAsync(YummyWeek.FromDate(paySeason.StartDate).StartDate));
     }
 }

@@ -13,6 +13,7 @@ using Yummy.Work.Reporting;
 using Yummy.Client.Lists;
 using Yummy.Client.Packing;
 using Yummy.Employees;
+using ZensaRix.Work.LabourReports;
 
 namespace Program.Tests;
 
@@ -46,7 +47,9 @@ public class WebQueryAreaTests
         Assert.Equal("9.2.0", (await releases.GetLatestEligibleAsync("FMS", null, "9.0.0", "HILL2")).Value.Version);
         Assert.False((await releases.GetLatestEligibleAsync("FMS", null, "9.1.0", "BERRY1")).Success);
 
-        Assert.Single(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(start, end, refresh: true));
+        // The Activity page's week of daily picking stats.
+        var week = YummyWeek.FromDate(DateTime.Today);
+        Assert.Contains(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(week.StartDate, week.EndDate, refresh: true), d => d.WorkDate == DateTime.Today);
     }
 
     [Fact]
@@ -78,5 +81,16 @@ public class WebQueryAreaTests
 
         Assert.True(result.Succeeded, result.Error?.Message);
         Assert.Equal(2, result.Download!.Descriptor.RowCount);
+
+        // Each of the Labour reports screen's reports, over the week it opens on, reads as its rows.
+        var week = new RecordedWorkReportScope("BERRY1", DateTime.Today.AddDays(-6), DateTime.Today, [7, 8]);
+        foreach (var artifact in new[] { RecordedWorkReportArtifactId.LabourHireInvoiceBreakdown, RecordedWorkReportArtifactId.HostLabourCosts, RecordedWorkReportArtifactId.HostLabourReconciliation, RecordedWorkReportArtifactId.HostLabourReconciliationDetail })
+        {
+            var report = await new RecordedWorkReportWebQuery(api.Client, "BERRY1").DownloadAsync(new RecordedWorkReportDownloadRequest(week, artifact));
+            Assert.True(report.Succeeded, artifact + ": " + report.Error?.Message);
+            using var csv = new StreamReader(report.Download!.Content);
+            Assert.NotEmpty(artifact == RecordedWorkReportArtifactId.HostLabourReconciliationDetail
+                ? LabourReportCsv.Read<LabourComparisonDetailRow>(csv).Select(r => r.Worker) : LabourReportCsv.Read<LabourReportRow>(csv).Select(r => r.Worker + r.ContractorName));
+        }
     }
 }
