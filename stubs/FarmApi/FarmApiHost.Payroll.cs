@@ -43,11 +43,8 @@ public static partial class FarmApiHost
         app.MapGet("/payrun/stpfinals/{fyEnding:int}", (HttpContext context, int fyEnding) =>
             Results.Json(Stps(state, context).Where(s => (bool)s["isEOFYFinal"]! && FinancialYearStart((DateTime)s["paymentDate"]!).Year == fyEnding - 1).ToArray()));
 
-        app.MapGet("/payrun/stpruns/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>
-            Newton(StpRuns(state, context, start, end, adHoc: false)));
-
         app.MapGet("/payrun/stptimeline/v2/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) =>
-            Newton(StpRuns(state, context, start, end, adHoc: true)));
+            Newton(StpRuns(state, context, start, end)));
 
         app.MapGet("/payrun/stpreportingcase/v2/{guid:guid}", (HttpContext context, Guid guid) =>
             Results.Json(Stps(state, context).Where(s => ((Guid?)s["reportingCaseGuid"] ?? (Guid)s["guid"]!) == guid).ToArray()));
@@ -90,13 +87,10 @@ public static partial class FarmApiHost
             return Result(Utils.GetSerializer(SerializationMethod.SystemTextJson).Serialize(records));
         });
 
-        // The contractor's default fund; with no contractor, the farm's own company's.
-        app.MapGet("/super/defaultfund/{contractorId:int?}", (HttpContext context, int? contractorId) =>
-        {
-            var id = contractorId ?? (int?)Contractors(state, context).FirstOrDefault(c => (bool?)c!["primary"] == true)?["id"];
-            return state.Seed("defaultSuperFunds").FirstOrDefault(f => (string?)f!["orgCode"] == FarmOf(context) && (int)f["contractorId"]! == id) is JsonNode fund
-                ? Results.Json(fund) : Results.NotFound();
-        });
+        // The contractor's default fund.
+        app.MapGet("/super/defaultfund/{contractorId:int}", (HttpContext context, int contractorId) =>
+            state.Seed("defaultSuperFunds").FirstOrDefault(f => (string?)f!["orgCode"] == FarmOf(context) && (int)f["contractorId"]! == contractorId) is JsonNode fund
+                ? Results.Json(fund) : Results.NotFound());
 
         // The period's payslips (by payment date) as 011's aggregate: one row per employer, the items broken
         // down by type, activity and location.
@@ -306,10 +300,9 @@ public static partial class FarmApiHost
 
     /// <summary>
     /// The STP rows of the period: a regular row for each pay run with payslips, its status from the week's
-    /// submissions; an EOFY final row for each final paid in the period; and, on the timeline, an ad-hoc row for
-    /// each ad-hoc update.
+    /// submissions; an EOFY final row for each final paid in the period; and an ad-hoc row for each ad-hoc update.
     /// </summary>
-    static List<StpRunVM> StpRuns(FarmApiState state, HttpContext context, DateTime start, DateTime end, bool adHoc)
+    static List<StpRunVM> StpRuns(FarmApiState state, HttpContext context, DateTime start, DateTime end)
     {
         var stps = Stps(state, context).Select(s => Newtonsoft.Json.JsonConvert.DeserializeObject<StpHistory>(s.ToJsonString(), Utils.JsonSettings)!).ToArray();
         var runs = PayRuns(state, context, start, end).Select(run =>
@@ -319,10 +312,9 @@ public static partial class FarmApiHost
         }).ToList();
         runs.AddRange(stps.Where(s => s.IsEOFYFinal && s.PaymentDate >= start && s.PaymentDate <= end)
             .Select(s => new StpRunVM(PayrunSummary.CreateEmptyEofyRun(s.PaymentDate.Year), StpRunVM.GetStatus([s]), true) { ReportingCaseGuid = s.ReportingCaseGuid, SubmissionPurpose = s.SubmissionPurpose }));
-        if (adHoc)
-            runs.AddRange(stps.Where(s => IsAdHoc(s.SubmissionPurpose) && s.PaymentDate >= start && s.PaymentDate <= end)
-                .Select(s => new StpRunVM(new PayrunSummary(s.PaymentDate, YummyWeek.FromDate(s.PaymentDate), 0, 0, 0), StpRunVM.GetStatus([s]), false)
-                    { TimelineKind = StpRunVM.TimelineKind_AdHocUpdate, ReportingCaseGuid = s.ReportingCaseGuid, SubmissionPurpose = s.SubmissionPurpose }));
+        runs.AddRange(stps.Where(s => IsAdHoc(s.SubmissionPurpose) && s.PaymentDate >= start && s.PaymentDate <= end)
+            .Select(s => new StpRunVM(new PayrunSummary(s.PaymentDate, YummyWeek.FromDate(s.PaymentDate), 0, 0, 0), StpRunVM.GetStatus([s]), false)
+                { TimelineKind = StpRunVM.TimelineKind_AdHocUpdate, ReportingCaseGuid = s.ReportingCaseGuid, SubmissionPurpose = s.SubmissionPurpose }));
         return runs.OrderBy(r => r.TimelineDate).ToList();
     }
 

@@ -37,11 +37,6 @@ public class SaleChargeVM : BindableBase
     public int ChargeTypeId { get => chargeTypeId; set => SetProperty(ref chargeTypeId, value); }
 
     /// <summary>
-    /// The charge type's name; a type not in the list shows the charge's own description.
-    /// </summary>
-    public string ChargeTypeName => chargeTypes.FirstOrDefault(a => a.Id == chargeTypeId)?.Description ?? description;
-
-    /// <summary>
     /// The charge as entered; it is taxable when its charge type is.
     /// </summary>
     public SaleChargeAddedEvent Save()

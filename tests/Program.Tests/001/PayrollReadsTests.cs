@@ -34,8 +34,9 @@ public class PayrollReadsTests
         Assert.Equal(new[] { 7, 8 }, (await payruns.GetStpHistoryAsync(FirstWeek)).Select(s => s.ContractorId));
         Assert.True(Assert.Single(await payruns.GetStpFinalsAsync(2026)).IsEOFYFinal);
         var year = (new DateTime(2026, 1, 1), new DateTime(2026, 12, 31));
-        Assert.Equal(new[] { "Rejected", "Not sent", "Accepted", "Sent", "Not sent" }, (await payruns.GetStpRunsAsync(year.Item1, year.Item2)).Select(r => r.Status));
-        Assert.Contains(await payruns.GetStpTimelineAsync(year.Item1, year.Item2), r => r.IsAdHocUpdate);
+        var timeline = (await payruns.GetStpTimelineAsync(year.Item1, year.Item2)).ToArray();
+        Assert.Equal(new[] { "Rejected", "Not sent", "Accepted", "Sent", "Not sent" }, timeline.Where(r => !r.IsAdHocUpdate).Select(r => r.Status));
+        Assert.Contains(timeline, r => r.IsAdHocUpdate);
         var accepted = new Guid("5a7d0000-0000-4000-8000-000000000501");
         Assert.Equal(accepted, Assert.Single(await payruns.GetStpReportingCaseAsync(accepted)).Guid);
         Assert.Equal(new[] { "Sent", "Response" }, (await payruns.GetStpTransmissionEvidenceAsync(accepted)).Select(e => e.EvidenceType));
@@ -58,7 +59,7 @@ public class PayrollReadsTests
 
         var super = new SuperWebQuery(api.Client);
         Assert.Equal(new[] { (31, 288.60m, "STA0100AU"), (34, 43.20m, "HOS0100AU") }, (await super.GetContractorSuperAsync(start, end, 7)).Result.Select(r => (r.EmployeeId, r.SuperAmount, r.FundIdentifier)));
-        Assert.Equal(("HOS0100AU", "STA0100AU"), ((await super.GetDefaultSuperFund(8)).USI, (await super.GetDefaultSuperFund()).USI));
+        Assert.Equal("HOS0100AU", (await super.GetDefaultSuperFund(8)).USI);
 
         var payg = new PaygWebQuery(api.Client);
         Assert.Equal(new[] { 31, 32 }, (await payg.GetForContractorAsync(new YummyYear(2026), 7)).Select(p => p.EmployeeId));

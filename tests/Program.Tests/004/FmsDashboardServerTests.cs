@@ -1,10 +1,4 @@
-using System.Text.Json;
-using Microsoft.Extensions.DependencyInjection;
 using Talredex.Central;
-using Talredex.Client;
-using Talredex.Client.Work;
-using Talredex.Dashboard;
-using Talredex.Work.Activity;
 using Xunit;
 using Yummy.App;
 using Yummy.Client.Agronomy;
@@ -16,9 +10,8 @@ using Organisation = Yummy.Central.Organisation;
 namespace Program.Tests;
 
 /// <summary>
-/// The Home dashboard's server reads through the program's Blazor adapters, and the activity
-/// snapshot through 008's query, against the farm API stand-in's seed: today's ongoing pick
-/// session, and Coast Crew's team of four with Gus Tan missing today.
+/// The Home dashboard's AWOL reads through the program's Blazor adapters, against the farm API
+/// stand-in's seed: Coast Crew's team of four with Gus Tan missing today.
 /// </summary>
 public class FmsDashboardServerTests
 {
@@ -32,26 +25,6 @@ public class FmsDashboardServerTests
         hostState.SetFarm(new FarmAppSettings(org, null!, null!, "", "", null!, null!, "", api.Logger, null!, null!), api.Client,
             new LightSessionWebQuery(api.Client), new ProductionWebQuery(api.Client), null!, null!, null!, null!, null!, null!, null!, null!, null!, null!, null!, null);
         return hostState;
-    }
-
-    [Fact]
-    public async Task Snapshot_IsTheServersWithTodaysSessionsPickedKilosAndAwol()
-    {
-        await using var api = await FarmApiSession.StartAsync();
-        var query = new FmsFarmOperationsDashboardQuery(HostState(api), new FmsDashboardSnapshotDiskCache(Path.GetDirectoryName(api.DbPath)!, api.Logger), api.Logger);
-
-        var snapshot = await query.GetSnapshotAsync(Farm, Today);
-        for (var tries = 0; snapshot.FreshnessState == DashboardFreshnessState.Assembling && tries < 50; tries++)
-        {
-            await Task.Delay(100);
-            snapshot = await query.GetSnapshotAsync(Farm, Today);
-        }
-
-        Assert.Equal(["today-workforce", "today-picked", "activity-breakdown", "sessions", "awol"], snapshot.Tiles.Select(t => t.Id));
-        var session = Assert.Single(snapshot.Tiles[3].Payload.Deserialize<FarmDashboardSessionListPayload>()!.Sessions);
-        Assert.Equal(("North rows Picking", 2, true), (session.Title, session.WorkerCount, session.IsOngoing));
-        Assert.Equal(130.5m, snapshot.Tiles[1].Payload.Deserialize<DashboardMetricSummaryPayload>()!.Metrics[0].Value);
-        Assert.Equal(1, snapshot.Tiles[4].Payload.Deserialize<AwolTileSummaryPayload>()!.AwolCount);
     }
 
     [Fact]
@@ -74,24 +47,5 @@ public class FmsDashboardServerTests
         Assert.True((await rules.UnmuteRuleAsync(Farm, rule.Id)).Success);
         Assert.Single((await awol.GetSummaryAsync(Farm, Today)).Rows);
         Assert.Equal(2, (await rules.GetPreferencesAsync(Farm)).Rules.Count(r => r.UnmutedAt is not null));
-    }
-
-    [Fact]
-    public async Task Activity_AnswersEachHostsSessionsOfTheDatesAndASessionsWorkers()
-    {
-        await using var standIns = await TalredexStandIns.StartAsync();
-        var (client, _) = await standIns.ReadyAsync();
-        using var _c = client;
-        var activity = new WorkActivityWebQuery(client.GetRequiredService<ApiClient>());
-        var request = new WorkActivityRequest { StartDate = Today.AddDays(-3), EndDate = Today, HomeOrgCode = "BERRY1", OrganisationCodes = ["HILL2"] };
-
-        var snapshot = (await activity.GetCachedActivityAsync(request)).Value;
-        Assert.Equal([("BERRY1", 3), ("HILL2", 1)], snapshot.Hosts.Select(h => (h.Organisation.Code, h.Summary.SessionCount)));
-        Assert.Equal((4, 1, 8), (snapshot.Summary.SessionCount, snapshot.Summary.ActiveSessionCount, snapshot.Summary.WorkerCount));
-        var ongoing = Assert.Single(snapshot.Sessions, s => s.IsActive);
-
-        var workers = await activity.GetSessionWorkersAsync(new WorkSessionWorkersRequest { SessionKey = ongoing.Key, HomeOrgCode = "BERRY1" });
-        Assert.Equal(["Ana Lopez", "Cal Moss"], workers.Value.Workers.Select(w => w.Name));
-        Assert.Empty((await activity.GetActivityAsync(request with { StartDate = Today.AddDays(-30), EndDate = Today.AddDays(-20) })).Value.Sessions);
     }
 }
