@@ -157,10 +157,10 @@ public static partial class FarmApiHost
 
         app.MapGet("/app/serverTime", () => Results.Json(DateTimeOffset.Now));
 
-        // The basic lists (the whole list, plain JSON).
+        // The basic lists (the farm's whole list, plain JSON).
         app.MapGet("/location", (HttpContext context) => Results.Json(Rows(state, context, "locations").ToArray()));
 
-        app.MapGet("/customer/", () => Results.Json(state.Seed("customers")));
+        app.MapGet("/customer/", (HttpContext context) => Results.Json(Rows(state, context, "customers").ToArray()));
 
         // 001's employee (change-tracking) sync: all the summaries as inserts at the seeded version,
         // protobuf in a ResultMessage.
@@ -196,7 +196,7 @@ public static partial class FarmApiHost
         // 001's picking reads that the Blazor dashboard makes (its sessions and pickers are the
         // performance sessions of FarmApiHost.Queries.cs): the pay-bys, the daily pick rates of a
         // period and a day's weigh-ins.
-        app.MapGet("/picking/paybys", () => Results.Json(state.Seed("payBys")));
+        app.MapGet("/picking/paybys", (HttpContext context) => Results.Json(Rows(state, context, "payBys").ToArray()));
 
         app.MapGet("/picking/rate/{start}/{end}", (HttpContext context, DateTime start, DateTime end) =>
             Results.Json(Rows(state, context, "pickRates").Where(r => (DateTime)r["date"]! >= start && (DateTime)r["date"]! <= end).ToArray()));
