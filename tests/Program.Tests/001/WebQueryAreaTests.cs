@@ -10,6 +10,10 @@ using Yummy.Performance;
 using Yummy.Types;
 using Yummy.Client.Work;
 using Yummy.Work.Reporting;
+using Yummy.Client.Lists;
+using Yummy.Client.Packing;
+using Yummy.Employees;
+using ZensaRix.Work.LabourReports;
 
 namespace Program.Tests;
 
@@ -43,7 +47,27 @@ public class WebQueryAreaTests
         Assert.Equal("9.2.0", (await releases.GetLatestEligibleAsync("FMS", null, "9.0.0", "HILL2")).Value.Version);
         Assert.False((await releases.GetLatestEligibleAsync("FMS", null, "9.1.0", "BERRY1")).Success);
 
-        Assert.Single(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(start, end, refresh: true));
+        // The Activity page's week of daily picking stats.
+        var week = YummyWeek.FromDate(DateTime.Today);
+        Assert.Contains(await new DailyPickingWebQuery(api.Client).GetDateRangeAsync(week.StartDate, week.EndDate, refresh: true), d => d.WorkDate == DateTime.Today);
+    }
+
+    [Fact]
+    public async Task HillFarmsSessionsRatesLocationsPalletsAndSyncRowsAreItsOwn()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        await api.Client.UpdateBaseAddress(await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("HILL2"));
+        var (yesterday, monthAgo) = (DateTime.Today.AddDays(-1), DateTimeOffset.Now.AddDays(-30));
+
+        var picks = new PickSessionWebQuery(api.Client);
+        var session = Assert.Single((await picks.GetSessionsAsync(yesterday)).Result!);
+        Assert.Equal(1.2m, Assert.Single((await picks.GetRatesAsync(session.GetVars())).Result!).Rate);
+        Assert.Equal(["HILL2"], (await new LightSessionWebQuery(api.Client).GetSessionsAsync(monthAgo.Date, DateTime.Today)).Result.Select(s => s.OrgCode).Distinct());
+        Assert.Equal([5], (await new LocationWebQuery(api.Client).GetAllAsync()).Select(l => l.Id));
+        Assert.Equal([80000], (await new PalletWebQuery(api.Client).PullSinceAsync(monthAgo)).Result.Select(p => p.CentralNumber ?? 0));
+        Assert.Equal([231, 232], (await new EmployeeSummarySyncBatchWebQuery(api.Client).PullSnapshotAsync(false, DateTimeOffset.Now)).Result.Changes.Select(c => c.Key).Order());
+        Assert.Equal([401], (await new TimesheetWebQuery(api.Client).PullAfterAsync(0)).Result.Select(t => t.SequenceId));
+        Assert.Empty((await new TrayPackingWebQuery(api.Client).PullSinceAsync(monthAgo)).Result);
     }
 
     [Fact]
@@ -57,5 +81,16 @@ public class WebQueryAreaTests
 
         Assert.True(result.Succeeded, result.Error?.Message);
         Assert.Equal(2, result.Download!.Descriptor.RowCount);
+
+        // Each of the Labour reports screen's reports, over the week it opens on, reads as its rows.
+        var week = new RecordedWorkReportScope("BERRY1", DateTime.Today.AddDays(-6), DateTime.Today, [7, 8]);
+        foreach (var artifact in new[] { RecordedWorkReportArtifactId.LabourHireInvoiceBreakdown, RecordedWorkReportArtifactId.HostLabourCosts, RecordedWorkReportArtifactId.HostLabourReconciliation, RecordedWorkReportArtifactId.HostLabourReconciliationDetail })
+        {
+            var report = await new RecordedWorkReportWebQuery(api.Client, "BERRY1").DownloadAsync(new RecordedWorkReportDownloadRequest(week, artifact));
+            Assert.True(report.Succeeded, artifact + ": " + report.Error?.Message);
+            using var csv = new StreamReader(report.Download!.Content);
+            Assert.NotEmpty(artifact == RecordedWorkReportArtifactId.HostLabourReconciliationDetail
+                ? LabourReportCsv.Read<LabourComparisonDetailRow>(csv).Select(r => r.Worker) : LabourReportCsv.Read<LabourReportRow>(csv).Select(r => r.Worker + r.ContractorName));
+        }
     }
 }

@@ -232,8 +232,8 @@ public class WorkAreaTests
         await Send(api, new AddActivityCommand(Guid.NewGuid(), new TimesheetActivity(-1, null, "Weeding", 3, "B", null, true, false, "Maintenance", false)));
         var weeding = Assert.Single((await activities.PullAllAsync()).Result, a => a.Description == "Weeding");
         await Send(api, new DeleteActivityCommand(Guid.NewGuid(), weeding));
-        Assert.Equal([1, 2], (await activities.PullAllAsync()).Result.Select(a => a.Id));
-        Assert.Equal(3, weeding.Id);
+        Assert.Equal([1, 2, 3, 4], (await activities.PullAllAsync()).Result.Select(a => a.Id));
+        Assert.Equal(5, weeding.Id);
 
         var warnings = new PerformanceWebQuery(api.Client);
         await Send(api, new AddWarningTypeCommand(Guid.NewGuid(), new WarningType(-1, "Bruised fruit")));
@@ -292,6 +292,25 @@ public class WorkAreaTests
         Assert.Equal((100, 101, 1, 1), (preview.SourceBlockId, preview.DestinationBlockId, preview.PickRecordCount, preview.PieceRecordCount));
         Assert.False(preview.CanApply);
         Assert.False((await new BlockBoundaryAdjustmentWebQuery(api.Client, api.Logger).GetPreviewAsync(101, 999, new DateTime(2025, 6, 15))).Success);
+
+        // North 1's two periods (block 102 to the new year, then block 100) offer their boundary: moving it to the 11th takes block 100's piece record of the 10th back.
+        var next = (await new BlockBoundaryAdjustmentWebQuery(api.Client, api.Logger).GetPreviewAsync(102, 100, new DateTime(2025, 1, 11))).Result;
+        Assert.Equal((100, 102, 1, 0, true), (next.SourceBlockId, next.DestinationBlockId, next.PieceRecordCount, next.PickRecordCount, next.CanApply));
+    }
+
+    [Fact]
+    public async Task Activities_NameTheClockOffAndPicking_AndTheWeeksPickingSessionsAreListed()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        // The activities the syncer pulls into the store that the Work query reads.
+        var activities = (await new TimesheetActivityWebQuery(api.Client).PullAllAsync()).Result.ToArray();
+
+        // The Myob export tab takes the clock-off activity; the Picking overview lists the week's sessions of the picking ones.
+        Assert.Equal("Clock off", activities.First(a => a.IsClockOff).Description);
+        var picking = activities.Where(a => a.SystemCode == ActivitySystemCodes.Picking).Select(a => a.Id).ToArray();
+        var week = YummyWeek.FromDate(DateTime.Today);
+        var sessions = (await new LightSessionWebQuery(api.Client).GetSessionsAsync(week.StartDate, week.EndDate)).Result;
+        Assert.Contains(sessions, s => picking.Contains(s.ActivityId) && s.WorkDate == DateTime.Today);
     }
 
     [Fact]
@@ -309,13 +328,13 @@ public class WorkAreaTests
         // North 1 ends where next year's North 1 starts, with its plant count; then that boundary moves a month earlier, once.
         var plan = new BlocksSetupPlanRequest(new(2025, 1, 1), null, next, null, [new(100, 100, new("North 1 next", 1, Guid.NewGuid(), null, null, null, null))]);
         Assert.True((await new ZensaRix.Blazor.FmsBlocksSetupPeriodPlanner(host, api.Logger).ApplyAsync(plan)).Success);
-        Assert.Equal([(100, new DateTime(2025, 1, 1), new DateTime(2027, 1, 1)), (102, new DateTime(2027, 1, 1), null)], await Changed());
+        Assert.Equal([(100, new DateTime(2025, 1, 1), new DateTime(2027, 1, 1)), (201, new DateTime(2027, 1, 1), null)], await Changed());
 
         var adjuster = new ZensaRix.Blazor.FmsBlocksSetupBoundaryAdjuster(host, api.Logger);
-        var move = new BlocksSetupBoundaryRequest(100, 102, next, next.AddMonths(-1));
+        var move = new BlocksSetupBoundaryRequest(100, 201, next, next.AddMonths(-1));
         Assert.True((await adjuster.PreviewAsync(move))!.CanApply);
         Assert.True((await adjuster.ApplyAsync(move)).Success);
         Assert.False((await adjuster.ApplyAsync(move)).Success);
-        Assert.Equal([(100, new DateTime(2025, 1, 1), new DateTime(2026, 12, 1)), (102, new DateTime(2026, 12, 1), null)], await Changed());
+        Assert.Equal([(100, new DateTime(2025, 1, 1), new DateTime(2026, 12, 1)), (201, new DateTime(2026, 12, 1), null)], await Changed());
     }
 }
