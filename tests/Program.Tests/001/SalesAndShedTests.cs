@@ -79,9 +79,14 @@ public class SalesAndShedTests
         var fixedPallet = await farm.Pallets.GetAsync(pallet.PalletGuid);
         Assert.Equal((1, 60), (fixedPallet.PalletTypeId, Assert.Single(fixedPallet.Trays).TrayCount));
 
-        // Once the events are on the bus, a pallet sync round keeps the fixed pallet, and Shed
-        // opened again does not hand its number out.
+        // A tray preset saved on the build screen, as it publishes it.
+        var saved = new PalletTrayPreset("Large premium 96", preset.PunnetTypeId, "Premium", "Large", preset.CultivarGuid, 96);
+        Assert.True((await farm.Stream.SendAsync(new SaveATrayPresetCommand(Guid.NewGuid(), saved).Accept())).Success);
+
+        // Once the events are on the bus, a pallet sync round keeps the fixed pallet, the preset is
+        // read back, and Shed opened again does not hand its number out.
         Assert.True((await farm.Events.SyncAllNow()).Success);
+        Assert.Contains(await farm.Pallets.GetTrayPresetsAsync(), p => p.PresetName == saved.PresetName && p.Quantity == 96);
         Assert.True((await farm.PalletSync.PullAll()).Success);
         Assert.Equal(60, (await farm.Pallets.GetSinceAsync(DateTime.Today)).Single(p => p.PalletGuid == pallet.PalletGuid).Trays.Single().TrayCount);
         var reopened = await Compose(api);
