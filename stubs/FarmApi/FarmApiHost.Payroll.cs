@@ -8,7 +8,9 @@
 // (and the farm's contractors, activities, divisions and locations), filtered by the request and the farm.
 // The pay run's Generate (ProcessPayrollCommand, or ProcessSomePayslipsCommand for some employees), queued as
 // an app command, turns the week's pending pays into payslips; the STP tab's create, regenerate and update
-// commands change the submissions; the Super page's default fund command (a 008 card) sets the contractor's fund.
+// commands change the submissions, and the STP sent and response events (over the Service Bus) their status and
+// evidence; the Super page's default fund command (a 008 card) sets the contractor's fund; the Payslips page's save,
+// finalise and unfinalise change the payslip.
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -186,6 +188,74 @@ public static partial class FarmApiHost
             funds.Add(new JsonObject { ["orgCode"] = orgCode, ["contractorId"] = contractorId, ["id"] = funds.Max(f => (int)f!["id"]!) + 1, ["superFundName"] = name, ["productName"] = null, ["usi"] = usi });
             return new CommandOutcome(JsonSerializer.SerializeToNode(new SetContractorDefaultSuperFundOutcome(contractorId, usi, name), JsonSerializerOptions.Web), nameof(SetContractorDefaultSuperFundOutcome));
         };
+
+        // The Payslips page: a saved payslip takes the edited one's fields; finalising and unfinalising are
+        // PayslipYtd's own.
+        state.Appliers[nameof(SavePayslipChangesCommand)] = (command, orgCode) =>
+        {
+            var saved = command["payslip"]!.AsObject();
+            var row = PayslipRow(state, orgCode, (int)saved["payslipId"]!);
+            foreach (var (name, value) in saved) row[name] = value?.DeepClone();
+            return null;
+        };
+        state.Appliers[nameof(FinalisePayslipCommand)] = (command, orgCode) =>
+            Finalise(state, orgCode, (int)command["payslipId"]!, p => p.Apply(new FinalisePayslipCommand((Guid)command["id"]!, (int)command["payslipId"]!)));
+        state.Appliers[nameof(UnfinalisePayslipCommand)] = (command, orgCode) =>
+            Finalise(state, orgCode, (int)command["payslipId"]!, p => p.Apply(new UnfinalisePayslipCommand((Guid)command["id"]!, (int)command["payslipId"]!)));
+
+        // The Single touch's sends and their answers, as the Service Bus brings the events: StpHistory applies
+        // each to the submission, and its transmission evidence keeps it.
+        state.Appliers[nameof(StpSentEvent)] = (data, orgCode) =>
+        {
+            var sent = data.Deserialize<StpSentEvent>(JsonSerializerOptions.Web)!;
+            var stp = ApplyToStp(state, orgCode, sent.StpGuid, s => s.Apply(sent));
+            return AddEvidence(state, orgCode, stp, StpTransmissionEvidence.EvidenceType_Sent, sent.SentAt);
+        };
+        state.Appliers[nameof(StpResponseReceivedEvent)] = (data, orgCode) =>
+        {
+            var received = data.Deserialize<StpResponseReceivedEvent>(JsonSerializerOptions.Web)!;
+            var stp = ApplyToStp(state, orgCode, received.StpGuid, s => s.Apply(received));
+            return AddEvidence(state, orgCode, stp, StpTransmissionEvidence.EvidenceType_Response, received.ReceivedAt);
+        };
+    }
+
+    static JsonObject PayslipRow(FarmApiState state, string orgCode, int payslipId) =>
+        state.Seed("payslips").FirstOrDefault(p => (string?)p!["orgCode"] == orgCode && (int)p["payslipId"]! == payslipId) as JsonObject
+            ?? throw new InvalidOperationException($"Payslip {payslipId} not found.");
+
+    /// <summary>The farm's payslip read as PayslipYtd, the change applied, and its finalised flag kept.</summary>
+    static CommandOutcome? Finalise(FarmApiState state, string orgCode, int payslipId, Action<PayslipYtd> apply)
+    {
+        var row = PayslipRow(state, orgCode, payslipId);
+        var payslip = Newtonsoft.Json.JsonConvert.DeserializeObject<PayslipYtd>(row.ToJsonString(), Utils.JsonSettings)!;
+        apply(payslip);
+        row["finalised"] = payslip.Finalised;
+        return null;
+    }
+
+    /// <summary>The farm's STP submission read as StpHistory, the change applied (its own rules may refuse it), and kept.</summary>
+    static JsonObject ApplyToStp(FarmApiState state, string orgCode, Guid guid, Action<StpHistory> apply)
+    {
+        var submissions = state.Seed("stpHistory");
+        var row = submissions.FirstOrDefault(s => (string?)s!["orgCode"] == orgCode && (Guid)s["guid"]! == guid) ?? throw new InvalidOperationException($"STP {guid} not found.");
+        var stp = Newtonsoft.Json.JsonConvert.DeserializeObject<StpHistory>(row.ToJsonString(), Utils.JsonSettings)!;
+        apply(stp);
+        var changed = JsonNode.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(stp, Utils.JsonSettings))!.AsObject();
+        changed["orgCode"] = orgCode;
+        submissions[submissions.IndexOf(row)] = changed;
+        return changed;
+    }
+
+    /// <summary>The submission's status and response as it now stands, kept as its transmission evidence.</summary>
+    static CommandOutcome? AddEvidence(FarmApiState state, string orgCode, JsonObject stp, string evidenceType, DateTimeOffset occurredAt)
+    {
+        var evidence = state.Seed("stpEvidence");
+        evidence.Add(new JsonObject
+        {
+            ["orgCode"] = orgCode, ["id"] = evidence.Max(e => (int?)e!["id"]) + 1 ?? 1, ["evidenceGuid"] = Guid.NewGuid(), ["stpGuid"] = stp["guid"]!.DeepClone(), ["evidenceType"] = evidenceType,
+            ["status"] = stp["status"]?.DeepClone(), ["occurredAt"] = occurredAt, ["response"] = stp["response"]?.DeepClone(), ["acceptedBy"] = stp["acceptedBy"]?.DeepClone(), ["username"] = null, ["stationName"] = null
+        });
+        return null;
     }
 
     /// <summary>
@@ -195,14 +265,8 @@ public static partial class FarmApiHost
     static CommandOutcome? Regenerate(FarmApiState state, JsonObject command, string orgCode, DateTimeOffset? updatedAt)
     {
         var guid = (Guid)command["stpGuid"]!;
-        var submissions = state.Seed("stpHistory");
-        var row = submissions.FirstOrDefault(s => (string?)s!["orgCode"] == orgCode && (Guid)s["guid"]! == guid) ?? throw new InvalidOperationException($"STP {guid} not found.");
-        var stp = Newtonsoft.Json.JsonConvert.DeserializeObject<StpHistory>(row.ToJsonString(), Utils.JsonSettings)!;
-        stp.Apply(new StpRegeneratedEvent(Guid.NewGuid(), guid, DateTimeOffset.Now), (string?)command["payload"]);
-        var regenerated = JsonNode.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(stp, Utils.JsonSettings))!.AsObject();
-        regenerated["orgCode"] = orgCode;
+        var regenerated = ApplyToStp(state, orgCode, guid, stp => stp.Apply(new StpRegeneratedEvent(Guid.NewGuid(), guid, DateTimeOffset.Now), (string?)command["payload"]));
         if (updatedAt is DateTimeOffset at) regenerated["eventDate"] = at.DateTime;
-        submissions[submissions.IndexOf(row)] = regenerated;
         return null;
     }
 

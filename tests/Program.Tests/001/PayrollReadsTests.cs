@@ -125,4 +125,25 @@ public class PayrollReadsTests
         Assert.Equal(("AustralianSuper", "STA0100AU"), ((await new SuperWebQuery(api.Client).GetDefaultSuperFund(8)).SuperFundName, (await new SuperWebQuery(api.Client).GetDefaultSuperFund(8)).USI));
         Assert.False((await commander.Post(new SetContractorDefaultSuperFundCommand(Guid.NewGuid(), 8, "NOPE0000AU"))).Success);
     }
+
+    [Fact]
+    public async Task PayslipEditsAndFinalisingReadBackAfterAReload()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        var payslips = new PayslipWebQuery(api.Client);
+        async Task<PayslipYtd> Reload(int id) => Assert.Single((await payslips.GetPayslipYtds(new DateTime(2026, 1, 1), new DateTime(2026, 1, 31))).Result, p => p.PayslipId == id);
+
+        Assert.True((await stream.SendAsync(new UnfinalisePayslipCommand(Guid.NewGuid(), 1003))).Success);
+        var open = await Reload(1003);
+        Assert.False(open.Finalised);
+        var edited = new Payslip(open.PayslipId, open.CreatedAt, open.EmployeeId, open.ContractorId, open.RecruiterId, false, open.PayPeriodStart, open.PayPeriodEnd, open.PaymentDate,
+            "Bonus added", open.SuperFund, open.SuperMemberNumber, open.EmployeeName, open.TaxType, open.EmploymentBasisCode, open.ClassificationLevel,
+            [.. open.PayslipItems, new PayslipItem(0, open.PayslipId, (int)PayslipItemTypes.HourlyWage, null, "Bonus", null, null, 50m, null, null, null, null)]);
+        Assert.True((await stream.SendAsync(new SavePayslipChangesCommand(Guid.NewGuid(), edited))).Success);
+        Assert.True((await stream.SendAsync(new FinalisePayslipCommand(Guid.NewGuid(), 1003))).Success);
+        var saved = await Reload(1003);
+        Assert.Equal(("Bonus added", true, open.GrossPayAmount + 50m), (saved.Notes, saved.Finalised, saved.GrossPayAmount));
+    }
 }
