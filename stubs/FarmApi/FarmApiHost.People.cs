@@ -7,9 +7,12 @@
 // cohorts, candidates and previews. Each answers from seed/people.json and the shared seed (the
 // employee summaries, contractors, employments and activities), for the farm the path names, in the
 // shape its caller reads. It also applies the commands these pages read back: a Fast ID's local
-// employee, the group fixes and super fund changes, the workspace's queued employment changes, Host
-// and Home allocations, Host identity corrections and links, its conditions comparison and
-// reconciliation, and the repair of a linked Host's employment and pay.
+// employee, its worker and Host placement, the group fixes and super fund changes, the workspace's
+// queued employment changes, Host and Home allocations, Host identity corrections and links, its
+// conditions comparison and reconciliation, and the repair of a linked Host's employment and pay;
+// the employee editor's save, deactivation and activation, Express's new employee, the contractors,
+// dongas and their occupancy, leave zeros, pay rates, employee accounts, each change of the
+// Employment tab and the employment timeline group's repairs (planned by 006's timeline planner).
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -324,6 +327,7 @@ public static partial class FarmApiHost
         });
 
         MapPeopleAppliers(state);
+        MapPeopleRecordAppliers(state);
     }
 
     // --- Commands these pages read back ---
@@ -485,10 +489,7 @@ public static partial class FarmApiHost
                 if (HostEmployee(state, host, home) is { } hosted) return Item(item.HomeEmployeeId, item.DisplayName, true, true, $"Already employee {Id(hosted)} at {OrgName(state, host)}.");
                 if (Contractors(state, host).FirstOrDefault(c => (int)c["contractorId"]! == item.HostContractorId && (int?)c["employerId"] == item.ExpectedEmployerId) is not { } contractor)
                     return Item(item.HomeEmployeeId, item.DisplayName, false, false, $"{OrgName(state, host)} has no contractor {item.HostContractorId} of this employer.");
-                var id = NewEmployee(state, host, home, item.HostContractorId, false);
-                Employ(state, host, id, item.HostContractorId, item.ExpectedEmployerId, start, PayAt(state, org, Id(home), start) ?? RecordPay(home));
-                AddWorkplace(state, item.ExpectedWorkerId, item.ExpectedEmployerId, org, Id(home), Name(home));
-                AddWorkplace(state, item.ExpectedWorkerId, item.ExpectedEmployerId, host, id, Name(home));
+                var id = Place(state, org, home, host, item.HostContractorId, item.ExpectedEmployerId, start);
                 return Item(item.HomeEmployeeId, item.DisplayName, true, false, $"Employee {id} at {OrgName(state, host)} under {contractor["contractorName"]} from {start:d MMM yyyy}.");
             }));
         };
@@ -571,7 +572,7 @@ public static partial class FarmApiHost
             foreach (var (farm, e) in employees.Where(x => x.Employee is not null).ToArray())
                 foreach (var start in Periods(state, farm, Id(e!)).Where(p => (int?)p["employerId"] == command.ExpectedEmployerId).Select(p => ((DateTime)p["startDate"]!).Date).ToArray())
                     if (!Transitions(state, farm, Id(e!)).Any(t => ((DateTime)t["effectiveDate"]!).Date == start))
-                        AddTransition(state, farm, Id(e!), start, PayAt(state, farm, Id(e!), start) ?? Transitions(state, farm, Id(e!)).Where(t => (DateTime)t["effectiveDate"]! > start).Select(Pay).FirstOrDefault() ?? RecordPay(e!));
+                        AddTransition(state, farm, Id(e!), start, PayFor(state, farm, e!, start));
             return null;
         };
 
@@ -602,6 +603,387 @@ public static partial class FarmApiHost
             }
             return null;
         };
+    }
+
+    // --- The People screens' own records: employees, contractors, dongas, leave, pay, accounts and employment ---
+    static void MapPeopleRecordAppliers(FarmApiState state)
+    {
+        // The employee editor's save (the record's fields as edited), deactivate and activate (an event), and
+        // Express's new employee; the employee list reads them through the employee sync.
+        state.Appliers[nameof(UpdateEmployeeDtoCommand)] = (data, org) =>
+        {
+            var saved = data["employee"]!.AsObject();
+            var employee = EmployeeRow(state, org, (int)saved["employeeId"]!);
+            foreach (var (name, value) in saved.Where(f => employee.ContainsKey(f.Key) && f.Key != "orgCode")) employee[name] = value?.DeepClone();
+            employee["modified"] = DateTimeOffset.Now;
+            return Listed(state, org, employee);
+        };
+        state.Appliers[nameof(DeactivateEmployeeCommand)] = (data, org) => SetActive(state, org, (int)data["employeeId"]!, false);
+        state.Appliers[nameof(EmployeeActivatedEvent)] = (data, org) => SetActive(state, org, (int)data["employeeId"]!, true);
+        state.Appliers[nameof(CreateExpressEmployeeCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<CreateExpressEmployeeCommand>(JsonSerializerOptions.Web)!;
+            NewEmployee(state, org, new JsonObject { ["firstName"] = command.FirstName, ["lastName"] = command.LastName, ["knownAs"] = command.KnownAs ?? "", ["dateOfBirth"] = command.DateOfBirth,
+                ["passportNumber"] = command.PassportNumber, ["recruiterId"] = command.RecruiterId, ["notes"] = "" }, command.ContractorId, true, "express");
+            return null;
+        };
+
+        // The Contractors page (001's contractor list): a new one numbered after the farm's last, an edit
+        // taking the contractor's fields, and STP enabled with a BMS id; the people pages' list follows.
+        state.Appliers[nameof(Yummy.Contractors.AddContractorCommand)] = (data, org) =>
+        {
+            var contractor = data["contractor"]!.DeepClone().AsObject();
+            (contractor["id"], contractor["createdAt"], contractor["orgCode"]) = (FarmContractors(state, org).Max(c => (int?)c!["id"]) + 1 ?? 1, DateTimeOffset.Now, org);
+            FarmContractors(state, org).Add(contractor);
+            return Mirror(state, org, contractor);
+        };
+        state.Appliers[nameof(Yummy.Contractors.UpdateContractorCommand)] = (data, org) =>
+        {
+            var saved = data["contractor"]!.AsObject();
+            var contractor = FarmContractor(state, org, (int)saved["id"]!);
+            foreach (var (name, value) in saved) contractor[name] = value?.DeepClone();
+            return Mirror(state, org, contractor);
+        };
+        state.Appliers[nameof(Yummy.Contractors.EnableEmployerSTPCommand)] = (data, org) =>
+        {
+            var contractor = FarmContractor(state, org, (int)data["employerId"]!);
+            (contractor["stpEnabled"], contractor["bmsIdMask"]) = (true, contractor["bmsIdMask"]?.DeepClone() ?? Guid.NewGuid());
+            return null;
+        };
+
+        // Dongas and their occupancy: a new one (id 0 or -1) numbered after the farm's last; a returned key
+        // ends the stay.
+        state.Appliers[nameof(DongaAddOrUpdateCommand)] = (data, org) => Upsert(state, "dongas", org, "dongaId", data["donga"]!.DeepClone().AsObject());
+        state.Appliers[nameof(DongaOccupancyAddOrUpdateCommand)] = (data, org) =>
+        {
+            var record = data["record"]!.DeepClone().AsObject();
+            record["employeeId"] = record["personId"]?.DeepClone();
+            record.Remove("personId");
+            return Upsert(state, "dongaOccupancy", org, "recordId", record);
+        };
+        state.Appliers[nameof(ReturnKeyAndUnassignFromDongaCommand)] = (data, org) =>
+        {
+            var stay = Rows(state, "dongaOccupancy", org).FirstOrDefault(o => (int)o["recordId"]! == (int)data["occupancyId"]!) ?? throw new ArgumentException($"Occupancy {data["occupancyId"]} not found.");
+            (stay["keyReturnedOn"], stay["unassignedAt"]) = (data["keyReturnedOn"]?.DeepClone(), data["keyReturnedOn"]?.DeepClone());
+            return null;
+        };
+
+        // Leave: each balance (of the entitlement named, or all) as of the date taken to zero by a zero record
+        // (one with no payslip); the last zero deleted again.
+        state.Appliers[nameof(ZeroEmployeeEntitlementsCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<ZeroEmployeeEntitlementsCommand>(JsonSerializerOptions.Web)!;
+            var asOf = command.AsOfDate.Date;
+            foreach (var balance in Accruals(state, org, command.EmployeeId).Where(a => a.AccrualDate <= asOf && (command.EntitlementTypeId is null || a.EntitlementTypeId == command.EntitlementTypeId))
+                .GroupBy(a => (a.ContractorId, a.EntitlementTypeId)).Where(g => g.Sum(a => a.Quantity) != 0).ToArray())
+                state.Seed("payeeAccruals").Add(new JsonObject
+                {
+                    ["orgCode"] = org, ["id"] = Rows(state, "payeeAccruals", org).Max(a => (int?)a["id"]) + 1 ?? 1, ["payslipId"] = null, ["employeeId"] = command.EmployeeId, ["contractorId"] = balance.Key.ContractorId,
+                    ["workDate"] = asOf, ["accrualDate"] = asOf, ["entitlementTypeId"] = balance.Key.EntitlementTypeId, ["description"] = $"{EntitlementType.GetEntitlements().First(t => t.Id == balance.Key.EntitlementTypeId).Description} zeroed",
+                    ["quantity"] = -balance.Sum(a => a.Quantity), ["rate"] = null, ["activityId"] = null, ["locationId"] = null, ["createdAt"] = DateTimeOffset.Now
+                });
+            return null;
+        };
+        state.Appliers[nameof(DeleteLastEmployeeEntitlementZeroCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<DeleteLastEmployeeEntitlementZeroCommand>(JsonSerializerOptions.Web)!;
+            state.Seed("payeeAccruals").Remove(Rows(state, "payeeAccruals", org).FirstOrDefault(a => (int)a["id"]! == command.AccrualId && Id(a) == command.EmployeeId && a["payslipId"] is null
+                && (int)a["contractorId"]! == command.ContractorId && (int)a["entitlementTypeId"]! == command.EntitlementTypeId) ?? throw new InvalidOperationException($"Accrual {command.AccrualId} is not a zero of this entitlement."));
+            return null;
+        };
+
+        // Pay rates: the level, basis or configured rate of each employee from the date, as the planner
+        // schedules conditions.
+        state.Appliers[nameof(SetEmployeeLevelCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<SetEmployeeLevelCommand>(JsonSerializerOptions.Web)!;
+            return SchedulePay(state, org, command.EmployeeIds, command.EffectiveDate, pay => pay with { ClassificationLevel = command.ClassificationLevel });
+        };
+        state.Appliers[nameof(SetEmployeeBasisCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<SetEmployeeBasisCommand>(JsonSerializerOptions.Web)!;
+            return SchedulePay(state, org, command.EmployeeIds, command.EffectiveDate, pay => pay with { EmploymentBasis = command.Basis });
+        };
+        state.Appliers[nameof(ClearCustomRateCommand)] = (data, org) =>
+        {
+            var command = data.Deserialize<ClearCustomRateCommand>(JsonSerializerOptions.Web)!;
+            return SchedulePay(state, org, command.EmployeeIds, command.AsOfDate, pay => pay with { HourlyRateBase = null });
+        };
+
+        // Employee accounts: opened (numbered after the farm's last), adjusted, closed and deleted.
+        state.Appliers[nameof(OpenEmployeeAccountCommand)] = (data, org) =>
+        {
+            var account = data["account"]!.DeepClone().AsObject();
+            (account["accountId"], account["modifiedAt"]) = (null, DateTimeOffset.Now);
+            return Upsert(state, "employeeAccounts", org, "accountId", account);
+        };
+        state.Appliers[nameof(AdjustEmployeeAccountCommand)] = (data, org) =>
+        {
+            var account = Account(state, org, data);
+            foreach (var name in new[] { "openingDate", "startingBalance", "autoRepayment", "payslipDescription", "closingDate" }) account[name] = data[name]?.DeepClone();
+            account["modifiedAt"] = DateTimeOffset.Now;
+            return null;
+        };
+        state.Appliers[nameof(CloseEmployeeAccountCommand)] = (data, org) =>
+        {
+            var account = Account(state, org, data);
+            (account["closingDate"], account["isClosed"], account["modifiedAt"]) = (data["effectiveDate"]?.DeepClone(), true, DateTimeOffset.Now);
+            return null;
+        };
+        state.Appliers[nameof(DeleteEmployeeAccountCommand)] = (data, org) =>
+        {
+            state.Seed("employeeAccounts").Remove(Account(state, org, data));
+            return null;
+        };
+
+        // The editor's Employment tab: each change planned by 006's EmploymentTimelinePlanner on the employee's
+        // employment and pay, refused with the plan's reasons.
+        var planner = new EmploymentTimelinePlanner();
+        EmploymentPaySetup Setup(JsonObject c) => new((string)c["taxType"]!, (string)c["employmentBasis"]!, (string)c["classificationLevel"]!, (decimal?)c["hourlyRateBase"]);
+        int EmployeeOf(JsonObject c) => (int)c["employeeId"]!;
+        int? EmployerOfCommand(JsonObject c, string org) => EmployerOf(state, org, (int)c["contractorId"]!);
+        void Plan<T>(Func<JsonObject, string, EmploymentTimelineState, EmploymentTimelinePlan> plan) =>
+            state.Appliers[typeof(T).Name] = (c, org) => Keep(state, org, EmployeeOf(c), plan(c, org, Timeline(state, org, EmployeeOf(c))));
+        Plan<BeginEmploymentCommand>((c, org, s) => planner.PlanBeginSubsequentEmployment(s, new(EmployeeOf(c), (int)c["contractorId"]!, EmployerOfCommand(c, org), (DateTime)c["startDate"]!, null), Setup(c)));
+        Plan<TerminateEmploymentCommand>((c, org, s) => planner.PlanTerminateEmployment(s, EmployeeOf(c), EmployerOfCommand(c, org), (DateTime)c["startDate"]!, (DateTime)c["terminationDate"]!));
+        Plan<ChangeEmploymentStartDateCommand>((c, org, s) => planner.PlanChangeEmploymentStart(s, EmployeeOf(c), EmployerOfCommand(c, org), (DateTime)c["oldStartDate"]!, (DateTime)c["newStartDate"]!));
+        Plan<CorrectEmploymentAssignmentCommand>((c, org, s) => planner.PlanCorrectEmploymentAssignment(s, EmployeeOf(c), (int)c["oldContractorId"]!, (int)c["newContractorId"]!,
+            EmployerOf(state, org, (int)c["newContractorId"]!), (DateTime)c["startDate"]!));
+        Plan<DeleteEmploymentRecordCommand>((c, org, s) => planner.PlanRemoveErroneousEmployment(s, EmployeeOf(c), (int)c["contractorId"]!, (DateTime)c["startDate"]!));
+        Plan<ScheduleEmploymentPaySetupCommand>((c, org, s) => planner.PlanSchedulePaySetup(s, EmployeeOf(c), EmployerAt(s, EmployeeOf(c), (DateTime)c["effectiveDate"]!), (DateTime)c["effectiveDate"]!, Setup(c)));
+        Plan<CorrectEmploymentPaySetupCommand>((c, org, s) => planner.PlanSchedulePaySetup(s, EmployeeOf(c), EmployerAt(s, EmployeeOf(c), (DateTime)c["effectiveDate"]!), (DateTime)c["effectiveDate"]!, Setup(c)));
+        Plan<MoveEmploymentPayTransitionCommand>((c, org, s) => planner.PlanMovePayTransition(s, EmployeeOf(c), EmployerAt(s, EmployeeOf(c), (DateTime)c["oldEffectiveDate"]!), (DateTime)c["oldEffectiveDate"]!, (DateTime)c["newEffectiveDate"]!));
+        Plan<RemoveEmploymentPayTransitionCommand>((c, org, s) => planner.PlanRemovePayTransition(s, EmployeeOf(c), EmployerAt(s, EmployeeOf(c), (DateTime)c["effectiveDate"]!), (DateTime)c["effectiveDate"]!));
+        Plan<UseConfiguredEmploymentRateCommand>((c, org, s) => planner.PlanSchedulePaySetup(s, EmployeeOf(c), EmployerAt(s, EmployeeOf(c), (DateTime)c["effectiveDate"]!), (DateTime)c["effectiveDate"]!,
+            (PayAt(state, org, EmployeeOf(c), (DateTime)c["effectiveDate"]!) ?? throw new InvalidOperationException("No conditions are in force on that date.")) with { HourlyRateBase = null }));
+        Plan<RepairInitialEmploymentPayAnchorCommand>((c, org, s) => planner.PlanRepairInitialPayAnchor(s, EmployeeOf(c), EmployerOfCommand(c, org), (DateTime)c["employmentStartDate"]!));
+        Plan<InitializeEmploymentPayAnchorCommand>((c, org, s) => planner.PlanInitializePayAnchor(s, EmployeeOf(c), EmployerOfCommand(c, org), (DateTime)c["employmentStartDate"]!,
+            PayFor(state, org, EmployeeRow(state, org, EmployeeOf(c)), (DateTime)c["employmentStartDate"]!)));
+        Plan<MaterializeLegacyEmploymentCommand>((c, org, s) => Assess(state, org, EmployeeRow(state, org, EmployeeOf(c))) is { Proposal: { Kind: EmploymentTimelineRepairKind.MaterializeLegacyEmployment } proposal }
+            ? PlanRepair(planner, state, org, s, proposal) : throw new InvalidOperationException("The employee's legacy employment cannot be made safely; review the history."));
+        Plan<AdjustEmploymentStartAndPaySetupCommand>((c, org, s) => planner.PlanAdjustEmploymentStartAndPaySetup(s, EmployeeOf(c), EmployerOfCommand(c, org), (DateTime)c["oldStartDate"]!, (DateTime)c["newStartDate"]!, Setup(c)));
+        Plan<ExtendEmploymentAndSetPaySetupCommand>((c, org, s) => planner.PlanExtendEmploymentAndPaySetup(s, EmployeeOf(c), EmployerOfCommand(c, org), (DateTime)c["employmentStartDate"]!,
+            (DateTime)c["newTerminationDate"]!, (DateTime)c["payEffectiveDate"]!, Setup(c)));
+
+        // The employment timeline group's repair: each employee's repair as the planner now proposes it, when
+        // it is still the one the group offered.
+        state.Appliers[nameof(RepairLocalEmploymentTimelinesCommand)] = (body, org) =>
+            Outcome(Repairs(body.Deserialize<RepairLocalEmploymentTimelinesCommand>(TalredexJsonSerializer.Options)!.Employees.Select(item =>
+            {
+                if (People(state, org).FirstOrDefault(e => Id(e) == item.EmployeeId) is not { } employee) return (item, false, "Employee not found.");
+                var assessment = Assess(state, org, employee);
+                if (assessment.Proposal is not { } proposal) return (item, false, assessment.ReviewReason ?? "Nothing to repair.");
+                if (RepairAction(proposal.Kind) != item.Action || proposal.ContractorId != item.ExpectedContractorId || proposal.EmploymentStartDate != item.ExpectedStartDate.Date)
+                    return (item, false, "The employment changed since it was scanned; scan again.");
+                Keep(state, org, item.EmployeeId, PlanRepair(planner, state, org, Timeline(state, org, item.EmployeeId), proposal));
+                return (item, true, proposal.Summary);
+            })));
+
+        // Fast IDs and worker ops: an employee under an employer made a worker, so the ID card can print; a
+        // worker placed on a Host under its contractor of the same employer.
+        state.Appliers[nameof(UpgradeToWorkerCommand)] = (body, org) =>
+        {
+            var command = body.Deserialize<UpgradeToWorkerCommand>(TalredexJsonSerializer.Options)!;
+            var readiness = IntakeReadiness(state, org, command.EmployeeId, null, null) ?? throw new ArgumentException($"Employee {command.EmployeeId} not found.");
+            if (readiness.Code == WorkerIntakeOutcomeCode.IdentityCorrectionRequired)
+                return Outcome(new WorkerIntakeCommandOutcome(readiness.Code, readiness.Severity, readiness.Message, readiness.NextActions, [], [], [], readiness.BlockingReasons, null, command.EmployeeId, null, org, null, readiness.EmployerId, false));
+            var employee = EmployeeRow(state, org, command.EmployeeId);
+            var employerId = readiness.EmployerId ?? throw new ArgumentException($"{Name(employee)} is under no employer, so needs no worker.");
+            var workerId = (long?)employee["workerId"] ?? NewWorkerId(state);
+            employee["workerId"] = workerId;
+            AddWorkplace(state, workerId, employerId, org, command.EmployeeId, Name(employee));
+            return Outcome(new WorkerIntakeCommandOutcome(WorkerIntakeOutcomeCode.WorkerCreated, WorkerIntakeSeverity.Success, $"{Name(employee)} is worker {workerId}; the ID card can be printed.",
+                [WorkerIntakeNextActionCode.PrintIdCard], [], [], [], [], workerId, command.EmployeeId, null, org, null, employerId, true));
+        };
+        state.Appliers[nameof(PlaceEmployeeOnHost)] = (body, org) =>
+        {
+            var command = body.Deserialize<PlaceEmployeeOnHost>(TalredexJsonSerializer.Options)!;
+            var home = EmployeeRow(state, command.HomeOrgCode, command.HomeEmployeeId);
+            if ((long?)home["workerId"] != command.WorkerId) throw new InvalidOperationException("The worker changed since it was read; reload.");
+            var hosted = HostEmployee(state, command.HostOrgCode, home);
+            if (hosted is null && !HostOptions(state, command.HostOrgCode, command.EmployerId).Any(o => o.LocalContractorId == command.HostContractorId))
+                throw new ArgumentException($"{OrgName(state, command.HostOrgCode)} has no contractor {command.HostContractorId} of this employer.");
+            var hostId = hosted is null ? Place(state, command.HomeOrgCode, home, command.HostOrgCode, command.HostContractorId, command.EmployerId, (command.RequestedHostEmploymentStartDate ?? DateTime.Today).Date) : Id(hosted);
+            return Outcome(new WorkerIntakeCommandOutcome(hosted is null ? WorkerIntakeOutcomeCode.ExistingWorkerLinked : WorkerIntakeOutcomeCode.NoActionRequired, WorkerIntakeSeverity.Success,
+                hosted is null ? $"{Name(home)} is employee {hostId} at {OrgName(state, command.HostOrgCode)}." : $"Already employee {hostId} at {OrgName(state, command.HostOrgCode)}.",
+                [], [], [], [], [], command.WorkerId, command.HomeEmployeeId, hostId, command.HomeOrgCode, command.HostOrgCode, command.EmployerId, true));
+        };
+    }
+
+    static JsonObject EmployeeRow(FarmApiState state, string org, int id) => People(state, org).FirstOrDefault(e => Id(e) == id) as JsonObject ?? throw new ArgumentException($"Employee {id} not found.");
+
+    /// <summary>The employee's row in the employee list (its summary) made the same as the record, changed now.</summary>
+    static CommandOutcome? Listed(FarmApiState state, string org, JsonNode employee)
+    {
+        var summary = state.Seed("employeeSummaries").FirstOrDefault(e => Id(e!) == Id(employee) && ((string?)e!["orgCode"] is null || Same(e["orgCode"], org))) as JsonObject;
+        if (summary is null) state.Seed("employeeSummaries").Add(summary = new JsonObject { ["employeeId"] = Id(employee), ["orgCode"] = org });
+        foreach (var name in new[] { "firstName", "lastName", "knownAs", "isActive", "contractorId" }) summary[name] = employee[name]?.DeepClone();
+        summary["modifiedAt"] = DateTimeOffset.Now;
+        return null;
+    }
+
+    static CommandOutcome? SetActive(FarmApiState state, string org, int id, bool active)
+    {
+        var employee = EmployeeRow(state, org, id);
+        (employee["isActive"], employee["modified"]) = (active, DateTimeOffset.Now);
+        return Listed(state, org, employee);
+    }
+
+    /// <summary>The farm's contractors as 001 reads them (the Contractors page).</summary>
+    static JsonArray FarmContractors(FarmApiState state, string org) =>
+        state.SeedObject("farmContractors")[org] as JsonArray ?? (JsonArray)(state.SeedObject("farmContractors")[org] = new JsonArray());
+
+    static JsonObject FarmContractor(FarmApiState state, string org, int id) =>
+        FarmContractors(state, org).FirstOrDefault(c => (int)c!["id"]! == id) as JsonObject ?? throw new ArgumentException($"Contractor {id} not found.");
+
+    /// <summary>The contractor's name, business, employer and archiving in the people pages' list of the farm's contractors.</summary>
+    static CommandOutcome? Mirror(FarmApiState state, string org, JsonObject contractor)
+    {
+        if (state.SeedObject("contractors")[org] is not JsonArray list) state.SeedObject("contractors")[org] = list = [];
+        if (list.FirstOrDefault(c => (int)c!["contractorId"]! == (int)contractor["id"]!) is not JsonObject row)
+            list.Add(row = new JsonObject { ["contractorId"] = (int)contractor["id"]!, ["createdAt"] = contractor["createdAt"]?.DeepClone(), ["creator"] = contractor["creator"]?.DeepClone() });
+        foreach (var name in new[] { "employerId", "contractorName", "businessName", "archived" }) row[name] = contractor[name]?.DeepClone();
+        return null;
+    }
+
+    /// <summary>Replaces the farm's row of the same id, or adds it numbered after the farm's last.</summary>
+    static CommandOutcome? Upsert(FarmApiState state, string name, string org, string idName, JsonObject row)
+    {
+        row["orgCode"] = org;
+        var rows = state.Seed(name);
+        if (Rows(state, name, org).FirstOrDefault(r => (int?)r[idName] == (int?)row[idName]) is { } old) rows[rows.IndexOf(old)] = row;
+        else
+        {
+            row[idName] = Rows(state, name, org).Max(r => (int?)r[idName]) + 1 ?? 1;
+            rows.Add(row);
+        }
+        return null;
+    }
+
+    static JsonObject Account(FarmApiState state, string org, JsonObject command) =>
+        Rows(state, "employeeAccounts", org).FirstOrDefault(a => (int)a["accountId"]! == (int)command["accountId"]!) as JsonObject ?? throw new ArgumentException($"Account {command["accountId"]} not found.");
+
+    /// <summary>The employee's employment and pay as 006's timeline planner reads them.</summary>
+    static EmploymentTimelineState Timeline(FarmApiState state, string org, int id) => new(
+        Periods(state, org, id).Select(p => new EmploymentTimelinePeriod(id, (int)p["contractorId"]!, (int?)p["employerId"], (DateTime)p["startDate"]!, (DateTime?)p["terminationDate"])).ToArray(),
+        Transitions(state, org, id).Select(t => new EmploymentPayTransition(id, (DateTime)t["effectiveDate"]!, Pay(t))).ToArray());
+
+    /// <summary>The planned employment and pay kept as the employee's, and the employee under the contractor of the latest; a refused plan fails with its reasons.</summary>
+    static CommandOutcome? Keep(FarmApiState state, string org, int id, EmploymentTimelinePlan plan)
+    {
+        Checked(plan);
+        foreach (var row in Periods(state, org, id).ToArray()) state.Seed("employmentPeriods").Remove(row);
+        foreach (var row in Transitions(state, org, id).ToArray()) state.Seed("employmentPayTransitions").Remove(row);
+        foreach (var p in plan.Proposed.Periods.Where(p => p.EmployeeId == id))
+            state.Seed("employmentPeriods").Add(new JsonObject { ["orgCode"] = org, ["employeeId"] = id, ["contractorId"] = p.ContractorId, ["employerId"] = p.EmployerId, ["startDate"] = p.StartDate, ["terminationDate"] = p.TerminationDate });
+        foreach (var t in plan.Proposed.PayTransitions.Where(t => t.EmployeeId == id)) AddTransition(state, org, id, t.EffectiveDate, t.Setup);
+        if (plan.Proposed.Periods.Where(p => p.EmployeeId == id).MaxBy(p => p.StartDate) is { } latest && (int)EmployeeRow(state, org, id)["contractorId"]! != latest.ContractorId)
+        {
+            EmployeeRow(state, org, id)["contractorId"] = latest.ContractorId;
+            Listed(state, org, EmployeeRow(state, org, id));
+        }
+        return null;
+    }
+
+    static EmploymentTimelinePlan Checked(EmploymentTimelinePlan plan) =>
+        plan.Success ? plan : throw new InvalidOperationException(string.Join(" ", plan.Issues.Where(i => i.Severity == EmploymentTimelineIssueSeverity.Error).Select(i => i.Message)));
+
+    /// <summary>The employer of the employment in force on the date.</summary>
+    static int? EmployerAt(EmploymentTimelineState timeline, int id, DateTime date) => timeline.Periods.LastOrDefault(p => p.EmployeeId == id && p.Contains(date.Date))?.EmployerId;
+
+    /// <summary>Each employee's conditions from the date, changed as asked, scheduled by the planner; none is kept unless all can be.</summary>
+    static CommandOutcome? SchedulePay(FarmApiState state, string org, int[] ids, DateTime date, Func<EmploymentPaySetup, EmploymentPaySetup> change)
+    {
+        var planner = new EmploymentTimelinePlanner();
+        var plans = ids.Select(id => (Id: id, Plan: Checked(planner.PlanSchedulePaySetup(Timeline(state, org, id), id, EmployerAt(Timeline(state, org, id), id, date), date,
+            change(PayAt(state, org, id, date) ?? throw new InvalidOperationException($"Employee {id} has no conditions on {date:d MMM yyyy}.")))))).ToArray();
+        foreach (var (id, plan) in plans) Keep(state, org, id, plan);
+        return null;
+    }
+
+    /// <summary>The conditions an employment starting on the date takes: those in force then, the next ones, or the employee record's.</summary>
+    static EmploymentPaySetup PayFor(FarmApiState state, string org, JsonNode e, DateTime start) =>
+        PayAt(state, org, Id(e), start) ?? Transitions(state, org, Id(e)).Where(t => (DateTime)t["effectiveDate"]! > start).Select(Pay).FirstOrDefault() ?? RecordPay(e);
+
+    /// <summary>The planner's assessment of the employee's timeline against the days worked (the legacy start being the first of them).</summary>
+    static EmploymentTimelineRepairAssessment Assess(FarmApiState state, string org, JsonNode e) =>
+        new EmploymentTimelinePlanner().AssessRepairs(Timeline(state, org, Id(e)), new EmploymentTimelineRepairContext(Id(e), (int)e["contractorId"]!, EmployerOf(state, org, (int)e["contractorId"]!),
+            WorkDays(state, org, Id(e)).Select(Day).Cast<DateTime?>().FirstOrDefault() ?? Created(e).Date, null,
+            WorkDays(state, org, Id(e)).Select(d => new EmploymentTimelineWorkDay(Day(d), (int)d["contractorId"]!, EmployerOf(state, org, (int)d["contractorId"]!))).ToArray()));
+
+    /// <summary>The planner's plan for its own repair proposal.</summary>
+    static EmploymentTimelinePlan PlanRepair(EmploymentTimelinePlanner planner, FarmApiState state, string org, EmploymentTimelineState timeline, EmploymentTimelineRepairProposal proposal)
+    {
+        var (id, employer, start) = (proposal.EmployeeId, proposal.EmployerId, proposal.EmploymentStartDate);
+        return proposal.Kind switch
+        {
+            EmploymentTimelineRepairKind.MaterializeLegacyEmployment => planner.PlanStartEmployment(timeline, new(id, proposal.ContractorId, employer, start, proposal.TargetDate), PayFor(state, org, EmployeeRow(state, org, id), start)),
+            EmploymentTimelineRepairKind.InitializePayAnchor => planner.PlanInitializePayAnchor(timeline, id, employer, start, PayFor(state, org, EmployeeRow(state, org, id), start)),
+            EmploymentTimelineRepairKind.RepairInitialPayAnchor => planner.PlanRepairInitialPayAnchor(timeline, id, employer, start),
+            EmploymentTimelineRepairKind.ExpandEmploymentToRecordedWork => planner.PlanAdjustEmploymentStartAndPaySetup(timeline, id, employer, start, proposal.TargetDate!.Value, PayFor(state, org, EmployeeRow(state, org, id), start)),
+            EmploymentTimelineRepairKind.ExtendEmploymentToRecordedWork => planner.PlanTerminateEmployment(timeline, id, employer, start, proposal.TargetDate!.Value),
+            _ => planner.PlanRemovePayTransition(timeline, id, employer, proposal.TargetDate ?? start)
+        };
+    }
+
+    /// <summary>The local repair the timeline group offers for the planner's proposal.</summary>
+    static LocalEmploymentRepairAction RepairAction(EmploymentTimelineRepairKind? kind) => kind switch
+    {
+        EmploymentTimelineRepairKind.MaterializeLegacyEmployment => LocalEmploymentRepairAction.MaterializeLegacyEmployment,
+        EmploymentTimelineRepairKind.InitializePayAnchor => LocalEmploymentRepairAction.InitializePayAnchor,
+        EmploymentTimelineRepairKind.RepairInitialPayAnchor => LocalEmploymentRepairAction.RepairInitialPayAnchor,
+        EmploymentTimelineRepairKind.ExpandEmploymentToRecordedWork => LocalEmploymentRepairAction.ExpandEmploymentToRecordedWork,
+        EmploymentTimelineRepairKind.ExtendEmploymentToRecordedWork => LocalEmploymentRepairAction.ExtendEmploymentToRecordedWork,
+        EmploymentTimelineRepairKind.RemoveRedundantPayTransition => LocalEmploymentRepairAction.RemoveRedundantPayTransition,
+        _ => LocalEmploymentRepairAction.None
+    };
+
+    static RepairLocalEmploymentTimelinesResult Repairs(IEnumerable<(LocalEmploymentRepairItem Item, bool Success, string Message)> results)
+    {
+        var items = results.Select(r => new RepairLocalEmploymentTimelineResultItem(r.Item.EmployeeId, r.Item.DisplayName, r.Success, false, r.Message)).ToList();
+        return new(items.Count(i => i.Success), 0, items.Count(i => !i.Success), items);
+    }
+
+    /// <summary>The host farm's contractors of the employer, each one the employee may be placed under.</summary>
+    static HostContractorOption[] HostOptions(FarmApiState state, string host, int? employerId) =>
+        Contractors(state, host).Where(c => (int?)c["employerId"] == employerId && employerId is not null).Select(c => new HostContractorOption(host, (int)c["contractorId"]!, employerId,
+            (string)c["contractorName"]!, (string?)c["businessName"], (string?)c["abn"], (bool?)c["archived"] ?? false, true, ["Same employer"])).ToArray();
+
+    /// <summary>The home worker made an employee of the host under the contractor from the date, with Home's pay, and both farms the worker's workplaces. Its id at the host.</summary>
+    static int Place(FarmApiState state, string org, JsonNode home, string host, int contractorId, int employerId, DateTime start)
+    {
+        var id = NewEmployee(state, host, home, contractorId, false);
+        Employ(state, host, id, contractorId, employerId, start, PayAt(state, org, Id(home), start) ?? RecordPay(home));
+        AddWorkplace(state, (long)home["workerId"]!, employerId, org, Id(home), Name(home));
+        AddWorkplace(state, (long)home["workerId"]!, employerId, host, id, Name(home));
+        return id;
+    }
+
+    /// <summary>
+    /// Whether the farm's employee can have the ID card printed: one under an employer needs a worker, made
+    /// once a birth date and a passport or email are known. For a host, whether the worker can be placed there.
+    /// </summary>
+    static WorkerIntakeReadiness? IntakeReadiness(FarmApiState state, string org, int id, string? host, int? hostContractorId)
+    {
+        if (People(state, org).FirstOrDefault(e => Id(e) == id) is not { } e) return null;
+        var (employerId, workerId, name) = (EmployerOf(state, org, (int)e["contractorId"]!), (long?)e["workerId"], Name(e));
+        string[] missing = [.. e["dateOfBirth"] is null ? ["dateOfBirth"] : Array.Empty<string>(),
+            .. string.IsNullOrWhiteSpace((string?)e["passportNumber"]) && string.IsNullOrWhiteSpace((string?)e["email"]) ? ["passportNumber or email"] : Array.Empty<string>()];
+        if (string.IsNullOrEmpty(host))
+        {
+            var (code, severity, message, next) = workerId is not null || employerId is null ? (WorkerIntakeOutcomeCode.ReadyToPrintIdCard, WorkerIntakeSeverity.Success, $"{name}'s ID card can be printed.", WorkerIntakeNextActionCode.PrintIdCard)
+                : missing.Length > 0 ? (WorkerIntakeOutcomeCode.IdentityCorrectionRequired, WorkerIntakeSeverity.Blocked, $"{name} needs a birth date and a passport or email to become a worker.", WorkerIntakeNextActionCode.CorrectIdentityFields)
+                : (WorkerIntakeOutcomeCode.WorkerReady, WorkerIntakeSeverity.Info, $"{name} can be made a worker.", WorkerIntakeNextActionCode.UpgradeToWorker);
+            return new(code, severity, message, [next], missing, code == WorkerIntakeOutcomeCode.IdentityCorrectionRequired ? [message] : [], [], [], [], workerId, id, null, org, "", employerId,
+                code == WorkerIntakeOutcomeCode.ReadyToPrintIdCard);
+        }
+        var options = HostOptions(state, host, employerId).Where(o => hostContractorId is null || o.LocalContractorId == hostContractorId).ToArray();
+        var hosted = HostEmployee(state, host, e);
+        var (hostCode, hostSeverity, hostMessage, actions) = workerId is null ? (WorkerIntakeOutcomeCode.IdentityCorrectionRequired, WorkerIntakeSeverity.Blocked, $"{name} is not yet a worker; upgrade to a worker first.", Array.Empty<WorkerIntakeNextActionCode>())
+            : hosted is not null ? (WorkerIntakeOutcomeCode.NoActionRequired, WorkerIntakeSeverity.Success, $"{name} is already employee {Id(hosted)} at {OrgName(state, host)}.", [])
+            : options.Length == 0 ? (WorkerIntakeOutcomeCode.DestinationContractorRequired, WorkerIntakeSeverity.Blocked, $"{OrgName(state, host)} has no contractor of this employer.", [])
+            : (WorkerIntakeOutcomeCode.WorkerReady, WorkerIntakeSeverity.Info, $"{name} can be added to {OrgName(state, host)}.", [WorkerIntakeNextActionCode.CreateHostEmploymentRecord]);
+        return new(hostCode, hostSeverity, hostMessage, actions, [], hostSeverity == WorkerIntakeSeverity.Blocked ? [hostMessage] : [], [], [], options, workerId, id, hosted is null ? null : Id(hosted), org, host, employerId, workerId is not null);
     }
 
     // --- The people the stand-in holds ---
@@ -664,12 +1046,12 @@ public static partial class FarmApiHost
     /// A new employee of the farm under the contractor, with the person's details copied from their
     /// record on another farm, and in the farm's employee list when listed (Home's, as a Fast ID's). Its id.
     /// </summary>
-    static int NewEmployee(FarmApiState state, string org, JsonNode from, int contractorId, bool listed)
+    static int NewEmployee(FarmApiState state, string org, JsonNode from, int contractorId, bool listed, string creator = "host-allocation")
     {
         var id = People(state, org).Concat(state.Seed("employeeSummaries").Where(e => (string?)e!["orgCode"] is null || Same(e["orgCode"], org))!).Select(Id).DefaultIfEmpty().Max() + 1;
         var employee = from.DeepClone().AsObject();
         (employee["orgCode"], employee["employeeId"], employee["contractorId"], employee["isActive"]) = (org, id, contractorId, true);
-        (employee["accessCard"], employee["payrollId"], employee["created"], employee["creator"], employee["modified"], employee["modifier"]) = (null, null, DateTimeOffset.Now, "host-allocation", null, null);
+        (employee["accessCard"], employee["payrollId"], employee["created"], employee["creator"], employee["modified"], employee["modifier"]) = (null, null, DateTimeOffset.Now, creator, null, null);
         state.Seed("employeeDetails").Add(employee);
         if (listed) state.Seed("employeeSummaries").Add(new JsonObject { ["employeeId"] = id, ["firstName"] = employee["firstName"]?.DeepClone(), ["lastName"] = employee["lastName"]?.DeepClone(), ["knownAs"] = employee["knownAs"]?.DeepClone(), ["isActive"] = true, ["contractorId"] = contractorId, ["modifiedAt"] = DateTimeOffset.Now, ["orgCode"] = org });
         return id;
@@ -883,7 +1265,7 @@ public static partial class FarmApiHost
                     (string?)x.Employee["recruiterName"] ?? "", (long?)x.Employee["workerId"], string.Join(" ", x.Detail.Findings.Select(f => f.Message)), first.FirstUncoveredWorkDate,
                     x.Detail.Periods.FirstOrDefault()?.StartDate, x.Detail.PayTransitions.LastOrDefault()?.EffectiveDate, x.Detail.Findings.Count, first.EmployerId, first.LastUncoveredWorkDate,
                     false, string.Join(",", x.Detail.Findings.Select(f => f.Code).Distinct()), first.FirstUncoveredWorkDate, legacy ? "Begin employment from the first day worked." : "Start the employment on the first day worked.",
-                    legacy, !legacy, first.ContractorId);
+                    legacy, !legacy, first.ContractorId, RepairAction(Assess(state, org, x.Employee).Proposal?.Kind));
             }).ToList();
 
     // --- Employment workspace ---
@@ -905,8 +1287,7 @@ public static partial class FarmApiHost
     {
         var employee = People(state, org).FirstOrDefault(e => Id(e) == selection.HomeEmployeeId);
         var employerId = employee is null ? null : EmployerOf(state, org, (int)employee["contractorId"]!);
-        var options = Contractors(state, target).Where(c => (int?)c["employerId"] == employerId && employerId is not null).Select(c => new HostContractorOption(target, (int)c["contractorId"]!, employerId,
-            (string)c["contractorName"]!, (string?)c["businessName"], (string?)c["abn"], (bool?)c["archived"] ?? false, true, ["Same employer"])).ToArray();
+        var options = HostOptions(state, target, employerId);
         var contractor = selection.HostContractorId ?? (options.Length == 1 ? options[0].LocalContractorId : null);
         var workerId = (long?)employee?["workerId"];
         string[] blocking = [.. employee is null ? new[] { "Not an employee of this farm." } : [], .. workerId is null ? new[] { "Not yet a worker; upgrade to a worker first." } : [],

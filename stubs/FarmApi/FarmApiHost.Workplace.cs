@@ -1,10 +1,12 @@
 // Stands in for the farm REST API's worker, workplace and work-activity paths that 008's web
 // queries call for 004's people and hosted-work screens and 007's host activity page: an
 // employer's organisation links, a worker's current employment, a home employee's intake
-// readiness, an organisation's contractors and hosted sessions offered for import, the cached
+// readiness (worked out for the farm's employees where none is seeded), an organisation's contractors and hosted sessions offered for import, the cached
 // activity snapshot (FarmApiHost.Dashboard.cs builds it) and a session's workers. Each answers from farmapi-seed.json, filtered by the
 // request, in the Result shape (success, message, value) that 008's ApiClient reads.
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using Talredex;
 
 namespace FarmApi;
 
@@ -22,12 +24,13 @@ public static partial class FarmApiHost
                 .MaxBy(e => DateTimeOffset.Parse((string)e!["created"]!))));
 
         // The readiness seeded for the home employee and the host organisation and contractor
-        // asked for (none when no host is named).
+        // asked for (none when no host is named), or else that of the farm's employee as it stands.
         app.MapGet("/worker/intake/readiness/{homeOrgCode}/{homeEmployeeId:int}", (string homeOrgCode, int homeEmployeeId, string? hostOrgCode, int? hostContractorId) =>
             Found(state.Seed("intakeReadiness").FirstOrDefault(r =>
                 Same(r!["homeOrgCode"], homeOrgCode) && (int?)r["homeEmployeeId"] == homeEmployeeId
                 && string.Equals((string?)r["hostOrgCode"] ?? "", hostOrgCode ?? "", StringComparison.OrdinalIgnoreCase)
-                && (int?)r["hostContractorId"] == hostContractorId)));
+                && (int?)r["hostContractorId"] == hostContractorId)
+                ?? JsonSerializer.SerializeToNode(IntakeReadiness(state, homeOrgCode, homeEmployeeId, hostOrgCode, hostContractorId), TalredexJsonSerializer.Options)));
 
         app.MapGet("/workplace/{org}/contractors/{employerId:int?}", (string org, int? employerId) =>
             Ok((state.SeedObject("contractors")[org] as JsonArray ?? [])

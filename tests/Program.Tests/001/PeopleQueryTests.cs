@@ -1,14 +1,20 @@
+using System.Text.Json;
 using Xunit;
+using Yummy.Client.Central;
+using Yummy.Client.Contractors;
 using Yummy.Client.DataStore;
 using Yummy.Client.Employees;
 using Yummy.Client.Work;
+using Yummy.Contractors;
+using Yummy.Employees;
 using Yummy.Types;
 
 namespace Program.Tests;
 
 /// <summary>
 /// The People screens' reads through 001's employee, report, donga, tag number and BSB queries, as
-/// FarmAppService composes them, against the farm API stand-in's seeded people.
+/// FarmAppService composes them, against the farm API stand-in's seeded people; and their changes,
+/// sent on the farm's message stream as MessageConfig registers it, read back as the screens reload.
 /// </summary>
 public class PeopleQueryTests
 {
@@ -16,6 +22,31 @@ public class PeopleQueryTests
 
     static EmployeeLocalQuery Employees(FarmApiSession api) =>
         new(new EmployeeDataStore(api.DbPath, api.Logger), new EmployeeMemoryStore(), new EmployeeWebQuery(api.Client), null);
+
+    /// <summary>Sends on the farm stream whose command client posts to the server; the server's answer.</summary>
+    static Func<IYummyCommand, Task<ResultMessage>> Stream(FarmApiSession api)
+    {
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        return async command => await stream.SendAsync(command);
+    }
+
+    static async Task Sent(Func<IYummyCommand, Task<ResultMessage>> send, params IYummyCommand[] commands)
+    {
+        foreach (var command in commands)
+        {
+            var result = await send(command);
+            Assert.True(result.Success, result.Message);
+        }
+    }
+
+    /// <summary>A copy of the record with some of its fields changed, as an editor hands it back.</summary>
+    static T Edited<T>(T record, params (string Name, object? Value)[] changes)
+    {
+        var json = JsonSerializer.SerializeToNode(record, JsonSerializerOptions.Web)!;
+        foreach (var (name, value) in changes) json[name] = JsonSerializer.SerializeToNode(value);
+        return json.Deserialize<T>(JsonSerializerOptions.Web)!;
+    }
 
     [Fact]
     public async Task EmployeesPageReadsItsListsAndTheOpenedEmployee()
@@ -95,5 +126,111 @@ public class PeopleQueryTests
         var bsbs = new BSBValidationQuery(api.Client);
 
         Assert.Equal(("CBA", "Invalid"), (await bsbs.ValidateBSB("062-000"), await bsbs.ValidateBSB("999-999")));
+    }
+
+    [Fact]
+    public async Task EditedAndDeactivatedEmployeeReopensChanged()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, employees) = (Stream(api), Employees(api));
+
+        var ana = (await employees.GetEmployeeDto(31))!;
+        await Sent(send, new UpdateEmployeeDtoCommand(Guid.NewGuid(), Edited(ana, ("email", "ana.lopez@workers.test"), ("knownAs", "Annie"))), new DeactivateEmployeeCommand(Guid.NewGuid(), 31, "Left"));
+        var reopened = (await employees.GetEmployeeDto(31))!;
+        Assert.Equal(("ana.lopez@workers.test", "Annie", false, "Berry Farm Pty Ltd"), (reopened.Email, reopened.KnownAs, reopened.IsActive, reopened.ContractorName));
+    }
+
+    [Fact]
+    public async Task ContractorsAreAddedRenamedAndEnabledForStp()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, contractors) = (Stream(api), new ContractorWebQuery(api.Client));
+
+        var coast = (await contractors.GetAllAsync()).Single(c => c.Id == 8);
+        await Sent(send, new AddContractorCommand(Guid.NewGuid(), Contractor.CreateEmpty(-1, "Valley Pickers")), new UpdateContractorCommand(Guid.NewGuid(), Edited(coast, ("contractorName", "Coast Crew Hire"))),
+            new EnableEmployerSTPCommand(Guid.NewGuid(), 9, "", "Valley Pickers", "Valley Pickers"));
+        var all = (await contractors.GetAllAsync()).ToArray();
+        Assert.Equal([(7, "Berry Farm Pty Ltd", true), (8, "Coast Crew Hire", true), (9, "Valley Pickers", true)], all.Select(c => (c.Id, c.ContractorName, c.IsStpReady)));
+    }
+
+    [Fact]
+    public async Task DongasAndTheirOccupancyChangeAsSaved()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, dongas) = (Stream(api), new DongasWebQuery(api.Client));
+
+        await Sent(send, new DongaAddOrUpdateCommand(Guid.NewGuid(), new Donga(0, "D3", 3, 70, 140, "Creek side", 1)), new DongaAddOrUpdateCommand(Guid.NewGuid(), new Donga(2, "D2", 3, 95, 190, "North block", 1)));
+        Assert.Equal([("D1", 4), ("D2", 3), ("D3", 3)], (await dongas.GetDongasAsync()).Select(d => (d.DongaNumber, d.Capacity)));
+        // Cal hands his key back; Dee moves into the new donga.
+        await Sent(send, new ReturnKeyAndUnassignFromDongaCommand(Guid.NewGuid(), 4, Today), new DongaOccupancyAddOrUpdateCommand(Guid.NewGuid(), new DongaOccupancyRecord(-1, 3, 34, Today, null, 70, 140, true, Today, null)));
+        Assert.Equal(["Ana"], (await dongas.GetDongaOccupants(1)).Select(e => e.FirstName));
+        Assert.Equal(Today, Assert.Single(await dongas.GetPreviousOccupancyRecordsAsync(33)).KeyReturnedOn);
+        Assert.Equal((3, 5), ((await dongas.GetDongaOccupancyRecordAsync(34)).DongaId, (await dongas.GetDongaOccupancyRecordAsync(34)).RecordId));
+    }
+
+    [Fact]
+    public async Task LeaveIsZeroedAndTheZeroUndone()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, employees) = (Stream(api), Employees(api));
+        async Task<decimal> AnnualLeave() => (await employees.GetEmployeeEntitlements(31)).Result.Single(e => e.EntitlementTypeId == 1).Balance;
+
+        await Sent(send, new ZeroEmployeeEntitlementsCommand(Guid.NewGuid(), 31, Today, 1));
+        var zero = Assert.Single((await employees.GetEmployeeAccruals(31)).Result, a => a.PayslipId == null);
+        Assert.Equal((0m, -2.04m), (await AnnualLeave(), zero.Quantity));
+        await Sent(send, new DeleteLastEmployeeEntitlementZeroCommand(Guid.NewGuid(), 31, 7, 1, zero.Id));
+        Assert.Equal(2.04m, await AnnualLeave());
+        // A payslip's accrual is no zero to delete.
+        Assert.False((await send(new DeleteLastEmployeeEntitlementZeroCommand(Guid.NewGuid(), 31, 7, 1, 1))).Success);
+    }
+
+    [Fact]
+    public async Task PayRatesChangeLevelBasisAndCustomRateFromTheDate()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, reports) = (Stream(api), new EmployeeReportWebQuery(api.Client));
+        var monday = YummyWeek.GetMondayBack(Today.AddDays(-5));
+
+        await Sent(send, new SetEmployeeLevelCommand(Guid.NewGuid(), [31, 33], "Level 3", monday, false), new SetEmployeeBasisCommand(Guid.NewGuid(), [31], "F", monday, false),
+            new ClearCustomRateCommand(Guid.NewGuid(), [33], monday));
+        var payVars = (await reports.GetPayVars(monday)).Result.ToDictionary(p => p.EmployeeId);
+        Assert.Equal([("Level 3", "F", false, monday), ("Level 3", "C", false, monday)], new[] { 31, 33 }.Select(id => (payVars[id].ClassificationLevel, payVars[id].EmploymentBasis, payVars[id].IsCustomRate, payVars[id].PayRateEffectiveDate)));
+        // Dee has no conditions to change, so none of the batch is.
+        Assert.False((await send(new SetEmployeeLevelCommand(Guid.NewGuid(), [33, 34], "Level 5", monday, false))).Success);
+        Assert.Equal("Level 3", (await reports.GetPayVars(monday)).Result.Single(p => p.EmployeeId == 33).ClassificationLevel);
+    }
+
+    [Fact]
+    public async Task AccountsAreOpenedAdjustedClosedAndDeleted()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, employees) = (Stream(api), Employees(api));
+
+        await Sent(send, new OpenEmployeeAccountCommand(Guid.NewGuid(), new EmployeeAccount(null, 31, Today, "Phone advance", 200, 25, "Phone repayment", 6, null, false, DateTimeOffset.Now, null)),
+            new AdjustEmployeeAccountCommand(Guid.NewGuid(), 1, new DateTime(2025, 11, 3), 160, 40, "Bond repayment", null), new CloseEmployeeAccountCommand(Guid.NewGuid(), 3, Today),
+            new DeleteEmployeeAccountCommand(Guid.NewGuid(), 2));
+        Assert.Equal([(1, 40m, false), (3, 25m, true)], (await employees.GetAccounts(31)).Result.Select(a => (a.AccountId!.Value, a.AutoRepayment!.Value, a.IsClosed)));
+    }
+
+    [Fact]
+    public async Task EmploymentHistoryChangesArePlannedAndReadBack()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (send, employees) = (Stream(api), Employees(api));
+        var start = new DateTime(2024, 2, 1);
+
+        await Sent(send, new ScheduleEmploymentPaySetupCommand(Guid.NewGuid(), 31, new DateTime(2026, 1, 5), "whm", "C", "Level 3", null),
+            new MoveEmploymentPayTransitionCommand(Guid.NewGuid(), 31, new DateTime(2025, 7, 1), new DateTime(2025, 8, 1)),
+            new TerminateEmploymentCommand(Guid.NewGuid(), 31, start, 7, Today), new BeginEmploymentCommand(Guid.NewGuid(), 31, Today.AddDays(1), 8, "whm", "C", "Level 1", 26m),
+            new MaterializeLegacyEmploymentCommand(Guid.NewGuid(), 34, Today));
+        var ana = (await employees.GetEmploymentHistory(31)).Result;
+        Assert.Equal([(7, start, (DateTime?)Today), (8, Today.AddDays(1), null)], ana.Records.Select(r => (r.ContractorId, r.StartDate, r.TerminationDate)));
+        Assert.Equal([start, new DateTime(2025, 8, 1), new DateTime(2026, 1, 5), Today.AddDays(1)], ana.Vars.Select(v => v.EffectiveDate));
+        Assert.Equal("Coast Crew", (await employees.GetEmployeeDto(31))!.ContractorName);
+        // Dee's legacy employment is made from her first day worked, with her record's conditions.
+        var dee = (await employees.GetEmploymentHistory(34)).Result;
+        Assert.Equal((Today.AddDays(-1), "Level 1"), (Assert.Single(dee.Records).StartDate, Assert.Single(dee.Vars).ClassificationLevel));
+        // An employment that does not exist cannot be deleted.
+        Assert.Contains("employment", (await send(new DeleteEmploymentRecordCommand(Guid.NewGuid(), 31, new DateTime(2020, 1, 1), 7))).Message, StringComparison.OrdinalIgnoreCase);
     }
 }

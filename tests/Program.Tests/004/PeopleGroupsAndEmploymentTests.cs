@@ -3,6 +3,7 @@ using NorraRel.Farm.Contracts;
 using Talredex.Client;
 using Talredex.Client.Login;
 using Talredex.Worker;
+using Talredex.Workplace.Employment;
 using Xunit;
 using Yummy.App;
 using Yummy.Central;
@@ -267,5 +268,47 @@ public class PeopleGroupsAndEmploymentTests
         var unanchored = await commands.ReconcilePayTimelineAsync(new(31, 7, new DateTime(2024, 2, 1), [Level(2025, 7, 2)]));
         Assert.False(unanchored.Success);
         Assert.Contains("must start on the employment start", unanchored.Message);
+    }
+
+    [Fact]
+    public async Task FastIdUnderTheFarmsEmployerBecomesAWorkerIsPlacedOnTheHostAndCanPrint()
+    {
+        await using var farm = await StartAsync();
+        var intake = new Talredex.Client.WorkerWebQuery(farm.Commander.ApiClient);
+        async Task<int> FastId(string first, string? email) => (await farm.Commander.Post(new Talredex.Workplace.CreateFastIdLocalEmployeeCommand(Guid.NewGuid(), first, "Hart", first, 7,
+            email is null ? null : new DateTime(2000, 3, 3), email, null, Today, "C", "Level 1", "whm", false))).GetWorkerIntakeOutcome().HomeEmployeeId!.Value;
+        var fay = await FastId("Fay", "fay@workers.test");
+
+        var ready = (await intake.GetReadinessAsync("BERRY1", fay)).Value;
+        Assert.Equal((WorkerIntakeNextActionCode.UpgradeToWorker, false), (Assert.Single(ready.NextActions), ready.SafeToPrintIdCard));
+        var worker = (await farm.Commander.Post(new UpgradeToWorkerCommand(Guid.NewGuid(), fay))).GetWorkerIntakeOutcome();
+        Assert.True(worker.SafeToPrintIdCard && worker.WorkerId is not null, worker.Message);
+        var host = (await intake.GetReadinessAsync("BERRY1", fay, "HILL2")).Value;
+        Assert.Equal((WorkerIntakeSeverity.Info, WorkerIntakeNextActionCode.CreateHostEmploymentRecord, 3), (host.Severity, Assert.Single(host.NextActions), Assert.Single(host.HostContractorOptions).LocalContractorId));
+        var placed = (await farm.Commander.Post(new PlaceEmployeeOnHost(Guid.NewGuid(), "BERRY1", "HILL2", 3, 7, fay, worker.WorkerId!.Value))).GetWorkerIntakeOutcome();
+        Assert.Equal(WorkerIntakeSeverity.OK, placed.Severity);
+        Assert.Equal([("BERRY1", $"{fay}"), ("HILL2", $"{placed.HostEmployeeId}")], (await new EmployeeWebQuery(farm.Api.Client).GetWorkerFarms(worker.WorkerId.Value)).Select(f => (f.FarmCode, f.EmployeeId)));
+        Assert.Equal(WorkerIntakeOutcomeCode.NoActionRequired, (await intake.GetReadinessAsync("BERRY1", fay, "HILL2")).Value.Code);
+        // Without a birth date and a passport or email, no worker is made.
+        var gus = await FastId("Gus", null);
+        Assert.Equal((WorkerIntakeSeverity.Blocked, null), ((await farm.Commander.Post(new UpgradeToWorkerCommand(Guid.NewGuid(), gus))).GetWorkerIntakeOutcome().Severity, (long?)null));
+    }
+
+    [Fact]
+    public async Task EmploymentTimelineRepairClearsTheIssue()
+    {
+        await using var farm = await StartAsync();
+        var source = new FmsEmploymentAlignmentSource(farm.Host, farm.Api.Logger);
+        var (from, to) = (DateOnly.FromDateTime(Today.AddDays(-7)), DateOnly.FromDateTime(Today));
+        var dee = Assert.Single((await source.ScanScopeAsync("BERRY1", from, to)).Rows);
+        Assert.Equal(LocalEmploymentRepairAction.CreateMissingEmployment, dee.RepairAction);
+
+        var repairer = new FmsEmploymentAlignmentRepairer(new FmsHostPayDiscrepancyRepairer(farm.Host, farm.Api.Logger), farm.Host, farm.Api.Logger);
+        var queued = await repairer.RepairAsync([dee]);
+        Assert.True(queued.Success, queued.Message);
+        var progress = await repairer.GetProgressAsync(Assert.Single(queued.Commands!));
+        Assert.False(progress.IsRunning || progress.Failed, progress.Message);
+        Assert.Empty((await source.ScanScopeAsync("BERRY1", from, to)).Rows);
+        Assert.Equal(Today.AddDays(-1), Assert.Single((await new EmployeeWebQuery(farm.Api.Client).GetEmploymentHistory(34)).Result.Records).StartDate);
     }
 }
