@@ -1,8 +1,12 @@
+using Azure.Messaging.ServiceBus;
+using Talredex.Client.Azure;
 using Yummy.App;
 using Yummy.Types;
 using Yummy.Client;
 using Yummy.Client.App;
+using Yummy.Client.Central;
 using Yummy.Client.DataStore;
+using Yummy.Client.EventStore;
 using Microsoft.EntityFrameworkCore;
 
 namespace Program.Tests;
@@ -19,6 +23,7 @@ sealed class FarmApiSession : IAsyncDisposable
     public UserTokenService Tokens { get; private set; } = null!;
     public TestLogger Logger { get; } = new();
     public string DbPath => Path.Combine(folder, "farm.db");
+    ServiceBusClient? bus;
 
     public static async Task<FarmApiSession> StartAsync()
     {
@@ -34,8 +39,24 @@ sealed class FarmApiSession : IAsyncDisposable
         return session;
     }
 
+    /// <summary>
+    /// The farm's message stream as FarmAppService composes it: commands posted to the server, events kept
+    /// in the local event store and sent by the event syncer over the farm's Service Bus.
+    /// </summary>
+    public async Task<(IMessageStream Stream, AzureEventStoreSyncer Events)> FarmStreamAsync()
+    {
+        var connections = await new ConnectionsWebQuery(Client).GetConnectionsAsync("BERRY1");
+        bus = new ServiceBusClient(connections.FieldBusSender, new ServiceBusClientOptions { TransportType = ServiceBusTransportType.AmqpWebSockets });
+        var (stream, store) = (new Mediator("BERRY1", "grower@farm.test", "office", Logger), new ClientEventStore(DbPath, Logger));
+        var events = new AzureEventStoreSyncer(new AzureServiceBusClientV2(Yummy.Serialisation.Utils.GetSerializer(), bus.CreateSender(connections.FieldAppQueueName), Logger), "2.1.0", store, stream, Logger,
+            1, "BERRY1", "grower@farm.test", "office", null!);
+        ZensaRix.MessageConfig.RegisterMainStreamConsumers(stream, store, events, null!, new CommandWebClient(Client), Logger);
+        return (stream, events);
+    }
+
     public async ValueTask DisposeAsync()
     {
+        if (bus is not null) await bus.DisposeAsync();
         await StandIns.DisposeAsync();
         Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
         Directory.Delete(folder, recursive: true);

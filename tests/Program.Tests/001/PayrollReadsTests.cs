@@ -99,11 +99,10 @@ public class PayrollReadsTests
     }
 
     [Fact]
-    public async Task StpSubmissionsAndTheDefaultFundChangeAsPostedAndReadBack()
+    public async Task StpSubmissionsTheirSendingAndTheDefaultFundChangeAsPostedAndReadBack()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
-        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        var (stream, events) = await api.FarmStreamAsync();
         var payruns = new PayrunWebQuery(api.Client);
         var week = YummyWeek.FromDate(new DateTime(2026, 11, 30));
 
@@ -117,6 +116,12 @@ public class PayrollReadsTests
         var refused = new RegenerateStpCommand(Guid.NewGuid(), new Guid("5a7d0000-0000-4000-8000-000000000501"), "{}");
         await stream.SendAsync(refused);
         Assert.Contains("immutable", (await new CommandWebQuery(api.Client).GetCommandStatusAsync(refused.Id))!.Value.Log);
+        // Its sending and the ATO's answer come back as events over the Service Bus.
+        await stream.SendAsync(new StpSentEvent(Guid.NewGuid(), draft.Guid, week.StartDate, "Berry Farm", DateTimeOffset.Now, "Gail Grower", "Lodged; receipt 90200"));
+        await stream.SendAsync(new StpResponseReceivedEvent(Guid.NewGuid(), draft.Guid, week.StartDate, "Berry Farm", StpHistory.SubmitStatus_Accepted, DateTimeOffset.Now, "Accepted by the ATO"));
+        Assert.True((await events.SyncAllNow()).Success);
+        Assert.Equal(StpHistory.SubmitStatus_Accepted, Assert.Single(await payruns.GetStpHistoryAsync(week)).Status);
+        Assert.Equal([("Sent", "Sent"), ("Response", "Accepted")], (await payruns.GetStpTransmissionEvidenceAsync(draft.Guid)).Select(e => (e.EvidenceType, e.Status)));
 
         var (client, session) = await api.StandIns.ReadyAsync();
         using var _ = client;

@@ -129,7 +129,7 @@ public class PeopleQueryTests
     }
 
     [Fact]
-    public async Task EditedAndDeactivatedEmployeeReopensChanged()
+    public async Task EditedDeactivatedAndActivatedEmployeeReopensChanged()
     {
         await using var api = await FarmApiSession.StartAsync();
         var (send, employees) = (Stream(api), Employees(api));
@@ -138,6 +138,11 @@ public class PeopleQueryTests
         await Sent(send, new UpdateEmployeeDtoCommand(Guid.NewGuid(), Edited(ana, ("email", "ana.lopez@workers.test"), ("knownAs", "Annie"))), new DeactivateEmployeeCommand(Guid.NewGuid(), 31, "Left"));
         var reopened = (await employees.GetEmployeeDto(31))!;
         Assert.Equal(("ana.lopez@workers.test", "Annie", false, "Berry Farm Pty Ltd"), (reopened.Email, reopened.KnownAs, reopened.IsActive, reopened.ContractorName));
+        // Activating is an event, sent over the Service Bus.
+        var (stream, events) = await api.FarmStreamAsync();
+        await stream.SendAsync(new EmployeeActivatedEvent(Guid.NewGuid(), 31));
+        Assert.True((await events.SyncAllNow()).Success);
+        Assert.True((await employees.GetEmployeeDto(31))!.IsActive);
     }
 
     [Fact]
