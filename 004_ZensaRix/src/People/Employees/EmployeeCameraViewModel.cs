@@ -1,3 +1,4 @@
+using Prism.Commands;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Media.Imaging;
@@ -8,13 +9,22 @@ namespace ZensaRix.People.Employees;
 
 /// <summary>
 /// Holds the photo shown in the camera panel: one set from a file or the store, or one a camera
-/// took (announced through PhotoTaken). The face is the part of the photo a face finder cut out;
-/// this PC has none, so a photo carries no face and callers fall back to the full photo.
+/// took (here PictureFileCamera, the camera's stand-in; announced through PhotoTaken). The face is
+/// the part of the photo a face finder cut out; this PC has none, so a photo carries no face and
+/// callers fall back to the full photo.
 /// </summary>
 public class EmployeeCameraViewModel : BindableBase, IDisposable
 {
     private readonly Subject<bool> photoTakenSubject = new();
     private bool showStats = true;
+
+    public EmployeeCameraViewModel()
+    {
+        TakePhotoCommand = new DelegateCommand(async () => await TakePhoto(PictureFileCamera.Snap()));
+    }
+
+    /// <summary>Takes a photo with the camera stand-in, PictureFileCamera.</summary>
+    public DelegateCommand TakePhotoCommand { get; }
 
     /// <summary>Fires with true for a mock shot, false for a real one, after a camera took a photo.</summary>
     public IObservable<bool> PhotoTaken => photoTakenSubject.AsObservable();
@@ -50,6 +60,17 @@ public class EmployeeCameraViewModel : BindableBase, IDisposable
         RaisePropertyChanged(nameof(FaceBytes));
         RaisePropertyChanged(nameof(HasFace));
         return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Shows a shot as the photo, in the HD form photos are kept in, and announces it as a stand-in
+    /// camera's shot; nothing happens when no picture was taken.
+    /// </summary>
+    public async Task TakePhoto(byte[]? picture)
+    {
+        if (picture == null) return;
+        await SetPhoto(await ImageTool.GenerateHDPhotoBytesLossless(picture));
+        photoTakenSubject.OnNext(true);
     }
 
     public void Dispose()

@@ -8,10 +8,12 @@ namespace ZensaRix.People.Employees;
 public partial class PowerRatesView : UserControl
 {
     /// <summary>
-    /// Code-behind only; the grid is defined in XAML.
+    /// The grid is defined in XAML; its selected rows are the batch that the level, basis and custom
+    /// rate actions change.
     /// </summary>
     public PowerRatesView()
     {
         InitializeComponent();
+        payVarsGrid.SelectionChanged += (_, _) => (DataContext as PowerRatesViewModel)?.EmployeesSelectedCommand.Execute(payVarsGrid.SelectedItems);
     }
 }
