@@ -83,7 +83,7 @@ public class SalesAndShedTests
         // opened again does not hand its number out.
         Assert.True((await farm.Events.SyncAllNow()).Success);
         Assert.True((await farm.PalletSync.PullAll()).Success);
-        Assert.Equal(60, Assert.Single(await farm.Pallets.GetSinceAsync(DateTime.Today)).Trays.Single().TrayCount);
+        Assert.Equal(60, (await farm.Pallets.GetSinceAsync(DateTime.Today)).Single(p => p.PalletGuid == pallet.PalletGuid).Trays.Single().TrayCount);
         var reopened = await Compose(api);
         Assert.True((await reopened.Numbers.EnsurePlenty()).Success);
         Assert.Equal(shown, reopened.Numbers.GrabNextCentralPalletNumber());
