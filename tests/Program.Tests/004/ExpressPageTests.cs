@@ -1,7 +1,10 @@
 using System.Text.Json.Nodes;
 using Xunit;
 using Yummy.Client.Central;
+using Yummy.Client.DataStore;
+using Yummy.Client.Employees;
 using Yummy.Contractors;
+using Yummy.Employees;
 using Yummy.Types;
 using ZensaRix.App;
 
@@ -45,6 +48,10 @@ public class ExpressPageTests
     {
         await using var session = await FarmApiSession.StartAsync();
         var page = Page(session);
+        // The employee list as its sync round keeps it.
+        var employees = new EmployeeDataStore(session.DbPath, session.Logger);
+        var sync = new FreshEmployeeSyncSlave(employees, new EmployeeMemoryStore(), session.Client, new EmployeeSummarySyncBatchWebQuery(session.Client), session.Logger, TimeSpan.FromDays(1), TimeSpan.FromMinutes(5), "Employees");
+        Assert.True((await sync.PullChanges()).Success);
 
         Assert.Equal("Sent Ann Lee", await Create(page));
 
@@ -57,6 +64,10 @@ public class ExpressPageTests
         Assert.Null(page.FirstName);
         Assert.False(page.CreateCommand.CanExecute());
         Assert.Equal(3, page.SelectedContractor!.Id);
+        // The next sync round brings the new person into the list.
+        var next = await sync.PullChanges();
+        Assert.True(next.Success, next.Message);
+        Assert.Contains(await employees.GetAllAsync(), e => (e.FirstName, e.LastName, e.ContractorId) == ("Ann", "Lee", 3));
     }
 
     [Fact]
