@@ -100,11 +100,10 @@ public class PayrollReadsTests
     }
 
     [Fact]
-    public async Task StpSubmissionsAndTheDefaultFundChangeAsPostedAndReadBack()
+    public async Task StpSubmissionsTheirSendingAndTheDefaultFundChangeAsPostedAndReadBack()
     {
         await using var api = await FarmApiSession.StartAsync();
-        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
-        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        var (stream, events) = await api.FarmStreamAsync();
         var payruns = new PayrunWebQuery(api.Client);
         var week = YummyWeek.FromDate(new DateTime(2026, 11, 30));
 
@@ -118,6 +117,12 @@ public class PayrollReadsTests
         var refused = new RegenerateStpCommand(Guid.NewGuid(), new Guid("5a7d0000-0000-4000-8000-000000000501"), "{}");
         await stream.SendAsync(refused);
         Assert.Contains("immutable", (await new CommandWebQuery(api.Client).GetCommandStatusAsync(refused.Id))!.Value.Log);
+        // Its sending and the ATO's answer come back as events over the Service Bus.
+        await stream.SendAsync(new StpSentEvent(Guid.NewGuid(), draft.Guid, week.StartDate, "Berry Farm", DateTimeOffset.Now, "Gail Grower", "Lodged; receipt 90200"));
+        await stream.SendAsync(new StpResponseReceivedEvent(Guid.NewGuid(), draft.Guid, week.StartDate, "Berry Farm", StpHistory.SubmitStatus_Accepted, DateTimeOffset.Now, "Accepted by the ATO"));
+        Assert.True((await events.SyncAllNow()).Success);
+        Assert.Equal(StpHistory.SubmitStatus_Accepted, Assert.Single(await payruns.GetStpHistoryAsync(week)).Status);
+        Assert.Equal([("Sent", "Sent"), ("Response", "Accepted")], (await payruns.GetStpTransmissionEvidenceAsync(draft.Guid)).Select(e => (e.EvidenceType, e.Status)));
 
         var (client, session) = await api.StandIns.ReadyAsync();
         using var _ = client;
@@ -125,5 +130,26 @@ public class PayrollReadsTests
         Assert.True((await commander.Post(new SetContractorDefaultSuperFundCommand(Guid.NewGuid(), 8, "STA0100AU"))).Success);
         Assert.Equal(("AustralianSuper", "STA0100AU"), ((await new SuperWebQuery(api.Client).GetDefaultSuperFund(8)).SuperFundName, (await new SuperWebQuery(api.Client).GetDefaultSuperFund(8)).USI));
         Assert.False((await commander.Post(new SetContractorDefaultSuperFundCommand(Guid.NewGuid(), 8, "NOPE0000AU"))).Success);
+    }
+
+    [Fact]
+    public async Task PayslipEditsAndFinalisingReadBackAfterAReload()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var stream = new Mediator("BERRY1", "grower@farm.test", "office", api.Logger);
+        CentralMessageConfig.RegisterConsumers(stream, new CommandWebClient(api.Client));
+        var payslips = new PayslipWebQuery(api.Client);
+        async Task<PayslipYtd> Reload(int id) => Assert.Single((await payslips.GetPayslipYtds(new DateTime(2026, 1, 1), new DateTime(2026, 1, 31))).Result, p => p.PayslipId == id);
+
+        Assert.True((await stream.SendAsync(new UnfinalisePayslipCommand(Guid.NewGuid(), 1003))).Success);
+        var open = await Reload(1003);
+        Assert.False(open.Finalised);
+        var edited = new Payslip(open.PayslipId, open.CreatedAt, open.EmployeeId, open.ContractorId, open.RecruiterId, false, open.PayPeriodStart, open.PayPeriodEnd, open.PaymentDate,
+            "Bonus added", open.SuperFund, open.SuperMemberNumber, open.EmployeeName, open.TaxType, open.EmploymentBasisCode, open.ClassificationLevel,
+            [.. open.PayslipItems, new PayslipItem(0, open.PayslipId, (int)PayslipItemTypes.HourlyWage, null, "Bonus", null, null, 50m, null, null, null, null)]);
+        Assert.True((await stream.SendAsync(new SavePayslipChangesCommand(Guid.NewGuid(), edited))).Success);
+        Assert.True((await stream.SendAsync(new FinalisePayslipCommand(Guid.NewGuid(), 1003))).Success);
+        var saved = await Reload(1003);
+        Assert.Equal(("Bonus added", true, open.GrossPayAmount + 50m), (saved.Notes, saved.Finalised, saved.GrossPayAmount));
     }
 }
