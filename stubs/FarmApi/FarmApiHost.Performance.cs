@@ -5,7 +5,8 @@
 // (Tracking); the packed trays and double scans of a period; and the punnet issues of a punnet
 // packing session, its packers' previous closings and the punnet packing dashboard rows. Each
 // answers from the performance sessions of seed/performance.json (and the packed trays and
-// contractors of farmapi-seed.json), filtered by the request, in the shape its 001 query reads.
+// contractors of farmapi-seed.json; the dashboard's punnets packed from the punnet movements),
+// filtered by the request, in the shape its 001 query reads.
 // It applies the Performance pages' commands to them: snaps, session times, lunches, piecework
 // flags, rates and piece-session locations; pick record edits, deletes and day transfers; punnet
 // balance roll-overs, bulk absences and packer removals; packed tray swaps and deletes; and the
@@ -97,13 +98,13 @@ public static partial class FarmApiHost
 
         app.MapGet("/packing/trays/{start:datetime}/{end:datetime}", (HttpContext context, DateTime start, DateTime end) => Results.Json(TraysPacked(state, context, start, end)));
 
-        // The punnet issues of the session's packers on its day at its location.
+        // The punnet issues of the session's packers on its day at its location, and those naming no location (the punnet sheet's).
         app.MapPost("/punnetissue/packingpunnetsession", async (HttpContext context) =>
         {
             var vars = await Body(context.Request);
             var packers = PackersOf(state, context, vars);
             return Result(Rows(state, context, "packingPunnets").Where(p => ((DateTime)p["issuedAt"]!).Date == ((DateTime)vars["workDate"]!).Date
-                && (int?)p["locationId"] == (int)vars["locationId"]! && packers.Contains((int)p["employeeId"]!)).ToArray());
+                && AtOrNowhere(p, (int)vars["locationId"]!) && packers.Contains((int)p["employeeId"]!)).ToArray());
         });
 
         // Each of the session's packers' latest closing balance of each punnet type before its day.
@@ -215,16 +216,30 @@ public static partial class FarmApiHost
     static JsonNode? ContractorOf(FarmApiState state, string orgCode, int contractorId) =>
         (state.SeedObject("contractors")[orgCode] as JsonArray ?? []).FirstOrDefault(c => (int?)c!["contractorId"] == contractorId);
 
-    /// <summary>The punnet packing days of the dashboard request's period, locations and employers.</summary>
+    /// <summary>
+    /// The punnet packing days of the dashboard request's period, locations and employers, each
+    /// packer's punnets of a type counted from the farm's punnet movements of the day (those at the
+    /// session's location or naming none) as Packed counts them.
+    /// </summary>
     static IEnumerable<JsonObject> PunnetPackingDashboardDays(FarmApiState state, string orgCode, JsonObject request)
     {
         var (start, end) = ((DateTime)request["startDate"]!, (DateTime)request["endDate"]!);
         var locations = (request["locationIds"] as JsonArray)?.Select(l => (int)l!).ToArray();
         var employers = (request["employerIds"] as JsonArray)?.Select(e => (int)e!).ToArray();
+        var punnets = FarmRows(state, orgCode, "packingPunnets").ToArray();
         return PunnetPackingDays(state, orgCode).Where(d => (DateTime)d["workDate"]! >= start.Date && (DateTime)d["workDate"]! <= end.Date
             && (locations is not { Length: > 0 } || locations.Contains((int)d["locationId"]!))
-            && (employers is not { Length: > 0 } || (int?)d["employerId"] is int employer && employers.Contains(employer)));
+            && (employers is not { Length: > 0 } || (int?)d["employerId"] is int employer && employers.Contains(employer))).Select(d =>
+        {
+            var packed = Packed(punnets.Where(p => ((DateTime)p["issuedAt"]!).Date == ((DateTime)d["workDate"]!).Date && (int)p["employeeId"]! == (int)d["employeeId"]!
+                && (int)p["punnetTypeId"]! == (int)d["punnetTypeId"]! && AtOrNowhere(p, (int)d["locationId"]!))).Sum(p => p.Count);
+            (d["payQuantity"], d["rawPieceAmount"]) = ((decimal)packed, packed * (decimal)d["rate"]!);
+            return d;
+        });
     }
+
+    /// <summary>Whether a punnet movement was at the location, or names none.</summary>
+    static bool AtOrNowhere(JsonObject punnet, int locationId) => (int?)punnet["locationId"] is not int at || at == locationId;
 
     /// <summary>
     /// The Performance pages' changes, applied to what their reads return: a worker's time rows as

@@ -189,6 +189,10 @@ public class WorkAreaTests
         Assert.Equal((31, 690), (await punnets.GetPackerTotalsAsync(old.StartDate, old.EndDate)).Select(t => (t.EmployeeId, Assert.Single(t.PunnetPackTotals).Count)).First());
         dynamic after = Assert.Single(await punnets.GetPackedVsSoldAsync(old));
         Assert.Equal(1124L, Convert.ToInt64(after.Packed));
+        // The punnet dashboard and Tuesday's packing session (the Pack punnets daily functions) show it too.
+        Assert.Equal([(31, 690m), (34, 434m)], (await punnets.GetPunnetPackingDashboardAsync(new PunnetPackingDashboardRequest(old.StartDate, old.EndDate))).Select(r => (r.EmployeeId, r.Quantity)));
+        var tuesday = Assert.Single((await new PackPunnetSessionWebQuery(api.Client).GetSessionsAsync(old.StartDate.AddDays(1))).Result!);
+        Assert.Equal(700, (await punnets.GetPackingPunnetsAsync(tuesday.GetVars())).Result!.Where(p => p.EmployeeId == 31 && p.IsIssue()).Sum(p => p.Quantity));
     }
 
     [Fact]
