@@ -250,9 +250,9 @@ namespace ZensaRix.Work.PunnetIssue
 
             var week = this.WorkWeek;
             // This depends on weekPackingPunnets and SelectedLocation already being set by
-            // RunQuery. The pay config and packer weeks are built only from the selected
-            // location's events.
-            var packingPunnets = this.weekPackingPunnets.Where(a=>a.LocationId == this.SelectedLocation?.Id).ToArray();
+            // RunQuery. The pay config and packer weeks are built from the selected location's
+            // events and the sheet's own overrides, which name no location.
+            var packingPunnets = this.weekPackingPunnets.Where(a=>a.LocationId == this.SelectedLocation?.Id || a.LocationId == null).ToArray();
 
             //Create the pay run
             PunnetIssuePayRunConfig payconfig = PissuTools.ScanForConfig(this.WorkWeek, this.allEmployees, this.allPunnetTypes, packingPunnets);
