@@ -826,6 +826,9 @@ public static partial class FarmApiHost
     {
         var employee = EmployeeRow(state, org, id);
         (employee["isActive"], employee["modified"]) = (active, DateTimeOffset.Now);
+        // The Performance pages read it on the employee's workers in the farm's sessions.
+        foreach (var worker in FarmRows(state, org, "performanceSessions").SelectMany(s => s["workers"]!.AsArray()).Where(w => (int?)w!["employeeId"] == id))
+            worker!["isActive"] = active;
         return Listed(state, org, employee);
     }
 

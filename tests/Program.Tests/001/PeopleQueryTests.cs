@@ -4,6 +4,7 @@ using Yummy.Client.Central;
 using Yummy.Client.Contractors;
 using Yummy.Client.DataStore;
 using Yummy.Client.Employees;
+using Yummy.Client.Performance;
 using Yummy.Client.Work;
 using Yummy.Contractors;
 using Yummy.Employees;
@@ -138,6 +139,10 @@ public class PeopleQueryTests
         await Sent(send, new UpdateEmployeeDtoCommand(Guid.NewGuid(), Edited(ana, ("email", "ana.lopez@workers.test"), ("knownAs", "Annie"))), new DeactivateEmployeeCommand(Guid.NewGuid(), 31, "Left"));
         var reopened = (await employees.GetEmployeeDto(31))!;
         Assert.Equal(("ana.lopez@workers.test", "Annie", false, "Berry Farm Pty Ltd"), (reopened.Email, reopened.KnownAs, reopened.IsActive, reopened.ContractorName));
+        // The Performance page reloads its session's workers with the change.
+        var picking = new PickSessionWebQuery(api.Client);
+        var session = Assert.Single((await picking.GetSessionsAsync(DateTime.Today.AddDays(-1))).Result!);
+        Assert.False((await picking.GetSessionDataAsync(session.GetVars())).Result!.Single(w => w.EmployeeId == 31).IsActive);
         // Activating is an event, sent over the Service Bus.
         var (stream, events) = await api.FarmStreamAsync();
         await stream.SendAsync(new EmployeeActivatedEvent(Guid.NewGuid(), 31));
