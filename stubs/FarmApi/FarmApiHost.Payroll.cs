@@ -221,7 +221,7 @@ public static partial class FarmApiHost
     static CommandOutcome? Finalise(FarmApiState state, string orgCode, int payslipId, Action<PayslipYtd> apply)
     {
         var row = PayslipRow(state, orgCode, payslipId);
-        var payslip = Newtonsoft.Json.JsonConvert.DeserializeObject<PayslipYtd>(row.ToJsonString(), Utils.JsonSettings)!;
+        var payslip = FromJson<PayslipYtd>(row);
         apply(payslip);
         row["finalised"] = payslip.Finalised;
         return null;
@@ -232,9 +232,9 @@ public static partial class FarmApiHost
     {
         var submissions = state.Seed("stpHistory");
         var row = submissions.FirstOrDefault(s => (string?)s!["orgCode"] == orgCode && (Guid)s["guid"]! == guid) ?? throw new InvalidOperationException($"STP {guid} not found.");
-        var stp = Newtonsoft.Json.JsonConvert.DeserializeObject<StpHistory>(row.ToJsonString(), Utils.JsonSettings)!;
+        var stp = FromJson<StpHistory>(row);
         apply(stp);
-        var changed = JsonNode.Parse(Newtonsoft.Json.JsonConvert.SerializeObject(stp, Utils.JsonSettings))!.AsObject();
+        var changed = ToJson(stp).AsObject();
         changed["orgCode"] = orgCode;
         submissions[submissions.IndexOf(row)] = changed;
         return changed;

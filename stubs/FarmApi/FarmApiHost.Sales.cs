@@ -70,20 +70,20 @@ public static partial class FarmApiHost
 
         state.Appliers["PalletPackedEvent"] = (packed, orgCode) =>
         {
-            var e = As<PalletPackedEvent>(packed);
+            var e = FromJson<PalletPackedEvent>(packed);
             return SavePallet(state, orgCode, e.PalletGuid, new Pallet(e.CentralNumber, null, e.PalletGuid, e.PackedAt, null, e.Packer, null, null, null,
                 e.EstimatedDeliveryDate, null, null, null, null, e.Trays, e.PalletTypeId));
         };
 
         state.Appliers["PalletFixedEvent"] = (fix, orgCode) =>
-            ChangePallet(state, orgCode, (Guid)fix["palletGuid"]!, p => p.Apply(Envelope<PalletFixedEvent>.Create(As<PalletFixedEvent>(fix), orgCode, "", "")));
+            ChangePallet(state, orgCode, (Guid)fix["palletGuid"]!, p => p.Apply(Envelope<PalletFixedEvent>.Create(FromJson<PalletFixedEvent>(fix), orgCode, "", "")));
 
         state.Appliers["PalletDeletedEvent"] = (deleted, orgCode) => SavePallet(state, orgCode, (Guid)deleted["palletGuid"]!, null);
 
         // The pallet takes the sale, and the sale lists the pallet.
         state.Appliers["PalletAddedToSaleEvent"] = (added, orgCode) =>
         {
-            var e = As<PalletAddedToSaleEvent>(added);
+            var e = FromJson<PalletAddedToSaleEvent>(added);
             return ChangePallet(state, orgCode, e.PalletGuid, p => p.Apply(Envelope<PalletAddedToSaleEvent>.Create(e, orgCode, "", "")));
         };
 
@@ -92,16 +92,16 @@ public static partial class FarmApiHost
             state.Appliers[type.Name] = (edit, orgCode) =>
             {
                 var row = SaleRow(state, orgCode, (Guid)edit["saleGuid"]!);
-                var sale = As<Sale>(row);
-                sale.Apply(((IYummyEvent)Json.Deserialize(edit.ToJsonString(), type)!).Envelop(orgCode, "", ""));
-                (row["charges"], row["payments"], row["comment"]) = (Node(sale.Charges), Node(sale.Payments), sale.Comment);
+                var sale = FromJson<Sale>(row);
+                sale.Apply(((IYummyEvent)Newtonsoft.Json.JsonConvert.DeserializeObject(edit.ToJsonString(), type, Yummy.Serialisation.Utils.JsonSettings)!).Envelop(orgCode, "", ""));
+                (row["charges"], row["payments"], row["comment"]) = (ToJson(sale.Charges), ToJson(sale.Payments), sale.Comment);
                 foreach (var pallet in sale.Pallets) SavePallet(state, orgCode, pallet.PalletGuid, pallet);
                 return null;
             };
 
         state.Appliers["TrayPresetSavedEvent"] = (saved, orgCode) =>
         {
-            var preset = Node(As<TrayPresetSavedEvent>(saved).Preset)!.AsObject();
+            var preset = ToJson(FromJson<TrayPresetSavedEvent>(saved).Preset).AsObject();
             preset["orgCode"] = orgCode;
             var presets = state.Seed("trayPresets");
             presets.Remove(Rows(state, "trayPresets", orgCode).FirstOrDefault(p => (string?)p["presetName"] == (string?)preset["presetName"]));
@@ -152,20 +152,13 @@ public static partial class FarmApiHost
         };
     }
 
-    static readonly Yummy.Serialisation.IYummySerializer Json = Yummy.Serialisation.Utils.GetSerializer();
-
-    /// <summary>A row or event read into its 011 type, as the program's JSON serializer reads it.</summary>
-    static T As<T>(JsonNode row) => Json.Deserialize<T>(row.ToJsonString());
-
-    static JsonNode? Node(object value) => JsonNode.Parse(Json.SerializeToString(value));
-
     static JsonNode SaleRow(FarmApiState state, string orgCode, Guid saleGuid) =>
         Rows(state, "sales", orgCode).FirstOrDefault(s => (Guid?)s["saleGuid"] == saleGuid) ?? throw new InvalidOperationException($"No sale {saleGuid}");
 
     /// <summary>The farm's pallet read as a 011 Pallet, changed by its Apply, and saved.</summary>
     static CommandOutcome? ChangePallet(FarmApiState state, string orgCode, Guid palletGuid, Action<Pallet> apply)
     {
-        var pallet = As<Pallet>(Rows(state, "pallets", orgCode).FirstOrDefault(p => (Guid?)p["palletGuid"] == palletGuid) ?? throw new InvalidOperationException($"No pallet {palletGuid}"));
+        var pallet = FromJson<Pallet>(Rows(state, "pallets", orgCode).FirstOrDefault(p => (Guid?)p["palletGuid"] == palletGuid) ?? throw new InvalidOperationException($"No pallet {palletGuid}"));
         apply(pallet);
         return SavePallet(state, orgCode, palletGuid, pallet);
     }
@@ -176,7 +169,7 @@ public static partial class FarmApiHost
     /// </summary>
     static CommandOutcome? SavePallet(FarmApiState state, string orgCode, Guid palletGuid, Pallet? pallet)
     {
-        var row = pallet is null ? null : Node(pallet)!.AsObject();
+        var row = pallet is null ? null : ToJson(pallet).AsObject();
         if (row is not null) row["orgCode"] = orgCode;
         var pallets = state.Seed("pallets");
         pallets.Remove(Rows(state, "pallets", orgCode).FirstOrDefault(p => (Guid?)p["palletGuid"] == palletGuid));
