@@ -437,6 +437,13 @@ namespace ZensaRix.Performance
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
             ILocationQuery locationQuery, IWorkQuery workQuery, Yummy.Employees.IEmployeeClient employeeQuery, IContractorQuery contractorQuery, PerformanceSharedComponentConfiguration? componentConfiguration = null, PerformancePageDisplayOptions? displayOptions = null)
         {
+            var editPieceSession = new PerfPage.EditPieceSessionViewModel(messageStream, app, employeeQuery, locationQuery, activityQuery);
+            // The editor only publishes its batch; it is sent on here under a fresh command id, as the add form's is.
+            editPieceSession.Saved.Subscribe(async batch =>
+            {
+                var message = await messageStream.SendAsync(new AddPiecemealBatchCommand(Guid.NewGuid(), batch));
+                editPieceSession.Message = message.Success ? "Successfully added" : "Error: " + message.Message;
+            });
             return new PerfPageViewModel(title, messageStream,
                app, settingsQuery, configQuery, sessionQuery, activityQuery, contractorQuery,
                new PerfPage.PerfPieceOverviewModel(lightSessionQuery, workQuery, employeeQuery, locationQuery, messageStream, app, configQuery),
@@ -445,7 +452,7 @@ namespace ZensaRix.Performance
                new UnitRatesApprovalViewModel(messageStream, app),
                new RankingViewModel(),
                [
-                   new PerfPage.EditPieceSessionViewModel(messageStream, app, employeeQuery, locationQuery, activityQuery),
+                   editPieceSession,
                    new PieceRateCalcViewModel(),
                ],
                [
