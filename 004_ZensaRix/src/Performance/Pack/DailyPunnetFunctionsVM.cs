@@ -56,6 +56,8 @@ namespace ZensaRix.Performance.Pack
         private ISessionStats session;
         private PunnetType[] punnetSet;
         private int quitCount;
+        private PackerPunnetIssueDay previousCurrent;
+        private bool rebuildingRows;
 
         public DailyPunnetFunctionsVM(
             FarmAppSettings farmApp,
@@ -74,6 +76,7 @@ namespace ZensaRix.Performance.Pack
 
             Data = new ObservableCollection<PackerPunnetIssueDay>();
             DataCV = new ListCollectionView(Data);
+            DataCV.CurrentChanging += (s, e) => { if (!rebuildingRows) previousCurrent = DataCV.CurrentItem as PackerPunnetIssueDay; };
             DataCV.CurrentChanged += this.DataCV_CurrentChanged;
 
             PunnetSet = new ObservableCollection<PunnetType>();
@@ -521,10 +524,24 @@ namespace ZensaRix.Performance.Pack
         }
 
 
+        /// <summary>
+        /// The template selector picks a row's template when the row is made, so the rows that stop and
+        /// start being current are made again to switch between the read and edit templates.
+        /// </summary>
         private void DataCV_CurrentChanged(object sender, EventArgs e)
         {
             var ch = this.DataCV.CurrentItem as PackerPunnetIssueDay;
             IsPackerSelected = ch != null;
+            if (rebuildingRows) return;
+            rebuildingRows = true;
+            foreach (var row in new[] { previousCurrent, ch }.Where(r => r != null && Data.Contains(r)).Distinct())
+            {
+                var index = Data.IndexOf(row);
+                Data.RemoveAt(index);
+                Data.Insert(index, row);
+            }
+            DataCV.MoveCurrentTo(ch);
+            rebuildingRows = false;
         }
 
         /// <summary>
