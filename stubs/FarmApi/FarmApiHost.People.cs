@@ -25,6 +25,7 @@ using Yummy.Employees;
 using Yummy.Employees.Employment;
 using Yummy.Employees.Groups;
 using Yummy.Payroll;
+using Yummy.Performance;
 using Yummy.Serialisation;
 using Yummy.Types;
 
@@ -826,9 +827,13 @@ public static partial class FarmApiHost
     {
         var employee = EmployeeRow(state, org, id);
         (employee["isActive"], employee["modified"]) = (active, DateTimeOffset.Now);
-        // The Performance pages read it on the employee's workers in the farm's sessions.
+        // The Performance pages read it on the employee's workers in the farm's sessions, as 011's PerfWorker.Apply sets it.
         foreach (var worker in FarmRows(state, org, "performanceSessions").SelectMany(s => s["workers"]!.AsArray()).Where(w => (int?)w!["employeeId"] == id))
-            worker!["isActive"] = active;
+        {
+            var perf = FromJson<PerfWorker>(worker!);
+            if (active) perf.Apply(new EmployeeActivatedEvent(Guid.NewGuid(), id)); else perf.Apply(new EmployeeDeactivatedEvent(Guid.NewGuid(), id, ""));
+            worker["isActive"] = perf.IsActive;
+        }
         return Listed(state, org, employee);
     }
 

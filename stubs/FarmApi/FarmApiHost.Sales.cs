@@ -8,7 +8,7 @@
 // claim (topping the user's and station's unused numbers up to the limit, from the range).
 // It applies the Shed and Sales events that arrive over the Service Bus, each read into its 011
 // type and changed by the domain's own Apply: a packed, fixed or deleted pallet (then in the pallet
-// reads, its number used), a sale opened, a pallet added to it, the sale office's charges,
+// reads, its number used, at its record's station), a pallet added to a sale, the sale office's charges,
 // payments, comment and tray prices (then in "sale/" and the sale's pallets), and a saved tray
 // preset (replacing the farm's preset of that name). Each answers from farmapi-seed.json and
 // seed/sales.json in the JSON ResultMessage shape that its 001 query reads.
@@ -64,14 +64,11 @@ public static partial class FarmApiHost
             return null;
         };
 
-        // The opened sale was made by its create command; one not made yet is made as that does.
-        state.Appliers["SaleOpenedEvent"] = (opened, orgCode) => Rows(state, "sales", orgCode).Any(s => (Guid?)s["saleGuid"] == (Guid?)opened["info"]!["saleGuid"]) ? null
-            : state.Appliers["CreateSaleCommand"](new JsonObject { ["saleGuid"] = opened["info"]!["saleGuid"]!.DeepClone(), ["info"] = opened["info"]!.DeepClone() }, orgCode);
-
+        // The pallet is at the station the record names, as 001's PalletLocalQuery stores it.
         state.Appliers["PalletPackedEvent"] = (packed, orgCode) =>
         {
             var e = FromJson<PalletPackedEvent>(packed);
-            return SavePallet(state, orgCode, e.PalletGuid, new Pallet(e.CentralNumber, null, e.PalletGuid, e.PackedAt, null, e.Packer, null, null, null,
+            return SavePallet(state, orgCode, e.PalletGuid, new Pallet(e.CentralNumber, null, e.PalletGuid, e.PackedAt, (string?)packed["stationName"], e.Packer, null, null, null,
                 e.EstimatedDeliveryDate, null, null, null, null, e.Trays, e.PalletTypeId));
         };
 

@@ -21,7 +21,7 @@ public static partial class FarmApiHost
         app.MapGet("/worker/employment/current/{workerId:long}/{employerId:int}", (long workerId, int employerId) =>
             Found(state.Seed("employments")
                 .Where(e => (long)e!["workerId"]! == workerId && (int)e["employerId"]! == employerId)
-                .MaxBy(e => DateTimeOffset.Parse((string)e!["created"]!))));
+                .MaxBy(e => (DateTimeOffset)e!["created"]!)));
 
         // The readiness seeded for the home employee and the host organisation and contractor
         // asked for (none when no host is named), or else that of the farm's employee as it stands.

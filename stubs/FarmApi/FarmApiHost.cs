@@ -291,11 +291,13 @@ public sealed class FarmApiState(JsonObject seed, string signingKey)
     }
 
     /// <summary>
-    /// Applies a 001 command or event record whose data is JSON; the result is the failure message, or null.
+    /// Applies a 001 command or event record whose data is JSON, with the record's station where the data names
+    /// none; the result is the failure message, or null.
     /// </summary>
     public string? ApplyRecord(JsonObject record)
     {
         var data = (int?)record["serializationMethod"] == 1 && (string?)record["data"] is string json ? JsonNode.Parse(json) as JsonObject : null;
+        data?.TryAdd("stationName", record["stationName"]?.DeepClone());
         var (_, failure) = data is null ? (null, null) : Apply((string?)(record["commandType"] ?? record["eventType"]), data, (string?)record["orgCode"] ?? "");
         if (failure is not null && (Guid?)(record["commandId"] ?? record["eventId"]) is Guid guid) Failures[guid] = failure;
         return failure;

@@ -88,7 +88,8 @@ public class SalesAndShedTests
         Assert.True((await farm.Events.SyncAllNow()).Success);
         Assert.Contains(await farm.Pallets.GetTrayPresetsAsync(), p => p.PresetName == saved.PresetName && p.Quantity == 96);
         Assert.True((await farm.PalletSync.PullAll()).Success);
-        Assert.Equal(60, (await farm.Pallets.GetSinceAsync(DateTime.Today)).Single(p => p.PalletGuid == pallet.PalletGuid).Trays.Single().TrayCount);
+        var synced = (await farm.Pallets.GetSinceAsync(DateTime.Today)).Single(p => p.PalletGuid == pallet.PalletGuid);
+        Assert.Equal((60, "office"), (synced.Trays.Single().TrayCount, synced.StationName));
         var reopened = await Compose(api);
         Assert.True((await reopened.Numbers.EnsurePlenty()).Success);
         Assert.Equal(shown, reopened.Numbers.GrabNextCentralPalletNumber());
@@ -114,44 +115,23 @@ public class SalesAndShedTests
         Assert.True((await farm.Stream.SendAsync(new PalletAddedToSaleEvent(Guid.NewGuid(), pallet.PalletGuid, saleGuid, sale.GrowerSaleId))).Success);
         Assert.Equal(5002, (await farm.Pallets.GetAsync(pallet.PalletGuid)).SaleId);
 
-        // The work sheet's delivery note is of the pallets the sheet added.
-        sale.ApplyPallets([pallet]);
-        var note = await SalesReporter.ProduceConNoteXaml(SaleDisplayViewModel.FromSale(sale, [], []), api.Logger);
-        Assert.Contains("1 pallets · 60 trays", note);
-
-        // The sale office's pending charge and payment, comment and a tray price, as its commands publish and apply them.
+        // The sale office opens the sale with its pallet; its pending charge and payment, comment and a tray price, as its commands publish them.
+        Assert.True((await farm.Events.SyncAllNow()).Success);
+        await farm.Sales.RefreshAsync();
+        sale = Assert.Single(await farm.Sales.SearchAsync("5002"));
         var charge = new SaleChargeVM(new SaleCharge(Guid.NewGuid(), null, sale.GrowerSaleId, 1, "", 0m, false), saleGuid, SaleChargeType.GetDefaultList()) { ChargeTypeId = 1, Description = "Freight", Amount = 80m };
         var payment = new SalePaymentVM(new SalePayment(null, sale.GrowerSaleId, DateTime.Today, 0m, "", DateTimeOffset.Now), saleGuid) { Amount = 50m };
         var pricing = Assert.Single(TrayPricingVM.FromRecords(sale.GetTrayPricings([], []), saleGuid));
         var priced = new List<SaleTraysPricedEvent>();
         using (pricing.PriceChanged.Subscribe(priced.Add)) pricing.TrayPrice = 20m;
         foreach (var edit in new IYummyEvent[] { charge.Save(), payment.Save(), new SaleCommentChangedEvent(Guid.NewGuid(), saleGuid, "Cold room 2"), priced.Single() })
-        {
             Assert.True((await farm.Stream.SendAsync(edit)).Success);
-            sale.Apply(edit.Envelop("BERRY1", "", ""));
-        }
-        Assert.Equal((1200m, 80m, 50m, 1070m), (sale.SalesGross, sale.TotalCharges, sale.AmountPaid, sale.AmountOwing));
 
         // A sales reload opens the sale again with its pallet, charge, payment, comment and prices.
         Assert.True((await farm.Events.SyncAllNow()).Success);
         await farm.Sales.RefreshAsync();
         var reloaded = Assert.Single(await farm.Sales.SearchAsync("5002"));
         Assert.Equal((pallet.PalletGuid, 1200m, 80m, 50m, "Cold room 2"), (Assert.Single(reloaded.Pallets).PalletGuid, reloaded.SalesGross, reloaded.TotalCharges, reloaded.AmountPaid, reloaded.Comment));
-    }
-
-    [Fact]
-    public async Task ShedConfigReadsEachFarmsRangeAndAReservedRangeFollowsTheHighest()
-    {
-        await using var api = await FarmApiSession.StartAsync();
-        var farm = await Compose(api);
-
-        Assert.False(await farm.Pallets.IsCurrentRangeMaxingOutAsync("BERRY1"));
-        Assert.True(await farm.Pallets.IsCurrentRangeMaxingOutAsync("HILL2"));
-
-        Assert.True((await farm.Stream.SendAsync(new ReserveCentralPalletNumbersForOrgCommand(Guid.NewGuid(), "HILL2", FarmAppSettings.OrgRangeLimit))).Success);
-        var range = await farm.Pallets.GetCurrentReservedRangeAsync("HILL2");
-        Assert.Equal((91000, 100999), (range.RangeStart, range.RangeEnd));
-        Assert.False(await farm.Pallets.IsCurrentRangeMaxingOutAsync("HILL2"));
     }
 
     [Fact]

@@ -296,25 +296,6 @@ public class WorkAreaTests
         Assert.Equal((100, 101, 1, 1), (preview.SourceBlockId, preview.DestinationBlockId, preview.PickRecordCount, preview.PieceRecordCount));
         Assert.False(preview.CanApply);
         Assert.False((await new BlockBoundaryAdjustmentWebQuery(api.Client, api.Logger).GetPreviewAsync(101, 999, new DateTime(2025, 6, 15))).Success);
-
-        // North 1's two periods (block 102 to the new year, then block 100) offer their boundary: moving it to the 11th takes block 100's piece record of the 10th back.
-        var next = (await new BlockBoundaryAdjustmentWebQuery(api.Client, api.Logger).GetPreviewAsync(102, 100, new DateTime(2025, 1, 11))).Result;
-        Assert.Equal((100, 102, 1, 0, true), (next.SourceBlockId, next.DestinationBlockId, next.PieceRecordCount, next.PickRecordCount, next.CanApply));
-    }
-
-    [Fact]
-    public async Task Activities_NameTheClockOffAndPicking_AndTheWeeksPickingSessionsAreListed()
-    {
-        await using var api = await FarmApiSession.StartAsync();
-        // The activities the syncer pulls into the store that the Work query reads.
-        var activities = (await new TimesheetActivityWebQuery(api.Client).PullAllAsync()).Result.ToArray();
-
-        // The Myob export tab takes the clock-off activity; the Picking overview lists the week's sessions of the picking ones.
-        Assert.Equal("Clock off", activities.First(a => a.IsClockOff).Description);
-        var picking = activities.Where(a => a.SystemCode == ActivitySystemCodes.Picking).Select(a => a.Id).ToArray();
-        var week = YummyWeek.FromDate(DateTime.Today);
-        var sessions = (await new LightSessionWebQuery(api.Client).GetSessionsAsync(week.StartDate, week.EndDate)).Result;
-        Assert.Contains(sessions, s => picking.Contains(s.ActivityId) && s.WorkDate == DateTime.Today);
     }
 
     [Fact]

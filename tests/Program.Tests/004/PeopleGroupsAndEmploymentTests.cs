@@ -291,6 +291,8 @@ public class PeopleGroupsAndEmploymentTests
         var placed = (await farm.Commander.Post(new PlaceEmployeeOnHost(Guid.NewGuid(), "BERRY1", "HILL2", 3, 7, fay, worker.WorkerId!.Value))).GetWorkerIntakeOutcome();
         Assert.Equal(WorkerIntakeSeverity.OK, placed.Severity);
         Assert.Equal([("BERRY1", $"{fay}"), ("HILL2", $"{placed.HostEmployeeId}")], (await new EmployeeWebQuery(farm.Api.Client).GetWorkerFarms(worker.WorkerId.Value)).Select(f => (f.FarmCode, f.EmployeeId)));
+        // The Worker tab reads the worker's current employment, with both workplaces.
+        Assert.Equal([fay, placed.HostEmployeeId!.Value], (await intake.FindCurrentEmployment(worker.WorkerId.Value, 7)).Value.Workplaces.Select(w => w.LocalEmployeeId));
         Assert.Equal(WorkerIntakeOutcomeCode.NoActionRequired, (await intake.GetReadinessAsync("BERRY1", fay, "HILL2")).Value.Code);
         // Without a birth date and a passport or email, no worker is made.
         var gus = await FastId("Gus", null);
