@@ -183,13 +183,14 @@ public static partial class FarmApiHost
             return new CommandOutcome(JsonSerializer.SerializeToNode(new SetContractorDefaultSuperFundOutcome(contractorId, usi, name), JsonSerializerOptions.Web), nameof(SetContractorDefaultSuperFundOutcome));
         };
 
-        // The Payslips page: a saved payslip takes the edited one's fields; finalising and unfinalising are
-        // PayslipYtd's own.
+        // The Payslips page: a saved payslip takes the edited one's fields, a field sent as null (unchanged, as
+        // the screen sends the name, tax type, basis and level) keeps its stored value; finalising and
+        // unfinalising are PayslipYtd's own.
         state.Appliers[nameof(SavePayslipChangesCommand)] = (command, orgCode) =>
         {
             var saved = command["payslip"]!.AsObject();
             var row = PayslipRow(state, orgCode, (int)saved["payslipId"]!);
-            foreach (var (name, value) in saved) row[name] = value?.DeepClone();
+            foreach (var (name, value) in saved) if (value != null) row[name] = value.DeepClone();
             return null;
         };
         state.Appliers[nameof(FinalisePayslipCommand)] = (command, orgCode) =>

@@ -145,7 +145,7 @@ public class PayrollReadsTests
         var open = await Reload(1003);
         Assert.False(open.Finalised);
         var edited = new Payslip(open.PayslipId, open.CreatedAt, open.EmployeeId, open.ContractorId, open.RecruiterId, false, open.PayPeriodStart, open.PayPeriodEnd, open.PaymentDate,
-            "Bonus added", open.SuperFund, open.SuperMemberNumber, open.EmployeeName, open.TaxType, open.EmploymentBasisCode, open.ClassificationLevel,
+            "Bonus added", open.SuperFund, open.SuperMemberNumber, null, null, null, null,
             [.. open.PayslipItems, new PayslipItem(0, open.PayslipId, (int)PayslipItemTypes.HourlyWage, null, "Bonus", null, null, 50m, null, null, null, null)]);
         Assert.True((await stream.SendAsync(new SavePayslipChangesCommand(Guid.NewGuid(), edited))).Success);
         Assert.True((await stream.SendAsync(new FinalisePayslipCommand(Guid.NewGuid(), 1003))).Success);
