@@ -1,11 +1,14 @@
 using Xunit;
+using Yummy.Alg;
 using Yummy.Client.Agronomy;
 using Yummy.Client.Central;
 using Yummy.Client.Contractors;
 using Yummy.Client.Finance;
+using Yummy.Client.Lists;
 using Yummy.Client.Payroll;
 using Yummy.Client.Picking;
 using Yummy.Client.Sales;
+using Yummy.Financial;
 using Yummy.Payroll;
 using Yummy.Types;
 
@@ -42,7 +45,15 @@ public class FinancialReadsTests
         Assert.Equal(8960m, Assert.Single(await new FinancialWebQuery(api.Client, false).GetCultivarIncomeAsync(season)).Sales);
         Assert.Equal(40, Assert.Single(await new SalesReportingWebQuery(api.Client).GetPunnetSalesAsync(season)).TrayCount);
         Assert.Equal(151m, Assert.Single(await new DailyPickingWebQuery(api.Client).GetSeasonAsync(season, true)).UnitStats.Sum(u => u.KgsPicked));
-        // The Production tab's first week of Hill Farm's first season starts before July; its config is in force then.
-        Assert.Equal(0.1m, await new OrgConfigWebQuery(api.Client).GetGSTRateAsync(YummyWeek.FromDate(paySeason.StartDate).StartDate));
+        // The Production tab two seasons back, before Hill Farm's first config, as FarmAppService composes its assembler.
+        var assembler = new ProductionWeeksAssembler(new PayrollCostWebQuery(api.Client), new LiveWageCostWebQuery(api.Client), new PayrunWebQuery(api.Client),
+            new ContractorWebQuery(api.Client), new FieldWebQuery(api.Client), new ProductionWebQuery(api.Client), new SalesReportingWebQuery(api.Client), new PunnetTypeWebQuery(api.Client),
+            new SaleLocalQuery(new CentralSaleWebQuery(api.Client), new MemorySaleStore(), new CustomerWebQuery(api.Client)), new OrgConfigWebQuery(api.Client), api.Logger,
+            Agronomy.FillMissingPlantsWithAverage, Agronomy.FieldProductionDaysToWeeks, Agronomy.FieldProductionWeeksToMatrix,
+            SalesReporting.UsedPunnetTypes, SalesReporting.PunnetSaleDaysToWeeks, SalesReporting.PunnetSaleWeeksToMatrix,
+            PayrollContractorFunctions.PayrollContractorWeeklyCostsToBusinessPayrollCosts, FsPayrollCosts.ToExpenseCosts, Finance.ExpandToStandardSet,
+            SalesReporting.BreakPackoutWeekly, SalesReporting.CalculateWeeklyCharges, SalesReporting.CalculateKgs);
+        var weeks = (await assembler.Assemble2(season.GetLastSeason().GetLastSeason(), 1.1, [], [])).ToArray();
+        Assert.Equal((YummyWeek.FromDate(season.GetLastSeason().GetLastSeason().StartDate).StartDate, 0m), (weeks[0].PeriodStart, weeks.Sum(w => w.WagesTotal)));
     }
 }

@@ -138,7 +138,7 @@ public class ProductionWeeksAssembler
         {
             var costQuery = await payrunQuery.IsPayrunDoneAsync(week) ? wageQuery : liveWageQuery;
             var payCosts = await costQuery.GetPayPeriodsAsync(week.StartDate, week.EndDate);
-            var gstRate = await orgConfigQuery.GetGSTRateAsync(week.StartDate);
+            var gstRate = payCosts.Any() ? await orgConfigQuery.GetGSTRateAsync(week.StartDate) : decimal.Zero;
             // As PayrollContractorWeeklyCost.From: a contractor charging no GST has no GST rate.
             var weekly = payCosts.Select(pc => new PayrollContractorWeeklyCost(pc.EntityId, week,
                 ((IPayCosts)pc).GST == decimal.Zero ? decimal.Zero : gstRate,
