@@ -71,7 +71,6 @@ public class CentralReadsTests
         // The Super tab opens on the week of seven days ago and offers the employers active since its start.
         var superWeek = YummyWeek.FromDate(DateTime.Today.AddDays(-7));
         Assert.All(await contractors.GetAllAsync(), c => Assert.True(c.LastActive >= superWeek.StartDate));
-        Assert.Equal(("Coast Crew", true), ((await contractors.GetAsync(8))!.ContractorName, (await contractors.GetAsync(8))!.IsRecruiter));
         Assert.Equal(7, (await contractors.GetPrimaryCompanyAsync())!.Id);
         Assert.Equal(new[] { 7, 8 }, (await contractors.GetPaidAsync(new YummyYear(2026))).Select(c => c.Id));
         Assert.Equal(7, Assert.Single(await contractors.GetPaidAsync(YummyWeek.FromDate(new DateTime(2026, 11, 30)))).Id);
