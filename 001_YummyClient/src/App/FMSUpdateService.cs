@@ -145,6 +145,7 @@ public class FMSUpdateService : BindableBase
             {
                 if (!VerifySha256(savedFilePath, manifestRelease?.Sha256))
                 {
+                    File.Delete(savedFilePath);
                     throw new Exception("FMS installer checksum did not match for " + fileName);
                 }
 
