@@ -360,9 +360,8 @@ public abstract class AzureBlobClientBase
 
         try
         {
-            // OpenOrCreate does not truncate, so a shorter blob written over a longer existing
-            // file leaves the old trailing bytes in place.
-            await using var stream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            // Create truncates an existing file, so no old trailing bytes remain after the blob.
+            await using var stream = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite);
             if (cancellationToken.HasValue)
                 await blob.DownloadToAsync(stream, cancellationToken.Value);
             else
@@ -413,10 +412,10 @@ public abstract class AzureBlobClientBase
             var length = properties.Value.ContentLength;
             var fileInfo = new FileInfo(filename);
 
-            // A local file whose size equals the blob's size counts as already complete. The loop
-            // still runs once and appends one more range.
+            // A local file whose size equals the blob's size counts as already complete, and
+            // nothing more is downloaded.
             if (fileInfo.Exists && fileInfo.Length == length)
-                downloaded = true;
+                return ResultMessage.EmptySuccess;
 
             do
             {
