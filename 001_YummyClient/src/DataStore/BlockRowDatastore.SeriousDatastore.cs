@@ -19,13 +19,13 @@ namespace Yummy.Client.DataStore
                                        Select RowId from
                                        (
                                              Select RowId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockRow] b
                                                         Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockRow] a
                                              -- Effective date within the interval or effective date before the interval and expiry inside/after the interval
                                              Where (EffectiveDate >= {{0}} and EffectiveDate < {{1}}) OR
@@ -121,13 +121,13 @@ namespace Yummy.Client.DataStore
                                        Select RowId from
                                        (
                                              Select RowId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockRow] b
                                                         Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockRow] a
                                              -- Currently active or was active after the date
                                              Where ExpiryDateCalc is null or ExpiryDateCalc > {{0}}
@@ -221,13 +221,13 @@ namespace Yummy.Client.DataStore
                                        Select RowId from
                                        (
                                              Select RowId, -- Magic below effectively works as an outer apply normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockRow] b
                                                         Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockRow] a
                                              Where ExpiryDateCalc is not null and ExpiryDateCalc < {{0}}
                                         ) as oldRowsIds
