@@ -71,8 +71,8 @@ namespace Yummy.Client.Employees
         return ResultMessage<byte[]>.Fail("no azure client");
       return await this.azureClient.DownloadPhoto(id, size);
     }
-    public Task<ResultMessage<byte[]>> GetFace(int id) => this.azureClient.GetFace(id);
-    public Task<ResultMessage<byte[]>> GetPhoto(int id) => this.azureClient.GetPhoto(id);
+    public Task<ResultMessage<byte[]>> GetFace(int id) => this.azureClient is null ? Task.FromResult(ResultMessage<byte[]>.Fail("no azure client")) : this.azureClient.GetFace(id);
+    public Task<ResultMessage<byte[]>> GetPhoto(int id) => this.azureClient is null ? Task.FromResult(ResultMessage<byte[]>.Fail("no azure client")) : this.azureClient.GetPhoto(id);
 
     /// <summary>
     /// A worker can have several employee records. Active records sort first (true before false),
