@@ -50,7 +50,7 @@ namespace Yummy.Client.Employees
     {
       var x = await this.webapi.GetResultMessageAsync<int?>($"{path}/personid/{personGuid}", 30);
       if (x.Success)
-        return x.Result.Value;
+        return x.Result;
       return default;
     }
     public async Task<OrgEmployeeDto?> GetEmployeeDto(int employeeId)
