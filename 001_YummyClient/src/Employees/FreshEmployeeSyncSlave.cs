@@ -289,6 +289,7 @@ public class FreshEmployeeSyncSlave : IFreshSyncSlave
         // A snapshot replaces everything. An empty snapshot therefore leaves both stores empty.
         if (resetBeforeApply)
         {
+            await store.ClearSyncInfo();
             await store.ClearAsync();
             memstore.Clear();
         }
