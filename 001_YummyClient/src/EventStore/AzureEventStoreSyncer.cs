@@ -86,7 +86,16 @@ public class AzureEventStoreSyncer(
         if (cancelDelay != null)
             cancelDelay.Cancel();
         if (currentSyncTask != null)
-            await currentSyncTask;
+        {
+            try
+            {
+                await currentSyncTask;
+            }
+            catch (Exception exc)
+            {
+                logger.Error(exc);
+            }
+        }
         logger.Debug("Syncing stopped");
     }
 
@@ -155,16 +164,23 @@ public class AzureEventStoreSyncer(
             // A new delay token every pass, so ConsumeAsync only shortens the wait currently in
             // progress.
             cancelDelay = new CancellationTokenSource();
-            if ((DateTime.Now - lastTimeValidatedConnections).TotalMinutes > 10)
+            try
             {
-                // There are some events where the azure address is lost
-                // this will test the connections and get a new address if required
-                await connectionManager.EnsureValidConnections();
-                lastTimeValidatedConnections = DateTime.Now;
+                if ((DateTime.Now - lastTimeValidatedConnections).TotalMinutes > 10)
+                {
+                    // There are some events where the azure address is lost
+                    // this will test the connections and get a new address if required
+                    await connectionManager.EnsureValidConnections();
+                    lastTimeValidatedConnections = DateTime.Now;
+                }
+                currentSyncTask = syncNow(cancellationToken);
+                // Each pass finishes before the next one can start, so passes never overlap.
+                await currentSyncTask.ConfigureAwait(false);
             }
-            currentSyncTask = syncNow(cancellationToken);
-            // Each pass finishes before the next one can start, so passes never overlap.
-            await currentSyncTask.ConfigureAwait(false);
+            catch (Exception exc)
+            {
+                logger.Error(exc);
+            }
             if (cancellationToken.IsCancellationRequested)
                 break;
             if (!cancelDelay.Token.IsCancellationRequested)
@@ -282,7 +298,7 @@ public class AzureEventStoreSyncer(
         var newClient = new AzureServiceBusClientV2(ser, sender, logger);
 
         // Remember whether the loop was running so it is only restarted in that case.
-        bool running = this.cancelDelay != null && this.cancel != null;
+        bool running = this.cancelDelay != null && this.cancel != null && !this.cancel.IsCancellationRequested;
 
         // Stop is not awaited, so a sync still running can keep using the old client after the
         // swap.
