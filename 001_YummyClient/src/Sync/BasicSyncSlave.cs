@@ -118,11 +118,11 @@ namespace Yummy.Client.Sync
             UpdateSyncStatus(SyncerStatus.Syncing, SyncerStatus.Syncing.ToString());
             System.Collections.Generic.IEnumerable<T> things = null;
             // Server time is taken before the pull, so records changed during the download fall
-            // after the recorded sync time. It sits outside the try blocks, so a failure here
-            // skips the status and metrics reporting below.
-            var serverTime = await SyncUtil.GetCurrentServerTime(this.webapi);
+            // after the recorded sync time.
+            var serverTimeTask = SyncUtil.GetCurrentServerTime(this.webapi);
             try
             {
+                await serverTimeTask;
                 var pullAllTask = query.PullAllAsync();
                 await Task.WhenAll(pullAllTask);
                 var result = await pullAllTask;
@@ -151,6 +151,7 @@ namespace Yummy.Client.Sync
             // leaves existing data in place.
             try
             {
+                var serverTime = await serverTimeTask;
                 SyncMetrics.ApiCompleted(metrics);
                 // Clear then insert is not atomic: if the insert fails, the store stays empty and
                 // no sync time is saved.
