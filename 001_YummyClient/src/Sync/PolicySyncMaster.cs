@@ -132,18 +132,18 @@ namespace Yummy.Client.Sync
 				// than starting their own run.
 				if (hardResetTask != null)
 				{
-					return await hardResetTask;
+					action = hardResetTask;
 				}
 
 				// Only the first caller's item set is captured; later callers, including the
 				// background loop with its own due list, share that run and its result even if
 				// their candidates differ.
-				if (pullChangesTask == null)
+				else if (pullChangesTask == null)
 				{
 					var work = candidateItems.ToArray();
 					pullChangesTask = RunWithTaskResetAsync(() => RunItemsAsync(operation, work, a => a.Syncer.PullChanges()));
 				}
-				action = pullChangesTask;
+				action = hardResetTask ?? pullChangesTask;
 			}
 
 			return await action;
@@ -160,11 +160,12 @@ namespace Yummy.Client.Sync
 			}
 			source = new CancellationTokenSource();
 			token = source.Token;
+			var loopToken = token;
 			logger?.LogInfo("Policy sync background loop started: context={0}",
 				string.IsNullOrWhiteSpace(options.LogContext) ? "" : options.LogContext.Trim());
 			try
 			{
-				while (!token.IsCancellationRequested)
+				while (!loopToken.IsCancellationRequested)
 				{
 					try
 					{
@@ -172,7 +173,7 @@ namespace Yummy.Client.Sync
 
 						foreach (var item in items.Where(a => a.Policy.DefaultEnabled))
 						{
-							if (token.IsCancellationRequested)
+							if (loopToken.IsCancellationRequested)
 							{
 								break;
 							}
@@ -199,9 +200,9 @@ namespace Yummy.Client.Sync
 							string.IsNullOrWhiteSpace(options.LogContext) ? "" : options.LogContext.Trim(),
 							(long)delay.TotalMilliseconds,
 							BuildBackgroundStatusSummary());
-						await Task.Delay(delay, token);
+						await Task.Delay(delay, loopToken);
 					}
-					catch (OperationCanceledException) when (token.IsCancellationRequested)
+					catch (OperationCanceledException) when (loopToken.IsCancellationRequested)
 					{
 						break;
 					}
@@ -220,7 +221,7 @@ namespace Yummy.Client.Sync
 			{
 				logger?.LogInfo("Policy sync background loop stopped: context={0} cancelled={1}",
 					string.IsNullOrWhiteSpace(options.LogContext) ? "" : options.LogContext.Trim(),
-					token.IsCancellationRequested);
+					loopToken.IsCancellationRequested);
 			}
 		}
 
@@ -241,6 +242,7 @@ namespace Yummy.Client.Sync
 			{
 				return;
 			}
+			source?.Cancel();
 			foreach (var sub in subs)
 			{
 				sub.Dispose();
@@ -528,9 +530,12 @@ namespace Yummy.Client.Sync
 			var candidate = DateTimeOffset.Now.Add(options.FlakyModeDuration);
 			// The end time only moves later, never earlier, so overlapping failures extend flaky
 			// mode to the latest end.
-			if (!flakyModeUntil.HasValue || flakyModeUntil.Value < candidate)
+			lock (runtimeStats)
 			{
-				flakyModeUntil = candidate;
+				if (!flakyModeUntil.HasValue || flakyModeUntil.Value < candidate)
+				{
+					flakyModeUntil = candidate;
+				}
 			}
 			logger?.LogInfo(
 				"Policy sync flaky mode activated: context={0} operation={1} domain={2} failureKind={3} until={4:O} message={5}",
@@ -562,18 +567,25 @@ namespace Yummy.Client.Sync
 		{
 			// The previous success or failure time is kept when the other one is updated, so both
 			// stay available.
-			runtimeStats[item.DomainInfo.Domain] = new SyncRuntimeStats(
-				item.DomainInfo.Domain,
-				result.Success ? DateTimeOffset.Now : GetExisting(item.DomainInfo.Domain)?.LastSuccess,
-				result.Success ? GetExisting(item.DomainInfo.Domain)?.LastFailure : DateTimeOffset.Now,
-				elapsed,
-				ClassifyCost(elapsed),
-				GetNextRetryAfter(result, failureKind, staleUsable));
+			lock (runtimeStats)
+			{
+				runtimeStats[item.DomainInfo.Domain] = new SyncRuntimeStats(
+					item.DomainInfo.Domain,
+					result.Success ? DateTimeOffset.Now : GetExisting(item.DomainInfo.Domain)?.LastSuccess,
+					result.Success ? GetExisting(item.DomainInfo.Domain)?.LastFailure : DateTimeOffset.Now,
+					elapsed,
+					ClassifyCost(elapsed),
+					GetNextRetryAfter(result, failureKind, staleUsable));
+			}
 		}
 
 		private SyncRuntimeStats GetExisting(string domain)
 		{
-			runtimeStats.TryGetValue(domain, out var stats);
+			SyncRuntimeStats stats;
+			lock (runtimeStats)
+			{
+				runtimeStats.TryGetValue(domain, out stats);
+			}
 			return stats;
 		}
 
