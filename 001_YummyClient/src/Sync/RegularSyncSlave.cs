@@ -205,7 +205,7 @@ public class RegularSyncSlave<T, PK>(
 			}
 
 			// We have to limit sync to the memory "folding window" so that we get time to "foldover" records
-			var serverTime = DateTimeOffset.Now;
+			var serverTime = await SyncUtil.GetCurrentServerTime(webapi);
 			var keepSince = serverTime.Add(-keepWindow);
 
 			// Updates and deletions are fetched in parallel, both since the same stored sync time.
