@@ -129,10 +129,11 @@ namespace Yummy.Client.Sync
 
 			// Server time is taken before the pull, so anything written during the pull is newer
 			// than the recorded sync time.
-			var serverTime = await SyncUtil.GetCurrentServerTime(webapi);
+			var serverTimeTask = SyncUtil.GetCurrentServerTime(webapi);
 
 			try
 			{
+				await serverTimeTask;
 				// With a keep window of, say, 30 days, only records from the last 30 days are
 				// fetched; without one, everything is.
 				Task<ResultMessage<IEnumerable<T>>> getData = 
@@ -174,6 +175,7 @@ namespace Yummy.Client.Sync
 
 			try
 			{
+				var serverTime = serverTimeTask.Result;
 				SyncMetrics.ApiCompleted(metrics);
 
 				// The store is cleared only after the server data is fully in hand; a failure from
@@ -194,6 +196,7 @@ namespace Yummy.Client.Sync
 				{
 					await store.SetSyncTimeAsync(serverTime);
 				}
+				lastSyncTime = null;
 
 				// Only records inside the memory store's window are held in memory; the datastore
 				// keeps them all.
@@ -231,10 +234,10 @@ namespace Yummy.Client.Sync
 			var syncVersionBefore = (long?)null;
 			var syncVersionAfter = (long?)null;
 
-			var serverTime = await SyncUtil.GetCurrentServerTime(webapi);
-
 			try
 			{
+				var serverTime = await SyncUtil.GetCurrentServerTime(webapi);
+
 				// Both a sync time and a version are needed for an incremental pull; either
 				// missing forces a full reload.
 				var st = await store.GetSyncTimeAsync();
@@ -280,6 +283,7 @@ namespace Yummy.Client.Sync
 						throw new Exception("Merging to datastore failed");
 					
 					await store.SetSyncVersionAsync(serverTime, maxSeqId.Value);
+					lastSyncTime = null;
 
 					syncVersionAfter = maxSeqId;
 
