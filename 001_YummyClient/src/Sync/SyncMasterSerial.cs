@@ -71,12 +71,12 @@ namespace Yummy.Client.Sync
         Task<ResultMessage>? hardResetTask;
 
         /// <summary>
-        /// Every caller shares the first reset task, including callers that arrive after it has
-        /// finished, so a later call returns the earlier result without resetting again.
+        /// Callers that arrive while a reset is running share that reset task; a call after it has
+        /// finished starts a new reset.
         /// </summary>
         public async Task<ResultMessage> HardReset()
         {
-            if(hardResetTask == null) //we dont want the user hitting button many times, creating a storm. but its fine to have a first one, awake
+            if(hardResetTask == null || hardResetTask.IsCompleted) //we dont want the user hitting button many times, creating a storm. but its fine to have a first one, awake
             {
                 hardResetTask = Task.Run(async () => {
                 // Slaves reset concurrently here, unlike the pull methods, which run them one at a
