@@ -140,7 +140,7 @@ namespace Yummy.Client.Sync
             }
             catch (Exception ex)
             {
-                SyncerStatus status = await SyncUtil.WotsMyStatus(this, webapi);
+                SyncerStatus status = await SyncUtil.WotsMyStatus(this, webapi, ex);
                 UpdateSyncStatus (status, ex.Message);
                 logger.Error(ex);
                 SyncMetrics.Completed(logger, metrics, Title, "TimeframeSyncSlave", typeof(T).Name, "PullAll", false, message: ex.Message);
