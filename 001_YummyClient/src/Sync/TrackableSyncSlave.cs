@@ -73,8 +73,8 @@ public class TrackableSyncSlave<T, PK> : ISyncSlave where T : class where PK : I
     }
 
     /// <summary>
-    /// The in-memory time is set only by syncs that returned no records; otherwise the time
-    /// persisted in the store is read.
+    /// The in-memory time is set by each successful sync; until then the time persisted in the
+    /// store is read.
     /// </summary>
     public async Task<DateTimeOffset?> GetLastSyncTime()
     {
@@ -141,6 +141,8 @@ public class TrackableSyncSlave<T, PK> : ISyncSlave where T : class where PK : I
             // stores are cleared only when there is a full replacement to load.
             if (things.Count() != 0)
             {
+                this.lastSyncTime = null;
+                await store.ClearSyncInfo();
                 await store.ClearAsync();
                 memstore.Clear();
                 // The new sync version is the highest CurrentVersion received, e.g. records at
@@ -152,9 +154,10 @@ public class TrackableSyncSlave<T, PK> : ISyncSlave where T : class where PK : I
                     throw new Exception("Merging records to datastore failed");
                 }
 
-                // The version is saved only after a successful merge, so a failed merge leaves the
-                // old version and the next sync retries.
+                // The version is saved only after a successful merge, so a failed merge leaves no
+                // version and the next sync does a full pull.
                 await store.SetSyncVersionAsync(serverTime, maxSeqId!.Value);
+                lastSyncTime = serverTime;
                 // Only inserts and updates ('I' or 'U') go into memory; deletes have nothing to
                 // load after a clear.
                 memstore.LoadAll(things.Where(a => "IU".Contains(a.Operation)).Select(b => b.Value)); // Update Memory Store that never expires.
@@ -262,6 +265,7 @@ public class TrackableSyncSlave<T, PK> : ISyncSlave where T : class where PK : I
                     }
 
                     await this.store.SetSyncVersionAsync(serverTime, maxSeqId);
+                    lastSyncTime = serverTime;
                     syncVersionAfter = maxSeqId;
                     // The memory store is merged only if already loaded; an uninitialised one will
                     // load everything later.
