@@ -371,13 +371,14 @@ namespace Yummy.Client.DataStore
                                        Select BlockId from
                                        (
                                              Select BlockId, -- Magic below effectively works as an outer join normally would
+                                                    Coalesce(a.ExpiryDate,
                                                     (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                        Select b.EffectiveDate
                                                         From [Block] b
                                                         Where a.FieldNumber = b.FieldNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [Block] a
                                              -- Effective date within the interval or effective date before the interval and expiry inside/after the interval
                                              Where (EffectiveDate >= {{0}} and EffectiveDate < {{1}}) OR
@@ -400,7 +401,7 @@ namespace Yummy.Client.DataStore
                                                     (
                                                         Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
                                                         From [BlockRow] b
-                                                        Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
+                                                        Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
                                                     ) as ExpiryDateCalc
@@ -529,13 +530,14 @@ namespace Yummy.Client.DataStore
                                        Select BlockId from
                                        (
                                              Select BlockId, -- Magic below effectively works as an outer join normally would
+                                                    Coalesce(a.ExpiryDate,
                                                     (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                        Select b.EffectiveDate
                                                         From [Block] b
                                                         Where a.FieldNumber = b.FieldNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [Block] a
                                              -- Currently active or was active after the date
                                              Where ExpiryDateCalc is null or ExpiryDateCalc > {{0}}
@@ -554,7 +556,7 @@ namespace Yummy.Client.DataStore
                                                     (
                                                         Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
                                                         From [BlockRow] b
-                                                        Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
+                                                        Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
                                                     ) as ExpiryDateCalc
