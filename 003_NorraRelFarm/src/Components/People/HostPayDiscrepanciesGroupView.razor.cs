@@ -302,7 +302,7 @@ public class HostPayDiscrepanciesGroupView : ComponentBase, IDisposable
     /// The refresh event may be raised off the renderer's context, so the reload is marshalled
     /// through InvokeAsync and not awaited.
     /// </summary>
-    private void OnRefreshRequested() => _ = InvokeAsync(LoadHostsAsync);
+    private void OnRefreshRequested() => _ = InvokeAsync(async () => { await LoadHostsAsync(); StateHasChanged(); });
     /// <summary>
     /// Unsubscribing keeps the shared refresh signal from holding on to, and calling into, a
     /// disposed component.
