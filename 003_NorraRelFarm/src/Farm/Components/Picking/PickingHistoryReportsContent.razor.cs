@@ -136,7 +136,7 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
         {
             // The empty chart keeps the same x-axis label as the populated chart, so switching
             // modes does not change the axis title.
-            return EmptyChart("Days from range start", "standard deviations");
+            return EmptyChart("Days from range start", "kg/hr");
         }
 
         var datasets = new List<AgrChartDataset>();
@@ -192,7 +192,7 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
                 PointRadius: 1.2m),
             new AgrChartDataset(
                 "Min",
-                ordered.Where(point => point.SessionMinimum > 0m).Select(point => new AgrChartPoint(point.DayNumber - origin, Math.Max(point.SessionMinimum - point.OverallAverage, -4m))).ToArray(),
+                ordered.Where(point => point.SessionMinimum > 0m).Select(point => new AgrChartPoint(point.DayNumber - origin, point.SessionMinimum - point.OverallAverage)).ToArray(),
                 "rgba(107, 114, 128, 0.36)",
                 "rgba(107, 114, 128, 0.06)",
                 Fill: true,
@@ -200,7 +200,7 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
                 PointRadius: 1m),
             new AgrChartDataset(
                 "Max",
-                ordered.Where(point => point.SessionMaximum > 0m).Select(point => new AgrChartPoint(point.DayNumber - origin, Math.Clamp(point.SessionMaximum - point.OverallAverage, -4m, 4m))).ToArray(),
+                ordered.Where(point => point.SessionMaximum > 0m).Select(point => new AgrChartPoint(point.DayNumber - origin, point.SessionMaximum - point.OverallAverage)).ToArray(),
                 "rgba(107, 114, 128, 0.48)",
                 "rgba(107, 114, 128, 0.06)",
                 Fill: true,
@@ -214,13 +214,13 @@ public partial class PickingHistoryReportsContent : ComponentBase, IDisposable
             new AgrChartOptions(
                 null,
                 "Days from range start",
-                "Standard deviations from group average",
+                "kg/hr from group average",
                 null,
                 false,
                 true,
                 true,
                 false,
-                "std dev",
+                "kg/hr",
                 null));
     }
 
