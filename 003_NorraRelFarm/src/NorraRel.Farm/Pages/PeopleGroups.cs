@@ -396,6 +396,7 @@ public class PeopleGroups : ComponentBase, IDisposable
     {
         selected = definition;
         selectedIds.Clear();
+        rows = Array.Empty<IPeopleGroupMember>();
         activePreset = definition.Presets.FirstOrDefault();
         parameters = activePreset is not null
             ? new(activePreset.Parameters)
