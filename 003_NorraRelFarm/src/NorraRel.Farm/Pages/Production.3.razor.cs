@@ -366,20 +366,22 @@ public partial class Production : ComponentBase, IDisposable
 		return rows
 		.GroupBy(row => new
 		{
-			UnitName = CleanUnitName(row),
-			UnitDetail = CleanUnitDetail(row)
+			UnitName = CleanUnitName(row).ToUpperInvariant(),
+			UnitDetail = CleanUnitDetail(row).ToUpperInvariant()
 		})
 		.OrderByDescending(group => group.Sum(row => row.KgsPacked))
 		.ThenBy(group => group.Key.UnitName, StringComparer.OrdinalIgnoreCase)
 		.ThenBy(group => group.Key.UnitDetail, StringComparer.OrdinalIgnoreCase)
 		.Select(group =>
 		{
-			var unitLabel = FormatUnitLabel(group.Key.UnitName, group.Key.UnitDetail);
+			var unitName = CleanUnitName(group.First());
+			var unitDetail = CleanUnitDetail(group.First());
+			var unitLabel = FormatUnitLabel(unitName, unitDetail);
 			var mainOuterContainerName = SelectMainContainerName(group, row => row.OuterContainerName, "box");
 			var mainInnerContainerName = SelectMainContainerName(group, row => row.InnerContainerName, "punnet");
 			return new UnitExportColumn(
-			group.Key.UnitName,
-			group.Key.UnitDetail,
+			unitName,
+			unitDetail,
 			unitLabel + " " + PluraliseContainerName(mainOuterContainerName, 2),
 			unitLabel + " " + PluraliseContainerName(mainInnerContainerName, 2));
 		})
