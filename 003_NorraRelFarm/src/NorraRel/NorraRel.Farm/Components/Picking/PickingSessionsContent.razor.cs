@@ -36,6 +36,8 @@ public class PickingSessionsContent : ComponentBase, IDisposable
     private bool isLoadingSessions;
     private bool isLoadingPerformance;
     private bool largeRangeConfirmed;
+    private bool sessionsReloadPending;
+    private int performanceLoadVersion;
 
     [Inject] private IJSRuntime JS { get; set; } = default!;
     [Inject] private OrganisationSelectionState OrganisationSelection { get; set; } = default!;
@@ -986,13 +988,20 @@ public class PickingSessionsContent : ComponentBase, IDisposable
         {
             isLoadingSessions = false;
         }
+
+        if (sessionsReloadPending)
+        {
+            sessionsReloadPending = false;
+            await LoadSessionsAsync();
+        }
     }
 
     private async Task SelectSessionAsync(PickSession session)
     {
         // selectedSession is set before the await so the clicked row highlights at once. If the
-        // user clicks another row while this load is still running, both loads AddRange into the
-        // same selectedPerformance list, which is only cleared at the start of each call.
+        // user clicks another row while this load is still running, only the latest load fills
+        // the selectedPerformance list.
+        var version = ++performanceLoadVersion;
         selectedSession = session;
         selectedPicker = null;
         selectedPerformance.Clear();
@@ -1005,6 +1014,10 @@ public class PickingSessionsContent : ComponentBase, IDisposable
             // LoadSessionsAsync has run with a non-null organisation. If that rule changes, this
             // line can pass null.
             var loaded = await PickingSessionsQuery.GetPickerPerformanceAsync(OrganisationSelection.Current!, session);
+            if (version != performanceLoadVersion)
+            {
+                return;
+            }
             // The fastest pickers come first by kg per hour. Ties are ordered by name so the order
             // stays the same between loads.
             selectedPerformance.AddRange(
@@ -1015,11 +1028,17 @@ public class PickingSessionsContent : ComponentBase, IDisposable
         }
         catch (Exception exception)
         {
-            statusMessage = exception.Message;
+            if (version == performanceLoadVersion)
+            {
+                statusMessage = exception.Message;
+            }
         }
         finally
         {
-            isLoadingPerformance = false;
+            if (version == performanceLoadVersion)
+            {
+                isLoadingPerformance = false;
+            }
         }
     }
 
@@ -1255,6 +1274,8 @@ public class PickingSessionsContent : ComponentBase, IDisposable
         // an event handler that Blazor did not wire up does not trigger a re-render on its own.
         _ = InvokeAsync(async () =>
         {
+            // A change that arrives during a load is picked up when that load finishes.
+            sessionsReloadPending |= isLoadingSessions;
             await LoadSessionsAsync();
             StateHasChanged();
         });
