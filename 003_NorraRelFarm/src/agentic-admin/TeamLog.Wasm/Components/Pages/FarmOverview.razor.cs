@@ -34,6 +34,7 @@ public partial class FarmOverview : IDisposable
     private DateOnly selectedStartDate = DateOnly.FromDateTime(DateTime.Today);
     private DateOnly selectedEndDate = DateOnly.FromDateTime(DateTime.Today);
     private bool isLoadingLiveData;
+    private bool reloadPending;
     private int? selectedLocationId;
     private string SelectedLocationValue => selectedLocationId?.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty;
     private AgrChartModel OutputChart => new(
@@ -359,10 +360,9 @@ public partial class FarmOverview : IDisposable
         }
         else
         {
-            // Switching into date mode keeps the old end date, and only start is shown.
-            // ResolveDateRange still uses the end date, so a previous range can carry over into
-            // "Specific date" mode.
-            if (selectedEndDate < selectedStartDate)
+            // Switching into date mode collapses the range to the start date, because only start
+            // is shown and ResolveDateRange still uses the end date.
+            if (timeframeMode == TimeframeDate || selectedEndDate < selectedStartDate)
             {
                 selectedEndDate = selectedStartDate;
             }
@@ -453,10 +453,10 @@ public partial class FarmOverview : IDisposable
     private async Task LoadLiveDashboardAsync()
     {
         // Only one load runs at a time. A change made while a load is in flight (new date,
-        // location or organisation) is dropped rather than queued, so the snapshot can reflect the
-        // settings from before that change.
+        // location or organisation) is queued, and one more load runs when the current one ends.
         if (isLoadingLiveData)
         {
+            reloadPending = true;
             return;
         }
 
@@ -465,9 +465,7 @@ public partial class FarmOverview : IDisposable
         {
             var (startDate, endDate) = ResolveDateRange();
             var live = await HistoryCache.GetFarmOperationalDashboardAsync(OrganisationSelection.Current, startDate, endDate, selectedLocationId);
-            snapshot = live.HasData
-                ? FarmOverviewSnapshot.FromLiveData(live, timeframeMode, selectedLocationId is null)
-                : FarmOverviewSnapshot.Sample();
+            snapshot = FarmOverviewSnapshot.FromLiveData(live, timeframeMode, selectedLocationId is null);
             // The dropdown options are rebuilt only from an organisation-wide result. A
             // single-farm result lists just that farm, and rebuilding from it would hide every
             // other farm from the picker. An empty result keeps the previous options.
@@ -490,6 +488,11 @@ public partial class FarmOverview : IDisposable
             // outside the renderer's context.
             isLoadingLiveData = false;
             await InvokeAsync(StateHasChanged);
+            if (reloadPending)
+            {
+                reloadPending = false;
+                await LoadLiveDashboardAsync();
+            }
         }
     }
 
