@@ -311,7 +311,7 @@ namespace ZensaRix.Agronomy
             // The width is the three row-header columns plus one XSpacing per field, plus a 10 px
             // margin. The field count is taken from Totals, not from the individual days.
             double width = RowHeaderDayWidth + RowHeaderTonnesWidth + RowHeaderRubbishWidth + ((Totals?.PickFields.Count() ?? 0) * XSpacing);
-            double height = HeaderYSpacing + ((Production?.Count() ?? 0) * YSpacing);
+            double height = HeaderYSpacing + ((Production?.Count() ?? 0) * YSpacing) + (Totals != null ? 6 + YSpacing + 6 : 0);
             width += 10;
             height += 10;
             System.Console.WriteLine($"MeasureOverride: {new Size(width, height)}");
@@ -333,6 +333,14 @@ namespace ZensaRix.Agronomy
             fieldInfo = null;
             infoX = 0;
             infoY = 0;
+            if (Production == null || Totals == null)
+            {
+                if (previousFieldInfo != null)
+                {
+                    this.InvalidateVisual();
+                }
+                return;
+            }
 
             // Pointing into the header band clears the box and forces a redraw.
             if (d.Y < HeaderYSpacing)
