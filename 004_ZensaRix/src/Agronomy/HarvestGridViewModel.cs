@@ -74,9 +74,8 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
     static readonly Location locationAll = new(-1, "All locations", null, null, null, null, null, false);
     /// <summary>
     /// Stands in for fields whose Location is null, so they can still be grouped and selected.
-    /// filterProduction maps a null location to -1 rather than to this Id. As a result, production
-    /// rows for unknown-location fields never match this entry, even though filterFields includes
-    /// those fields.
+    /// filterProduction and filterFields both map a null location to this Id, so production rows
+    /// and fields with an unknown location match this entry.
     /// </summary>
     static readonly Location locationUnknown = new(-10, "Unknown", null, null, null, null, null, false);
 
@@ -267,8 +266,11 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
     private async void ExecuteRefreshHarvest()
     {
         // Taking a new version cancels any retry or band refresh still in flight from an earlier
-        // load or refresh.
-        await RefreshHarvestBandsAsync(++loadVersion);
+        // load or refresh, so a retry is queued again afterwards when the window still needs one.
+        var version = ++loadVersion;
+        await RefreshHarvestBandsAsync(version);
+        if (version == loadVersion)
+            QueueAssembledHarvestRetryIfNeeded(version);
     }
 
     private async Task reportKgs(IEnumerable<PickedFieldsDay> data, string preferredFilename)
@@ -374,6 +376,8 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
             await loadLists();
 
             var qry = (await fieldQuery.GetFieldsAsync(season)).OrderBy(f => f.Location).ThenBy(a => a.DisplayName);
+            if (version != loadVersion)
+                return;
             // Fields are sorted before duplicates are removed, so for each field number the entry
             // kept is the first by Location and then by DisplayName.
             seasonFields = removeDuplcateFieldNumbers(qry).ToList();
@@ -385,15 +389,29 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
             try
             {
                 if (UseBlockUnitHarvestModel)
-                    currentBlockUnitSeasonWindow = await prodQuery.GetBlockUnitProductionSeasonWindowAsync(season);
+                {
+                    var window = await prodQuery.GetBlockUnitProductionSeasonWindowAsync(season);
+                    if (version != loadVersion)
+                        return;
+                    currentBlockUnitSeasonWindow = window;
+                }
                 else
-                    currentSeasonWindow = await prodQuery.GetHarvestSeasonWindowAsync(season);
+                {
+                    var window = await prodQuery.GetHarvestSeasonWindowAsync(season);
+                    if (version != loadVersion)
+                        return;
+                    currentSeasonWindow = window;
+                }
                 UpdateHarvestStatuses();
             }
             catch (Exception ex)
             {
                 farmApp.Logger.Error(ex);
+                if (version != loadVersion)
+                    return;
                 await LoadLegacyHarvestFallbackAsync(season);
+                if (version != loadVersion)
+                    return;
                 UpdateHarvestStatuses();
             }
 
@@ -416,7 +434,8 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
         }
         finally
         {
-            seasonNavigator.IsWorking = false;
+            if (version == loadVersion)
+                seasonNavigator.IsWorking = false;
             raise();
         }
     }
@@ -651,9 +670,12 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
     async Task LoadLegacyHarvestFallbackAsync(YummySeason season)
     {
         var loadedAt = DateTimeOffset.Now;
+        var version = loadVersion;
         if (UseBlockUnitHarvestModel)
         {
             var rows = (await prodQuery.GetBlockUnitProductionAsync(season)).ToList();
+            if (version != loadVersion)
+                return;
             var coldHistory = new BlockUnitProductionSeasonWindowBand(SeasonWindowBandKind.ColdHistory, season.StartDate, season.EndDate, loadedAt, rows);
             var warmRecent = new BlockUnitProductionSeasonWindowBand(SeasonWindowBandKind.WarmRecent, DateTime.MaxValue, DateTime.MinValue, loadedAt, Array.Empty<BlockUnitProductionDay>());
             var hotToday = new BlockUnitProductionSeasonWindowBand(SeasonWindowBandKind.HotToday, DateTime.MaxValue, DateTime.MinValue, loadedAt, Array.Empty<BlockUnitProductionDay>());
@@ -664,6 +686,8 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
         }
 
         var fallbackRows = (await prodQuery.GetFieldProductionAsync(season)).ToList();
+        if (version != loadVersion)
+            return;
         var cold = new HarvestSeasonWindowBand(SeasonWindowBandKind.ColdHistory, season.StartDate, season.EndDate, loadedAt, fallbackRows);
         var warm = new HarvestSeasonWindowBand(SeasonWindowBandKind.WarmRecent, DateTime.MaxValue, DateTime.MinValue, loadedAt, Array.Empty<FieldProductionDay>());
         var hot = new HarvestSeasonWindowBand(SeasonWindowBandKind.HotToday, DateTime.MaxValue, DateTime.MinValue, loadedAt, Array.Empty<FieldProductionDay>());
@@ -811,7 +835,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
 
         foreach (var day in fullProd)
         {
-            var pickFields = day.PickFields.Where(a => locIds.Contains(a.Field.Location ?? -1)
+            var pickFields = day.PickFields.Where(a => locIds.Contains(a.Field.Location ?? locationUnknown.Id)
                                                     && a.Field.CultivarId != null
                                                     && cultivars.First(c => c.CultivarGuid == a.Field.CultivarId).DivisionCode == division.DivisionCode).ToArray();
             if (pickFields.Any(pf => pf.WasPicked))
