@@ -14,7 +14,7 @@ namespace ZensaRix.App
             {
                 localUserConfig.Set("username", user.Username);
                 localUserConfig.Set("token", token);
-                localUserConfig.Set("password", password);
+                localUserConfig.Delete("password");
             }
             else
             {
