@@ -996,6 +996,9 @@ namespace ZensaRix.App
         /// </summary>
         Lazy<Yummy.Client.UI.INavigationAware> ComposeBarcodeScreen(OrgUser ou)
         {
+            if (!ou.HasPermission("setup"))
+                return null;
+
             var prov = new RegularPrinter("PlainBarcodePrinter", localUserConfig, logger);
             var plainBarcodeGenerator = new PlainBarcodeGenerator(prov);
 
