@@ -235,8 +235,7 @@ public  class LoginViewModel : NavigationViewModelBase {
 
     /// <summary>
     /// Signs out of the coordinator first, then clears the saved login input, then resets all local
-    /// state. knownUserOrgs is emptied only when it held at most one farm, because of how
-    /// PopulateOrganisations keeps the known list.
+    /// state. knownUserOrgs is emptied so that the next user does not see the previous user's farms.
     /// </summary>
     public async Task SignOutAsync() {
         await loginCoordinator.SignOutAsync();
@@ -255,6 +254,7 @@ public  class LoginViewModel : NavigationViewModelBase {
         Token = null;
         Password = null;
         SelectedOrganisation = null;
+        knownUserOrgs.Clear();
         PopulateOrganisations([], null);
         Message = "Signed out.";
         SetFlowState(LoginFlowState.SignedOut);
@@ -417,6 +417,8 @@ public  class LoginViewModel : NavigationViewModelBase {
         raise();
         try {
             await InitializeAsync();
+        } catch (Exception ex) {
+            SetSessionRestoreFailure("Checking saved sign-in failed: " + ex.Message);
         } finally {
             IsSigningIn = false;
             raise();
@@ -435,6 +437,10 @@ public  class LoginViewModel : NavigationViewModelBase {
         IsSigningIn = true;
         try {
             await SignOutAsync();
+        } catch (Exception ex) {
+            Message = "Sign out failed: " + ex.Message;
+            SetFlowState(LoginFlowState.RecoverableError);
+            shellLifecycle?.TransitionTo(ShellLifecycleState.RecoverableError, "sign-out threw: " + ex.Message);
         } finally {
             IsSigningIn = false;
             raise();
@@ -739,8 +745,8 @@ public  class LoginViewModel : NavigationViewModelBase {
 
         // If the known list is larger than the incoming one, the known list is shown instead.
         // Passing an empty list therefore leaves the known farms visible, as
-        // ReturnToOrganisationChooser relies on. A sign-out shows an empty list as well only when
-        // at most one farm was known.
+        // ReturnToOrganisationChooser relies on. A sign-out clears the known list first, so it
+        // shows an empty list.
         if (knownUserOrgs.Count > list.Length) {
             list = knownUserOrgs.ToArray();
         }
