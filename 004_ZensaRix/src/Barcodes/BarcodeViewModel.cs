@@ -65,12 +65,18 @@ namespace ZensaRix.Barcodes
 			isLoading = true;
 			raise();
 
-			// All modules load in parallel; IsLoading clears only after every one has finished.
-			await Task.WhenAll(modules.Select(a => a.LoadAsync()).ToArray());
+			try
+			{
+				// All modules load in parallel; IsLoading clears only after every one has finished.
+				await Task.WhenAll(modules.Select(a => a.LoadAsync()).ToArray());
 			
-			isLoading = false;
-			hasLoaded = true;
-			raise();
+				hasLoaded = true;
+			}
+			finally
+			{
+				isLoading = false;
+				raise();
+			}
 		}
 
 		public override void OnNavigatedTo()
