@@ -72,7 +72,7 @@ namespace ZensaRix.Barcodes
 		
 		public string Name => "Box label";
 		public string Title { get => title; set { title = value; OnPropertyChanged(); } }
-		public int? Quantity { get => quantity; set { quantity = value; OnPropertyChanged(); raise(); } }
+		public int? Quantity { get => quantity; set { quantity = value; OnPropertyChanged(); setDisplay(); raise(); } }
 		
 		public int? SequenceStart { get => sequenceStart; set { sequenceStart = value; OnPropertyChanged(); setDisplay(); raise(); } }
 		public int? SequenceCount { get => sequenceCount; set { sequenceCount = value; OnPropertyChanged(); } }
@@ -82,9 +82,9 @@ namespace ZensaRix.Barcodes
 		public ObservableCollection<PunnetType> PunnetTypes { get; private set; }
 		
 		/// <summary>
-		/// When IgnoreSequence is set and sequenceStart is null, .Value throws.
+		/// When IgnoreSequence is set the text has no sequence; otherwise a null sequenceStart gives null.
 		/// </summary>
-		public string BarcodeText => !ignoreSequence && sequenceStart == null ? null : encoder.EncodeWithStartAndStop(getBarcode(sequenceStart.Value));
+		public string BarcodeText => ignoreSequence ? encoder.EncodeWithStartAndStop(getBarcode(null)) : sequenceStart == null ? null : encoder.EncodeWithStartAndStop(getBarcode(sequenceStart.Value));
 
 
 		public string? Caption { get => caption; set { caption = value; OnPropertyChanged(); Preview.Caption = caption; } }
