@@ -238,6 +238,7 @@ namespace ZensaRix.Barcodes
             this.PunnetTypes = [.. puns.Where(a => !a.Archived.HasValue || a.Archived == false)];
             this.ContainerTypes = [.. conts];
             OnPropertyChanged(nameof(PunnetTypes));
+            OnPropertyChanged(nameof(ContainerTypes));
             isLoading = false;
             // The default 80 x 80 mm page size is set after loading, asking no questions (interact
             // false).
