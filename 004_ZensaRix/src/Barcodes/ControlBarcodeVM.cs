@@ -44,6 +44,7 @@ namespace ZensaRix.Barcodes
             XLabels = new(xlabels);
             ((CollectionView)XLabels).CurrentChanged += XLabels_CurrentChanged;
             ((CollectionView)XLabels).MoveCurrentToFirst();
+            XLabels_CurrentChanged(XLabels, EventArgs.Empty);
         }
 
         /// <summary>
