@@ -226,6 +226,9 @@ namespace ZensaRix.Barcodes
         private async void ExecutePrint()
         {
             var (input, disp) = this.readInput();
+            // Zero stands for unparsable or empty input, for which the preview is blank.
+            if (input == 0)
+                return;
 
             // Passing true may prompt for a printer; if none is chosen nothing prints.
             var q = await this.regularPrinter.GetQueue(true);
@@ -235,7 +238,7 @@ namespace ZensaRix.Barcodes
             List<(string, string)> li = new List<(string, string)>();
 
             // Rebuilt from the parsed input rather than Content, so it matches even if Content was
-            // edited; input 0 still builds a code here.
+            // edited.
             var code = TrayDefinition.MakeTrayBarcode(input);
             var text = Caption;
 
