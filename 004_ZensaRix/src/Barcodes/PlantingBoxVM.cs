@@ -341,9 +341,12 @@ public class PlantingBoxVM : BindableBase, IBarcodeModule
 		{
 			Content = "error";
 			Caption = ex.Message;
-			PlantCountText = "0";
-			SeqFromText = "1";
-			SeqToText = "1";
+			plantCountText = "0";
+			seqFromText = "1";
+			seqToText = "1";
+			OnPropertyChanged("PlantCountText");
+			OnPropertyChanged("SeqFromText");
+			OnPropertyChanged("SeqToText");
 		}
 		ScaleXDouble = scalex;
 		ScaleYDouble = scaley;
