@@ -229,31 +229,41 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 			// reuse the same numbers.
 			isLoading = true;
 			PrintCommand.RaiseCanExecuteChanged();
-			// Sequence numbers wrap at 62^4 = 14,776,336 back to 0.
-			int range = 62 * 62 * 62 * 62;
-			int seq = sequenceStart.Value;
-			// The first tag printed is sequenceStart + 1, because the increment comes first;
-			// SequenceStart then holds the last number printed, so the next run continues from
-			// there. With a start of 100 and a count of 3, tags 101, 102 and 103 are printed and
-			// 103 is saved.
-			for (int i = 0; i < (sequenceCount ?? 0); i++)
+			try
 			{
-				seq++;
-				if (seq >= range)
+				// Sequence numbers wrap at 62^4 = 14,776,336 back to 0.
+				int range = 62 * 62 * 62 * 62;
+				int seq = sequenceStart.Value;
+				// The first tag printed is sequenceStart + 1, because the increment comes first;
+				// SequenceStart then holds the last number printed, so the next run continues from
+				// there. With a start of 100 and a count of 3, tags 101, 102 and 103 are printed and
+				// 103 is saved.
+				for (int i = 0; i < (sequenceCount ?? 0); i++)
 				{
-					seq = 0;
+					seq++;
+					if (seq >= range)
+					{
+						seq = 0;
+					}
+					Scancode barcode = getBarcode(seq);
+					qrList.Add((bitmap: encoder.EncodeToImage(barcode), caption: getCaption(seq, Employee.EmployeeId, Pun.PayslipDesc)));
 				}
-				Scancode barcode = getBarcode(seq);
-				qrList.Add((bitmap: encoder.EncodeToImage(barcode), caption: getCaption(seq, Employee.EmployeeId, Pun.PayslipDesc)));
+				QRLayoutViewModel layout = Preview.Layout;
+				IPrintControlGenerator printCtrl = ((!layout.PrintDouble) ? new QRCodeGenerator(qrList, layout.ScaleXDouble, layout.ScaleYDouble, Preview.CaptionSizeDouble, layout.PaddingThickness, 0.0, layout.OffsetX, layout.OffsetY, layout.CodeSide) : new DoubleQRCodeGenerator(qrList, layout.ScaleXDouble, layout.ScaleYDouble, Preview.CaptionSizeDouble, layout.PaddingThickness, 0.0, layout.OffsetX, layout.OffsetY, layout.CodeSide, layout.GapSize));
+				regularPrinter.Print(printCtrl, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
+				SequenceStart = seq;
+				localUserConfig.Set("workerTagSequence", seq);
+				await localUserConfig.Save();
 			}
-			QRLayoutViewModel layout = Preview.Layout;
-			IPrintControlGenerator printCtrl = ((!layout.PrintDouble) ? new QRCodeGenerator(qrList, layout.ScaleXDouble, layout.ScaleYDouble, Preview.CaptionSizeDouble, layout.PaddingThickness, 0.0, layout.OffsetX, layout.OffsetY, layout.CodeSide) : new DoubleQRCodeGenerator(qrList, layout.ScaleXDouble, layout.ScaleYDouble, Preview.CaptionSizeDouble, layout.PaddingThickness, 0.0, layout.OffsetX, layout.OffsetY, layout.CodeSide, layout.GapSize));
-			regularPrinter.Print(printCtrl, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
-			SequenceStart = seq;
-			localUserConfig.Set("workerTagSequence", seq);
-			await localUserConfig.Save();
-			isLoading = false;
-			PrintCommand.RaiseCanExecuteChanged();
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+			finally
+			{
+				isLoading = false;
+				PrintCommand.RaiseCanExecuteChanged();
+			}
 		}
 	}
 
@@ -289,6 +299,7 @@ public class PunnetQRVM : BindableBase, IBarcodeModule
 		employees = await employeeQuery.GetAllAsync();
 		IEnumerable<PunnetType> puns = await punnetQuery.GetAllAsync();
 		PunnetTypes = new ObservableCollection<PunnetType>(puns.Where((PunnetType a) => !a.Archived.HasValue || (a.Archived.HasValue && !a.Archived.Value)));
+		OnPropertyChanged("PunnetTypes");
 		int? seq = localUserConfig.GetInt32("workerTagSequence");
 		// A missing saved sequence starts the numbering at 0. The page size is read after loading
 		// is cleared, so the screen becomes usable before the printer query returns.
