@@ -41,6 +41,8 @@ namespace ZensaRix.Barcodes
             title = "Worker Tag";
             sequenceStart = 100;
             sequenceCount = 1;
+            Preview = new BarcodePreviewViewModel(BarcodeType.WorkerTag, new Code128BEncoder());
+            PrintCommand = new DelegateCommand(ExecutePrint, CanPrint);
             Employee = new EmployeeSummary(1024, "Sam", "Lee", "Sample", true, 1);
         }
 
@@ -175,30 +177,39 @@ namespace ZensaRix.Barcodes
             isLoading = true;
             PrintCommand.RaiseCanExecuteChanged();
 
-            var limit = 14776336;
-            var lastSeq = SequenceStart!.Value;
-            for (int i = 0; i < SequenceCount!; i++)
+            try
             {
-                lastSeq++;
-                if (lastSeq >= limit)
-                    lastSeq = 0;
+                var limit = 14776336;
+                var lastSeq = SequenceStart!.Value;
+                for (int i = 0; i < SequenceCount!; i++)
+                {
+                    lastSeq++;
+                    if (lastSeq >= limit)
+                        lastSeq = 0;
 
-                var sc = getBarcode(lastSeq)!;
-                items.Add((encoder.EncodeWithStartAndStop(sc), getCaption(lastSeq, Employee.EmployeeId)));
+                    var sc = getBarcode(lastSeq)!;
+                    items.Add((encoder.EncodeWithStartAndStop(sc), getCaption(lastSeq, Employee.EmployeeId)));
+                }
+
+                var p = Preview.Layout;
+                var printer = new ShortBarcodeGenerator(items, p.ScaleXDouble, p.ScaleYDouble, Preview.CaptionSizeDouble,
+                    p.PaddingThickness, p.Rotation, p.OffsetX, p.OffsetY, Preview.BarcodeFontFamily);
+                regularPrinter.Print(printer, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
+
+                SequenceStart = lastSeq;
+                localUserConfig.Set(WorkerTagSequenceKey, lastSeq);
+                await localUserConfig.Save();
             }
-
-            var p = Preview.Layout;
-            var printer = new ShortBarcodeGenerator(items, p.ScaleXDouble, p.ScaleYDouble, Preview.CaptionSizeDouble,
-                p.PaddingThickness, p.Rotation, p.OffsetX, p.OffsetY, Preview.BarcodeFontFamily);
-            regularPrinter.Print(printer, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
-
-            SequenceStart = lastSeq;
-            localUserConfig.Set(WorkerTagSequenceKey, lastSeq);
-            await localUserConfig.Save();
-
-            // reset the printing flag
-            isLoading = false;
-            PrintCommand.RaiseCanExecuteChanged();
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                // reset the printing flag
+                isLoading = false;
+                PrintCommand.RaiseCanExecuteChanged();
+            }
         }
 
         private bool CanPrint()
