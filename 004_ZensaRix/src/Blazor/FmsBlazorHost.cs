@@ -184,6 +184,7 @@ internal static class FmsBlazorHostSupport
 public class FmsBlazorHostView : UserControl
 {
     private static BlazorWebView? sharedWebView;
+    private static FmsBlazorHostView? currentHostView;
 
     public FmsBlazorHostView()
     {
@@ -199,7 +200,7 @@ public class FmsBlazorHostView : UserControl
             sharedWebView ??= FmsBlazorHostSupport.CreateWebView(
                 "home-dashboard",
                 typeof(FmsDashboard),
-                HandleFatalWebViewError);
+                ex => currentHostView?.HandleFatalWebViewError(ex));
 
             // The WebView is a single static instance reused by every host view; WPF allows an
             // element only one logical parent, so it is detached from any previous ContentControl
@@ -209,6 +210,7 @@ public class FmsBlazorHostView : UserControl
                 currentHost.Content = null;
             }
 
+            currentHostView = this;
             Content = sharedWebView;
         }
         catch (Exception ex)
