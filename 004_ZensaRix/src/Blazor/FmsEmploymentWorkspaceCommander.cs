@@ -61,6 +61,11 @@ public sealed class FmsEmploymentWorkspaceCommander : IEmploymentWorkspaceComman
             // The command-level start date comes from the first actionable item only, while each
             // item still carries its own IDs.
             var first = actionable[0];
+            // The items carry no start date of their own, so a preview mixing start dates is refused.
+            if (actionable.Any(item => item.EmploymentStartDate.Date != first.EmploymentStartDate.Date))
+            {
+                return new(false, "The preview contains more than one employment start date. Rescan before retrying.", null);
+            }
             var command = new AllocateEmployeesToHostCommand(
                 Guid.NewGuid(),
                 preview.TargetHostOrganisationCode,
