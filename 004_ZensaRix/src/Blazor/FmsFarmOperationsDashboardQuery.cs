@@ -214,9 +214,9 @@ public sealed class FmsFarmOperationsDashboardQuery : IFarmOperationsDashboardQu
             // entry.
             if (loadingKey == key)
             {
-                // cachedSnapshot may belong to another key here. In that case season totals from
-                // that other key are carried over.
-                snapshot = PreserveOptionalVisualTiles(snapshot, cachedSnapshot);
+                // cachedSnapshot may belong to another key here. In that case nothing is carried
+                // over, so season totals come only from this key.
+                snapshot = PreserveOptionalVisualTiles(snapshot, cachedKey == key ? cachedSnapshot : null);
                 cachedKey = key;
                 cachedAt = DateTimeOffset.Now;
                 cachedSnapshot = snapshot with
