@@ -23,6 +23,7 @@ namespace ZensaRix.CommonViews
         private Subject<(DateTime StartTime, DateTime EndTime)> periodSubject = new();
         private DateTime fromDate;
         private DateTime toDate;
+        private bool add24HoursToEndTime;
 
         public PeriodViewModel()
         {
@@ -41,8 +42,7 @@ namespace ZensaRix.CommonViews
             ShowMonth = false;
             ShowQuarter = false;
             Squish = false;
-            // This is set after setTo already ran, so the initial end time is today at midnight,
-            // not tomorrow; it only takes effect on the next setTo call.
+            // This is set after setTo already ran; its setter works the end time out again.
             Add24HoursToEndTime = true;
         }
 
@@ -98,7 +98,16 @@ namespace ZensaRix.CommonViews
         /// <summary>
         /// For Benefits
         /// </summary>
-        public bool Add24HoursToEndTime { get; set; }
+        public bool Add24HoursToEndTime
+        {
+            get => add24HoursToEndTime;
+            set
+            {
+                add24HoursToEndTime = value;
+                // The end time is derived from the flag, so it is set again from the to date.
+                setTo(toDate);
+            }
+        }
 
         /// <summary>
         /// Observers see only OnNext calls from the commands; SetPeriod and direct FromDate/ToDate
