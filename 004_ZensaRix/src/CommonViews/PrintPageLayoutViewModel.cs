@@ -210,7 +210,7 @@ public class PrintPageLayoutViewModel : Yummy.Types.BindableBase
         }
         else if(Rotation == 270)
         {
-            SetOffset(0, PageHeight);
+            SetOffset(0, PageWidth);
         }
         // setDisplay re-reads the offset text that SetOffset just wrote, so the offset round-trips
         // through millimetres and back to dots.
