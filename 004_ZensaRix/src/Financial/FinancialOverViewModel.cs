@@ -253,7 +253,7 @@ namespace ZensaRix.Financial
             {
                 pickMessage = value;
                 OnPropertyChanged("PickMessage");
-                RefreshPickCommand.RaiseCanExecuteChanged();
+                RefreshPickCommand?.RaiseCanExecuteChanged();
             }
         }
 
@@ -264,7 +264,7 @@ namespace ZensaRix.Financial
             {
                 cultMessage = value;
                 OnPropertyChanged("CultMessage");
-                RefreshCultCommand.RaiseCanExecuteChanged();
+                RefreshCultCommand?.RaiseCanExecuteChanged();
             }
         }
 
@@ -275,7 +275,7 @@ namespace ZensaRix.Financial
             {
                 saleMessage = value;
                 OnPropertyChanged("SaleMessage");
-                RefreshSaleCommand.RaiseCanExecuteChanged();
+                RefreshSaleCommand?.RaiseCanExecuteChanged();
             }
         }
 
@@ -286,7 +286,7 @@ namespace ZensaRix.Financial
             {
                 prodDataMessage = value;
                 OnPropertyChanged("ProdDataMessage");
-                RefreshProdDataCommand.RaiseCanExecuteChanged();
+                RefreshProdDataCommand?.RaiseCanExecuteChanged();
             }
         }
 
@@ -297,7 +297,7 @@ namespace ZensaRix.Financial
             {
                 contractorMessage = value;
                 OnPropertyChanged("ContractorMessage");
-                RefreshContCommand.RaiseCanExecuteChanged();
+                RefreshContCommand?.RaiseCanExecuteChanged();
             }
         }
 
@@ -469,17 +469,23 @@ namespace ZensaRix.Financial
 
             // The punnet types and saved filter must be loaded before the parallel loads, because
             // the sales and production loads read them.
-            await loadLists();
+            try
+            {
+                await loadLists();
 
-            Task crop = loadCults(season);
-            Task pick = loadPicks(season);
-            Task sale = loadSales(season);
-            Task prod = loadProdData(season);
-            Task cont = loadContractorExpenses(season);
+                Task crop = loadCults(season);
+                Task pick = loadPicks(season);
+                Task sale = loadSales(season);
+                Task prod = loadProdData(season);
+                Task cont = loadContractorExpenses(season);
 
-            // All five loads run at the same time. Each one updates its own collection and
-            // message.
-            await Task.WhenAll(crop, pick, sale, prod, cont);
+                // All five loads run at the same time. Each one updates its own collection and
+                // message.
+                await Task.WhenAll(crop, pick, sale, prod, cont);
+            }
+            catch (Exception)
+            {
+            }
 
             seasonNavigator.IsWorking = false;
         }
@@ -697,6 +703,9 @@ namespace ZensaRix.Financial
             var sales = (await saleQuery.GetSeasonAsync(season)).ToList();
             var weeks = SalesTotalsWeek.FromSeasonSales(sales, season, punnetTypes);
 
+            if (season != seasonNavigator.SelectedSeason)
+                return;
+
             SalesTotalsWeeks.Clear();
 
             foreach (var week in weeks)
@@ -780,8 +789,10 @@ namespace ZensaRix.Financial
                 DateTime end = season.SeasonStartDate < fyStart ? fyEnd : season.EndDate;              
 
                 var costs = await payrollCostQuery.GetPayPeriodsAsync(start, end);
+                if (season != seasonNavigator.SelectedSeason)
+                    return;
                 var seasCost = costs.Where(a => a.LastDay >= season.StartDate && a.LastDay <= season.EndDate);
-                var fyCost = costs.Where(a => a.LastDay >= fyStart && a.LastDay <= season.EndDate);
+                var fyCost = costs.Where(a => a.LastDay >= fyStart && a.LastDay <= fyEnd);
 
                 // The weekly list gets one report per pay period. The season and financial-year
                 // lists combine their costs first. 0.1 and 0.11 are passed the same way to all
