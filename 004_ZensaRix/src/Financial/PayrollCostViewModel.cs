@@ -112,8 +112,8 @@ public class PayrollCostViewModel : NavigationViewModelBase, ILoadByDate {
     public DelegateCommand OpenReportsCommand { get; private set; }
 
     /// <summary>
-    /// Async void, so exceptions from the query are not observed by the caller and IsWorking would
-    /// stay true.
+    /// Async void, so exceptions from the query are not observed by the caller; they are caught
+    /// here and IsWorking is reset.
     /// </summary>
     private async void ExecuteGenerate(string arg) {
         IsGenerated = false;
@@ -126,6 +126,7 @@ public class PayrollCostViewModel : NavigationViewModelBase, ILoadByDate {
         // Cleared up front so a report from a previous contractor never shows against new totals.
         ContractorReport = null;
 
+        try {
         //Get the Pay period
         var payPeriods = await payrollCostQuery!.GetPayPeriodsAsync(DateRange.StartDate, DateRange.EndDate);
         //Filter for the contractors we need
@@ -170,7 +171,10 @@ public class PayrollCostViewModel : NavigationViewModelBase, ILoadByDate {
         OnPropertyChanged(nameof(ChartTitle));
         OnPropertyChanged(nameof(FullCostTotal));
         IsGenerated = true;
-        IsWorking = false;
+        } catch (Exception) {
+        } finally {
+            IsWorking = false;
+        }
     }
 
     private bool CanExecuteGenerate(string arg) {
