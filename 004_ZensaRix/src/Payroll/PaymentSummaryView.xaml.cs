@@ -173,7 +173,7 @@ namespace ZensaRix.Payroll
             // Grand total and the employer list depend only on the year, so they are refetched
             // only when the year differs from the last one loaded; the summary list is always
             // refetched.
-            if (!loadedFinYear.HasValue || loadedFinYear != (int)financialYear)
+            if (financialYear == null || !loadedFinYear.HasValue || loadedFinYear != (int)financialYear)
             {
                 await getGrandTotal();
                 await getContractors();                
@@ -187,6 +187,7 @@ namespace ZensaRix.Payroll
         public bool IsTestMode    { get; private set; }
 
         bool isWorking = false, isLoading = false;
+        int queryVersion = 0;
         /// <summary>
         /// True only while both flags are set, so a Generate or Email run does not count as working
         /// unless a load is also under way.
@@ -277,7 +278,22 @@ namespace ZensaRix.Payroll
 
             // Runs only when CanExecuteEmail has passed, which guarantees employer is not null.
             var employerId = employer.Id;
-            var emp = await contractorQuery.GetAsync(employerId);
+            Yummy.Contractors.Contractor emp = null;
+            try
+            {
+                emp = await contractorQuery.GetAsync(employerId);
+            }
+            catch (Exception e)
+            {
+                logger.Error(e);
+                logError(e.Message);
+            }
+            if (emp == null)
+            {
+                isWorking = false;
+                raise();
+                return;
+            }
             var sentTo = new List<String>();
 
             string productionRecipient = "nobody@vendor.example";
@@ -388,8 +404,9 @@ namespace ZensaRix.Payroll
         public async Task RunQuery()
         {
             if (isLoading) System.Console.WriteLine("F##K it's already loading");
-            // A second call is not blocked; both run and both clear and refill the same
-            // collection.
+            // A second call is not blocked; the newest call wins and results of an older call
+            // that is still awaiting are dropped.
+            var version = ++queryVersion;
             isLoading = true;
             OnPropertyChanged(nameof(IsWorking));
             // Cleared before the query so that a failed or skipped load leaves an empty list, not
@@ -404,6 +421,7 @@ namespace ZensaRix.Payroll
                     var payments = await paygQuery.GetForContractorAsync(
                                     finDateEnd,
                                     employer.Id);
+                    if (version != queryVersion) return;
                     var list = payments.ToList();
                     TotalCount = list.Count;
                     list.ForEach(a => { paymentSummaries.Add(a); });
