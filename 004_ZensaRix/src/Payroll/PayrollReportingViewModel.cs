@@ -370,9 +370,14 @@ public class PayrollReportingViewModel : NavigationViewModelBase
 
         if (SelectedReport is ITalredexEmployerPayslipsReport erep)
         {
-            // Unlike the preview path, this path does not check for the "All" entry. employer may
-            // have Id -1, or be null if no item is current, and it is used in the file name below.
+            // As in the preview path, an employer report needs one real employer, so the "All"
+            // entry or no current item shows a prompt instead of running the report.
             var employer = ContractorList.CurrentItem as Contractor;
+            if (employer == null || employer.Id == -1)
+            {
+                Message = "Please select an employer.";
+                return;
+            }
             var sts = await erep.RunReport(format, employer, appSettings.Org, slips, PeriodVM.FromDate, PeriodVM.ToDate, superRate, gstRate);
             if (!sts.SuccessWithValue)
             {
@@ -609,6 +614,11 @@ public class PayrollReportingViewModel : NavigationViewModelBase
         FlowReportViewer.Document = new FlowDocument();
         RaisePropertyChanged(nameof(FlowReportViewer));
         raise();
+
+        if (startTime != this.startTime || endTime != this.endTime)
+        {
+            await runQuery(this.startTime, this.endTime, readContractorFilter());
+        }
     }
 
     private async Task filterChanged()
