@@ -589,6 +589,7 @@ namespace ZensaRix.Payroll
         {
             // Only the local collection changes here. The deletion is persisted on the next save.
             PayslipItems.Remove(item);
+            DisplayTotals();
 
             RecalculateTaxAndSuper();
 
