@@ -49,6 +49,7 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
     private StpRunVM stprun;
     private bool isLoading;
     private bool isLoadingStp;
+    private bool reloadStpRunPending;
     private Subject<string> messageSubject = new();
 
     public ZensaRix.Shell.Common.LoadingViewModel LoadingVM { get; set; } = new ZensaRix.Shell.Common.LoadingViewModel();
@@ -973,6 +974,13 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
                 }
 
                 var employeesResultf = await employeeQuery.GetEmployeeDtos(paygs.Select(a => a.EmployeeId).ToArray());
+                if (!employeesResultf.Success)
+                {
+                    flashErrorAsync("Problem loading employees: " + employeesResultf.Message);
+                    IsCreatingStpRecord = false;
+                    raise();
+                    return;
+                }
                 dresult = await stpPayrunService.AddEmployerFinalUpdateAsync(employer, paygs, employeesResultf.Result, acceptedBy, null);
 
                 
@@ -1011,6 +1019,13 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
                     continue;
                 }
                 var employeesResult = await employeeQuery.GetEmployeeDtos(payslips.Select(a => a.EmployeeId).ToArray());
+                if (!employeesResult.Success)
+                {
+                    flashErrorAsync("Problem loading employees: " + employeesResult.Message);
+                    IsCreatingStpRecord = false;
+                    raise();
+                    return;
+                }
                 dresult = await stpPayrunService.AddContractorPayRunAsync(employer, payslips, employeesResult.Result, acceptedBy);
             }
             Message = "";
@@ -1097,6 +1112,7 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
         if (StpRun == null)
         {
             messageSubject.OnNext("reload page!!!");
+            return;
         }
         updateStpRun(StpRun, PayRecords.Select(a => a.StpHistory).ToArray());
         OnPropertyChanged("GotStpRecords");
@@ -1425,9 +1441,9 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
 
     private async Task loadStpRun()
     {
-        // This guard drops re-entrant loads, for example when the selection changes while records
-        // are still loading.
-        if (IsLoadingStp) return;
+        // This guard defers re-entrant loads, for example when the selection changes while records
+        // are still loading. The load is repeated once the current one finishes.
+        if (IsLoadingStp) { reloadStpRunPending = true; return; }
         if (EnabledContractors.Count == 0)
         {
             flashErrorAsync("Got no STP contractors");
@@ -1484,6 +1500,11 @@ public partial class SingleTouchViewModel : NavigationViewModelBase
         IsLoadingStp = false;
         Message = null;
         raise();
+        if (reloadStpRunPending)
+        {
+            reloadStpRunPending = false;
+            await loadStpRun();
+        }
     }
     private void Summaries_CurrentChanged(object sender, EventArgs e)
     {
