@@ -44,7 +44,7 @@ public class PayEventEmployeeVM : BindableBase
 
     private static IStpPayeeEvent GetEmployeeRecord(int employeeId, StpHistory stp)
     {
-        return stp.GetSTPEvent().GetPayees().FirstOrDefault(a => a.PayeePayrollID == employeeId.ToString());
+        return stp.GetSTPEvent().GetPayees().FirstOrDefault(a => int.TryParse(a.PayeePayrollID, out var id) && id == employeeId);
     }
 
     private void LoadCurrentProperties(IStpPayeeEvent current)
