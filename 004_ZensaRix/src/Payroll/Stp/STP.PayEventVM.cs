@@ -498,7 +498,9 @@ public class PayEventVM: BindableBase, IDisposable {
                 // one summary; the payslip path below passes its ids as they come.
                 var empIds = paymentSummaries.Select(a => a.EmployeeId).Distinct().ToArray();
                 var employees = await employeeQuery.GetEmployeeDtos(empIds);
-                if (action == StpRegenerationAction.CreateRepeatedMegaFinalUpdate) {
+                if (employees.FailedOrNull) {
+                    res = ResultMessage<StpHistory>.Fail("Error: " + employees.Message);
+                } else if (action == StpRegenerationAction.CreateRepeatedMegaFinalUpdate) {
                     res = await stpService.CreateRepeatedFinalUpdateAsync(StpHistory, employer, paymentSummaries, employees.Result, acceptedBy, PreviousBmsId);
                 } else {
                     res = await stpService.UpdateThisFinalEventAsync(StpHistory, employer, paymentSummaries, employees.Result, acceptedBy, PreviousBmsId);
