@@ -8,16 +8,29 @@ using Yummy.Payroll;
 
 namespace ZensaRix.Payroll {
     public partial class SuperPageView : UserControl {
+        private IDisposable _messageSubscription;
+
         public SuperPageView() {
             InitializeComponent();
             this.Loaded += SuperPageView_Loaded;
+            this.Unloaded += SuperPageView_Unloaded;
         }
 
         private void SuperPageView_Loaded(object sender, RoutedEventArgs e) {
             // The DataContext is read only once the control has loaded, so VM is null if it has
-            // not been set by then. Each Loaded event adds another subscription, so a view loaded
-            // twice writes every message twice.
-            VM.MessageReceived.Subscribe((msg) => { newMessage(msg); });
+            // not been set by then. The subscription is replaced on each Loaded event and released
+            // when the view unloads.
+            if(_messageSubscription != null) {
+                _messageSubscription.Dispose();
+            }
+            _messageSubscription = VM.MessageReceived.Subscribe((msg) => { newMessage(msg); });
+        }
+
+        private void SuperPageView_Unloaded(object sender, RoutedEventArgs e) {
+            if(_messageSubscription != null) {
+                _messageSubscription.Dispose();
+                _messageSubscription = null;
+            }
         }
 
         void newMessage(string msg) {
