@@ -358,6 +358,7 @@ public class ContractorEditVM : BindableBase
         {
             this.bankApcaNumber = value;
             this.OnPropertyChanged(nameof(this.BankApcaNumber));
+            this.OnPropertyChanged(nameof(this.BankApcaInput));
         }
     }
 
@@ -844,17 +845,17 @@ public class ContractorEditVM : BindableBase
 
     private void ExecuteEnableStp()
     {
-        if (this.StpEnabled)
+        if (this.StpEnabled || (this.contractorId ?? -1) <= 0)
             return;
 
         // This runs only when CanEnableStp allowed it, so the ABN and business name are present.
-        // The contractor id must also be set, because .Value is read without a check.
+        // The contractor id is set and positive, because of the check above.
         this.enableStpSubject.OnNext(new(Guid.NewGuid(), this.contractorId.Value, this.abn.GetValueOrDefault().ToString(), this.businessName, this.contractorName));
     }
 
     private bool CanEnableStp()
     {
-        if (this.abn == null || string.IsNullOrEmpty(this.BusinessName))
+        if (this.abn == null || string.IsNullOrEmpty(this.BusinessName) || (this.contractorId ?? -1) <= 0)
             return false;
 
         return !this.StpEnabled;
@@ -1043,6 +1044,7 @@ public class ContractorEditVM : BindableBase
     /// </summary>
     public void Load(Contractor c)
     {
+        this.backupToRecoverFrom = null;
         if (this.bsbTokenSource != null)
         {
             this.bsbTokenSource.Cancel();
@@ -1092,8 +1094,8 @@ public class ContractorEditVM : BindableBase
         this.IsBeingEdited = c.Id == -1;
 
         this.SaveCommand.RaiseCanExecuteChanged();
-        this.CheckBSBCommand.RaiseCanExecuteChanged();
-        this.EnableStpCommand.RaiseCanExecuteChanged();
+        this.CheckBSBCommand?.RaiseCanExecuteChanged();
+        this.EnableStpCommand?.RaiseCanExecuteChanged();
 
         // reset checking
         this.BSBCheckPassed = false;
@@ -1126,6 +1128,7 @@ public class ContractorEditVM : BindableBase
         }
 
         this.CreationGuid = Guid.NewGuid();
+        this.ContractorId = null;
         this.ContractorName = null;
         this.ContactPhone   =  null;
         this.ContactName    = null;
@@ -1135,8 +1138,8 @@ public class ContractorEditVM : BindableBase
         this.IsBeingEdited  = false;
         this.ClearPaydaySuperSetupState();
         this.SaveCommand.RaiseCanExecuteChanged();
-        this.CheckBSBCommand.RaiseCanExecuteChanged();
-        this.EnableStpCommand.RaiseCanExecuteChanged();
+        this.CheckBSBCommand?.RaiseCanExecuteChanged();
+        this.EnableStpCommand?.RaiseCanExecuteChanged();
         this.VerifyPaydaySuperCommand.RaiseCanExecuteChanged();
         this.SavePaydaySuperSetupCommand.RaiseCanExecuteChanged();
     }
