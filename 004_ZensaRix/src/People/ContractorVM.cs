@@ -47,6 +47,7 @@ public class ContractorVM : NavigationViewModelBase, IPeoplePage, INavigationAwa
 
         CurrentContractor = contractorVM;
 
+        contractorList = new ObservableCollection<Contractor>();
         Contractors = new ListCollectionView(contractorList);
 
 
@@ -157,7 +158,7 @@ public class ContractorVM : NavigationViewModelBase, IPeoplePage, INavigationAwa
         clearEmployer();
     }
 
-    private void ExecuteNew() => setEmployer(Contractor.CreateEmpty(-1, ""));
+    private void ExecuteNew() { if (settings != null) setEmployer(Contractor.CreateEmpty(-1, "")); }
 
     private void ExecuteNewRecruiter() => setEmployer(Contractor.CreateEmptyRecruiter(-1, ""));
 
