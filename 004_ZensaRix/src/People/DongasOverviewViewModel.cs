@@ -128,24 +128,42 @@ namespace ZensaRix.People
 
 		private async void ExecuteSaveOverview()
 		{
-			await reporter.GenerateOverviewPDF(Occupancies.ToList());
-			IsExportingOverview = false;
+			try
+			{
+				await reporter.GenerateOverviewPDF(Occupancies.ToList());
+				IsExportingOverview = false;
 
-			Message = $"Overview saved to {outfolder}";
-			await Task.Delay(2000);
-			Message = null;
+				Message = $"Overview saved to {outfolder}";
+				await Task.Delay(2000);
+				Message = null;
+			}
+			catch (Exception ex)
+			{
+				Message = $"Something went wrong: {ex.Message}";
+				await Task.Delay(4000);
+				Message = null;
+			}
 		}
 
 		public DelegateCommand PrintOverviewCommand{ get; private set; }
 
 		private async void ExecutePrintOverview()
 		{
-			await reportGenerator.PrintOverviewAsync(Occupancies.ToList());
-			IsExportingOverview = false;
+			try
+			{
+				await reportGenerator.PrintOverviewAsync(Occupancies.ToList());
+				IsExportingOverview = false;
 
-			Message = $"Print job successfully sent to printer";
-			await Task.Delay(3000);
-			Message = null;
+				Message = $"Print job successfully sent to printer";
+				await Task.Delay(3000);
+				Message = null;
+			}
+			catch (Exception ex)
+			{
+				Message = $"Something went wrong: {ex.Message}";
+				await Task.Delay(4000);
+				Message = null;
+			}
 		}
 
 		public DelegateCommand CancelExportingOverviewCommand { get; private set; }
