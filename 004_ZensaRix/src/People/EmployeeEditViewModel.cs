@@ -503,6 +503,11 @@ namespace ZensaRix.People
         {
             // Save only reads the form and publishes it; persisting is left to subscribers of
             // EmployeeSaved.
+            if (ContractorsCV.CurrentItem is not Contractor && currentContractor is null)
+            {
+                ShowError("Choose the contractor first");
+                return;
+            }
             var emp = ReadInput();
             savedSubject.OnNext(emp);
         }
@@ -707,6 +712,7 @@ namespace ZensaRix.People
 
         private void ExecuteCancelChangeContractor()
         {
+            ContractorsCV.MoveCurrentTo(contractorList.FirstOrDefault(a => a.Id == currentContractor?.Id));
             IsEditingContractor = false;
             OnPropertyChanged(nameof(IsEditingContractor));
         }
