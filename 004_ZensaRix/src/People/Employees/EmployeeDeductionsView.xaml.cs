@@ -222,6 +222,11 @@ namespace ZensaRix.People.Employees
 			// Setting PayItemType overwrites AccountName and PayslipDescription with the type's
 			// name, so those two are assigned again just after.
 			PayItemType = acc?.PayItemType ?? 220;
+			if ( acc is not null )
+			{
+				AccountName = acc.AccountName;
+				PayslipDescription = acc.PayslipDescription;
+			}
 			ClosingDate = acc?.ClosingDate;
 			Closed = acc?.ClosingDate != null;
 
