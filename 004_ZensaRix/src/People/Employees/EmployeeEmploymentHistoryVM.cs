@@ -1361,9 +1361,9 @@ namespace ZensaRix.People.Employees
         private async void ExecuteExpandEmploymentToRecordedWork()
         {
             if (!employeeId.HasValue || !primaryAttentionDate.HasValue) return;
-            // Start and end adjustments need exactly one saved record; SingleOrDefault gives null
-            // when there are several, and nothing is done.
-            EmploymentRecordVM record = Records.SingleOrDefault(item => !item.IsVirtual);
+            // Start and end adjustments need exactly one saved record; when there are several,
+            // nothing is done.
+            EmploymentRecordVM record = Records.Count(item => !item.IsVirtual) == 1 ? Records.Single(item => !item.IsVirtual) : null;
             if (record == null) return;
             // Carries forward the anchor's conditions, else the latest before the start, else the
             // earliest; with no conditions at all the initial editor opens instead.
@@ -1385,7 +1385,7 @@ namespace ZensaRix.People.Employees
         private async void ExecuteExtendEmploymentToRecordedWork()
         {
             if (!employeeId.HasValue || !primaryAttentionDate.HasValue) return;
-            EmploymentRecordVM record = Records.SingleOrDefault(item => !item.IsVirtual);
+            EmploymentRecordVM record = Records.Count(item => !item.IsVirtual) == 1 ? Records.Single(item => !item.IsVirtual) : null;
             if (record == null) return;
             await SendAndReload(new TerminateEmploymentCommand(
                 Guid.NewGuid(), employeeId.Value, record.StartDate, record.ContractorId, primaryAttentionDate.Value),
@@ -1904,8 +1904,9 @@ namespace ZensaRix.People.Employees
             var effectiveRecords = Records.Where(record => !record.IsVirtual && record.StartDate.Date <= impactDate).ToArray();
             if (effectiveRecords.Length == 0) return null;
             DateTime latestStart = effectiveRecords.Max(record => record.StartDate.Date);
-            return effectiveRecords.SingleOrDefault(record => record.StartDate.Date == latestStart &&
-                (!record.TerminationDate.HasValue || record.TerminationDate.Value.Date >= impactDate));
+            var matches = effectiveRecords.Where(record => record.StartDate.Date == latestStart &&
+                (!record.TerminationDate.HasValue || record.TerminationDate.Value.Date >= impactDate)).ToArray();
+            return matches.Length == 1 ? matches[0] : null;
         }
 
         private static DateTime? HistoricalImpactDate(IYummyCommand command)
