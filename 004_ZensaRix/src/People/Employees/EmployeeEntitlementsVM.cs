@@ -26,6 +26,7 @@ namespace ZensaRix.People.Employees
         private readonly ObservableCollection<EmployeeEntitlementAccrualVM> accrualHistory;
         private int? employeeId;
         private int? loadingId;
+        private int loadVersion;
         /// <summary>
         /// Kept so that a reload after zeroing or deleting a zero can reuse the contractor list
         /// passed to the last Load.
@@ -133,13 +134,14 @@ namespace ZensaRix.People.Employees
             // loadingId records which load is current, so a later Load or Clear during the awaits
             // makes this one drop its results.
             loadingId = employeeId;
+            int version = ++loadVersion;
             StatusMessage = $"Loading {employeeId}";
 
             ResultMessage<IEnumerable<PayeeEntitlementDisplay>> result = await employeeQuery.GetEmployeeEntitlements(employeeId);
             ResultMessage<IEnumerable<PayeeAccrualRecordFull>> accrualResult = await employeeQuery.GetEmployeeAccruals(employeeId);
             // Compares the parameter with loadingId, not the field, because a newer Load or Clear
             // may have replaced loadingId while awaiting.
-            if (employeeId != loadingId) return;
+            if (employeeId != loadingId || version != loadVersion) return;
 
             if (result.FailedOrNull || accrualResult.FailedOrNull)
             {
