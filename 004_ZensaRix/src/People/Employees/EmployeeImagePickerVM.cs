@@ -297,10 +297,12 @@ namespace ZensaRix.People.Employees
                     Message = ex.Message;
                 }
             }
-            // Set even when this load was superseded, so it can briefly hold an older id until the
-            // newer load finishes.
-            employeeId = emp.EmployeeId;
-            IsLoading = false;
+            // Set only by the latest requested load, so a superseded load cannot restore an older id.
+            if (targetLoadId == emp.EmployeeId)
+            {
+                employeeId = emp.EmployeeId;
+                IsLoading = false;
+            }
             SaveCommand.RaiseCanExecuteChanged();
 
 
