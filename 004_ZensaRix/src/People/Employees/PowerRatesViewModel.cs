@@ -35,6 +35,7 @@ namespace ZensaRix.People.Employees
         /// </summary>
         private DateTime asOfDate = YummyWeek.GetMondayBack(DateTime.Today.AddDays(-5));
         private readonly ObservableCollection<EmployeePayVarsReport> payVars = new();
+        private int loadVersion;
         /// <summary>
         /// These strings are sent as they stand in SetEmployeeLevelCommand.
         /// </summary>
@@ -199,9 +200,15 @@ namespace ZensaRix.People.Employees
             // selection so no command runs against stale rows.
             payVars.Clear();
             payVarsSelected = null;
+            var version = ++loadVersion;
 
             // load pay vars
             var r = await reportQuery.GetPayVars(asOfDate);
+            // A newer load has started since this one; its result takes precedence.
+            if (version != loadVersion)
+            {
+                return false;
+            }
             if (r.SuccessWithValue)
             {
                 // Cleared again after the await so rows added meanwhile by another load are not
