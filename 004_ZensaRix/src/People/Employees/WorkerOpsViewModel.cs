@@ -334,8 +334,13 @@ public class WorkerOpsViewModel : BindableBase
             return;
         }
 
-        // Placement has to be issued from the worker's home database. EmploymentRecord is non-null
-        // here only because Load sets it whenever WorkerId is present.
+        if (EmploymentRecord == null)
+        {
+            Message = "no employment record loaded";
+            return;
+        }
+
+        // Placement has to be issued from the worker's home database.
         if (EmploymentRecord!.HomeDb != farmApp.Org.Code)
         {
             Message = "you can only do this on the HomeDb (" + EmploymentRecord.HomeDb + ")";
@@ -625,6 +630,7 @@ public class WorkerOpsViewModel : BindableBase
             employeeId = e.EmployeeId;
             employee = e;
             this.contractor = contractor;
+            IsWorking = false;
             raise();
             return;
         }
@@ -724,6 +730,7 @@ public class WorkerOpsViewModel : BindableBase
         InviteCommand.RaiseCanExecuteChanged();
         SendLinkCommand.RaiseCanExecuteChanged();
         UpgradeCommand.RaiseCanExecuteChanged();
+        AddToHostCommand.RaiseCanExecuteChanged();
         AddToHostContractorCommand.RaiseCanExecuteChanged();
         SwitchHostContractorCommand.RaiseCanExecuteChanged();
         UpdateHostEmployeeAndCreateEmploymentCommand.RaiseCanExecuteChanged();
