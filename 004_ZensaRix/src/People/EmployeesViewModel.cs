@@ -532,10 +532,14 @@ namespace ZensaRix.People
                     activityList.Add(item);
                 }
 
-                // Result is read without checking for success.
-                foreach (var item in (await tagTask).Result)
+                // Tags are added only when the pull returned a result.
+                var tagResult = await tagTask;
+                if (tagResult != null && tagResult.Result != null)
                 {
-                    tagList.Add(item);
+                    foreach (var item in tagResult.Result)
+                    {
+                        tagList.Add(item);
+                    }
                 }
             }
         }
@@ -620,9 +624,9 @@ namespace ZensaRix.People
                 var summary = employeeObject.ToSummary();
                 var sumCmd = new NotifySummaryChangedOperation(Guid.NewGuid(), summary);
                 await mediator.SendAsync(sumCmd);
-                // Throws if the saved employee is not in the current list, because FirstOrDefault
+                // Skipped if the saved employee is not in the current list, because FirstOrDefault
                 // then returns null.
-                employeeList.Where(a => a.EmployeeId == employeeObject.EmployeeId).FirstOrDefault().Apply(cmd);
+                employeeList.Where(a => a.EmployeeId == employeeObject.EmployeeId).FirstOrDefault()?.Apply(cmd);
 
                 // The confirmation stays for 3 s. This sets Message directly, so it also clears
                 // any newer message shown during the wait.
@@ -662,14 +666,19 @@ namespace ZensaRix.People
         }
 
         /// <summary>
-        /// The send reply is not checked, so the row is marked active and "Activated" is shown even
-        /// if the send failed.
+        /// The row is marked active and "Activated" is shown only when the send succeeds.
         /// </summary>
         private async void current_Activated(int employeeId)
         {
             var msg = new EmployeeActivatedEvent(Guid.NewGuid(), employeeId);
             Message = "Activating...";
-            await mediator.SendAsync(msg);
+            var reply = await mediator.SendAsync(msg);
+
+            if (!reply.Success)
+            {
+                await ShowMessageAsync("Activation failed, check your connection", 5000);
+                return;
+            }
 
             var item = Employees.CurrentItem as EmployeeSummary;
 
