@@ -58,11 +58,12 @@ public sealed class EmploymentPageView : System.Windows.Controls.UserControl
         // offer Retry without trying to reuse a dead browser process.
         this.Dispatcher.Invoke(() =>
         {
+            var host = sharedWebView?.Parent as EmploymentPageView ?? this;
             sharedWebView = null;
-            this.Content = FmsBlazorHostSupport.CreateFallback(
+            host.Content = FmsBlazorHostSupport.CreateFallback(
                 "People Employment browser process stopped",
                 "The embedded Employment browser process stopped. Retry this screen or restart FMS if it happens again. Details: " + ex.Message,
-                this.AttachWebView,
+                host.AttachWebView,
                 "Retry");
         });
     }
