@@ -282,7 +282,9 @@ public class FastIdsRowVM : BindableBase
 			RaisePropertyChanged(nameof(IsWaitingForId));
 			RaisePropertyChanged(nameof(Status));
 			RaisePropertyChanged(nameof(ListMessage));
+			RaisePropertyChanged(nameof(HasWorkerAction));
 			PrintCommand.RaiseCanExecuteChanged();
+			WorkerActionCommand.RaiseCanExecuteChanged();
 		}
 	}
 
