@@ -129,10 +129,10 @@ public class FastIdsHostPlacementVM : Yummy.Types.BindableBase
          Resolution?.Severity == Talredex.Worker.WorkerIntakeSeverity.Blocked);
 
     /// <summary>
-    /// Failure is a missing resolution plus a message. MarkReadiness(null) leaves Message null, so
-    /// it does not count as failed.
+    /// Failure is a missing resolution once the row has settled. MarkReadiness(null) also counts as
+    /// failed, matching its "Failed" status.
     /// </summary>
-    public bool IsFailed => !IsWaiting && Resolution == null && !string.IsNullOrWhiteSpace(Message);
+    public bool IsFailed => !IsWaiting && Resolution == null;
 
     /// <summary>
     /// Printable once placed, or once the row has settled with no failure, no open decision and no
