@@ -1734,7 +1734,7 @@ namespace ZensaRix.People
     private async System.Threading.Tasks.Task LoadHostOptionsAsync(int employerId)
     {
       var links = await workerQuery.GetEmployerOrgsAsync(new[] { employerId });
-      if (links.FailedOrNull)
+      if (links.FailedOrNull || SelectedContractor?.EmployerId != employerId)
       {
         return;
       }
