@@ -53,11 +53,12 @@ public class GroupsPageView : System.Windows.Controls.UserControl
         // Marshals to the UI thread; the cleared field makes Retry start a new browser process.
         this.Dispatcher.Invoke(() =>
         {
+            var host = sharedWebView?.Parent as GroupsPageView ?? this;
             sharedWebView = null;
-            this.Content = FmsBlazorHostSupport.CreateFallback(
+            host.Content = FmsBlazorHostSupport.CreateFallback(
                 "People Groups browser process stopped",
                 "The embedded People Groups browser process stopped. Retry this screen or restart FMS if it happens again. Details: " + ex.Message,
-                this.AttachWebView,
+                host.AttachWebView,
                 "Retry");
         });
     }
