@@ -226,14 +226,14 @@ namespace ZensaRix.People
             }
         }
         public DelegateCommand RemoveCommand { get; private set; }
-        private async void ExecuteRemove()
+        private void ExecuteRemove()
         {
             bool result;
-            // Removal checks number and employee the same way as an edit, so a tag whose employee
-            // no longer exists cannot be removed here.
-            if ((result = readNumber()) && (result = await readEmployeeId()))
+            // Removal only needs the number and employee ID to parse, so a tag whose employee
+            // no longer exists can still be removed here.
+            if ((result = readNumber()) && int.TryParse(EmployeeIdInput, out var removeEmployeeId))
             {
-                var newTag = new TagNumber(this.Id.Value, number.Value, employeeId.Value, this.Region);
+                var newTag = new TagNumber(this.Id.Value, number.Value, removeEmployeeId, this.Region);
                 removeSubject.OnNext(newTag);
             }
         }
