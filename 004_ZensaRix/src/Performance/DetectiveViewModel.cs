@@ -43,14 +43,13 @@ namespace ZensaRix.Performance
             searchResults = [];
             SearchResultsCV = new ListCollectionView(searchResults);
 
+            // processStats then replaces this starting value with the one it works out.
+            ProbablySimplePicking = true;
             processStats();
             IsSaving = false;
             searchCode = "";
             RunSearchCommand = new DelegateCommand(ExecuteRunSearch);
             SaveAvgWeightCommand = new DelegateCommand(ExecuteSaveAvgWeight, CanSaveAvgWeight);
-            // This overwrites the value processStats just worked out, so the property always ends
-            // up true, while CodeSearchMessage keeps whatever processStats set.
-            ProbablySimplePicking = true;
         }
 
         private void processStats()
@@ -156,17 +155,15 @@ namespace ZensaRix.Performance
         {
             IEnumerable<PickingWeighInStats> fd;
             // Tray numbers are matched only when the code is all digits and some tray weigh-ins
-            // exist. An empty code passes All, and int.Parse then throws, so an empty search only
-            // works when there are no tray weigh-ins. A digit string too large for int also
-            // throws.
-            if (!code.All(c => char.IsDigit(c)) || !pickings.Any(a => a.Table == PickTable.Trays))
+            // exist. An empty code or a digit string too large for int matches no tray.
+            if (!code.All(c => char.IsDigit(c)) || !pickings.Any(a => a.Table == PickTable.Trays) || !int.TryParse(code, out var trayNumber))
             {
                 var fd2 = new List<PickingWeighInStats>();
                 fd = fd2;
             }
             else
             {
-                fd = findTrayNumber(int.Parse(code), pickings.Where(a => a.Table == PickTable.Trays));
+                fd = findTrayNumber(trayNumber, pickings.Where(a => a.Table == PickTable.Trays));
             }
             // Worker and team tags are always searched with the raw code, even a numeric one, so
             // one code can match a tray and a tag.
