@@ -225,7 +225,8 @@ namespace ZensaRix.Performance
         private async Task runQuery(DateTime startTime, DateTime endTime, int? contractorId)
         {
             // Quick check before the lock; the check inside the lock stops two callers both
-            // setting IsWorking. A period change made while busy is dropped, not queued.
+            // setting IsWorking. A period change made while busy is loaded when the running load
+            // ends.
             if (!hasBegun || periodVM.IsWorking) return;
             lock (lockObj)
             {
@@ -254,6 +255,8 @@ namespace ZensaRix.Performance
             periodVM.IsWorking = false;
             raise();
             Message = null;
+            if (startTime != this.startTime || endTime != this.endTime)
+                await filterChanged();
         }
 
         private async Task filterChanged()
@@ -301,10 +304,10 @@ namespace ZensaRix.Performance
 
             foreach (var dloc in idList)
             {
-                // A zero quantity counts as int.MaxValue in the divisor, so a unit with nothing
+                // A zero total quantity counts as int.MaxValue in the divisor, so a unit with nothing
                 // picked gives a cost per unit near zero instead of dividing by zero. E.g. cost
-                // 500 over 0 kg gives 500 / 2147483647. If some rows have zero and others do not,
-                // the substitute still goes into the sum and the divisor becomes very large.
+                // 500 over 0 kg gives 500 / 2147483647. Rows with zero quantity add nothing to a
+                // nonzero total.
                 var future = stats.Where(a => a.LocationName == dloc.LocationName && a.DivisionCode == dloc.DivisionCode)
                     .SelectMany(a => a.UnitStats)
                     .GroupBy(a => new { a.UnitName })
@@ -313,9 +316,9 @@ namespace ZensaRix.Performance
                         OutersPicked: g.Sum(p => p.OutersPicked),
                         InnersPicked: g.Sum(p => p.InnersPicked),
                         Cost: g.Sum(p => p.Cost),
-                        CostPerKg: g.Sum(p => p.Cost) / g.Sum(p => p.KgsPicked is 0 ? int.MaxValue : p.KgsPicked),
-                        CostPerOuter: g.Sum(p => p.Cost) / g.Sum(p => p.OutersPicked is 0 ? int.MaxValue : p.OutersPicked),
-                        CostPerInner: g.Sum(p => p.Cost) / g.Sum(p => p.InnersPicked is 0 ? int.MaxValue : p.InnersPicked)
+                        CostPerKg: g.Sum(p => p.Cost) / (g.Sum(p => p.KgsPicked) is 0 ? int.MaxValue : g.Sum(p => p.KgsPicked)),
+                        CostPerOuter: g.Sum(p => p.Cost) / (g.Sum(p => p.OutersPicked) is 0 ? int.MaxValue : g.Sum(p => p.OutersPicked)),
+                        CostPerInner: g.Sum(p => p.Cost) / (g.Sum(p => p.InnersPicked) is 0 ? int.MaxValue : g.Sum(p => p.InnersPicked))
                         )
                     )
                     .OrderBy(a => a.UnitName);
