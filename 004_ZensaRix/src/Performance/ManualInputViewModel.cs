@@ -209,6 +209,8 @@ namespace ZensaRix.Performance
             IsSaving = true;
             SaveWeighInCommand.RaiseCanExecuteChanged();
 
+            try
+            {
             var selected = SelectableFields.Where(a => a.IsSelected);
             foreach (var f in selected)
             {
@@ -241,8 +243,16 @@ namespace ZensaRix.Performance
             // The Saved message stays up for 5 seconds, and saving is blocked until it clears.
             await Task.Delay(5000);
             ValidationMessage = "";
-            IsSaving = false;
-            SaveWeighInCommand.RaiseCanExecuteChanged();
+            }
+            catch (Exception ex)
+            {
+                ValidationMessage = ex.Message;
+            }
+            finally
+            {
+                IsSaving = false;
+                SaveWeighInCommand.RaiseCanExecuteChanged();
+            }
         }
 
         private bool CanSaveWeighIn()
