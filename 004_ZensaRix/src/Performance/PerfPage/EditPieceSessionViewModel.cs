@@ -51,7 +51,7 @@ private ObservableCollection<Location> locations;
 public ListCollectionView Locations { get; private set; }
 
 private decimal _rate;
-public decimal Rate { get { return _rate; } set { _rate = value; OnPropertyChanged(nameof(Rate)); this.SaveWorkCommand?.RaiseCanExecuteChanged(); } }
+public decimal Rate { get { return _rate; } set { _rate = value; OnPropertyChanged(nameof(Rate)); OnPropertyChanged(nameof(RateText)); this.SaveWorkCommand?.RaiseCanExecuteChanged(); } }
 /// <summary>
 /// Shows whichever form is longer: 1.5 gives "1.50" from N2, while 1.125 gives "1.125" so no
 /// precision is hidden.
