@@ -198,27 +198,34 @@ namespace ZensaRix.Performance.PerfPage
             OnPropertyChanged(nameof(ShowAddInput));
         }
         /// <summary>
-        /// Async void because it is an observable callback; an exception thrown by SendAsync is not
-        /// caught here and IsThinking would stay true.
+        /// Async void because it is an observable callback; an exception thrown by SendAsync is
+        /// caught here and reported in Message, and IsThinking is reset.
         /// </summary>
         private async void AddRequestHandler(PieceworkBatch batch)
         {
             IsThinking = true;
             // Each batch is sent under a fresh command id.
             var command = new AddPiecemealBatchCommand(Guid.NewGuid(), batch);
-            var message = await stream.SendAsync(command);
+            try
+            {
+                var message = await stream.SendAsync(command);
 
-            if (message.Success)
-            {
-                Message = "Successfully added";
-                Message = "Successfully added";
-                // After a successful save the add form runs its cancel command; on failure it is
-                // left as it was.
-                AddPieceSessionVM.CancelCommand.Execute();
+                if (message.Success)
+                {
+                    Message = "Successfully added";
+                    Message = "Successfully added";
+                    // After a successful save the add form runs its cancel command; on failure it is
+                    // left as it was.
+                    AddPieceSessionVM.CancelCommand.Execute();
+                }
+                else
+                {
+                    Message = "Error: " + message.Message;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                Message = "Error: " + message.Message;
+                Message = "Error: " + ex.Message;
             }
 
             this.IsThinking = false;
