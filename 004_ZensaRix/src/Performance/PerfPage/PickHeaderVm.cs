@@ -323,12 +323,13 @@ namespace ZensaRix.Performance.PerfPage {
             var te = this.employeeQuery.GetAllAsync();
             var tcon = this.contractorQuery.GetAllAsync();
 
-            this.blocks = (await tBlocks);
+            var loadedBlocks = (await tBlocks);
             // A null grower query is skipped and an empty grower list is used in its place.
             this.growers = tg is not null ? (await tg) : new List<RunnerGrower>();
             this.cultivars = await tc;
             this.employees = await te;
             this.contractors = await tcon;
+            this.blocks = loadedBlocks;
         }
 
 
