@@ -362,9 +362,9 @@ public class PickRecordEditVM : BindableBase, IPerfRecordEditor
             {
             newNetWeight = weight;
             // Typing a net weight recomputes the average as net divided by OuterCount, e.g. 30.00
-            // over 12 outers gives 2.500. With OuterCount 0 this division throws. Only the decimal
+            // over 12 outers gives 2.500. With OuterCount 0 the average is 0. Only the decimal
             // overload is called here, so the two setters do not recurse.
-            setNewAvgWeight(newNetWeight.Value / OuterCount);
+            setNewAvgWeight(OuterCount == 0 ? 0M : newNetWeight.Value / OuterCount);
             }
         else
             {
