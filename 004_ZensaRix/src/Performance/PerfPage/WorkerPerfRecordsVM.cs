@@ -116,11 +116,11 @@ namespace ZensaRix.Performance.PerfPage
 
         public DelegateCommand OkCommand { get; private set; }
         /// <summary>
-        /// Reads session.SessionId, so it expects LoadSession to have run first.
+        /// Reads session.SessionId; before LoadSession, or after Clear, the session counts as broken.
         /// </summary>
         async void ExecuteOk()
         {
-            if (session.SessionId == null)
+            if (session == null || session.SessionId == null)
             {
                 Message = "this session is old and / or broken.";
                 return;
