@@ -666,6 +666,13 @@ public class WorkerSnapTimeVM : BindableBase, IWorkerAction, ISessionAction
             s.Apply(cmd.Accept());
         }
 
+        if (tasks.Count == 0)
+        {
+            MessageSnap = "no slowpokes to deactivate";
+            confirmCount = 0;
+            return;
+        }
+
         // All sends are awaited together. Only the first result decides the message shown.
         await Task.WhenAll(tasks);
 
@@ -699,6 +706,12 @@ public class WorkerSnapTimeVM : BindableBase, IWorkerAction, ISessionAction
             s.Apply(cmd);
         }
 
+        if (tasks.Count == 0)
+        {
+            MessageSnap = "no inactive workers";
+            return;
+        }
+
         await Task.WhenAll(tasks);
         var res = await tasks.First();
 
@@ -728,7 +741,8 @@ public class WorkerSnapTimeVM : BindableBase, IWorkerAction, ISessionAction
         if (c == "0" && SlowpokeCount > 1)
         {
             this.SlowpokeCount--;
-            slowpokes.RemoveAt(0);
+            if (slowpokes.Count > SlowpokeCount)
+                slowpokes.RemoveAt(0);
         }
 
         return;
