@@ -528,12 +528,12 @@ namespace ZensaRix.Performance
         {
             if (PerfWorkers.Count == 0) return;
             var reporter = await this.reporterFactory;
-            var fileName = $"Performance {reportType} {WorkDate:d}.csv";
-            var filePath = await reporter.RunReport(reportType, PerfWorkers, fileName);
-            // A failure to open the written file is shown as a message; a failure while writing
-            // the report is not caught here.
+            var fileName = $"Performance {reportType} {WorkDate:yyyy-MM-dd}.csv";
+            // A failure while writing the report or opening the written file is shown as a
+            // message.
             try
             {
+                var filePath = await reporter.RunReport(reportType, PerfWorkers, fileName);
                 var psi = new System.Diagnostics.ProcessStartInfo(filePath)
                 { UseShellExecute = true };
                 System.Diagnostics.Process.Start(psi);
