@@ -33,8 +33,8 @@ namespace ZensaRix.Performance.PerfPeriod
         private readonly ConfigAndSettingsCache configCache;
 
         // All data loaded
-        private List<TimesheetActivity> allActivities;
-        private List<Contractor> allContractors;
+        private List<TimesheetActivity> allActivities = new();
+        private List<Contractor> allContractors = new();
         private Contractor selectedContractor;
 
         // Session records
@@ -275,6 +275,9 @@ namespace ZensaRix.Performance.PerfPeriod
 
         private async void ExecuteGo()
         {
+            if (IsLoadingRankings)
+                return;
+
             await LoadPeriodPerformance();
         }
 
