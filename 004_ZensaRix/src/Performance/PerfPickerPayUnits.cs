@@ -124,6 +124,8 @@ namespace ZensaRix.Performance
             // comparisons are announced again.
             pp.SetLunch(lunch);
             OnPropertyChanged("LunchTime");
+            OnPropertyChanged("HoursPicking");
+            OnPropertyChanged("KgsPerHour");
             OnPropertyChanged("Pay");
             OnPropertyChanged("PayPerHour");
             OnPropertyChanged("AboveAverage");
