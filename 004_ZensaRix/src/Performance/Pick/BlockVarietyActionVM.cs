@@ -341,7 +341,7 @@ namespace ZensaRix.Performance.Pick {
             var tc = cultivarQuery.GetAllAsync();
             var te = employeeQuery.GetAllAsync();
             var tct = contractorQuery.GetAllAsync();
-            blocks = await tl;
+            var loadedBlocks = await tl;
             growers = await tg;
             cultivars = await tc;
             employees = await te;
@@ -352,6 +352,7 @@ namespace ZensaRix.Performance.Pick {
             sortedCultivarNames = cultivars.Select(a=>a.Description).Where(a=>!string.IsNullOrEmpty(a))
                 .Distinct()
                 .OrderBy(a => a, StringComparer.OrdinalIgnoreCase).ToList();
+            blocks = loadedBlocks;
         }
     }
 }
