@@ -188,13 +188,21 @@ namespace ZensaRix.Performance
             // The command carries no id of its own for the edit; a new Guid is created on every
             // save.
             var cmd = new SetAverageTrayWeightCommand(Guid.NewGuid(), workDate, divisionCode, locationId, trayNetWeight.Value, unit.UnitName, true);
-            // If SendAsync throws, IsSaving stays true and the edit state is not cleared; this is
-            // an async void handler, so the exception is not returned to any caller.
-            await mediator.SendAsync(cmd);
-
-            IsSaving = false;
-            IsEditingAvgTrayWeight = false;
-            OnPropertyChanged("IsEditingAvgTrayWeight");
+            // This is an async void handler, so a failure from SendAsync is not returned to any
+            // caller; the saving and edit state are reset either way.
+            try
+            {
+                await mediator.SendAsync(cmd);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                IsSaving = false;
+                IsEditingAvgTrayWeight = false;
+                OnPropertyChanged("IsEditingAvgTrayWeight");
+            }
         }
 
         bool CanSaveAvgWeight()
