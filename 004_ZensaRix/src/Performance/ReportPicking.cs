@@ -80,7 +80,7 @@ namespace ZensaRix.Performance
             int startOfUnits = 3;
             // Summary columns start after every unit column. For example, 2 units with both Kgs
             // and containers showing gives 3 + 2 * 2 = 7.
-            int startOfSummary = startOfUnits + unitNames.Length * (bothShowing + 1);
+            int startOfSummary = startOfUnits + unitNames.Length * ((showKgs ? 1 : 0) + (showContainers ? 1 : 0));
             
             foreach (var pickerPay in results)
             {
