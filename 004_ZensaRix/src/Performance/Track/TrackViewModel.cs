@@ -197,7 +197,7 @@ public class TrackViewModel : NavigationViewModelBase, ILoadByDate
 		NewCageScan.New(workDate, "weigh");
 		raise();
 	}
-	private bool CanExecuteAdd() => !IsAdding && !IsWorking;
+	private bool CanExecuteAdd() => !IsAdding && !IsWorking && NewCageScan != null;
 
 	/// <summary>
 	/// Async void because it runs as a command handler. Read validates the entry first; on failure
@@ -235,7 +235,7 @@ public class TrackViewModel : NavigationViewModelBase, ILoadByDate
 
 	private void ExecuteCancelAdd()
 	{
-		NewCageScan.New(workDate, "weigh");
+		NewCageScan?.New(workDate, "weigh");
 		IsAdding = false;
 		raise();
 	}
@@ -367,8 +367,12 @@ public class TrackViewModel : NavigationViewModelBase, ILoadByDate
                 // total 750.
                 TotalKilos = Orbits.Sum(a => a.NetWeight ?? 0);
                 TotalTrays = Orbits.Sum(a => a.FillCount ?? 0);
+                Message = null!;
 			}
-            Message = null!;
+			else
+			{
+				Message = result.Message;
+			}
 		}
 		catch (Exception ex)
         {
