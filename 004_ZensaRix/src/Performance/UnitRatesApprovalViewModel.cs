@@ -218,6 +218,7 @@ namespace ZensaRix.Performance
 
 		private async void ExecuteSubmit()
 		{
+			bool submitted = false;
 
 			if (SelectedSession != null)
 			{
@@ -252,15 +253,16 @@ namespace ZensaRix.Performance
 					// send keeps the old local ratios.
 					await SaveRatios(this.localConfig, SelectedSession);
 					RateMessage = "";
+					submitted = true;
 				}
 
 				// just wait for a bit
 				await System.Threading.Tasks.Task.Delay(2000);
 			}
 			// Reached on success, failure and with no session. The approving mode is always left,
-			// and IsApproved becomes true even when the send failed.
+			// and IsApproved becomes true only when the send succeeded.
 			this.isApproving = false;
-			this.IsApproved = true;
+			this.IsApproved = submitted;
 			this.IsWorking = false;
 			raise();
 		}
