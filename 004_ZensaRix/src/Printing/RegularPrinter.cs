@@ -77,7 +77,7 @@ public class RegularPrinter
             if (q is null)
                 throw new PrintSystemException();
         }
-        catch (PrintSystemException)
+        catch (Exception ex) when (ex is PrintSystemException or ArgumentException)
         {
             bool choosen = await ChoosePrinter();
             if (!choosen)
@@ -124,7 +124,7 @@ public class RegularPrinter
             if (q is null)
                 throw new PrintSystemException();
         }
-        catch (PrintSystemException)
+        catch (Exception ex) when (ex is PrintSystemException or ArgumentException)
         {
             if (!choosePrinter)
                 return null;
