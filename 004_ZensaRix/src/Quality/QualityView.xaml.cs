@@ -185,6 +185,7 @@ public class QualityViewModel : NavigationViewModelBase
         }
         Message = "loading photo...";
         cancel = new();
+        var mine = cancel;
         byte[]? photobytes = null;
         try
         {
@@ -195,6 +196,7 @@ public class QualityViewModel : NavigationViewModelBase
         }
         // The token source is dropped without being disposed, and setting it to null tells the
         // next selection there is nothing to cancel.
+        if (cancel != mine) return;
         cancel = default;
         if (photobytes is not null)
         {
