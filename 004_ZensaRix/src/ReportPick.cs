@@ -34,7 +34,7 @@ using Punfai.Report.Fillers;using Punfai.Report.OfficeOpenXml.Fillers;using Punf
   rows.Add(headers);
   // Fixed columns WorkDate, Id, Name occupy 0-2. With 3 units and both kgs and containers,
   // totalsCol = 3 + 3*2 = 9.
-  int firstUnitCol=3,totalsCol=firstUnitCol+(unitNames.Length*(containerOffset+1)),unitCol;
+  int firstUnitCol=3,totalsCol=firstUnitCol+(unitNames.Length*((showKgs?1:0)+(showContainers?1:0))),unitCol;
   foreach (var result in results)
   {
    unitCol=0;
