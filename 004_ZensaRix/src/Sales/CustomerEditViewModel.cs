@@ -429,7 +429,9 @@ namespace ZensaRix.Sales
             // the previously loaded customer cannot allow it.
             SaleCount = null;
             // A new customer with no id is queried as id 0.
-            SaleCount = await saleQuery.GetCustomerSaleCountAsync(cust.CustomerId.GetValueOrDefault());
+            var count = await saleQuery.GetCustomerSaleCountAsync(cust.CustomerId.GetValueOrDefault());
+            if (ReferenceEquals(CustomerInfo, cust))
+                SaleCount = count;
         }
 
         /// <summary>
