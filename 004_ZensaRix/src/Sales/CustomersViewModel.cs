@@ -169,7 +169,21 @@ namespace ZensaRix.Sales
             Message = "Saving...";
             OnPropertyChanged("Message");
 
-            await mediator.SendAsync(m);
+            ResultMessage result;
+            try
+            {
+                result = await mediator.SendAsync(m);
+            }
+            catch (Exception ex)
+            {
+                result = new ResultMessage(false, ex.Message);
+            }
+            if (!result.Success)
+            {
+                Message = "Save failed: " + result.Message;
+                OnPropertyChanged("Message");
+                return;
+            }
 
             Message = "Saved";
             OnPropertyChanged("Message");
