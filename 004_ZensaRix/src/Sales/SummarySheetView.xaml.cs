@@ -50,6 +50,7 @@ public class SummarySheetViewModel : NavigationViewModelBase, IDisposable
     private readonly int seasonStartMonth;
     private YummySeason? season;
     private bool isDisposed = false;
+    private int loadVersion;
 
     public SummarySheetViewModel()
     {
@@ -264,6 +265,7 @@ public class SummarySheetViewModel : NavigationViewModelBase, IDisposable
     {
 
         var newSeason = seasonNavigator.SelectedSeason;
+        var version = ++loadVersion;
         seasonNavigator.IsWorking = true;
         // season stays null until the new sales are in, so the UI can tell that loading is still
         // underway.
@@ -277,6 +279,8 @@ public class SummarySheetViewModel : NavigationViewModelBase, IDisposable
         raise();
         await LoadLists();
         var sales = await saleQuery.GetSeasonAsync(newSeason);
+        if (version != loadVersion)
+            return;
         // Newest sales come first, and sales with the same date are ordered by GrowerSaleId,
         // highest first.
         var ordered = sales.OrderByDescending(a => a.SaleDate)
