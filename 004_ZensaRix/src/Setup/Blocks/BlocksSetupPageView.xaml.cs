@@ -15,6 +15,9 @@ namespace ZensaRix.Setup.Blocks
         // Shared across all navigations to this page.
         private static Microsoft.AspNetCore.Components.WebView.Wpf.BlazorWebView sharedSetupWebView;
 
+        // The view that currently hosts the shared browser and shows its error fallback.
+        private static BlocksSetupPageView currentSetupHost;
+
         public BlocksSetupPageView()
         {
             AttachWebView();
@@ -29,7 +32,7 @@ namespace ZensaRix.Setup.Blocks
                     sharedSetupWebView = FmsBlazorHostSupport.CreateWebView(
                         LocalHostKey,
                         typeof(BlocksSetup),
-                        HandleFatalWebViewError);
+                        ex => currentSetupHost?.HandleFatalWebViewError(ex));
                 }
 
                 // The shared browser can sit in only one parent, so it is first detached from an
@@ -40,6 +43,7 @@ namespace ZensaRix.Setup.Blocks
                 }
 
                 Content = sharedSetupWebView;
+                currentSetupHost = this;
             }
             catch (Exception ex)
             {
