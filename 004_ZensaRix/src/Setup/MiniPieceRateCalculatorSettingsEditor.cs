@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Yummy.Types;
 using Yummy.App;
 
@@ -97,9 +98,9 @@ public sealed class MiniPieceRateCalculatorSettingsEditor : BindableBase, IPerfo
     /// Only a real value change while not loading reports a draft change. This keeps Load and
     /// re-selecting the same option from marking the draft dirty.
     /// </summary>
-    private void Set<T>(ref PerformanceSettingOption<T> storage, PerformanceSettingOption<T> value)
+    private void Set<T>(ref PerformanceSettingOption<T> storage, PerformanceSettingOption<T> value, [CallerMemberName] string propertyName = null)
     {
-        if (SetProperty(ref storage, value) && !loading)
+        if (SetProperty(ref storage, value, propertyName) && !loading)
             changed?.Invoke();
     }
 
