@@ -107,10 +107,11 @@ public class PackingPriceSetupViewModel : NavigationViewModelBase, ISetupPage, I
     private void ExecuteOpenPunnetBoxPdfModule()
     {
         CancelCurrentEdit();
-        // The backing field is set directly so the add command's CanExecute is not re-raised here.
+        // The backing field is set directly, and the add command's CanExecute is re-raised after it.
         // The property change is still announced so the view clears the editor.
         selectedItem = null;
         OnPropertyChanged(nameof(SelectedItem));
+        StartAddingCommand.RaiseCanExecuteChanged();
 
         PunnetBoxPdfModule.Activate();
         // The module lists only active types. A null Archived counts as active.
@@ -129,6 +130,7 @@ public class PackingPriceSetupViewModel : NavigationViewModelBase, ISetupPage, I
         ListSelectedItem = null;
         selectedItem = null;
         OnPropertyChanged(nameof(SelectedItem));
+        StartAddingCommand.RaiseCanExecuteChanged();
         Workspace.ShowOverview();
     }
 
