@@ -37,6 +37,7 @@ namespace ZensaRix.Setup
 
 			this.pages = new ObservableCollection<ISetupPage>(pages);
 			PagesCV = new ListCollectionView(this.pages);
+			PagesCV.MoveCurrentToPosition(-1);
 			// Selecting a page loads it straight away, so the view must exist before the handler
 			// is attached.
 			PagesCV.CurrentChanged += PagesCV_CurrentChanged;
