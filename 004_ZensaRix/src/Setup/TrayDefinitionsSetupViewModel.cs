@@ -220,30 +220,38 @@ namespace ZensaRix.Setup
 
             IsLoading = true;
             var changed = (TrayDefinitionEditViewModel)request;
-            // Each update carries a new Guid.
-            var result = await messageStream.SendAsync(new UpdateTrayDefinitionCommand(Guid.NewGuid(), changed.ToReal()));
-            if (!result.Success)
+            try
+            {
+                // Each update carries a new Guid.
+                var result = await messageStream.SendAsync(new UpdateTrayDefinitionCommand(Guid.NewGuid(), changed.ToReal()));
+                if (!result.Success)
+                {
+                    IsLoading = false;
+                    await ShowMessageAsync("Update failed: " + result.Message);
+                    return;
+                }
+
+                // After a successful update the local list is refreshed from the sync.
+                var syncResult = await trayDefinitionSyncHandle();
+                if (!syncResult.Success)
+                {
+                    IsLoading = false;
+                    await ShowMessageAsync("Tray Definition was updated, but the local list could not refresh: " + syncResult.Message);
+                    return;
+                }
+
+                // Leaves edit mode only after both the update and the sync succeed; on failure the
+                // user stays in the editor.
+                changed.IsBeingEdited = false;
+                Definitions.Refresh();
+                IsLoading = false;
+                await ShowMessageAsync("Tray Definition updated successfully.");
+            }
+            catch (Exception ex)
             {
                 IsLoading = false;
-                await ShowMessageAsync("Update failed: " + result.Message);
-                return;
+                await ShowMessageAsync("Update failed: " + ex.Message);
             }
-
-            // After a successful update the local list is refreshed from the sync.
-            var syncResult = await trayDefinitionSyncHandle();
-            if (!syncResult.Success)
-            {
-                IsLoading = false;
-                await ShowMessageAsync("Tray Definition was updated, but the local list could not refresh: " + syncResult.Message);
-                return;
-            }
-
-            // Leaves edit mode only after both the update and the sync succeed; on failure the
-            // user stays in the editor.
-            changed.IsBeingEdited = false;
-            Definitions.Refresh();
-            IsLoading = false;
-            await ShowMessageAsync("Tray Definition updated successfully.");
         }
 
         private void BackToOverview()
