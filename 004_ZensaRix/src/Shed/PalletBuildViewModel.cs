@@ -529,7 +529,7 @@ namespace ZensaRix.Shed
         {
             // For example, 130845 is displayed as "130845", and no number shows "no number".
             DisplayNumber = (newCentralPalletNumber != null) ? newCentralPalletNumber.ToString() : "no number";
-            Creator = "";
+            Creator = farmApp.YummyUser.Username;
             PackedDate = DateTime.Now;
             EstimatedDeliveryDate = DateTime.Today;
             Trays.Clear();
