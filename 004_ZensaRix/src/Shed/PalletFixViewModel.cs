@@ -261,6 +261,12 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
     }
     private void ExecuteCancelAddLine()
     {
+        if (newGuid != null)
+        {
+            TrayLineExistsWarning = false;
+            raise();
+            return;
+        }
         clearInput();
     }
 
@@ -298,7 +304,7 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
             saleGuid: originalPallet.SaleGuid,
             trays: [.. Trays.Select(a => a.ToPalletTray())],
             reason: estimatedDeliveryDate,
-            packedAt: null,
+            packedAt: packedAt,
             palletTypeId: palletType?.PalletTypeId);
 
         // Fixed is emitted before Done so a subscriber acting on Done has already received the
@@ -338,7 +344,6 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
         NewGrade = tray.Grade;
         NewSize = tray.Size;
         NewTrays = tray.TrayCount.ToString();
-        NewInnerCount = tray.InnerCount.ToString();
         newPrice = tray.TrayPrice;
 
         // If a reference list no longer holds the line's punnet type, cultivar or package (for
@@ -349,10 +354,11 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
         var packageType = packageTypeList.FirstOrDefault(a => a.PackageTypeId == tray.PackageTypeId);
 
         // Moving the punnet type raises CurrentChanged, which resets NewInnerCount to the punnet
-        // default and overwrites the inner count copied above.
+        // default, so the line's inner count is copied after it.
         PunnetTypes.MoveCurrentTo(punnetType);
         Cultivars.MoveCurrentTo(cultivar);
         PackageTypes.MoveCurrentTo(packageType);
+        NewInnerCount = tray.InnerCount.ToString();
         Trays.Remove(tray);
         raise();
     }
