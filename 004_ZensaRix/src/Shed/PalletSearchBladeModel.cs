@@ -35,6 +35,7 @@ namespace ZensaRix.Shed
         private bool started;
 
         private string lastQuery;
+        private int queryGeneration;
 
         /// <summary>
         /// Parameterless constructor filled with test pallets. It creates no commands and no
@@ -225,6 +226,7 @@ namespace ZensaRix.Shed
 
         public async Task RunQuery(string query, bool fireSelected = true)
         {
+            var generation = ++this.queryGeneration;
             this.IsSearching = true;
             // With fireSelected false, clearing the current item does not publish a null
             // selection. Refresh uses this so a background reload does not look like the user
@@ -252,7 +254,7 @@ namespace ZensaRix.Shed
                 // Before 04:00 the day counts from 18:00 the previous evening; otherwise from
                 // 04:00 today. At 03:00 on a Tuesday the window starts Monday 18:00, and at 09:00
                 // it starts Tuesday 04:00.
-                case QueryToday: queryDate = DateTime.Now.Hour <= 4 ? DateTime.Today.AddHours(-18) : DateTime.Today.AddHours(4); break;
+                case QueryToday: queryDate = DateTime.Now.Hour <= 4 ? DateTime.Today.AddHours(-6) : DateTime.Today.AddHours(4); break;
                 case Query48Hrs: queryDate = DateTime.Now.AddDays(-2); break;
                 case QueryWeek: queryDate = DateTime.Today.AddDays(-7); break;
                 case QueryForgotten: queryDate = this.currentSeason.StartDate; break;
@@ -261,6 +263,7 @@ namespace ZensaRix.Shed
             }
 
             palletResults = await palletQuery.GetSinceAsync(queryDate);
+            if (generation != this.queryGeneration) { return; }
 
             // forgotten pallets compared to the probable date of the last sale
             var lastWeek = DateTime.Today;
