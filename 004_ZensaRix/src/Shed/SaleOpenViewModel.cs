@@ -34,6 +34,7 @@ namespace ZensaRix.Shed
         private readonly IMessageStream messageStream;
 
         private bool isDisposed;
+        private bool isSaving;
         private string message;
         /// <summary>
         /// Parameterless constructor sets only display values and creates no lists, views or
@@ -209,11 +210,16 @@ namespace ZensaRix.Shed
 
             CreateSaleCommand createSaleCommand = new CreateSaleCommand(newSaleGuid, info);
 
+            isSaving = true;
+            SaveSaleCommand.RaiseCanExecuteChanged();
+
             
             ResultMessage result = await messageStream.SendAsync(createSaleCommand);
 
             if (!result.Success)
             {
+                isSaving = false;
+                SaveSaleCommand.RaiseCanExecuteChanged();
                 Message = "Something went wrong: " + result.Message;
                 await Task.Delay(4000);
                 Message = "";
@@ -224,6 +230,8 @@ namespace ZensaRix.Shed
             Message = "Creating sale....";
 
             ResultMessage<int> saleIdResult = await saleQuery.GetSaleIdAsync(newSaleGuid);
+            isSaving = false;
+            SaveSaleCommand.RaiseCanExecuteChanged();
             if (saleIdResult.Success)
             {
                 info.SetSaleId(saleIdResult.Result);
@@ -243,7 +251,7 @@ namespace ZensaRix.Shed
         {
             // Only the customer is checked here; sale type and invoice refusal are checked when
             // saving.
-            return Customers.CurrentItem != null;
+            return !isSaving && Customers.CurrentItem != null;
         }
         private void ExecuteCancelSale()
         {
