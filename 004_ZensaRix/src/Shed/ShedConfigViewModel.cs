@@ -55,11 +55,11 @@ public class ShedConfigViewModel : NavigationViewModelBase
 
         // Reserving and claiming are enabled only on the pallet master station; MakeMe is enabled
         // only on a station that is not.
-        ReserveOrgRangeCommand = new DelegateCommand(ExecuteReserve, () => isPalletMaster);
+        ReserveOrgRangeCommand = new DelegateCommand(ExecuteReserve, () => this.isPalletMaster);
         CheckIsMaxedOutCommand = new DelegateCommand(ExecuteCheckIsMaxed);
         GetClaimedUnusedCommand = new DelegateCommand(ExecuteGetClaimed);
-        ClaimUserRangeCommand = new DelegateCommand(ExecuteClaim, () => isPalletMaster);
-        MakeMeMasterCommand = new DelegateCommand(ExecuteMakeMeMaster, () => !isPalletMaster);
+        ClaimUserRangeCommand = new DelegateCommand(ExecuteClaim, () => this.isPalletMaster);
+        MakeMeMasterCommand = new DelegateCommand(ExecuteMakeMeMaster, () => !this.isPalletMaster);
     }
 
     public ReservedCentralNumberRange OrgRange => orgRange;
@@ -129,10 +129,10 @@ public class ShedConfigViewModel : NavigationViewModelBase
     }
     async void ExecuteClaim()
     {
-        // Claims are keyed by this machine's name, while queries for claimed numbers use the
-        // configured station name.
-        ClaimCentralPalletNumbersForClientAppCommand command = new(Guid.NewGuid(), farmApp.Org.Code, farmApp.FarmUser.Username,
-            Environment.MachineName, palletNumberClaimLimitForUser);
+        // Claims are keyed by the user and configured station name, the same names queries for
+        // claimed numbers use.
+        ClaimCentralPalletNumbersForClientAppCommand command = new(Guid.NewGuid(), farmApp.Org.Code, farmApp.YummyUser.Username,
+            farmApp.StationName, palletNumberClaimLimitForUser);
         await messageStream.SendAsync(command);
     }
 
@@ -143,8 +143,10 @@ public class ShedConfigViewModel : NavigationViewModelBase
         farmApp.LocalConfig.Set("palletmaster", true);
         await farmApp.LocalConfig.Save();
         isPalletMaster = true;
-        // The command CanExecute states are not re-queried here, so buttons may keep their old
-        // enabled state.
+        // The command CanExecute states are re-queried here so buttons reflect the new flag.
+        ReserveOrgRangeCommand.RaiseCanExecuteChanged();
+        ClaimUserRangeCommand.RaiseCanExecuteChanged();
+        MakeMeMasterCommand.RaiseCanExecuteChanged();
         OnPropertyChanged(nameof(IsPalletMaster));
     }
 
