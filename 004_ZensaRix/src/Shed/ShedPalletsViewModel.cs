@@ -107,7 +107,7 @@ public class ShedPalletsViewModel : NavigationViewModelBase
         InStock = inStock.Count();
         TraysPackedToday = packedToday.SelectMany(a => a.Trays).Sum(b => b.TrayCount);
         PalletsPackedToday = packedToday.Count();
-        ShippedToday = packedToday.Where(a => a.DateShipped.HasValue).Count();
+        ShippedToday = pallets.Where(a => a.CentralNumber.HasValue && a.DateShipped.HasValue && a.DateShipped >= DateTime.Today).Count();
         Unallocated = unsold.Where(a => a.PackedAt > threeDaysAgo).Count();
         // A pallet packed exactly at the cutoff counts as neither unallocated nor forgotten.
         Forgotten = unsold.Where(a => a.PackedAt < threeDaysAgo).Count();
