@@ -258,21 +258,29 @@ namespace ZensaRix.Shed
             }
 
             // IsWorking disables RefreshCommand and makes the other commands return early until
-            // all three refreshes finish. If one throws, IsWorking stays true and those commands
-            // remain blocked.
+            // all three refreshes finish. If one throws, the current data stays and IsWorking is
+            // still cleared.
             this.IsWorking = true;
             this.raise();
 
-            await Task.WhenAll(
-                this.saleSearchBlade.Refresh(),
-                this.palletSearchBlade.Refresh(),
-                this.saleWorkSheet.Refresh()
-                );
-
-            // RefreshCommand's CanExecute is not raised here, so the UI may keep it disabled until
-            // something else re-queries it.
-            IsWorking = false;
-            this.raise();
+            try
+            {
+                await Task.WhenAll(
+                    this.saleSearchBlade.Refresh(),
+                    this.palletSearchBlade.Refresh(),
+                    this.saleWorkSheet.Refresh()
+                    );
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                // RefreshCommand's CanExecute is not raised here, so the UI may keep it disabled until
+                // something else re-queries it.
+                IsWorking = false;
+                this.raise();
+            }
         }
 
         private void ExecuteNewPallet()
@@ -537,7 +545,10 @@ namespace ZensaRix.Shed
                 return;
             }
 
-            this.returnToState = ScreenState;
+            if (ScreenState != ShedScreenStates.SinglePallet)
+            {
+                this.returnToState = ScreenState;
+            }
 
             //pallet specified is null - back we go...
             if (pallet == null)
