@@ -79,7 +79,7 @@ namespace ZensaRix.Shell.Behaviors
 			if (icon == null)
 			{
 				button.ClearValue(IconProperty);
-				button.ClearValue(IconResourceProperty);
+				button.ClearValue(_iconResourcePropertyKey);
 
 				return;
 			}
