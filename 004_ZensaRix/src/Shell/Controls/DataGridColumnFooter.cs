@@ -193,8 +193,8 @@ namespace ZensaRix.Shell.Controls
           throw new InvalidOperationException();
         }
 
-        // Bounded by the column count, so footers must stay one per column in the same order.
-        if (_columns != null && (_current < _columns.Count - 1))
+        // Bounded by both the column and footer counts; footers pair with columns in the same order.
+        if (_columns != null && (_current < Math.Min(_columns.Count, _footers.Count) - 1))
         {
           _current++;
           return true;
