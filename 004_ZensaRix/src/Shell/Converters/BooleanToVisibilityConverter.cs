@@ -64,9 +64,8 @@ namespace ZensaRix.Shell.Converters
         public object InternalConvertBack(object value, Type targetType, object parameter)
         {
             bool result = (value is Visibility) && ((Visibility)value == Visibility.Visible);
-            // ConvertBack instead casts the parameter to bool, unlike the string parsed in
-            // Convert.
-            if (parameter != null && (bool)parameter)
+            // ConvertBack parses the parameter as a string, the same way as Convert.
+            if (parameter != null && !bool.Parse((string)parameter))
             {
                 result = !result;
             }
@@ -148,7 +147,7 @@ namespace ZensaRix.Shell.Converters
         {
             // Only Visible maps back to true; Hidden and Collapsed both give false.
             bool result = (value is Visibility) && ((Visibility)value == Visibility.Visible);
-            if (parameter != null && (bool)parameter)
+            if (parameter != null && !bool.Parse((string)parameter))
             {
                 result = !result;
             }
