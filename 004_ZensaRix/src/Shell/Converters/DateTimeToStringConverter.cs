@@ -36,7 +36,7 @@ namespace ZensaRix.Shell.Converters
                 if (dt > DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow " + dt.ToString("hh:mm tt");
                 // time if this week
-                if (dt > DateTime.Today.AddDays(6) && dt < DateTime.Today.AddDays(6))
+                if (dt > DateTime.Today.AddDays(-6) && dt < DateTime.Today.AddDays(6))
                     return dt.ToString("dddd dd hh:mm tt");
                 // date if this year
                 if (dt.Year == DateTime.Now.Year)
@@ -56,7 +56,7 @@ namespace ZensaRix.Shell.Converters
                 if (dt > DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow " + dt.ToString("h:mm tt");
                 // time if this week
-                if (dt > DateTime.Today.AddDays(6) && dt < DateTime.Today.AddDays(6))
+                if (dt > DateTime.Today.AddDays(-6) && dt < DateTime.Today.AddDays(6))
                     return dt.ToString("ddd d h:mm tt");
                 // date if this year
                 if (dt.Year == DateTime.Now.Year)
