@@ -26,13 +26,13 @@ namespace ZensaRix.Shell.Converters
             {
                 // Easy long is day, without the year if the same year
                 // today
-                if (dt > DateTime.Today && dt < DateTime.Today.AddDays(1))
+                if (dt >= DateTime.Today && dt < DateTime.Today.AddDays(1))
                     return "Today";
                 // yesterday
-                if (dt > DateTime.Today.AddDays(-1) && dt < DateTime.Today)
+                if (dt >= DateTime.Today.AddDays(-1) && dt < DateTime.Today)
                     return "Yesterday";
                 // tomorrow
-                if (dt > DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
+                if (dt >= DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow";
                 // day if this week
                 if (dt > DateTime.Today.AddDays(6) && dt < DateTime.Today.AddDays(6))
@@ -46,13 +46,13 @@ namespace ZensaRix.Shell.Converters
             else if (formatString == "easy") // 27/07/2012
             {
                 // today
-                if (dt > DateTime.Today && dt < DateTime.Today.AddDays(1))
+                if (dt >= DateTime.Today && dt < DateTime.Today.AddDays(1))
                     return "Today";
                 // yesterday
-                if (dt > DateTime.Today.AddDays(-1) && dt < DateTime.Today)
+                if (dt >= DateTime.Today.AddDays(-1) && dt < DateTime.Today)
                     return "Yesterday";
                 // tomorrow
-                if (dt > DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
+                if (dt >= DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow";
                 // day if this week
                 if (dt > DateTime.Today.AddDays(6) && dt < DateTime.Today.AddDays(6))
