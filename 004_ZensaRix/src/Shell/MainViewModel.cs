@@ -418,10 +418,10 @@ namespace ZensaRix.Shell
                 return;
             }
 
-            // Leaves the old screen before selecting the new one, even when the same screen is
-            // chosen again. In that case displayTheScreen skips OnNavigatedTo, so the screen gets
-            // OnNavigatedFrom without a matching OnNavigatedTo.
-            if (this.selectedScreen != null && this.isInitialised)
+            // Leaves the old screen before selecting the new one. When the same view model is
+            // chosen again it is not left, since displayTheScreen skips OnNavigatedTo for it.
+            if (this.selectedScreen != null && this.isInitialised
+                && this.selectedScreen.ScreenViewModel != screen?.ScreenViewModel)
             {
                 this.selectedScreen.ScreenViewModel.OnNavigatedFrom();
             }
