@@ -266,6 +266,7 @@ namespace ZensaRix.Work.Hosts
         private string commandProgressOperationText = "Idle";
         private string processingCommandType;
         private int sessionQueryVersion;
+        private int lastStartedQueryVersion;
         private string selectedHostCode;
         private int? selectedEmployerId;
 
@@ -552,6 +553,7 @@ namespace ZensaRix.Work.Hosts
 
         private async void ExecuteLastWeek()
         {
+            ClearScanResult();
             ClearValidationResult();
             await RunQuery(YummyWeek.FromDate(DateTime.Today).GetLastWeek());
         }
@@ -840,6 +842,7 @@ namespace ZensaRix.Work.Hosts
             // The version is taken before the await. A later query, or an employer or host change
             // (both increment sessionQueryVersion), makes this query's result obsolete.
             var queryVersion = ++sessionQueryVersion;
+            lastStartedQueryVersion = queryVersion;
             var activeHost = string.IsNullOrWhiteSpace(SelectedHostCode)
                 ? appSettings?.Org?.Code
                 : SelectedHostCode;
@@ -868,6 +871,10 @@ namespace ZensaRix.Work.Hosts
             {
                 IsLoadingSessions = false;
                 IsWorking = false;
+                // When no newer query was started, the change came from an employer or host
+                // selection whose own query exited early, so the current selection is loaded here.
+                if (queryVersion == lastStartedQueryVersion && !loadingContext && !string.IsNullOrWhiteSpace(SelectedHostCode))
+                    await RunQuery(WorkWeek);
                 return;
             }
 
@@ -1225,16 +1232,15 @@ namespace ZensaRix.Work.Hosts
         }
 
         /// <summary>
-        /// Starts polling only when a command is tracked and no poll loop is running. Task.Status
-        /// reads WaitingForActivation for a pending async method, so a loop that is awaiting still
-        /// counts as not running here.
+        /// Starts polling only when a command is tracked and no poll loop is running. A loop that
+        /// has not completed, including one that is awaiting, counts as running here.
         /// </summary>
         private async Task CheckCurrentCommandIfAny()
         {
             if (!processingCommandGuid.HasValue)
                 return;
 
-            if (activeCheckingTask != null && activeCheckingTask.Status == TaskStatus.Running)
+            if (activeCheckingTask != null && !activeCheckingTask.IsCompleted)
                 return;
 
             activeCheckingTask = KeepCheckingCurrentCommandUntilItsDone();
