@@ -96,6 +96,13 @@ FarmAppSettings farmApp
     DateTime endDate,
     int[]? employerIds = null)
     {
+        // Only employers in the user's own list are queried; a null employer list means all of them.
+        var accessibleIds = GetAccessibleEmployerIds();
+        var allowedEmployerIds = employerIds is null
+        ? accessibleIds
+        : employerIds.Where(id => accessibleIds.Contains(id)).Distinct().ToArray();
+        if (allowedEmployerIds.Length == 0) return Result.Succeed<IEnumerable<HostedWorkSessionCandidate>>([], "ok");
+
         // A blank host code means this farm itself.
         var activeHostCode = string.IsNullOrWhiteSpace(hostCode) ? farmApp.Org.Code : hostCode;
         var organisation = await organisationQuery.GetAsync(activeHostCode);
@@ -105,9 +112,9 @@ FarmAppSettings farmApp
         }
 
         var queryResult = workplaceQueryFactory.CreateContractorSessionQuery(organisation.ToTalredexOrg());
-        // Candidates are always requested for this farm's code, whichever host is queried; a null
-        // employer list is passed through unchanged.
-        return await queryResult.GetImportCandidatesAsync(farmApp.Org.Code, startDate, endDate, employerIds);
+        // Candidates are always requested for this farm's code, whichever host is queried, and only
+        // for the user's accessible employers.
+        return await queryResult.GetImportCandidatesAsync(farmApp.Org.Code, startDate, endDate, allowedEmployerIds);
     }
 
     private int[] GetAccessibleEmployerIds()
