@@ -48,8 +48,8 @@ namespace ZensaRix.Work.PunnetIssue
             AddPackerCommand = new DelegateCommand(ExecuteAddPacker);
             AddPunnetTypeCommand = new DelegateCommand(ExecuteAddPunnet);
             GoSheetCommand = new DelegateCommand(ExecuteGoSheet);
-            ReportHistoryCommand = new DelegateCommand(ExecuteReportHistory);
-            ReportTotalsCommand = new DelegateCommand(ExecuteReportTotals);
+            ReportHistoryCommand = new DelegateCommand(ExecuteReportHistory, CanReport);
+            ReportTotalsCommand = new DelegateCommand(ExecuteReportTotals, CanReport);
 
             ActivePunnets = new ObservableCollection<PunnetType>();
             PissuData = new ObservableCollection<EmployeePunnetIssueWeek>();
@@ -165,7 +165,7 @@ namespace ZensaRix.Work.PunnetIssue
 
         /// <summary>
         /// async void because DelegateCommand takes a void handler; an exception after the first
-        /// await is not caught here and ReportMessage stays "loading...".
+        /// await is caught here and ReportMessage is cleared.
         /// </summary>
         private async void ExecuteReportHistory()
         {
@@ -179,16 +179,23 @@ namespace ZensaRix.Work.PunnetIssue
             ReportMessage = "loading...";
             raise();
 
-            var filename = $"Punnet Issue History {WorkWeek.Date:yyyy-MM-dd}.csv";
-            PissueReporter r = await PissueReporter.Create(farmApp.OutputFolder, farmApp.Logger);
-            // Each packing punnet is turned into a display row using the employee, punnet type and
-            // contractor lists from the last Load.
-            var dispPunnets = packingPunnets.Select(a => PackingPunnetDisplayVM.From(a, allEmployees, AllPunnetTypes, contractors)).ToArray();
-            var file = await r.HistorySheet(dispPunnets, filename);
+            try
+            {
+                var filename = $"Punnet Issue History {WorkWeek.Date:yyyy-MM-dd}.csv";
+                PissueReporter r = await PissueReporter.Create(farmApp.OutputFolder, farmApp.Logger);
+                // Each packing punnet is turned into a display row using the employee, punnet type and
+                // contractor lists from the last Load.
+                var dispPunnets = packingPunnets.Select(a => PackingPunnetDisplayVM.From(a, allEmployees, AllPunnetTypes, contractors)).ToArray();
+                var file = await r.HistorySheet(dispPunnets, filename);
 
-            // UseShellExecute opens the sheet with the program the shell associates with the file
-            // type.
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
+                // UseShellExecute opens the sheet with the program the shell associates with the file
+                // type.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
+            }
+            catch (Exception ex)
+            {
+                farmApp.Logger.Error(ex);
+            }
 
             ReportMessage = null;
             raise();
@@ -204,17 +211,24 @@ namespace ZensaRix.Work.PunnetIssue
             ReportMessage = "loading...";
             raise();
 
-            // The season is worked out from the week's date and the organisation's season start
-            // month, so the totals cover the whole season, not just this week.
-            var season = YummySeason.FromDate(WorkWeek.Date, farmApp.Org.SeasonStartMonth);
-            var filename = $"Punnet Issue Totals {season}.csv";
-            // Totals are queried fresh for the season range; unlike the history sheet they do not
-            // come from packingPunnets.
-            var totals = await q.GetPackerTotalsAsync(season.StartDate, season.EndDate);
-            PissueReporter r = await PissueReporter.Create(farmApp.OutputFolder, farmApp.Logger);
-            var file = await r.PackerTotals(totals, AllPunnetTypes, allEmployees, filename);
+            try
+            {
+                // The season is worked out from the week's date and the organisation's season start
+                // month, so the totals cover the whole season, not just this week.
+                var season = YummySeason.FromDate(WorkWeek.Date, farmApp.Org.SeasonStartMonth);
+                var filename = $"Punnet Issue Totals {season}.csv";
+                // Totals are queried fresh for the season range; unlike the history sheet they do not
+                // come from packingPunnets.
+                var totals = await q.GetPackerTotalsAsync(season.StartDate, season.EndDate);
+                PissueReporter r = await PissueReporter.Create(farmApp.OutputFolder, farmApp.Logger);
+                var file = await r.PackerTotals(totals, AllPunnetTypes, allEmployees, filename);
 
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
+            }
+            catch (Exception ex)
+            {
+                farmApp.Logger.Error(ex);
+            }
 
             ReportMessage = null;
             raise();
