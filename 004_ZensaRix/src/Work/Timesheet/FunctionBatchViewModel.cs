@@ -183,8 +183,6 @@ namespace ZensaRix.Work.Timesheet {
         }
 
         async private void ExecuteSave() {
-            Message = "Saving...";
-            IsSaving = true;
 
 
             TimesheetActivity currentActivity = (Activities.CurrentItem as TimesheetActivity);
@@ -210,6 +208,8 @@ namespace ZensaRix.Work.Timesheet {
                 return;
             }
 
+            Message = "Saving...";
+            IsSaving = true;
             raise();
 
             DateTime time = startTime.Value,
@@ -331,6 +331,7 @@ namespace ZensaRix.Work.Timesheet {
         /// </summary>
         private void workItemEmployeeIdChange(HourlyWorkItemVM wVM) {
             ensureEmptyLines();
+            raise();
 
             if (wVM.EmployeeId == null) {
                 wVM.EmployeeName = "[blank]";
