@@ -150,6 +150,8 @@ namespace ZensaRix.Work.Timesheet
             Message = null;
             raise();
 
+            if (isDisposed)
+                return;
             savedSubject.OnNext(true);
         }
 
