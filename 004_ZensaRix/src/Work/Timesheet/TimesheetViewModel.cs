@@ -887,6 +887,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
         }
         if (!valid)
         {
+            changed = !string.IsNullOrEmpty(employeeIdText);
             employeeIdText = "";
         }
         else
@@ -894,9 +895,9 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
             employeeIdText = xyz.ToString();
         }
         OnPropertyChanged(nameof(EmployeeIdText));
-        // A query is started only for a valid id that differs from the one already shown, so
-        // typing the same id again does nothing.
-        return valid && changed;
+        // A query is started for a valid id that differs from the one already shown, or when a
+        // previous id is cleared, so typing the same id again does nothing.
+        return changed;
     }
 
     /// <summary>
@@ -1013,9 +1014,15 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
             {
                 workSheet.Add(rec);
             }
+            Message = null;
         }
-        catch (Exception)
-        { 
+        catch (Exception ex)
+        {
+            logger?.LogInfo(
+                "FMS work timesheet: midnight query failed: {0}",
+                ex
+                );
+            Message = "ERROR!! " + ex.Message;
         }
         periodVM.IsWorking = false;
         raise();
@@ -1046,11 +1053,16 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
                 Guid.NewGuid(),
                 startTime,
                 maxHours);
-            await messageStream.SendAsync(cmd);
-
+            var result = await messageStream.SendAsync(cmd);
+            Message = result.Success ? null : "ERROR!! " + result.Message;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            logger?.LogInfo(
+                "FMS work timesheet: midnight match failed: {0}",
+                ex
+                );
+            Message = "ERROR!! " + ex.Message;
         }
         periodVM.IsWorking = false;
         raise();
