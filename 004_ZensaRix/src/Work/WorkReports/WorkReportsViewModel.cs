@@ -706,11 +706,11 @@ namespace ZensaRix.Work.WorkReports
                 var location = locations
                     .FirstOrDefault(a => a.Id == payItem.LocationId);
                 var myobJob = ActivityMappings.FirstOrDefault(a => a.ActivityId == activity?.Id)?.JobMapping.Mapping ?? string.Empty;
-                // Type 1 uses the hourly template. Type 2 picks the picking, packing or piecework
-                // template by the activity's SystemCode. Any other type, including 3, falls back
-                // to the hourly template even though the domain filters treat 3 as piece pay.
+                // Type 1 uses the hourly template. Types 2 and 3 pick the picking, packing or piecework
+                // template by the activity's SystemCode. Any other type falls back to the hourly
+                // template.
                 var template = payItem.PayItemTypeId == 1 ? hourlyDescriptionTemplate :
-                    payItem.PayItemTypeId == 2 ? (activity is { SystemCode: "PICKING" } ? pickingDescriptionTemplate :
+                    (payItem.PayItemTypeId == 2 || payItem.PayItemTypeId == 3) ? (activity is { SystemCode: "PICKING" } ? pickingDescriptionTemplate :
                         activity is { SystemCode: "PACKING" } ? packingDescriptionTemplate : pieceworkDescriptionTemplate) : hourlyDescriptionTemplate;
 
                 // Unknown activity, division or location still yields a row, using the "Unknown
