@@ -60,7 +60,7 @@ namespace ZensaRix.Work
         private bool isDisposed;
 
         /// <summary>
-        /// This constructor builds two fixed pages but leaves PagesCV null and has no loaders.
+        /// This constructor builds two fixed pages and has no loaders.
         /// </summary>
         public WorkViewModel()
         {
@@ -71,6 +71,9 @@ namespace ZensaRix.Work
             pages = new ObservableCollection<INavigationAware>();
             pages.Add(timesheetVM);
             pages.Add(packingPunnetIssueVM);
+            pageLoaders = Array.Empty<IWorkPageLoader>();
+            PagesCV = new ListCollectionView(pages);
+            PagesCV.CurrentChanged += PagesCV_CurrentChanged;
         }
 
         public WorkViewModel(IEnumerable<INavigationAware> pages)
