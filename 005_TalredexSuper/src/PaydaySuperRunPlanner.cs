@@ -159,7 +159,7 @@ public static class PaydaySuperRunPlanner
             SuperGuaranteeAmount: contribution.SuperGuaranteeAmount ?? 0,
             SalarySacrificeAmount: contribution.SalarySacrificedAmount ?? 0,
             EmployerAdditionalAmount: contribution.VoluntaryAmount ?? 0,
-            OtherContributionAmount: 0,
+            OtherContributionAmount: contribution.OtherThirdPartyContributionsAmount ?? 0,
             TotalLiabilityAmount: liability.TotalLiabilityAmount,
             PreviouslySubmittedAmount: liability.PreviouslySubmittedAmount,
             TotalContributionAmount: liability.NetContributionAmount,
@@ -293,9 +293,10 @@ public static class PaydaySuperRunPlanner
         decimal superGuarantee = liability.SuperGuaranteeAmount;
         decimal salarySacrifice = liability.SalarySacrificeAmount;
         decimal employerAdditional = liability.EmployerAdditionalAmount;
+        decimal other = liability.OtherContributionAmount;
         decimal alreadySubmitted = liability.PreviouslySubmittedAmount;
 
-        // Deduct the already-submitted amount, most-significant component first (SG -> salary sacrifice -> additional).
+        // Deduct the already-submitted amount, most-significant component first (SG -> salary sacrifice -> additional -> other).
         decimal offset = Math.Min(alreadySubmitted, superGuarantee);
         superGuarantee -= offset;
         decimal remaining = alreadySubmitted - offset;
@@ -304,18 +305,22 @@ public static class PaydaySuperRunPlanner
         salarySacrifice -= offset;
         remaining -= offset;
 
-        // Any remainder after this step is dropped; a net-positive liability means submitted is
-        // below the three components' sum, so nothing is left over unless other contributions make
-        // up part of the total.
         offset = Math.Min(remaining, employerAdditional);
         employerAdditional -= offset;
+        remaining -= offset;
+
+        // Any remainder after this step is dropped; a net-positive liability means submitted is
+        // below the four components' sum, so nothing is left over.
+        offset = Math.Min(remaining, other);
+        other -= offset;
 
         return new SaffContribution(
             PayPeriodStartDate: liability.SourcePayPeriodStart,
             PayPeriodEndDate: liability.SourcePayPeriodEnd,
             SuperGuaranteeAmount: superGuarantee == 0m ? null : superGuarantee,
             SalarySacrificedAmount: salarySacrifice == 0m ? null : salarySacrifice,
-            VoluntaryAmount: employerAdditional == 0m ? null : employerAdditional);
+            VoluntaryAmount: employerAdditional == 0m ? null : employerAdditional,
+            OtherThirdPartyContributionsAmount: other == 0m ? null : other);
     }
 
     private static PaydaySuperRunStatus DetermineStatus(
