@@ -90,13 +90,12 @@ public static class SaffValidator
         // so they are excluded from the duplicate check.
         foreach (var group in lines
             .Select(line => (Tfn: line.Employee.TfnOrEmployeeId ?? "", line.Employee.PayrollEmployeeNumber))
-            .Where(entry => entry.Tfn.Length > 0 && !SpecialTfnCodes.Contains(entry.Tfn))
-            .GroupBy(entry => entry.Tfn)
-            .Where(group => group.Count() > 1))
+            .GroupBy(entry => entry.Tfn.Replace(" ", ""))
+            .Where(group => group.Key.Length > 0 && !SpecialTfnCodes.Contains(group.Key) && group.Count() > 1))
         {
             string employeeIds = string.Join(", ", group.Select(entry => entry.PayrollEmployeeNumber));
             issues.Add(Error(null,
-                $"TFN '{group.Key}' appears on more than one line (employees {employeeIds}); "
+                $"TFN '{group.First().Tfn}' appears on more than one line (employees {employeeIds}); "
                 + "a TFN must be unique within the file."));
         }
 
