@@ -40,8 +40,10 @@ public record CountryCode(string Name, string Alpha2Code, string Alpha3Code, int
             // Any one of three tests is enough. The name may start with the input ("GERM" finds
             // Germany), the input may start with the name ("GERMANY FEDERAL" finds Germany), or
             // the first three letters may agree.
-            country = Countries.FirstOrDefault((CountryCode a) => {
-                // Array order decides the result. The first entry that passes any of the three
+            country = Countries.FirstOrDefault((CountryCode a) => { return a.Name.ToUpper() == country2; })
+                ?? Countries.FirstOrDefault((CountryCode a) => {
+                // An exact name match is taken first. Otherwise array order decides the result. The
+                // first entry that passes any of the three
                 // tests wins, so moving an entry changes what a name resolves to. The third test
                 // calls a.Name.Substring(0, 3), which throws for a name shorter than three
                 // characters. Every name in Countries must therefore keep at least three.
