@@ -39,8 +39,11 @@ public class EmailMessage {
         else
             this.bcc = Array.Empty<MailAddress>();
         this.from = from;
-        // A null replyTo here gives a one-element array holding null.
-        this.replyTo = new[] { replyTo! };
+        // A missing replyTo becomes an empty array, not null.
+        if (replyTo != null)
+            this.replyTo = new[] { replyTo };
+        else
+            this.replyTo = Array.Empty<MailAddress>();
         this.subject = subject!;
         this.body = body!;
         // Missing attachments become an empty array.
