@@ -131,15 +131,14 @@ namespace Talredex
         {
             var type = typeof(T);
             var typeConsumers = new List<dynamic> { consumer as dynamic };
-            // Runs when the type already has a list. It appends to the existing list, so
-            // subscribing the same consumer twice makes it run twice per send.
+            // Runs when the type already has a list. It returns a copy of the existing list with the
+            // consumer appended, so subscribing the same consumer twice makes it run twice per send.
             Func<Type, List<dynamic>, List<dynamic>> func = (Type type, List<dynamic> o) =>
             {
-                o.Add(consumer as dynamic);
-                return o;
+                return new List<dynamic>(o) { consumer as dynamic };
             };
             // Stores a new single-item list when the type has no entry yet; otherwise the function
-            // above extends the existing list.
+            // above replaces it with an extended copy.
             this.asyncConsumers.AddOrUpdate(type, typeConsumers, func);
         }
 
@@ -196,7 +195,12 @@ namespace Talredex
                 // list becomes empty. Only typed consumers can be unsubscribed.
                 if (consumers.Contains(consumer))
                 {
-                    consumers.Remove(consumer);
+                    this.asyncConsumers.AddOrUpdate(type, new List<dynamic>(), (Type t, List<dynamic> o) =>
+                    {
+                        var remaining = new List<dynamic>(o);
+                        remaining.Remove(consumer);
+                        return remaining;
+                    });
                 }
             }
         }
