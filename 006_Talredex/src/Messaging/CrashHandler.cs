@@ -59,7 +59,11 @@ public class CrashHandler
                 count++;
                 crashes.Add(msg);
             }
-            if (crashes.Count > 0) sendOneEmail(crashes);
+            if (crashes.Count > 0)
+            {
+                try { sendOneEmail(crashes); }
+                catch (Exception) { }
+            }
             await Task.Delay(digestSpan).ConfigureAwait(false);
         }
     }
