@@ -19,8 +19,8 @@ public record WorkerIdentification(
     public bool ThatLooksLikeMe(string? email, string? firstName, string? lastName, DateTime? dob, string? tfn, string? passportNumber, string? driversLicence)
     {
         if (Email != email) return false;
-        if (FirstName!.Trim().ToLower() == firstName!.Trim().ToLower()
-                 && LastName!.Trim().ToLower() == lastName!.Trim().ToLower()) return true;  // first and last name, but not likely to be a unique identifier
+        if (FirstName?.Trim().ToLower() is string f && f == firstName?.Trim().ToLower()
+                 && LastName?.Trim().ToLower() is string l && l == lastName?.Trim().ToLower()) return true;  // first and last name, but not likely to be a unique identifier
         if (dob != null && DateOfBirth?.Date == dob?.Date) return true;                     // Date of birth and email match this time, so we'll take a chance that they re-registered
         else if (!string.IsNullOrWhiteSpace(tfn)
                  && TaxFileNumber == tfn
