@@ -169,9 +169,9 @@ public sealed class EmploymentTimelinePlanner
             .ToHashSet();
 
         var prepared = new EmploymentTimelineState(
-            current.Periods.Where(period => !supersededStarts.Contains(period.StartDate)).ToArray(),
+            current.Periods.Where(period => period.EmployeeId != target.EmployeeId || !supersededStarts.Contains(period.StartDate)).ToArray(),
             current.PayTransitions
-                .Where(transition => transition.EffectiveDate != target.StartDate)
+                .Where(transition => transition.EmployeeId != target.EmployeeId || transition.EffectiveDate != target.StartDate)
                 .ToArray()).Normalize();
 
         // The legacy source is used only when the timeline has no periods at all. It is then
@@ -1363,9 +1363,9 @@ public sealed class EmploymentTimelinePlanner
             return new EmploymentTimelineRepairAssessment(issues, null,
                 "The uncovered work crosses an employment boundary and requires review.");
         }
-        // SingleOrDefault expects at most one structural proposal across the whole state. More
-        // than one would throw.
-        var proposal = ProposeRepairs(current).SingleOrDefault();
+        // ProposeRepairs makes at most one structural proposal per employee, so SingleOrDefault
+        // takes this employee's one, if any.
+        var proposal = ProposeRepairs(current).SingleOrDefault(candidate => candidate.EmployeeId == context.EmployeeId);
         return proposal is null
             ? new EmploymentTimelineRepairAssessment(issues, null)
             : new EmploymentTimelineRepairAssessment(issues, proposal);
