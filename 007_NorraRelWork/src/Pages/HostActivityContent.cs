@@ -652,6 +652,8 @@ public class HostActivityContent : ComponentBase, IDisposable, IAsyncDisposable
     private async void HandleContextChanged()
     {
         await InvokeAsync(RefreshAsync);
+        if (!isDisposed)
+            await InvokeAsync(StateHasChanged);
     }
 
     private Task LoadTodayAsync()
