@@ -1135,7 +1135,11 @@ public class Timesheets : ComponentBase, IDisposable, IAsyncDisposable
     /// the component's dispatcher, whichever thread raised the event.
     /// </summary>
     private async void HandleContextChanged() =>
-        await InvokeAsync(RefreshAsync);
+        await InvokeAsync(async () =>
+        {
+            await RefreshAsync();
+            StateHasChanged();
+        });
 
     private Task LoadTodayAsync()
     {
