@@ -273,8 +273,9 @@ public class ClientAppStartup
         {
             throw new Exception("you can't rename something you haven't first met");
         }
-        // The existing device id is kept and only the stored name is replaced.
-        return await store.WriteAsync(new DeviceCoreInfo(deviceCoreInfo.DeviceId, deviceName));
+        // The existing device id is kept and only the name is replaced.
+        deviceCoreInfo = new DeviceCoreInfo(deviceCoreInfo.DeviceId, deviceName);
+        return await store.WriteAsync(deviceCoreInfo);
     }
 
     /// <summary>
