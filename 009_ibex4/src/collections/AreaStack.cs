@@ -253,8 +253,8 @@ internal class AreaStack :ICloneable
 				transformMatrix.multiplyInPlace(transform);
 			}
 
-			// For a rotated item this matrix stays at its constructor default and still multiplies
-			// in, so rotation is not applied in this method.
+			// For a rotated item this matrix holds the rotation, translated by the content origin,
+			// as in getMatrixFromTo.
 			TransformMatrix transformMatrix3 = new TransformMatrix();
 			if (item.content_rotation_ccw_degrees == 0f)
 			{
@@ -264,6 +264,18 @@ internal class AreaStack :ICloneable
 				transformMatrix3.d = 1f;
 				transformMatrix3.e = item.content_offset_left_edge;
 				transformMatrix3.f = item.content_offset_top_edge;
+			}
+			else
+			{
+				double value = FTransform.degreeToRadian(item.content_rotation_ccw_degrees);
+				double num = Math.Cos(value);
+				double num2 = Math.Sin(value);
+				transformMatrix3.a = (float)num;
+				transformMatrix3.b = (float)num2;
+				transformMatrix3.c = (float)(0.0 - num2);
+				transformMatrix3.d = (float)num;
+				transformMatrix3.e = item.content_origin_offset_x;
+				transformMatrix3.f = item.content_origin_offset_y;
 			}
 
 			transformMatrix.multiplyInPlace(transformMatrix3);
