@@ -145,11 +145,11 @@ namespace ibex4.color
             {
                 if ("black".Equals(c.value))
                 {
-                    return true;
+                    return c.modifier == this.modifier;
                 }
                 else if ("#000000".Equals(c.value))
                 {
-                    return true;
+                    return c.modifier == this.modifier;
                 }
 
             }
@@ -157,11 +157,11 @@ namespace ibex4.color
             {
                 if ("black".Equals(value))
                 {
-                    return true;
+                    return c.modifier == this.modifier;
                 }
                 else if ("#000000".Equals(value))
                 {
-                    return true;
+                    return c.modifier == this.modifier;
                 }
             }
             else if (c.value == null && value == null)
