@@ -39,7 +39,7 @@ namespace ibex4.color
         
         public const int PARTSREQUIREDFORRGB = 5;
         /// <summary>
-        /// getColorVectorCMYK reads at most this many number tokens. The cmyk branch needs all
+        /// getColorVectorCMYK splits the value into comma and parenthesis separated fields. The cmyk branch needs all
         /// nine, with the components at indexes 5 to 8.
         /// </summary>
         public const int PARTSREQUIREDFORCMYK = 9;
@@ -386,9 +386,9 @@ namespace ibex4.color
 
             vector = null;
 
-            // Tokens are taken in the order they appear. The array always has nine slots, and
-            // slots with no match stay null.
-            String[] parts = getNumbersUsingRegex(value, PARTSREQUIREDFORCMYK);
+            // Fields are taken in the order they appear, split at '(', ',' and ')', so the
+            // function name and keywords are kept alongside the numbers.
+            String[] parts = value.Split(new char[] { '(', ',', ')' });
 
             if (parts != null && parts.Length >= 5) {
                 if (parts[0] == "rgb-icc") {
