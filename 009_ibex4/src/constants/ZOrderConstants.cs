@@ -25,10 +25,10 @@ namespace ibex4.constants {
         public const int BACKGROUND_IMAGE_PRIORITY_ADJUSTMENT = 1;
 
 	    /// <summary>
-	    /// This is far larger than the other adjustments, so borders sort above the background and
-	    /// text adjustments within the same step.
+	    /// This is larger than the other adjustments but below the step size, so borders sort above
+	    /// the background and text adjustments within the same step.
 	    /// </summary>
-	    public const int BORDER_PRIORITY_ADJUSTMENT = 200;
+	    public const int BORDER_PRIORITY_ADJUSTMENT = 4;
 
 	    /// <summary>
 	    ///     Used in layering.
