@@ -77,10 +77,10 @@ namespace ibex4.destinations.pdf
                 rc.write(instruction);
                 return;
             }
-            else if (strValue.StartsWith("rgb("))
+            else if (strValue.StartsWith("rgb(") || strValue.StartsWith("rgb-icc("))
             {
                 // "rgb(255,0,0)"
-                // "rgb-icc(MyColorSpace,255,0,0)"
+                // "rgb-icc(255,0,0,MyColorSpace)"
                 int len = strValue.Length;
                 string strHeading = "rgb(";
                 if (strValue.StartsWith("rgb-icc("))
