@@ -67,7 +67,7 @@ namespace ibex4.destinations.pdf
             if (_userPassword == null)
                 _userPassword = "";
             if (_ownerPassword == null)
-                _ownerPassword = "";
+                _ownerPassword = _userPassword;
 
             string val = attributes.@get("deny-print");
             if ("true".CompareTo(val) == 0)
