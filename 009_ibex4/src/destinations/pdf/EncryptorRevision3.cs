@@ -189,7 +189,7 @@ namespace ibex4.destinations.pdf
         void computeOValue()
         {
             byte[] passwordPadded = null;
-            if (_owner_password == null)
+            if (string.IsNullOrEmpty(_owner_password))
             {
                 passwordPadded = padString(_user_password_bytes);
             }
