@@ -312,18 +312,19 @@ namespace ibex4.destinations.pdf
         addEntry(Names.LANG, new PrimitiveString(this, lang));
 
         Dictionary<string, FPDFObjectNum> map_string_to_fpdfonjnum = rc.GetIDTreeMap();
-        // The limits are the first and last keys in the map's enumeration order; that order must
-        // be sorted for them to be valid name tree limits.
+        // The limits are the first and last keys in ordinal key order, which is also the order of
+        // the Names array, as a name tree requires.
         if (map_string_to_fpdfonjnum.Count > 0)
         {
-          string id1 = map_string_to_fpdfonjnum.First().Key;
-          string id2 = map_string_to_fpdfonjnum.Last().Key;
+          List<KeyValuePair<string, FPDFObjectNum>> sorted_ids = map_string_to_fpdfonjnum.OrderBy(k => k.Key, StringComparer.Ordinal).ToList();
+          string id1 = sorted_ids.First().Key;
+          string id2 = sorted_ids.Last().Key;
           PDFDictionary id_tree_dict = new PDFDictionary();
           PrimitiveArrayExpandable limits = new PrimitiveArrayExpandable();
           limits.add(new PrimitiveString(this, id1));
           limits.add(new PrimitiveString(this, id2));
           PrimitiveArrayExpandable names = new PrimitiveArrayExpandable();
-          foreach (KeyValuePair<string, FPDFObjectNum> kvp in map_string_to_fpdfonjnum)
+          foreach (KeyValuePair<string, FPDFObjectNum> kvp in sorted_ids)
           {
             names.add(new PrimitiveString(this, kvp.Key));
             names.add(new IndirectReference(kvp.Value));
@@ -627,8 +628,8 @@ namespace ibex4.destinations.pdf
       int count = 1;
       foreach (FOBookmark bookmark in bookmarks)
       {
-        // The position is pushed for every bookmark, but popped only on the path that adds an
-        // entry; when a bookmark is skipped its value stays on the stack for its later siblings.
+        // The position is pushed for every bookmark and popped on every path, whether or not an
+        // entry is added.
         stack.push_back(count);
         string? internal_destination = bookmark.get(Ids.INTERNAL_DESTINATION).getString(bookmark);
         string? external_destination = bookmark.get(Ids.EXTERNAL_DESTINATION).getString(bookmark);
@@ -637,11 +638,13 @@ namespace ibex4.destinations.pdf
         if (StringHelper.empty(internal_destination) && StringHelper.empty(external_destination))
         {
           Logger.getLogger().warning("bookmark at " + bookmark.getXMLLocationLine() + "," + bookmark.getXMLLocationPos() + " has no internal-destination attribute");
+          stack.remove_at(stack.Count - 1);
         }
         else
         if (StringHelper.empty(internal_destination) && !StringHelper.empty(external_destination))
         {
           Logger.getLogger().warning("bookmark at " + bookmark.getXMLLocationLine() + "," + bookmark.getXMLLocationPos() + " - external-destination is not currently supported");
+          stack.remove_at(stack.Count - 1);
         }
         else
         {
@@ -654,6 +657,7 @@ namespace ibex4.destinations.pdf
             if (title_node == null)
             {
                 Logger.getLogger().info("bookmark is missing bookmark-title element");
+                stack.remove_at(stack.Count - 1);
             }
             else
             {
