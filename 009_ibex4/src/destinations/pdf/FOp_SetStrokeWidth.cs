@@ -22,8 +22,9 @@ namespace ibex4.destinations.pdf
         /// </summary>
         public static void Execute(FRenderingContext rc, float WidthMPS)
         {
-            // Unlike the int overload, no leading space is written here, so the caller must
+            // As in the int overload, a leading space is written here to
             // separate it from the previous token.
+            rc.space();
             PDFReal.WriteBytesToStreamFromMPS(rc, WidthMPS);
             rc.space();
             rc.write(SET_STROKE_WIDTH_BYTES);
