@@ -1,5 +1,6 @@
 using ibex4.zip;
 using System.IO;
+using System.IO.Compression;
 
 namespace ibex4.destinations.pdf
 {
@@ -28,10 +29,14 @@ namespace ibex4.destinations.pdf
         public static byte[] uncompress(byte[] data)
         {
             MemoryStream outStream = new MemoryStream();
-            DeflaterOutputStream deflateStream = new DeflaterOutputStream(outStream);
-            deflateStream.Write(data, 0, data.Length);
-            deflateStream.Flush();
-            deflateStream.Close();
+            ZLibStream inflateStream = new ZLibStream(new MemoryStream(data), CompressionMode.Decompress);
+            byte[] buffer = new byte[4096];
+            int count;
+            while ((count = inflateStream.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                outStream.Write(buffer, 0, count);
+            }
+            inflateStream.Close();
             return outStream.ToArray();
         }
     }
