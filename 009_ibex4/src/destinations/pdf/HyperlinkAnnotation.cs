@@ -88,9 +88,8 @@ namespace ibex4.destinations.pdf
     {
       if(destination == null)
       {
-        // A null destination still yields a non-empty string, so a link action is always written
-        // for it.
-        return "x";
+        // A null destination yields an empty string, so no link action is written for it.
+        return "";
       }
       // Double-quoted form is tried first because the unquoted pattern would also match it and
       // keep the quotes.
