@@ -30,6 +30,11 @@ class PDFClippingRectPush : GraphicObject
 
     public override void writeAsPDF(FRenderingContext rc, FTextState pts)
     {
+        var left = _clip_rect.left;
+        var top = _clip_rect.top;
+        var ipd = _clip_rect.inline_progression_dimension;
+        var bpd = _clip_rect.block_progression_dimension;
+
         if (_transform != null)
         {
             // Bottom edge in y-up coordinates: top 2000 and depth 3000 give -5000.
@@ -48,13 +53,13 @@ class PDFClippingRectPush : GraphicObject
             _transform.transformPoint(pointTwo);
 
 
-            _clip_rect.left = pointOne.ax;
-            _clip_rect.top = pointOne.ay;
+            left = pointOne.ax;
+            top = pointOne.ay;
             // Width and height are recomputed from the transformed corners. With an identity
             // transform, left 1000, top 2000, ipd 5000 and bpd 3000 give corners (1000,-2000) and
             // (6000,-5000), width 5000 and height 3000.
-            _clip_rect.inline_progression_dimension = pointTwo.ax - pointOne.ax;
-            _clip_rect.block_progression_dimension = pointOne.ay - pointTwo.ay;
+            ipd = pointTwo.ax - pointOne.ax;
+            bpd = pointOne.ay - pointTwo.ay;
         }
 
         var clippingPath = new ClippingPath(rc);
@@ -63,8 +68,8 @@ class PDFClippingRectPush : GraphicObject
         // push is what PDFClippingRectPop undoes.
         clippingPath
             .dontPushGraphicsState()
-            .rect(_clip_rect.left, _clip_rect.top, _clip_rect.inline_progression_dimension,
-            _clip_rect.block_progression_dimension)
+            .rect(left, top, ipd,
+            bpd)
             .clip();
 
         pts.pushGraphicsState(rc);
