@@ -60,7 +60,7 @@ using ibex4.utils.helpers;
 	    public void addEntry(string name, PrimitiveArrayExpandable array)
 	    {
 	        if (m_names == null) {
-	            m_names = new SortedDictionary<string, PDFDictionary>();
+	            m_names = new SortedDictionary<string, PDFDictionary>(StringComparer.Ordinal);
 	        }
 	        PDFDictionary dict = new PDFDictionary();
 	        dict.addEntry(Names.D, array);
