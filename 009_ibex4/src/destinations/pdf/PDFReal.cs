@@ -36,13 +36,13 @@ class PDFReal : IWriteableAsPDF
     public static void getBytesFromMps(FRenderingContext rc, int f, int rounding)
     {
         if (Math.Abs(f) < SMALLEST_SIGNIFICANT_VALUE) { f = 0; }
-        rc.write((int)Math.Round((float)(f / 1000f), rounding));
+        rc.write((float)Math.Round((float)(f / 1000f), rounding));
     }
 
     public static void getBytesFromMps(FRenderingContext rc, float f, int rounding)
     {
         if (Math.Abs(f) < SMALLEST_SIGNIFICANT_VALUE) { f = 0; }
-        rc.write((int)Math.Round((float)(f / 1000f), rounding));
+        rc.write((float)Math.Round((float)(f / 1000f), rounding));
     }
 
     public static void getBytes(FRenderingContext rc, long f)
