@@ -193,10 +193,14 @@ internal class EmbeddedTrueTypeFontFile : EmbeddedFontFile
 
             short n = ( short ) tags.Length;
             writeShort( sfnt, n ); // the number of tables.
-            // Values are fixed rather than derived from the table count. Directory entries are 16
-            // bytes each.
-            int entrySelector = 3;
-            short searchRange = ( short ) ( entrySelector * 16 );
+            // entrySelector is log2 of the largest power of two not above the table count, and
+            // searchRange is that power times 16, the size of a directory entry.
+            int entrySelector = 0;
+            while ( ( 1 << ( entrySelector + 1 ) ) <= n )
+            {
+                entrySelector++;
+            }
+            short searchRange = ( short ) ( ( 1 << entrySelector ) * 16 );
             writeShort( sfnt, searchRange );
             short entrySel = ( short ) entrySelector;
             writeShort( sfnt, entrySel );
