@@ -236,10 +236,14 @@ namespace ibex4.destinations.pdf.fonts
 			dest_.writeSignature();
 			short numTables = (short) dest_.getTableCount();
 			dest_.putUShort(numTables);
-			// These values are fixed for 8 to 15 tables: searchRange 48 and entrySelector 3.
-			// rangeShift is numTables*16-48, so 9 tables give 96.
-			int log2OfMaxPow2LessThanNumTables = 3;
-			short	searchRange	= (short) (log2OfMaxPow2LessThanNumTables * 16);
+			// searchRange is the largest power of two not above numTables, times 16, and
+			// entrySelector is its log2. rangeShift is numTables*16-searchRange.
+			int log2OfMaxPow2LessThanNumTables = 0;
+			while ((1 << (log2OfMaxPow2LessThanNumTables + 1)) <= numTables)
+			{
+				log2OfMaxPow2LessThanNumTables++;
+			}
+			short	searchRange	= (short) ((1 << log2OfMaxPow2LessThanNumTables) * 16);
 			dest_.putUShort(searchRange);
 			short	entrySelector	= (short) log2OfMaxPow2LessThanNumTables;
 			dest_.putUShort(entrySelector);
