@@ -28,7 +28,11 @@ internal class FunctionBasedShadingPattern : AbstractShadingPattern
     protected override void addEntries (FRenderingContext rc)
     {
         this.addEntry (Names.SHADING_TYPE, new PrimitiveInteger (ShadingTypes.FUNCTION_BASED));
-        this.appendDomain ();
+        if (_domain != null) {
+            this.appendDomain ();
+        } else {
+            this.appendArray (Names.DOMAIN, new float[] { 0, 1, 0, 1 });
+        }
         if (this._transformationMatrix != null) {
             this.appendArray (Names.MATRIX, _transformationMatrix);
         }
