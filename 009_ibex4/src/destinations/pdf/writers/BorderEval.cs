@@ -35,8 +35,8 @@ namespace ibex4.destinations.pdf.writers
 
             if (candidate is FOTableCell)
             {
-                // Table cells always return false here.
-                return false;
+                // Table cells always return true here.
+                return true;
             }
 
 
