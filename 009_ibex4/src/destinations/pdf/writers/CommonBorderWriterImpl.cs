@@ -197,9 +197,8 @@ internal class CommonBorderWriterImpl {
 				}
 			}
 			if (clip_background_images) {
-				// The pop takes its z-index from the area stack top, while the push used the
-				// object's own z-index.
-				var spra = stack.peek();
+				// The pop takes its z-index from the object itself, the same as the push.
+				var spra = (ObjectWithAttributes)InObject;
 				var clipPop = new PDFClippingRectPop();
 				adapter.addObject(clipPop, spra.z_index, add_objects);
 			}
