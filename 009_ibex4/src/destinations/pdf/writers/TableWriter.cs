@@ -595,14 +595,14 @@ internal class TableWriter : IDCollector, IPDFWriter
                     /*
                      * consider cell to the right
                      */
-                    if (col_ix == fo_cell_1.getColumnNumberLowestZeroBased())
+                    if (col_ix == fo_cell_1.getColumnNumberHighestZeroBased())
                     {
                         if (col_ix + 1 < max_columns_in_any_row)
                         {
                             FOTableCell fo_cell_2 = cell_in_current_row_of_column[row_ix, col_ix + 1];
                             if (fo_cell_2 != null)
                             {
-                                if (fo_cell_1.getColumnNumberLowestZeroBased() + 1 == fo_cell_2.getColumnNumberHighestZeroBased())
+                                if (fo_cell_1.getColumnNumberHighestZeroBased() + 1 == fo_cell_2.getColumnNumberLowestZeroBased())
                                 {
                                     /*
                                      * cells abut, we need a pointer
