@@ -39,7 +39,7 @@ namespace ibex4.destinations.pdf.writers
             {
                 if ((Target as PCDATA_FootnoteAnchor).getLetterCount() == 0)
                 {
-                    return WriterMap[typeof(NullWriter)];
+                    return WriterMap[typeof(PCDATA_FootnoteAnchor)];
                 }
                 return WriterMap[typeof(FPCDATA)];
             }
