@@ -398,13 +398,13 @@ namespace Yummy.Client.DataStore
                                        Select RowId from
                                        (
                                              Select RowId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockRow] b
                                                         Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockRow] a
                                              -- Effective date within the interval or effective date before the interval and expiry inside/after the interval
                                              Where (EffectiveDate >= {{0}} and EffectiveDate < {{1}}) OR
@@ -423,13 +423,13 @@ namespace Yummy.Client.DataStore
                                        Select CellId from
                                        (
                                              Select CellId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockCell] b
                                                         Where a.CellNumber = b.CellNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockCell] a
                                              -- Effective date within the interval or effective date before the interval and expiry inside/after the interval
                                              Where (EffectiveDate >= {{0}} and EffectiveDate < {{1}}) OR
@@ -553,13 +553,13 @@ namespace Yummy.Client.DataStore
                                        Select RowId from
                                        (
                                              Select RowId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockRow] b
                                                         Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockRow] a
                                              -- Currently active or was active after the date
                                              Where ExpiryDateCalc is null or ExpiryDateCalc > {{0}}
@@ -575,13 +575,13 @@ namespace Yummy.Client.DataStore
                                        Select CellId from
                                        (
                                              Select CellId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockCell] b
                                                         Where a.CellNumber = b.CellNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockCell] a
                                              -- Currently active or was active after the date
                                              Where ExpiryDateCalc is null or ExpiryDateCalc > {{0}}
@@ -683,13 +683,13 @@ namespace Yummy.Client.DataStore
                                        Select BlockId from
                                        (
                                              Select BlockId, -- Magic below effectively works as an outer apply normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [Block] b
                                                         Where a.FieldNumber = b.FieldNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [Block] a
                                              Where ExpiryDateCalc is not null and ExpiryDateCalc < {0}
                                         ) as oldBlocksIds
