@@ -22,7 +22,7 @@ namespace Yummy.Client.DataStore
                                                     Coalesce(a.ExpiryDate, (
                                                         Select b.EffectiveDate
                                                         From [BlockRow] b
-                                                        Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
+                                                        Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
                                                     )) as ExpiryDateCalc
@@ -45,13 +45,13 @@ namespace Yummy.Client.DataStore
                                        Select CellId from
                                        (
                                              Select CellId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockCell] b
                                                         Where a.CellNumber = b.CellNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockCell] a
                                              -- Effective date within the interval or effective date before the interval and expiry inside/after the interval
                                              Where (EffectiveDate >= {{0}} and EffectiveDate < {{1}}) OR
@@ -124,7 +124,7 @@ namespace Yummy.Client.DataStore
                                                     Coalesce(a.ExpiryDate, (
                                                         Select b.EffectiveDate
                                                         From [BlockRow] b
-                                                        Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
+                                                        Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
                                                     )) as ExpiryDateCalc
@@ -143,13 +143,13 @@ namespace Yummy.Client.DataStore
                                        Select CellId from
                                        (
                                              Select CellId, -- Magic below effectively works as an outer join normally would
-                                                    (
-                                                        Select Coalesce(a.ExpiryDate, b.EffectiveDate) as ExpiryDateCalc
+                                                    Coalesce(a.ExpiryDate, (
+                                                        Select b.EffectiveDate
                                                         From [BlockCell] b
                                                         Where a.CellNumber = b.CellNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
-                                                    ) as ExpiryDateCalc
+                                                    )) as ExpiryDateCalc
                                              From [BlockCell] a
                                              -- Currently active or was active after the date
                                              Where ExpiryDateCalc is null or ExpiryDateCalc > {{0}}
@@ -210,8 +210,8 @@ namespace Yummy.Client.DataStore
 
         /// <summary>
         /// Deletes only versions whose end, from their own expiry or from the next version with the
-        /// same row number, lies before now minus KeepWindow. Open-ended current versions are never
-        /// removed.
+        /// same row number in the same block, lies before now minus KeepWindow. Open-ended current
+        /// versions are never removed.
         /// </summary>
         public async Task<bool> ClearOldAsync()
         {
@@ -224,7 +224,7 @@ namespace Yummy.Client.DataStore
                                                     Coalesce(a.ExpiryDate, (
                                                         Select b.EffectiveDate
                                                         From [BlockRow] b
-                                                        Where a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
+                                                        Where a.BlockId = b.BlockId and a.RowNumber = b.RowNumber and b.EffectiveDate > a.EffectiveDate
                                                         Order by b.EffectiveDate
                                                         LIMIT 1
                                                     )) as ExpiryDateCalc
