@@ -119,6 +119,8 @@ public class RegularSyncSlave<T, PK>(
 
 			SyncMetrics.ApiCompleted(metrics);
 
+			lastSyncTime = null;
+			await store.ClearSyncInfo();
 			if (!await store.ClearAsync())
 				throw new Exception("Datastore clear failed");
 

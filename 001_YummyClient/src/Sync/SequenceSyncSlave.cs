@@ -180,6 +180,8 @@ namespace Yummy.Client.Sync
 
 				// The store is cleared only after the server data is fully in hand; a failure from
 				// here on leaves it empty until the next pull.
+				lastSyncTime = null;
+				await store.ClearSyncInfo();
 				await store.ClearAsync();
 
 				// An empty result yields no sequence number, so only the sync time is saved below.
