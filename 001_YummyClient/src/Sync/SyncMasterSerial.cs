@@ -154,15 +154,17 @@ namespace Yummy.Client.Sync
             // sets the pace; Min throws on an empty list.
             var minRefresh = syncers.Min(a => a.RefreshPeriod);
             
-            // A second call replaces the source, and the token of the earlier loop no longer
-            // reaches any live source.
+            // A second call cancels the earlier loop, which keeps its own token, and replaces the
+            // source.
             if (source != null)
             {
+                source.Cancel();
                 source.Dispose();
             }
             source = new CancellationTokenSource();
             token = source.Token;
-            while (!token.IsCancellationRequested)
+            var loopToken = token;
+            while (!loopToken.IsCancellationRequested)
             {
                 if ((DateTime.Now - lastConnectionsCheck).TotalMinutes > 10)
                 {
@@ -186,7 +188,7 @@ namespace Yummy.Client.Sync
                         await syncer.PullChanges();
                     }
 
-                    if (token.IsCancellationRequested)
+                    if (loopToken.IsCancellationRequested)
                     {
                         break;
                     }
@@ -196,7 +198,7 @@ namespace Yummy.Client.Sync
 
                 // Cancelling during the delay throws TaskCanceledException out of this method
                 // instead of leaving the loop quietly.
-                await Task.Delay(minRefresh, token);
+                await Task.Delay(minRefresh, loopToken);
             }
         }
 
@@ -243,13 +245,13 @@ namespace Yummy.Client.Sync
         }
 
         /// <summary>
-        /// Only subscriptions and subjects are released; a running update loop is not cancelled
-        /// here, so call StopSyncer first.
+        /// Cancels a running update loop, then releases subscriptions and subjects.
         /// </summary>
         public void Dispose()
         {
             if (IsDisposed) 
                 return;
+            source?.Cancel();
 
             if (subs != null)
             {
