@@ -98,6 +98,42 @@ public class BlobJobsTests(AzuriteBlobs azurite) : IClassFixture<AzuriteBlobs>
     }
 
     [Fact]
+    public async Task AnInstallerThatFailsItsChecksumIsDownloadedAgainOnTheNextTry()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var seeded = api.StandIns.Api.SeedObject("connections")["BERRY1"]!.AsObject();
+        seeded["InstallerBlobStorage"] = ((string)seeded["InstallerBlobStorage"]!).Replace("http://127.0.0.1:10000/devstoreaccount1", new Azure.Storage.Blobs.BlobServiceClient(azurite.ConnectionString).Uri.ToString().TrimEnd('/'));
+        var installer = new byte[4096];
+        api.StandIns.Api.Seed("appReleases")[0]!["sha256"] = Convert.ToHexString(SHA256.HashData(installer)).ToLowerInvariant();
+        var connections = await new ConnectionsWebQuery(api.Client).GetConnectionsAsync("BERRY1");
+        await (await azurite.ContainerAsync("releases")).GetBlobClient("fms-9.1.0-x64.msi").UploadAsync(new BinaryData(installer), overwrite: true);
+        var appData = Directory.CreateTempSubdirectory("fms-update-").FullName;
+        try
+        {
+            // An earlier transfer left a whole-length but corrupted installer behind.
+            File.WriteAllBytes(Path.Combine(appData, "fms-9.1.0-x64.msi"), Enumerable.Repeat((byte)0xFF, 4096).ToArray());
+            var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, SemVersion.Parse("9.1.0"), null!, "", 7, null!, [], "");
+            var farmApp = new FarmAppSettings(org, null!, null!, "office", appData, SemVersion.Parse("9.0.0"), null!, appData, api.Logger, null!, null!);
+            async Task<string> TryUpdate()
+            {
+                var updates = new FMSUpdateService(farmApp, connections, api.Logger, "x64", new AppReleaseManifestWebQuery(api.Client, "agrapi"));
+                var ready = updates.ReadyToInstall.Merge(updates.GotAProblem.Select(a => "problem: " + a)).FirstAsync().ToTask();
+                await updates.CheckForUpdatesAsync();
+                await updates.BeginDownloadAsync();
+                return await ready.WaitAsync(TimeSpan.FromSeconds(30));
+            }
+
+            Assert.Equal("problem: FMS installer checksum did not match for fms-9.1.0-x64.msi", await TryUpdate());
+            Assert.Equal(Path.Combine(appData, "fms-9.1.0-x64.msi"), await TryUpdate());
+            Assert.Equal(installer, File.ReadAllBytes(Path.Combine(appData, "fms-9.1.0-x64.msi")));
+        }
+        finally
+        {
+            Directory.Delete(appData, recursive: true);
+        }
+    }
+
+    [Fact]
     public async Task DiagnosticsNoteAndLogFilesAreUploadedUnderTheStation()
     {
         var log = Path.GetTempFileName();

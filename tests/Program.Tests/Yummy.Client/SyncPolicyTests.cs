@@ -17,6 +17,7 @@ public class SyncPolicyTests
         int calls;
         public List<string> Log { get; init; } = new();
         public DateTimeOffset? LastSync { get; init; }
+        public Task ResetDone { get; init; } = Task.CompletedTask;
         public int Calls => calls;
 
         public Task<ResultMessage> PullAll()
@@ -35,7 +36,11 @@ public class SyncPolicyTests
         public TimeSpan MaxTimeOffline => TimeSpan.FromDays(1);
         public string Title => title;
         public Task<ResultMessage> PullChanges() => PullAll();
-        public Task<ResultMessage> HardReset() => Task.FromResult(ResultMessage.EmptySuccess);
+        public async Task<ResultMessage> HardReset()
+        {
+            await ResetDone;
+            return ResultMessage.EmptySuccess;
+        }
         public Task<DateTimeOffset?> GetLastSyncTime() => Task.FromResult(LastSync);
         public Task RefreshStatus() => Task.CompletedTask;
     }
@@ -91,6 +96,20 @@ public class SyncPolicyTests
         Assert.Equal(2, timedOut.Calls);
         Assert.False((await Master(Item(server, SyncPhase.Operational)).PullAll()).Success);
         Assert.Equal(1, server.Calls);
+    }
+
+    [Fact]
+    public async Task APullThatArrivesDuringAHardResetWaitsForItAndBothFinish()
+    {
+        var resetDone = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        var master = Master(Item(new Slave("lists", ResultMessage.EmptySuccess) { ResetDone = resetDone.Task }, SyncPhase.Reference));
+
+        var reset = master.HardReset();
+        var pull = master.PullChanges();
+        resetDone.SetResult();
+
+        Assert.True((await reset.WaitAsync(TimeSpan.FromSeconds(10))).Success);
+        Assert.True((await pull.WaitAsync(TimeSpan.FromSeconds(10))).Success);
     }
 
     [Fact]
