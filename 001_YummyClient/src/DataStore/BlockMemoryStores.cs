@@ -11,10 +11,10 @@ public class BlockMemoryStore(TimeSpan keepWindow)
 }
 
 /// <summary>
-/// Block rows in memory by RowId; versions of a row share its row number.
+/// Block rows in memory by RowId; versions of a row share its block and row number.
 /// </summary>
 public class BlockRowMemoryStore(TimeSpan keepWindow)
-    : EffectiveDatedMemoryStore<BlockRow, int>(a => a.RowId, a => a.EffectiveDate, a => a.RowNumber, a => a.ExpiryDate, keepWindow)
+    : EffectiveDatedMemoryStore<BlockRow, int>(a => a.RowId, a => a.EffectiveDate, a => (a.BlockId, a.RowNumber), a => a.ExpiryDate, keepWindow)
 {
 }
 
