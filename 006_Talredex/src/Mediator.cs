@@ -154,8 +154,7 @@ namespace Talredex
             var typeConsumers = new List<dynamic> { consumer as dynamic };
             Func<Type, List<dynamic>, List<dynamic>> func = (Type type, List<dynamic> o) =>
             {
-                o.Add(consumer as dynamic);
-                return o;
+                return new List<dynamic>(o) { consumer as dynamic };
             };
             this.asyncLambdaConsumers.AddOrUpdate(type, typeConsumers, func);
         }
@@ -172,8 +171,7 @@ namespace Talredex
             var typeConsumers = new List<dynamic> { consumer as dynamic };
             Func<Type, List<dynamic>, List<dynamic>> func = (Type type, List<dynamic> o) =>
             {
-                o.Add(consumer as dynamic);
-                return o;
+                return new List<dynamic>(o) { consumer as dynamic };
             };
             this.syncActions.AddOrUpdate(type, typeConsumers, func);
         }
