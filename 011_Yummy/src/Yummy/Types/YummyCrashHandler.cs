@@ -60,7 +60,8 @@ public class YummyCrashHandler
 
             if (crashes.Count > 0)
             {
-                sendOneEmail(crashes);
+                try { sendOneEmail(crashes); }
+                catch (Exception) { }
             }
 
             // The loop only ends when run is false. Nothing shown sets it back to false.
