@@ -63,6 +63,31 @@ public class FarmPagesTests
     }
 
     [Fact]
+    public async Task Production_DailyReportCountsAUnitWrittenInTwoCasesOnce()
+    {
+        var packed = new[] { Packed(-1, 80m), Packed(-1, 40m, employeeId: 2, unit: "PUNNET") };
+        await using var context = Create(services =>
+        {
+            services.AddSingleton<IPackingProductionSeasonQuery>(new SeasonQuery(PackingRead(packed)));
+            services.AddSingleton<IHarvestProductionSeasonQuery>(new HarvestQuery([]));
+            services.AddSingleton<IProductionPredictionActivityQuery, ActivityQuery>();
+            services.AddScoped<IPackingProductionPredictionEngine, BasicPackingProductionPredictionEngine>();
+        });
+        var download = context.JSInterop.SetupVoid("NorraRelFarmPickingResources.download", _ => true);
+
+        var page = context.Render<Production>();
+        page.WaitForAssertion(() => Assert.Equal("120 kg", page.Find(".production-total-kgs").TextContent));
+        page.WaitForAssertion(() => Assert.False(page.Find(".production-export-daily").HasAttribute("disabled")));
+        page.Find(".production-export-daily").Click();
+        page.WaitForAssertion(() => Assert.Single(download.Invocations));
+        var csv = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)download.Invocations.Single().Arguments[1]!)).TrimStart('\uFEFF');
+        var lines = csv.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        // One outer and one inner column for the unit, each holding both rows' counts once.
+        Assert.Equal(13, lines[0].Split(',').Length);
+        Assert.EndsWith(",60,480", lines[1]);
+    }
+
+    [Fact]
     public async Task BlocksSetup_PlansTheNextPeriodAndMovesABoundary()
     {
         var cultivar = Guid.NewGuid();

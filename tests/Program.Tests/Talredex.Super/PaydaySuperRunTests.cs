@@ -113,6 +113,9 @@ public class PaydaySuperRunTests
         var dup = SaffArtifactBuilder.BuildContributionFile(Guid.NewGuid(), plan.RunGuid, 1, "1.0", false, plan.Lines);
         Assert.False(dup.Success);
         Assert.StartsWith("Assembled SAFF file failed validation: TFN '123 456 782' appears on more than one line", dup.Message);
+        // The same TFN written without its spaces is still the same TFN.
+        var mixed = PaydaySuperRunPlanner.Plan(Command(), Employer(), [Liability(1, 10m, 0m), Liability(2, 10m, 0m)], [Profile(1), Profile(2, tfn: "123456782")]);
+        Assert.False(SaffArtifactBuilder.BuildContributionFile(Guid.NewGuid(), mixed.RunGuid, 1, "1.0", false, mixed.Lines).Success);
     }
 
     [Fact]

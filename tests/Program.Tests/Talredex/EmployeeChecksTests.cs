@@ -27,6 +27,7 @@ public class EmployeeChecksTests
         Assert.True(Employee.ValidatePostcode("4000", "au").success);
         Assert.False(Employee.ValidatePostcode("400", null).success);
         Assert.True(Employee.ValidatePostcode("SW1A 1AA", "gb").success);
+        Assert.True(Employee.ValidatePostcode("A-1010", "Austria").success);
 
         Assert.False(Employee.ValidateEmail("picker@farm").success);
         Assert.False(Employee.ValidateEmail("Picker <picker@farm.example>").success);

@@ -81,6 +81,19 @@ public class EmploymentTimelinePlannerTests
     }
 
     [Fact]
+    public void MigrateEmployment_LeavesOtherEmployeesTimelinesAsTheyAre()
+    {
+        var other = Period(D(3, 1), employee: 2);
+        var state = new EmploymentTimelineState([Period(D(3, 1)), other], [new(1, D(3, 1), Casual), new(2, D(3, 1), Casual)]);
+        var plan = Planner.PlanMigrateEmployment(state, 10, Period(D(3, 1), contractor: 11), Level2);
+
+        Assert.True(plan.Success);
+        Assert.Equal([Period(D(3, 1), contractor: 11), other], plan.Proposed.Periods.OrderBy(p => p.EmployeeId));
+        Assert.Contains(new EmploymentPayTransition(2, D(3, 1), Casual), plan.Proposed.PayTransitions);
+        Assert.Contains(new EmploymentPayTransition(1, D(3, 1), Level2), plan.Proposed.PayTransitions);
+    }
+
+    [Fact]
     public void TerminateAndRemove_RefuseToStrandPayOrDeleteAnAnchor()
     {
         var state = State([Period(D(1, 1))], (D(1, 1), Casual), (D(6, 1), Level2));
