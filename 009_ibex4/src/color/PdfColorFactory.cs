@@ -573,8 +573,8 @@ namespace ibex4.color
                 vector[0] = red / RGB_RANGE;
                 vector[1] = green / RGB_RANGE;
                 vector[2] = blue / RGB_RANGE;
-            } else if (value.StartsWith("rgb(" )) {
-                //  RGB color or percentage notation.
+            } else if (value.StartsWith("rgb(" ) || value.StartsWith("rgb-icc(" )) {
+                //  RGB color or percentage notation; of rgb-icc the first three numbers, its sRGB fallback.
 
                 String[] val_with_pers = getNumbersUsingRegexWithPercentages(value, 3);
                 // The percentage form is used only if exactly three percent tokens are found.
