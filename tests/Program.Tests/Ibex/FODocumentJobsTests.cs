@@ -1,9 +1,15 @@
+using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using ibex4;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Exceptions;
+using UglyToad.PdfPig.Graphics.Colors;
+using UglyToad.PdfPig.Outline;
 using Xunit;
 
 namespace Program.Tests
@@ -17,12 +23,12 @@ namespace Program.Tests
         // A 4 by 4 red PNG.
         private const string PNG = "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg==";
 
-        private static string Document(string body)
+        private static string Document(string body, string beforeMasters = "", string beforeSequence = "")
         {
             return "<?xml version='1.0' encoding='UTF-8'?>" +
-                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'>" +
+                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format' xmlns:ibex='http://www.torbera.com/2003/ibex/Format'>" + beforeMasters +
                 "<fo:layout-master-set><fo:simple-page-master master-name='p' page-width='21cm' page-height='29.7cm' margin='1cm'>" +
-                "<fo:region-body/></fo:simple-page-master></fo:layout-master-set>" +
+                "<fo:region-body/></fo:simple-page-master></fo:layout-master-set>" + beforeSequence +
                 "<fo:page-sequence master-reference='p'><fo:flow flow-name='xsl-region-body'>" + body +
                 "</fo:flow></fo:page-sequence></fo:root>";
         }
@@ -113,6 +119,75 @@ namespace Program.Tests
             Letter first = pdf.GetPage(1).Letters.First(l => l.Value == "P");
             Assert.Contains("DejaVu", first.FontName);
             Assert.Contains("/FontFile2", Encoding.Latin1.GetString(bytes));
+            // the subset font's table directory header: searchRange is 16 times the largest power
+            // of two not above the table count, entrySelector its log2, rangeShift the rest
+            byte[] font = FontFile2(bytes);
+            int tables = font[4] << 8 | font[5];
+            int power = 1 << (int)Math.Log2(tables);
+            Assert.Equal(16 * power, font[6] << 8 | font[7]);
+            Assert.Equal((int)Math.Log2(tables), font[8] << 8 | font[9]);
+            Assert.Equal(16 * (tables - power), font[10] << 8 | font[11]);
+        }
+
+        /// <summary>The font program of the first FontFile2 the PDF refers to, inflated where flate-compressed.</summary>
+        private static byte[] FontFile2(byte[] pdf)
+        {
+            string text = Encoding.Latin1.GetString(pdf);
+            string number = Regex.Match(text, @"/FontFile2 (\d+) 0 R").Groups[1].Value;
+            Match stream = Regex.Match(text, @"(?<![0-9])" + number + @" 0 obj.*?stream\r?\n", RegexOptions.Singleline);
+            int length = int.Parse(Regex.Match(stream.Value, @"/Length (\d+)").Groups[1].Value);
+            Stream data = new MemoryStream(pdf, stream.Index + stream.Length, length);
+            if (stream.Value.Contains("/FlateDecode"))
+            {
+                data = new ZLibStream(data, CompressionMode.Decompress);
+            }
+            using MemoryStream font = new MemoryStream();
+            data.CopyTo(font);
+            return font.ToArray();
+        }
+
+        [Fact]
+        public void RgbIccColourIsDrawnInItsRgbFallback()
+        {
+            using PdfDocument pdf = PdfDocument.Open(Render(Document("<fo:block color='rgb-icc(0,0,255,rgb)'>Blue</fo:block>")));
+
+            Letter letter = pdf.GetPage(1).Letters.First(l => l.Value == "B");
+            Assert.Equal((0.0, 0.0, 1.0), letter.Color.ToRGBValues());
+        }
+
+        [Fact]
+        public void BookmarksAfterOneWithoutDestinationKeepTheirPlaces()
+        {
+            string tree = "<fo:bookmark-tree>" +
+                "<fo:bookmark><fo:bookmark-title>Front cover</fo:bookmark-title></fo:bookmark>" +
+                "<fo:bookmark internal-destination='apples'><fo:bookmark-title>Apple blocks</fo:bookmark-title>" +
+                "<fo:bookmark internal-destination='pears'><fo:bookmark-title>Pear blocks</fo:bookmark-title></fo:bookmark></fo:bookmark>" +
+                "<fo:bookmark internal-destination='plums'><fo:bookmark-title>Plum blocks</fo:bookmark-title></fo:bookmark>" +
+                "</fo:bookmark-tree>";
+            string body = "<fo:block id='apples'>Apples</fo:block><fo:block id='pears' break-before='page'>Pears</fo:block>" +
+                "<fo:block id='plums' break-before='page'>Plums</fo:block>";
+
+            using PdfDocument pdf = PdfDocument.Open(Render(Document(body, "", tree)));
+
+            Assert.True(pdf.TryGetBookmarks(out Bookmarks bookmarks));
+            // the one without a destination is left out; the next two stay at the top level
+            Assert.Equal(new[] { 1, 3 }, bookmarks.Roots.Select(b => ((DocumentBookmarkNode)b).PageNumber));
+            Assert.Equal(new[] { 2 }, bookmarks.Roots[0].Children.Select(b => ((DocumentBookmarkNode)b).PageNumber));
+            Assert.Empty(bookmarks.Roots[1].Children);
+        }
+
+        [Fact]
+        public void SecuredPdfWithoutOwnerPasswordOpensOnlyWithTheUserPassword()
+        {
+            foreach (string bits in new[] { "40", "128" })
+            {
+                byte[] bytes = Render(Document("<fo:block>Payroll</fo:block>",
+                    "<ibex:security bits='" + bits + "' deny-print='true' user-password='plum'/>"));
+
+                Assert.Throws<PdfDocumentEncryptedException>(() => PdfDocument.Open(bytes).GetPage(1));
+                using PdfDocument pdf = PdfDocument.Open(bytes, new ParsingOptions { Password = "plum" });
+                Assert.Contains("Payroll", pdf.GetPage(1).Text);
+            }
         }
     }
 }
