@@ -54,11 +54,12 @@ public class ProductionPageView : System.Windows.Controls.UserControl
         // Marshals to the UI thread; the cleared field makes Retry start a new browser process.
         this.Dispatcher.Invoke(() =>
         {
+            var host = sharedWebView?.Parent as ProductionPageView ?? this;
             sharedWebView = null;
-            this.Content = FmsBlazorHostSupport.CreateFallback(
+            host.Content = FmsBlazorHostSupport.CreateFallback(
                 "Production browser process stopped",
                 "The embedded Production browser process stopped. Retry this screen or restart FMS if it happens again. Details: " + ex.Message,
-                this.AttachWebView,
+                host.AttachWebView,
                 "Retry");
         });
     }
