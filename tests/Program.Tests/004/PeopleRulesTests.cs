@@ -1,4 +1,6 @@
 using Xunit;
+using Yummy.Client.DataStore;
+using Yummy.Client.Employees;
 using Yummy.Employees;
 using ZensaRix.App;
 using ZensaRix.People;
@@ -34,5 +36,20 @@ public class PeopleRulesTests
 
         edit.Add(106, "North block");
         Assert.False(edit.EditCommand.CanExecute() || edit.RemoveCommand.CanExecute());
+    }
+
+    [Fact]
+    public void The_tag_editor_removes_a_tag_whose_employee_is_no_longer_stored()
+    {
+        var employees = new EmployeeMemoryStore();
+        employees.LoadAll([]);
+        var page = new TagNumberSetupVM(null!, null!, null!, null!, new EmployeeLocalQuery(null!, employees, null!, null));
+        var tag = new TagNumberDisplayVM(12, 105, 31, "Ana Lopez", "North block");
+        page.TagNumbers.Add(tag);
+        page.SelectedTag = tag;
+
+        page.EditVM.RemoveCommand.Execute();
+
+        Assert.Empty(page.TagNumbers);
     }
 }
