@@ -236,35 +236,37 @@ namespace ZensaRix.Performance.PerfPeriod
                        select p;
 
             string fname;
-            switch (reportType)
-            {
-                case "totals":
-                    // Totals and items are ranked by productivity score, highest first. A missing
-                    // score counts as 0 and so sorts below every positive score.
-                    fname = await reporter.RunReport(reportType, PerfWorkers.OrderByDescending(a => a.ProductivityScore.GetValueOrDefault()),
-                        $"Performance period totals {WorkPeriod.StartDate:d}-{WorkPeriod.EndDate:d}.csv");
-                    break;
-
-                case "items":
-                    fname = await reporter.RunReport(reportType, PerfWorkers.OrderByDescending(a => a.ProductivityScore.GetValueOrDefault()),
-                        $"Performance period items {WorkPeriod.StartDate:d}-{WorkPeriod.EndDate:d}.csv");
-                    break;
-
-                case "daily":
-                    fname = await reporter.RunReport(reportType, list,
-                        $"Performance period daily {WorkPeriod.StartDate:d}-{WorkPeriod.EndDate:d}.csv");
-                    break;
-
-                default:
-                    // Only "totals", "items" and "daily" are handled. Any other command parameter
-                    // throws here, before a file is opened.
-                    throw new NotImplementedException();
-            }
-
             try
             {
+                switch (reportType)
+                {
+                    case "totals":
+                        // Totals and items are ranked by productivity score, highest first. A
+                        // missing score counts as 0 and so sorts below every positive score.
+                        fname = await reporter.RunReport(reportType, PerfWorkers.OrderByDescending(a => a.ProductivityScore.GetValueOrDefault()),
+                            $"Performance period totals {WorkPeriod.StartDate:yyyy-MM-dd}-{WorkPeriod.EndDate:yyyy-MM-dd}.csv");
+                        break;
+
+                    case "items":
+                        fname = await reporter.RunReport(reportType, PerfWorkers.OrderByDescending(a => a.ProductivityScore.GetValueOrDefault()),
+                            $"Performance period items {WorkPeriod.StartDate:yyyy-MM-dd}-{WorkPeriod.EndDate:yyyy-MM-dd}.csv");
+                        break;
+
+                    case "daily":
+                        fname = await reporter.RunReport(reportType, list,
+                            $"Performance period daily {WorkPeriod.StartDate:yyyy-MM-dd}-{WorkPeriod.EndDate:yyyy-MM-dd}.csv");
+                        break;
+
+                    default:
+                        // Only "totals", "items" and "daily" are handled. Any other command
+                        // parameter throws here, before a file is opened, and is shown as the
+                        // screen message.
+                        throw new NotImplementedException();
+                }
+
                 // UseShellExecute opens the CSV in whatever program is associated with it. A
-                // failure is shown as the screen message instead of being thrown.
+                // failure, here or while writing the report, is shown as the screen message
+                // instead of being thrown.
                 Process.Start(new ProcessStartInfo($"{fname}") { UseShellExecute = true });
             }
             catch (Exception ex)
