@@ -9,8 +9,8 @@ namespace Yummy.Packing;
 
 
 /// <summary>
-/// Pallet state changes after construction only through Apply; sale allocation, ship date, trays
-/// and pallet type are all set by events.
+/// Pallet state changes after construction only through Apply; sale allocation, ship date, trays,
+/// pallet type and a corrected packing time are all set by events.
 /// </summary>
 public class Pallet(// json = PalletId, SQL => CENTRALPALLETNUMBER == CentralNumber
     int? centralNumber,
@@ -42,7 +42,7 @@ public class Pallet(// json = PalletId, SQL => CENTRALPALLETNUMBER == CentralNum
     private int? centralNumber = centralNumber;
     private int? growerPalletId = growerPalletId;
     private Guid palletGuid = palletGuid;
-    private readonly DateTimeOffset packedAt = packedAt;
+    private DateTimeOffset packedAt = packedAt;
     private readonly string stationName = stationName;
     private string? creator = creator;
     private int? saleId = saleId;
@@ -112,6 +112,7 @@ public class Pallet(// json = PalletId, SQL => CENTRALPALLETNUMBER == CentralNum
     {
         palletTypeId = e.TBody.PalletTypeId;
         trays = e.TBody.Trays;
+        packedAt = e.TBody.PackedAt ?? packedAt;
     }
 
     public void Apply(IEnvelope<PalletAddedToSaleEvent> e)
