@@ -83,9 +83,8 @@ public class ShedSalesViewModel : NavigationViewModelBase
         // Always zero here; unlike pallets, no sync state is checked.
         Unsynced = 0;
         InStock = sales.Where(a => a.DateShipped == null && a.SaleDate > threeDaysAgo).Count();
-        // Only sales created today are counted, so one created earlier and shipped today is left
-        // out.
-        ShippedToday = createdToday.Where(a => a.DateShipped != null).Count();
+        // Sales shipped today are counted whenever they were created.
+        ShippedToday = sales.Where(a => a.DateShipped >= toff).Count();
         CreatedToday = createdToday.Count();
 
         raise();
