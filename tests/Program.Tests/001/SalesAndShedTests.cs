@@ -3,6 +3,7 @@ using Talredex.Client.Azure;
 using Xunit;
 using Yummy.App;
 using Yummy.Central;
+using Yummy.Client.App;
 using Yummy.Client.Central;
 using Yummy.Client.EventStore;
 using Yummy.Client.Lists;
@@ -96,6 +97,36 @@ public class SalesAndShedTests
 
         // A pallet this station does not hold is searched for on the server.
         Assert.Equal(2, Assert.Single(await farm.Pallets.SearchAsync("90002")).PalletTypeId);
+
+        // The fix screen moves the packing date back a day; the pallet takes the corrected time.
+        var packedAt = pallet.PackedAt.AddDays(-1);
+        Assert.True((await farm.Stream.SendAsync(new PalletFixedEvent(Guid.NewGuid(), pallet.PalletGuid, null, fixedPallet.Trays, "", packedAt, 1))).Success);
+        Assert.Equal(packedAt, (await farm.Pallets.GetAsync(pallet.PalletGuid)).PackedAt);
+    }
+
+    [Fact]
+    public async Task StationMadePalletMasterClaimsNumbersUnderItsStationName()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var farm = await Compose(api);
+        // The farm user row as the seed gives it (no user name of its own); the station is "office".
+        var user = new YummyUser(1, "grower@farm.test", "Grower", "grower@farm.test", [], [], [new OrgUser("BERRY1", null!, "Grower", [], [])]);
+        var config = new LocalConfig(Path.GetDirectoryName(api.DbPath)!, "shedConfig", api.Logger);
+        await config.LoadAsync();
+        var farmApp = new FarmAppSettings(farm.Org, user, user.Organisations.Single(), "office", "", null!, config, "", api.Logger, null!, null!);
+        var sheet = new ZensaRix.Shed.ShedConfigViewModel(farm.Stream, farm.Pallets, farmApp, 10000, 50, false);
+
+        sheet.MakeMeMasterCommand.Execute();
+        for (var i = 0; i < 50 && !sheet.IsPalletMaster; i++) await Task.Delay(100);
+        Assert.True(sheet.ClaimUserRangeCommand.CanExecute());
+        sheet.ClaimUserRangeCommand.Execute();
+        IEnumerable<int> claimed = [];
+        for (var i = 0; i < 50 && !claimed.Any(); i++)
+        {
+            await Task.Delay(100);
+            claimed = await farm.Pallets.GetClaimedUnusedAsync("BERRY1", "grower@farm.test", "office");
+        }
+        Assert.Equal(50, claimed.Count());
     }
 
     [Fact]
