@@ -27,13 +27,23 @@ namespace ZensaRix.Payroll
             InitializeComponent();
 
             Loaded += PaymentSummaryView_Loaded;
+            Unloaded += PaymentSummaryView_Unloaded;
         }
+
+        private IDisposable messageSubscription;
 
         private void PaymentSummaryView_Loaded(object sender, RoutedEventArgs e)
         {
-            // Subscribes each time Loaded fires; if the control is unloaded and loaded again,
-            // every message is appended once per subscription.
-            VM.MessageReceived.Subscribe(newMessage);
+            // The subscription is replaced on each Loaded event and released when the view
+            // unloads, so every message is appended once.
+            messageSubscription?.Dispose();
+            messageSubscription = VM.MessageReceived.Subscribe(newMessage);
+        }
+
+        private void PaymentSummaryView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            messageSubscription?.Dispose();
+            messageSubscription = null;
         }
 
         private void newMessage(string msg)
