@@ -254,7 +254,9 @@ namespace ZensaRix.Work.Timesheet {
             if (result.Success) {
                 Message = "Saved";
 
-                savedSubject.OnNext(true);
+                if (!isDisposed) {
+                    savedSubject.OnNext(true);
+                }
                 ExecuteCancel();
                 // Success clears the rows and keeps the message for 0.8 s plus 2 s; failure keeps
                 // the error for 4 s plus 2 s.
