@@ -1,4 +1,11 @@
+using Microsoft.Extensions.DependencyInjection;
+using Talredex.Client;
+using Talredex.Client.Login;
+using Talredex.Client.Workplace;
+using Talredex.Security;
 using Xunit;
+using Yummy.App;
+using Yummy.Central;
 using Yummy.Employees;
 using Yummy.Hardware;
 using Yummy.List;
@@ -6,13 +13,14 @@ using Yummy.Packing.PunnetIssue;
 using Yummy.Picking;
 using Yummy.Types;
 using Yummy.Work;
+using ZensaRix.Work.Hosts;
 using ZensaRix.Work.LabourReports;
 
 namespace Program.Tests;
 
 /// <summary>
 /// The rules under 004's Work screens that run without WPF: timesheet record editing, the
-/// container quantity label and the punnet issue week set-up.
+/// container quantity label, the punnet issue week set-up and the Host farms screen's sessions.
 /// </summary>
 public class WorkRulesTests
 {
@@ -104,5 +112,24 @@ public class WorkRulesTests
         Assert.Equal((new DateTime(2024, 7, 2), 7, "Acme, Inc", "Picking", "Block 9", "25|27.5", -2m, "Different"),
             (rows[0].WorkDate, rows[0].ContractorId, rows[0].ContractorName, rows[0].Activity, rows[0].Location, rows[0].HostRatesDisplay, rows[0].PayslipDifference, rows[0].ComparisonStatus));
         Assert.Equal(("Pruning", "", null, "Match"), (rows[1].Activity, rows[1].Location, rows[1].PayslipDifference, rows[1].ComparisonStatus));
+    }
+
+    [Fact]
+    public async Task Host_farm_sessions_with_no_employer_chosen_list_only_the_users_employers()
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var (client, session) = await api.StandIns.ReadyAsync();
+        using var _ = client;
+        var talredex = client.GetRequiredService<ITalredexCommanderFactory>().Create(session).ApiClient;
+        var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
+        // The Host farms screen's query as FarmAppService builds it, for a user of the given employer.
+        HostedWorkScreenQuery For(int employerId) => new(new Yummy.Client.Central.OrganisationWebQuery(api.Client), new WorkerWebQuery(talredex), new WorkplaceWebQueryFactory(talredex),
+            new FarmAppSettings(org, null!, null!, "office", "", null!, null!, "", api.Logger, null!,
+                new ClientAppInfoService(new WappUser("1", "grower@farm.test", "", "", [], [], [new UserClaim("EmployerId", employerId.ToString())]), null!, "BERRY1", "")));
+        var (start, end) = (new DateTime(2026, 1, 5), new DateTime(2026, 1, 11));
+
+        // HILL2's sessions that week are employer 7's.
+        Assert.Equal([4001, 4003], (await For(7).GetSessionCandidates("HILL2", start, end)).Value.Select(c => c.SessionId ?? 0).Order());
+        Assert.Empty((await For(9).GetSessionCandidates("HILL2", start, end)).Value);
     }
 }
