@@ -600,9 +600,9 @@ public  class LoginViewModel : NavigationViewModelBase {
         try {
             token = await talredexTokenBridge.GetAccessTokenAsync();
             // A missing password is passed as an empty string, which is the case for a restored
-            // session.
+            // session. The password is never written to the user config, even with remember-me.
             tokenService.SetCredentials(username, passwordForLegacyBridge ?? string.Empty,
-                rememberMe);
+                false);
             await tokenService.SetToken(token);
             if (AuthenticatedUser == null
                 || !string.Equals(AuthenticatedUser.Username, username, StringComparison.OrdinalIgnoreCase)) {
