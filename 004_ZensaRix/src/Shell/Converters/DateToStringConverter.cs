@@ -35,7 +35,7 @@ namespace ZensaRix.Shell.Converters
                 if (dt >= DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow";
                 // day if this week
-                if (dt > DateTime.Today.AddDays(6) && dt < DateTime.Today.AddDays(6))
+                if (dt > DateTime.Today.AddDays(-6) && dt < DateTime.Today.AddDays(6))
                     return dt.ToString("dddd dd");
                 // date if this year
                 if (dt.Year == DateTime.Now.Year)
@@ -55,7 +55,7 @@ namespace ZensaRix.Shell.Converters
                 if (dt >= DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow";
                 // day if this week
-                if (dt > DateTime.Today.AddDays(6) && dt < DateTime.Today.AddDays(6))
+                if (dt > DateTime.Today.AddDays(-6) && dt < DateTime.Today.AddDays(6))
                     return dt.ToString("ddd d");
                 // date if this year
                 if (dt.Year == DateTime.Now.Year)
