@@ -27,13 +27,13 @@ namespace ZensaRix.Shell.Converters
             else if (formatString == "easylong") // 27/07/2015 12:40 pm 
             {
                 // time for today
-                if (dt > DateTime.Today && dt < DateTime.Today.AddDays(1))
+                if (dt >= DateTime.Today && dt < DateTime.Today.AddDays(1))
                     return "Today " + dt.ToString("hh:mm tt");
                 // time if yesterday
-                if (dt > DateTime.Today.AddDays(-1) && dt < DateTime.Today)
+                if (dt >= DateTime.Today.AddDays(-1) && dt < DateTime.Today)
                     return "Yesterday " + dt.ToString("hh:mm tt");
                 // time if tomorrow
-                if (dt > DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
+                if (dt >= DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow " + dt.ToString("hh:mm tt");
                 // time if this week
                 if (dt > DateTime.Today.AddDays(-6) && dt < DateTime.Today.AddDays(6))
@@ -47,13 +47,13 @@ namespace ZensaRix.Shell.Converters
             else if (formatString == "easy") // 27/07/2015 12:40 pm 
             {
                 // time for today
-                if (dt > DateTime.Today && dt < DateTime.Today.AddDays(1))
+                if (dt >= DateTime.Today && dt < DateTime.Today.AddDays(1))
                     return "Today " + dt.ToString("h:mm tt");
                 // time if yesterday
-                if (dt > DateTime.Today.AddDays(-1) && dt < DateTime.Today)
+                if (dt >= DateTime.Today.AddDays(-1) && dt < DateTime.Today)
                     return "Yesterday " + dt.ToString("h:mm tt");
                 // time if tomorrow
-                if (dt > DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
+                if (dt >= DateTime.Today.AddDays(1) && dt < DateTime.Today.AddDays(2))
                     return "Tomorrow " + dt.ToString("h:mm tt");
                 // time if this week
                 if (dt > DateTime.Today.AddDays(-6) && dt < DateTime.Today.AddDays(6))
