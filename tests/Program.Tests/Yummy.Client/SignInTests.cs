@@ -58,6 +58,27 @@ public class SignInTests
     }
 
     [Fact]
+    public async Task RememberMeKeepsTheUserAndTokenButNotThePassword()
+    {
+        var folder = Directory.CreateTempSubdirectory("yummy-signin-").FullName;
+        try
+        {
+            var logger = new TestLogger();
+            var user = new Yummy.Central.YummyUser(1, "grower@farm.test", "Grower", "grower@farm.test", [], [], []);
+            // As the shell saves the sign-in input when the farm opens.
+            Assert.True(await ZensaRix.App.AppHelper.PersistLoginInput(await Config(folder, logger), user, rememberMe: true, "the-token", "berries"));
+
+            var again = await Config(folder, logger);
+            Assert.Equal(("grower@farm.test", "the-token"), (again.Get("username"), again.Get("token")));
+            Assert.Null(again.Get("password"));
+        }
+        finally
+        {
+            Directory.Delete(folder, recursive: true);
+        }
+    }
+
+    [Fact]
     public async Task WrongPasswordFailsWithTheServersReason()
     {
         await using var standIns = await TalredexStandIns.StartAsync();
