@@ -119,10 +119,10 @@ namespace Yummy.Client.Sync
             System.Collections.Generic.IEnumerable<T> things = null;
             // Server time is taken before the pull, so records changed during the download fall
             // after the recorded sync time.
-            var serverTimeTask = SyncUtil.GetCurrentServerTime(this.webapi);
+            DateTimeOffset serverTime;
             try
             {
-                await serverTimeTask;
+                serverTime = await SyncUtil.GetCurrentServerTime(this.webapi);
                 var pullAllTask = query.PullAllAsync();
                 await Task.WhenAll(pullAllTask);
                 var result = await pullAllTask;
@@ -151,7 +151,6 @@ namespace Yummy.Client.Sync
             // leaves existing data in place.
             try
             {
-                var serverTime = await serverTimeTask;
                 SyncMetrics.ApiCompleted(metrics);
                 // Clear then insert is not atomic: if the insert fails, the store stays empty and
                 // no sync time is saved.

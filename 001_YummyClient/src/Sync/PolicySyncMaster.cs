@@ -130,15 +130,10 @@ namespace Yummy.Client.Sync
 			{
 				// A running hard reset takes priority: pull requests wait for its result rather
 				// than starting their own run.
-				if (hardResetTask != null)
-				{
-					action = hardResetTask;
-				}
-
 				// Only the first caller's item set is captured; later callers, including the
 				// background loop with its own due list, share that run and its result even if
 				// their candidates differ.
-				else if (pullChangesTask == null)
+				if (hardResetTask == null && pullChangesTask == null)
 				{
 					var work = candidateItems.ToArray();
 					pullChangesTask = RunWithTaskResetAsync(() => RunItemsAsync(operation, work, a => a.Syncer.PullChanges()));

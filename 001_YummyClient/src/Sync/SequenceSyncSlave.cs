@@ -129,11 +129,11 @@ namespace Yummy.Client.Sync
 
 			// Server time is taken before the pull, so anything written during the pull is newer
 			// than the recorded sync time.
-			var serverTimeTask = SyncUtil.GetCurrentServerTime(webapi);
+			DateTimeOffset serverTime;
 
 			try
 			{
-				await serverTimeTask;
+				serverTime = await SyncUtil.GetCurrentServerTime(webapi);
 				// With a keep window of, say, 30 days, only records from the last 30 days are
 				// fetched; without one, everything is.
 				Task<ResultMessage<IEnumerable<T>>> getData = 
@@ -175,7 +175,6 @@ namespace Yummy.Client.Sync
 
 			try
 			{
-				var serverTime = serverTimeTask.Result;
 				SyncMetrics.ApiCompleted(metrics);
 
 				// The store is cleared only after the server data is fully in hand; a failure from
@@ -198,7 +197,6 @@ namespace Yummy.Client.Sync
 				{
 					await store.SetSyncTimeAsync(serverTime);
 				}
-				lastSyncTime = null;
 
 				// Only records inside the memory store's window are held in memory; the datastore
 				// keeps them all.
