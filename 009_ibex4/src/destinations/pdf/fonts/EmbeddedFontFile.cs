@@ -1,3 +1,4 @@
+using System.Numerics;
 using ibex4.destinations.pdf.primitives;
 using ibex4.fonts;
 using ibex4.fonts.truetype.tables;
@@ -195,11 +196,7 @@ internal class EmbeddedTrueTypeFontFile : EmbeddedFontFile
             writeShort( sfnt, n ); // the number of tables.
             // entrySelector is log2 of the largest power of two not above the table count, and
             // searchRange is that power times 16, the size of a directory entry.
-            int entrySelector = 0;
-            while ( ( 1 << ( entrySelector + 1 ) ) <= n )
-            {
-                entrySelector++;
-            }
+            int entrySelector = BitOperations.Log2( ( uint ) n );
             short searchRange = ( short ) ( ( 1 << entrySelector ) * 16 );
             writeShort( sfnt, searchRange );
             short entrySel = ( short ) entrySelector;

@@ -1,3 +1,4 @@
+using System.Numerics;
 using ibex4.constants;
 using ibex4.fonts;
 using ibex4.fonts.truetype.tables;
@@ -238,11 +239,7 @@ namespace ibex4.destinations.pdf.fonts
 			dest_.putUShort(numTables);
 			// searchRange is the largest power of two not above numTables, times 16, and
 			// entrySelector is its log2. rangeShift is numTables*16-searchRange.
-			int log2OfMaxPow2LessThanNumTables = 0;
-			while ((1 << (log2OfMaxPow2LessThanNumTables + 1)) <= numTables)
-			{
-				log2OfMaxPow2LessThanNumTables++;
-			}
+			int log2OfMaxPow2LessThanNumTables = BitOperations.Log2((uint)numTables);
 			short	searchRange	= (short) ((1 << log2OfMaxPow2LessThanNumTables) * 16);
 			dest_.putUShort(searchRange);
 			short	entrySelector	= (short) log2OfMaxPow2LessThanNumTables;
