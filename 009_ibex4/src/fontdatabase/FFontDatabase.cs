@@ -143,7 +143,7 @@ namespace ibex4.fontdatabase {
         ///     first,  and if it can't then it tries to find a similar variant to
         ///     satisfy the query (say by using the roman font with fake bold).
         ///     It logs a message when it has to fall back.
-        ///     Fallback choices are stored in the font list so
+        ///     Fallback choices that need no fake bold are stored in the font list so
         ///     later queries get the same variant directly.
         /// </summary>
         /// <param name="font_name"></param>
@@ -184,10 +184,8 @@ namespace ibex4.fontdatabase {
                 } else if (fonts.italic != null) {
                     result.entry = fonts.italic;
                     result.useFakeBold = true;
-                    // A fallback is written back into the shared FontList, so later requests for
-                    // this style get this face directly. This change affects every name that
-                    // shares the list, including substitution aliases.
-                    fonts.bolditalic = fonts.italic;
+                    // A fake-bold fallback is not written back into the shared FontList, so every
+                    // request for this style gets the fake bold flag again.
                 } else if (fonts.bold != null) {
                     reportMismatch(font_name, bold, italic, true, false);
                     // this might mean we actually want this bold version but not with italic
@@ -199,9 +197,6 @@ namespace ibex4.fontdatabase {
                     result.entry = fonts.roman;
                     result.useFakeBold = true;
                     reportMismatch(font_name, bold, italic, false, false);
-
-                    // store the plain version with this style for next time
-                    fonts.bolditalic = fonts.roman;
                 }
             } else if (bold) {
                 if (fonts.bold != null) {
@@ -342,14 +337,17 @@ namespace ibex4.fontdatabase {
                 }
             } else {
                 // Else its a plain vanilla .ttf file
-                TTFFileReader fontloader = new TTFFileReader();
-                FRenderingContext rCtx = new FRenderingContext();
-                // A plain .ttf file is loaded outside any try block, so a bad file throws into the
-                // caller, which may be Parallel.ForEach.
-                FontHeader header = fontloader.LoadNameTableOnly(rCtx, path, 0);
-                // build the list of _fonts but straight from the TTF
-                if (header != null) {
-                    MakeEntriesForOneTTFFromTTForTTC2(header, path, 0);
+                try {
+                    TTFFileReader fontloader = new TTFFileReader();
+                    FRenderingContext rCtx = new FRenderingContext();
+                    // A problematic .ttf file is logged and ignored, like a .ttc file.
+                    FontHeader header = fontloader.LoadNameTableOnly(rCtx, path, 0);
+                    // build the list of _fonts but straight from the TTF
+                    if (header != null) {
+                        MakeEntriesForOneTTFFromTTForTTC2(header, path, 0);
+                    }
+                } catch (Exception exc) {
+                    Logger.getLogger().info("problem loading font from \"" + path + "\" " + exc.Message);
                 }
             }
         }
