@@ -600,9 +600,10 @@ namespace ibex4.fonts
 
             StringBuilder sb = new StringBuilder();
             sb.Append(entry.filename).Append("-true-").Append(unicode);
-            // The cache is keyed by filename alone. A second name, weight or style that maps to
-            // the same file reuses the loaded font instead of embedding it again.
-            ILogicalFont tmp = (ILogicalFont)_truetype_fonts_by_filename[entry.filename];
+            // The cache is keyed by filename and collection index. A second name, weight or style
+            // that maps to the same face reuses the loaded font instead of embedding it again.
+            String fileKey = ttc_collection_index == 0 ? entry.filename : entry.filename + "#" + ttc_collection_index;
+            ILogicalFont tmp = (ILogicalFont)_truetype_fonts_by_filename[fileKey];
             if (tmp != null)
             {
                 _documentFonts[name.ToLower()] = tmp;
@@ -639,7 +640,7 @@ namespace ibex4.fonts
                     _documentFonts[name.ToLower()] = result_font;
 
                     //the ccaching of the fonts themselves
-                    _truetype_fonts_by_filename[(entry.filename)] = result_font;
+                    _truetype_fonts_by_filename[fileKey] = result_font;
                 }
             }
             catch (IbexException e)
