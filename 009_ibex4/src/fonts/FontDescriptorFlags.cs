@@ -46,8 +46,8 @@ class FontDescriptorFlags
 	public static readonly int FLAGS_SMALLCAPS = 1 << 18;
 
 	/// <summary>
-	/// Unlike the other flags this value is not a single power of two, so it sets several bits when
+	/// Like the other flags this value is a single power of two, so it sets one bit when
 	/// OR-ed into a flags word.
 	/// </summary>
-	public static readonly int FLAGS_FORCEBOLDATSMALLSIZES = 424288;
+	public static readonly int FLAGS_FORCEBOLDATSMALLSIZES = 1 << 18;
 }
