@@ -160,10 +160,10 @@ class FontParser
 		_variant = FontVariantProperty.getDefault(rc);
 		_weight = FontWeightProperty.getDefault(rc);
 
-		// Each match yields a bare token, optionally ending in %, or the contents of a double- or
-		// single-quoted string. Quoted family names keep their spaces.
+		// Each match yields a bare token, optionally starting with / or ending in %, or the contents
+		// of a double- or single-quoted string. Quoted family names keep their spaces.
 		RegexResult result = rc.getRegexWrapperFactory()
-			.make(@"([a-z_一-鿿\.\-A-Z0-9]+%?)|(?:""(.*)"")|(?:'(.*)')")
+			.make(@"(/?[a-z_一-鿿\.\-A-Z0-9]+%?)|(?:""([^""]*)"")|(?:'([^']*)')")
 			.execute(_font);
 
 		ArrayList values = new();
@@ -261,7 +261,7 @@ class FontParser
 			// token after the size, such as "/1.5em", ends up in the family.
 			if (lineHeightFontRule.getIsMatch(value))
 			{
-				_lineHeight = value;
+				_lineHeight = value.Substring(1);
 			}
 			else
 			{
