@@ -520,19 +520,19 @@ namespace ibex4.fonts
 			{
 				if (nameRecord2.platformID == 3)
 				{
-					if (nameRecord2.nameID == 1)
+					if (nameRecord2.nameID == 1 && (m_nameTable.fontName == "" || nameRecord2.languageID == 1033))
 					{
 						m_offset = num + num3 + nameRecord2.offsetToThisString;
 						m_nameTable.fontName = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
-					if (nameRecord2.nameID == 2)
+					if (nameRecord2.nameID == 2 && (m_nameTable.style == "" || nameRecord2.languageID == 1033))
 					{
 						m_offset = num + num3 + nameRecord2.offsetToThisString;
 						m_nameTable.style = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
-					if (nameRecord2.nameID == 4)
+					if (nameRecord2.nameID == 4 && (m_nameTable.fullName == "" || nameRecord2.languageID == 1033))
 					{
 						m_offset = num + num3 + nameRecord2.offsetToThisString;
 						m_nameTable.fullName = readUnicodeString(nameRecord2.stringLength);
@@ -1344,20 +1344,24 @@ namespace ibex4.fonts
 				{
 					continue;
 				}
-				int num3 = m_offset;
-				if (readUnsignedShort() != 1)
+				for (int k = 0; k < array4[j]; k++)
 				{
-					Logger.getLogger().info("error reading lookup table 9 from font");
-					break;
+					int num3 = num2 + array5[k];
+					m_offset = num3;
+					if (readUnsignedShort() != 1)
+					{
+						Logger.getLogger().info("error reading lookup table 9 from font");
+						break;
+					}
+					int num4 = readUnsignedShort();
+					long num5 = readLong();
+					if (num4 == 4)
+					{
+						int[] intArray = new int[1];
+						readGPOSLookupTable((int)(num3 + num5), 1, intArray);
+					}
+					m_offset = num3;
 				}
-				int num4 = readUnsignedShort();
-				long num5 = readLong();
-				if (num4 == 4)
-				{
-					int[] intArray = new int[1];
-					readGPOSLookupTable((int)(num3 + num5), 1, intArray);
-				}
-				m_offset = num3;
 			}
 		}
 
