@@ -613,7 +613,7 @@ namespace ibex4.fonts.generated
         /// </summary>
         public override string getWindowsName()
         {
-            return "helvetica";
+            return "times";
         }
 
         public override bool getSupportsCodePoint(int code_point)
