@@ -218,7 +218,7 @@ namespace ibex4.formatters
 
             // Stops at the first overflow; blocks after it are pushed to no area and are left for
             // the caller to move on.
-            while (!result_of_layout.overflow && i0 < blocks.size())
+            while (!result_of_layout.overflow && blocks != null && i0 < blocks.size())
             {
                 BlockLevelNode block = blocks.getAt(i0);
 
