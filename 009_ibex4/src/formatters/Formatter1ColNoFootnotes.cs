@@ -273,14 +273,16 @@ class Formatter1ColNoFootnotes
 					}
 				}
 
-				// chosen_one is dereferenced without a null check, so with do_cut a choice is
-				// assumed to be made.
-				m_helper.trim(chosen_one);
-				m_helper.splitAtBestSolution(rc, stack, overflow, chosen_one, blocks,current_column_number);
-				main_result_prototype.terminating_break_type
-					= chosen_one.getLowestBreakType();
-				main_result_prototype.keep_with_next_blocks_count
-					= chosen_one.KeepWithNextBlocksCount;
+				// chosen_one is only used when a choice was made.
+				if (chosen_one != null)
+				{
+					m_helper.trim(chosen_one);
+					m_helper.splitAtBestSolution(rc, stack, overflow, chosen_one, blocks,current_column_number);
+					main_result_prototype.terminating_break_type
+						= chosen_one.getLowestBreakType();
+					main_result_prototype.keep_with_next_blocks_count
+						= chosen_one.KeepWithNextBlocksCount;
+				}
 			}
 		}
 
