@@ -482,7 +482,7 @@ namespace ibex4.formattingobjects;
         void setInlineProgressionDimensionIfSpecified_Optimum(bool is_absolutely_positioned, Property opt_prop)
         {
             int specified_width = opt_prop.getMps(this);
-            specified_width += getBorderAndPaddingBlock();
+            specified_width += getBorderAndPaddingInline();
             if (allocation_ipd < specified_width)
             {
                 specified_width = getMaxWidthFitsWithinParentWidth(is_absolutely_positioned, specified_width);
@@ -494,7 +494,7 @@ namespace ibex4.formattingobjects;
         void setInlineProgressionDimensionIfSpecified_Minimum(bool is_absolutely_positioned, Property opt_prop)
         {
             int specified_width = opt_prop.getMps(this);
-            specified_width += getBorderAndPaddingBlock();
+            specified_width += getBorderAndPaddingInline();
             if (allocation_ipd < specified_width)
             {
                 specified_width = getMaxWidthFitsWithinParentWidth(is_absolutely_positioned, specified_width);
