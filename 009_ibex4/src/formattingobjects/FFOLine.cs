@@ -320,10 +320,12 @@ foreach (FInlineLevelNode o in m_children)
                     int iLongestLine = 0;
 
 
-                    // Every child is cast to FPCDATA here, so any other child type in the line
-                    // throws.
-                    foreach (FPCDATA pcdata in m_children)
+                    // Only text children are measured here; other child types are skipped.
+                    foreach (FInlineLevelNode child in m_children)
                     {
+                        FPCDATA pcdata = child as FPCDATA;
+                        if (pcdata == null)
+                            continue;
                         float fFontSize = pcdata.FontSize;
                         int iNumOfLetters = pcdata.getLetterCount();
                         // Rough width estimate from letter count times font size scaled by 1000;
@@ -660,6 +662,7 @@ foreach (FInlineLevelNode o in m_children)
                 else if (!x.getIsWhitespace()) { break; }
                 else
                 {
+                    allocation_ipd -= x.allocation_ipd;
                     m_children.remove_at(i);
                     i--;
                 }
