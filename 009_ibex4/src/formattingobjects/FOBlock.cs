@@ -1192,7 +1192,7 @@ namespace ibex4.formattingobjects
                     int countOfRtlLetters = 1;
                     int startOfRtl = i;
                     ++i;
-                    for (bool keepGoing = false; i < n && keepGoing; ++i)
+                    for (bool keepGoing = true; i < n && keepGoing; ++i)
                     {
                         ibex4.formattingobjects.inline.FInlineLevelNode onextToLettersRun = line.getAt(i);
                         if (onextToLettersRun.getIsWhitespace() || !(onextToLettersRun is ibex4.formattingobjects.inline.FPCDATA))
