@@ -54,8 +54,8 @@ internal class FOIndexKeyReference : BlockLevelNode
 
     public override bool empty()
     {
-        // Counts as empty when either the prefix or the suffix is missing, not only when both are.
-        return (_prefix == null) || (_suffix == null);
+        // Counts as empty only when both the prefix and the suffix are missing.
+        return (_prefix == null) && (_suffix == null);
     }
 
     public FOIndexPageNumberSuffix getSuffix()
