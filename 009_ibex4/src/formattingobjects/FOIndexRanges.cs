@@ -85,6 +85,11 @@ internal class FOIndexRangeEnd_BlockLevel : FOBlock, IPDFWritable
         //the elements which are 'interior pdf writer' elements are written by the page writer
         return new IndexRangeEndWriter();
     }
+
+    public override FOBlock createObjectOfSameClass(FRenderingContext rc)
+    {
+        return new FOIndexRangeEnd_BlockLevel(rc);
+    }
 }
 
 /// <summary>
