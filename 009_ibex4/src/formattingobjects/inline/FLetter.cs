@@ -62,6 +62,10 @@ namespace ibex4.formattingobjects.inline
             this.bHarfbuzzAdvanceApplies = other.bHarfbuzzAdvanceApplies;
             this.HarfbuzzAdvance = other.HarfbuzzAdvance;
             this.HarfbuzzXOffset = other.HarfbuzzXOffset;
+            this.HarfbuzzXOffsetApplies = other.HarfbuzzXOffsetApplies;
+            this.HarfbuzzXCumulative = other.HarfbuzzXCumulative;
+            this.bHarfbuzzIndexIsValid = other.bHarfbuzzIndexIsValid;
+            this.bHarfbuzzKerningApplies = other.bHarfbuzzKerningApplies;
 			this.letterspacing = other.letterspacing;
 			this.compression = other.compression;
 			this.Alignment = other.Alignment;
@@ -70,6 +74,7 @@ namespace ibex4.formattingobjects.inline
 			this.FontSize = other.FontSize;
 			this.stretch = other.stretch;
 			this.notdef = other.notdef;
+			this.suppressed = other.suppressed;
 		}
 
 		/// <summary>
