@@ -104,9 +104,14 @@ namespace ibex4.formattingobjects.inline
         }
         public override int GetHashCode()
         {
-            // This hashes the list reference, not its contents, so two equal lists with different
-            // List instances can hash differently.
-            return System.HashCode.Combine(MainFontHandle,SecondaryFontHandles);
+            // Hashes the main handle and each secondary handle in order, matching equality.
+            var hash = new System.HashCode();
+            hash.Add(MainFontHandle);
+            foreach (var handle in SecondaryFontHandles)
+            {
+                hash.Add(handle);
+            }
+            return hash.ToHashCode();
         }
         /// <summary>
         /// Main handle first, then secondaries in order.
