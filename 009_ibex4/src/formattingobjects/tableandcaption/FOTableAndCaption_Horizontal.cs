@@ -333,7 +333,7 @@ namespace ibex4.formattingobjects.tableandcaption
             {
                 // The caption is narrowed by the table's actual width; this assumes a table is
                 // present whenever a caption is.
-                m_caption.end_encroachment = content_ipd - m_table.allocation_ipd;
+                m_caption.end_encroachment = m_table.allocation_ipd;
                 positionTableOrCaption(rc, m_caption, stack, bpd_limit, discardOverflow, 
                                        spacing, 0, current_column_number_zerobased);
                     
