@@ -926,7 +926,7 @@ internal class FOTableBody : BlockLevelNode, IAnObjectWithBorders, ICloneable, S
         int rows_spanning_in_leading_part = MadeTechnicallyNonRowspanRowspanCells.getRowspan();
         {
             int rows_to_end_of_table_from_where_this_cell_was_by = HeadBody.getRowsToEndOfTable(OldCellRow);
-            Cell.Rowspan = rows_to_end_of_table_from_where_this_cell_was_by;
+            MadeTechnicallyNonRowspanRowspanCells.Rowspan = rows_to_end_of_table_from_where_this_cell_was_by;
             // The span remaining after the break is the leading part's rowspan minus the rows it
             // occupies in the head, plus one when the head's last row was itself split; the value
             // is never less than 1.
