@@ -116,7 +116,7 @@ namespace ibex4.formattingobjects.tables
                 int c_colno = c.getColumnNumberLowestZeroBased();
 
                 if (c.m_columnNumberCellStartsIn == colno) {
-                    m_cells.setAt(i, c);
+                    m_cells.setAt(i, cell);
                     return;
                 }
                 if (c_colno >= colno) {
@@ -650,7 +650,7 @@ namespace ibex4.formattingobjects.tables
                     FOTableCell last = m_cells.last();
 
                     if (last != null) {
-                        int last_cell_end_bpd = last.allocation_offset_top_edge + last.allocation_ipd;
+                        int last_cell_end_bpd = last.allocation_offset_left_edge + last.allocation_ipd;
                         int table_end_bpd = containing_table.content_ipd;
                         // The end border is dropped only when the last cell stops short of the
                         // table's content width and its border came from the table.
@@ -739,7 +739,7 @@ namespace ibex4.formattingobjects.tables
                 // Set the width of the column this cell is occupying (assume non
                 // multiple-column/row spanning tables)
                 if (startColNo >= 0 && startColNo < colWidthMps.Length) {
-                    colWidthMps[startColNo] = cell.allocation_block_progression_dimension;
+                    colWidthMps[startColNo] = cell.allocation_ipd;
 
                     // Force (re)calculation of the rest of the columns after this
                     // column if we are working from the start as we do below)
@@ -771,7 +771,7 @@ namespace ibex4.formattingobjects.tables
                             // The width left over is shared evenly among those columns.
                             // numColsRemainingInRow is above zero here, so the division is
                             // defined.
-                            int newEmptyColWidth = (content_block_progression_dimension - totalColWidthSoFar)
+                            int newEmptyColWidth = (content_ipd - totalColWidthSoFar)
                                 / numColsRemainingInRow;
                             for (int i = endColNo; i < colWidthMps.Length; i++) {
                                 colWidthMps[i] = newEmptyColWidth;
