@@ -232,12 +232,6 @@ abstract class FOTableWithVariableHeaders : FOTable
 				body.allocation_block_progression_dimension;
 		}
 
-		if (getDoesHeaderApplyToThisFragment ())
-		{
-			PositionHeader (rc, stack, current_column_number_zerobased);
-			WarnOnHeaderTooBig();
-		}
-
 		if (getDoesFooterApplyToThisFragment ())
 		{
 			PositionFooter (rc, stack, current_column_number_zerobased);
