@@ -111,7 +111,7 @@ internal class SolutionHelperAdaptor_FOTable_Fixed_Collapsed : SolutionHelperAda
 		// the one below it, and a changed border width alters all three.
 		last_row.recalculateOwnBlockProgressionDimension (rc);
 		last_body.recalculateOwnBlockProgressionDimension (rc);
-		table.recalculateOwnBlockProgressionDimension (rc);
+		head_table.recalculateOwnBlockProgressionDimension (rc);
 	}
 
 	public override void postSplitProcessing (
