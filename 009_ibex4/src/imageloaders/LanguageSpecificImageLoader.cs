@@ -41,10 +41,10 @@ class LanguageSpecificImageLoader {
 			}
 			try {
 				
-				req.PreAuthenticate = true;
 				if (cred == null) {
 					req.Credentials = CredentialCache.DefaultCredentials;
 				} else {
+					req.PreAuthenticate = true;
 					
 					if (cred.userName == null) {
 						cred.userName = "";
@@ -66,15 +66,16 @@ class LanguageSpecificImageLoader {
 			if (webProxy != null) {
 				request.Proxy = webProxy;
 			}
-            WebResponse response = request.GetResponse();
-            Stream stream = response.GetResponseStream();
-            _lastMimeType = response.ContentType;
-            if (_lastMimeType == null) {
-                ibex4.logging.Logger.getLogger().info("mime type returned is null");
-            } else {
-                ibex4.logging.Logger.getLogger().info("mime type returned is \"" + _lastMimeType + "\"");
+            using (WebResponse response = request.GetResponse())
+            using (Stream stream = response.GetResponseStream()) {
+                _lastMimeType = response.ContentType;
+                if (_lastMimeType == null) {
+                    ibex4.logging.Logger.getLogger().info("mime type returned is null");
+                } else {
+                    ibex4.logging.Logger.getLogger().info("mime type returned is \"" + _lastMimeType + "\"");
+                }
+                return getBytesFromStream(stream);
             }
-            return getBytesFromStream(stream);
 		}
 
 		public byte[] loadFromResource(String url) {
