@@ -112,6 +112,7 @@ namespace ibex4.imageloaders.neutral
             /*
              * https://docs.oracle.com/javase/7/docs/api/javax/imageio/metadata/doc-files/jpeg_metadata.html
              */
+            bool reencodedRGB = false;
             if (!rc.Settings.ExifIgnoreOrientation)
             {
                 var exif_orientation = GetExifOrientation(image);
@@ -137,6 +138,8 @@ namespace ibex4.imageloaders.neutral
                         var encoder = JPEGRuntimeHelper.MakeEncoderRGB((int)(rc.Settings.ExifQualityMultiplier * jpegMetadata.Quality));
                         image.SaveAsJpeg(ms, encoder);
                         m_data = ms.ToArray();
+                        reencodedRGB = true;
+                        imageComponents = ImageComponents.Three;
                     }
                 }
             }
@@ -146,6 +149,10 @@ namespace ibex4.imageloaders.neutral
             setDimensionsOnImage(image, m_image);
 
             EIbexJpegColorType jpeg_type = GetJpegType(image);
+            if (reencodedRGB)
+            {
+                jpeg_type = EIbexJpegColorType.RGB;
+            }
 
             if (jpeg_type == EIbexJpegColorType.CMYK)
             {
