@@ -80,9 +80,9 @@ namespace ibex4.imageloaders.neutral
 
                         m_logicalImage.setData(parser.idat_segments_in_stream.ToArray());
                         m_logicalImage.compression = ImageCompression.FlateDecode;
-                        // The format says four components even though the stream holds only RGB.
-                        // The branches at 24, 8 and 16 bits declare three.
-                        m_logicalImage.setPixelFormat(ImageComponents.Four, ImageBitsPerComponent.Eight);
+                        // The stream holds only RGB, so the format says three components.
+                        // The branches at 24, 8 and 16 bits declare three as well.
+                        m_logicalImage.setPixelFormat(ImageComponents.Three, ImageBitsPerComponent.Eight);
                         l.Add(m_logicalImage);
 
                         data = getAlphaBytes(origImage);
@@ -112,7 +112,7 @@ namespace ibex4.imageloaders.neutral
 
                         m_logicalImage.setData(newParser.idat_segments_in_stream.ToArray());
                         m_logicalImage.compression = ImageCompression.FlateDecode;
-                        m_logicalImage.setPixelFormat(ImageComponents.Four, ImageBitsPerComponent.Eight);
+                        m_logicalImage.setPixelFormat(ImageComponents.Three, ImageBitsPerComponent.Eight);
                         l.Add(m_logicalImage);
 
                         data = getAlphaBytes(origImage);
