@@ -74,14 +74,14 @@ namespace ibex4.imageloaders.neutral
 					}
 
                     var bos = new MemoryStream();
-                    // Encodes as 8-bit RGB, so any alpha in the frame is not carried into the
-                    // re-encoded PNG.
+                    // Encodes as 8-bit RGB, with alpha kept for 32-bit pixel types so any
+                    // transparency in the frame is carried into the re-encoded PNG.
                     var pngEncoder = new PngEncoder()
                     {
                         CompressionLevel = PngCompressionLevel.Level6,
                         InterlaceMethod = PngInterlaceMode.None,
                         BitDepth = PngBitDepth.Bit8,
-                        ColorType = PngColorType.Rgb,
+                        ColorType = image.PixelType.BitsPerPixel == 32 ? PngColorType.RgbWithAlpha : PngColorType.Rgb,
                         FilterMethod = PngFilterMethod.None,
                     };
                     selectedFrame.SaveAsPng(bos, pngEncoder);
