@@ -718,7 +718,7 @@ namespace ibex4.intermediateformat
         public override void updateHeaderStack(IntermediateFormatHeader header, System.Collections.Stack headerStack, ibex4.formattingobjects.ExtendedList<object> headers)
         {
             // should only exist directly above a page-sequence element
-            if (headerStack.Count != (HeaderProcessor.STACKSIZEWITHROOT + 1)) throw new ibex4.exceptions.IbexException("found a folio-prefix element not directly inside the a page-sequence element");
+            if (headerStack.Count < (HeaderProcessor.STACKSIZEWITHROOT + 1)) throw new ibex4.exceptions.IbexException("found a folio-prefix element not directly inside the a page-sequence element");
             // retrieve whatever is on the top of the header stack - this should be the 
             // PageSequenceHeader
             IntermediateFormatHeader pageSequenceOrWrapper = (IntermediateFormatHeader)headerStack.Peek();
@@ -735,7 +735,7 @@ namespace ibex4.intermediateformat
         public override void updateHeaderStack(IntermediateFormatHeader header, System.Collections.Stack headerStack, ibex4.formattingobjects.ExtendedList<object> headers)
         {
             // should only exist directly above a page-sequence element
-            if (headerStack.Count != (HeaderProcessor.STACKSIZEWITHROOT+1)) throw new ibex4.exceptions.IbexException("found a folio-suffix element not directly inside the a page-sequence element");
+            if (headerStack.Count < (HeaderProcessor.STACKSIZEWITHROOT+1)) throw new ibex4.exceptions.IbexException("found a folio-suffix element not directly inside the a page-sequence element");
             // retrieve whatever is on the top of the header stack - this should be the 
             // PageSequenceHeader
             IntermediateFormatHeader pageSequenceOrWrapper = (IntermediateFormatHeader)headerStack.Peek();
