@@ -369,12 +369,14 @@ abstract class AbstractInlinePlacer : Placer
             {
                 if (!last_line.TerminatedByBlockLevelNode)
                 {
-                    undone_words = getPendingWordsFromEndOfPreviousLine(last_line, NewWord);
+                    if (!last_line.GetTerminatedByLineFeed())
+                    {
+                        undone_words = getPendingWordsFromEndOfPreviousLine(last_line, NewWord);
+                    }
                     // The previous line's height is subtracted and then added back, because
                     // SpaceoutAndCheckOverflow can change it after words were removed; this keeps
                     // the block's running height correct.
                     block.cumulative_block_progression_dimension -= last_line.allocation_block_progression_dimension;
-                    last_line.GetTerminatedByLineFeed();
                     last_line.SpaceoutAndCheckOverflow(rc, ESituation.Normal);
                     block.cumulative_block_progression_dimension += last_line.allocation_block_progression_dimension;
                 }
