@@ -84,7 +84,9 @@ namespace ibex4.layout {
 						discardOverflow1, child_spacing, CurrentColumnNumberZeroBased);
 					// The space after the block's last child is folded into the space after the
 					// block itself.
-					spacing.absorbSpaceAfterFromLastChild(rc, child_spacing, block);
+					if (spacing != null) {
+						spacing.absorbSpaceAfterFromLastChild(rc, child_spacing, block);
+					}
 					// Absolutely positioned blocks take up no flow space, and they never stop the
 					// region or become last_block.
 					if (!block.getIsAbsolutelyPositioned()) {
