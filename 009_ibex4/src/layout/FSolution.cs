@@ -605,10 +605,11 @@ namespace ibex4.layout {
                         }
                     }
                 } else if (count > 1) {
-                    // With several children, only the trailing one can be folded in. The earlier
-                    // ones stay as subsolutions so that their order is kept.
+                    // With several children, only the trailing one can be folded in, and only when
+                    // that completes the element. Otherwise all stay as subsolutions so that their
+                    // order is kept.
                     FSolution child = SubSolutions.last();
-                    if (child.AcceptEntireElement) {
+                    if (child.AcceptEntireElement && FullyAcceptedBlocksCollection.size() + 1 == fo_countOfBlocks && bCheckBreakType == true) {
                         SubSolutions.remove_last();
                         FullyAcceptedBlocksCollection.push_back(child.getBlockBeingSplit());
                         if (FullyAcceptedBlocksCollection.size() == fo_countOfBlocks) { 
