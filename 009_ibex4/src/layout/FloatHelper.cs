@@ -267,7 +267,7 @@ namespace ibex4.layout
                     bool isleft2 = f.getIsEffectivelyLeft(rc);
                     bool isright2 = f.getIsEffectivelyRight(rc);
 
-                    if (isleft2 && isright)
+                    if (isleft2 && is_right)
                     {
                         int displayLHPoint = f.getCumulativeOffsetFromReferenceAreaH(stack) +
                             f.allocation_ipd -
@@ -275,9 +275,9 @@ namespace ibex4.layout
 
                         max_offset = Math.Max(max_offset, displayLHPoint);
                     }
-                    else if (isright2 && !isright)
+                    else if (isright2 && !is_right)
                     {
-                        int displayRHPoint = f.getCumulativeOffsetFromReferenceAreaH(stack) - pgBlockHOffset;
+                        int displayRHPoint = pgBlockHOffset + block.content_ipd - f.getCumulativeOffsetFromReferenceAreaH(stack);
                         max_offset = Math.Max(max_offset, displayRHPoint);
                     }
                 }
@@ -300,7 +300,7 @@ namespace ibex4.layout
                         // if these two floats overlap vertically, then check to make sure that the new float fits in the space
                         if (f.getOverlapsVertically(stack, flot))
                         {
-                            if ((!isright) && isleft2)
+                            if ((!is_right) && isleft2)
                             {
                                 // special case, the (already displayed) floats overlaps with the flot being placed
                                 int intrusionWidth = intrusion(rc, stack, f, flot);
@@ -313,7 +313,7 @@ namespace ibex4.layout
                                     notenoughspace = true;
                                 }
                             }
-                            else if ((!isright) && isright2)
+                            else if ((!is_right) && isright2)
                             {
                                 // check that there is enough space to fit the object in
                                 if ((flotHOffset + flot.allocation_ipd) > fOffset)
@@ -321,7 +321,7 @@ namespace ibex4.layout
                                     notenoughspace = true;
                                 }
                             }
-                            else if (isright && isleft2)
+                            else if (is_right && isleft2)
                             {
                                 // check that there is enough space to fit the object in
                                 if ((fOffset + f.allocation_ipd) > flotHOffset)
@@ -329,7 +329,7 @@ namespace ibex4.layout
                                     notenoughspace = true;
                                 }
                             }
-                            else if (isright && isright2)
+                            else if (is_right && isright2)
                             {
                                 // special case, the (already displayed) float overlaps with the flot being placed
                                 int intrusionWidth = intrusion(rc, stack, f, flot);
