@@ -125,6 +125,11 @@ namespace ibex4.layout
 				container,
 				current_column_number_zerobased);
 
+			if (block == null)
+			{
+				return;
+			}
+
 			// carry across the colors and other traits..
 			block.setAreaFieldsAndColorsFrom(container, true, false);
 
