@@ -164,8 +164,8 @@ namespace ibex4.layout {
 							int block_top = block.getCumulativeOffsetFromReferenceAreaV(stack);
 							// The extra 1 puts the block's top strictly below the float's bottom.
 							// For example, a block top of 100 and a float bottom of 150 give a
-							// delta of -49.
-							int delta = block_top - start_float_bottom + 1;
+							// delta of 51.
+							int delta = start_float_bottom - block_top + 1;
 							block.allocation_offset_top_edge += delta;
 						}
 					}
@@ -178,10 +178,10 @@ namespace ibex4.layout {
 						block.end_encroachment = end_intrusion;
 					} else {
 						if (end_side_float != null) {
-							int end_float_top = end_side_float.getCumulativeOffsetFromReferenceAreaV(stack) -
+							int end_float_top = end_side_float.getCumulativeOffsetFromReferenceAreaV(stack) +
 								end_side_float.allocation_block_progression_dimension;
 							int block_top = block.getCumulativeOffsetFromReferenceAreaV(stack);
-							int delta = block_top - end_float_top;
+							int delta = end_float_top - block_top + 1;
 							block.allocation_offset_top_edge += delta;
 						}
 					}
