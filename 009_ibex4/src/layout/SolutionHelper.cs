@@ -1236,6 +1236,7 @@ internal class SolutionHelper
             foreach (BlockLevelNode n in cells)
             {
                 int bpd = n.allocation_block_progression_dimension;
+                int countBefore = best_col_sol.getSubSolutionCount();
                 // A child that fits and has no embedded break is accepted whole. A child that has
                 // a break, or overflows, has to provide partial solutions.
                 if (bpd <= ac.getMps())
@@ -1268,7 +1269,7 @@ internal class SolutionHelper
                             best_col_sol,
                             ac,
                             current_column_number);
-                        if (best_col_sol.getSubSolutionCount() != 0)
+                        if (best_col_sol.getSubSolutionCount() > countBefore)
                         {
                             continue;
                         }
@@ -1284,7 +1285,7 @@ internal class SolutionHelper
                         best_col_sol,
                         ac,
                         current_column_number);
-                    if (best_col_sol.getSubSolutionCount() == 0)
+                    if (best_col_sol.getSubSolutionCount() <= countBefore)
                     {
                         return;
                     }
