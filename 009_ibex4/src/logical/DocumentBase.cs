@@ -193,7 +193,7 @@ namespace ibex4.logical
 		public void setSecurityAttributes(ExtendedMap<string, string> attributes)
 		{
 			bool actuallyWantSecurity =
-				"true".Equals(attributes.get("bits")) ||
+				!StringHelper.empty(attributes.get("bits")) ||
 				"true".Equals(attributes.get("deny-assembly")) ||
 				"true".Equals(attributes.get("deny-extract")) ||
 				"true".Equals(attributes.get("deny-extract-for-accessibility")) ||
@@ -202,8 +202,8 @@ namespace ibex4.logical
 				"true".Equals(attributes.get("deny-modify-annotations")) ||
 				"true".Equals(attributes.get("deny-print")) ||
 				"true".Equals(attributes.get("deny-print-high-resolution")) ||
-				"true".Equals(attributes.get("user-password")) ||
-				"true".Equals(attributes.get("owner-password"));
+				!StringHelper.empty(attributes.get("user-password")) ||
+				!StringHelper.empty(attributes.get("owner-password"));
 
 			m_rc.setUsing40BitEncryptor(true);
 
