@@ -168,9 +168,9 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 				diagnostics.lineHeight = new int[lines.Length];
 				foreach (var it in lines)
 				{
-					// An empty line yields null here, which the following calls do not guard
-					// against.
-					var word = MakeWord(criteria, it);
+					// MakeWord yields null for an empty line, so an empty line is measured as a single
+					// space; it still takes a line's height.
+					var word = MakeWord(criteria, it.Length == 0 ? " " : it);
 					CopyAttributesFromCriteria(criteria, word);
 					ibex4.layout.AbstractInlinePlacer.updateFontSize(m_rc, word);
 					word.calculateWidth(m_rc, null);
