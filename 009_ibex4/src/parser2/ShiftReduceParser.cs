@@ -419,8 +419,9 @@ namespace ibex4.parser2
         
         /// <summary>
         /// Higher precedence on the incoming operator is pushed over the top one. Otherwise the top
-        /// is reduced once and the new one pushed, so equal precedence groups left to right, e.g.
-        /// "8-2-1" gives 5. Only one operator is reduced, not every stronger one below it.
+        /// is reduced and the new one pushed, so equal precedence groups left to right, e.g.
+        /// "8-2-1" gives 5. When the top is stronger, every pending infix operator at least as
+        /// strong as the incoming one is reduced before the push.
         /// </summary>
         private void precedence()
         {
@@ -437,6 +438,10 @@ namespace ibex4.parser2
             else if( last.precedence > curr.precedence )
             {
                 reduce( false );
+                while( !_operators.empty() && _operators.peek().classification == eOperatrClassifictn.infix && _operators.peek().precedence >= curr.precedence )
+                {
+                    reduce( false );
+                }
                 shift();
             }
             else
@@ -585,6 +590,17 @@ namespace ibex4.parser2
                             else if( z == eDecision.operate )
                             {
                                 reduce( true );
+                                if( curr_c != eOperatrClassifictn.confix_or_function_close && curr_c != eOperatrClassifictn.end_of_input && curr_c != eOperatrClassifictn.comma )
+                                {
+                                    if( curr_c == eOperatrClassifictn.infix && !_operators.empty() && _operators.peek().classification == eOperatrClassifictn.infix )
+                                    {
+                                        precedence();
+                                    }
+                                    else
+                                    {
+                                        shift();
+                                    }
+                                }
                             }
                             else if( z == eDecision.oops )
                             {
