@@ -80,7 +80,7 @@ namespace ibex4.parser2
         
         /// <summary>
         /// Turns a string operand into a length when it ends in a unit, e.g. "3em" becomes 3 with
-        /// units PT (the unit suffix is dropped without scaling). When chars is empty, units become
+        /// units PT (an em or px suffix is dropped without scaling; other suffixes keep their units). When chars is empty, units become
         /// MPS with value 0, and the checks below throw on the null or empty text.
         /// </summary>
         private void convertFromString()
@@ -111,11 +111,23 @@ namespace ibex4.parser2
                 {
                     chars = chars.Substring( 0, chars.Length-ending.Length );
                     value = Convert.ToSingle( chars, ByteHelper.NZFormat );
-                    this.units = eUnits.PT;
+                    this.units = unitsForEnding( ending );
                 }
                 catch( Exception ) 
                 {
                 }
+            }
+        }
+        
+        private static eUnits unitsForEnding( String ending )
+        {
+            switch( ending )
+            {
+                case "cm": return eUnits.CM;
+                case "in": return eUnits.IN;
+                case "mm": return eUnits.MM;
+                case "pc": return eUnits.PC;
+                default: return eUnits.PT;
             }
         }
         
