@@ -121,7 +121,7 @@ namespace ibex4.parser2
 							{
 								// For recognised suffixes the token text holds only the unit
 								// suffix, not the whole value.
-								string units = newvalue.Substring(newvalue.Length-2);
+								string units = newvalue.Length >= 2 ? newvalue.Substring(newvalue.Length-2) : newvalue;
 								if (newvalue.EndsWith("pt")) t = new Token(eTokenType.NUMBER, ibex4.constants.eUnits.PT, units, invalue);
 								else if (newvalue.EndsWith("cm")) t = new Token(eTokenType.NUMBER, ibex4.constants.eUnits.CM, units, invalue);
 								else if (newvalue.EndsWith("mm")) t = new Token(eTokenType.NUMBER, ibex4.constants.eUnits.MM, units, invalue);
@@ -789,10 +789,10 @@ namespace ibex4.parser2
 		/// </summary>
 		public override void evaluate(ShiftReduceParser parser, OperandStack operands)
 		{
-			if(operands.size()<1) throw new Exception("not enough operands for inherited-property-value()");
+			Property propBeingParsed = parser.getPropertyBeingParsed();
 
 			// The input to the inherited-property-value function is the name of a legal parent property.
-			Token t = operands.pop();	// get the token specifying the parent property name
+			Token t = new Token(eTokenType.STRING, eUnits.STRING, propBeingParsed != null ? propBeingParsed.getName() : null, 0);	// token naming the property being parsed
 
 			Token returned = null;
 
