@@ -58,6 +58,7 @@ namespace ibex4.properties {
 			/* which is incorrect */
 			if (_type == EPropertyType.Expression) {
 				_originalType = EPropertyType.Expression;
+				_originalSpecified = _specified;
 			}
 
 			_type = type;
@@ -609,7 +610,7 @@ namespace ibex4.properties {
 						Logger.getLogger().warning("internal error, getPts() container == null ");
 						pointSize = 12f;
 					} else {
-						ObjectWithAttributes percentageReferringObject = getParentWhichIsHigherThanWhereWeInheritedPropertyFrom(container);
+						ObjectWithAttributes percentageReferringObject = (this is generated.FontSizeProperty) ? getParentWhichIsHigherThanWhereWeInheritedPropertyFrom(container) : container;
 						if (percentageReferringObject == null) {
 							pointSize = 12f;
 						} else {
@@ -627,7 +628,7 @@ namespace ibex4.properties {
 					if (container == null)
 					{
 						Logger.getLogger().severe("Getting property '" + _specified + "' but container is null");
-						return 12000;
+						return 12f;
 					}
 
 
