@@ -230,7 +230,9 @@ namespace ibex4.properties.bases
             }
             // A bare number gets pt appended, so "12" becomes 12pt and a warning is logged.
             // Anything else falls back to 0 with a warning.
-            if(setIfLength(this, user_value+"pt"))
+            double bare_number;
+            if(double.TryParse(user_value, System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out bare_number)
+                && setIfLength(this, user_value+"pt"))
             {
                 warnBadAttribute(user_value, user_value + "pt");
                 return;
