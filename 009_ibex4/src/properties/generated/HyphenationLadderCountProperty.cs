@@ -25,11 +25,11 @@ namespace ibex4.properties.generated {
 
 
         /// <summary>
-        /// Seeds a single-space string, the same literal getDefault returns; change both together.
+        /// Seeds the "no-limit" keyword, the same literal getDefault returns; change both together.
         /// </summary>
         public override void initialise(FRenderingContext rc) 
         {
-            setSpecified(rc, " ");
+            setSpecified(rc, "no-limit");
         }
 
 
@@ -39,7 +39,7 @@ namespace ibex4.properties.generated {
         /// </summary>
         public static string getDefault(FRenderingContext rc) 
         {
-            return " ";
+            return "no-limit";
         }
     
     
