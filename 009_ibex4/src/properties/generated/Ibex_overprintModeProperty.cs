@@ -20,7 +20,7 @@ namespace ibex4.properties.generated
 
         public static string getDefault(renderer.FRenderingContext rc)
         {
-            return "false";
+            return "0";
         }
 
         public override string getName()
