@@ -50,9 +50,9 @@ namespace ibex4.properties.generated {
         
         
         /// <summary>
-        /// Percentages resolve against height here; for example, 10% of a 500pt height gives 50pt.
+        /// Percentages resolve against width here; for example, 10% of a 500pt width gives 50pt.
         /// </summary>
-        public MarginTopProperty(FRenderingContext rc) : base(rc, ibex4.constants.ePercentRefersTo.height)
+        public MarginTopProperty(FRenderingContext rc) : base(rc, ibex4.constants.ePercentRefersTo.width)
         {
 
         }
