@@ -41,6 +41,7 @@ internal class BackgroundPositionProperty : ShortHandPropertyExpander
         RegexWrapper lengths2 = fac.make(@"[0-9\.]+|[0-9\.]+pt|[0-9\.]+mm|[0-9\.]+cm|[0-9\.]+pc|[0-9\.]+px[0-9\.]+in\s+-?\d+(\.\d*)?|\.\d+%");
         RegexWrapper lengths3 = fac.make(@"-?\d+(\.\d*)?|\.\d+%\s+[0-9\.]+|[0-9\.]+pt|[0-9\.]+mm|[0-9\.]+cm|[0-9\.]+pc|[0-9\.]+px[0-9\.]+in");
         RegexWrapper topleft = fac.make(@"^top\s+left$|^left\s+top$");
+        RegexWrapper topright = fac.make(@"^top\s+right$|^right\s+top$");
         RegexWrapper left = fac.make(@"^left$");
         RegexWrapper right = fac.make(@"^right$");
         RegexWrapper center = fac.make(@"^center$");
@@ -60,10 +61,10 @@ internal class BackgroundPositionProperty : ShortHandPropertyExpander
         }
         else if (percents1.getIsMatch(s))
         {
-            // Assumes at least two space-separated parts; a single token would make pcs[1] throw.
+            // A single token sets id 31 to "50%", as for other single values.
             string[] pcs = RegexWrapper.Split(s, " ");
             setAttributeIfNotAlreadySet(rc, container, 30, pcs[0], PrecisionLevels.BACKGROUND_POSITION);
-            setAttributeIfNotAlreadySet(rc, container, 31, pcs[1], PrecisionLevels.BACKGROUND_POSITION);
+            setAttributeIfNotAlreadySet(rc, container, 31, pcs.Length > 1 ? pcs[1] : "50%", PrecisionLevels.BACKGROUND_POSITION);
         }
         else if (lengths.getIsMatch(s))
         {
@@ -106,6 +107,11 @@ internal class BackgroundPositionProperty : ShortHandPropertyExpander
         else if (topleft.getIsMatch(s))
         {
             setAttributeIfNotAlreadySet(rc, container, 30, "0%", PrecisionLevels.BACKGROUND_POSITION);
+            setAttributeIfNotAlreadySet(rc, container, 31, "0%", PrecisionLevels.BACKGROUND_POSITION);
+        }
+        else if (topright.getIsMatch(s))
+        {
+            setAttributeIfNotAlreadySet(rc, container, 30, "100%", PrecisionLevels.BACKGROUND_POSITION);
             setAttributeIfNotAlreadySet(rc, container, 31, "0%", PrecisionLevels.BACKGROUND_POSITION);
         }
         else if (top.getIsMatch(s))
