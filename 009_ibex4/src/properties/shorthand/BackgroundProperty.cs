@@ -18,7 +18,7 @@ internal class BackgroundProperty : ShortHandPropertyExpander
 
     public static new string getPropertyName()
     {
-        return "position";
+        return "background";
     }
 
     /// <summary>
@@ -31,9 +31,9 @@ internal class BackgroundProperty : ShortHandPropertyExpander
         RegexWrapperFactory factory = rc.getRegexWrapperFactory();
         // The keyword alternatives are unanchored, so any token containing, for example, "red"
         // counts as a color.
-        RegexWrapper colors = factory.make(@"black|silver|gray|white|maroon|red|purple|fuchsia|green|lime|navy|olive|blue|teal|aqua|lightgray|lightgrey|pink|orange|magenta|cyan|transparent|yellow|#[0-9a-fA-F]+|rgb\(*\)");
+        RegexWrapper colors = factory.make(@"black|silver|gray|white|maroon|red|purple|fuchsia|green|lime|navy|olive|blue|teal|aqua|lightgray|lightgrey|pink|orange|magenta|cyan|transparent|yellow|#[0-9a-fA-F]+|rgb\(.*\)");
         RegexWrapper colorsICC = factory.make(@"rgb-icc\(.*\)");
-        RegexWrapper repeats = factory.make("repeat|repeat-x|repeat-y|no-repeat");
+        RegexWrapper repeats = factory.make("repeat-x|repeat-y|no-repeat|repeat");
         RegexWrapper image = factory.make("^url\\(\\s*(['|\"]?)(.*)\\1\\s*\\)$");
         RegexWrapper attachment = factory.make("scroll|fixed");
 
