@@ -41,15 +41,9 @@ internal class FontProperty : ShortHandPropertyExpander
         String? lh = parser.getLineHeight();
         if (lh != null)
         {
-            // Line height bypasses the precision rules: an existing value is overwritten
-            // unconditionally. A newly created LineHeightProperty is not added to the container
-            // here.
-            Space? hp = (Space?)container.get(106);
-            if (hp == null)
-            {
-                hp = new LineHeightProperty(rc);
-            }
-            hp.setSpecified(rc, lh);
+            // Shorthands are read before the plain attributes, so this element has no line height
+            // of its own yet and the value is set on it like the other parts.
+            setAttributeIfNotAlreadySet(rc, container, 106, lh, PrecisionLevels.FONT);
         }
     }
 }
