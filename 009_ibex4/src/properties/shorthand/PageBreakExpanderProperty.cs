@@ -26,7 +26,7 @@ namespace ibex4.properties.shorthand
 
 	public override void createRealProperties(FRenderingContext rc, ObjectWithAttributes container, string s)
     {
-		// Both "auto" and "avoid" set break and keep to "auto", so they give the same result here.
+		// "auto" sets break and keep to "auto"; "avoid" sets break to "auto" and keep to "always".
 		if ("auto".Equals(s))
 		{
 	        setAttributeIfNotAlreadySet(rc, container, _breakProperty, "auto", _precisionLevel);
@@ -40,7 +40,7 @@ namespace ibex4.properties.shorthand
 		else if ("avoid".Equals(s))
 		{
 	        setAttributeIfNotAlreadySet(rc, container, _breakProperty, "auto", _precisionLevel);
-			setAttributeIfNotAlreadySet(rc, container, _keepProperty, "auto", _precisionLevel);
+			setAttributeIfNotAlreadySet(rc, container, _keepProperty, "always", _precisionLevel);
 		}
 		else if ("left".Equals(s))
 		{
