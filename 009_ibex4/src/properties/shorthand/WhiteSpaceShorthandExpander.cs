@@ -56,7 +56,7 @@ namespace ibex4.properties.shorthand
 	                                    "no-wrap",
 	                                    PrecisionLevels.WHITE_SPACE);
 	    }
-	    else if ("no-wrap".Equals(white_space))
+	    else if ("no-wrap".Equals(white_space) || "nowrap".Equals(white_space))
 	    {
 	        // "no-wrap" matches "normal" except that wrapping is off.
 	        setAttributeIfNotAlreadySet(rc, container, 
