@@ -123,6 +123,10 @@ namespace ibex4.reading
                                 {
                                     handler.OnEnd(rc, context);
                                 }
+                                else
+                                {
+                                    context.pop();
+                                }
                             }
                             break;
                         }
