@@ -122,9 +122,9 @@ internal class PDF_UA_EventHandler : XMLEventHandler
                         sb.Append(prefixPart).Append(":");
                     }
                     sb.Append(itr.getName()).Append(">");
-                    // Reading stops at an end tag named "pdfa"; otherwise it runs until the
+                    // Reading stops at an end tag named "pdfua"; otherwise it runs until the
                     // iterator has no more events.
-                    if ("pdfa".Equals(itr.getName()))
+                    if ("pdfua".Equals(itr.getName()))
                     {
                         itr.setFinished(true);
                     }
