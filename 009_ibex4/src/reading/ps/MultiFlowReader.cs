@@ -104,9 +104,18 @@ class MultiFlowReader
           IntermediateFormatHeader header =
             (IntermediateFormatHeader)_parentFlowRouting.flowHeaders.getAt(_indexInHeaderList);
 
-          // Headers after the first always get a plain FlowReader, and its stacks are not
-          // initialised from stackbase.
-          _reader = new FlowReader(rc, header);
+          // Headers after the first get the same kind of reader as the first, and its stacks
+          // are initialised from stackbase.
+          if (_forStaticContent)
+          {
+            _reader = new StaticContentReader(rc, header);
+          }
+          else
+          {
+            _reader = new FlowReader(rc, header);
+          }
+
+          _reader.initialiseStacks(stackbase);
 
           _flow = _reader.initialise(_flow);
         }
