@@ -446,7 +446,9 @@ internal abstract class AbstractLineStacker
                         break;
                     case HeightSource.Image:
                         num1 = 0;
-                        num1 = ((FOExternalGraphic)node).recalculateBlockProgressionDimension2();
+                        num1 = node is FOExternalGraphic
+                            ? ((FOExternalGraphic)node).recalculateBlockProgressionDimension2()
+                            : node.recalculateBlockProgressionDimension();
                         if (alignmentBaseline == Baseline.BeforeEdge || alignmentBaseline == Baseline.TextBeforeEdge)
                         {
                             node.ascender = num2;
@@ -498,7 +500,7 @@ internal abstract class AbstractLineStacker
         line.baseline_before_edge = m_half_leading;
         line.baseline_text_before_edge = num4 - m_block_ascender;
         line.baseline_after_edge = num4 + below;
-        line.baseline_text_after_edge = num4 - m_block_descender;
+        line.baseline_text_after_edge = num4 + m_block_descender;
         line.baseline_middle =
             num4 - (line.baseline_after_edge - line.baseline_before_edge) / 2;
         // A line made only of leaders, with no dominant-baseline node, puts its baseline at the
