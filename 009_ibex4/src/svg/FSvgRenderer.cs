@@ -1208,10 +1208,10 @@ public void ReferenceExternalImage_Vector(FRenderingContext pdf_rc, VectorImage 
 	int intrinsic_height = logical_image.getHeightMps();
 	// Intrinsic size is in millipoints and the destination in points, hence the factor of 1000.
 	// For example, a 100pt destination width over 50000 mps gives scale 2.
-	if (intrinsic_width != 0) {
+	if (intrinsic_width != 0 && dest_rect != null) {
 		image_scale_x = ((float)dest_rect.getWidth() * 1000f) / (float)intrinsic_width;
 	}
-	if (intrinsic_height != 0) {
+	if (intrinsic_height != 0 && dest_rect != null) {
 		image_scale_y = ((float)dest_rect.getHeight() * 1000f) / (float)intrinsic_height;
 	}
 	new_old_Transform.MultiplyInPlace(image_scale_x, 0f, 0f, image_scale_y, 0f, 0f);
@@ -1422,11 +1422,11 @@ public void setStrokeColor(StringBuilder exec, IbexPen pen)
 		Append(" ").Append(round(b)).Append(" RG ").Append(round(stroke_width)).Append(" w");
 	float[] dash_array;
 	dash_array = pen.getDashArray();
-	// Dash values are written in pairs, starting from the first pair.
+	// Dash values are written in order, starting from the first value.
 	if (dash_array != null && dash_array.Length >= 2) {
 		exec.Append(" [");
-		for (int i = 0; i < dash_array.Length; i += 2) {
-			exec.Append(" ").Append(round(dash_array[i])).Append(" ").Append(round(dash_array[i + 1]));
+		for (int i = 0; i < dash_array.Length; i++) {
+			exec.Append(" ").Append(round(dash_array[i]));
 		}
 		exec.Append("] 0 d ");
 	}
@@ -1612,8 +1612,8 @@ private void setFillColorOnce_Radial_objectBoundingBox(StringBuilder exec, IbexR
 	radial.fx = rect.getX() + rect.getWidth() * brush.fx;
 	radial.fy = rect.getY() + rect.getHeight() * brush.fy;
 	radial.cx = rect.getX() + rect.getWidth() * brush.cx;
-	radial.cy = rect.getY() + rect.getHeight() * brush.fy; // same as fy
-	radial.cr = rect.getWidth() * brush.fy; // same as fy
+	radial.cy = rect.getY() + rect.getHeight() * brush.cy;
+	radial.cr = rect.getWidth() * brush.r;
 
 	FCatalog catalog = _info.rc.getCatalog();
 	if (catalog == null)
