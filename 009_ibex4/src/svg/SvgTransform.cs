@@ -44,7 +44,7 @@ namespace ibex4.svg {
 			// Throws if nothing matched, so a non-empty string with no valid transform item is not
 			// treated as identity.
 			SvgTransform svgTransform = (SvgTransform)transforms.getAt(0);
-			SvgMatrix combined_matrix = svgTransform._matrix;
+			SvgMatrix combined_matrix = svgTransform.getMatrix();
 			// Items are combined left to right, so in "translate(10) scale(2)" the scale is
 			// applied to a point first.
 			for (int i = 1; i < transforms.size(); i++) {
@@ -65,7 +65,7 @@ namespace ibex4.svg {
 		private SvgTransform(string str) {
 			String full_str = str;
 			int paren = str.IndexOf("(");
-			String trans_type = ibex4.utils.helpers.StringHelper.sub(str, 0, paren);
+			String trans_type = ibex4.utils.helpers.StringHelper.sub(str, 0, paren).Trim();
 			// The substring drops the name, the opening parenthesis and the final character, which
 			// is the closing parenthesis matched by the regex.
 			String[] raw_tokens = RegexWrapper.getTokens(ibex4.utils.helpers.StringHelper.sub(str, paren + 1, str.Length - paren - 2).Trim());
