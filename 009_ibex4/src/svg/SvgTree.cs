@@ -125,7 +125,7 @@ namespace ibex4.svg
             }
             StringBuilder s = new StringBuilder();
             ExtendedList<object> strings = new ExtendedList<object>();
-            ControlCodeUtils.splitIntoStrings(rc, s, (char[])chars, l, strings);
+            ControlCodeUtils.splitIntoStrings(rc, s, c, l, strings);
             if (Util.empty(strings))
             {
                 return;
@@ -191,7 +191,7 @@ namespace ibex4.svg
             }
             StringBuilder s = new StringBuilder();
             ExtendedList<object> strings = new ExtendedList<object>();
-            ControlCodeUtils.splitIntoStrings(rc, s, (char[])chars, l, strings);
+            ControlCodeUtils.splitIntoStrings(rc, s, c, l, strings);
             if (ExtendedList<object>.empty(strings))
             {
                 return;
