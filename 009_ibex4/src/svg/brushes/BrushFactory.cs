@@ -75,7 +75,7 @@ namespace ibex4.svg.brushes {
                 specified = StringHelper.removeLeading(specified, "#");
             }
             if (specified.EndsWith(")", true, System.Globalization.CultureInfo.InvariantCulture)) {
-                specified = StringHelper.removeLast(specified, "#");
+                specified = StringHelper.removeLast(specified, ")");
             }
             return specified;
         }
