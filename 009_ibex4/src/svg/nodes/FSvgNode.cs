@@ -609,9 +609,9 @@ namespace ibex4.svg.nodes
         {
             if (_viewport == null)
             {
-                // Includes this node, so for an svg element the lookup finds itself; whether the
-                // nested getViewport call ends depends on percentage resolution below.
-                FSvgNode node = getParentViewportElement();
+                // Starts from the parent, so an svg element resolves against the enclosing
+                // viewport element rather than itself.
+                FSvgNode node = m_parent != null ? m_parent.getParentViewportElement() : null;
 
                 float parent_vpw = 0;
                 float parent_vph = 0;
@@ -929,7 +929,7 @@ namespace ibex4.svg.nodes
             if (_marker_width == null)
             {
                 // Marker width and height default to 3 when not specified.
-                _marker_width = new NumericProperty("marker-width", this, 3);
+                _marker_width = new NumericProperty("markerWidth", this, 3);
             }
             return _marker_width.getFloat();
         }
@@ -938,7 +938,7 @@ namespace ibex4.svg.nodes
         {
             if (_marker_height == null)
             {
-                _marker_height = new NumericProperty("marker-height", this, 3);
+                _marker_height = new NumericProperty("markerHeight", this, 3);
             }
             return _marker_height.getFloat();
         }
