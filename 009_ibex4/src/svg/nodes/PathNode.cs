@@ -143,7 +143,7 @@ namespace ibex4.svg.nodes
                 return 0;
             }
 
-            return getAngleFrom2Points(current_point, final_point);
+            return getAngleFrom2Points(final_point, current_point);
         }
 
         public override bool getSupportsTransform()
