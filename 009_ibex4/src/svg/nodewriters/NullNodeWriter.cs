@@ -217,6 +217,7 @@ namespace ibex4.svg.nodewriters {
 
 			 GNode g = new GNode();
 			 g.setAttributesAndInfo(use_node.getInfo(), map);
+			 g.setParent(use_node.getParentNode());
 
 			 float x = use_node.getX();
 			 float y = use_node.getY();
@@ -305,6 +306,7 @@ namespace ibex4.svg.nodewriters {
 
 			 GNode g = new GNode();
 			 g.setAttributesAndInfo(use_node.getInfo(), map);
+			 g.setParent(use_node.getParentNode());
 
 			 float x = use_node.getX();
 			 float y = use_node.getY();
