@@ -812,9 +812,10 @@ namespace ibex4.svg.nodewriters
                             foreach (PathPart.Args_CurveToCubicSmooth curve in list)
                             {
                                 
-                                // Gets the previous segment's command, so the reflected control
+                                // Gets the previous command, so the reflected control
                                 // point can depend on what came before it.
                                 path.CurveToCubicSmooth(curve.x, curve.y, curve.control2.x, curve.control2.y, pRelative, lastcommand);
+                                lastcommand = command;
                             }
                         }
                         #endregion
