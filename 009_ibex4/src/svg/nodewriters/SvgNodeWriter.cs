@@ -316,6 +316,7 @@ namespace ibex4.svg.nodewriters {
 			}
 
 
+			extra_pops += rend.translateTransform(new SvgPoint(x, y));
 			extra_pops += rend.translateTransform(translate_1);
 			extra_pops += rend.scaleTransform(scale_1);
 
