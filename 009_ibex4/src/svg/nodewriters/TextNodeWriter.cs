@@ -25,8 +25,8 @@ namespace ibex4.svg.nodewriters
 
         /// <summary>
         /// Builds a list in which each tref child is replaced by its expanded tspans and other
-        /// children keep their order. The result goes only into the local variable, so the node's
-        /// own child list is left as it was.
+        /// children keep their order. The result replaces the contents of the node's own child
+        /// list.
         /// </summary>
         private void expandTrefElements(TextNode node)
         {
@@ -51,7 +51,8 @@ namespace ibex4.svg.nodewriters
                     newChildren.push_back(child);
                 }
             }
-            children = newChildren;
+            children.clear();
+            children.add_range(newChildren);
         }
 
         /// <summary>
@@ -93,10 +94,12 @@ namespace ibex4.svg.nodewriters
                         {
                             if (child is TSpanNode srcSpan)
                             {
-                                // The copied span is not added to tspans, so the returned list
-                                // stays empty even when the source has tspans.
+                                // Each copied span is added to tspans in source order, under the tref
+                                // so that it takes the tref's and the text's properties.
                                 TSpanNode sp2 = new TSpanNode();
                                 sp2.append(srcSpan.getBuffer());
+                                sp2.setParent(node);
+                                tspans.push_back(sp2);
 
                             }
                         }
@@ -357,6 +360,7 @@ namespace ibex4.svg.nodewriters
             }
 
             TSpanNode current_tspan = null;
+            TSpanNode current_source = null;
 
             EBidiType[] rtypes = fb.GetResultTypes();
             // Letters are visited in visual order. A new tspan entry starts each time the source
@@ -390,14 +394,17 @@ namespace ibex4.svg.nodewriters
                                 // A span that has already been placed and appears again after a
                                 // different span gets cloned, so its letters can form a separate
                                 // run at the new position.
-                                if (current_tspan == null || tspan2 != current_tspan)
+                                if (current_tspan == null || tspan2 != current_source)
                                 {
                                     TSpanNode sp2 = tspan2.Clone();
                                     re_ordered.push_back(sp2);
                                     current_tspan = sp2;
+                                    current_source = tspan2;
                                     sp2.letters.push_back(current_letter);
                                     continue;
                                 }
+                                current_tspan.letters.push_back(current_letter);
+                                continue;
                             }
                             current_tspan = ttsp as TSpanNode;
                             tspan2.letters.push_back(current_letter);
@@ -409,6 +416,7 @@ namespace ibex4.svg.nodewriters
                             tspan2.letters.clear();
                             re_ordered.push_back(tspan2);
                             current_tspan = ttsp as TSpanNode;
+                            current_source = tspan2;
                             tspan2.letters.push_back(current_letter);
                         }
                     }
@@ -426,9 +434,9 @@ namespace ibex4.svg.nodewriters
             }
 
 
-            // The running width is kept in whole points, so the fractional part of each span's
-            // width is dropped and later spans can drift left slightly.
-            int tspanWidth = 0;
+            // The running width is kept in points, including the fractional part of each span's
+            // width.
+            float tspanWidth = 0;
 
             foreach (TSpanNode tspan in re_ordered)
             {
@@ -441,7 +449,7 @@ namespace ibex4.svg.nodewriters
                 SvgPoint position = tspan.getInsertionPoint();
                 tspan.setCalculatedInsertionPoint(x + tspanWidth, position.y);
                 position = tspan.getInsertionPoint();
-                tspanWidth += (int)(tspan_length_pts);
+                tspanWidth += tspan_length_pts;
             }
 
             // For rtl direction the whole line is shifted left by its total width, so that it ends
