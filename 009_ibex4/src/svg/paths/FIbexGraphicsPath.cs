@@ -24,6 +24,10 @@ namespace ibex4.svg.paths {
         /// </summary>
         private SvgPoint _control_pt2 = null;
 
+        private SvgPoint _quad_control = null;
+
+        private GPPart _quad_part = null;
+
         protected float _pre_translate_x;
 
         protected float _pre_translate_y;
@@ -88,7 +92,7 @@ namespace ibex4.svg.paths {
         /// 12500 becomes 12.5 points.
         /// </summary>
         public void addText(FRenderingContext rc, FSvgNode node, float x, float y, string buffer, bool need_len, string decoration) {
-            if (buffer == null) {
+            if (buffer == null || buffer.Length == 0) {
                 return;
             }
       
@@ -391,30 +395,25 @@ namespace ibex4.svg.paths {
             control2.x = control1.x + 1 / 3.0f * (end.x - start.x);
             control2.y = control1.y + 1 / 3.0f * (end.y - start.y);
             curveToCubic(end, control1, control2);
+            _quad_control = quadratic_control1;
+            _quad_part = m_parts.last();
             return this;
         }
 
         /// <summary>
-        /// Unlike the cubic form, the stored control is reflected whatever the last command was,
-        /// and the end point then becomes the stored control.
+        /// The control is the previous quadratic control reflected through the current point when
+        /// the last part is a quadratic curve; otherwise the current point is the control.
         /// </summary>
         public FIbexGraphicsPath CurveToQuadraticSmooth(float x, float y, bool relative) {
             if (relative) {
                 x += _x;
                 y += _y;
             }
-            if (_control_pt2 == null) {
-                _control_pt2 = new SvgPoint(_x, _y);
+            SvgPoint q = new SvgPoint(_x, _y);
+            if (_quad_control != null && !empty() && m_parts.last() == _quad_part) {
+                q = new SvgPoint(2 * _x - _quad_control.x, 2 * _y - _quad_control.y);
             }
-            float pt_x = _x - _control_pt2.x;
-            float pt_y = _y - _control_pt2.y;
-            _control_pt2.x = _x + pt_x;
-            _control_pt2.y = _y + pt_y;
-            m_parts.push_back(new GPCurveTo(_x, _y, x, y, _control_pt2.x, _control_pt2.y, x, y));
-            _x = x;
-            _y = y;
-            _control_pt2 = new SvgPoint(x, y);
-            return this;
+            return CurveToQuadratic(new SvgPoint(x, y), q, false);
         }
 
         public FIbexGraphicsPath ellipticArc(float x, float y, float rx, float ry, float x_axis_rotation, bool large_arc_flag, bool sweep_flag) {
