@@ -110,16 +110,16 @@ namespace ibex4.svg.paths
         }
 
         /// <summary>
-        /// The box is anchored at the smaller start/end corner and extended by rx and ry, not by
-        /// the span between the endpoints. For example, start (0,0), end (10,0) with rx=5 gives an
-        /// x range of 0 to 5.
+        /// The box is anchored at the smaller start/end corner and extended by the larger of rx and
+        /// ry or the span between the endpoints. For example, start (0,0), end (10,0) with rx=5 gives an
+        /// x range of 0 to 10.
         /// </summary>
         public override void getContainingRect(SvgPoint top_left, SvgPoint bottom_right, bool first)
         {
             float inner_top_left_x = System.Math.Min(start.x, end.x);
-            float inner_width = rx;
+            float inner_width = System.Math.Max(rx, System.Math.Abs(start.x - end.x));
             float inner_top_left_y = System.Math.Min(start.y, end.y);
-            float inner_height = ry;
+            float inner_height = System.Math.Max(ry, System.Math.Abs(start.y - end.y));
 
             if (first)
             {
