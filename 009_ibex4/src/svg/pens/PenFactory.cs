@@ -5,7 +5,7 @@ namespace ibex4.svg.pens
 	internal abstract class PenFactory
 	{
 		/// <summary>
-		/// Returns null when the paint is "none", empty or missing, or when the stroke width is 0.
+		/// Returns null when the paint is "none", empty or missing, or when a stroke pen's width is 0.
 		/// Fill defaults to black and stroke defaults to none.
 		/// </summary>
 		public static IbexPen? make(FSvgNode node, string attr_name, string attr_opacity_name)
@@ -36,11 +36,11 @@ namespace ibex4.svg.pens
 				opacity = node.getStrokeOpacity().getFloat();
 			}
 
-			// The stroke width applies to fill pens too, so a zero stroke width also suppresses
-			// the fill.
+			// The stroke width applies to fill pens too; a zero stroke width suppresses only
+			// the stroke.
 			float width = node.getStrokeWidth();
 
-			if (width == 0)
+			if (width == 0 && Svg.Stroke.Equals(attr_name))
 			{
 				return null;
 			}
