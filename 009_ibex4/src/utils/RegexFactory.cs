@@ -53,7 +53,7 @@ namespace ibex4.utils
         /// Color_HTML and Color_HashCode are used before they are declared. This is fine because
         /// const strings are resolved at compile time regardless of order.
         /// </summary>
-        public const string ColorRGB = Color_HTML + "|" + Color_HashCode + "|" + "rgb\\(*\\)";
+        public const string ColorRGB = Color_HTML + "|" + Color_HashCode + "|" + "rgb\\(.*\\)";
         public const string Color_HTML = "black|silver|gray|white|maroon|red|purple|fuchsia|green|lime|navy|olive|blue|teal|aqua|lightgray|lightgrey|pink|orange|magenta|cyan|transparent|yellow";
         public const string Color_HashCode = "#[0-9a-fA-F]+";
         public const string Color_RGB_Function = "rgb\\(.*\\)";
@@ -110,7 +110,7 @@ namespace ibex4.utils
          * two paired cases!
          */
         public const string PercentageInString = "-?\\d+(\\.\\d*)?|\\.\\d+%";
-        public const string SinglePercentage = "^-?\\d+(\\.\\d*)?|\\.\\d+%$";
+        public const string SinglePercentage = "^(?:-?\\d+(\\.\\d*)?|\\.\\d+)%$";
         public const string PercentagePercentage = PercentageInString + "\\s+" + PercentageInString;
         public const string SingleLength = "^-?\\d+(\\.\\d*)?|\\.\\d+$" +
             "|^-?\\d+(\\.\\d*)?|\\.\\d+pt$" +
@@ -131,7 +131,7 @@ namespace ibex4.utils
         public const string Left = "^left$";
         public const string Right = "^right$";
         public const string Center = "^center$";
-        public const string TopRightOrRightTop = "^top\\s+bottom$|^bottom\\s+top$";
+        public const string TopRightOrRightTop = "^top\\s+right$|^right\\s+top$";
         public const string LeftOrLeftCenterOrCenterLeft = Left + "|" + "left\\s+center|center\\s+left";
         public const string CenterOrCenterCenter = Center + "|" + "center\\s+center";
         public const string RightOrRightCenterOrCenterRight = Right + "|" + "right\\s+center|center\\s+right";
