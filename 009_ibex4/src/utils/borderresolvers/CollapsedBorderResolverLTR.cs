@@ -710,8 +710,8 @@ namespace ibex4.utils.borderresolvers
         }
 
         /// <summary>
-        /// Resolves the left edge. The table's left border applies on every row, while the body's
-        /// left border applies only at column 0.
+        /// Resolves the left edge. The table's left border and the body's left border apply only
+        /// at column 0.
         /// </summary>
         public void resolveLeft(FOTableCell cell, int row_num, int col_num, ObjectWithAttributes? row_borders, ObjectWithAttributes? cell_borders, int max_rows, bool rtl )
         {
@@ -722,7 +722,7 @@ namespace ibex4.utils.borderresolvers
                 addSideIfNotNone(new SideLTR(_body_borders, EBorderSide.Left, EBorderCollapsedFrom.Body));
             }
 
-            if ( _table_borders.padding_left == 0 )
+            if ( col_num == 0 && _table_borders.padding_left == 0 )
             {
                 addSideIfNotNone(new SideLTR(_table_borders, EBorderSide.Left, EBorderCollapsedFrom.Table));
             }
