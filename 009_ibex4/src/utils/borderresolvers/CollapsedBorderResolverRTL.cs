@@ -947,8 +947,8 @@ namespace ibex4.utils.borderresolvers {
                     addSideIfNotNone_LeftOrRight(new SideRTL(column, EBorderSide.Right, EBorderCollapsedFrom.Column));
                 }
 
-                // The next column's left border is also a candidate here.
-                column = (FOTableColumn)_columns.getObject(col_num + 1);
+                // The previous column's left border is also a candidate here.
+                column = (FOTableColumn)_columns.getObject(col_num - 1);
                 if (column != null) {
                     addSideIfNotNone_LeftOrRight(new SideRTL(column, EBorderSide.Left, EBorderCollapsedFrom.Column));
                 }
