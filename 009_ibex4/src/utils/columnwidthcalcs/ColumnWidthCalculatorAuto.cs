@@ -145,7 +145,7 @@ class ColumnWidthCalculatorAuto: IColumnWidthCalculator
         minimum_width = System.Math.Max(minimum_width, m_data[column_index].longest_word_mps);
         column_widths_array[column_index] = System.Math.Max(minimum_width, rc.Settings.AutoLayoutMinWidthPts * FOPropertyLength.FACTOR_FROM_PT_TO_MILLIPOINT);
 
-        // Only specified minimums are summed here; the real minimums are added again in the expand
+        // Only specified minimums are summed here; the real minimums replace them in the expand
         // pass below.
         sum_of_minimum_widths += m_data[column_index].minimum_width_specified;
         sum_of_all_words += m_data[column_index].all_words_mps;
@@ -192,6 +192,7 @@ class ColumnWidthCalculatorAuto: IColumnWidthCalculator
     if (!m_abort_auto_format_use_proportional && sum_of_minimum_widths < available_width_less_indents && !have_got_complete_information)
     {
       int distribution;
+      sum_of_minimum_widths = 0;
 
       # region //(4.59.2)
       // A column expands when its full text is wider than its current minimum. Both branches add
@@ -212,7 +213,7 @@ class ColumnWidthCalculatorAuto: IColumnWidthCalculator
       # endregion
 
       // local variable used below
-      int wasted_width = available_width_less_indents - sum_of_minimum_widths;
+      int wasted_width = System.Math.Max(0, available_width_less_indents - sum_of_minimum_widths);
 
       # region //(4.59.3)
       for (int i = 0; i < colCount; ++i)
