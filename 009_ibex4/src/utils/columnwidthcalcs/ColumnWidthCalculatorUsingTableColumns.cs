@@ -139,7 +139,7 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
 
     // check the unlikely scenario that there is no space left for the proportional columns
     int remaining_width = remainder - total_widths_mps;
-    // A negative remaining width produces negative widths for the proportional columns.
+    // A negative remaining width leaves no space for the proportional columns.
     if (remaining_width < 0)
     {
       if(proportionalWidths.Count > 0)
@@ -147,6 +147,7 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
         Logger.getLogger().warning("table element has fixed width table-column attributes equalling '" + total_widths_mps +
           "', available space is only '" + remainder + "' and proportional width columns have no available space");
       }
+      remaining_width = 0;
     }
 
     // assign widths to the proportional width columns
