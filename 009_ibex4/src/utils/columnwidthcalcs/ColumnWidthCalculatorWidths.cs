@@ -98,8 +98,8 @@ class ColumnWidthCalculatorWidths: IColumnWidthCalculator
             {
               if (op.GetHasPropertyNotInherited(101))
               {
-                if (op.get(101).getIsAuto(op) ||
-                    op.get(101).get(290).getIsAuto(op))
+                if (!(op.get(101).getIsAuto(op) ||
+                    op.get(101).get(290).getIsAuto(op)))
                 {
                   int w = ((InlineProgressionDimensionProperty)op.get(101)).get(290).getMps(op);
                   int col = op.getColspan();
