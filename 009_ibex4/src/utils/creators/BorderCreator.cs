@@ -17,6 +17,8 @@ namespace ibex4.utils.creators
 
     abstract class BorderCreator : DecorationCreator
     {
+        private FOColour _curve_color;
+
         protected abstract int getClipRegionExpansion();
         protected abstract void drawLeftBorderSolid(FRenderingContext rc, AreaStack stack, Corners corners, FOColour color);
         protected abstract void drawRightBorderSolid(FRenderingContext rc, Corners corners, FOColour color);
@@ -867,7 +869,9 @@ namespace ibex4.utils.creators
                 return CurrentPath;
             }
             CurrentPath.stroke();
-            return startNewPath(NewWidth);
+            FPointPath new_path = startNewPath(NewWidth);
+            new_path.SetStrokingColor(_rc, _curve_color);
+            return new_path;
         }
 
         ///
@@ -886,6 +890,7 @@ namespace ibex4.utils.creators
             //Top
             //top width
             FOColour path_color = top_color;
+            _curve_color = path_color;
             XY control1 = new XY();
             XY point2 = new XY();
             int curve_width = 0;
