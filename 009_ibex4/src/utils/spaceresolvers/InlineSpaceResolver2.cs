@@ -135,7 +135,7 @@ namespace ibex4.utils.spaceresolvers
                     {
                         if (prev != null)
                         {
-                            range.set(prev.inline_raw_space_start);
+                            range.set(prev.inline_raw_space_end);
                         }
 
                         return ss;
