@@ -229,11 +229,11 @@ namespace ibex4.xml
                 }
                 else
                 {
-                    if (CharHelper.IsWhiteSpace(ch) == false)
+                    if (CharHelper.IsWhiteSpace(ch) == false || ch == '\n')
                     {
                         output[output_pos--] = ch;
                         chars_used_in_output++;
-                        next_is_lf = false;
+                        next_is_lf = '\n' == ch;
                     }
                     else
                     {
@@ -263,13 +263,13 @@ namespace ibex4.xml
                 case EWhitespaceTreatment.preserve: return applyWhitespaceTreatment_preserve(input, inputLen, output);
                 case EWhitespaceTreatment.ignore_if_after_linefeed: return applyWhitespaceTreatment_ignore_if_after_linefeed(input, inputLen, output);
                 case EWhitespaceTreatment.ignore_if_before_linefeed: return applyWhitespaceTreatment_ignore_if_before_linefeed(input, inputLen, output);
-                // Surrounding and unknown values both use only the after-linefeed treatment.
+                // Surrounding and unknown values both use the after-linefeed and then the before-linefeed treatment.
                 case EWhitespaceTreatment.ignore_if_surrounding_linefeed:
                 default:
                     int s1size = ControlCodeUtils.applyWhitespaceTreatment_ignore_if_after_linefeed(input, inputLen, output);
                     if (s1size == 0)
                         return 0;
-                    return s1size;
+                    return ControlCodeUtils.applyWhitespaceTreatment_ignore_if_before_linefeed(output, s1size, output);
             }
         }
         public static int applyLinefeedTreatment_ignore(char[] input, int inputLen, char[] output)
