@@ -127,8 +127,8 @@ namespace ibex4.xml
             bool hide = false;
             if (tag != null && attrs != null)
             {
-                string v = attrs.get("visible");
-                // visible="collapse" drops the element and its content without the
+                string v = attrs.get("visibility");
+                // visibility="collapse" drops the element and its content without the
                 // unsupported-element warning.
                 if (v != null && v == "collapse")
                 {
