@@ -25,7 +25,7 @@ internal class FloatTag : TagForElementsWhichCanBeBlockOrInline
         // With no attributes at all the float is treated as "none", a plain block.
         if (attrs != null && !attrs.empty())
         {
-            floatValue = attrs.get("float");
+            floatValue = attrs.get("float") ?? "none";
         }
 
         // Cant have a float in a static content ...
