@@ -24,7 +24,7 @@ internal class IndexRangeEndTag :TagForElementsWhichCanBeBlockOrInline
         ObjectWithAttributes o = null;
         if (containing_block.getCanContainCharacterData())
         {
-            o = new FOIndexRangeBegin_InlineLevel(rc);
+            o = new FOIndexRangeEnd_InlineLevel(rc);
             o.SetProperties_ZOrder_Parent(attrs, context, true);
             ((ITextDestination)containing_block).push_back((FInlineLevelNode)o);
         }
