@@ -69,9 +69,15 @@ internal class InstreamForeignObjectTag : Tag
                                 string? uri = iform.getURIForNamespacePrefix(prefix);
                                 if (uri != null)
                                 {
-                                    // If attributes is null this line throws, so the fallback
-                                    // depends on the iterator returning a map.
-                                    attributes[key] = uri;
+                                    // Without an attribute map the declaration is written directly.
+                                    if (attributes == null)
+                                    {
+                                        result.Append(" ").Append(key).Append("=").Append("\"").Append(escapeAmpersands(uri)).Append("\"");
+                                    }
+                                    else
+                                    {
+                                        attributes[key] = uri;
+                                    }
                                 }
                             }
                         }
@@ -83,9 +89,8 @@ internal class InstreamForeignObjectTag : Tag
                         {
                             foreach (var entry in attributes)
                             {
-                                // Attribute values are written without escaping, so a value
-                                // holding a quote or ampersand yields invalid XML.
-                                result.Append(" ").Append(entry.Key).Append("=").Append("\"").Append(entry.Value).Append("\"");
+                                // Attribute values are escaped so quotes and ampersands stay valid XML.
+                                result.Append(" ").Append(entry.Key).Append("=").Append("\"").Append(escapeAmpersands(entry.Value)).Append("\"");
                             }
 
                             result.Append(">");
@@ -111,15 +116,12 @@ internal class InstreamForeignObjectTag : Tag
                     result.Append(itr.getName()).Append(">");
                     if ("svg".Equals(itr.getName()))
                     {
-                        // For one svg: count goes 0 to 1 at start and back to 0 at end, so
-                        // finishing happens on the next svg end tag, if any.
+                        // For one svg: count goes 0 to 1 at start and back to 0 at end, which
+                        // finishes the read.
+                        svgCount--;
                         if (svgCount == 0)
                         {
                             itr.setFinished(true);
-                        }
-                        else
-                        {
-                            svgCount--;
                         }
                     }
                     break;
@@ -206,6 +208,10 @@ internal class InstreamForeignObjectTag : Tag
             else if (c == '>')
             {
                 result.Append("&gt;");
+            }
+            else if (c == '"')
+            {
+                result.Append("&quot;");
             }
             else
             {
