@@ -154,10 +154,16 @@ public class AbaReporter
 		using var output = new FileStream(path, FileMode.Create,
 			FileAccess.Write);
 
-		await reportingService.GenerateReportAsync(
+		var ok = await reportingService.GenerateReportAsync(
 			AbaReporter.REPORTNAME_Aba
 			,
 			args, output);
+		if (!ok)
+		{
+			output.Dispose();
+			File.Delete(path);
+			return null;
+		}
 
 		return path;
 	}
