@@ -121,7 +121,7 @@ namespace Yummy.Reporter.Payroll
 
             var outputFilepath = FileTool.PrepareOutputFilePath(preferredFilename, outfolder);
 
-            FileStream pdf = new(outputFilepath, FileMode.Create, FileAccess.Write);
+            using FileStream pdf = new(outputFilepath, FileMode.Create, FileAccess.Write);
 
             await reportingService.GenerateReportAsync(REPORTNAME_Payslip, fields, pdf);
 
@@ -144,7 +144,7 @@ namespace Yummy.Reporter.Payroll
 
             var outputFilepath = FileTool.PrepareOutputFilePath(preferredFilename, outfolder);
 
-            FileStream pdf = new(outputFilepath, FileMode.Create, FileAccess.Write);
+            using FileStream pdf = new(outputFilepath, FileMode.Create, FileAccess.Write);
 
             await reportingService.GenerateReportAsync(REPORTNAME_Payslips, fields, pdf);
 
@@ -183,7 +183,7 @@ namespace Yummy.Reporter.Payroll
 
             var outputFilepath = FileTool.PrepareOutputFilePath(preferredFilename, outfolder);
 
-            FileStream pdf = new(outputFilepath, FileMode.Create, FileAccess.Write);
+            using FileStream pdf = new(outputFilepath, FileMode.Create, FileAccess.Write);
 
             await reportingService.GenerateReportAsync(REPORTNAME_PayslipSummary, fields, pdf);
 
@@ -429,7 +429,7 @@ namespace Yummy.Reporter.Payroll
 
             var outputFilepath = FileTool.PrepareOutputFilePath(preferredFilename, outfolder);
 
-            FileStream pdf = new(outputFilepath, FileMode.Create);
+            using FileStream pdf = new(outputFilepath, FileMode.Create);
 
             await reportingService.GenerateReportAsync(REPORTNAME_InHouseReport, fields, pdf);
 
