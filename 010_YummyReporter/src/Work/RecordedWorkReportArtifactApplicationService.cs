@@ -97,7 +97,7 @@ public sealed class RecordedWorkReportApplicationService : IRecordedWorkReportAp
 
         // The host labour queries are optional. Without one, these artifact IDs fall through to
         // the general recorded-work report.
-        if (request.ArtifactId == RecordedWorkReportArtifactId.HostLabourCost
+        if (request.ArtifactId == RecordedWorkReportArtifactId.HostLabourCosts
             && hostLabourCostQuery is not null)
         {
             var rows = await hostLabourCostQuery.GetAsync(request.Scope, cancellationToken);
