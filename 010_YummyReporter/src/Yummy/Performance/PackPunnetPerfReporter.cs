@@ -364,7 +364,7 @@ namespace Yummy.Performance
             //set header
             var headerRow = new List<string>();
             headerRow.AddRange(new[] {
-                "Date", "Time", "Station", "ID", "Name",   "Unit",  "Unit Detail", "Count", "Type", "Employer"
+                "Date", "Time", "Station", "ID", "Name",   "Unit",  "Unit Detail", "Count", "Measurement", "Type", "Employer"
             });
 
             dataRows.Add(headerRow);
