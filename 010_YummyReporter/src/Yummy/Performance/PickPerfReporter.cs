@@ -538,7 +538,8 @@ public class PickPerfReporter : IPerfReporter
 
             foreach (var u in allUnits)
             {
-                var paidUnits = perf.WorkUnits.Where(pu => pu.UnitName == u.UnitName && pu.PayableVariantName == u.PayableVariantName && pu.Rate == u.Rate);
+                var ps = perf.GetSession();
+                var paidUnits = perf.WorkUnits.Where(pu => ps.DivisionCode == u.DivisionCode && ps.LocationId == u.LocationId && ps.ActivityId == u.ActivityId && pu.UnitName == u.UnitName && pu.PayableVariantName == u.PayableVariantName && pu.Rate == u.Rate);
                 conts.Add(paidUnits.Sum(f => f.PayableQty));
                 conts.Add(paidUnits.Sum(f => f.Pay));
             }
