@@ -24,6 +24,7 @@ namespace Yummy.Agronomy
             this.id = id;
             this.year = year;
             this.fields = fields;
+            this.Fields = fields;
         }
 
         public int EventStream => (int)EventStreamEnum.ListEngine;
