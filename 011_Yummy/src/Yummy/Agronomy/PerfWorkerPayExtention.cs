@@ -66,12 +66,12 @@ namespace Yummy.Agronomy
                 decimal cost;
                 if (pp.AboveHourly)
                 {
-                    // Assumes a work unit matches the event's unit name; with no match this
-                    // dereferences null.
+                    // Looks up the work unit matching the event's unit name; with no match the
+                    // event's cost is zero.
                     var wu = p.WorkUnits.FirstOrDefault(u => u.UnitName == events[i].UnitName);
                     // PayBy picks the piece-rate basis: 0 or unknown is kilograms, 1 outer count,
                     // 2 inner count. For example 120 kg at a rate of 0.5 costs 60.
-                    var base_ = (wu.PayBy ?? 0) switch
+                    var base_ = (wu?.PayBy ?? 0) switch
                     {
                         0 => events[i].KgsPicked,
                         1 => events[i].OuterCount,
@@ -79,7 +79,7 @@ namespace Yummy.Agronomy
                         _ => events[i].KgsPicked
                     };
 
-                    cost = (base_ * wu.Rate) ?? 0;
+                    cost = (base_ * wu?.Rate) ?? 0;
                 }
                 else
                 {
