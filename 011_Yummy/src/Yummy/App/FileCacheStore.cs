@@ -111,9 +111,9 @@ public class FileCacheStore : ICacheStore
             return Task.CompletedTask;
         };
         CancellationTokenSource cts = new CancellationTokenSource();
-        // Reads the file back as protobuf whatever the serializer's method is, matching the
-        // item-by-item stream that SetManyAsync writes.
-        await Utils.ProcessFile<T>(getFileName(key), SerializationMethod.Protobuf, nextBatchCallback, cts.Token);
+        // Reads the file back with the serializer's method, matching the item-by-item stream
+        // that SetManyAsync writes.
+        await Utils.ProcessFile<T>(getFileName(key), sz.SerializationMethod, nextBatchCallback, cts.Token);
         return list;
     }
 
