@@ -167,8 +167,8 @@ public class MemoryAppConfig: IAppConfig
 
     public bool Set(String key, Object value)
     {
-        // A null value throws NullReferenceException.
-        data[key] = value.ToString();
+        // A null value is stored as null.
+        data[key] = value?.ToString();
         return true;
     }
 
