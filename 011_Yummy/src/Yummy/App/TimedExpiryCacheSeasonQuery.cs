@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using Yummy.Types;
 
 namespace Yummy.App;
@@ -13,6 +14,7 @@ public class TimedExpiryCacheSeasonQuery<T> : ICachedSeasonQuery<T>
     /// read.
     /// </summary>
     private DateTime? lastRefresh;
+    private readonly ConcurrentDictionary<string, DateTime> seasonRefresh = new ConcurrentDictionary<string, DateTime>();
     private TimeSpan expiry;
     private readonly ISeasonQuery<T> sourceQuery;
     private readonly ICacheStore cache;
@@ -31,7 +33,7 @@ public class TimedExpiryCacheSeasonQuery<T> : ICachedSeasonQuery<T>
         // The key joins the type name with the season text, so one store can hold several types
         // and seasons without clashes.
         string id = typeof(T).Name + season;
-        if (refresh == false && isItTimeToRefresh() == false)
+        if (refresh == false && isItTimeToRefresh() == false && isSeasonStale(id) == false)
         {
             // A null from the store, meaning a missing key, falls through to a fresh load.
             var old = await cache.GetAsync<List<T>>(id);
@@ -45,6 +47,7 @@ public class TimedExpiryCacheSeasonQuery<T> : ICachedSeasonQuery<T>
         await cache.SetAsync(id, sourceResults);
         // Set only after the store write succeeds, so a failed write forces a reload next time.
         lastRefresh = DateTime.Now;
+        seasonRefresh[id] = lastRefresh.Value;
         return sourceResults;
     }
 
@@ -61,5 +64,10 @@ public class TimedExpiryCacheSeasonQuery<T> : ICachedSeasonQuery<T>
         }
 
         return DateTime.Now > lastRefresh.Value.Add(expiry);
+    }
+
+    private bool isSeasonStale(string id)
+    {
+        return !seasonRefresh.TryGetValue(id, out DateTime stamp) || DateTime.Now > stamp.Add(expiry);
     }
 }
