@@ -271,10 +271,9 @@ public class OrgEmployeeDto
         // An Employee needs both ids; if either is missing this returns null rather than throwing.
         if ((WorkerId==null) || (EmployeeId==null)) return null;
 
-        // EmploymentBasis 1, 2 and 3 map to "C", "P" and "F". The switch has no default arm, so
-        // any other value, null included, throws SwitchExpressionException before the Employee is
-        // built.
-        string? etCode = this.EmploymentBasis switch { 1 => "C", 2 => "P", 3 => "F" };
+        // EmploymentBasis 1, 2 and 3 map to "C", "P" and "F". Any other value, null included,
+        // gives a null code.
+        string? etCode = this.EmploymentBasis switch { 1 => "C", 2 => "P", 3 => "F", _ => null };
         // ContractorId.Value throws when ContractorId is null. The TFN is formatted with "#",
         // which gives digits only with no decimals: 253333 becomes "253333", while null and zero
         // both become "". ClassificationLevel 2 becomes "Level 2", and null still yields "Level ".
