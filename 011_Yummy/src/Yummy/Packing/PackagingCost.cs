@@ -46,10 +46,10 @@ namespace Yummy.Packing
                 return applicableCosts.First().OuterCost;
 
             // Only reached when asOfDate is after the earliest entry, so at least one entry has an
-            // earlier date and Last() cannot throw. A cost dated exactly on asOfDate is skipped
-            // here, e.g. entries 1 Jan and 1 Mar with asOfDate 1 Mar give the 1 Jan cost.
+            // earlier date and Last() cannot throw. A cost dated exactly on asOfDate applies
+            // here, e.g. entries 1 Jan and 1 Mar with asOfDate 1 Mar give the 1 Mar cost.
             return applicableCosts
-                .Where(a => a.EffectiveDate < asOfDate)
+                .Where(a => a.EffectiveDate <= asOfDate)
                 .Last()
                 .OuterCost;
         }
@@ -72,10 +72,10 @@ namespace Yummy.Packing
             if (asOfDate <= applicableCosts.First().EffectiveDate)
                 return applicableCosts.First().InnerCost;
 
-            // Same lookup as the outer cost: only entries strictly before asOfDate count, and at
+            // Same lookup as the outer cost: only entries on or before asOfDate count, and at
             // least one exists here.
             return applicableCosts
-                .Where(a => a.EffectiveDate < asOfDate)
+                .Where(a => a.EffectiveDate <= asOfDate)
                 .Last()
                 .InnerCost;
         }
