@@ -136,11 +136,10 @@ public class Pallet(// json = PalletId, SQL => CENTRALPALLETNUMBER == CentralNum
 
     public void Apply(IEnvelope<SaleDeletedEvent> e)
     {
-        // Matches on guid only when the event carries one; otherwise on sale id. Two null sale ids
-        // also compare equal, and then both fields are set to null, which leaves an unallocated
-        // pallet as it was.
+        // Matches on guid only when the event carries one; otherwise on sale id. A null sale id
+        // in the event matches no pallet by id.
         if ((e.TBody.SaleGuid != null && e.TBody.SaleGuid == saleGuid)
-            || e.TBody.SaleId == saleId)
+            || (e.TBody.SaleId != null && e.TBody.SaleId == saleId))
         {
             saleGuid = null;
             saleId = null;
