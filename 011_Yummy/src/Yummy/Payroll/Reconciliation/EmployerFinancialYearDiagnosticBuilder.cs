@@ -36,7 +36,7 @@ public static class EmployerFinancialYearDiagnosticBuilder
             .ToDictionary(a => a.Key.Canonical, a => a, StringComparer.Ordinal);
 
         var comparisons = new List<EmployeeYtdComparison>();
-        // Every identity from either side gets exactly one comparison, in ordinal order so output
+        // Every identity from either side gets at most one comparison, in ordinal order so output
         // is stable across runs.
         foreach (var identity in payrollByIdentity.Keys.Union(stpByIdentity.Keys, StringComparer.Ordinal).OrderBy(a => a, StringComparer.Ordinal))
         {
@@ -45,8 +45,13 @@ public static class EmployerFinancialYearDiagnosticBuilder
             var hasUniquePayroll = payrollByIdentity.TryGetValue(identity, out var payrollRows) && payrollRows.Length == 1;
             PayrollEmployeeYtdPosition? payrollPosition = hasUniquePayroll ? payrollRows![0] : null;
             stpByIdentity.TryGetValue(identity, out var stpPosition);
-            // The union guarantees at least one side exists here, unless payroll had only
-            // duplicates and STP has no match.
+            // When payroll had only duplicates and STP has no match, the duplicate warning
+            // already covers the identity and no comparison is produced.
+            if (payrollPosition is null && stpPosition is null)
+            {
+                continue;
+            }
+
             var key = payrollPosition?.Key ?? stpPosition!.Key;
 
             string status;
