@@ -104,7 +104,7 @@ namespace Yummy.Payroll.Stp
             // parts makes the total negative.
             amo -= SalarySacrifice.Sum(x => x.Amount);
             amo += LumpSumPayments.Sum(x => x.Amount);
-            amo += TerminationPayments.Sum(x => x.PayeeTotalETPPAYGWAmount);
+            amo += TerminationPayments.Sum(x => x.PayeeTerminationTaxableComponent + x.PayeeTerminationPaymentTaxFreeComponent);
             return amo;
         }
     }
