@@ -317,6 +317,8 @@ public class StpHistory
         // present and would otherwise skip parsing the new payload.
         this.stpEvent = null;
         this.stpEvent = GetSTPEvent();
+        employerPeriodW1 = this.stpEvent?.EmployerPeriodW1 ?? decimal.Zero;
+        employerPeriodW2 = this.stpEvent?.EmployerPeriodW2 ?? decimal.Zero;
         EventDate = msg.RegenDate.DateTime;
 
     }
@@ -330,6 +332,8 @@ public class StpHistory
         PayloadSha256 = ComputePayloadSha256(payload);
         this.stpEvent = null;
         this.stpEvent = GetSTPEvent();
+        employerPeriodW1 = this.stpEvent?.EmployerPeriodW1 ?? decimal.Zero;
+        employerPeriodW2 = this.stpEvent?.EmployerPeriodW2 ?? decimal.Zero;
         EventDate = msg.RegenDate.DateTime;
         IsReplacement = true;
 
