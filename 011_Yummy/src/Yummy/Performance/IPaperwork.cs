@@ -112,10 +112,10 @@ public class WorkSessionVars(
     {
         if (other is null) return false;
 
-        // When both sides have a SessionId, only the ids are compared and every other field is
-        // ignored; if either id is null, all six descriptive fields must match instead.
-        if (SessionId.HasValue && other.SessionId.HasValue)
-            return SessionId.Value == other.SessionId.Value;
+        // When either side has a SessionId, only the ids are compared and every other field is
+        // ignored; if both ids are null, all six descriptive fields must match instead.
+        if (SessionId.HasValue || other.SessionId.HasValue)
+            return SessionId == other.SessionId;
 
         return string.Equals(SessionTitle, other.SessionTitle, StringComparison.Ordinal) &&
                WorkDate == other.WorkDate &&
@@ -127,9 +127,8 @@ public class WorkSessionVars(
 
     public override int GetHashCode()
     {
-        // Mirrors Equals: a stored session hashes by id alone. A session with an id and an equal
-        // one without could compare equal yet hash differently, so sets and dictionaries may miss
-        // the match.
+        // Mirrors Equals: a stored session hashes by id alone. A session with an id never equals
+        // one without, so equal sessions always hash alike.
         if (SessionId.HasValue)
             return SessionId.Value.GetHashCode();
 
