@@ -54,7 +54,7 @@ public class WorkSessionVM : IFullSessionStats {
 
     public int WorkerCount => contractorStats.Sum(a => a.WorkerCount);
 
-    public DateTimeOffset? DeclaredStartTime => contractorStats.Max(a => a.DeclaredStartTime);
+    public DateTimeOffset? DeclaredStartTime => contractorStats.Min(a => a.DeclaredStartTime);
 
     /// <summary>
     /// Units are built once and cached. Later changes to the contractor sessions, including through
