@@ -264,14 +264,12 @@ public class PickSession : ISessionStats
     }
 
     /// <summary>
-    /// Groups sessions by day, session and place, but every group gets the same unit stats merged
-    /// across all input sessions, not only its own. Contractor is cleared because the groups can
+    /// Groups sessions by day, session and place, and every group gets the unit stats merged
+    /// across its own sessions only. Contractor is cleared because the groups can
     /// mix contractors. Lunch hours are not carried over.
     /// </summary>
     public static IEnumerable<PickSession> GetDailySessions(IEnumerable<PickSession> sessionStats)
     {
-        var units = sessionStats.SelectMany(a => a.UnitStats).ToArray();
-        var unitStats = PickSessionStatsUnit.GroupByUnitDetail(units).ToArray();
         return sessionStats
             .GroupBy(ss =>
                 new
@@ -295,7 +293,7 @@ public class PickSession : ISessionStats
                 g.First().ActivityName,
                 null,
                 null,
-                unitStats,
+                PickSessionStatsUnit.GroupByUnitDetail(g.SelectMany(a => a.UnitStats).ToArray()).ToArray(),
                 g.Sum(a => a.WorkerCount),
                 g.Min(a => a.StartTime),
                 g.Max(a => a.FinishTime),
