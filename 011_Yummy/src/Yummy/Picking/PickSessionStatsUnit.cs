@@ -93,16 +93,17 @@ public class PickSessionStatsUnit : ISessionStatsUnit
     /// </summary>
     public void TogglePayBy(int rounding)
     {
-        // The id is advanced by one rather than taken from the next array element. It wraps to 0
+        // The id is taken from the next array element. It wraps to the first element's id
         // only when the current PayBy sits on the last element of PayVariants.
         int n = PayBy;
-        if (Array.FindIndex(PayVariants, a => a.PayById == PayBy) >= (PayVariants.Length - 1))
+        int i = Array.FindIndex(PayVariants, a => a.PayById == PayBy);
+        if (i >= (PayVariants.Length - 1))
         {
-            n = 0;
+            n = PayVariants.Length > 0 ? PayVariants[0].PayById : 0;
         }
         else
         {
-            n++;
+            n = PayVariants[i + 1].PayById;
         }
         SetPayBy(n, rounding);
     }
@@ -151,9 +152,10 @@ public class PickSessionStatsUnit : ISessionStatsUnit
                 var isRubbish = g.All(a => a.IsRubbish);
                 var payBy = g.First().PayBy;
                 // This is a weighted average rate: 10 at 2.00 plus 30 at 1.00 gives 50 / 40 =
-                // 1.25. It is null if the total payable quantity is zero or any unit has no rate.
-                // Each unit's cost uses its own PayBy.
-                var rate = g.Sum(a => a.PayableQty) == 0 || !g.All(a => a.Rate.HasValue) ? (decimal?)null : g.Sum(a => a.Cost) / g.Sum(a => a.PayableQty);
+                // 1.25. It is null if the merged unit's payable quantity is zero or any unit has
+                // no rate. Each unit's cost uses its own PayBy.
+                var payQty = variants.FirstOrDefault(v => v.PayById == payBy)?.Quantity ?? 0;
+                var rate = payQty == 0 || !g.All(a => a.Rate.HasValue) ? (decimal?)null : g.Sum(a => a.Cost) / payQty;
                 var rubbish = g.Sum(a => a.RubbishKgs);
 
                 return new PickSessionStatsUnit(id, name, detail, variants, outerContainer, innerContainer, isRubbish, payBy, rate, rubbish);
@@ -175,7 +177,8 @@ public class PickSessionStatsUnit : ISessionStatsUnit
                 var payBy = g.First().PayBy;
                 // This is the same weighted average as in GroupByUnit, taken per name and detail
                 // pair.
-                var rate = g.Sum(a => a.PayableQty) == 0 || !g.All(a => a.Rate.HasValue) ? (decimal?)null : g.Sum(a => a.Cost) / g.Sum(a => a.PayableQty);
+                var payQty = variants.FirstOrDefault(v => v.PayById == payBy)?.Quantity ?? 0;
+                var rate = payQty == 0 || !g.All(a => a.Rate.HasValue) ? (decimal?)null : g.Sum(a => a.Cost) / payQty;
                 var rubbish = g.Sum(a => a.RubbishKgs);
 
                 return new PickSessionStatsUnit(id, name, detail, variants, outerContainer, innerContainer, isRubbish, payBy, rate, rubbish);
