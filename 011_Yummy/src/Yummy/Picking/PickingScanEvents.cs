@@ -183,8 +183,8 @@ public class ScannedPickBox
             double outstandingFactor = outstanding / allContainerWeights;
             foreach (var t in trays)
             {
-                // Lookup runs without a division code; an unknown tray gets a net of 0.
-                var tDef = TrayDefinition.FromTrayNumber(t.TrayNumber, trayDefs, null);
+                // Lookup uses the division code; an unknown tray gets a net of 0.
+                var tDef = TrayDefinition.FromTrayNumber(t.TrayNumber, trayDefs, divisionCode);
                 t.SetNet((float)((float)(tDef?.FruitWeight ?? 0m) * t.GetFillFactor() * outstandingFactor));
             }
         }
