@@ -196,12 +196,11 @@ namespace Yummy.Picking
             IEnumerable<Division> divisions,
             bool includeDivision = false)
         {
-            // The fallback only runs when divisionCode is null, and then it repeats the first
-            // query. So a definition shared across divisions with DivisionCode null is not found
-            // for a specific division.
+            // An exact division match is preferred, and a definition shared across divisions
+            // (DivisionCode null) is the fallback.
             var def = definitions.FirstOrDefault(d => d.RangeStart <= container && d.RangeEnd >= container && d.DivisionCode == divisionCode)
                 ??
-                    definitions.FirstOrDefault(d => d.RangeStart <= container && d.RangeEnd >= container && divisionCode == null);
+                    definitions.FirstOrDefault(d => d.RangeStart <= container && d.RangeEnd >= container && d.DivisionCode == null);
 
             if (def == null)
             {
