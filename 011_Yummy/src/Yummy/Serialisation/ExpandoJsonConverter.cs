@@ -26,8 +26,10 @@ namespace Yummy.Serialisation
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
 
-            // A JSON null gives a null dictionary, and the loop below then throws.
+            // A JSON null gives a null dictionary, which reads back as null.
             var values = serializer.Deserialize<Dictionary<string, object>>(reader);
+            if (values == null)
+                return null;
             dynamic result = new ExpandoObject();
 
             foreach (var kvp in values)
