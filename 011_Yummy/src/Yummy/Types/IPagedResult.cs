@@ -10,9 +10,9 @@ namespace Yummy.Types
             PageIndex = pageIndex;
             PageSize = pageSize;
             TotalCount = totalCount;
-            // Integer division plus one. Example: 25 items at 10 per page gives 3, and 0 items
+            // Integer division rounded up, at least one. Example: 25 items at 10 per page gives 3, and 0 items
             // gives 1. A page size of 0 throws DivideByZeroException.
-            TotalPages = totalCount / pageSize + 1;
+            TotalPages = Math.Max(1, totalCount / pageSize + (totalCount % pageSize == 0 ? 0 : 1));
             PrevPage = prevPage;
             NextPage = nextPage;
             Result = result;
