@@ -69,11 +69,10 @@ public class YummyFinYear : IDateRange
             return false;
         }
 
-        // A year of 2100 or later throws instead of returning false. TryParse can therefore still
-        // throw.
+        // A year of 2100 or later is rejected by returning false.
         if (y >= 2100)
         {
-            throw new ArgumentOutOfRangeException("is this really the 22nd century?");
+            return false;
         }
 
         year = new YummyFinYear(y);
