@@ -68,7 +68,7 @@ namespace Yummy.Types
                 return false;
 
             if (parsedYear >= 2100)
-                throw new ArgumentOutOfRangeException("is this really the 22nd century?");
+                return false;
 
             // Set the valid year and return true
             year = new YummyYear(parsedYear);
