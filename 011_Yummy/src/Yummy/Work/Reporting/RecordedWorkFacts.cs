@@ -63,8 +63,9 @@ public static class RecordedWorkFactProjector
             }
 
             // The most specific rate wins: rows must match session, source and unit name, may be
-            // scoped to one unit key and one employee, and employee-scoped rows sort ahead of
-            // general ones. Among rows of equal specificity the first in input order is taken.
+            // scoped to one unit key and one employee; employee-scoped rows sort ahead of general
+            // ones, then unit-key-scoped rows ahead of unscoped ones. Among rows of equal
+            // specificity the first in input order is taken.
             var rate = rateRows
                 .Where(rate => rate.SessionId == unit.SessionId
                     && rate.Source == unit.Source
@@ -73,6 +74,7 @@ public static class RecordedWorkFactProjector
                         || rate.SourceUnitKey == unit.SourceUnitKey)
                     && (!rate.EmployeeId.HasValue || rate.EmployeeId == unit.EmployeeId))
                 .OrderByDescending(rate => rate.EmployeeId.HasValue)
+                .ThenByDescending(rate => !string.IsNullOrWhiteSpace(rate.SourceUnitKey))
                 .FirstOrDefault();
             // A rate counts only when it is flagged positive and its value is above zero; a zero
             // or negative rate is treated as missing even if the row matched.
