@@ -34,7 +34,7 @@ public class WorkerTagsAssignedEvent : IYummyEvent, IDontClogTheLog
         Thing = thing;
         LocationId = locationId;
         TimeAssigned = timeAssigned;
-        EventStream = 30;
+        EventStream = eventStream;
     }
 
     public Guid Id { get; private set; }
