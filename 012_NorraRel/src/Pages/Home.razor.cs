@@ -27,6 +27,7 @@ public class Home : ComponentBase, IDisposable
         Array.Empty<WorkspaceHomeSessionItem>(),
         null);
     private bool isHomeLoading;
+    private int homeRefreshVersion;
 
     [Inject]
     private NorraRelContextAccessor ContextAccessor { get; set; } = default!;
@@ -301,12 +302,26 @@ public class Home : ComponentBase, IDisposable
 
     /// <summary>
     /// async void so it can match the Changed event signature; an exception thrown by the refresh
-    /// is not observed by any caller. The render is queued through InvokeAsync because the event
-    /// may be raised off the renderer's synchronization context.
+    /// is caught here and leaves an empty snapshot with the loading flag cleared. The render is
+    /// queued through InvokeAsync because the event may be raised off the renderer's
+    /// synchronization context.
     /// </summary>
     private async void HandleChanged()
     {
-        await RefreshHomeAsync();
+        try
+        {
+            await RefreshHomeAsync();
+        }
+        catch (Exception)
+        {
+            homeSnapshot = new WorkspaceHomeSnapshot(
+                DateOnly.FromDateTime(DateTime.Today),
+                0,
+                null,
+                Array.Empty<WorkspaceHomeSessionItem>(),
+                null);
+            isHomeLoading = false;
+        }
         _ = InvokeAsync(StateHasChanged);
     }
 
@@ -316,6 +331,7 @@ public class Home : ComponentBase, IDisposable
         // the snapshot is reset to an empty one for today and any loading flag is cleared. This
         // keeps stale sessions from a previous organisation from showing after sign-out or
         // deselection.
+        var version = Interlocked.Increment(ref homeRefreshVersion);
         if (!WorkspaceSession.IsSignedIn || OrganisationSelection.Current is null)
         {
             homeSnapshot = new WorkspaceHomeSnapshot(
@@ -333,9 +349,25 @@ public class Home : ComponentBase, IDisposable
         // would stay on screen until the query returns.
         await InvokeAsync(StateHasChanged);
         // The query is organisation-scoped and is passed no cancellation, so a refresh started for
-        // one organisation runs to completion even if the selection changes meanwhile; whichever
-        // call finishes last sets the snapshot.
-        homeSnapshot = await WorkspaceHomeQuery.GetTodayAsync(OrganisationSelection.Current, default);
+        // one organisation runs to completion even if the selection changes meanwhile; only the
+        // most recently started call sets the snapshot.
+        WorkspaceHomeSnapshot snapshot;
+        try
+        {
+            snapshot = await WorkspaceHomeQuery.GetTodayAsync(OrganisationSelection.Current, default);
+        }
+        catch (Exception) when (version != Volatile.Read(ref homeRefreshVersion))
+        {
+            // A newer refresh has started, so this failure must not clear its snapshot.
+            return;
+        }
+
+        if (version != Volatile.Read(ref homeRefreshVersion))
+        {
+            return;
+        }
+
+        homeSnapshot = snapshot;
         isHomeLoading = false;
     }
 
