@@ -154,12 +154,20 @@ public class Organisations : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// async void because it is an event handler; an exception from the query here is not observed
-    /// by any caller.
+    /// async void because it is an event handler; an exception from the query is caught here and
+    /// clears the loading flag.
     /// </summary>
     private async void HandleChanged()
     {
-        await RefreshIfNeededAsync();
+        try
+        {
+            await RefreshIfNeededAsync();
+        }
+        catch (Exception)
+        {
+            isLoading = false;
+        }
+
         await InvokeAsync(StateHasChanged);
     }
 
