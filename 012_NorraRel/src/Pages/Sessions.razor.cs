@@ -18,6 +18,7 @@ public partial class Sessions : IDisposable
 
     private IReadOnlyList<ActiveSessionSummary> sessions = Array.Empty<ActiveSessionSummary>();
     private bool isLoading;
+    private int refreshVersion;
 
     /// <summary>
     /// Subscribing before the first load means a sign-in or organisation change that arrives during
@@ -48,12 +49,27 @@ public partial class Sessions : IDisposable
     /// </summary>
     private async void HandleChanged()
     {
-        await RefreshAsync();
-        await InvokeAsync(StateHasChanged);
+        try
+        {
+            await RefreshAsync();
+        }
+        catch (Exception)
+        {
+            isLoading = false;
+        }
+
+        try
+        {
+            await InvokeAsync(StateHasChanged);
+        }
+        catch (Exception)
+        {
+        }
     }
 
     private async Task RefreshAsync()
     {
+        var version = Interlocked.Increment(ref refreshVersion);
         // When signed out, the list is cleared without calling the query, so the counts fall back
         // to zero.
         if (!WorkspaceSession.IsSignedIn)
@@ -66,8 +82,13 @@ public partial class Sessions : IDisposable
         isLoading = true;
         // Rendering here shows the loading card before the query is awaited.
         await InvokeAsync(StateHasChanged);
-        sessions = await ActiveSessionsQuery.GetActiveSessionsAsync(OrganisationSelection.Current);
+        var result = await ActiveSessionsQuery.GetActiveSessionsAsync(OrganisationSelection.Current);
+        if (version != Volatile.Read(ref refreshVersion))
+        {
+            return;
+        }
 
+        sessions = result;
         isLoading = false;
     }
 
