@@ -131,7 +131,12 @@ public sealed class WorkspaceSessionStartupFlow : IWorkspaceStartupFlow, IDispos
     {
         // SignOutAsync takes and releases the gate itself, so the message and state below are set
         // outside it.
-        await SignOutAsync();
+        var signOutResult = await SignOutAsync();
+        if (!signOutResult.Success)
+        {
+            return signOutResult;
+        }
+
         stateMessageOverride = "Sign in with a different user.";
         SetState(WorkspaceStartupState.SignInRequired);
         return Result.Succeed("ok");
