@@ -35,6 +35,18 @@ public class YummyDateTests
         Assert.Equal("2023/2024", season.ToString());
         Assert.Throws<ArgumentOutOfRangeException>(() => YummySeason.FromDate(DateTime.Today, 13));
     }
+
+    [Fact]
+    public void TypedYearOfTheNextCenturyIsRejectedNotThrown()
+    {
+        // As the payment summary screen parses the year a user types.
+        Assert.True(YummyYear.TryParse("24", out var year));
+        Assert.Equal("2024", year.ToString());
+        Assert.False(YummyYear.TryParse("2100", out year));
+        Assert.Null(year);
+        Assert.False(YummyFinYear.TryParse("2100", out var finYear));
+        Assert.Null(finYear);
+    }
 }
 
 public class YummyMessagingTests
