@@ -301,7 +301,7 @@ public class PickSession : ISessionStats
                 g.First().PayCalculator,
                 g.First().Table,
                 g.Max(a => a.DeclaredFinishTime),
-                g.Max(a => a.DeclaredStartTime)
+                g.Min(a => a.DeclaredStartTime)
             ));
     }
 
