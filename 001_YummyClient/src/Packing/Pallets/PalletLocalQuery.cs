@@ -112,7 +112,7 @@ public class PalletLocalQuery : SeriousLocalQuery<Pallet, Guid>, IPalletQuery,
     public Task ConsumeAsync(IEnvelope<PalletRemovedFromSaleEvent> message) => change(message.TBody.PalletGuid, a => a.Apply(message));
 
     public Task ConsumeAsync(IEnvelope<SaleDeletedEvent> message)
-        => changeSale(a => (message.TBody.SaleGuid != null && a.SaleGuid == message.TBody.SaleGuid) || a.SaleId == message.TBody.SaleId, a => a.Apply(message));
+        => changeSale(a => (message.TBody.SaleGuid != null && a.SaleGuid == message.TBody.SaleGuid) || (message.TBody.SaleId != null && a.SaleId == message.TBody.SaleId), a => a.Apply(message));
 
     public Task ConsumeAsync(IEnvelope<SaleShippedEvent> message)
         => changeSale(a => a.SaleGuid == message.TBody.SaleGuid, a => a.Apply(message));
