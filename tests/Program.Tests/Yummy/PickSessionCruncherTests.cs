@@ -46,4 +46,26 @@ public class PickSessionCruncherTests
         var scores = stats.SessionPerfStats.PickerScores;
         Assert.Equal((0.666667m, 1.333333m), (Math.Round(scores[0], 6), Math.Round(scores[1], 6)));
     }
+
+    static PickSession ContractorSession(int contractorId, PickSessionStatsUnit unit, DateTimeOffset? declaredStart = null) =>
+        new(5, "Block 3 strawberries", Day, "S", "Strawberries", 1, "Home farm", 2, "Picking", contractorId, $"Crew {contractorId}",
+            [unit], 3, new DateTimeOffset(Day.AddHours(8)), new DateTimeOffset(Day.AddHours(16)), false, "award", WorkSourceTable.Aggregate,
+            declaredStartTime: declaredStart);
+
+    static PickSessionStatsUnit Strawberry(decimal kgs, decimal trays, int payBy, decimal rate) =>
+        new(1, "Strawberry", "", [new PayVariantQuantity(0, "kg", kgs), new PayVariantQuantity(1, "Tray", trays)], "Tray", "Punnet", false, payBy, rate, 0);
+
+    [Fact]
+    public void DailySessionOfTwoCrewsStartsAtTheEarliestDeclaredStart()
+    {
+        var crews = new[]
+        {
+            ContractorSession(7, Strawberry(100m, 10m, 0, 0.5m), new DateTimeOffset(Day.AddHours(6.5))),
+            ContractorSession(8, Strawberry(60m, 20m, 0, 0.5m), new DateTimeOffset(Day.AddHours(7))),
+        };
+
+        // The session the performance page shows, and the daily pick session its header reads.
+        Assert.Equal(Day.AddHours(6.5), Assert.Single(WorkSessionVM.GetDailySessions(crews)).StartTime.DateTime);
+        Assert.Equal(Day.AddHours(6.5), Assert.Single(PickSession.GetDailySessions(crews)).DeclaredStartTime!.Value.DateTime);
+    }
 }
