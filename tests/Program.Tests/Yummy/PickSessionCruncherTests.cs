@@ -68,4 +68,16 @@ public class PickSessionCruncherTests
         Assert.Equal(Day.AddHours(6.5), Assert.Single(WorkSessionVM.GetDailySessions(crews)).StartTime.DateTime);
         Assert.Equal(Day.AddHours(6.5), Assert.Single(PickSession.GetDailySessions(crews)).DeclaredStartTime!.Value.DateTime);
     }
+
+    [Fact]
+    public void DailySessionOfCrewsPaidOnDifferentVariantsKeepsTheirCost()
+    {
+        // One crew is paid 0.50 a kilo (100 kg, 50.00), the other 3.00 a tray (20 trays, 60.00).
+        var crews = new[] { ContractorSession(7, Strawberry(100m, 10m, 0, 0.5m)), ContractorSession(8, Strawberry(60m, 20m, 1, 3m)) };
+
+        var daily = Assert.Single(PickSession.GetDailySessions(crews));
+
+        Assert.Equal(110m, Math.Round(daily.Cost!.Value, 2));
+        Assert.Equal(110m, Math.Round(Assert.Single(daily.GetUnits()).Cost, 2));
+    }
 }
