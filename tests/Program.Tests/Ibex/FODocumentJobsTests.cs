@@ -111,6 +111,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DoesTextFitCountsAnEmptyLineAgainstTheHeight()
+        {
+            // room for two 14.4pt lines, unwrapped: the empty middle line still takes a line
+            FitTestParams box = new FitTestParams { fontFamily = "helvetica", width = "10cm", height = "1.1cm", wordWrap = false };
+            FitTestDiagnostics diagnostics = new FitTestDiagnostics();
+
+            Assert.False(new FODocument().DoesTextFit(box, "Apples\n\nPears", diagnostics));
+            Assert.Equal(3, diagnostics.lineCount);
+            Assert.Equal(2, diagnostics.numberOfLinesWhichFitVertically);
+            Assert.Equal(diagnostics.lineHeight[0], diagnostics.lineHeight[1]);
+        }
+
+        [Fact]
         public void MachineTrueTypeFontIsLoadedAndEmbedded()
         {
             byte[] bytes = Render(Document("<fo:block font-family='DejaVu Sans'>Plums</fo:block>"));
