@@ -202,5 +202,18 @@ namespace Program.Tests
                 Assert.Contains("Payroll", pdf.GetPage(1).Text);
             }
         }
+
+        [Fact]
+        public void UserPasswordAloneSecuresThePdf()
+        {
+            foreach (string security in new[] { "user-password='plum'", "bits='128' user-password='plum'" })
+            {
+                byte[] bytes = Render(Document("<fo:block>Payroll</fo:block>", "<ibex:security " + security + "/>"));
+
+                Assert.Throws<PdfDocumentEncryptedException>(() => PdfDocument.Open(bytes).GetPage(1));
+                using PdfDocument pdf = PdfDocument.Open(bytes, new ParsingOptions { Password = "plum" });
+                Assert.Contains("Payroll", pdf.GetPage(1).Text);
+            }
+        }
     }
 }
