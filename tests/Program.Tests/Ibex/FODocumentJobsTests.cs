@@ -215,5 +215,21 @@ namespace Program.Tests
                 Assert.Contains("Payroll", pdf.GetPage(1).Text);
             }
         }
+
+        [Fact]
+        public void FolioPrefixInAPageSequenceInsideAWrapperIsAccepted()
+        {
+            string fo = "<?xml version='1.0' encoding='UTF-8'?>" +
+                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'>" +
+                "<fo:layout-master-set><fo:simple-page-master master-name='p'><fo:region-body/></fo:simple-page-master></fo:layout-master-set>" +
+                "<fo:page-sequence-wrapper><fo:page-sequence master-reference='p'>" +
+                "<fo:folio-prefix>A-</fo:folio-prefix><fo:folio-suffix>-1</fo:folio-suffix>" +
+                "<fo:flow flow-name='xsl-region-body'><fo:block>Orchard</fo:block></fo:flow></fo:page-sequence></fo:page-sequence-wrapper></fo:root>";
+
+            using PdfDocument pdf = PdfDocument.Open(Render(fo));
+
+            Assert.Equal(1, pdf.NumberOfPages);
+            Assert.Contains("Orchard", pdf.GetPage(1).Text);
+        }
     }
 }
