@@ -79,8 +79,8 @@ public class StpReporter
 		preferredFilename = $"STP Payload {preferredFilename} {periodend:yyMMdd}.csv";
 
 		var outfile = FileTool.PrepareOutputFilePath(preferredFilename, outfolder: this.outfolder);
-        // An existing file with the same name is overwritten, and the result of generation is
-        // ignored.
+        // An existing file with the same name is overwritten; when generation fails the file is
+        // removed and null is returned.
         using (var output = new FileStream(outfile, FileMode.Create, FileAccess.Write))
         {
 			var ok = await this.reportingService.GenerateReportAsync(
@@ -89,6 +89,12 @@ public class StpReporter
 				output, null,
 				producePdfA: true
 				);
+			if (!ok)
+			{
+				output.Dispose();
+				File.Delete(outfile);
+				return null;
+			}
 		}
 
 		return outfile;
