@@ -82,6 +82,12 @@ public class SuperReporter
 				output, null,
 				producePdfA: true
 				);
+			if (!ok)
+			{
+				output.Dispose();
+				File.Delete(outpath);
+				return null;
+			}
 		}
 
 		return outpath;
