@@ -91,13 +91,19 @@ public class PayStatsReporter
 		var outpath = FileTool.PrepareOutputFilePath(preferredFilename, this.outfolder);
         using (var output = new FileStream(outpath, FileMode.Create, FileAccess.Write))
         {
-			// The success flag is not checked, so the path is returned even when generation fails.
+			// When generation fails the file is removed and null is returned in place of the path.
 			var ok = await this.reportingService.GenerateReportAsync(
 				PayStatsReporter.REPORTNAME_EmployeePayStats,
 				data,
 				output, null,
 				producePdfA: true
 				);
+			if (!ok)
+			{
+				output.Dispose();
+				File.Delete(outpath);
+				return null;
+			}
 		}
 
 		return outpath;
