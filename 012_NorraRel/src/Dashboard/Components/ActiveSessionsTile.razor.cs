@@ -22,6 +22,7 @@ public class ActiveSessionsTile : ComponentBase, IDisposable
 
     private IReadOnlyList<ActiveSessionSummary> sessions = Array.Empty<ActiveSessionSummary>();
     private bool isLoading;
+    private int refreshVersion;
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
@@ -94,12 +95,20 @@ public class ActiveSessionsTile : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// async void is the only shape that fits the event; an exception thrown here is not observed
-    /// by any caller.
+    /// async void is the only shape that fits the event; an exception from the refresh is caught
+    /// here and clears the loading text.
     /// </summary>
     private async void HandleChanged()
     {
-        await RefreshAsync();
+        try
+        {
+            await RefreshAsync();
+        }
+        catch (Exception)
+        {
+            isLoading = false;
+        }
+
         await InvokeAsync(StateHasChanged);
     }
 
@@ -108,6 +117,7 @@ public class ActiveSessionsTile : ComponentBase, IDisposable
     /// </summary>
     private async Task RefreshAsync()
     {
+        var version = Interlocked.Increment(ref refreshVersion);
         if (!WorkspaceSession.IsSignedIn)
         {
             sessions = Array.Empty<ActiveSessionSummary>();
@@ -121,8 +131,13 @@ public class ActiveSessionsTile : ComponentBase, IDisposable
         await InvokeAsync(StateHasChanged);
 
         // A null Current is passed through to the query as is; overlapping refreshes can finish
-        // out of order, and the last one to finish wins.
+        // out of order, and only the most recently started one sets the list.
         var loadedSessions = await ActiveSessionsQuery.GetActiveSessionsAsync(OrganisationSelection.Current);
+        if (version != Volatile.Read(ref refreshVersion))
+        {
+            return;
+        }
+
         sessions = loadedSessions;
         isLoading = false;
     }
