@@ -2,6 +2,7 @@ using System.Text.Json;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using NorraRel.Dashboard.Contracts;
 using NorraRel.Pages;
 using NorraRel.Services;
 using NorraRel.Startup;
@@ -29,6 +30,61 @@ public class WorkspaceShellTests
         Assert.Equal(5, home.FindAll(".tile-zone-item").Count);
         Assert.Single(home.FindAll(".tile-zone-wide"));
         Assert.Contains("Farm One", home.Find(".tile-zone-item").TextContent);
+    }
+
+    /// <summary>
+    /// Holds each organisation's answer until the test releases it, so two refreshes can finish
+    /// out of order.
+    /// </summary>
+    private sealed class HeldQuery : IWorkspaceHomeQuery, IActiveSessionsQuery
+    {
+        private readonly Dictionary<string, TaskCompletionSource<string>> pending = [];
+
+        private TaskCompletionSource<string> For(OrgSumm? organisation)
+        {
+            var code = organisation?.Code ?? "";
+            if (!pending.TryGetValue(code, out var source)) pending[code] = source = new();
+            return source;
+        }
+
+        public void Release(OrgSumm organisation, string activity) => For(organisation).SetResult(activity);
+
+        public async Task<WorkspaceHomeSnapshot> GetTodayAsync(OrgSumm? organisation, CancellationToken cancellationToken = default)
+        {
+            var activity = await For(organisation).Task;
+            var session = new WorkspaceHomeSessionItem(1, null, activity, activity, "D", "Division", 1, "Site", 3,
+                DateTimeOffset.Now, null, true, "award", []);
+            return new WorkspaceHomeSnapshot(DateOnly.FromDateTime(DateTime.Today), 1, null!, [session]);
+        }
+
+        public async Task<IReadOnlyList<ActiveSessionSummary>> GetActiveSessionsAsync(OrgSumm? organisation, CancellationToken cancellationToken = default)
+            => [new ActiveSessionSummary(await For(organisation).Task, 3, "Site", "07:00")];
+    }
+
+    [Fact]
+    public async Task Home_and_Sessions_show_the_newly_chosen_organisation_when_the_old_ones_answer_comes_last()
+    {
+        await using var context = NorraRelTestHost.Create(new TestWorkspaceSession { IsSignedIn = true }, FarmOne, PackTwo);
+        var query = new HeldQuery();
+        context.Services.AddSingleton<IWorkspaceHomeQuery>(query);
+        context.Services.AddSingleton<IActiveSessionsQuery>(query);
+        var selection = context.Services.GetRequiredService<OrganisationSelectionState>();
+        selection.Select(FarmOne);
+
+        var home = context.Render<Home>();
+        var sessions = context.Render<Sessions>();
+        await home.InvokeAsync(() => selection.Select(PackTwo));
+        await home.InvokeAsync(() => query.Release(PackTwo, "Packing shed"));
+        home.WaitForAssertion(() => Assert.Contains("Packing shed", home.Markup));
+        sessions.WaitForAssertion(() => Assert.Contains("Packing shed", sessions.Markup));
+
+        // Farm One's answer, asked for first, arrives last; the pages stay on Pack Two's sessions.
+        await home.InvokeAsync(() => query.Release(FarmOne, "Field picking"));
+        await home.InvokeAsync(() => { });
+        Assert.Contains("Packing shed", home.Markup);
+        Assert.DoesNotContain("Field picking", home.Markup);
+        Assert.Contains("Packing shed", sessions.Markup);
+        Assert.DoesNotContain("Field picking", sessions.Markup);
     }
 
     [Fact]
