@@ -70,4 +70,22 @@ public class PickPerfReportTests : IDisposable
         Assert.Equal(["Date,ID,Name,Hours,Trays,Punnets,Punnets/hr,Punnets (Strawberry),Warnings,Waste kgs,Packed kgs,Employer",
             "02/03/2026,3,Jo Packer,8,5,40,5,40,0,0,10,Farm Co"], lines);
     }
+
+    [Fact]
+    public async Task Pack_history_sheet_heads_each_column_over_its_value()
+    {
+        var session = new WorkSessionVM([Session(new(0, "kg", 0), new(1, "Tray", 0), new(2, "Punnet", 0))]);
+        var packer = new PerfPacker(3, "Jo Packer", 2, null, "Farm Co", [],
+            [new PackEventRecord(1, Day.AddHours(9), 1, "Strawberry", "", "Bench 1", 10m, 40m, true, false, false)],
+            [], [new WorkerTime(3, Day.AddHours(8), Day.AddHours(16), 0m, true, true, true)], 25m, "C", 0, 100, true, true);
+        packer.SetSession(session);
+        var reporter = await PackPunnetPerfReporter.Create(folder, new TestLogger());
+
+        var path = await reporter.RunReport("History", [new PerfWorkerPay(packer, new HortAward2022(25m, HortAward2022.RateHandlingModes.StraightRates, null!))], "pack history.csv");
+
+        var lines = File.ReadAllLines(path).Where(l => l.Length > 0).ToArray();
+        // The punnets counted are named in their own column, so the issue type and employer stay under their headings.
+        Assert.Equal(["Date,Time,Station,ID,Name,Unit,Unit Detail,Count,Measurement,Type,Employer",
+            "2026-03-02,09:00:00,Bench 1,3,Jo Packer,Strawberry,,40,Punnets,issue,Farm Co"], lines);
+    }
 }
