@@ -109,7 +109,7 @@ namespace ibex4.utils
         /**
          * two paired cases!
          */
-        public const string PercentageInString = "-?\\d+(\\.\\d*)?|\\.\\d+%";
+        public const string PercentageInString = "(?:-?\\d+(\\.\\d*)?|\\.\\d+)%";
         public const string SinglePercentage = "^(?:-?\\d+(\\.\\d*)?|\\.\\d+)%$";
         public const string PercentagePercentage = PercentageInString + "\\s+" + PercentageInString;
         public const string SingleLength = "^-?\\d+(\\.\\d*)?|\\.\\d+$" +
