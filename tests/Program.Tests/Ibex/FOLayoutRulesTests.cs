@@ -129,5 +129,27 @@ namespace Program.Tests
             Assert.Equal(1 * Cm, page["Qq"].X, 1);
             Assert.True(page["Qq"].Y < page["Pp"].Y);
         }
+
+        [Fact]
+        public void TableColumnsTakeCellWidthsAndFixedColumnsKeepTheirPlaces()
+        {
+            // no table-column elements: the first row's cells give the widths
+            Dictionary<string, (double X, double Y)> cells = Layout(
+                "<fo:table><fo:table-body><fo:table-row><fo:table-cell inline-progression-dimension='2cm'><fo:block>Aa</fo:block></fo:table-cell>" +
+                "<fo:table-cell inline-progression-dimension='5cm'><fo:block>Bb</fo:block></fo:table-cell>" +
+                "<fo:table-cell inline-progression-dimension='1cm'><fo:block>Cc</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table>")[0];
+            Assert.Equal(1 * Cm, cells["Aa"].X, 1);
+            Assert.Equal(3 * Cm, cells["Bb"].X, 1);
+            Assert.Equal(8 * Cm, cells["Cc"].X, 1);
+
+            // fixed columns wider than the table leave nothing for the proportional one, which
+            // takes no width rather than pulling the next column back over the first
+            Dictionary<string, (double X, double Y)> over = Layout(
+                "<fo:table table-layout='fixed' width='8cm'><fo:table-column column-width='6cm'/>" +
+                "<fo:table-column column-width='proportional-column-width(1)'/><fo:table-column column-width='3cm'/>" +
+                "<fo:table-body><fo:table-row><fo:table-cell><fo:block>Aa</fo:block></fo:table-cell><fo:table-cell><fo:block/></fo:table-cell>" +
+                "<fo:table-cell><fo:block>Cc</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table>")[0];
+            Assert.Equal(7 * Cm, over["Cc"].X, 1);
+        }
     }
 }
