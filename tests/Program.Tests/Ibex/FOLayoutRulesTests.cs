@@ -151,5 +151,18 @@ namespace Program.Tests
                 "<fo:table-cell><fo:block>Cc</fo:block></fo:table-cell></fo:table-row></fo:table-body></fo:table>")[0];
             Assert.Equal(7 * Cm, over["Cc"].X, 1);
         }
+
+        [Fact]
+        public void WhitespaceBeforeALinefeedGoesButBlankLinesStay()
+        {
+            Dictionary<string, (double X, double Y)> page = Layout(
+                "<fo:block linefeed-treatment='preserve' text-align='end'>Aa    \nBb</fo:block>" +
+                "<fo:block linefeed-treatment='preserve' white-space-treatment='ignore-if-before-linefeed'>Cc\n\nDd</fo:block>")[0];
+
+            // the spaces before the linefeed do not push the first line away from the end edge
+            Assert.Equal(page["Bb"].X, page["Aa"].X, 1);
+            // the empty line between the two linefeeds is kept
+            Assert.Equal(2 * 14.4, page["Cc"].Y - page["Dd"].Y, 1);
+        }
     }
 }
