@@ -164,5 +164,19 @@ namespace Program.Tests
             // the empty line between the two linefeeds is kept
             Assert.Equal(2 * 14.4, page["Cc"].Y - page["Dd"].Y, 1);
         }
+
+        [Fact]
+        public void CollapsedBlocksVanishAndFloatsWithoutASideStayBlocks()
+        {
+            Dictionary<string, (double X, double Y)> collapsed = Layout(
+                "<fo:block>Aa</fo:block><fo:block visibility='collapse'>Bb</fo:block><fo:block>Cc</fo:block>")[0];
+            Assert.DoesNotContain("Bb", collapsed.Keys);
+            Assert.Equal(14.4, collapsed["Aa"].Y - collapsed["Cc"].Y, 1);
+
+            Dictionary<string, (double X, double Y)> plain = Layout(
+                "<fo:float id='note'><fo:block>Aa</fo:block></fo:float><fo:block>Bb</fo:block>")[0];
+            Assert.Equal(1 * Cm, plain["Bb"].X, 1);
+            Assert.Equal(14.4, plain["Aa"].Y - plain["Bb"].Y, 1);
+        }
     }
 }
