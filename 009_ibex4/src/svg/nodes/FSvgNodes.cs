@@ -42,14 +42,14 @@ namespace ibex4.svg.nodes
         }
 
         /// <summary>
-        /// Points are swapped, so this is the reverse direction, 180 degrees from the end angle.
+        /// Angle of the line's direction from start to end, the same as the end angle.
         /// </summary>
         public float getOrientStartAngle()
         {
             SvgPoint end = new SvgPoint(getX2(), getY2());
             SvgPoint start = new SvgPoint(getX1(), getY1());
 
-            return getAngleFrom2Points(end, start);
+            return getAngleFrom2Points(start, end);
         }
 
         public override string getTypeName()
