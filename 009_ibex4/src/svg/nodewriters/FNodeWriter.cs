@@ -315,7 +315,7 @@ namespace ibex4.svg.nodewriters
             pushCount += rend.pushTransform(t, marker_node);
 
             // step 2: Apply the marker-units attribute
-            string marker_units = marker_node.getStringInherited("marker-units", "strokeWidth");
+            string marker_units = marker_node.getStringInherited("markerUnits", "strokeWidth");
 
             if ("strokeWidth".Equals(marker_units))
             {
