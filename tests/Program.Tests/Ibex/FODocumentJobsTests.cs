@@ -243,5 +243,29 @@ namespace Program.Tests
             Assert.Equal(1, pdf.NumberOfPages);
             Assert.Contains("Orchard", pdf.GetPage(1).Text);
         }
+
+        /// <summary>An FO document holding one SVG of 200 by 100 points in an instream-foreign-object.</summary>
+        private static string SvgDocument(string content)
+        {
+            return Document("<fo:block><fo:instream-foreign-object>" +
+                "<svg xmlns='http://www.w3.org/2000/svg' xmlns:xlink='http://www.w3.org/1999/xlink' width='200pt' height='100pt'>" +
+                content + "</svg></fo:instream-foreign-object></fo:block>");
+        }
+
+        [Fact]
+        public void SvgTextFromATrefIsDrawnWithTheTrefsTextProperties()
+        {
+            string svg = "<defs><text id='plums'>Plums</text></defs>" +
+                "<text x='0' y='20' font-size='20' fill='red'><tref xlink:href='#plums'/></text>";
+
+            using PdfDocument pdf = PdfDocument.Open(Render(SvgDocument(svg)));
+
+            Page page = pdf.GetPage(1);
+            Assert.StartsWith("Plums", page.Text);
+            // the referenced text takes the tref's text properties: 20px is 15pt
+            Letter p = page.Letters.First(l => l.Value == "P");
+            Assert.Equal((1.0, 0.0, 0.0), p.Color.ToRGBValues());
+            Assert.Equal(15.0, p.PointSize, 1);
+        }
     }
 }
