@@ -267,5 +267,25 @@ namespace Program.Tests
             Assert.Equal((1.0, 0.0, 0.0), p.Color.ToRGBValues());
             Assert.Equal(15.0, p.PointSize, 1);
         }
+
+        [Fact]
+        public void SvgNestedViewportTransformAndUseDrawWhereAndHowTheySay()
+        {
+            string svg = "<defs><symbol id='dates'><text x='0' y='140'>Dates</text></symbol></defs>" +
+                "<text x='0' y='60'>Kiwis</text>" +
+                "<svg x='100' y='0' width='40' height='40' viewBox='0 0 40 40'><text x='0' y='20'>Figs</text></svg>" +
+                "<text transform='translate (100,0)' x='0' y='100'>Limes</text>" +
+                "<g fill='red'><use xlink:href='#dates'/></g>";
+
+            using PdfDocument pdf = PdfDocument.Open(Render(SvgDocument(svg)));
+
+            Page page = pdf.GetPage(1);
+            double kiwis = page.Letters.First(l => l.Value == "K").StartBaseLine.X;
+            // 100px to the right of the text at x 0 is 75pt
+            Assert.Equal(kiwis + 75, page.Letters.First(l => l.Value == "F").StartBaseLine.X, 1);
+            Assert.Equal(kiwis + 75, page.Letters.First(l => l.Value == "L").StartBaseLine.X, 1);
+            // the used symbol takes the fill of the use element's ancestors
+            Assert.Equal((1.0, 0.0, 0.0), page.Letters.First(l => l.Value == "D").Color.ToRGBValues());
+        }
     }
 }
