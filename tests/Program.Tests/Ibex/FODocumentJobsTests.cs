@@ -287,5 +287,26 @@ namespace Program.Tests
             // the used symbol takes the fill of the use element's ancestors
             Assert.Equal((1.0, 0.0, 0.0), page.Letters.First(l => l.Value == "D").Color.ToRGBValues());
         }
+
+        [Fact]
+        public void SvgStartMarkersPointAlongTheirLineAtTheMarkerSize()
+        {
+            string svg = "<defs><marker id='m' markerWidth='6' markerHeight='6' viewBox='0 0 10 10' orient='auto'>" +
+                "<text x='0' y='5' font-size='10'>M</text></marker></defs>" +
+                "<path d='M10 10 L60 10' stroke='black' marker-start='url(#m)'/>" +
+                "<line x1='10' y1='60' x2='60' y2='60' stroke='black' marker-start='url(#m)'/>";
+
+            using PdfDocument pdf = PdfDocument.Open(Render(SvgDocument(svg)));
+
+            Letter[] markers = pdf.GetPage(1).Letters.Where(l => l.Value == "M").ToArray();
+            Assert.Equal(2, markers.Length);
+            foreach (Letter marker in markers)
+            {
+                // both lines run to the right, so the markers stand upright; a 10 wide view box in
+                // a 6 wide marker draws the 10px letter at 6px, which is 4.5pt
+                Assert.Equal(TextOrientation.Horizontal, marker.TextOrientation);
+                Assert.Equal(4.5, marker.PointSize, 1);
+            }
+        }
     }
 }
