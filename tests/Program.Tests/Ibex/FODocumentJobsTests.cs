@@ -308,5 +308,20 @@ namespace Program.Tests
                 Assert.Equal(4.5, marker.PointSize, 1);
             }
         }
+
+        [Fact]
+        public void SvgRadialGradientInBoundingBoxUnitsHasItsOwnCentreAndRadius()
+        {
+            string svg = "<defs><radialGradient id='g' cx='0.2' cy='0.8' r='0.3' fx='0.5' fy='0.5'>" +
+                "<stop offset='0' stop-color='red'/><stop offset='1' stop-color='blue'/></radialGradient></defs>" +
+                "<rect x='0' y='0' width='100' height='50' fill='url(#g)'/>";
+
+            string text = Encoding.Latin1.GetString(Render(SvgDocument(svg)));
+
+            // focus x, y, radius, then centre x, y, radius, in the box 100 wide and 50 high
+            string coords = Regex.Match(text, @"/ShadingType 3\s*/Coords \[([^\]]*)\]").Groups[1].Value;
+            double[] values = coords.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(new[] { 50.0, 25.0, 0.0, 20.0, 40.0, 30.0 }, values.Select(v => Math.Round(v, 2)));
+        }
     }
 }
