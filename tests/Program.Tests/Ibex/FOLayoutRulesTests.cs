@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -177,6 +178,42 @@ namespace Program.Tests
                 "<fo:float id='note'><fo:block>Aa</fo:block></fo:float><fo:block>Bb</fo:block>")[0];
             Assert.Equal(1 * Cm, plain["Bb"].X, 1);
             Assert.Equal(14.4, plain["Aa"].Y - plain["Bb"].Y, 1);
+        }
+
+        [Fact]
+        public void ExpressionsAndShorthandsGiveTheirValues()
+        {
+            Dictionary<string, (double X, double Y)> page = Layout(
+                "<fo:block>Aa</fo:block><fo:block start-indent='2cm - 0.5cm * 2 + 0.5cm'>Bb</fo:block>" +
+                "<fo:block margin-top='10%'>Cc</fo:block>")[0];
+            // the product first, then the sum and difference from the left: 2 - 1 + 0.5
+            Assert.Equal(2.5 * Cm, page["Bb"].X, 1);
+            // a margin-top percentage is of the 8cm width, not of a height
+            Assert.Equal(14.4 + 0.8 * Cm, page["Bb"].Y - page["Cc"].Y, 1);
+
+            // nowrap keeps the words on one line, where they would otherwise wrap onto a second
+            Dictionary<string, (double X, double Y)> nowrap = Layout(
+                "<fo:block white-space='nowrap' end-indent='4cm'>Dd Ee Ff Gg Hh Ii Jj Kk Ll Mm</fo:block>")[0];
+            Assert.Single(nowrap.Values.Select(w => Math.Round(w.Y, 1)).Distinct());
+
+            // the font shorthand's line height holds on its own block and leaves the next one alone
+            Dictionary<string, (double X, double Y)> font = Layout(
+                "<fo:block font='12pt/30pt Helvetica' linefeed-treatment='preserve'>Aa\nBb</fo:block>" +
+                "<fo:block linefeed-treatment='preserve'>Cc\nDd</fo:block>")[0];
+            Assert.Equal(30, font["Aa"].Y - font["Bb"].Y, 1);
+            Assert.Equal(14.4, font["Cc"].Y - font["Dd"].Y, 1);
+        }
+
+        [Fact]
+        public void PageBreakAvoidKeepsTheBlockWithItsNeighbour()
+        {
+            List<Dictionary<string, (double X, double Y)>> after = Layout(
+                Blocks(6) + "<fo:block page-break-after='avoid'>Heading</fo:block><fo:block>Text</fo:block>");
+            Assert.Equal(new[] { "Heading", "Text" }, after[1].Keys.OrderBy(k => k));
+
+            List<Dictionary<string, (double X, double Y)>> before = Layout(
+                Blocks(6) + "<fo:block>Heading</fo:block><fo:block page-break-before='avoid'>Text</fo:block>");
+            Assert.Equal(new[] { "Heading", "Text" }, before[1].Keys.OrderBy(k => k));
         }
     }
 }
