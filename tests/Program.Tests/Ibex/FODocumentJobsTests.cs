@@ -323,5 +323,14 @@ namespace Program.Tests
             double[] values = coords.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             Assert.Equal(new[] { 50.0, 25.0, 0.0, 20.0, 40.0, 30.0 }, values.Select(v => Math.Round(v, 2)));
         }
+
+        [Fact]
+        public void BackgroundShorthandWithRgbColourFillsTheBlock()
+        {
+            using PdfDocument pdf = PdfDocument.Open(Render(Document("<fo:block background='rgb(255,0,0)'>Apples</fo:block>")));
+
+            Assert.Contains(pdf.GetPage(1).ExperimentalAccess.Paths,
+                path => path.IsFilled && path.FillColor.ToRGBValues() == (1.0, 0.0, 0.0));
+        }
     }
 }
