@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using ibex4;
+using ibex4.fontdatabase;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Exceptions;
@@ -157,6 +158,26 @@ namespace Program.Tests
             using MemoryStream font = new MemoryStream();
             data.CopyTo(font);
             return font.ToArray();
+        }
+
+        [Fact]
+        public void MachineFontWithoutBoldItalicIsFakeBoldEveryTime()
+        {
+            // the family has one regular face only; two documents share one font finder
+            FontFinder finder = new FontFinder();
+            foreach (int run in new[] { 1, 2 })
+            {
+                FODocument document = new FODocument(finder);
+                string fo = Document("<fo:block font-family='DejaVu Math TeX Gyre' font-weight='bold' font-style='italic'>Plums</fo:block>");
+                using MemoryStream input = new MemoryStream(Encoding.UTF8.GetBytes(fo));
+                using MemoryStream output = new MemoryStream();
+                document.generate(input, output, false);
+
+                using PdfDocument pdf = PdfDocument.Open(output.ToArray());
+                Letter first = pdf.GetPage(1).Letters.First(l => l.Value == "P");
+                Assert.Contains("DejaVu", first.FontName);
+                Assert.Equal(UglyToad.PdfPig.Core.TextRenderingMode.FillThenStroke, first.RenderingMode);
+            }
         }
 
         [Fact]
