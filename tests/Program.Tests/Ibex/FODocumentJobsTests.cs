@@ -192,10 +192,7 @@ namespace Program.Tests
         [Fact]
         public void InstreamSvgWithAnAmpersandInAnAttributeIsDrawn()
         {
-            string svg = "<fo:block><fo:instream-foreign-object><svg xmlns='http://www.w3.org/2000/svg' width='40' height='20'>" +
-                "<rect id='apples&amp;pears' x='0' y='0' width='40' height='20' fill='blue'/></svg></fo:instream-foreign-object></fo:block>";
-
-            using PdfDocument pdf = PdfDocument.Open(Render(Document(svg)));
+            using PdfDocument pdf = PdfDocument.Open(Render(SvgDocument("<rect id='apples&amp;pears' x='0' y='0' width='40' height='20' fill='blue'/>")));
 
             Assert.Contains(pdf.GetPage(1).ExperimentalAccess.Paths,
                 p => p.IsFilled && p.FillColor != null && p.FillColor.ToRGBValues() == (0.0, 0.0, 1.0));
