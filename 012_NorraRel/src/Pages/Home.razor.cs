@@ -314,15 +314,23 @@ public class Home : ComponentBase, IDisposable
         }
         catch (Exception)
         {
-            homeSnapshot = new WorkspaceHomeSnapshot(
-                DateOnly.FromDateTime(DateTime.Today),
-                0,
-                null,
-                Array.Empty<WorkspaceHomeSessionItem>(),
-                null);
-            isHomeLoading = false;
+            ClearHome();
         }
         _ = InvokeAsync(StateHasChanged);
+    }
+
+    /// <summary>
+    /// Shows an empty snapshot for today with the loading flag cleared.
+    /// </summary>
+    private void ClearHome()
+    {
+        homeSnapshot = new WorkspaceHomeSnapshot(
+            DateOnly.FromDateTime(DateTime.Today),
+            0,
+            null,
+            Array.Empty<WorkspaceHomeSessionItem>(),
+            null);
+        isHomeLoading = false;
     }
 
     private async Task RefreshHomeAsync()
@@ -334,13 +342,7 @@ public class Home : ComponentBase, IDisposable
         var version = Interlocked.Increment(ref homeRefreshVersion);
         if (!WorkspaceSession.IsSignedIn || OrganisationSelection.Current is null)
         {
-            homeSnapshot = new WorkspaceHomeSnapshot(
-                DateOnly.FromDateTime(DateTime.Today),
-                0,
-                null,
-                Array.Empty<WorkspaceHomeSessionItem>(),
-                null);
-            isHomeLoading = false;
+            ClearHome();
             return;
         }
 
