@@ -20,7 +20,7 @@ namespace NorraRel
             builder.OpenComponent<Router>(0);
             builder.AddComponentParameter(1, "AppAssembly", typeof(MainLayout).Assembly);
             // Pages in module assemblies are routable without changes here.
-            builder.AddComponentParameter(2, "AdditionalAssemblies", (IEnumerable<Assembly>)ModuleCatalog.RouteAssemblies);
+            builder.AddComponentParameter(2, "AdditionalAssemblies", ModuleCatalog.RouteAssemblies);
             builder.AddComponentParameter(3, "NotFoundPage", typeof(Pages.NotFound));
             // RouteView and FocusOnNavigate receive the same routeData, so focus follows the
             // rendered page.

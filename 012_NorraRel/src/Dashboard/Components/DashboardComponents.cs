@@ -55,8 +55,8 @@ public class StateCard : ComponentBase
             // NavLink adds its active class when the current URL matches href, on top of
             // "state-card-link".
             __builder.OpenComponent<NavLink>(13);
-            __builder.AddComponentParameter(14, "class", (object)"state-card-link");
-            __builder.AddComponentParameter(15, "href", (object)ActionHref);
+            __builder.AddComponentParameter(14, "class", "state-card-link");
+            __builder.AddComponentParameter(15, "href", ActionHref);
             __builder.AddAttribute(16, "ChildContent", (RenderFragment)delegate(RenderTreeBuilder __builder2)
             {
                 __builder2.AddContent(17, ActionLabel);
@@ -222,12 +222,12 @@ public class TabChip : ComponentBase
         if (!string.IsNullOrWhiteSpace(Href))
         {
             __builder.OpenComponent<NavLink>(0);
-            __builder.AddComponentParameter(1, "class", (object)CssClass);
-            __builder.AddComponentParameter(2, "href", (object)Href);
-            __builder.AddComponentParameter(3, "Match", (object)RuntimeHelpers.TypeCheck<NavLinkMatch>(Match));
+            __builder.AddComponentParameter(1, "class", CssClass);
+            __builder.AddComponentParameter(2, "href", Href);
+            __builder.AddComponentParameter(3, "Match", RuntimeHelpers.TypeCheck<NavLinkMatch>(Match));
             // A null value drops the attribute, so aria-current="page" appears only on the active
             // chip.
-            __builder.AddComponentParameter(4, "aria-current", (object)((!IsActive) ? null : "page"));
+            __builder.AddComponentParameter(4, "aria-current", ((!IsActive) ? null : "page"));
             __builder.AddAttribute(5, "ChildContent", (RenderFragment)delegate(RenderTreeBuilder __builder2)
             {
                 __builder2.AddContent(6, ChildContentOrLabel);
@@ -393,7 +393,7 @@ public class TileZone : ComponentBase
         if (tiles.Count > 0)
         {
             __builder.OpenComponent<TileGrid>(0);
-            __builder.AddComponentParameter(1, "Compact", (object)RuntimeHelpers.TypeCheck(Compact));
+            __builder.AddComponentParameter(1, "Compact", RuntimeHelpers.TypeCheck(Compact));
             __builder.AddAttribute(2, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 foreach (var tile in tiles)
@@ -408,7 +408,7 @@ public class TileZone : ComponentBase
                     // DynamicComponent instantiates the tile's registered component type without
                     // passing it any parameters.
                     __builder2.OpenComponent<DynamicComponent>(6);
-                    __builder2.AddComponentParameter(7, "Type", (object)RuntimeHelpers.TypeCheck(tile.ComponentType));
+                    __builder2.AddComponentParameter(7, "Type", RuntimeHelpers.TypeCheck(tile.ComponentType));
                     __builder2.CloseComponent();
 
                     __builder2.CloseElement();
