@@ -265,7 +265,7 @@ public partial class PickingHistoryReportsContent
                 "picker-regression-facts",
                 "Picker Regression Facts",
                 ["Session Key", "Work Date", "Employee Id", "Employee Name", "Block Id", "Recorded Hour", "Kgs", "Hours Worked", "Kgs Per Hour", "Team Size", "Division Code", "Location Id", "Latitude", "Longitude", "temperature_2m", "relative_humidity_2m", "precipitation", "precipitation_48h_mm", "Activity Id"],
-                facts.Select(fact => (IReadOnlyList<string>)Row(
+                facts.Select(fact => Row(
                     fact.SessionKey,
                     fact.WorkDate,
                     fact.EmployeeId,
