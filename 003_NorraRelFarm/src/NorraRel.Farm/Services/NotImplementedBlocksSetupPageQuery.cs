@@ -10,9 +10,8 @@ using NorraRel.Farm.Contracts;
 namespace NorraRel.Farm.Services;
 
 /// <summary>
-/// First-pass adapter for snapshot pages. It intentionally returns empty,
-/// organisation-aware snapshots until the existing ASP.NET implementation is
-/// moved behind these contracts in smaller slices.
+/// Adapter for snapshot pages. It intentionally returns empty,
+/// organisation-aware snapshots.
 /// </summary>
 public sealed class NotImplementedBlocksSetupPageQuery : IBlocksSetupPageQuery
 {
