@@ -100,9 +100,9 @@ public static class FarmOperationsDashboardSnapshotAdapter
                             ? "Outers"
                             : outerMetric.Label;
                         rubbishPercent = GetMetric(payload, "rubbish-percent")?.Value;
-                        var currentOrprice = GetMetric(payload, "picking-cost")?.Value;
+                        var pickingCost = GetMetric(payload, "picking-cost")?.Value;
                         // A reported cost of zero is treated as no cost reported.
-                        reportedPickingCost = currentOrprice == 0 ? null : currentOrprice;
+                        reportedPickingCost = pickingCost == 0 ? null : pickingCost;
                         break;
                     }
                     case "sync-health":
