@@ -205,7 +205,7 @@ public class HostConditionsReconciliationDetail:ComponentBase
         {
             // Dates come from Host transitions too; a Host date earlier than any Home transition
             // has no Home conditions to compare against and is skipped.
-            var base_day=Resolve(originalHome,date);if(base_day==null)continue;
+            var homeTransition=Resolve(originalHome,date);if(homeTransition==null)continue;
             var setups=sources.Where(host=>host.Period.StartDate.Date<=date&&(!host.End.HasValue||host.End.Value.Date>=date))
                 .Select(host=>(host.Name,Item:Resolve(host.Transitions,date)))
                 .Where(value=>value.Item!=null)
@@ -214,7 +214,7 @@ public class HostConditionsReconciliationDetail:ComponentBase
             // Cards start with Target equal to Home and are included only when Home has a
             // transition that day; Host-only dates stay excluded until the user opts in.
             cards.Add(new(date,date,source!=null,date==employment.StartDate.Date,source!=null,
-                ToSetup(base_day),ToSetup(base_day),setups,
+                ToSetup(homeTransition),ToSetup(homeTransition),setups,
                 sources.Where(host=>host.Transitions.Any(item=>item.EffectiveDate.Date==date)).Select(host=>host.Name).ToArray()));
         }
         // Any blocked Host disables saving, because the saved timeline is applied to every linked
