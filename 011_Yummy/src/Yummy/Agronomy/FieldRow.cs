@@ -58,8 +58,7 @@ namespace Yummy.Agronomy
             rowLabel = rowLabel.PadLeft(rLength, '0');
             var label = fieldLabel + rowLabel;
 
-            var result = new Scancode(BarcodeType.FieldRow, label);
-            return result;
+            return new Scancode(BarcodeType.FieldRow, label);
         }
 
         private static bool validateLength(int testValue, int maxlength, int basevalue)
@@ -104,8 +103,7 @@ namespace Yummy.Agronomy
         public static FieldRow FromLabel(string label)
         {
             var (field, row) = FieldRow.ParseLabel(label);
-            var result = new FieldRow(field, row, 0);
-            return result;
+            return new FieldRow(field, row, 0);
         }
 
         public void SetLength(int length)

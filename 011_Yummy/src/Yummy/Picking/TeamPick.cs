@@ -42,8 +42,7 @@ namespace Yummy.Picking
         {
             // Float division, so 3/4 gives 0.75 rather than 0. A zero denominator gives Infinity
             // or NaN, not an exception.
-            var result = FillFactorNumerator / (float)FillFactorDenominator;
-            return result;
+            return FillFactorNumerator / (float)FillFactorDenominator;
         }
     }
 }

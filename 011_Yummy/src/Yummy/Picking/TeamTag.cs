@@ -19,8 +19,7 @@ namespace Yummy.Picking
 
         public Scancode GetBarcode()
         {
-            var resut = MakeTeamTagLabel(TeamId, LocationId, Sequence);
-            return resut;
+            return MakeTeamTagLabel(TeamId, LocationId, Sequence);
         }
 
         public override string ToString()
@@ -66,8 +65,7 @@ namespace Yummy.Picking
             // A value fits in n base-62 digits when it is non-negative and below 62^n. For
             // example, n = 3 allows 0 to 238327.
             double max = System.Math.Pow(Base, maxlength);
-            var result = (testValue < max) && (testValue >= 0);
-            return result;
+            return (testValue < max) && (testValue >= 0);
         }
 
         private static (int team, int location, int sequence) getCodeLengths(int teamId, int locationId, int sequence)
@@ -184,8 +182,7 @@ namespace Yummy.Picking
                 throw new ArgumentException("Incorrect location id: " + LocationId);
             }
 
-            var result = TeamTag.MakeTeamTagLabel(teamId, locationId, seqId);
-            return result;
+            return TeamTag.MakeTeamTagLabel(teamId, locationId, seqId);
         }
     }
 }

@@ -75,17 +75,14 @@ namespace Yummy.Picking
             // numbers keep their natural length.
             if (s.Length < 5) { s = s.PadLeft(5, '0'); }
 
-            var result = new Scancode(BarcodeType.Tray, s);
-            return result;
+            return new Scancode(BarcodeType.Tray, s);
         }
 
         private static bool validate(int testValue)
         {
             // Every non-negative int is below 10^10, so this check only rejects negative numbers.
             double max = System.Math.Pow(10, 10);
-            var result = (testValue < max) && (testValue >= 0);
-
-            return result;
+            return (testValue < max) && (testValue >= 0);
         }
 
         public static int ParseLabel(string labelValue)
@@ -149,10 +146,7 @@ namespace Yummy.Picking
             var result = "NO-DEF";
 
             var def = GetDefinition(tray, divisionCode, trayDefinitions);
-            var r1 = def?.PayslipDesc ?? result;
-
-
-            return r1;
+            return def?.PayslipDesc ?? result;
         }
 
         public static decimal GetEmptyWeight(int tray, string divisionCode, IEnumerable<TrayDefinition> trayDefinitions)
@@ -175,8 +169,7 @@ namespace Yummy.Picking
         {
             var def = GetDefinition(container, divisionCode, trayDefinitions);
 
-            var result = def != null && def.IsRubbish;
-            return result;
+            return def != null && def.IsRubbish;
         }
 
         public static TrayDefinition? GetMatchingRubbishType(string divisionCode, IEnumerable<TrayDefinition> trayDefinitions)
@@ -211,14 +204,12 @@ namespace Yummy.Picking
 
             if (!def.TrayType.HasValue)
             {
-                var r1 = GetFullContainerNames(def, null, division, includeDivision);
-                return r1;
+                return GetFullContainerNames(def, null, division, includeDivision);
             }
 
             var pType = punnetTypes.FirstOrDefault(p => p.PunnetTypeId == def.TrayType.Value);
 
-            var r2 = GetFullContainerNames(def, pType, division, includeDivision);
-            return r2;
+            return GetFullContainerNames(def, pType, division, includeDivision);
 
         }
 

@@ -36,8 +36,7 @@ namespace Yummy.Picking
                 divisionCode = cultivars.FirstOrDefault(a => a.CultivarGuid == block.CultivarGuid)?.DivisionCode;
             }
 
-            var result = DetectTheft(recordHistory, trayHistory, definitions, divisionCode, trays);
-            return result;
+            return DetectTheft(recordHistory, trayHistory, definitions, divisionCode, trays);
         }
 
         public static (bool isTheft, IEnumerable<TrayHistory> details) DetectTheft(

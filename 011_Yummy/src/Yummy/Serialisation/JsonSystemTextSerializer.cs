@@ -33,8 +33,7 @@ namespace Yummy.Serialisation
 
         public string SerializeToString<T>(T item)
         {
-            var res = JsonSerializer.Serialize(item, JsonSettings);
-            return res;
+            return JsonSerializer.Serialize(item, JsonSettings);
         }
 
         public byte[] Serialize<T>(T item)
@@ -45,21 +44,18 @@ namespace Yummy.Serialisation
 
         public object Deserialize(string data, System.Type t)
         {
-            var res = JsonSerializer.Deserialize(data, t, JsonSettings);
-            return res;
+            return JsonSerializer.Deserialize(data, t, JsonSettings);
         }
 
         public T Deserialize<T>(string data)
         {
-            var res = JsonSerializer.Deserialize<T>(data, JsonSettings);
-            return res;
+            return JsonSerializer.Deserialize<T>(data, JsonSettings);
         }
 
         public T Deserialize<T>(byte[] buffer)
         {
             var dataSpan = new ReadOnlySpan<byte>(buffer);
-            var res = JsonSerializer.Deserialize<T>(dataSpan, JsonSettings);
-            return res;
+            return JsonSerializer.Deserialize<T>(dataSpan, JsonSettings);
         }
 
         public void Serialize<T>(Stream stream, T item)

@@ -40,8 +40,7 @@ namespace Yummy.Serialisation
         }
         public string SerializeToString<T>(T item)
         {
-            var res = JsonConvert.SerializeObject(item, JsonSettings);
-            return res;
+            return JsonConvert.SerializeObject(item, JsonSettings);
         }
 
         public byte[] Serialize<T>(T item)
@@ -53,21 +52,18 @@ namespace Yummy.Serialisation
 
         public object Deserialize(string data, System.Type t)
         {
-            var res = JsonConvert.DeserializeObject(data, t, JsonSettings);
-            return res;
+            return JsonConvert.DeserializeObject(data, t, JsonSettings);
         }
 
         public T Deserialize<T>(string data)
         {
-            var res = JsonConvert.DeserializeObject<T>(data, JsonSettings);
-            return res;
+            return JsonConvert.DeserializeObject<T>(data, JsonSettings);
         }
 
         public T Deserialize<T>(byte[] buffer)
         {
             var strData = Encoding.UTF8.GetString(buffer);
-            var res = JsonConvert.DeserializeObject<T>(strData, JsonSettings);
-            return res;
+            return JsonConvert.DeserializeObject<T>(strData, JsonSettings);
         }
 
         public void Serialize<T>(Stream stream, T item)

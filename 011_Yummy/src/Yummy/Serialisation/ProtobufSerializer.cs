@@ -31,8 +31,7 @@ namespace Yummy.Serialisation
         public string SerializeToString<T>(T item)
         {
             var data = Serialize(item);
-            var res = Convert.ToBase64String(data);
-            return res;
+            return Convert.ToBase64String(data);
         }
 
         public byte[] Serialize<T>(T item)
@@ -62,8 +61,7 @@ namespace Yummy.Serialisation
         public T Deserialize<T>(string data)
         {
             var buffer = Convert.FromBase64String(data);
-            var res = Deserialize<T>(buffer);
-            return res;
+            return Deserialize<T>(buffer);
         }
 
         public T Deserialize<T>(byte[] buffer)
@@ -71,8 +69,7 @@ namespace Yummy.Serialisation
             using (var stream = new MemoryStream(buffer))
             {
                 stream.Position = 0;
-                var res = ProtoBuf.Serializer.Deserialize<T>(stream);
-                return res;
+                return ProtoBuf.Serializer.Deserialize<T>(stream);
             }
         }
         public object Deserialize(byte[] buffer, System.Type t)
@@ -80,8 +77,7 @@ namespace Yummy.Serialisation
             using (var stream = new MemoryStream(buffer))
             {
                 stream.Position = 0;
-                var res = ProtoBuf.Serializer.Deserialize(t, stream);
-                return res;
+                return ProtoBuf.Serializer.Deserialize(t, stream);
             }
         }
 
@@ -92,8 +88,7 @@ namespace Yummy.Serialisation
         public T Deserialize<T>(Stream stream)
         {
 
-            var res = ProtoBuf.Serializer.DeserializeWithLengthPrefix<T>(stream, PrefixStyle.Fixed32BigEndian);
-            return res;
+            return ProtoBuf.Serializer.DeserializeWithLengthPrefix<T>(stream, PrefixStyle.Fixed32BigEndian);
 
         }
 

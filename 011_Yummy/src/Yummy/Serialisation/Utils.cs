@@ -44,8 +44,7 @@ namespace Yummy.Serialisation
             else if (contentType == "application/json") method = SerializationMethod.JSON;
             else if (contentType == "application/systemtextjson") method = SerializationMethod.SystemTextJson;
 
-            var res = GetSerializer(method);
-            return res;
+            return GetSerializer(method);
         }
 
         public static IYummySerializer GetSerializer(SerializationMethod method = SerializationMethod.JSON)

@@ -122,23 +122,20 @@ namespace Yummy.Types
             // A consumer registered under several matching keys, e.g. both IMessage and T, is
             // called once per key.
             var sel1 = asyncConsumers.Keys.Where(key => (key.GetTypeInfo()).IsAssignableFrom(t.GetTypeInfo())).Select(key => asyncConsumers[key]); // will get dupe listeners for base and derived
-            var sel2 = sel1.SelectMany(a => a);
-            return sel2;
+            return sel1.SelectMany(a => a);
         }
         IEnumerable<object> GetAsyncLambdaConsumers<T>(IEnvelope<T> env) where T : IMessage
         {
             var t = typeof(T);
             var sel1 = asyncLambdaConsumers.Keys.Where(key => (key.GetTypeInfo()).IsAssignableFrom(t.GetTypeInfo())).Select(key => asyncLambdaConsumers[key]); // will get dupe listeners for base and derived
-            var sel2 = sel1.SelectMany(a => a);
-            return sel2;
+            return sel1.SelectMany(a => a);
         }
 
         IEnumerable<object> GetSyncActions<T>(IEnvelope<T> env) where T : IMessage
         {
             var t = typeof(T);
             var sel1 = syncActions.Keys.Where(key => (key.GetTypeInfo()).IsAssignableFrom(t.GetTypeInfo())).Select(key => syncActions[key]); // will get dupe listeners for base and derived
-            var sel2 = sel1.SelectMany(a => a);
-            return sel2;
+            return sel1.SelectMany(a => a);
         }
 
         void logdebug(string message) => logger?.Debug(message);
