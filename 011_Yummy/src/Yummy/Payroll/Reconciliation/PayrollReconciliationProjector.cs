@@ -22,7 +22,7 @@ public static class PayrollReconciliationProjector
         IPayCosts costs = new CostBucket(queriedPositions.SelectMany(a => ((IPayCosts)a).GetCosts()).ToArray());
 
         // Sums cost types 141 to 156 inclusive from the same period buckets.
-        decimal l2p = costs.GetCosts()
+        decimal deductibleAllowances = costs.GetCosts()
             .Where(a => a.CostTypeId is >= 141 and <= 156)
             .Sum(a => a.Cost);
 
@@ -32,7 +32,7 @@ public static class PayrollReconciliationProjector
             costs.GrossPay,
             Math.Abs(costs.Tax),
             costs.GrossWages,
-            l2p,
+            deductibleAllowances,
             costs.GrossPay,
             costs.StpGross,
             costs.NetPay,
