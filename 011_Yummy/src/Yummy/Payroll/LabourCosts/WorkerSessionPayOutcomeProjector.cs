@@ -160,8 +160,8 @@ public static class WorkerSessionPayOutcomeProjector
             case PayslipItemTypes.SuperSalarySacrifice:
             case PayslipItemTypes.SuperEmployerContribution: return (WorkerSessionPayLayer.PayrollOnly, WorkerSessionPayKind.Super);
             default:
-                if ((int)type is >= 220 and <= 279) return (WorkerSessionPayLayer.PayrollOnly, WorkerSessionPayKind.Deduction);
-                if ((int)type <= 99) return (WorkerSessionPayLayer.AwardAdjustment, WorkerSessionPayKind.OtherEarning);
+                if (type is >= PayslipItemTypes.Deduction and <= PayslipItemTypes.DeductionUserMax) return (WorkerSessionPayLayer.PayrollOnly, WorkerSessionPayKind.Deduction);
+                if (type <= PayslipItemTypes.MaxGross) return (WorkerSessionPayLayer.AwardAdjustment, WorkerSessionPayKind.OtherEarning);
                 return (WorkerSessionPayLayer.PayrollOnly, WorkerSessionPayKind.OtherPayroll);
         }
     }

@@ -23,7 +23,7 @@ public static class PayrollReconciliationProjector
 
         // Sums cost types 141 to 156 inclusive from the same period buckets.
         decimal deductibleAllowances = costs.GetCosts()
-            .Where(a => a.CostTypeId is >= 141 and <= 156)
+            .Where(a => a.CostTypeId is >= (int)PayslipItemTypes.AllowanceDeductableNonOTEMin and <= (int)PayslipItemTypes.AllowanceDeductableNonOTEMax)
             .Sum(a => a.Cost);
 
         return new PayrollBasPeriodPosition(
