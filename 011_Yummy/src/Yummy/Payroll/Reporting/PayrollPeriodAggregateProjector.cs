@@ -41,15 +41,15 @@ public static class PayrollPeriodAggregateProjector
         PayrollEmployerIdentity identity, IEnumerable<PayrollEarningBreakdown> breakdowns)
     {
         IPayCosts report = new CostBucket(breakdowns.Cast<ICost>().ToArray());
-        // Cost type ids 141 through 156, inclusive, are summed as employer super.
-        var employerSuper = report.GetCosts()
+        // Cost type ids 141 through 156, inclusive, are summed as the eligible allowances.
+        var eligibleAllowances = report.GetCosts()
             .Where(a => a.CostTypeId >= 141 && a.CostTypeId <= 156).Sum(a => a.Cost);
         // Tax and child-support amounts are reported as magnitudes, whatever their stored sign.
         return new PayrollEmployerTotals(
             identity.EmployerId, identity.EmployerName, identity.EmployerAbn,
             identity.PayslipCount, identity.EmployeeCount,
             report.GrossWages,
-            employerSuper,
+            eligibleAllowances,
             report.SuperSalarySacrifice,
             report.GrossPay,
             Math.Abs(report.Tax),
