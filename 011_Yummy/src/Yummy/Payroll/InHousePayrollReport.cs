@@ -110,7 +110,7 @@ public class InHousePayrollReport(DateTime periodStart, DateTime periodEnd, int 
         // Cost type 120 is super guarantee. If the source already has it, that amount is kept;
         // otherwise super is worked out as ordinary-time earnings times the rate. For example,
         // 1000 OTE at rate 0.11 gives 110.
-        bool superExists = costs.Any(c => c.CostTypeId == 120);
+        bool superExists = costs.Any(c => c.CostTypeId == (int)PayCostType.SuperGuarantee);
         decimal super;
         if (superExists)
         {
@@ -126,13 +126,13 @@ public class InHousePayrollReport(DateTime periodStart, DateTime periodEnd, int 
         var payrollTax = employer.PayrollTax * gross;
         if (!superExists)
         {
-            costs.Add(CostCentreCost.Basic(120, "Super Guarantee", super));
+            costs.Add(CostCentreCost.Basic((int)PayCostType.SuperGuarantee, "Super Guarantee", super));
         }
         // Payroll tax is added only when it comes out above zero, so employers with no payroll tax
         // rate get no 1053 entry.
         if (payrollTax > 0)
         {
-            costs.Add(CostCentreCost.Basic(1053, "Payroll Tax", payrollTax));
+            costs.Add(CostCentreCost.Basic((int)PayCostType.PayrollTax, "Payroll Tax", payrollTax));
         }
     }
 }

@@ -47,14 +47,14 @@ public class PayrollCosts : IPayCosts
     {
         // Type ids up to 99 count as gross, and each label is prefixed with its division code, so
         // "Wages" in division "A1" groups as "[A1] Wages".
-        return this.Costs.Where(c => c.CostTypeId <= 99)
+        return this.Costs.Where(c => c.CostTypeId <= (int)PayslipItemTypes.MaxGross)
             .Select(c => new ExpenseCost("[" + c.DivisionCode + "] " + c.Label, c.Cost)).GroupBy(c => c.Expense).Select(g =>
                 new ExpenseCost(g.Key, g.Sum(a => a.Cost))).ToList();
     }
 
     public IEnumerable<LocationCost> GetGrossCostsByLocation()
     {
-        return this.Costs.Where(c => c.CostTypeId <= 99).Select(c =>
+        return this.Costs.Where(c => c.CostTypeId <= (int)PayslipItemTypes.MaxGross).Select(c =>
                 new LocationCost("[" + c.DivisionCode + "] " + c.Label, c.LocationId, c.Cost)).GroupBy(c => new { Expense = c.Expense, LocationId = c.LocationId })
             .Select(g =>
                 new LocationCost(g.Key.Expense, g.Key.LocationId, g.Sum(a => a.Cost))).ToList();
@@ -64,7 +64,7 @@ public class PayrollCosts : IPayCosts
     {
         // Type ids from 100 to 999 count as non-gross and group by plain label; ids above 999 are
         // left out here.
-        return this.Costs.Where(c => c.CostTypeId > 99 && c.CostTypeId <= 999)
+        return this.Costs.Where(c => c.CostTypeId > (int)PayslipItemTypes.MaxGross && c.CostTypeId <= (int)PayslipItemTypes.MaxPayId)
             .Select(c => new ExpenseCost(c.Label, c.Cost)).GroupBy(c => c.Expense).Select(g =>
                 new ExpenseCost(g.Key, g.Sum(a => a.Cost))).ToList();
     }

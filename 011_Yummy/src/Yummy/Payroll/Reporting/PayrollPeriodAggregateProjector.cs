@@ -43,7 +43,7 @@ public static class PayrollPeriodAggregateProjector
         IPayCosts report = new CostBucket(breakdowns.Cast<ICost>().ToArray());
         // Cost type ids 141 through 156, inclusive, are summed as the eligible allowances.
         var eligibleAllowances = report.GetCosts()
-            .Where(a => a.CostTypeId >= 141 && a.CostTypeId <= 156).Sum(a => a.Cost);
+            .Where(a => a.CostTypeId >= (int)PayslipItemTypes.AllowanceDeductableNonOTEMin && a.CostTypeId <= (int)PayslipItemTypes.AllowanceDeductableNonOTEMax).Sum(a => a.Cost);
         // Tax and child-support amounts are reported as magnitudes, whatever their stored sign.
         return new PayrollEmployerTotals(
             identity.EmployerId, identity.EmployerName, identity.EmployerAbn,
