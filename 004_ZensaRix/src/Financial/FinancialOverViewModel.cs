@@ -853,7 +853,7 @@ namespace ZensaRix.Financial
                 var divGroups = selectedDivisions ?? [];
 
                 // The hard-grade limit is fixed at 1.1 for this call.
-                var data = await productionWeeksAssembler.Assemble2(season, maxHardGrade, divGroups, locIs);
+                var data = await productionWeeksAssembler.Assemble(season, maxHardGrade, divGroups, locIs);
                 dataList = data.OrderByDescending(a => a.PeriodStart).ToList();
             }
             catch (Exception ex)

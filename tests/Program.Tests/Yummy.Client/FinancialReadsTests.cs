@@ -53,7 +53,7 @@ public class FinancialReadsTests
             SalesReporting.UsedPunnetTypes, SalesReporting.PunnetSaleDaysToWeeks, SalesReporting.PunnetSaleWeeksToMatrix,
             PayrollContractorFunctions.PayrollContractorWeeklyCostsToBusinessPayrollCosts, FsPayrollCosts.ToExpenseCosts, Finance.ExpandToStandardSet,
             SalesReporting.BreakPackoutWeekly, SalesReporting.CalculateWeeklyCharges, SalesReporting.CalculateKgs);
-        var weeks = (await assembler.Assemble2(season.GetLastSeason().GetLastSeason(), 1.1, [], [])).ToArray();
+        var weeks = (await assembler.Assemble(season.GetLastSeason().GetLastSeason(), 1.1, [], [])).ToArray();
         Assert.Equal((YummyWeek.FromDate(season.GetLastSeason().GetLastSeason().StartDate).StartDate, 0m), (weeks[0].PeriodStart, weeks.Sum(w => w.WagesTotal)));
     }
 }

@@ -86,7 +86,7 @@ public class ProductionWeeksTests
     [Fact]
     public async Task SeasonWeeks_AreAssembledFromProductionSalesAndWages()
     {
-        var data = (await Assembler().Assemble2(Season, 1.1, [], [])).ToArray();
+        var data = (await Assembler().Assemble(Season, 1.1, [], [])).ToArray();
 
         Assert.Equal(YummyWeek.FromDate(Season.StartDate).StartDate, data[0].PeriodStart);
         var week = data.Single(a => a.PeriodStart == Week.StartDate);
@@ -106,7 +106,7 @@ public class ProductionWeeksTests
     [Fact]
     public async Task DivisionAndLocationChoices_NarrowEveryFigureButCharges()
     {
-        var week = (await Assembler().Assemble2(Season, 1.1, ["S"], [4])).Single(a => a.PeriodStart == Week.StartDate);
+        var week = (await Assembler().Assemble(Season, 1.1, ["S"], [4])).Single(a => a.PeriodStart == Week.StartDate);
 
         Assert.Equal((300d, 10, 40d, 300m), (week.PickedKgs, week.SoldTrays, week.PackedKgsPremium, week.SalesGross));
         Assert.Equal((0m, 223m), (week.WagesTotal, week.SalesNet));

@@ -101,7 +101,7 @@ public class ProductionWeeksAssembler
     /// </list>
     /// Empty division codes or location ids mean every division or location.
     /// </summary>
-    public async Task<IEnumerable<ProductionData>> Assemble2(YummySeason season, double maxHardGrade, string[] divisionCodes, int[] locationIds)
+    public async Task<IEnumerable<ProductionData>> Assemble(YummySeason season, double maxHardGrade, string[] divisionCodes, int[] locationIds)
     {
         divisionCodes ??= [];
         locationIds ??= [];
