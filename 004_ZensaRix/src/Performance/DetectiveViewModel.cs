@@ -158,8 +158,7 @@ namespace ZensaRix.Performance
             // exist. An empty code or a digit string too large for int matches no tray.
             if (!code.All(c => char.IsDigit(c)) || !pickings.Any(a => a.Table == PickTable.Trays) || !int.TryParse(code, out var trayNumber))
             {
-                var fd2 = new List<PickingWeighInStats>();
-                fd = fd2;
+                fd = new List<PickingWeighInStats>();
             }
             else
             {

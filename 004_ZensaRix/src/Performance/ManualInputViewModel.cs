@@ -408,7 +408,7 @@ namespace ZensaRix.Performance
 
         public static SelectableField FromField(Field fld, IEnumerable<Cultivar> cultivars)
         {
-            var f = new SelectableField()
+            return new SelectableField()
             {
                 FieldName = fld.DisplayName,
                 FieldNumber = fld.FieldNumber,
@@ -418,8 +418,6 @@ namespace ZensaRix.Performance
                 DivisionCode = cultivars.Where(c => c.CultivarGuid == fld.CultivarId).Select(a => a.DivisionCode).FirstOrDefault(),
                 Kgs = 0,
             };
-
-            return f;
         }
     }
     

@@ -254,7 +254,7 @@ namespace ZensaRix.Performance
             FarmAppSettings app, IAppSettingsQuery settingsQuery, IOrgConfigQuery configQuery, ISessionQuery sessionQuery, ILightSessionQuery lightSessionQuery, IActivityQuery activityQuery,
             ILocationQuery locationQuery, IWorkQuery workQuery, IContractorQuery contractorQuery, PerformanceSharedComponentConfiguration? componentConfiguration = null, PerformancePageDisplayOptions? displayOptions = null)
         {
-            var model = new PerfPageViewModel(title, messageStream,
+            return new PerfPageViewModel(title, messageStream,
                app, settingsQuery, configQuery, sessionQuery, activityQuery, contractorQuery,
                null,
                new PerfSessionsViewModel(hasOverview: false),
@@ -269,7 +269,6 @@ namespace ZensaRix.Performance
                PerfReporter.Create(app.OutputFolder, app.Logger),
                displayOptions
                );
-            return model;
         }
 
         public static PerfPageViewModel CreatePickPage(

@@ -92,8 +92,7 @@ public class PerformanceOverViewModel: NavigationViewModelBase, IDisposable
     /// </summary>
     void ExecutePreviousDay()
     {
-        var wd = workDate.AddDays(-1);
-        this.WorkDate = wd;
+        this.WorkDate = workDate.AddDays(-1);
     }
     void ExecuteNextDay()
     {
@@ -101,8 +100,7 @@ public class PerformanceOverViewModel: NavigationViewModelBase, IDisposable
         // passes this check.
         if (workDate < DateTime.Today)
         {
-            var wd = workDate.AddDays(1);
-            this.WorkDate = wd;
+            this.WorkDate = workDate.AddDays(1);
         }
     }
     async void ExecuteLoad()

@@ -165,22 +165,19 @@ namespace ZensaRix.Performance
                 // Maps a time onto 0..900 pixels across 24 hours, e.g. 09:00 gives 9h of ticks *
                 // 900 / 24h = 337. Times before midnight go negative and times after the end go
                 // past 900; those never match a pixel and are not drawn.
-                var x = (int)((a.Ticks - starttick) * xMax / tickspan);
-                return x;
+                return (int)((a.Ticks - starttick) * xMax / tickspan);
             }).ToArray();
 
             int[] clockonpos = clockons.Select(a =>
             {
                 // Clock times use the same origin, so a shift that started on an earlier day falls
                 // outside the strip.
-                var x = (int)((a.Ticks - starttick) * xMax / tickspan);
-                return x;
+                return (int)((a.Ticks - starttick) * xMax / tickspan);
             }).ToArray();
 
             int[] clockoffpos = clockoffs.Select(a =>
             {
-                var x = (int)((a.Ticks - starttick) * xMax / tickspan);
-                return x;
+                return (int)((a.Ticks - starttick) * xMax / tickspan);
             }).ToArray();
 
             using (DrawingContext drawingContext = drawGrp.Open())

@@ -27,9 +27,7 @@ namespace ZensaRix.Performance
         public PickingTrayWeightsViewModel()
         {
             // Sample total for the parameterless constructor; none of the other fields are set.
-            decimal totalKilos = 6938;
-
-            TotalKilos = totalKilos;
+            TotalKilos = 6938;
         }
 
         public PickingTrayWeightsViewModel(PickingUnitStatsVM unit, IEnumerable<PickingWeighInStats> weighins, IMessageStream mediator)

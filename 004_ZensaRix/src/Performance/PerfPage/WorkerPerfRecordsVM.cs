@@ -193,8 +193,7 @@ namespace ZensaRix.Performance.PerfPage
 
 
             // calculate aggregate across selected
-            var q = selectedRecords.Count == 0 ? sessionRecords : selectedRecords;
-            processStats(q);
+            processStats(selectedRecords.Count == 0 ? sessionRecords : selectedRecords);
             HasOne = selectedRecords.Count == 1;
         }
 
