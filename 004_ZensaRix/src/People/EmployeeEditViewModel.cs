@@ -972,9 +972,8 @@ namespace ZensaRix.People
                         return false;
 
 
-                    var emp2 = emp;
                     TagNumbers.Clear();
-                    foreach(var tag in tagList.Where(a=>a.EmployeeId==emp2.EmployeeId))
+                    foreach(var tag in tagList.Where(a=>a.EmployeeId==emp.EmployeeId))
                     {
                         TagNumbers.Add(tag);
                     }

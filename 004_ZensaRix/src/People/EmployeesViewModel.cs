@@ -718,7 +718,6 @@ namespace ZensaRix.People
             }
             else
             {
-                var firstEmployee = emOpt;
 
 
                 // When SaveEmpty is set, nothing is generated after both lookups.
@@ -732,7 +731,7 @@ namespace ZensaRix.People
                     else
                     {
                         string path = await reporter.GenerateSecondVisaForm(
-                                                                firstEmployee,
+                                                                emOpt,
                                                                Contractors.ToList(),
                                                                 workSummary);
 
