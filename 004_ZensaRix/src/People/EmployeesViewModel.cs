@@ -1112,10 +1112,10 @@ namespace ZensaRix.People
 
             pageSettingsSubscription?.Dispose();
             (PageSettingsVM as IDisposable)?.Dispose();
-            ((IDisposable)CurrentEmployee)?.Dispose();
+            CurrentEmployee?.Dispose();
             (PowerVM as IDisposable)?.Dispose();
             loadGate.Dispose();
-            ((IDisposable)CurrentPhotoVM)?.Dispose();
+            CurrentPhotoVM?.Dispose();
         }
     }
 }

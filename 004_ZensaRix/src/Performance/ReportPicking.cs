@@ -110,7 +110,7 @@ namespace ZensaRix.Performance
                     x += bothShowing + 1;
                 }
                 row[startOfSummary] = Math.Round(pickerPay.HoursClocked, 2);
-                row[startOfSummary + 1] = Math.Round((double)pickerPay.LunchTime, 2);
+                row[startOfSummary + 1] = Math.Round(pickerPay.LunchTime, 2);
                 row[startOfSummary + 2] = Math.Round(pickerPay.Pick.HoursPicking, 2);
                 row[startOfSummary + 3] = Math.Round(pickerPay.Pick.RubbishRatio, 2);
                 row[startOfSummary + 4] = pickerPay.Pick.NumWarnings;

@@ -657,7 +657,7 @@ namespace ZensaRix.People.Employees
 
             ClassificationLevelOptions.Clear();
             foreach (var level in (this.classificationLevels.Count > 0
-                ? (IEnumerable<ClassificationLevel>)this.classificationLevels
+                ? this.classificationLevels
                 : Yummy.Employees.ClassificationLevel.GetStandardList())
                 .Select(a => a.Description)
                 .Where(a => !string.IsNullOrWhiteSpace(a))

@@ -811,7 +811,7 @@ public class WorkerSnapTimeVM : BindableBase, IWorkerAction, ISessionAction
         RaisePropertyChanged(nameof(WorkerScope));
 
         // The panel shows the selection's stats, or the session's when nothing is selected.
-        processStats((IEnumerable<PerfWorkerPay>)(selectedRecords.Count == 0 ? sessionRecords : selectedRecords));
+        processStats(selectedRecords.Count == 0 ? sessionRecords : selectedRecords);
 
         // The single-worker editor is filled only when exactly one worker is selected.
         HasOne = selectedRecords.Count == 1;
