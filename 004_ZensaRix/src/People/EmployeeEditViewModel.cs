@@ -585,9 +585,9 @@ namespace ZensaRix.People
             var vm = new EmployeeCardVM(EmployeeId!.Value, this.WorkerId, this.FirstName, this.LastName, this.KnownAs,
                 contractorName, recruiterName, farmName, idCardImage, PassportNumber, employerName, workerFarms);
 
-            // Maps the chosen layout onto the two layouts the print path uses: FoldableA4 becomes
-            // 1 and every other layout 0.
-            var resultLayout = (IdCardLayout)(SelectedPrintLayout == IdCardLayout.FoldableA4 ? 1 : 0);
+            // Maps the chosen layout onto the two layouts the print path uses: FoldableA4 stays
+            // FoldableA4 and every other layout becomes HardPortrait.
+            var resultLayout = SelectedPrintLayout == IdCardLayout.FoldableA4 ? IdCardLayout.FoldableA4 : IdCardLayout.HardPortrait;
             var style = IdCardPrintPlanner.ToWpfStyle(resultLayout, plan.Encoding!.Value);
             await IdCardTool.Print(vm,
                 style,
