@@ -155,12 +155,12 @@ public class HeaderStatsViewModel : Yummy.Types.BindableBase, IPerfSessionHeader
         XpUnitsPerHour = eligibleCalculation.UnitsPerHour;
         // Target is 115% of the reference hourly rate, e.g. 30.00 becomes 34.50; the same factor
         // must be used in the two prices below.
-        TargetHourlyRate = calculator.ReferenceHourlyRate * 1.15m;
+        TargetHourlyRate = calculator.ReferenceHourlyRate * HortAward2022.PieceRateFactor;
         // Price per unit that lets the filtered group earn the target rate.
-        FairPricePerUnit = eligibleCalculation.GetPricePerUnit(calculator.ReferenceHourlyRate * 1.15m);
+        FairPricePerUnit = eligibleCalculation.GetPricePerUnit(calculator.ReferenceHourlyRate * HortAward2022.PieceRateFactor);
         // Same target rate priced against the eligibility-filtered workforce, so the two rates can
         // be compared.
-        RateForAll = everyoneCalculation.GetPricePerUnit(calculator.ReferenceHourlyRate * 1.15m);
+        RateForAll = everyoneCalculation.GetPricePerUnit(calculator.ReferenceHourlyRate * HortAward2022.PieceRateFactor);
 
         raise();
         Recalculate();

@@ -494,7 +494,7 @@ public sealed class MiniPieceRateCalculatorViewModel : BindableBase, ISessionAct
             // The working hourly rate is the pay rate raised by 15%, so a rate of 20.00 becomes
             // 23.00. Dividing by the target output gives the piece rate; at 10 units per hour that
             // is 2.30 per unit.
-            var workingHourlyRate = this.SafeMultiply(rate.Key, 1.15m);
+            var workingHourlyRate = this.SafeMultiply(rate.Key, HortAward2022.PieceRateFactor);
             this.PieceRates.Add(new MiniPieceRateResultRow(
                this.PayConditionName(rate.Key),
                rate.Count(),

@@ -356,7 +356,7 @@ namespace ZensaRix.Performance
 				RateCalculation = calculator.CalculateRate(filteredWorkers, payableVariantName: work.PayableVariantName);
 
 				// update the value on the unit grids.
-				var loadedReferenceRate = referenceRate.Value * 1.15M;
+				var loadedReferenceRate = referenceRate.Value * HortAward2022.PieceRateFactor;
 				foreach (var unit in SelectedSession.UnitVMs)
 				{
 					// Only units still without a rate get a suggested price, so approved or

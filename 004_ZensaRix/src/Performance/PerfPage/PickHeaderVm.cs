@@ -275,8 +275,8 @@ namespace ZensaRix.Performance.PerfPage {
 
             // Both rates price a unit at the award reference hourly rate plus 15%. Example: a
             // reference of 30.00 prices each hour at 34.50.
-            this.RateForAll = rateCalcPieceRateEligible.GetPricePerUnit(calculator.ReferenceHourlyRate * 1.15M);
-            var specialRate = rateCalc.GetPricePerUnit(calculator.ReferenceHourlyRate * 1.15M);
+            this.RateForAll = rateCalcPieceRateEligible.GetPricePerUnit(calculator.ReferenceHourlyRate * HortAward2022.PieceRateFactor);
+            var specialRate = rateCalc.GetPricePerUnit(calculator.ReferenceHourlyRate * HortAward2022.PieceRateFactor);
             
             // The rate from the size-filtered workers wins, and the piece-rate-eligible rate is
             // used only when it gives no value.
