@@ -1196,17 +1196,17 @@ public class ContractorEditVM : BindableBase
     /// The out parameter is null whenever validation fails, so callers must test the flag before
     /// using it.
     /// </summary>
-    private (bool, string[]) ReadInput(out Contractor? msg)
+    private (bool, string[]) ReadInput(out Contractor? contractor)
     {
         var validation = this.ValidateInput();
 
         if (!validation.Item1)
         {
-            msg = null;
+            contractor = null;
             return validation;
         }
 
-        msg = this.ToContractorInstance();
+        contractor = this.ToContractorInstance();
 
         return (true, Array.Empty<string>());
     }
