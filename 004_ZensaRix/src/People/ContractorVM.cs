@@ -271,8 +271,8 @@ public class ContractorVM : NavigationViewModelBase, IPeoplePage, INavigationAwa
         {
             // Item1 is the workers' compensation flag and is kept as it is while only the payroll
             // tax flag changes.
-            var currentPt = contractor.GetOptions().Item1;
-            contractor.SetOptions(currentPt, val);
+            var currentWc = contractor.GetOptions().Item1;
+            contractor.SetOptions(currentWc, val);
         }
     }
 
@@ -395,10 +395,10 @@ public class ContractorVM : NavigationViewModelBase, IPeoplePage, INavigationAwa
         {
             // Saved gross-only flags are applied to the record before the editor loads it, so the
             // editor shows the stored settings.
-            var flags = settings.GlobalAppSettings.GetWorkcoverGrossOnly(c.Id);
+            var wcFlag = settings.GlobalAppSettings.GetWorkcoverGrossOnly(c.Id);
             var ptFlag = settings.GlobalAppSettings.GetPayrollTaxGrossOnly(c.Id);
 
-            c.SetOptions(flags, ptFlag);
+            c.SetOptions(wcFlag, ptFlag);
 
             contractorVM.Load(c);
             CurrentContractor = contractorVM;
