@@ -364,12 +364,12 @@ namespace ZensaRix.People
         {
             // Deferred query; Contains re-enumerates it for every employee, so the cost grows with
             // both list sizes.
-            var last3m = lastWorked
+            var recent = lastWorked
                .Where(a => a.LastWorked > since)
                .Select(a => a.EmployeeId);
 
             return all
-            .Where(a => last3m.Contains(a.EmployeeId));
+            .Where(a => recent.Contains(a.EmployeeId));
         }
 
         /// <summary>
@@ -690,10 +690,10 @@ namespace ZensaRix.People
             await ShowMessageAsync("Activated", 5000);
         }
 
-        private void current_MessageAnnounced((string message, bool triggerWaitOne) msg)
+        private void current_MessageAnnounced((string message, bool isCorrect) msg)
         {
             // The flag selects a short 300 ms display instead of the 5 s default.
-            ShowMessageAsync(msg.message, msg.triggerWaitOne ? 300 : 5000);
+            ShowMessageAsync(msg.message, msg.isCorrect ? 300 : 5000);
         }
 
         private async void current_SecondVisaFormRequested((int employeeId, bool NoPlan, bool SaveEmpty) request)
