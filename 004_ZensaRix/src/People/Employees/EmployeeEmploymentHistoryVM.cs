@@ -754,8 +754,8 @@ namespace ZensaRix.People.Employees
             // stands in for display only, and a warning is added.
             if (persistedVars.Length == 0 && fallbackEmployee != null)
             {
-                EmploymentRecord firstEmployment = displayRecords.OrderByDescending(a => a.StartDate).FirstOrDefault();
-                DateTime fallbackDate = firstEmployment?.StartDate
+                EmploymentRecord newestEmployment = displayRecords.OrderByDescending(a => a.StartDate).FirstOrDefault();
+                DateTime fallbackDate = newestEmployment?.StartDate
                     ?? fallbackEmployee.DateFirstSeen
                     ?? fallbackEmployee.EmploymentStartDate
                     ?? fallbackEmployee.StartDate
