@@ -162,16 +162,16 @@ namespace ZensaRix.People.Employees
 
 			// The accounts request starts before the pay types are awaited, so the two run
 			// together.
-			var xA = employeeQuery.GetAccounts(employeeId);
+			var accountsTask = employeeQuery.GetAccounts(employeeId);
 
 			// Pay types are fetched once and kept for later loads; if that fetch fails PayTypes
 			// stays null and the next load tries again.
 			if ( PayTypes is null )
 			{
-				var Rp = await payrollQuery.GetPayslipItemTypes();
-				if ( Rp.Success )
+				var payTypesResult = await payrollQuery.GetPayslipItemTypes();
+				if ( payTypesResult.Success )
 				{
-					allPayTypes = Rp.Result;
+					allPayTypes = payTypesResult.Result;
 					// Only unarchived pay types with Id from 200 to 299 inclusive are offered as
 					// deduction types.
 					PayTypes = allPayTypes.Where(a=>!a.Archived).Where(a => a.Id >= 200 && a.Id <= 299).ToList();
@@ -184,7 +184,7 @@ namespace ZensaRix.People.Employees
 				this.RaisePropertyChanged(nameof(PayTypes));
 			}
 
-			var R = await xA;
+			var R = await accountsTask;
 
 			// Another Load or Clear began while awaiting; dropping this result keeps the newer
 			// employee's data from being replaced.
