@@ -678,11 +678,11 @@ public class WorkerOpsViewModel : BindableBase
 
         // Only orgs effective today, and where the worker doesn't already have a workplace, are
         // offered as hosts.
-        foreach (EmployerOrgLink item2 in orgsResult.Value.Where((EmployerOrgLink a) => a.IsEffectiveOn(DateTime.Today)))
+        foreach (EmployerOrgLink orgLink in orgsResult.Value.Where((EmployerOrgLink a) => a.IsEffectiveOn(DateTime.Today)))
         {
-            if (!workerEmploymentRecord.Workplaces.Any((OrgWorkerLink wp) => wp.OrganisationCode == item2.OrgCode))
+            if (!workerEmploymentRecord.Workplaces.Any((OrgWorkerLink wp) => wp.OrganisationCode == orgLink.OrgCode))
             {
-                EmployerOrgs.Add(item2);
+                EmployerOrgs.Add(orgLink);
             }
         }
 
