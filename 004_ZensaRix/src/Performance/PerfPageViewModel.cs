@@ -795,9 +795,9 @@ namespace ZensaRix.Performance
 
                     ShowMessage(null);
 
-                    if (sess is WorkSessionVM sbxvm)
+                    if (sess is WorkSessionVM sessionVM)
                     {
-                        foreach (var oUnit in sbxvm.UnitVMs)
+                        foreach (var oUnit in sessionVM.UnitVMs)
                         {
                             //unit might already be populated
                             if (!oUnit.RatioedPayGroups.Any())
