@@ -196,10 +196,10 @@ namespace ZensaRix.Performance.Pick {
             // For example, session hours of 200 against block hours of 203 give a delta of 3,
             // which is 1.5%, so it is flagged. A zero session total is never flagged, which also
             // avoids a division by zero.
-            var out1 = sessionTotal != 0m && Math.Abs(delta / sessionTotal) > 0.01m;
+            var isSignificant = sessionTotal != 0m && Math.Abs(delta / sessionTotal) > 0.01m;
             ReconciliationRows.Add(new ReconciliationRow(measure,
                 sessionTotal.ToString(format), blockTotal.ToString(format),
-                (delta < 0m ? "-" : "+") + Math.Abs(delta).ToString(format), out1));
+                (delta < 0m ? "-" : "+") + Math.Abs(delta).ToString(format), isSignificant));
         }
 
         // Cost per kg goodfruit per variety, plus the reference line: the
