@@ -578,11 +578,11 @@ namespace ZensaRix.Performance.PerfPeriod
             // The activity list takes its TimesheetActivity objects from allActivities. An
             // activity id that appears in the sessions but not in that list is left out of the
             // filter choices.
-            var acts1 = Sessions
+            var activityIds = Sessions
                 .GroupBy(s => s.ActivityId)
                 .Select(g => g.Key).ToList();
 
-            var acts = allActivities.Where(a => acts1.Contains(a.Id));
+            var acts = allActivities.Where(a => activityIds.Contains(a.Id));
 
             ActivitiesList.Clear();
             foreach (var item in acts)
