@@ -323,10 +323,10 @@ public class TrackViewModel : NavigationViewModelBase, ILoadByDate
 
         }
     }
-	private async void onPeriodChanged((DateTime date, DateTime time) period)
+	private async void onPeriodChanged((DateTime fromDate, DateTime toDate) period)
 	{
-		startTime = period.date;
-		endTime = period.time;
+		startTime = period.fromDate;
+		endTime = period.toDate;
 		await runQuery(startTime, endTime);
 	}
 
