@@ -121,8 +121,8 @@ public class PickOverviewModel : ObservableObject, IPerfOverview
 
         var ds = await tD;
         // GENERAL divisions are excluded from the choices for manual entry.
-        var picking=ds.Where(d => d.DivisionCode == "GENERAL");
-        divisions = new(ds.Except(picking));
+        var generalDivisions=ds.Where(d => d.DivisionCode == "GENERAL");
+        divisions = new(ds.Except(generalDivisions));
 
         var ls = await tL;
         locations = new(ls);
