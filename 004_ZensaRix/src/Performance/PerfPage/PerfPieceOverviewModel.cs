@@ -161,10 +161,10 @@ namespace ZensaRix.Performance.PerfPage
             var locs = (await tL).OrderBy(a => a.Id);
             // Only piecemeal activities are offered, ordered by category, then order, then
             // description.
-            var a2 = allacts.Where(a => a.IsPiecemeal).OrderBy(b => b.Category).ThenBy(c => c.Order).ThenBy(d => d.Description);
+            var piecemealActivities = allacts.Where(a => a.IsPiecemeal).OrderBy(b => b.Category).ThenBy(c => c.Order).ThenBy(d => d.Description);
             activities.Clear();
             StaticPieceActivities.Clear();
-            foreach (var item in a2)
+            foreach (var item in piecemealActivities)
             {
                 activities.Add(item);
                 StaticPieceActivities.Add(item);
