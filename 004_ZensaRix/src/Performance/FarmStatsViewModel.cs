@@ -185,17 +185,17 @@ namespace ZensaRix.Performance
                     var activitiesTask = workQuery.GetActivitiesAsync();
                     await Task.WhenAll(contractorsTask, activitiesTask);
                     var cons = (await contractorsTask).OrderBy(a => a.ContractorName);
-                    var a2List = (await activitiesTask).OrderBy(a => a.Category).ThenBy(b => b.Order).ThenBy(c => c.Description);
-                    var a2Live = a2List.Where(a=> !a.Archived).ToList();
+                    var sortedActivities = (await activitiesTask).OrderBy(a => a.Category).ThenBy(b => b.Order).ThenBy(c => c.Description);
+                    var liveActivities = sortedActivities.Where(a=> !a.Archived).ToList();
                     foreach (Contractor item in cons)
                     {
                         contractors.Add(item);
                     }
-                    foreach (var item in a2Live)
+                    foreach (var item in liveActivities)
                     {
                         activities.Add(item);
                     }
-                    foreach (var item in a2List)
+                    foreach (var item in sortedActivities)
                     {
                         allActivities.Add(item);
                     }
