@@ -191,8 +191,8 @@ namespace ZensaRix.Performance
                     while (pixel < xMax)
                     {
                         int count = picks.Where(t => t == pixel).Count();
-                        int count2 = clockonpos.Where(t => t == pixel).Count();
-                        int count3 = clockoffpos.Where(t => t == pixel).Count();
+                        int clockOnCount = clockonpos.Where(t => t == pixel).Count();
+                        int clockOffCount = clockoffpos.Where(t => t == pixel).Count();
 
                         if (count > 0)
                         {
@@ -206,24 +206,24 @@ namespace ZensaRix.Performance
                             drawingContext.Pop();
                         }
 
-                        if (count2 > 0)
+                        if (clockOnCount > 0)
                         {
                             // Clock marks start at 0.7 so that one clock-on or clock-off still
                             // stands out from a single weigh-in; four or more draw at 1.0.
-                            count2 = count2 + 6;
-                            if (count2 > 10) count2 = 10;
+                            clockOnCount = clockOnCount + 6;
+                            if (clockOnCount > 10) clockOnCount = 10;
 
-                            drawingContext.PushOpacity(((double)count2 / 10.0));
+                            drawingContext.PushOpacity(((double)clockOnCount / 10.0));
                             drawingContext.DrawLine(clockonPen, new Point(pixel, 8), new Point(pixel, yMax - 4));
                             drawingContext.Pop();
                         }
 
-                        if (count3 > 0)
+                        if (clockOffCount > 0)
                         {
-                            count3 = count3 + 6;
-                            if (count3 > 10) count3 = 10;
+                            clockOffCount = clockOffCount + 6;
+                            if (clockOffCount > 10) clockOffCount = 10;
 
-                            drawingContext.PushOpacity(((double)count3 / 10.0));
+                            drawingContext.PushOpacity(((double)clockOffCount / 10.0));
                             drawingContext.DrawLine(clockoffPen, new Point(pixel, 8), new Point(pixel, yMax - 4));
                             drawingContext.Pop();
                         }
