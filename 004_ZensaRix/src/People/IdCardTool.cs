@@ -398,11 +398,11 @@ public class IdCardTool
             }
         }
 
-        var settings = new EmployeeIdLabelGenerator(new[] { employeeVM }, style, scaleX, scaleY, new Thickness(WpfUnits.MmToDots(0)), rotation, 0, 0);
+        var generator = new EmployeeIdLabelGenerator(new[] { employeeVM }, style, scaleX, scaleY, new Thickness(WpfUnits.MmToDots(0)), rotation, 0, 0);
 
         var padding = is80x80 ? new Thickness(25) : new Thickness(0);
 
-        print.Print(settings, queue, padding, PageSize);
+        print.Print(generator, queue, padding, PageSize);
 
         return ResultMessage.EmptySuccess;
     }
@@ -429,11 +429,11 @@ public class IdCardTool
         // check boundaries
         var PageSize = print.GetPageSizeDots(queue, new Size(300, 300));
 
-        var settings = new EmployeeIdLabelGenerator(new[] { employeeVM }, style, scaleX, scaleY, new Thickness(WpfUnits.MmToDots(0)), rotation, 0, 0);
+        var generator = new EmployeeIdLabelGenerator(new[] { employeeVM }, style, scaleX, scaleY, new Thickness(WpfUnits.MmToDots(0)), rotation, 0, 0);
 
         var padding = is80x80 ? new Thickness(25) : new Thickness(0);
 
-        print.Print(settings, queue, padding, PageSize);
+        print.Print(generator, queue, padding, PageSize);
 
         return ResultMessage.EmptySuccess;
     }
