@@ -376,12 +376,12 @@ namespace ZensaRix.People
                 // Whole days between today and the last worked date, e.g. 0 shows "Today", 1
                 // "Yesterday", 5 "5 days ago". A date with a time part would give a fraction and
                 // fall to the last case.
-                var br = (DateTime.Now.Date - LastWorked.Value).TotalDays;
-                return br switch
+                var daysAgo = (DateTime.Now.Date - LastWorked.Value).TotalDays;
+                return daysAgo switch
                 {
                     0.0 => "Today",
                     1.0 => "Yesterday",
-                    _ => $"{br} days ago"
+                    _ => $"{daysAgo} days ago"
                 };
             }
         }
