@@ -21,7 +21,7 @@ public class SaleNoteGenerator
     private readonly ILoggerFacade log;
     private readonly IAppConfig localUserConfig;
     private readonly IReportingService reportingService;
-    private readonly IReportRepository reprepo;
+    private readonly IReportRepository reportRepository;
     private readonly ICultivarQuery cultivarQuery;
     private readonly IPunnetTypeQuery punnetTypeQuery;
     private ReportInfo labelReport;
@@ -29,12 +29,12 @@ public class SaleNoteGenerator
 
     public SaleNoteGenerator(
         IReportingService reportingService,
-        IReportRepository rr,
+        IReportRepository reportRepository,
         IAppConfig localUserConfig,
         ILoggerFacade logger)
     {
         this.reportingService = reportingService;
-        reprepo = rr;
+        this.reportRepository = reportRepository;
         this.localUserConfig = localUserConfig;
         log = logger;
     }
@@ -47,8 +47,8 @@ public class SaleNoteGenerator
         if (isLoaded) return;
 
         // Report template 22 is loaded by a fixed ID.
-        labelReport = await reprepo.GetAsync(22);
-        labelReport.Script = await reprepo.GetScriptAsync(labelReport.ID);
+        labelReport = await reportRepository.GetAsync(22);
+        labelReport.Script = await reportRepository.GetScriptAsync(labelReport.ID);
 
         isLoaded = true;
 
