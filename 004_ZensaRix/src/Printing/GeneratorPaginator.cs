@@ -53,8 +53,7 @@ public class GeneratorPaginator : DocumentPaginator
         Rect bleedBox = new Rect(new Point(0, 0),
             new Size(pageSize.Width, pageSize.Height));
 
-        DocumentPage documentPage = new DocumentPage(containerVisual, pageSize, rect, bleedBox);
-        return documentPage;
+        return new DocumentPage(containerVisual, pageSize, rect, bleedBox);
     }
 
     public override bool IsPageCountValid { get { return true; } }

@@ -40,8 +40,7 @@ namespace ZensaRix.Printing
             // The writer is created but not passed on; ProduceConNoteXaml builds the document's
             // XAML by itself, and it is read into the FlowDocument here.
             var writer = new WpfXamlReportType();
-            FlowDocument resultXaml = (FlowDocument)System.Windows.Markup.XamlReader.Parse(await SalesReporter.ProduceConNoteXaml(sale, log));
-            return resultXaml;
+            return (FlowDocument)System.Windows.Markup.XamlReader.Parse(await SalesReporter.ProduceConNoteXaml(sale, log));
         }
 
         /// <summary>
