@@ -471,11 +471,11 @@ namespace ZensaRix.Sales
                 // zero. The zero check in ExecuteApplyDefault then drops it.
                 if(rate.HasValue)
                 {
-                    // Despite its name, this is the total kilograms for the cultivar across every
-                    // pallet: kilograms per tray times the tray count of each line, summed.
-                    decimal kgsPerTray = currentSale.Pallets.SelectMany(p => p.Trays).Where(t => t.CultivarId == cult).Sum(t => getKgsPerTray(t.PunnetTypeId) * t.TrayCount);
+                    // The total kilograms for the cultivar across every pallet: kilograms per tray
+                    // times the tray count of each line, summed.
+                    decimal cultivarKgs = currentSale.Pallets.SelectMany(p => p.Trays).Where(t => t.CultivarId == cult).Sum(t => getKgsPerTray(t.PunnetTypeId) * t.TrayCount);
 
-                    totalValue = totalValue + (rate.GetValueOrDefault() * kgsPerTray);
+                    totalValue = totalValue + (rate.GetValueOrDefault() * cultivarKgs);
                 }
             }
 
