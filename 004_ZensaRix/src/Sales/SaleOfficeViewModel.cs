@@ -774,7 +774,7 @@ namespace ZensaRix.Sales
         /// </summary>
         private void makeTestSale()
         {
-            const int qkd = 18;
+            const int innerCount = 18;
 
             var b = Guid.NewGuid();
 
@@ -793,25 +793,25 @@ namespace ZensaRix.Sales
             {
                 PalletTray[] pt3 =
                 {
-                    new PalletTray(1, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 31.0M, (decimal)qkd),
+                    new PalletTray(1, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 31.0M, (decimal)innerCount),
                 };
 
                 PalletTray[] pt1 =
                 {
-                    new PalletTray(10, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 32M, (decimal)qkd),
+                    new PalletTray(10, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 32M, (decimal)innerCount),
                 };
 
                 PalletTray[] pt2 =
                 {
-                    new PalletTray(20, Guid.NewGuid(), 1, d, "XXL", "Firsts", 78, null, (decimal)qkd),
-                    new PalletTray(20, Guid.NewGuid(), 1, d, "L", "Firsts", 18, null, (decimal)qkd),
-                    new PalletTray(20, Guid.NewGuid(), 1, c, "XXL", "Firsts", 36, null, (decimal)qkd)
+                    new PalletTray(20, Guid.NewGuid(), 1, d, "XXL", "Firsts", 78, null, (decimal)innerCount),
+                    new PalletTray(20, Guid.NewGuid(), 1, d, "L", "Firsts", 18, null, (decimal)innerCount),
+                    new PalletTray(20, Guid.NewGuid(), 1, c, "XXL", "Firsts", 36, null, (decimal)innerCount)
                 };
 
                 PalletTray[] pt4 =
                 {
-                    new PalletTray(10, Guid.NewGuid(), 2, d, "MIX", "Seconds", 32, null, (decimal)qkd),
-                    new PalletTray(10, Guid.NewGuid(), 2, c, "MIX", "Seconds", 100, null, (decimal)qkd),
+                    new PalletTray(10, Guid.NewGuid(), 2, d, "MIX", "Seconds", 32, null, (decimal)innerCount),
+                    new PalletTray(10, Guid.NewGuid(), 2, c, "MIX", "Seconds", 100, null, (decimal)innerCount),
                 };
 
                 var plts = new List<Pallet>();
