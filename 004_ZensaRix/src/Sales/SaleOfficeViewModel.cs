@@ -793,25 +793,25 @@ namespace ZensaRix.Sales
             {
                 PalletTray[] pt3 =
                 {
-                    new PalletTray(1, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 31.0M, (decimal)innerCount),
+                    new PalletTray(1, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 31.0M, innerCount),
                 };
 
                 PalletTray[] pt1 =
                 {
-                    new PalletTray(10, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 32M, (decimal)innerCount),
+                    new PalletTray(10, Guid.NewGuid(), 1, d, "XXL", "Firsts", 132, 32M, innerCount),
                 };
 
                 PalletTray[] pt2 =
                 {
-                    new PalletTray(20, Guid.NewGuid(), 1, d, "XXL", "Firsts", 78, null, (decimal)innerCount),
-                    new PalletTray(20, Guid.NewGuid(), 1, d, "L", "Firsts", 18, null, (decimal)innerCount),
-                    new PalletTray(20, Guid.NewGuid(), 1, c, "XXL", "Firsts", 36, null, (decimal)innerCount)
+                    new PalletTray(20, Guid.NewGuid(), 1, d, "XXL", "Firsts", 78, null, innerCount),
+                    new PalletTray(20, Guid.NewGuid(), 1, d, "L", "Firsts", 18, null, innerCount),
+                    new PalletTray(20, Guid.NewGuid(), 1, c, "XXL", "Firsts", 36, null, innerCount)
                 };
 
                 PalletTray[] pt4 =
                 {
-                    new PalletTray(10, Guid.NewGuid(), 2, d, "MIX", "Seconds", 32, null, (decimal)innerCount),
-                    new PalletTray(10, Guid.NewGuid(), 2, c, "MIX", "Seconds", 100, null, (decimal)innerCount),
+                    new PalletTray(10, Guid.NewGuid(), 2, d, "MIX", "Seconds", 32, null, innerCount),
+                    new PalletTray(10, Guid.NewGuid(), 2, c, "MIX", "Seconds", 100, null, innerCount),
                 };
 
                 var plts = new List<Pallet>();
