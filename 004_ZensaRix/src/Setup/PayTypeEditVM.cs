@@ -17,7 +17,7 @@ public class PayTypeEditVM : SetupEditVMBase<PayslipItemType>
         PayslipItemTypeId = type.Id;
         isCustom = type.IsCustom;
         description = type.Description;
-        buf = type.Archived;
+        isArchived = type.Archived;
     }
 
     public int PayslipItemTypeId { get; }

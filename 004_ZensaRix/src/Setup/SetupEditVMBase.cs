@@ -86,12 +86,12 @@ namespace ZensaRix.Setup
         /// </summary>
         public virtual bool Archived
         {
-            // The value lives in the protected buf field, so subclasses can set it without raising
+            // The value lives in the protected isArchived field, so subclasses can set it without raising
             // the notifications.
-            get { return buf; }
+            get { return isArchived; }
             set
             {
-                buf = value;
+                isArchived = value;
                 OnPropertyChanged(nameof(Archived));
                 OnPropertyChanged(nameof(CanArchive));
                 OnPropertyChanged(nameof(CanUnarchive));
@@ -112,7 +112,7 @@ namespace ZensaRix.Setup
 
         public abstract void RecoverFromBackup();
 
-        protected bool buf;
+        protected bool isArchived;
 
         public SetupEditVMBase(bool editable, bool blank, bool isArchivable = false)
         {
