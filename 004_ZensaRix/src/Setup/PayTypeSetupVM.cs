@@ -95,8 +95,8 @@ public class PayTypeSetupVM : NavigationViewModelBase, ISetupPage, IDisposable
     {
         // A placeholder id of -1 marks the item as unsaved; the real id is only known after the
         // server has created it and the list is queried again.
-        PayslipItemType newBranchFund = new PayslipItemType(-1, null, false, true);
-        SelectedItem = new PayTypeEditVM(newBranchFund, true);
+        PayslipItemType newType = new PayslipItemType(-1, null, false, true);
+        SelectedItem = new PayTypeEditVM(newType, true);
         // Disposing the earlier blank item's subscription keeps an abandoned add from still
         // calling SaveChanges when its own save fires.
         if (newSubs.Count > 0)
@@ -292,7 +292,7 @@ public class PayTypeSetupVM : NavigationViewModelBase, ISetupPage, IDisposable
         if (r1.Success)
         {
             // Rows are added in id order; the displayed order still comes from the comparer.
-            var batches = r1.Result.OrderBy(a => a.Id).ToArray();
+            var types = r1.Result.OrderBy(a => a.Id).ToArray();
             // Old row subscriptions are disposed only after a successful query; on failure they
             // are left as they are while the list stays empty.
             foreach (var d in subscriptions)
@@ -300,9 +300,9 @@ public class PayTypeSetupVM : NavigationViewModelBase, ISetupPage, IDisposable
                 d.Dispose();
             }
             subscriptions.Clear();
-            foreach (var batch in batches)
+            foreach (var type in types)
             {
-                var t = new PayTypeEditVM(batch, false);
+                var t = new PayTypeEditVM(type, false);
                 subscriptions.Add(t.SaveChangesRequested!.Subscribe(SaveChanges));
                 subscriptions.Add(t.DeleteRequested!.Subscribe(DeleteItem));
                 subscriptions.Add(t.ArchiveRequested!.Subscribe(ArchiveItem));
@@ -361,10 +361,10 @@ public class PayTypeComparer : IComparer
         // Nulls sort before every row.
         if (x == null) return -1;
         if (y == null) return 1;
-        var address1 = x as PayTypeEditVM;
-        var address2 = y as PayTypeEditVM;
+        var first = x as PayTypeEditVM;
+        var second = y as PayTypeEditVM;
 
-        if (address1.PayslipItemTypeId <= address2.PayslipItemTypeId)
+        if (first.PayslipItemTypeId <= second.PayslipItemTypeId)
         {
             return 1;
         }
