@@ -215,9 +215,9 @@ namespace ZensaRix.Setup
             // old and new values.
             var editCommand = new EditWarningTypeCommand(Guid.NewGuid(), request.GetBackup(), request.ToInstance());
 
-            ResultMessage originalLoadResult = await mediator.SendAsync(editCommand);
+            ResultMessage result = await mediator.SendAsync(editCommand);
 
-            if (originalLoadResult.Success)
+            if (result.Success)
             {
                 var evt = editCommand.Accept();
                 await this.mediator.SendAsync(evt);
@@ -230,7 +230,7 @@ namespace ZensaRix.Setup
             else
             {
                 this.IsLoading = false;
-                await ShowMessageAsync("Update failed: " + originalLoadResult.Message);
+                await ShowMessageAsync("Update failed: " + result.Message);
             }
         }
 
@@ -240,9 +240,9 @@ namespace ZensaRix.Setup
             var wType = request.ToInstance();
             var deleteCommand = new DeleteWarningTypeCommand(Guid.NewGuid(), wType);
 
-            ResultMessage originalLoadResult = await mediator.SendAsync(deleteCommand);
+            ResultMessage result = await mediator.SendAsync(deleteCommand);
 
-            if (originalLoadResult.Success)
+            if (result.Success)
             {
                 var evt = deleteCommand.Accept();
                 await this.mediator.SendAsync(evt);
@@ -256,7 +256,7 @@ namespace ZensaRix.Setup
             else
             {
                 this.IsLoading = false;
-                await ShowMessageAsync("Could not delete warning type: " + originalLoadResult.Message);
+                await ShowMessageAsync("Could not delete warning type: " + result.Message);
             }
         }
 
@@ -281,19 +281,19 @@ namespace ZensaRix.Setup
             SelectedWarning = null;
             Warnings.Clear();
 
-            var allRates = (await this.performanceQuery.GetWarningTypesAsync())
+            var warningTypes = (await this.performanceQuery.GetWarningTypesAsync())
                 .OrderBy(a => a.Description).ToArray();
 
-            foreach (var rate in subscriptions)
+            foreach (var subscription in subscriptions)
             {
-                rate.Dispose();
+                subscription.Dispose();
             }
 
             subscriptions.Clear();
 
-            foreach (var sItem in allRates)
+            foreach (var warningType in warningTypes)
             {
-                WarningTypeEditViewModel newWarning = new WarningTypeEditViewModel(sItem, isBlank: false);
+                WarningTypeEditViewModel newWarning = new WarningTypeEditViewModel(warningType, isBlank: false);
                 subscriptions.Add(newWarning.SaveChangesRequested.Subscribe(SaveWarningChanges));
                 subscriptions.Add(newWarning.DeleteRequested.Subscribe(DeleteWarning));
 
