@@ -223,7 +223,7 @@ namespace ZensaRix.Setup
                 await this.mediator.SendAsync(evt);
 
                 request.IsBeingEdited = false;
-                ((CollectionView)WarningsList).Refresh();
+                WarningsList.Refresh();
                 this.IsLoading = false;
                 await ShowMessageAsync("Changes saved successfully");
             }
