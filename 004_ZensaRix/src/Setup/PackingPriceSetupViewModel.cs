@@ -311,8 +311,8 @@ public class PackingPriceSetupViewModel : NavigationViewModelBase, ISetupPage, I
             subscriptions.Clear();
             foreach (PunnetType item in punnetTypesResult)
             {
-                decimal? basePunnetRate = baseRates.TryGetValue(item.PunnetTypeId, out PunnetTypeBaseRate? optimalBaseRate)
-                    ? optimalBaseRate.Rate
+                decimal? basePunnetRate = baseRates.TryGetValue(item.PunnetTypeId, out PunnetTypeBaseRate? baseRate)
+                    ? baseRate.Rate
                     : null;
                 PunnetTypePriceEditViewModel vm = new(item, divisions, basePunnetRate);
                 subscriptions.Add(vm.SaveChangesRequested.Subscribe(SaveChanges));
@@ -399,14 +399,14 @@ public class PackingPriceSetupViewModel : NavigationViewModelBase, ISetupPage, I
     async void DeletePunnetType(SetupEditVMBase<PunnetTypePriceEditViewModel> deletedVM)
     {
         IsLoading = true;
-        PunnetType pure = deletedVM.ToInstance().ToReal();
+        PunnetType punnetType = deletedVM.ToInstance().ToReal();
 
-        DeletePunnetTypeCommand command = new(Guid.NewGuid(), pure);
+        DeletePunnetTypeCommand command = new(Guid.NewGuid(), punnetType);
         ResultMessage result = await mediator.SendAsync(command);
 
         if (result.Success)
         {
-            PunnetTypeDeletedOperation operation = new(Guid.NewGuid(), pure);
+            PunnetTypeDeletedOperation operation = new(Guid.NewGuid(), punnetType);
             await mediator.SendAsync(operation);
 
             // The item is removed only after the server confirms the delete, so a failed delete
@@ -416,7 +416,7 @@ public class PackingPriceSetupViewModel : NavigationViewModelBase, ISetupPage, I
             ExecuteBackToOverview();
 
             IsLoading = false;
-            await ShowMessageAsync($"Punnet type {pure.Description} deleted");
+            await ShowMessageAsync($"Punnet type {punnetType.Description} deleted");
         }
         else
         {
