@@ -778,7 +778,7 @@ namespace ZensaRix.Shed
         private async Task runTest()
         {
             // Tray size used for every simulated pallet in the test run.
-            const int test_size = 18;
+            const int innerCount = 18;
 
             // Ten simulated pallets are taken from the pool, refilling once if it runs dry, and
             // each is published as packed, 100 ms apart.
@@ -807,7 +807,7 @@ namespace ZensaRix.Shed
                 //simulate a pallet being added...
                 Guid pg = Guid.NewGuid();
                 List<PalletTray> trays = new List<PalletTray>();
-                trays.Add(new PalletTray(null, Guid.NewGuid(), 2, Guid.Parse("D1604602-C440-4AA3-9490-82C2ABDB138D"), "XL", "Firsts", 36, null, test_size, null));
+                trays.Add(new PalletTray(null, Guid.NewGuid(), 2, Guid.Parse("D1604602-C440-4AA3-9490-82C2ABDB138D"), "XL", "Firsts", 36, null, innerCount, null));
 
                 // Each simulated pallet uses fresh guids and today's date, so repeated runs
                 // publish distinct pallets.
