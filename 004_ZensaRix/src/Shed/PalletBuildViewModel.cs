@@ -360,9 +360,9 @@ namespace ZensaRix.Shed
             // packId identifies the pallet, and the first Guid passed to the event is a separate
             // id for the event itself.
             Guid packId = Guid.NewGuid();
-            Customer? foo = Customers.CurrentItem as Customer;
+            Customer? customer = Customers.CurrentItem as Customer;
             // No selected customer or pallet type is sent as null.
-            customerId = foo?.CustomerId;
+            customerId = customer?.CustomerId;
 
             DateTimeOffset now = DateTimeOffset.Now;
             // Override the reported time to use the selected date
