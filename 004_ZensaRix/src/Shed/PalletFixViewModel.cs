@@ -294,7 +294,7 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
         // is taken at midnight with the original offset.
         var packedAt = PackedDate == PackedAt.Date ? PackedAt : new DateTimeOffset(PackedDate, PackedAt.Offset);
 
-        string estimatedDeliveryDate = "";
+        string reason = "";
         var palletType = PalletTypes.CurrentItem as PalletType;
 
         var palletFixedEvent = new PalletFixedEvent
@@ -303,7 +303,7 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
             palletGuid: palletGuid,
             saleGuid: originalPallet.SaleGuid,
             trays: [.. Trays.Select(a => a.ToPalletTray())],
-            reason: estimatedDeliveryDate,
+            reason: reason,
             packedAt: packedAt,
             palletTypeId: palletType?.PalletTypeId);
 
