@@ -409,20 +409,20 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
             Task<IEnumerable<FruitGrade>> taskGrades = gradeQuery.GetAllAsync();
             Task<IEnumerable<FruitSize>> taskSizes = sizeQuery.GetAllAsync();
             Task<IEnumerable<Customer>> taskCustomers = customerQuery.GetAllAsync();
-            Task taskAll3 = palletQuery.GetTrayPresetsAsync();
+            Task taskPresets = palletQuery.GetTrayPresetsAsync();
             Task<ResultMessage<IEnumerable<PalletType>>> taskPallet = palletQuery.GetPalletTypesAsync();
             Task<ResultMessage<IEnumerable<PackageType>>> taskPackages = punnetQuery.GetPackageTypesAsync();
 
             // All queries run in parallel; if any fails, WhenAll throws and the lists stay empty,
             // so the next call retries.
-            await Task.WhenAll(taskPunnetTypes, taskCultivars, taskGrades, taskSizes, taskCustomers, taskAll3, taskPallet, taskPackages);
+            await Task.WhenAll(taskPunnetTypes, taskCultivars, taskGrades, taskSizes, taskCustomers, taskPresets, taskPallet, taskPackages);
 
             var punnetTypes = await taskPunnetTypes;
             var cultivars = await taskCultivars;
             var grades = await taskGrades;
             var sizes = await taskSizes;
             var customers = await taskCustomers;
-            await taskAll3;
+            await taskPresets;
             var palletTypes = (await taskPallet).Result;
             var packages = (await taskPackages).Result;
 
