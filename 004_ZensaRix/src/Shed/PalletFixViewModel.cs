@@ -502,13 +502,12 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
     /// </summary>
     public PalletTrayViewModel existingTrayLine(PalletTrayViewModel line, IEnumerable<PalletTrayViewModel> trays)
     {
-        var tray = trays.FirstOrDefault(a => a.CultivarId == line.CultivarId &&
+        return trays.FirstOrDefault(a => a.CultivarId == line.CultivarId &&
             a.PunnetTypeId == line.PunnetTypeId &&
             a.InnerCount == line.InnerCount &&
             a.Grade?.ToLowerInvariant() == line.Grade?.ToLowerInvariant() &&
             a.Size?.ToLowerInvariant() == line.Size?.ToLowerInvariant()
         );
-        return tray;
     }
     /// <summary>
     /// Returns null, which keeps Add disabled, until a punnet type, a cultivar and a whole-number
@@ -538,7 +537,7 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
         }
         // newGuid and newId are non-null only while re-adding an edited line, so a brand-new line
         // always gets a fresh Guid and no Id.
-        var newLine = new PalletTrayViewModel
+        return new PalletTrayViewModel
         {
             Guid = newGuid ?? Guid.NewGuid(),
             Id = newId ?? null,
@@ -560,7 +559,6 @@ public class PalletFixViewModel : NavigationViewModelBase, IDisposable
             PackageCode = packageType?.Code,
             PackageName = packageType?.PackageName
         };
-        return newLine;
     }
 
     private void checkNewLineAccepted()
