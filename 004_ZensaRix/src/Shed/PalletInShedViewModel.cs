@@ -51,7 +51,7 @@ public class PalletInShedViewModel : NavigationViewModelBase
     public PalletInShedViewModel()
     {
         // Every sample tray row shares this inner count.
-        int multi = 15;
+        int innerCount = 15;
 
         DisplayNumber = "130845";
         PackedAt = DateTimeOffset.Now;
@@ -69,7 +69,7 @@ public class PalletInShedViewModel : NavigationViewModelBase
                     CultivarDescription = "Splendor",
                     TrayCount= 36,
                     PunnetTypeDescription = "250g (15)",
-                    InnerCount = multi,
+                    InnerCount = innerCount,
                     Size = "XL",
                     Grade = "Firsts"
                 },
@@ -78,7 +78,7 @@ public class PalletInShedViewModel : NavigationViewModelBase
                     CultivarDescription = "Splendor",
                     TrayCount= 18,
                     PunnetTypeDescription = "500g (8)",
-                    InnerCount = multi,
+                    InnerCount = innerCount,
                     Size = "XXL",
                     Grade = "Seconds"
                 },
@@ -87,7 +87,7 @@ public class PalletInShedViewModel : NavigationViewModelBase
                     CultivarDescription = "Fortuna",
                     TrayCount= 78,
                     PunnetTypeDescription = "250g (15)",
-                    InnerCount = multi,
+                    InnerCount = innerCount,
                     Size = "XXL",
                     Grade = "Firsts"
                 },
