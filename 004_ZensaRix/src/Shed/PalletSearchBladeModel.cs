@@ -266,14 +266,14 @@ namespace ZensaRix.Shed
             if (generation != this.queryGeneration) { return; }
 
             // forgotten pallets compared to the probable date of the last sale
-            var lastWeek = DateTime.Today;
-            lastWeek = lastWeek.AddDays(-4);
+            var fourDaysAgo = DateTime.Today;
+            fourDaysAgo = fourDaysAgo.AddDays(-4);
             if (query == QueryForgotten)
             {
                 // Forgotten fetches the whole season, then keeps only unsold pallets packed more
                 // than four days before today. Today the 10th keeps pallets packed before the 6th
                 // at 00:00.
-                palletResults = palletResults.Where(a => a.PackedAt < lastWeek
+                palletResults = palletResults.Where(a => a.PackedAt < fourDaysAgo
                     && a.SaleGuid ==null
                     && a.SaleId == null);
             }
