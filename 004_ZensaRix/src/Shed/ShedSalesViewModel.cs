@@ -75,16 +75,16 @@ public class ShedSalesViewModel : NavigationViewModelBase
     private async Task runQuery()
     {
         // Midnight today in the local offset; sales created from then on count as created today.
-        DateTimeOffset toff = new(DateTime.Today);
+        DateTimeOffset startOfToday = new(DateTime.Today);
         var threeDaysAgo = DateTime.Now.AddDays(-3);
         var season = YummySeason.FromDate(DateTime.Today, org.SeasonStartMonth);
         var sales = await saleQuery.GetSeasonAsync(season);
-        var createdToday = sales.Where(a => a.CreatedAt >= toff);
+        var createdToday = sales.Where(a => a.CreatedAt >= startOfToday);
         // Always zero here; unlike pallets, no sync state is checked.
         Unsynced = 0;
         InStock = sales.Where(a => a.DateShipped == null && a.SaleDate > threeDaysAgo).Count();
         // Sales shipped today are counted whenever they were created.
-        ShippedToday = sales.Where(a => a.DateShipped >= toff).Count();
+        ShippedToday = sales.Where(a => a.DateShipped >= startOfToday).Count();
         CreatedToday = createdToday.Count();
 
         raise();
