@@ -379,9 +379,9 @@ namespace ZensaRix.Shell.Common
         void setupSyncVMs()
         {
             this.syncStatusVMs.Clear();
-            foreach (var syncerVM in syncMaster.Syncers.OrderBy(a=>a.Title))
+            foreach (var syncer in syncMaster.Syncers.OrderBy(a=>a.Title))
             {
-                this.syncStatusVMs.Add(new SyncStatusVM (syncerVM.Title, syncerVM.SyncroStatus, "", 0));
+                this.syncStatusVMs.Add(new SyncStatusVM (syncer.Title, syncer.SyncroStatus, "", 0));
             }
             SyncStatus = syncMaster.SyncStatus;
             DownloadSyncProgress = CalculateDownloadProgress();
