@@ -26,13 +26,13 @@ namespace ZensaRix.Shell.Behaviors
         {
             if (sender == null) { return; }
 
-            var visualStateExtension = sender as EnumStateBehavior;
+            var behavior = sender as EnumStateBehavior;
             // Values set before attaching, and null values, are ignored, so no state is applied
             // until the value changes after attaching.
-            if (visualStateExtension.AssociatedObject == null) { return; }
+            if (behavior.AssociatedObject == null) { return; }
             if (e.NewValue == null) { return; }
 
-            VisualStateManager.GoToElementState(visualStateExtension.AssociatedObject, e.NewValue.ToString(), true);
+            VisualStateManager.GoToElementState(behavior.AssociatedObject, e.NewValue.ToString(), true);
         }
     }
 }
