@@ -45,19 +45,19 @@ public class PissuDayViewModel : NavigationViewModelBase, IDisposable
     /// </summary>
     public PissuDayViewModel()
     {
-        int q = 2;
+        int payRate = 2;
         Data = new ObservableCollection<EmployeePunnetIssueWeek>();
         DataCV = new ListCollectionView(Data);
         DateTime weekStart = YummyWeek.FromDate(DateTime.Today.AddDays(-7)).Date;
         DateTime issue1 = weekStart.AddDays(1), issue2 = weekStart.AddDays(4), issued = weekStart.AddDays(6);
-        int fri = 0;
+        int quantity = 0;
         PunnetType pt1 = new PunnetType(3, "250g Lidded", "250G_L", 250, 15, false, 1, null, null, null, null, "Punnet", "Tray", "S");
-        var o1 = new PackingPunnet(Guid.NewGuid(), 14999, weekStart, "dev", pt1.PunnetTypeId, fri, true, true, null);
+        var o1 = new PackingPunnet(Guid.NewGuid(), 14999, weekStart, "dev", pt1.PunnetTypeId, quantity, true, true, null);
         PackingPunnet[] opens = new PackingPunnet[] { o1 };
-        var li1 = new PackingPunnet(Guid.NewGuid(), 14999, issue1, "dev", pt1.PunnetTypeId, fri, false, false, null);
+        var li1 = new PackingPunnet(Guid.NewGuid(), 14999, issue1, "dev", pt1.PunnetTypeId, quantity, false, false, null);
         PackingPunnet[] issues1 = new PackingPunnet[] { li1 };
-        var li3 = new PackingPunnet(Guid.NewGuid(), 14999, issued, "dev", pt1.PunnetTypeId, fri, true, false, null);
-        PackingPunnet[] lastisse = new PackingPunnet[] { li3 };
+        var li3 = new PackingPunnet(Guid.NewGuid(), 14999, issued, "dev", pt1.PunnetTypeId, quantity, true, false, null);
+        PackingPunnet[] closings = new PackingPunnet[] { li3 };
         
         Data.Add(new EmployeePunnetIssueWeek(weekStart, 14999, "Ying Ting Lang", "Con Tractor", 
             new PunnetCountViewModel[] { new PunnetCountViewModel(pt1, opens) },
@@ -66,7 +66,7 @@ public class PissuDayViewModel : NavigationViewModelBase, IDisposable
                 new DailyIssueViewModel(issue1, new PunnetCountViewModel[]{new PunnetCountViewModel(pt1, issues1)}),
                 new DailyIssueViewModel(issue2, new PunnetCountViewModel[]{new PunnetCountViewModel(pt1, issues1)})
             },
-            new PunnetCountViewModel[] { new PunnetCountViewModel(pt1, lastisse) },
+            new PunnetCountViewModel[] { new PunnetCountViewModel(pt1, closings) },
             "devuser","DEV","samplefarm"));
         Data.Add(new EmployeePunnetIssueWeek(weekStart, 14997, "Kang Lang Wang", "Con Tractor",
             new PunnetCountViewModel[] { new PunnetCountViewModel(pt1, opens) },
@@ -75,10 +75,10 @@ public class PissuDayViewModel : NavigationViewModelBase, IDisposable
                 new DailyIssueViewModel(issue1, new PunnetCountViewModel[]{new PunnetCountViewModel(pt1, issues1)}),
                 new DailyIssueViewModel(issue2, new PunnetCountViewModel[]{new PunnetCountViewModel(pt1, issues1)})
             },
-            new PunnetCountViewModel[] { new PunnetCountViewModel(pt1, lastisse) },
+            new PunnetCountViewModel[] { new PunnetCountViewModel(pt1, closings) },
             "devuser","DEV","samplefarm"));
         PunnetIssuePayRunConfig cvm = new PunnetIssuePayRunConfig(weekStart, new PunnetType[] {
-            new PunnetType(3, "250g", "250G_L", 250, 15, false, 2, q, null, null, false, "Punnet", "Tray", "S")
+            new PunnetType(3, "250g", "250G_L", 250, 15, false, 2, payRate, null, null, false, "Punnet", "Tray", "S")
     }, [], [issue1, issue2]);
         Config = cvm;
     }
