@@ -40,7 +40,7 @@ public class PissuSheetViewModel
 	/// </summary>
 	public PissuSheetViewModel()
 	{
-		int acc = 2;
+		int payRate = 2;
 		Data = new();
 		DataCV = new(Data);
 
@@ -51,40 +51,40 @@ public class PissuSheetViewModel
 		DateTime wed = w.AddDays(4);
 		DateTime sun = w.AddDays(6);
 
-		int opened = 0;
+		int quantity = 0;
 		PunnetType lid250 = new (3, "250g Lidded", "250G_L", 250, 15, false, 1);
 		PackingPunnet[] opening = new PackingPunnet[]
 			{
-				new(Guid.NewGuid(), 14999, w, "dev", lid250.PunnetTypeId, opened, true, true, null)
+				new(Guid.NewGuid(), 14999, w, "dev", lid250.PunnetTypeId, quantity, true, true, null)
 					};
-		PackingPunnet[] closing = new PackingPunnet[]
+		PackingPunnet[] issues = new PackingPunnet[]
 			{
-				new(Guid.NewGuid(), 14999, mon, "dev", lid250.PunnetTypeId, opened, false, false, null)
+				new(Guid.NewGuid(), 14999, mon, "dev", lid250.PunnetTypeId, quantity, false, false, null)
 			};
-		PackingPunnet[] packed = new PackingPunnet[]
+		PackingPunnet[] closings = new PackingPunnet[]
 			{
-				new(Guid.NewGuid(), 14999, sun, "dev", lid250.PunnetTypeId, opened, true, false, null)
+				new(Guid.NewGuid(), 14999, sun, "dev", lid250.PunnetTypeId, quantity, true, false, null)
 			};
 
 		Data.Add(
 				new EmployeePunnetIssueWeek(
 					w, 14999, "Ying Ting Lang", "Con Tractor", [ new(lid250, opening) ],
 					[
-						new(mon, [ new(lid250, closing) ]),
-						new(wed, [ new(lid250, closing) ])
+						new(mon, [ new(lid250, issues) ]),
+						new(wed, [ new(lid250, issues) ])
 					],
-					[ new PunnetCountViewModel(lid250, packed) ], "tester", "DEV", "sampleorg"));
+					[ new PunnetCountViewModel(lid250, closings) ], "tester", "DEV", "sampleorg"));
 
 		Data.Add(
 				new EmployeePunnetIssueWeek(
 					w, 14997, "Kang Lang Wang", "Con Tractor", [ new(lid250, opening) ],
 					[
-						new(mon, [ new(lid250, closing) ]),
-						new(wed, [ new(lid250, closing) ])
+						new(mon, [ new(lid250, issues) ]),
+						new(wed, [ new(lid250, issues) ])
 					],
-					[ new PunnetCountViewModel(lid250, packed) ], "tester", "DEV", "sampleorg"));
+					[ new PunnetCountViewModel(lid250, closings) ], "tester", "DEV", "sampleorg"));
 
-		var config = new PunnetIssuePayRunConfig(w, [new(3, "250g", "250G_L", 250, 15, false, 2, acc, null, null, false)], new EmployeeSummary[0], [mon, wed]);
+		var config = new PunnetIssuePayRunConfig(w, [new(3, "250g", "250G_L", 250, 15, false, 2, payRate, null, null, false)], new EmployeeSummary[0], [mon, wed]);
 		Config = config;
 	}
 
