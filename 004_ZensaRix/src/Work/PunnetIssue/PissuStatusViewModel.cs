@@ -23,7 +23,7 @@ namespace ZensaRix.Work.PunnetIssue
     public class PissuStatusViewModel : NavigationViewModelBase
     {
         private readonly IMessageStream messageStream;
-        private readonly IPunnetIssueQuery q;
+        private readonly IPunnetIssueQuery punnetIssueQuery;
         private readonly FarmAppSettings farmApp;
 
         private PayRunState payRunState;
@@ -39,10 +39,10 @@ namespace ZensaRix.Work.PunnetIssue
         /// </summary>
         public PissuStatusViewModel() { }
 
-        public PissuStatusViewModel(IMessageStream stream, IPunnetIssueQuery q, FarmAppSettings farmApp)
+        public PissuStatusViewModel(IMessageStream stream, IPunnetIssueQuery punnetIssueQuery, FarmAppSettings farmApp)
         {
             this.messageStream = stream;
-            this.q = q;
+            this.punnetIssueQuery = punnetIssueQuery;
             this.farmApp = farmApp;
 
             AddPackerCommand = new DelegateCommand(ExecuteAddPacker);
@@ -219,7 +219,7 @@ namespace ZensaRix.Work.PunnetIssue
                 var filename = $"Punnet Issue Totals {season}.csv";
                 // Totals are queried fresh for the season range; unlike the history sheet they do not
                 // come from packingPunnets.
-                var totals = await q.GetPackerTotalsAsync(season.StartDate, season.EndDate);
+                var totals = await punnetIssueQuery.GetPackerTotalsAsync(season.StartDate, season.EndDate);
                 PissueReporter r = await PissueReporter.Create(farmApp.OutputFolder, farmApp.Logger);
                 var file = await r.PackerTotals(totals, AllPunnetTypes, allEmployees, filename);
 
@@ -315,7 +315,7 @@ namespace ZensaRix.Work.PunnetIssue
             // Cleared before awaiting, so the list is empty while the query runs and stays empty
             // when the result is discarded.
             PackedVsSoldPunnets.Clear();
-            var psv = await q.GetPackedVsSoldAsync(week);
+            var psv = await punnetIssueQuery.GetPackedVsSoldAsync(week);
             // Compares the captured week with the current WorkWeek; if a later Load has replaced
             // it, these figures belong to another week.
             if (week != WorkWeek) // if the context has changed while this was running, things will be wrong
