@@ -286,9 +286,9 @@ namespace ZensaRix.Work.PunnetIssue
             ActivePunnets.Clear();
             PissuData.Clear();
 
-            foreach (var locrule in config.PunnetTypes)
+            foreach (var punnetType in config.PunnetTypes)
             {
-                ActivePunnets.Add(locrule);
+                ActivePunnets.Add(punnetType);
             }
 
             foreach (var p in pissu)
