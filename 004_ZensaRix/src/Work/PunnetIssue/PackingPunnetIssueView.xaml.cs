@@ -40,9 +40,9 @@ namespace ZensaRix.Work.PunnetIssue
 
         }
 
-        public PackingPunnetIssueViewModel(Yummy.Packing.PunnetIssue.IPunnetIssueQuery q, IEmployeeQuery employeeQuery, Yummy.List.IPunnetTypeQuery punnetTypeQuery, Yummy.Types.IMessageStream stream, Yummy.App.FarmAppSettings appSettings, IContractorQuery contractorQuery, Yummy.List.ILocationQuery locationQuery)
+        public PackingPunnetIssueViewModel(Yummy.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery, IEmployeeQuery employeeQuery, Yummy.List.IPunnetTypeQuery punnetTypeQuery, Yummy.Types.IMessageStream stream, Yummy.App.FarmAppSettings appSettings, IContractorQuery contractorQuery, Yummy.List.ILocationQuery locationQuery)
         {
-            this.q = q;
+            this.punnetIssueQuery = punnetIssueQuery;
             this.messageStream = stream;
             this.employeeQuery = employeeQuery;
             this.punnetTypeQuery = punnetTypeQuery;
@@ -50,7 +50,7 @@ namespace ZensaRix.Work.PunnetIssue
             this.contractorQuery = contractorQuery;
             this.locationQuery = locationQuery;
 
-            PissuStatusVM = new PissuStatusViewModel(messageStream, q, appSettings);
+            PissuStatusVM = new PissuStatusViewModel(messageStream, punnetIssueQuery, appSettings);
             PissuSheetVM = new PissuSheetViewModel(messageStream, appSettings.Org);
             PissuDayVM = new PissuDayViewModel(messageStream, appSettings.Org);
 
@@ -195,7 +195,7 @@ namespace ZensaRix.Work.PunnetIssue
             if (this.WorkWeek != week)
                 return;
 
-            this.payRunState = await this.q.GetPayRunStateAsync(week);
+            this.payRunState = await this.punnetIssueQuery.GetPayRunStateAsync(week);
             // This sets ScreenState back to Sheet or Status based on goDeep, so a Day view is left
             // when the week reloads. Its return value is not used.
             await this.DeterminePayrunState(week);
@@ -205,7 +205,7 @@ namespace ZensaRix.Work.PunnetIssue
                 return;
 
             //Get the events for the week that we are handling
-            var packingPunnets = await this.q.GetPackingPunnetsAsync(week);
+            var packingPunnets = await this.punnetIssueQuery.GetPackingPunnetsAsync(week);
 
             //Did we get a message to choose another week yet?
             if (this.WorkWeek != week)
@@ -428,7 +428,7 @@ namespace ZensaRix.Work.PunnetIssue
 
         #endregion IDispoable
 
-        private Yummy.Packing.PunnetIssue.IPunnetIssueQuery q;
+        private Yummy.Packing.PunnetIssue.IPunnetIssueQuery punnetIssueQuery;
         private PissuScreenStates screenState;
         private readonly Yummy.App.FarmAppSettings appSettings;
         private readonly IEmployeeQuery employeeQuery;
