@@ -195,9 +195,9 @@ namespace ZensaRix.Work
                         await LoadAsync();
                         IsLoading = false;
                         await ShowMessageAsync("Something went wrong, page has been reloaded");
-                        var redoCmd = cmd.Accept();
+                        var acceptedEvent = cmd.Accept();
                         SelectedActivity = null;
-                        await mediator.SendAsync(redoCmd);
+                        await mediator.SendAsync(acceptedEvent);
                         return;
                     }
 
@@ -218,8 +218,8 @@ namespace ZensaRix.Work
                     await LoadAsync();
                     IsLoading = false;
                     await ShowMessageAsync("Something went wrong, page has been reloaded");
-                    var redoCmd = cmd.Accept();
-                    await mediator.SendAsync(redoCmd);
+                    var acceptedEvent = cmd.Accept();
+                    await mediator.SendAsync(acceptedEvent);
                     return;
                 }
             }
