@@ -140,9 +140,8 @@ namespace ZensaRix.Work
         public override TimesheetActivity ToInstance()
         {
             // Division is optional; a null selection is written as a null division code.
-            var a = new TimesheetActivity(id, systemCode, description, order, Division?.DivisionCode, glCode,
+            return new TimesheetActivity(id, systemCode, description, order, Division?.DivisionCode, glCode,
                  isPiecemeal, archived, category, isTeam);
-            return a;
         }
 
         /// <summary>
