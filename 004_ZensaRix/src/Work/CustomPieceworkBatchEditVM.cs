@@ -171,9 +171,9 @@ namespace ZensaRix.Work
 				var batches = await workQuery.GetCustomPiecemealBatchesForWeekAsync(selectedDate);
 				foreach (var batch in batches)
 				{
-					var bah = new PieceworkBatchVM(batch, activities,locations);
-					bah.IsApproved = batch.IsApproved;
-					Batches.Add(bah);
+					var batchVM = new PieceworkBatchVM(batch, activities,locations);
+					batchVM.IsApproved = batch.IsApproved;
+					Batches.Add(batchVM);
 				}
 			}
 			catch (Exception)
@@ -499,13 +499,13 @@ namespace ZensaRix.Work
 			{
 				config ??= await configQuery.GetCurrentConfig(DateTime.Now);
 
-				var fab = Batches.FirstOrDefault(a => a.BatchId == batchId);
-				if(fab == null)
+				var batch = Batches.FirstOrDefault(a => a.BatchId == batchId);
+				if(batch == null)
 				{
 					return;
 				}
 
-				fab.RecalculateStatistics(config);
+				batch.RecalculateStatistics(config);
 
 			}
 			catch (Exception e)
