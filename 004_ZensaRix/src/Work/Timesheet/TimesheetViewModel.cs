@@ -76,7 +76,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
 
     public TimesheetViewModel(
         IMessageStream messageStream,
-        IWorkQuery q,
+        IWorkQuery workQuery,
         IEmployeeQuery employeeQuery,
         IContractorQuery contractorQuery,
         FarmAppSettings appSettings,
@@ -86,7 +86,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
         )
     {
         this.messageStream = messageStream;
-        this.workQuery = q;
+        this.workQuery = workQuery;
         this.contractorQuery = contractorQuery;
         this.employeeQuery = employeeQuery;
         this.appSettings = appSettings;
