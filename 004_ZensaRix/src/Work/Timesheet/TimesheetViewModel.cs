@@ -337,7 +337,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
         }
     }
 
-    bool CanExecuteExport(TimesheetRecordVM record)
+    bool CanSaveRecord(TimesheetRecordVM record)
     {
         return record.IsEditing;
     }
