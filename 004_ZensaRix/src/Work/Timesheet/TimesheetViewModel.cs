@@ -542,11 +542,11 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
                 var conTask = TimedAsync("contractors", () => contractorQuery.GetAllAsync());
                 var actTask = TimedAsync("activities", () => workQuery.GetActivitiesAsync());
                 var locTask = TimedAsync("locations", () => locationQuery.GetAllAsync());
-                var lonTask = TimedAsync("active locations", () => locationQuery.GetActiveAsync(activeWindowStart, DateTime.Today.AddDays(1)));
+                var activeLocTask = TimedAsync("active locations", () => locationQuery.GetActiveAsync(activeWindowStart, DateTime.Today.AddDays(1)));
 
                 // All five lookups run at the same time. If any one fails, WhenAll throws before a
                 // single collection is filled, so the lists are never left half loaded.
-                await Task.WhenAll(empTask, conTask, actTask, locTask, lonTask);
+                await Task.WhenAll(empTask, conTask, actTask, locTask, activeLocTask);
 
                 var materialiseTimer = Stopwatch.StartNew();
                 employees = (await empTask).ToArray();
@@ -556,7 +556,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
                 // allActivities so that older records can still show their activity.
                 var acts = allacts.Where(a => !a.Archived).ToArray();
                 var locs = (await locTask).ToArray();
-                var lons = (await lonTask).ToArray();
+                var activeLocs = (await activeLocTask).ToArray();
                 logger?.LogInfo(
                     "FMS work timesheet: reference data materialised after {0} ms; employees={1}, contractors={2}, activities={3}, activeActivities={4}, locations={5}, activeLocations={6}",
                     materialiseTimer.ElapsedMilliseconds,
@@ -565,7 +565,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
                     allacts.Length,
                     acts.Length,
                     locs.Length,
-                    lons.Length
+                    activeLocs.Length
                     );
 
                 var uiTimer = Stopwatch.StartNew();
@@ -592,7 +592,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
                     this.locations.Add(l);
                 }
                 LocationVM.LoadAll(locations);
-                LocationVM.SetActive(lons);
+                LocationVM.SetActive(activeLocs);
                 logger?.LogInfo(
                     "FMS work timesheet: reference data UI collections populated after {0} ms",
                     uiTimer.ElapsedMilliseconds
@@ -779,22 +779,22 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
             // Station choices come from the records before the contractor, location, station and
             // hourly filters are applied. Picking one station therefore still leaves the other
             // stations from the period to choose from.
-            var dis =
+            var stationNames =
                 records
                 .Where(a => a.StationName != null)
                 .Select(a => a.StationName!)
                 .Distinct();
-            var stens =
-                from a in dis
+            var sortedStationNames =
+                from a in stationNames
                 orderby a
                 select a;
             stations.Clear();
             // The empty first entry stands for "any station"; readStationFilter turns blank or
             // whitespace into a null filter.
             stations.Add("");
-            foreach (var eta in stens)
+            foreach (var stationName in sortedStationNames)
             {
-                stations.Add(eta);
+                stations.Add(stationName);
             }
             StationList.CurrentChanged += FilterList_CurrentChanged;
             // Puts back the selection the user had before the list was rebuilt. A null station, or
@@ -877,12 +877,12 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
         bool valid = false;
         bool changed = false;
         // Text that does not parse or that names no known employee is cleared.
-        if (int.TryParse(text, out var xyz))
+        if (int.TryParse(text, out var employeeId))
         {
-            if (employees!.Any(a => a.EmployeeId == xyz))
+            if (employees!.Any(a => a.EmployeeId == employeeId))
             {
                 valid = true;
-                changed = xyz.ToString() != employeeIdText;
+                changed = employeeId.ToString() != employeeIdText;
             }
         }
         if (!valid)
@@ -892,7 +892,7 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
         }
         else
         {
-            employeeIdText = xyz.ToString();
+            employeeIdText = employeeId.ToString();
         }
         OnPropertyChanged(nameof(EmployeeIdText));
         // A query is started for a valid id that differs from the one already shown, or when a
@@ -906,15 +906,15 @@ public class TimesheetViewModel : NavigationViewModelBase, IDisposable
     /// </summary>
     int? readEmployeeFilter()
     {
-        int? xyz = null;
+        int? employeeId = null;
         if (int.TryParse(employeeIdText, out var x))
         {
             if (employees!.Any(a => a.EmployeeId == x))
             {
-                xyz = x;
+                employeeId = x;
             }
         }
-        return xyz;
+        return employeeId;
     }
     int? readActivityFilter()
     {
