@@ -18,7 +18,7 @@ namespace ZensaRix.Work
         {
             var excelFiller = new ExcelEnumerableFiller();
 
-            Dictionary<string, object> params1 = new();
+            Dictionary<string, object> data = new();
             List<object> items = new();
             List<string> columns = new();
             // Every row is sized to this column count, so adding a column here widens all rows.
@@ -27,43 +27,43 @@ namespace ZensaRix.Work
 
             foreach (var item in results)
             {
-                var row1 = new object[columns.Count];
+                var titleRow = new object[columns.Count];
                 // The batch title row reuses the first three columns for activity, description and
                 // work date.
-                row1[0] = item.Activity.Description;
-                row1[1] = item.Description;
-                row1[2] = item.WorkDate;
-                items.Add(row1);
+                titleRow[0] = item.Activity.Description;
+                titleRow[1] = item.Description;
+                titleRow[2] = item.WorkDate;
+                items.Add(titleRow);
                 
-                foreach (var e1 in item.Records)
+                foreach (var record in item.Records)
                 {
-                    var row2 = new object[columns.Count];
-                    row2[0] = e1.EmployeeId;
-                    row2[1] = e1.Name;
-                    row2[2] = e1.Description;
-                    row2[3] = item.Activity.Description;
-                    row2[4] = item.Unit;
-                    row2[5] = item.Rate;
-                    row2[6] = e1.Quantity;
+                    var recordRow = new object[columns.Count];
+                    recordRow[0] = record.EmployeeId;
+                    recordRow[1] = record.Name;
+                    recordRow[2] = record.Description;
+                    recordRow[3] = item.Activity.Description;
+                    recordRow[4] = item.Unit;
+                    recordRow[5] = item.Rate;
+                    recordRow[6] = record.Quantity;
                     // Amount is quantity times the batch rate, e.g. 40 × 2.00 = 80.00.
-                    row2[7] = e1.Quantity * item.Rate;
-                    row2[8] = e1.StartTime.HasValue ? e1.StartTime.Value.ToString("dd-MM-yyyy HH:mm") : item.StartedAt.ToString("dd-MM-yyyy HH:mm");
-                    row2[9] = e1.FinishTime.HasValue ? e1.FinishTime.Value.ToString("dd-MM-yyyy HH:mm") : item.FinishedAt.ToString("dd-MM-yyyy HH:mm");
+                    recordRow[7] = record.Quantity * item.Rate;
+                    recordRow[8] = record.StartTime.HasValue ? record.StartTime.Value.ToString("dd-MM-yyyy HH:mm") : item.StartedAt.ToString("dd-MM-yyyy HH:mm");
+                    recordRow[9] = record.FinishTime.HasValue ? record.FinishTime.Value.ToString("dd-MM-yyyy HH:mm") : item.FinishedAt.ToString("dd-MM-yyyy HH:mm");
                     // Lunch is shown in hours; the batch value is converted from minutes, so 30
                     // minutes shows as "0.50 hr".
-                    row2[10] = e1.LunchTime.HasValue? e1.LunchTime.Value.ToString("N2") + " hr" : TimeSpan.FromMinutes((double)item.LunchTimeMinutes).TotalHours.ToString("N2") + " hr";
+                    recordRow[10] = record.LunchTime.HasValue? record.LunchTime.Value.ToString("N2") + " hr" : TimeSpan.FromMinutes((double)item.LunchTimeMinutes).TotalHours.ToString("N2") + " hr";
                     // Hours here are elapsed time without lunch deducted, unlike
                     // CalculateHoursWorked.
-                    row2[11] = ((e1.FinishTime ?? item.FinishedAt) - (e1.StartTime ?? item.StartedAt)).TotalHours.ToString("0.00");
-                    items.Add(row2);
+                    recordRow[11] = ((record.FinishTime ?? item.FinishedAt) - (record.StartTime ?? item.StartedAt)).TotalHours.ToString("0.00");
+                    items.Add(recordRow);
                 }
                 items.Add(new object[columns.Count]);
             }
 
-            params1.Add("rows", items);
+            data.Add("rows", items);
             var filepath = WpfReportingService.PrepareOutputFilePath(preferredFilename, outputFolder, null);
             FileStream fileStream = new(filepath, FileMode.Create);
-            var ok = await excelFiller.FillAsync(null, params1, fileStream);
+            var ok = await excelFiller.FillAsync(null, data, fileStream);
 
             fileStream.Flush();
             fileStream.Close();
