@@ -324,10 +324,10 @@ namespace ZensaRix.Work.Hosts
 			finishTime = null;
 			if (startTime.HasValue && workHours.HasValue)
 			{
-				var hr = startTime.Value;
+				var date = startTime.Value;
 				// Finish = start + lunch + hours, e.g. 07:00 + 0.5 + 8.5 gives 16:00.
-				hr = hr.AddHours(lunchTime.GetValueOrDefault());
-				finishTime = hr.AddHours(workHours.Value);
+				date = date.AddHours(lunchTime.GetValueOrDefault());
+				finishTime = date.AddHours(workHours.Value);
 			}
 			finishText = finishTime == null ? "" : finishTime.Value.ToString("dd/MM/yyyy HH:mm:ss");
 			RaisePropertyChanged(nameof(FinishText));
