@@ -176,8 +176,7 @@ namespace ZensaRix.Shell.Controls
         {
           if (IsValid)
           {
-            DataGridColumnFooter h = _footers[_current];
-            return h;
+            return _footers[_current];
           }
           else
           {

@@ -15,8 +15,7 @@ namespace ZensaRix.Shell.Converters
 			if (value == null || parameter == null) return false;
 			var v = (bool)value;
 			bool t = readTargetParameter(parameter);
-			var result = v.Equals(t);
-			return result;
+			return v.Equals(t);
 		}
 		public object? ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
