@@ -94,8 +94,8 @@ namespace ZensaRix.Shell.Controls
         // Property: HorizontalScrollOffset90
         private static void OnNotifyHorizontalOffset2PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            DataGridWithFooter datagrid90 = (DataGridWithFooter)d;
-            datagrid90.NotifyPropertyChanged2(d, "HorizontalScrollOffset90", e);
+            DataGridWithFooter dataGrid = (DataGridWithFooter)d;
+            dataGrid.NotifyPropertyChanged2(d, "HorizontalScrollOffset90", e);
         }
 
         internal void NotifyPropertyChanged2(
