@@ -111,10 +111,10 @@ FarmAppSettings farmApp
             return Result.Fail<IEnumerable<HostedWorkSessionCandidate>>($"Organisation {activeHostCode} not found.");
         }
 
-        var queryResult = workplaceQueryFactory.CreateContractorSessionQuery(organisation.ToTalredexOrg());
+        var sessionQuery = workplaceQueryFactory.CreateContractorSessionQuery(organisation.ToTalredexOrg());
         // Candidates are always requested for this farm's code, whichever host is queried, and only
         // for the user's accessible employers.
-        return await queryResult.GetImportCandidatesAsync(farmApp.Org.Code, startDate, endDate, allowedEmployerIds);
+        return await sessionQuery.GetImportCandidatesAsync(farmApp.Org.Code, startDate, endDate, allowedEmployerIds);
     }
 
     private int[] GetAccessibleEmployerIds()
