@@ -124,7 +124,7 @@ namespace ZensaRix.Shell.Print
                 {
                     parent.Child = null;
                 }
-                contentBox.Child = (UIElement)PreviewContent;
+                contentBox.Child = PreviewContent;
             }
             else if (PreviewContent is null)
             {
