@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.formattingobjects.inline;
 
 namespace ibex4.collections;
@@ -14,7 +15,7 @@ internal class RuleLeaderSelector : ListSelector
 			return false;
 		}
 		FOLeader fOLeader = (FOLeader)test;
-		if ("rule".Equals(fOLeader.get(146).getSpecifiedWithUnits()))
+		if ("rule".Equals(fOLeader.get(Ids.LEADER_PATTERN).getSpecifiedWithUnits()))
 		{
 			return true;
 		}

@@ -144,7 +144,7 @@ internal class FPDFCreator
     DocumentBase document = rc.getDocument();
     if (document != null)
     {
-      string specifiedWithUnits = document.get(349).getSpecifiedWithUnits();
+      string specifiedWithUnits = document.get(Ids.XML_LANG).getSpecifiedWithUnits();
       if (specifiedWithUnits != null)
       {
         int length = specifiedWithUnits.Length;
@@ -214,7 +214,7 @@ internal class FPDFCreator
     FOLayoutMasterSet layoutMasterSet = rc.getLayoutMasterSet();
     layoutMasterSet.getFlowMaps();
     FOFlowMap node = new FOFlowMap(rc);
-    node.setProperty(299, (object) "implied");
+    node.setProperty(Ids.FLOW_MAP_NAME, (object) "implied");
     ExtendedMap<string, string> extendedMap = new ExtendedMap<string, string>();
     for (int index = 0; index < EFlowMapRegionNames.names.Length; ++index)
     {
@@ -245,10 +245,10 @@ internal class FPDFCreator
     flowAssignment.setSource(sourceList);
     flowAssignment.setTarget(targetList);
     FOFlowNameSpecifier flowNameSpecifier = new FOFlowNameSpecifier(rc);
-    flowNameSpecifier.setProperty(300, (object) flow_name);
+    flowNameSpecifier.setProperty(Ids.FLOW_NAME_REFERENCE, (object) flow_name);
     sourceList.push_back(flowNameSpecifier);
     FORegionNameSpecifier regionNameSpecifier = new FORegionNameSpecifier(rc);
-    regionNameSpecifier.setProperty(302, (object) region_name);
+    regionNameSpecifier.setProperty(Ids.REGION_NAME_REFERENCE, (object) region_name);
     targetList.push_back(regionNameSpecifier);
     return flowAssignment;
   }
@@ -336,13 +336,13 @@ internal class FPDFCreator
         {
           foreach (FOFlowNameSpecifier fo in flowNameSpecifiers)
           {
-            if (!fo.GetHasPropertyNotInherited(300))
+            if (!fo.GetHasPropertyNotInherited(Ids.FLOW_NAME_REFERENCE))
             {
               Logger.getLogger().info("found a fo:flow-name-specifier with no flow-name-reference");
             }
             else
             {
-              string str = fo.get(300).getString(fo);
+              string str = fo.get(Ids.FLOW_NAME_REFERENCE).getString(fo);
               if (flow_names.Contains((object) str) || extendedList3.Contains((object) str))
               {
                 foreach (object obj in source1)
@@ -366,13 +366,13 @@ internal class FPDFCreator
                   {
                     foreach (FORegionNameSpecifier regionNameSpecifier in regionNameSpecifiers)
                     {
-                      if (!regionNameSpecifier.GetHasPropertyNotInherited(302))
+                      if (!regionNameSpecifier.GetHasPropertyNotInherited(Ids.REGION_NAME_REFERENCE))
                       {
                         Logger.getLogger().info(pageSequenceHeader.getXMLLocation() + "found a fo:region-name-specifier with no region-name-reference");
                       }
                       else
                       {
-                        string regionName = regionNameSpecifier.get(302).getString(fo);
+                        string regionName = regionNameSpecifier.get(Ids.REGION_NAME_REFERENCE).getString(fo);
                         flowRouting.addRegionName(regionName);
                       }
                     }

@@ -75,7 +75,7 @@ namespace ibex4.fonts
         {
             FRenderingContext rc = source.getRC();
 
-            String fontFamily = source.get(64).getString(source);
+            String fontFamily = source.get(Ids.FONT_FAMILY).getString(source);
             //separate font family from a coma delimited set of families 
             //the client requested
 
@@ -210,7 +210,7 @@ namespace ibex4.fonts
             FRenderingContext RC = source.getRC();
             List<ILogicalFont> returnFonts = new List<ILogicalFont>();
 
-            String fontFamily = source.get(64)
+            String fontFamily = source.get(Ids.FONT_FAMILY)
                 .getString(source);
 
             //separate font family from a coma delimited set of families 
@@ -330,9 +330,9 @@ namespace ibex4.fonts
             }
 
             //find weight and style
-            String fontWeight = source.get(72)
+            String fontWeight = source.get(Ids.FONT_WEIGHT)
                 .getString(source);
-            String fontStyle = source.get(70)
+            String fontStyle = source.get(Ids.FONT_STYLE)
                 .getString(source);
             //create mangled font name with definition
             String fontNamePlus = InFontName + "+" + fontWeight + "+" + fontStyle;

@@ -284,11 +284,11 @@ namespace ibex4.formatters
 
                         if (is_last_block)
                         {
-                            string retain_style = block.@get(86).@get(291).getSpecifiedWithUnits();
+                            string retain_style = block.@get(Ids.SPACE_AFTER).@get(Ids.CONDITIONALITY).getSpecifiedWithUnits();
 
                             if ("retain".Equals(retain_style))
                             {
-                                block.space_after = block.@get(86).@get(290).getMps(block);
+                                block.space_after = block.@get(Ids.SPACE_AFTER).@get(Ids.OPTIMUM).getMps(block);
                             }
                         }
 

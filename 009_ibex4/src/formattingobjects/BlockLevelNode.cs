@@ -424,7 +424,7 @@ namespace ibex4.formattingobjects;
                 return;
             }
 
-            Property posn = get(91);
+            Property posn = get(Ids.RELATIVE_POSITION);
             if (posn.getIsAuto(this))
             {
                 return;
@@ -435,10 +435,10 @@ namespace ibex4.formattingobjects;
                 return;
             }
 
-            Property top = get(7);
-            Property right = get(4);
-            Property bottom = get(5);
-            Property left = get(6);
+            Property top = get(Ids.LEFT);
+            Property right = get(Ids.TOP);
+            Property bottom = get(Ids.RIGHT);
+            Property left = get(Ids.BOTTOM);
 
             int xAmount = 0;
             int yAmount = 0;
@@ -510,18 +510,18 @@ namespace ibex4.formattingobjects;
         protected void setInlineProgressionDimensionIfSpecified()
         {
             bool is_absolutely_positioned = getIsAbsolutelyPositioned();
-            if (!GetHasPropertyNotInherited(101))
+            if (!GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
             {
                 return;
             }
-            Property bpd_prop = get(101);
-            Property optimum = bpd_prop.@get(290);
+            Property bpd_prop = get(Ids.INLINE_PROGRESSION_DIMENSION);
+            Property optimum = bpd_prop.@get(Ids.OPTIMUM);
             if (!optimum.getIsAuto(this))
             {
                 setInlineProgressionDimensionIfSpecified_Optimum(is_absolutely_positioned, optimum);
                 return;
             }
-            Property minimum = bpd_prop.@get(288);
+            Property minimum = bpd_prop.@get(Ids.MINIMUM);
             if (!minimum.getIsAuto(this))
             {
                 setInlineProgressionDimensionIfSpecified_Minimum(is_absolutely_positioned, minimum);
@@ -688,11 +688,11 @@ namespace ibex4.formattingobjects;
         {
             // The values all and none, and any value that parses to 0, mean no width comes from
             // the span.
-            if (!GetHasPropertyNotInherited(144))
+            if (!GetHasPropertyNotInherited(Ids.SPAN))
             {
                 return false;
             }
-            string span = get(144).getSpecifiedWithUnits();
+            string span = get(Ids.SPAN).getSpecifiedWithUnits();
             if ("all".Equals(span))
             {
                 return false;
@@ -718,11 +718,11 @@ namespace ibex4.formattingobjects;
         {
             // The width is the region's width across spanInt columns from the current column. It
             // is 0 without a span property or a region.
-            if (!GetHasPropertyNotInherited(144))
+            if (!GetHasPropertyNotInherited(Ids.SPAN))
             {
                 return 0;
             }
-            string span = get(144).getSpecifiedWithUnits();
+            string span = get(Ids.SPAN).getSpecifiedWithUnits();
             int spanInt = IntHelper.intFromString(span);
             FORegion rep = stack.getRegion();
             if (rep != null)

@@ -111,9 +111,9 @@ namespace ibex4.formattingobjects
             {
                 return _block_p_d_limit;
             }
-            if (GetHasPropertyNotInherited(98))
+            if (GetHasPropertyNotInherited(Ids.BLOCK_PROGRESSION_DIMENSION))
             {
-                Property bpd = get(98).@get(289);
+                Property bpd = get(Ids.BLOCK_PROGRESSION_DIMENSION).@get(Ids.MAXIMUM);
                 if (!bpd.getIsAuto(this))
                 {
                     if (!getApplyTableHeightAlgorithms())
@@ -131,9 +131,9 @@ namespace ibex4.formattingobjects
             // Overflow is discarded when the settings make it invisible, and an explicit hidden
             // value forces discarding either way.
             bool discardOverflow = !rc.Settings.OverflowIsVisible;
-            if (GetHasPropertyNotInherited(142))
+            if (GetHasPropertyNotInherited(Ids.OVERFLOW))
             {
-                string overflow = @get(142).getString(this);
+                string overflow = @get(Ids.OVERFLOW).getString(this);
                 if ("hidden".Equals(overflow))
                 {
                     discardOverflow = true;
@@ -151,10 +151,10 @@ namespace ibex4.formattingobjects
         {
             BlockOrInlineLevelNode o = this;
             Property prop = null;
-            if (GetHasPropertyNotInherited(101))
+            if (GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
             {
-                prop = get(101)
-                    .get(290);
+                prop = get(Ids.INLINE_PROGRESSION_DIMENSION)
+                    .get(Ids.OPTIMUM);
             }
             // Only specified absolute values are taken as being anything other than 'auto'.
             if (prop != null && !prop.getIsAuto(this))

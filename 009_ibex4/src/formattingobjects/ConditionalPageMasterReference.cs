@@ -1,4 +1,5 @@
 using System;
+using ibex4.constants;
 using ibex4.logical;
 using ibex4.renderer;
 
@@ -18,9 +19,9 @@ namespace ibex4.formattingobjects
         /// </summary>
         public bool matches(FStateSummary state, bool acceptRestForAnyPage)
         {
-            String pageposition = this.get(189).getString(this);
-            String oddOrEven = this.get(187).getString(this);
-            String blankOrNotBlank = this.get(175).getString(this);
+            String pageposition = this.get(Ids.PAGE_POSITION).getString(this);
+            String oddOrEven = this.get(Ids.ODD_OR_EVEN).getString(this);
+            String blankOrNotBlank = this.get(Ids.BLANK_OR_NOT_BLANK).getString(this);
 
             //not "any"
             if (pageposition != null && !("any".Equals(pageposition)))

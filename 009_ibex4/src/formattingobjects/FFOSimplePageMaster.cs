@@ -25,7 +25,7 @@ namespace ibex4.formattingobjects {
         /// be unused.
         /// </summary>
         public void addRegion(int index, RegionTemplateInPageMaster region) {
-            string regionName = region.get(192).getString(region);
+            string regionName = region.get(Ids.REGION_NAME).getString(region);
             if (_regionsByName.ContainsKey(regionName)) {
                 throw new IbexException(region.getXMLLocation() + " Attempted to add region with name '"
                     + regionName + "' to simple page master '" + getName() + "' more than once ");
@@ -72,7 +72,7 @@ namespace ibex4.formattingobjects {
             ExtendedList<object> names = new ExtendedList<object>();
             // Property 183 is read by its specified text; an empty result gives an empty list
             // rather than a list holding an empty name.
-            string name = get(183).getSpecifiedWithUnits();
+            string name = get(Ids.MASTER_NAME).getSpecifiedWithUnits();
             if (!StringHelper.empty(name)) {
                 names.push_back(name);
             }

@@ -101,7 +101,7 @@ internal class FOBlockContainer : BlockWithBlockLevelChildren, AReferenceArea, S
     {
         // Property 3 holds the specified position; values other than "absolute" and "fixed" leave
         // the container where it is.
-        string position = get(3).getSpecifiedWithUnits();
+        string position = get(Ids.ABSOLUTE_POSITION).getSpecifiedWithUnits();
         if ("absolute".Equals(position))
         {
             ibex4.utils.absolute.AbstractPositioner.positionAbsolute(stack, this, false, true);
@@ -129,9 +129,9 @@ internal class FOBlockContainer : BlockWithBlockLevelChildren, AReferenceArea, S
     {
         // Property 143 must be set on this element itself, not inherited, and must not be "0",
         // before the container is positioned absolutely.
-        if (GetHasPropertyNotInherited(143))
+        if (GetHasPropertyNotInherited(Ids.REFERENCE_ORIENTATION))
         {
-            var dimension = get(143);
+            var dimension = get(Ids.REFERENCE_ORIENTATION);
             string ipd = dimension.getSpecifiedWithUnits();
             if (!"0".Equals(ipd))
             {

@@ -1,5 +1,6 @@
 using System;
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.exceptions;
 using ibex4.renderer;
 
@@ -43,7 +44,7 @@ namespace ibex4.formattingobjects
         {
             // Property 299 is read as the flow-map name. A missing name is rejected before
             // storing, and a repeated name overwrites the earlier flow map.
-            string name = flowmap.get(299).getString(flowmap);
+            string name = flowmap.get(Ids.FLOW_MAP_NAME).getString(flowmap);
             if (name == null) {
                 throw new IbexException("fo:flow-map has no flow-map-name");
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.destinations.pdf.writers;
 using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
@@ -61,8 +62,8 @@ internal class FOListBlock : BlockWithBlockLevelChildren, ICloneable, IPDFWritab
 
             // Property ids 220 and 221 are compared only to add a hint to the warning; nothing
             // here changes the width based on them.
-            Property inline_progression_dimension_maximum = get(221);
-            Property inline_progression_dimension= get(220);
+            Property inline_progression_dimension_maximum = get(Ids.PROVISIONAL_DISTANCE_BETWEEN_STARTS);
+            Property inline_progression_dimension= get(Ids.PROVISIONAL_LABEL_SEPARATION);
             if (inline_progression_dimension.getMps(this) >= inline_progression_dimension_maximum.getMps(this))
             {
                 Logger.getLogger().warning("The " + 220 + " '"

@@ -28,7 +28,7 @@ namespace ibex4.formattingobjects {
                 bool maybeFinished = false;
 
                 if (c.matches(StateSummary, maybeFinished)) {
-                    result = c.get(184).getString(c); ;
+                    result = c.get(Ids.MASTER_REFERENCE).getString(c); ;
                     break;
                 }
             }
@@ -44,7 +44,7 @@ namespace ibex4.formattingobjects {
                     ConditionalPageMasterReference c = enumerator.Current;
                     bool maybeFinished = true;
                     if (c.matches(StateSummary, maybeFinished)) {
-                        result = c.get(184).getString(c); ;
+                        result = c.get(Ids.MASTER_REFERENCE).getString(c); ;
                         break;
                     }
                 }
@@ -67,7 +67,7 @@ namespace ibex4.formattingobjects {
                 ConditionalPageMasterReference c = enumerator.Current;
                 bool maybeFinished = false;
                 if (c.matches(StateSummary, maybeFinished)) {
-                    result = c.get(184).getString(c);
+                    result = c.get(Ids.MASTER_REFERENCE).getString(c);
                     break;
                 }
             }
@@ -78,7 +78,7 @@ namespace ibex4.formattingobjects {
                     ConditionalPageMasterReference c = enumerator.Current;
                     bool maybeFinished = true;
                     if (c.matches(StateSummary, maybeFinished)) {
-                        result = c.get(184).getString(c);
+                        result = c.get(Ids.MASTER_REFERENCE).getString(c);
                         break;
                     }
                 }
@@ -101,9 +101,9 @@ namespace ibex4.formattingobjects {
 
             while (enumerator.MoveNext()) {
                 ConditionalPageMasterReference c = enumerator.Current;
-                string pos = c.get(189).getString(c);
+                string pos = c.get(Ids.PAGE_POSITION).getString(c);
                 if ("last".Equals(pos)) {
-                    return c.get(184).getString(c);
+                    return c.get(Ids.MASTER_REFERENCE).getString(c);
                 } else if (now_on_first_page && "first".Equals(pos)) {
                     return null;
                 } else if ("any".Equals(pos)) {
@@ -122,7 +122,7 @@ namespace ibex4.formattingobjects {
 
             while (enumerator.MoveNext()) {
                 ConditionalPageMasterReference c = enumerator.Current;
-                string masterName = c.get(184).getString(c);
+                string masterName = c.get(Ids.MASTER_REFERENCE).getString(c);
                 names.push_back(masterName);
             }
         }

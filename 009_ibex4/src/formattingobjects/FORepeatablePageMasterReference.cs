@@ -30,11 +30,11 @@ namespace ibex4.formattingobjects
             {
                 case ERepeatablePageMasterStates.BeforeFirstCall:
                     _nextState = ERepeatablePageMasterStates.Running;
-                    return get(184).getString(this);
+                    return get(Ids.MASTER_REFERENCE).getString(this);
                 case ERepeatablePageMasterStates.Running: 
                 default:
                     _nextState = ERepeatablePageMasterStates.Running;
-                    return get(184).getString(this);
+                    return get(Ids.MASTER_REFERENCE).getString(this);
 
             }
         }
@@ -51,7 +51,7 @@ namespace ibex4.formattingobjects
         /// </summary>
         public override void getAllSinglePageMasterNames(ExtendedList<object> names)
         {
-            names.push_back(get(184).getSpecifiedWithUnits());
+            names.push_back(get(Ids.MASTER_REFERENCE).getSpecifiedWithUnits());
         }
     }
 }

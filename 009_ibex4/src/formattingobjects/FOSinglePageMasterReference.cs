@@ -32,7 +32,7 @@ namespace ibex4.formattingobjects {
             // check getIsCompleted first.
             if (_state == ERepeatablePageMasterStates.BeforeFirstCall) {
                 _nextState = ERepeatablePageMasterStates.Completed;
-                return get(184).getString(this);
+                return get(Ids.MASTER_REFERENCE).getString(this);
             } else {
                 throw new IbexException("SinglePageMasterReference::getCurrentSimplePageMasterName called more than once");
             }
@@ -49,7 +49,7 @@ namespace ibex4.formattingobjects {
         /// used by FOpagesequencemaster in isomorph 
         /// </summary>
         public override void getAllSinglePageMasterNames(ExtendedList<object> names) {
-            names.push_back(get(184).getSpecifiedWithUnits());
+            names.push_back(get(Ids.MASTER_REFERENCE).getSpecifiedWithUnits());
         }
     }
 }

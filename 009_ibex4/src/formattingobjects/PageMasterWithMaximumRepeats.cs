@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.properties;
 using ibex4.renderer;
 
@@ -15,8 +16,8 @@ namespace ibex4.formattingobjects {
         public override bool getIsCompleted(FStateSummary stateSummary) {
             // With no limit set through property 185, the subsequence never completes on its own.
             // Example: with a limit of 2 it is completed after two advances.
-            if (GetHasPropertyNotInherited(185)) {
-                Property limit = get(185);
+            if (GetHasPropertyNotInherited(Ids.MAXIMUM_REPEATS)) {
+                Property limit = get(Ids.MAXIMUM_REPEATS);
                 if (_pagesDone >= limit.getInteger(this)) {
                     return true;
                 }

@@ -6,6 +6,7 @@ using ibex4.logging;
 using ibex4.regularex;
 using ibex4.destinations.pdf.primitives;
 using ibex4.interfaces;
+using ibex4.constants;
 
 namespace ibex4.destinations.pdf
 {
@@ -46,10 +47,10 @@ namespace ibex4.destinations.pdf
       {
         _inside_basic_link = true;
         // Property 156 is read first and 157 only when 156 yields null.
-        var linkDestination = source.get(156).getString(source);
+        var linkDestination = source.get(Ids.EXTERNAL_DESTINATION).getString(source);
         if(linkDestination == null)
         {
-          linkDestination = source.get(157).getString(source);
+          linkDestination = source.get(Ids.INTERNAL_DESTINATION).getString(source);
         }
 
         if(linkDestination != null)
@@ -67,10 +68,10 @@ namespace ibex4.destinations.pdf
       if(source.getInsideABasicLink())
       {
         _inside_basic_link = true;
-        var linkDestination = source.get(156).getString(source);
+        var linkDestination = source.get(Ids.EXTERNAL_DESTINATION).getString(source);
         if(linkDestination == null)
         {
-          linkDestination = source.get(157).getString(source);
+          linkDestination = source.get(Ids.INTERNAL_DESTINATION).getString(source);
         }
         if (linkDestination != null)
         {

@@ -88,7 +88,7 @@ namespace ibex4.destinations.pdf
             bool pass1 = true;
             // The id and index-key collection pass runs only when the page reference area carries
             // property 219 directly, not by inheritance.
-            if (pra != null && pra.GetHasPropertyNotInherited(219))
+            if (pra != null && pra.GetHasPropertyNotInherited(Ids.ID))
             {
                 RegionWriter rw = new RegionWriter();
                 rw.CollectIdsAndIndexKeys(w, astack, ts, pra, pass1);
@@ -117,7 +117,7 @@ namespace ibex4.destinations.pdf
             ts.push(allocation_transform);
 
             // page background goes on each page
-            if (page.GetHasPropertyNotInherited(27))
+            if (page.GetHasPropertyNotInherited(Ids.BACKGROUND_COLOR))
             {
                 page.calcBackgroundTraits();
                 // False means the whole background is tagged as one structure element rather than
@@ -220,10 +220,10 @@ namespace ibex4.destinations.pdf
                 float[] bleed_box_dimension = (float[])box_dimension.Clone();
                 // Each non-zero inset moves that edge of the box inward. With a 595 pt wide page
                 // and a left inset of 9000, the left edge becomes 9 pt.
-                int lhs = page.get(304).getMps(page);
-                int rhs = page.get(306).getMps(page);
-                int bottom = page.get(303).getMps(page);
-                int top = page.get(305).getMps(page);
+                int lhs = page.get(Ids.IBEX_BLEED_LEFT_WIDTH).getMps(page);
+                int rhs = page.get(Ids.IBEX_BLEED_RIGHT_WIDTH).getMps(page);
+                int bottom = page.get(Ids.IBEX_BLEED_TOP_WIDTH).getMps(page);
+                int top = page.get(Ids.IBEX_BLEED_BOTTOM_WIDTH).getMps(page);
 
                 if (lhs != 0)
                 {
@@ -255,10 +255,10 @@ namespace ibex4.destinations.pdf
 
                 // Create a "TrimBox" entry for Page (http://partners.adobe.com/public/developer/en/pdf/PDFReference16.pdf, Table 3.27)
                 float[] trim_box_dimension = (float[])bleed_box_dimension.Clone();
-                lhs = page.get(309).getMps(page);
-                rhs = page.get(311).getMps(page);
-                bottom = page.get(308).getMps(page);
-                top = page.get(310).getMps(page);
+                lhs = page.get(Ids.IBEX_TRIM_LEFT_WIDTH).getMps(page);
+                rhs = page.get(Ids.IBEX_TRIM_RIGHT_WIDTH).getMps(page);
+                bottom = page.get(Ids.IBEX_TRIM_TOP_WIDTH).getMps(page);
+                top = page.get(Ids.IBEX_TRIM_BOTTOM_WIDTH).getMps(page);
 
                 if (lhs != 0)
                 {
@@ -753,14 +753,14 @@ namespace ibex4.destinations.pdf
             FLogicalPage fpage = rc.GetLogicalPage();
             // Only the exact string "true" turns overprint on. Any other value, including a
             // differently cased one, counts as false.
-            string pdfxos = fpage.get(313).getString(fpage);
+            string pdfxos = fpage.get(Ids.IBEX_OVERPRINT_STROKING).getString(fpage);
             return "true".Equals(pdfxos);
         }
 
         private bool pdfxOverprintNonStroking(FRenderingContext rc)
         {
             FLogicalPage fpage = rc.GetLogicalPage();
-            string pdfxos = fpage.get(314).getString(fpage);
+            string pdfxos = fpage.get(Ids.IBEX_OVERPRINT_NONSTROKING).getString(fpage);
             return "true".Equals(pdfxos);
         }
 

@@ -83,7 +83,7 @@ namespace ibex4.formattingobjects.inline
 		}
 		public Baseline getAlignmentBaseline() {
 			// Unknown or unset alignment-baseline values all fall back to the dominant baseline.
-			String align = @get(93).getString(this);
+			String align = @get(Ids.ALIGNMENT_BASELINE).getString(this);
 			if ("before-edge".Equals(align)) {
 				return Baseline.BeforeEdge;
 			} else if ("text-before-edge".Equals(align)) {
@@ -105,7 +105,7 @@ namespace ibex4.formattingobjects.inline
 		{
 			// Replaces any previous block-progression value with the freshly resolved property, so
 			// callers always get the current value.
-			this.allocation_block_progression_dimension = this.@get(66).getMps(this);
+			this.allocation_block_progression_dimension = this.@get(Ids.FONT_SIZE).getMps(this);
 			return this.allocation_block_progression_dimension;
 		}
 		public bool getPending()
@@ -169,7 +169,7 @@ namespace ibex4.formattingobjects.inline
 			return base.setParent(new_parent);
 		}
 		public virtual bool getRenderEvenIfEmpty() {
-			if (this.GetHasPropertyNotInherited(219))
+			if (this.GetHasPropertyNotInherited(Ids.ID))
 			{
 				return true;
 			}

@@ -37,8 +37,8 @@ namespace ibex4.formattingobjects.inline
 			// Resolved once and cached; unknown marks the cache as empty.
 			if (this._style == eLeaderStyle.unknown)
 			{
-				string style = this.@get(146).getString(this);
-				string rule_style = this.@get(149).getString(this);
+				string style = this.@get(Ids.LEADER_PATTERN).getString(this);
+				string rule_style = this.@get(Ids.RULE_STYLE).getString(this);
 				// Any style value not matched below is treated as solid.
 				this._style = eLeaderStyle.solid;
 				if ("rule".Equals(style))
@@ -84,7 +84,7 @@ namespace ibex4.formattingobjects.inline
 			return false;
 		}
         public override void calculateWidth(FRenderingContext rc, FInlineLevelNode previousOnLine) {
-			int leader_length = ((LeaderLengthProperty)this.@get(148)).@get(290).getMps(this);
+			int leader_length = ((LeaderLengthProperty)this.@get(Ids.LEADER_LENGTH)).@get(Ids.OPTIMUM).getMps(this);
 			// A max width of zero means none has been set; otherwise the leader only takes the
 			// smaller leader length.
 			if (_calculatedMaxWidth == 0 || _calculatedMaxWidth > leader_length)
@@ -117,7 +117,7 @@ namespace ibex4.formattingobjects.inline
 					{
 						// Only deal with these ones -- leave the others at 0.
 						retval.ay = retval.ay - this.above_baseline;
-						int thickness = this.@get(150).getMps(this);
+						int thickness = this.@get(Ids.RULE_THICKNESS).getMps(this);
 						// Thick rules are raised by half their thickness so the line is centred on
 						// its position.
 						if (thickness > 1000)
@@ -129,7 +129,7 @@ namespace ibex4.formattingobjects.inline
 		}
 		public override int recalculateBlockProgressionDimension() {
 	
-			this.allocation_block_progression_dimension = this.@get(106).@get(290).getMps(this);
+			this.allocation_block_progression_dimension = this.@get(Ids.LINE_HEIGHT).@get(Ids.OPTIMUM).getMps(this);
 			return this.allocation_block_progression_dimension;
 		}
 		public void reduceWidthTo(int mps, bool force)
@@ -161,9 +161,9 @@ namespace ibex4.formattingobjects.inline
         {
 			// An explicit leader-length sets both the longest-word and total widths used for
 			// column width estimates.
-			if(GetHasPropertyNotInherited(148))
+			if(GetHasPropertyNotInherited(Ids.LEADER_LENGTH))
             {
-				var data = new AutoData() { longest_word_mps = @get(148).getMps(this) };
+				var data = new AutoData() { longest_word_mps = @get(Ids.LEADER_LENGTH).getMps(this) };
 				data.all_words_mps = data.longest_word_mps;
 				return data;
             }

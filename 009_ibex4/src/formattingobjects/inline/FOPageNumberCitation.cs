@@ -6,6 +6,7 @@ using ibex4.logical;
 using ibex4.logging;
 using ibex4.bidi;
 using ibex4.collections;
+using ibex4.constants;
 
 namespace ibex4.formattingobjects.inline {
     /// <summary>
@@ -30,7 +31,7 @@ namespace ibex4.formattingobjects.inline {
         public override void UpdateDynamicContent(FRenderingContext rc) {
 
             string number_reference = 
-                @get(222).getString(this);
+                @get(Ids.REF_ID).getString(this);
 
             // Without a reference the placeholder text is kept unchanged.
             if (number_reference == null) {

@@ -1,5 +1,6 @@
 using ibex4.bidi;
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.interfaces;
 using ibex4.logging;
 using ibex4.renderer;
@@ -29,7 +30,7 @@ namespace ibex4.formattingobjects.inline {
         public override void UpdateDynamicContent(FRenderingContext rc) {
 
             string number_reference = 
-                    @get(222).getString(this);
+                    @get(Ids.REF_ID).getString(this);
 
             if (number_reference == null) {
                 return;

@@ -89,7 +89,7 @@ namespace ibex4.formattingobjects.inline
             {
                 // Letter spacing is read as a length in mps and stored on every letter; a resolved
                 // value of zero leaves the letters unchanged.
-                ApplicableLetterSpacing = propLetterSpacing.get(290).getMps(this);
+                ApplicableLetterSpacing = propLetterSpacing.get(Ids.OPTIMUM).getMps(this);
                 if (ApplicableLetterSpacing != 0)
                     bHasApplicableLetterSpacing = true;
             }

@@ -37,9 +37,9 @@ namespace ibex4.formattingobjects.inline
 			{
 				this._retain_start_border = true;
 			}
-			else if (this._owner != null && this._owner.GetHasPropertyNotInherited(40))
+			else if (this._owner != null && this._owner.GetHasPropertyNotInherited(Ids.BORDER_START_WIDTH))
 			{
-				String use_box_decoration_break = this._owner.@get(40).@get(291).getSpecifiedWithUnits();
+				String use_box_decoration_break = this._owner.@get(Ids.BORDER_START_WIDTH).@get(Ids.CONDITIONALITY).getSpecifiedWithUnits();
 				if ("retain".Equals(use_box_decoration_break))
 				{
 					this._retain_start_border = true;
@@ -49,9 +49,9 @@ namespace ibex4.formattingobjects.inline
 			{
 				this._retain_end_border = true;
 			}
-			else if (this._owner != null && this._owner.GetHasPropertyNotInherited(43))
+			else if (this._owner != null && this._owner.GetHasPropertyNotInherited(Ids.BORDER_END_WIDTH))
 			{
-				String use_box_decoration_break = this._owner.@get(43).@get(291).getSpecifiedWithUnits();
+				String use_box_decoration_break = this._owner.@get(Ids.BORDER_END_WIDTH).@get(Ids.CONDITIONALITY).getSpecifiedWithUnits();
 				if ("retain".Equals(use_box_decoration_break))
 				{
 					this._retain_end_border = true;
@@ -105,50 +105,50 @@ namespace ibex4.formattingobjects.inline
 			return false;
 		}
 		public InlineMarker removeSpaceStartAttributes() {
-			if (this.GetHasPropertyNotInherited(90))
+			if (this.GetHasPropertyNotInherited(Ids.SPACE_START))
 			{
-				this.setPropertyToNull(90);
+				this.setPropertyToNull(Ids.SPACE_START);
 			}
-			if (this.GetHasPropertyNotInherited(83))
+			if (this.GetHasPropertyNotInherited(Ids.MARGIN_LEFT))
 			{
-				this.setPropertyToNull(83);
+				this.setPropertyToNull(Ids.MARGIN_LEFT);
 			}
-			if (this.GetHasPropertyNotInherited(62))
+			if (this.GetHasPropertyNotInherited(Ids.PADDING_LEFT))
 			{
-				this.setPropertyToNull(62);
+				this.setPropertyToNull(Ids.PADDING_LEFT);
 			}
 			return this;
 		}
 		public InlineMarker removeSpaceEndAttributes() {
-			if (this.GetHasPropertyNotInherited(89))
+			if (this.GetHasPropertyNotInherited(Ids.SPACE_END))
 			{
-				this.setPropertyToNull(89);
+				this.setPropertyToNull(Ids.SPACE_END);
 			}
-			if (this.GetHasPropertyNotInherited(84))
+			if (this.GetHasPropertyNotInherited(Ids.MARGIN_RIGHT))
 			{
-				this.setPropertyToNull(84);
+				this.setPropertyToNull(Ids.MARGIN_RIGHT);
 			}
-			if (this.GetHasPropertyNotInherited(63))
+			if (this.GetHasPropertyNotInherited(Ids.PADDING_RIGHT))
 			{
-				this.setPropertyToNull(63);
+				this.setPropertyToNull(Ids.PADDING_RIGHT);
 			}
 			return this;
 		}
 		public InlineMarker convertInlinePaddingLeftToMarkerSpaceAfter() {
 			// Padding is changed into space with retain, so it survives at a line edge where
 			// normal space would be discarded.
-			if (this.GetHasPropertyNotInherited(62)) {
-	            this.setProperty(89, this.@get(62).getSpecifiedWithUnits());
-	            ((SpaceRetainProperty) ((SpaceEndProperty) this.@get(89)).@get(291)).@set(EPropertyType.strng, "retain");
-	            this.setPropertyToNull(62);
+			if (this.GetHasPropertyNotInherited(Ids.PADDING_LEFT)) {
+	            this.setProperty(Ids.SPACE_END, this.@get(Ids.PADDING_LEFT).getSpecifiedWithUnits());
+	            ((SpaceRetainProperty) ((SpaceEndProperty) this.@get(Ids.SPACE_END)).@get(Ids.CONDITIONALITY)).@set(EPropertyType.strng, "retain");
+	            this.setPropertyToNull(Ids.PADDING_LEFT);
 	        }
 			return this;
 		}
 		public InlineMarker convertInlinePaddingRightToMarkerSpaceBefore() {
-			if (this.GetHasPropertyNotInherited(63)) {
-	            this.setProperty(90, this.@get(63).getSpecifiedWithUnits());
-	            ((SpaceRetainProperty) ((SpaceStartProperty) this.@get(90)).@get(291)).@set(EPropertyType.strng, "retain");
-	            this.setPropertyToNull(63);
+			if (this.GetHasPropertyNotInherited(Ids.PADDING_RIGHT)) {
+	            this.setProperty(Ids.SPACE_START, this.@get(Ids.PADDING_RIGHT).getSpecifiedWithUnits());
+	            ((SpaceRetainProperty) ((SpaceStartProperty) this.@get(Ids.SPACE_START)).@get(Ids.CONDITIONALITY)).@set(EPropertyType.strng, "retain");
+	            this.setPropertyToNull(Ids.PADDING_RIGHT);
 	        }
 			return this;
 		}

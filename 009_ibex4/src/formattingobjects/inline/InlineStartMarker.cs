@@ -2,6 +2,7 @@ using ibex4.destinations.pdf.writers;
 using ibex4.interfaces;
 using ibex4.renderer;
 using ibex4.logging;
+using ibex4.constants;
 
 
 namespace ibex4.formattingobjects.inline {
@@ -15,8 +16,8 @@ namespace ibex4.formattingobjects.inline {
             if (owner != null) {
                 // The owner's attributes are copied in the constructor only when one of these two
                 // properties is set on the owner itself, not inherited.
-                if (owner.GetHasPropertyNotInherited(219) ||
-                    owner.GetHasPropertyNotInherited(228)) {
+                if (owner.GetHasPropertyNotInherited(Ids.ID) ||
+                    owner.GetHasPropertyNotInherited(Ids.INDEX_KEY)) {
                     appendAttributesFrom(owner);
                 }
             }

@@ -88,15 +88,15 @@ namespace ibex4.formattingobjects.inline
 			// Precedence for format: the node's own value, then the containing page sequence, then
 			// the default "1".
 			String format = "1";
-			if (this.GetHasPropertyNotInherited(171))
+			if (this.GetHasPropertyNotInherited(Ids.FORMAT))
 			{
-				format = this.@get(171).getString(this);
+				format = this.@get(Ids.FORMAT).getString(this);
 			}
 			else
 			{
 				FOPageSequence page_sequence = this.getContainingPageSequence();
 				if (page_sequence != null)
-					format = page_sequence.@get(171).getString(page_sequence);
+					format = page_sequence.@get(Ids.FORMAT).getString(page_sequence);
 			}
 			String formatted = IntHelper.FormatNumberMaybeRoman(rc, format, number);
 			this.setTextFromNumber(formatted);
@@ -174,21 +174,21 @@ internal class PCDATA_WordBreak : PCDATA_WordBreakBase, IExtractable
 			// on each call unless the cache is already true.
 			if (this._needsToBeWritten == TriState.not_yet_evaluated)
 			{
-				string text_decoration = this.@get(121).getString(this);
+				string text_decoration = this.@get(Ids.TEXT_DECORATION_UNDERLINE).getString(this);
 				if ("underline".Equals(text_decoration))
 				{
 					this._needsToBeWritten = TriState.tru;
 				}
 				else
 				{
-					text_decoration = this.@get(122).getString(this); 
+					text_decoration = this.@get(Ids.TEXT_DECORATION_OVERLINE).getString(this); 
 					if ("overline".Equals(text_decoration))
 					{
 						this._needsToBeWritten = TriState.tru;
 					}
 					else
 					{
-						text_decoration = this.@get(123).getString(this);
+						text_decoration = this.@get(Ids.TEXT_DECORATION_LINE_THROUGH).getString(this);
 						if ("line-through".Equals(text_decoration))
 						{
 							this._needsToBeWritten = TriState.tru;

@@ -266,17 +266,17 @@ namespace ibex4.formattingobjects.tableandcaption
 
             string insert = rc.Settings.TableCaptionDefaultWidthPercentage;
 
-            if (m_caption.GetHasPropertyNotInherited(101))
+            if (m_caption.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
             {
                 // 15.02.06 - if not overridden by table, then must be width chosen by caption
-                return m_caption.get(101).get(290).getMps(m_caption);
+                return m_caption.get(Ids.INLINE_PROGRESSION_DIMENSION).get(Ids.OPTIMUM).getMps(m_caption);
             }
             else
             {
                 // Without an explicit width the caption gets an optimum from the default
                 // percentage, so the caller's width depends on this side effect.
                 m_caption.createCompoundProperty("inline-progression-dimension.optimum", insert);
-                return m_caption.get(101).get(290).getMps(this); // can only be table which determines width here
+                return m_caption.get(Ids.INLINE_PROGRESSION_DIMENSION).get(Ids.OPTIMUM).getMps(this); // can only be table which determines width here
             }
         }
 

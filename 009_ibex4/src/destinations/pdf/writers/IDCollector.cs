@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.destinations.pdf.primitives;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
@@ -34,9 +35,9 @@ internal class IDCollector
     protected void LogIdAttributes(WriterAdapter adapter, AreaStack stack, ObjectWithAttributes source)
     {
 
-        if (source.GetHasPropertyNotInherited(219))
+        if (source.GetHasPropertyNotInherited(Ids.ID))
         {
-            string? id = source.@get(219).getString(source);
+            string? id = source.@get(Ids.ID).getString(source);
             if (id != null && id.Length > 0)
             {
                 FLogicalPage? logicalPage = adapter.getRC().GetLogicalPage();
@@ -57,9 +58,9 @@ internal class IDCollector
     {
 
         string? id = null;
-        if (source.GetHasPropertyNotInherited(219))
+        if (source.GetHasPropertyNotInherited(Ids.ID))
         {
-            id = source.@get(219).getString(source);
+            id = source.@get(Ids.ID).getString(source);
         }
 
         if (!StringHelper.empty(id))
@@ -88,7 +89,7 @@ internal class IDCollector
                     }
                     FRun run = createDummyRun(adapter.getRC(), fontHandle);
                     run.setOffsets(0, 0);
-                    run.uid = source.@get(219).getString(source);
+                    run.uid = source.@get(Ids.ID).getString(source);
                     run.source_was_root = source is FODocument_Implementation;
                     adapter.addEmptyTextObject(tstack.peek(), id, run, source.z_index, add_objects);
                     // For a page reference area the run is moved to the bottom offset of the area.

@@ -179,7 +179,7 @@ internal class LineWriter : IDCollector,IPDFWriter
                         // A placeholder run carries the link id and position so the hyperlink can
                         // be written now, before the text exists.
                         FRun run = new FRun(12, rc.getFallbackFontHandle(), 0);
-                        run.uid = ch.@get(219).getString(ch);
+                        run.uid = ch.@get(Ids.ID).getString(ch);
                         run.TransformToStartOfRun = tstack.peek();
                         run.RunAllocationIPD = ch.allocation_ipd;
                         // A zero block size would give a zero-height link area, so the parent's
