@@ -435,29 +435,29 @@ namespace ibex4.formattingobjects;
                 return;
             }
 
-            Property top = get(Ids.LEFT);
-            Property right = get(Ids.TOP);
-            Property bottom = get(Ids.RIGHT);
-            Property left = get(Ids.BOTTOM);
+            Property left = get(Ids.LEFT);
+            Property top = get(Ids.TOP);
+            Property right = get(Ids.RIGHT);
+            Property bottom = get(Ids.BOTTOM);
 
             int xAmount = 0;
             int yAmount = 0;
+            if (!left.getIsAuto(this))
+            {
+                xAmount = left.getMps(this);
+            }
+            else if (!right.getIsAuto(this))
+            {
+                xAmount = -right.getMps(this);
+            }
+
             if (!top.getIsAuto(this))
             {
-                xAmount = top.getMps(this);
+                yAmount = top.getMps(this);
             }
             else if (!bottom.getIsAuto(this))
             {
-                xAmount = -bottom.getMps(this);
-            }
-
-            if (!right.getIsAuto(this))
-            {
-                yAmount = right.getMps(this);
-            }
-            else if (!left.getIsAuto(this))
-            {
-                yAmount = -left.getMps(this);
+                yAmount = -bottom.getMps(this);
             }
 
             offsetObject(xAmount, yAmount);
@@ -514,14 +514,14 @@ namespace ibex4.formattingobjects;
             {
                 return;
             }
-            Property bpd_prop = get(Ids.INLINE_PROGRESSION_DIMENSION);
-            Property optimum = bpd_prop.@get(Ids.OPTIMUM);
+            Property ipd_prop = get(Ids.INLINE_PROGRESSION_DIMENSION);
+            Property optimum = ipd_prop.@get(Ids.OPTIMUM);
             if (!optimum.getIsAuto(this))
             {
                 setInlineProgressionDimensionIfSpecified_Optimum(is_absolutely_positioned, optimum);
                 return;
             }
-            Property minimum = bpd_prop.@get(Ids.MINIMUM);
+            Property minimum = ipd_prop.@get(Ids.MINIMUM);
             if (!minimum.getIsAuto(this))
             {
                 setInlineProgressionDimensionIfSpecified_Minimum(is_absolutely_positioned, minimum);
