@@ -222,8 +222,8 @@ namespace ibex4.destinations.pdf
                 // and a left inset of 9000, the left edge becomes 9 pt.
                 int lhs = page.get(Ids.IBEX_BLEED_LEFT_WIDTH).getMps(page);
                 int rhs = page.get(Ids.IBEX_BLEED_RIGHT_WIDTH).getMps(page);
-                int bottom = page.get(Ids.IBEX_BLEED_TOP_WIDTH).getMps(page);
-                int top = page.get(Ids.IBEX_BLEED_BOTTOM_WIDTH).getMps(page);
+                int top = page.get(Ids.IBEX_BLEED_TOP_WIDTH).getMps(page);
+                int bottom = page.get(Ids.IBEX_BLEED_BOTTOM_WIDTH).getMps(page);
 
                 if (lhs != 0)
                 {
@@ -237,17 +237,17 @@ namespace ibex4.destinations.pdf
                     bleed_box_dimension[2] -= bleedinset;
                 }
 
-                if (bottom != 0)
-                {
-                    float bleedinset = bottom / 1000.0f;
-                    bleed_box_dimension[3] -= bleedinset;
-                }
-
                 if (top != 0)
                 {
                     float bleedinset = top / 1000.0f;
-                    // Index 1 is the lower y coordinate, so the "top" value moves y1 up. Likewise
-                    // "bottom" is subtracted from index 3, the upper y.
+                    bleed_box_dimension[3] -= bleedinset;
+                }
+
+                if (bottom != 0)
+                {
+                    float bleedinset = bottom / 1000.0f;
+                    // Index 1 is the lower y coordinate, so the "bottom" value moves y1 up. Likewise
+                    // "top" is subtracted from index 3, the upper y.
                     bleed_box_dimension[1] += bleedinset;
                 }
 
@@ -257,8 +257,8 @@ namespace ibex4.destinations.pdf
                 float[] trim_box_dimension = (float[])bleed_box_dimension.Clone();
                 lhs = page.get(Ids.IBEX_TRIM_LEFT_WIDTH).getMps(page);
                 rhs = page.get(Ids.IBEX_TRIM_RIGHT_WIDTH).getMps(page);
-                bottom = page.get(Ids.IBEX_TRIM_TOP_WIDTH).getMps(page);
-                top = page.get(Ids.IBEX_TRIM_BOTTOM_WIDTH).getMps(page);
+                top = page.get(Ids.IBEX_TRIM_TOP_WIDTH).getMps(page);
+                bottom = page.get(Ids.IBEX_TRIM_BOTTOM_WIDTH).getMps(page);
 
                 if (lhs != 0)
                 {
@@ -272,15 +272,15 @@ namespace ibex4.destinations.pdf
                     trim_box_dimension[2] -= trimbox;
                 }
 
-                if (bottom != 0)
-                {
-                    float trimbox = bottom / 1000.0f;
-                    trim_box_dimension[3] -= trimbox;
-                }
-
                 if (top != 0)
                 {
                     float trimbox = top / 1000.0f;
+                    trim_box_dimension[3] -= trimbox;
+                }
+
+                if (bottom != 0)
+                {
+                    float trimbox = bottom / 1000.0f;
                     trim_box_dimension[1] += trimbox;
                 }
 
