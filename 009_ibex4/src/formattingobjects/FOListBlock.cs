@@ -62,13 +62,13 @@ internal class FOListBlock : BlockWithBlockLevelChildren, ICloneable, IPDFWritab
 
             // Property ids 220 and 221 are compared only to add a hint to the warning; nothing
             // here changes the width based on them.
-            Property inline_progression_dimension_maximum = get(Ids.PROVISIONAL_DISTANCE_BETWEEN_STARTS);
-            Property inline_progression_dimension= get(Ids.PROVISIONAL_LABEL_SEPARATION);
-            if (inline_progression_dimension.getMps(this) >= inline_progression_dimension_maximum.getMps(this))
+            Property provisional_distance_between_starts = get(Ids.PROVISIONAL_DISTANCE_BETWEEN_STARTS);
+            Property provisional_label_separation= get(Ids.PROVISIONAL_LABEL_SEPARATION);
+            if (provisional_label_separation.getMps(this) >= provisional_distance_between_starts.getMps(this))
             {
                 Logger.getLogger().warning("The " + 220 + " '"
-                    + inline_progression_dimension.getString(this) + "' should be less than the " +
-                    221 + " '" + inline_progression_dimension_maximum.getString(this) +"'");
+                    + provisional_label_separation.getString(this) + "' should be less than the " +
+                    221 + " '" + provisional_distance_between_starts.getString(this) +"'");
             }
         }
     }
