@@ -118,13 +118,13 @@ internal class FPDFCreator
 
   public void PreRenderAllPages(FRenderingContext rc)
   {
-    IVisitor visitor1 = (IVisitor) new PreRenderCollectIdsByPageVisitor(rc);
-    IVisitor visitor2 = (IVisitor) new PreRenderSetXMLLang(rc);
+    IVisitor collectIdsVisitor = (IVisitor) new PreRenderCollectIdsByPageVisitor(rc);
+    IVisitor setXmlLangVisitor = (IVisitor) new PreRenderSetXMLLang(rc);
     foreach (FLogicalPage flogicalPage in rc.getAssembler().UnwrittenPDFUAPages)
     {
       rc.setCurrentPage(flogicalPage);
-      flogicalPage.accept(visitor1);
-      flogicalPage.accept(visitor2);
+      flogicalPage.accept(collectIdsVisitor);
+      flogicalPage.accept(setXmlLangVisitor);
     }
   }
 
@@ -152,14 +152,14 @@ internal class FPDFCreator
     }
     foreach (FLogicalPage unwrittenPdfuaPage in rc.getAssembler().UnwrittenPDFUAPages)
     {
-      bool flag = false;
+      bool startsPart = false;
       if (rc.Settings.PDFUA_PutPageSequenceAreasInPartElements && unwrittenPdfuaPage.bIsFirstPageInPageSequence)
-        flag = true;
+        startsPart = true;
       // When page sequences are wrapped in Part elements, the Part from the previous sequence is
       // closed before the next one opens. The final Part is closed after the loop.
-      if (flag && rc.PeekStructureElementStack() is FStructElem fstructElem1 && fstructElem1.ElementType == "Part")
+      if (startsPart && rc.PeekStructureElementStack() is FStructElem fstructElem1 && fstructElem1.ElementType == "Part")
         rc.PopStructureElementStack();
-      if (flag)
+      if (startsPart)
       {
         MarkedContentScope markedContentScope = new MarkedContentScope(rc, "Part", unwrittenPdfuaPage.XmlLang);
       }
@@ -276,33 +276,33 @@ internal class FPDFCreator
     FRenderingContext rc,
     IntermediateFormatHeader psheader)
   {
-    ExtendedList<object> source1 = new ExtendedList<object>();
+    ExtendedList<object> flowRoutings = new ExtendedList<object>();
     PageSequenceContentIterator pageSequenceContentIterator = rc.getIntermediateFormat().getPageSequenceContentIterator(psheader);
     if (pageSequenceContentIterator == null)
     {
       Logger.getLogger().info("no page-sequence or page-sequence-wrapper elements found");
-      return source1;
+      return flowRoutings;
     }
     pageSequenceContentIterator.read();
     bool usedReference = this.getFlowMapReferenceWasUsed(psheader);
     FOFlowMap pageSequenceHeader = this.getFlowMapForPageSequenceHeader(rc, psheader);
     if (pageSequenceHeader == null)
       throw new IbexException("Cannot find flow map for page sequence at line " + psheader.lineNumber.ToString());
-    ExtendedList<object> extendedList1 = FIntermediateFormat.getFlowHeaders(psheader);
+    ExtendedList<object> flowHeaders = FIntermediateFormat.getFlowHeaders(psheader);
     ExtendedList<object> flow_names = new ExtendedList<object>();
-    foreach (IntermediateFormatHeader intermediateFormatHeader in extendedList1)
+    foreach (IntermediateFormatHeader intermediateFormatHeader in flowHeaders)
       flow_names.push_back((object) intermediateFormatHeader.flowName);
-    ExtendedList<object> extendedList2 = FIntermediateFormat.getStaticContentHeaders(psheader);
-    ExtendedList<object> extendedList3 = new ExtendedList<object>();
-    foreach (IntermediateFormatHeader intermediateFormatHeader in extendedList2)
-      extendedList3.push_back((object) intermediateFormatHeader.flowName);
+    ExtendedList<object> staticContentHeaders = FIntermediateFormat.getStaticContentHeaders(psheader);
+    ExtendedList<object> static_content_names = new ExtendedList<object>();
+    foreach (IntermediateFormatHeader intermediateFormatHeader in staticContentHeaders)
+      static_content_names.push_back((object) intermediateFormatHeader.flowName);
     ExtendedList<object> nodeList = new ExtendedList<object>(pageSequenceHeader.getAssignments());
     // Without an explicit flow-map reference, flows whose names are not standard region names are
     // routed to a region of the same name.
     if (!usedReference && flow_names != null)
     {
       ExtendedList<object> other = new ExtendedList<object>(flow_names);
-      other.add_range(extendedList3);
+      other.add_range(static_content_names);
       foreach (string str in other)
       {
         if (!ArrayHelper.contains(EFlowMapRegionNames.names, str))
@@ -322,7 +322,7 @@ internal class FPDFCreator
     if (nodeList == null || nodeList.size() == (long) 0)
     {
       Logger.getLogger().info("no assignments in flow map, so no content for this page sequence");
-      return source1;
+      return flowRoutings;
     }
     foreach (FOFlowAssignment flowAssignment in nodeList)
     {
@@ -343,9 +343,9 @@ internal class FPDFCreator
             else
             {
               string str = fo.get(Ids.FLOW_NAME_REFERENCE).getString(fo);
-              if (flow_names.Contains((object) str) || extendedList3.Contains((object) str))
+              if (flow_names.Contains((object) str) || static_content_names.Contains((object) str))
               {
-                foreach (object obj in source1)
+                foreach (object obj in flowRoutings)
                 {
                   foreach (IntermediateFormatHeader flowHeader in ((FlowRouting) obj).flowHeaders)
                   {
@@ -360,7 +360,7 @@ internal class FPDFCreator
                 if (flowRouting == null)
                 {
                   flowRouting = new FlowRouting();
-                  source1.push_back((object) flowRouting);
+                  flowRoutings.push_back((object) flowRouting);
                   ExtendedList<object> regionNameSpecifiers = targetList.getRegionNameSpecifiers();
                   if (regionNameSpecifiers != null)
                   {
@@ -386,14 +386,14 @@ internal class FPDFCreator
         }
       }
     }
-    if (source1.empty())
+    if (flowRoutings.empty())
     {
       Logger.getLogger().info("no flows mapped to regions for this page sequence");
-      return source1;
+      return flowRoutings;
     }
-    this.checkFlowsNotStaticAndNormal(source1, flow_names, extendedList3);
-    this.setFlowRoutingTypes(source1, flow_names, extendedList3);
-    return source1;
+    this.checkFlowsNotStaticAndNormal(flowRoutings, flow_names, static_content_names);
+    this.setFlowRoutingTypes(flowRoutings, flow_names, static_content_names);
+    return flowRoutings;
   }
 
   private void setFlowRoutingTypes(
@@ -419,20 +419,20 @@ internal class FPDFCreator
     IntermediateFormatHeader psheader)
   {
     rc.setCurrentPageSequenceHeader(psheader);
-    ExtendedList<object> source = this.calculateFlowRoutings(rc, psheader);
-    if (source == null || source.empty())
+    ExtendedList<object> flowRoutings = this.calculateFlowRoutings(rc, psheader);
+    if (flowRoutings == null || flowRoutings.empty())
       return;
-    ExtendedList<FlowRouting> extendedList1 = new ExtendedList<FlowRouting>();
-    ExtendedList<FlowRouting> extendedList2 = new ExtendedList<FlowRouting>();
-    foreach (FlowRouting flowRouting in source)
+    ExtendedList<FlowRouting> staticFlowRoutings = new ExtendedList<FlowRouting>();
+    ExtendedList<FlowRouting> normalFlowRoutings = new ExtendedList<FlowRouting>();
+    foreach (FlowRouting flowRouting in flowRoutings)
     {
       if (flowRouting.type == EFlowRoutingType.fo_flow)
-        extendedList2.push_back(flowRouting);
+        normalFlowRoutings.push_back(flowRouting);
       else
-        extendedList1.push_back(flowRouting);
+        staticFlowRoutings.push_back(flowRouting);
     }
     // A sequence with only static-content routings produces no pages.
-    if (extendedList2.size() == 0L)
+    if (normalFlowRoutings.size() == 0L)
       return;
     if (psheader == null || psheader._subheaders == null)
       return;
@@ -440,25 +440,25 @@ internal class FPDFCreator
     if (ExtendedList<object>.empty(subheaders))
       return;
     FOFlowMap pageSequenceHeader = this.getFlowMapForPageSequenceHeader(rc, psheader);
-    int num = 0;
+    int mappedFlowCount = 0;
     foreach (IntermediateFormatHeader intermediateFormatHeader in subheaders)
     {
       // The loop stops at the first mapped flow. Only the unmapped flows met before it get a
       // warning.
       if (pageSequenceHeader.getMapsThisFlowName(intermediateFormatHeader.flowName))
       {
-        ++num;
+        ++mappedFlowCount;
         break;
       }
       Logger.getLogger().warning("the flow with flow-name=\"" + intermediateFormatHeader.flowName + "\" is not mapped to any region");
     }
-    if (num == 0)
+    if (mappedFlowCount == 0)
       return;
     this.createPageSequenceObject(rc, psheader);
     Assembler assembler = rc.getAssembler();
     ExtendedList<FlowRouting> NonStaticFlowRoutings = new ExtendedList<FlowRouting>();
     FAbstractPageMaster outerPageMaster = rc.getCurrentPageSequence().OuterPageMaster;
-    foreach (FlowRouting flowRouting in extendedList2)
+    foreach (FlowRouting flowRouting in normalFlowRoutings)
     {
       MapOfRegionsOnCurrentPage regionsOnCurrentPage = flowRouting.getMapOfRegionsOnCurrentPage();
       // A routing whose regions are already on the current page is left out. A routing is also
@@ -495,15 +495,15 @@ internal class FPDFCreator
       }
       FormattingResult lastFormattingResult = rc.getLastFormattingResult();
       (bool, FFOSimplePageMaster) tuple = this.getPagePositionMeansNewPageMaster(rc, NonStaticFlowRoutings);
-      bool flag1 = tuple.Item1;
+      bool pageMasterChanged = tuple.Item1;
       FFOSimplePageMaster pageMaster = tuple.Item2;
       // The page master is chosen after body layout, because conditions such as last-page are
       // known only once the flows are drained. The body areas are then moved onto regions of the
       // new master before static content is laid out.
-      if (flag1 && pageMaster != null)
+      if (pageMasterChanged && pageMaster != null)
         this.ReformatForChangedPageMaster(rc, pageMaster);
       // Static content is laid out after any change of master, so it targets the final regions.
-      foreach (FlowRouting flow_routing in extendedList1)
+      foreach (FlowRouting flow_routing in staticFlowRoutings)
         this.LayoutAllRegionsInFlowRouting(stack, rc, flow_routing, false, true);
       if (rc.Settings.DetectEmptyPages && !rc.LayoutHasFailed)
       {
@@ -524,83 +524,83 @@ internal class FPDFCreator
         else
           this.m_sequential_empty_pages = 0;
       }
-      bool flag2 = rc.RenderPagesAsSoonAsTheyAreFilled();
+      bool renderAsSoonAsFilled = rc.RenderPagesAsSoonAsTheyAreFilled();
       assembler.LayoutStaticContent();
-      if (flag2)
+      if (renderAsSoonAsFilled)
         this.PreRenderSinglePage(rc, rc.GetLogicalPage());
-      assembler.SaveCurrentPage(flag2).setForcingBlankPage(false, false).advancePageSequence();
+      assembler.SaveCurrentPage(renderAsSoonAsFilled).setForcingBlankPage(false, false).advancePageSequence();
       ++this.PagesGenerated;
       this.reportProgress(rc);
       FLogicalPage logicalPage1 = rc.GetLogicalPage();
       if (logicalPage1 != null && lastFormattingResult != null)
       {
         var pageNumberLogical = logicalPage1.getPageNumberLogical();
-        bool flag3 = false;
+        bool insertBlankPage = false;
         // The test reads the logical number after the page has been saved and the sequence
         // advanced. An odd-page break with an odd next number inserts a blank, so content resumes
         // on an odd page. The even-page case works the same way.
-        bool flag4 = pageNumberLogical % 2 == 1;
+        bool pageNumberIsOdd = pageNumberLogical % 2 == 1;
         if (lastFormattingResult.terminating_break_type == EBreakType.odd_page)
         {
-          if (flag4)
-            flag3 = true;
+          if (pageNumberIsOdd)
+            insertBlankPage = true;
         }
-        else if (lastFormattingResult.terminating_break_type == EBreakType.even_page && !flag4)
-          flag3 = true;
-        if (flag3)
+        else if (lastFormattingResult.terminating_break_type == EBreakType.even_page && !pageNumberIsOdd)
+          insertBlankPage = true;
+        if (insertBlankPage)
         {
           bool is_last_page = true;
           // When the last result overflowed, more content follows, so the blank page is not marked
           // as last.
           if (lastFormattingResult != null && lastFormattingResult.overflow)
             is_last_page = false;
-          this.createBlankPage(rc, assembler, NonStaticFlowRoutings, extendedList1, is_last_page);
+          this.createBlankPage(rc, assembler, NonStaticFlowRoutings, staticFlowRoutings, is_last_page);
         }
       }
       // When pages are rendered as soon as they are filled, the page is released here. Each
       // routing's map of regions is cleared so the next page rebuilds its regions.
-      if (flag2)
+      if (renderAsSoonAsFilled)
       {
         rc.bDisposing = true;
         logicalPage1.DisposeOfCurrentPageContents();
         rc.disposePage(logicalPage1);
         rc.bDisposing = false;
         rc.setCurrentPage((FLogicalPage) null);
-        foreach (FlowRouting flowRouting in source)
+        foreach (FlowRouting flowRouting in flowRoutings)
           flowRouting.getMapOfRegionsOnCurrentPage().Clear();
       }
-      FlowRouting flowRouting1 = (FlowRouting) null;
-      foreach (FlowRouting flowRouting2 in NonStaticFlowRoutings)
+      FlowRouting oversizedFootnoteRouting = (FlowRouting) null;
+      foreach (FlowRouting nonStaticFlowRouting in NonStaticFlowRoutings)
       {
-        MultiFlowReader multiFlowReader = flowRouting2.getMultiFlowReader();
+        MultiFlowReader multiFlowReader = nonStaticFlowRouting.getMultiFlowReader();
         if (multiFlowReader != null)
         {
           multiFlowReader.getFlow();
-          if (ExtendedList<object>.empty(rc.getPendingBlocks(flowRouting2)))
+          if (ExtendedList<object>.empty(rc.getPendingBlocks(nonStaticFlowRouting)))
           {
-            ExtendedList<FOFootnoteBody> pendingFootnotes = rc.getPendingFootnotes(flowRouting2);
+            ExtendedList<FOFootnoteBody> pendingFootnotes = rc.getPendingFootnotes(nonStaticFlowRouting);
             if (!ExtendedList<FOFootnoteBody>.empty(pendingFootnotes) && pendingFootnotes.size() == 1L)
             {
               object obj = pendingFootnotes.first();
               if (obj is FOFootnoteBody)
               {
                 FOFootnoteBody foFootnoteBody = (FOFootnoteBody) obj;
-                int num1 = foFootnoteBody.content_block_progression_dimension;
+                int footnoteHeight = foFootnoteBody.content_block_progression_dimension;
                 FORegion containingRegion = foFootnoteBody.getContainingRegion();
-                int num2 = num1;
+                int num2 = footnoteHeight;
                 int blockProgressionDimension = containingRegion.content_block_progression_dimension;
                 // A single pending footnote that is taller than its containing region's content
                 // height can never fit beside body text. It is sent to footnote-only pages so the
                 // main loop does not keep retrying it.
                 if (num2 > blockProgressionDimension)
-                  flowRouting1 = flowRouting2;
+                  oversizedFootnoteRouting = nonStaticFlowRouting;
               }
             }
           }
         }
       }
-      if (flowRouting1 != null)
-        this.createFootnoteOnlyPages(rc, assembler, flowRouting1, extendedList1);
+      if (oversizedFootnoteRouting != null)
+        this.createFootnoteOnlyPages(rc, assembler, oversizedFootnoteRouting, staticFlowRoutings);
       // The page limit is checked after each saved page. Blank and footnote-only pages are made
       // before this check.
       if (rc.Settings.MaxPages > 0)
@@ -616,7 +616,7 @@ internal class FPDFCreator
     }
     if (!assembler.getDoWeNeedToInsertBlankPage(psheader))
       return;
-    this.createBlankPage(rc, assembler, extendedList2, extendedList1, true);
+    this.createBlankPage(rc, assembler, normalFlowRoutings, staticFlowRoutings, true);
   }
 
   private void createFootnoteOnlyPages(
@@ -626,24 +626,24 @@ internal class FPDFCreator
     ExtendedList<FlowRouting> staticFlowRoutings)
   {
     ExtendedList<FOFootnoteBody> pendingFootnotes = rc.getPendingFootnotes(flowRouting);
-    ExtendedList<object> extendedList1 = new ExtendedList<object>();
+    ExtendedList<object> footnoteChildren = new ExtendedList<object>();
     foreach (object obj in pendingFootnotes)
     {
       if (obj is FOFootnoteBody)
       {
         FOFootnoteBody foFootnoteBody = (FOFootnoteBody) obj;
         if (foFootnoteBody != null && foFootnoteBody.getCountOfChildren() > 0)
-          extendedList1.add_range((System.Collections.IEnumerable) foFootnoteBody.getChildren());
+          footnoteChildren.add_range((System.Collections.IEnumerable) foFootnoteBody.getChildren());
       }
     }
     // The footnote bodies' children are moved into the pending blocks and the footnote list is
     // cleared. Each footnote-only page then lays them out as ordinary blocks, which are moved into
     // the footnote reference area afterwards.
     rc.clearPendingFoonotes(flowRouting);
-    ExtendedList<object> extendedList2 = rc.getPendingBlocks(flowRouting);
-    extendedList2.add_range(extendedList1);
+    ExtendedList<object> pendingBlocks = rc.getPendingBlocks(flowRouting);
+    pendingBlocks.add_range(footnoteChildren);
     // This loop ends only when the pending blocks are used up or the page limit is reached.
-    while (!extendedList2.empty())
+    while (!pendingBlocks.empty())
     {
       assembler.InitialiseNewPage(false);
       FLogicalPage logicalPage = rc.GetLogicalPage();
@@ -721,18 +721,18 @@ internal class FPDFCreator
     bool commit_markers,
     bool writing_static_content)
   {
-    ExtendedList<object> extendedList = new ExtendedList<object>();
+    ExtendedList<object> laidOutRegions = new ExtendedList<object>();
     if (rc == null || flow_routing == null)
-      return extendedList;
-    FLogicalPage logicalPage1 = rc.GetLogicalPage();
-    if (logicalPage1 == null)
-      return extendedList;
-    ExtendedList<object> usedRegions = logicalPage1.getUsedRegions();
+      return laidOutRegions;
+    FLogicalPage logicalPage = rc.GetLogicalPage();
+    if (logicalPage == null)
+      return laidOutRegions;
+    ExtendedList<object> usedRegions = logicalPage.getUsedRegions();
     flow_routing.calculateWhichRegionsAreOnCurrentPage(usedRegions);
     rc.setCurrentFlowRouting(flow_routing);
     MapOfRegionsOnCurrentPage regionsOnCurrentPage = flow_routing.getMapOfRegionsOnCurrentPage();
     if (regionsOnCurrentPage == null || regionsOnCurrentPage.empty())
-      return extendedList;
+      return laidOutRegions;
     foreach (string regionName in flow_routing.getRegionNames())
     {
       if (rc.LayoutHasFailed)
@@ -748,7 +748,7 @@ internal class FPDFCreator
         // region's outcome.
         rc.setLastFormattingResult((FormattingResult) null);
         stack.push((ObjectWithAttributes) forRegion);
-        extendedList.push_back((object) forRegion);
+        laidOutRegions.push_back((object) forRegion);
         this.LayoutOneRegion(stack, rc, flow_routing, writing_static_content);
         if (commit_markers && rc.getMarkersAreUsedInThisDocument())
           this.commitMarkers(rc, forRegion);
@@ -764,7 +764,7 @@ internal class FPDFCreator
           break;
       }
     }
-    return extendedList;
+    return laidOutRegions;
   }
 
   private void LayoutOneRegion(
@@ -808,10 +808,10 @@ internal class FPDFCreator
       (ObjectWithAttributes) rc.GetLogicalPage(),
       (ObjectWithAttributes) region
     };
-    bool flag = false;
+    bool data_is_complete = false;
     MultiFlowReader multiFlowReader = flow_routing.getMultiFlowReader();
     NodeCountingVisitorWithLetters countingVisitorWithLetters = new NodeCountingVisitorWithLetters(rc.Settings.ReadAheadWindow);
-    int num1 = 0;
+    int bufferedNodeCount = 0;
     if (!writing_static_content)
     {
       countingVisitorWithLetters.reset();
@@ -825,28 +825,28 @@ internal class FPDFCreator
             break;
         }
       }
-      num1 = countingVisitorWithLetters.getCount();
+      bufferedNodeCount = countingVisitorWithLetters.getCount();
     }
     // Static content and tagged output read the whole flow. Otherwise reading is capped so already
     // buffered nodes plus new ones stay within the read-ahead window. Example: a window of 500
     // with 120 counted gives 380.
-    int num2 = 0;
+    int nodesToRead = 0;
     if (writing_static_content)
-      num2 = int.MaxValue;
+      nodesToRead = int.MaxValue;
     else if (rc.CreatingPDFUA())
-      num2 = int.MaxValue;
+      nodesToRead = int.MaxValue;
     else
-      num2 = rc.Settings.ReadAheadWindow - num1;
-    if (num2 > 0)
+      nodesToRead = rc.Settings.ReadAheadWindow - bufferedNodeCount;
+    if (nodesToRead > 0)
     {
       multiFlowReader.resetElementsStartsReadCount();
       // Reading fewer nodes than asked means the flow is used up, so the body layout is told the
       // data is complete.
-      if (multiFlowReader.advance(rc, num2, nodes) < num2)
-        flag = true;
+      if (multiFlowReader.advance(rc, nodesToRead, nodes) < nodesToRead)
+        data_is_complete = true;
     }
     if (flow_routing.type == EFlowRoutingType.fo_flow || region is FORegionBody)
-      this.RenderOneBodyRegion(rc, stack, flow_routing, flag);
+      this.RenderOneBodyRegion(rc, stack, flow_routing, data_is_complete);
     else
       region.setFlowRouting(flow_routing);
   }
@@ -943,9 +943,9 @@ internal class FPDFCreator
     // Body and footnote span areas, and the footnote allocation height, are saved per region name
     // before the regions are rebuilt. They are then moved onto the new master's regions with the
     // same name. Regions missing in the new master lose their content.
-    ExtendedMap<object, object> extendedMap1 = new ExtendedMap<object, object>();
-    ExtendedMap<object, object> extendedMap2 = new ExtendedMap<object, object>();
-    ExtendedMap<string, int> extendedMap3 = new ExtendedMap<string, int>();
+    ExtendedMap<object, object> mainSpanAreas = new ExtendedMap<object, object>();
+    ExtendedMap<object, object> footnoteSpanAreas = new ExtendedMap<object, object>();
+    ExtendedMap<string, int> footnoteHeights = new ExtendedMap<string, int>();
     foreach (FORegion forRegion in usedRegions.subset(new SelectorBodyRegions()))
     {
       string name = forRegion.getName();
@@ -955,31 +955,31 @@ internal class FPDFCreator
       {
         ExtendedList<object> sras = mainReferenceArea.getSRAs();
         if (!ExtendedList<object>.empty(sras))
-          extendedMap1.Add((object) name, (object) sras);
+          mainSpanAreas.Add((object) name, (object) sras);
       }
       if (footnoteReferenceArea != null)
       {
-        extendedMap3.Add(name, footnoteReferenceArea.allocation_block_progression_dimension);
+        footnoteHeights.Add(name, footnoteReferenceArea.allocation_block_progression_dimension);
         ExtendedList<object> sras = footnoteReferenceArea.getSRAs();
         if (!ExtendedList<object>.empty(sras))
-          extendedMap2.Add((object) name, (object) sras);
+          footnoteSpanAreas.Add((object) name, (object) sras);
       }
     }
     FOPageSequence currentPageSequence = rc.getCurrentPageSequence();
     logicalPage.recreateRegions(rc, currentPageSequence, NewPageMaster);
-    foreach (KeyValuePair<object, object> keyValuePair in extendedMap1)
+    foreach (KeyValuePair<object, object> keyValuePair in mainSpanAreas)
     {
       string key = (string) keyValuePair.Key;
-      ExtendedList<object> extendedList1 = (ExtendedList<object>) keyValuePair.Value;
+      ExtendedList<object> mainSras = (ExtendedList<object>) keyValuePair.Value;
       // Footnote span areas are restored only for regions that also had main span areas saved.
-      ExtendedList<object> extendedList2 = (ExtendedList<object>) extendedMap2.getObject((object) key);
+      ExtendedList<object> footnoteSras = (ExtendedList<object>) footnoteSpanAreas.getObject((object) key);
       FORegion bodyRegion = logicalPage.getBodyRegion(key);
       if (bodyRegion != null)
       {
         MainReferenceArea mainReferenceArea = bodyRegion.getMainReferenceArea();
-        if (mainReferenceArea != null && !ExtendedList<object>.empty(extendedList1))
+        if (mainReferenceArea != null && !ExtendedList<object>.empty(mainSras))
         {
-          foreach (FSpanReferenceArea node in extendedList1)
+          foreach (FSpanReferenceArea node in mainSras)
           {
             node.setParent(mainReferenceArea);
             mainReferenceArea.push_back(node);
@@ -988,18 +988,18 @@ internal class FPDFCreator
         FootnoteReferenceArea footnoteReferenceArea = bodyRegion.getFootnoteReferenceArea();
         if (footnoteReferenceArea != null)
         {
-          if (extendedMap3.ContainsKey(key))
+          if (footnoteHeights.ContainsKey(key))
           {
-            int num = extendedMap3.get(key);
-            footnoteReferenceArea.allocation_block_progression_dimension = num;
-            footnoteReferenceArea.content_block_progression_dimension = num;
+            int footnoteHeight = footnoteHeights.get(key);
+            footnoteReferenceArea.allocation_block_progression_dimension = footnoteHeight;
+            footnoteReferenceArea.content_block_progression_dimension = footnoteHeight;
             // The footnote area is placed at the bottom of the body. Example: a body 700 high with
             // a footnote area 100 high puts its top edge at 600.
-            footnoteReferenceArea.allocation_offset_top_edge = bodyRegion.content_block_progression_dimension - num;
+            footnoteReferenceArea.allocation_offset_top_edge = bodyRegion.content_block_progression_dimension - footnoteHeight;
           }
-          if (!ExtendedList<object>.empty(extendedList2))
+          if (!ExtendedList<object>.empty(footnoteSras))
           {
-            foreach (FSpanReferenceArea node in extendedList2)
+            foreach (FSpanReferenceArea node in footnoteSras)
             {
               node.setParent(footnoteReferenceArea);
               footnoteReferenceArea.push_back(node);
@@ -1027,13 +1027,13 @@ internal class FPDFCreator
     FRenderingContext rc,
     FORegion region)
   {
-    ExtendedList<object> extendedList1 = new ExtendedList<object>();
-    ExtendedList<object> extendedList2 = new ExtendedList<object>();
-    IVisitor visitor = (IVisitor) new FindVariableAndSplitTables(rc, extendedList1, extendedList2);
+    ExtendedList<object> tablesToReposition = new ExtendedList<object>();
+    ExtendedList<object> tablesWithStringAligns = new ExtendedList<object>();
+    IVisitor visitor = (IVisitor) new FindVariableAndSplitTables(rc, tablesToReposition, tablesWithStringAligns);
     region.accept(visitor);
-    foreach (FOTable foTable in extendedList1)
+    foreach (FOTable foTable in tablesToReposition)
       foTable.repositionHeaderBodiesAndFooter();
-    foreach (FOTable foTable in extendedList2)
+    foreach (FOTable foTable in tablesWithStringAligns)
       foTable.applyStringColumnAligns();
   }
 
@@ -1089,7 +1089,7 @@ internal class FPDFCreator
     ExtendedList<object> singlePageMasterNames = current_page_master.getAllSinglePageMasterNames();
     if (ExtendedList<object>.empty(singlePageMasterNames))
       return true;
-    ExtendedList<object> objList = new ExtendedList<object>();
+    ExtendedList<object> regionNamesInMasters = new ExtendedList<object>();
     StringToPageMasterMap pageMasters = rc.getLayoutMasterSet().getPageMasters();
     foreach (string key in singlePageMasterNames)
     {
@@ -1097,11 +1097,11 @@ internal class FPDFCreator
       if (pageMasters.ContainsKey(key))
         fabstractPageMaster = pageMasters.get(key);
       if (fabstractPageMaster is FFOSimplePageMaster ffoSimplePageMaster)
-        ffoSimplePageMaster.getAllRegionNames(objList);
+        ffoSimplePageMaster.getAllRegionNames(regionNamesInMasters);
     }
     foreach (string regionName in region_names_in_fr)
     {
-      if (objList.contains((object) regionName))
+      if (regionNamesInMasters.contains((object) regionName))
         return false;
     }
     return true;
@@ -1120,18 +1120,18 @@ internal class FPDFCreator
       return;
     // Progress is the share of block elements written so far, clamped to 100 below. Example: 250
     // written of 1000 gives 25.0.
-    float num = (float) (100.0 * (double) rc.getBlockElementsWrittenCount() / (double) numerator);
+    float percentage = (float) (100.0 * (double) rc.getBlockElementsWrittenCount() / (double) numerator);
     // No report is made for the first 10 pages, for a percentage of zero, or when no page has been
     // added since the last report.
-    if (this.PagesGenerated <= this._pages_generated_at_last_progress_report || this.PagesGenerated <= 10 || (double) num == 0.0)
+    if (this.PagesGenerated <= this._pages_generated_at_last_progress_report || this.PagesGenerated <= 10 || (double) percentage == 0.0)
       return;
-    float val1 = Math.Min(num, 100f);
+    float clampedPercentage = Math.Min(percentage, 100f);
     // A report is made only when progress has risen by more than one percentage point since the
     // last one. Example: after 25.0, a value of 25.9 is skipped and 26.5 is reported.
-    if ((double) val1 - 1.0 <= (double) this._pages_generated_at_last_progress_report_percentage)
+    if ((double) clampedPercentage - 1.0 <= (double) this._pages_generated_at_last_progress_report_percentage)
       return;
-    this._pages_generated_at_last_progress_report_percentage = val1;
-    progressCallback.Report(val1);
+    this._pages_generated_at_last_progress_report_percentage = clampedPercentage;
+    progressCallback.Report(clampedPercentage);
     this._pages_generated_at_last_progress_report = this.PagesGenerated;
   }
 }
