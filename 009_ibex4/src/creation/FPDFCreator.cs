@@ -60,27 +60,27 @@ internal class FPDFCreator
     // master set.
     foreach (XMLEventReader r in new XMLEventReader[2]
     {
-      (XMLEventReader) new RootReader(),
-      (XMLEventReader) new MasterSetReader()
+      new RootReader(),
+      new MasterSetReader()
     })
       r.create(rc);
     this.CreateDefaultFlowMapIfRequired(rc);
     foreach (XMLEventReader p in new XMLEventReader[6]
     {
-      (XMLEventReader) new RolemapReader(),
-      (XMLEventReader) new DeclarationsAndColourProfileReader(),
-      (XMLEventReader) new PDF_X_Reader(),
-      (XMLEventReader) new PDF_A_Reader(),
-      (XMLEventReader) new PDF_UA_Reader(),
-      (XMLEventReader) new JavascriptReader()
+      new RolemapReader(),
+      new DeclarationsAndColourProfileReader(),
+      new PDF_X_Reader(),
+      new PDF_A_Reader(),
+      new PDF_UA_Reader(),
+      new JavascriptReader()
     })
       p.create(rc);
     foreach (XMLEventReader o in new XMLEventReader[4]
     {
-      (XMLEventReader) new SecurityReader(),
-      (XMLEventReader) new PropertiesReader(),
-      (XMLEventReader) new AttachmentsReader(),
-      (XMLEventReader) new ViewerPreferencesReader()
+      new SecurityReader(),
+      new PropertiesReader(),
+      new AttachmentsReader(),
+      new ViewerPreferencesReader()
     })
       o.create(rc);
     // PDF/X turns off the default colour profile. Otherwise the default ICC colour space is set up
@@ -111,15 +111,15 @@ internal class FPDFCreator
     }
     foreach (XMLEventReader n in new XMLEventReader[1]
     {
-      (XMLEventReader) new BookmarkTreeReader()
+      new BookmarkTreeReader()
     })
       n.create(rc);
   }
 
   public void PreRenderAllPages(FRenderingContext rc)
   {
-    IVisitor collectIdsVisitor = (IVisitor) new PreRenderCollectIdsByPageVisitor(rc);
-    IVisitor setXmlLangVisitor = (IVisitor) new PreRenderSetXMLLang(rc);
+    IVisitor collectIdsVisitor = new PreRenderCollectIdsByPageVisitor(rc);
+    IVisitor setXmlLangVisitor = new PreRenderSetXMLLang(rc);
     foreach (FLogicalPage flogicalPage in rc.getAssembler().UnwrittenPDFUAPages)
     {
       rc.setCurrentPage(flogicalPage);
@@ -135,7 +135,7 @@ internal class FPDFCreator
   {
     if (Page == null)
       return;
-    Page.accept((IVisitor) new PreRenderCollectIdsByPageVisitor(rc));
+    Page.accept(new PreRenderCollectIdsByPageVisitor(rc));
     Page.accept(rc.PreRenderCollectIndexEntriesVisitor);
   }
 
@@ -269,7 +269,7 @@ internal class FPDFCreator
     ExtendedMap<object, object> flowMaps = rc.getLayoutMasterSet().getFlowMaps();
     if (flowMaps == null)
       throw new Exception("Cannot find flow map for flow-map-reference=\"" + flowMapReference + "\" (no flow maps)");
-    return (FOFlowMap) flowMaps[(object) flowMapReference];
+    return (FOFlowMap) flowMaps[flowMapReference];
   }
 
   private ExtendedList<object> calculateFlowRoutings(
@@ -291,11 +291,11 @@ internal class FPDFCreator
     ExtendedList<object> flowHeaders = FIntermediateFormat.getFlowHeaders(psheader);
     ExtendedList<object> flow_names = new ExtendedList<object>();
     foreach (IntermediateFormatHeader intermediateFormatHeader in flowHeaders)
-      flow_names.push_back((object) intermediateFormatHeader.flowName);
+      flow_names.push_back(intermediateFormatHeader.flowName);
     ExtendedList<object> staticContentHeaders = FIntermediateFormat.getStaticContentHeaders(psheader);
     ExtendedList<object> static_content_names = new ExtendedList<object>();
     foreach (IntermediateFormatHeader intermediateFormatHeader in staticContentHeaders)
-      static_content_names.push_back((object) intermediateFormatHeader.flowName);
+      static_content_names.push_back(intermediateFormatHeader.flowName);
     ExtendedList<object> nodeList = new ExtendedList<object>(pageSequenceHeader.getAssignments());
     // Without an explicit flow-map reference, flows whose names are not standard region names are
     // routed to a region of the same name.
@@ -326,7 +326,7 @@ internal class FPDFCreator
     }
     foreach (FOFlowAssignment flowAssignment in nodeList)
     {
-      FlowRouting flowRouting = (FlowRouting) null;
+      FlowRouting flowRouting = null;
       FOFlowSourceList sourceList = flowAssignment.getSourceList();
       FOFlowTargetList targetList = flowAssignment.getTargetList();
       if (sourceList != null && targetList != null)
@@ -343,7 +343,7 @@ internal class FPDFCreator
             else
             {
               string str = fo.get(Ids.FLOW_NAME_REFERENCE).getString(fo);
-              if (flow_names.Contains((object) str) || static_content_names.Contains((object) str))
+              if (flow_names.Contains(str) || static_content_names.Contains(str))
               {
                 foreach (object obj in flowRoutings)
                 {
@@ -360,7 +360,7 @@ internal class FPDFCreator
                 if (flowRouting == null)
                 {
                   flowRouting = new FlowRouting();
-                  flowRoutings.push_back((object) flowRouting);
+                  flowRoutings.push_back(flowRouting);
                   ExtendedList<object> regionNameSpecifiers = targetList.getRegionNameSpecifiers();
                   if (regionNameSpecifiers != null)
                   {
@@ -379,7 +379,7 @@ internal class FPDFCreator
                   }
                 }
                 IntermediateFormatHeader childFlowHeader = FIntermediateFormat.getChildFlowHeader(psheader, str);
-                flowRouting.flowHeaders.push_back((object) childFlowHeader);
+                flowRouting.flowHeaders.push_back(childFlowHeader);
               }
             }
           }
@@ -472,7 +472,7 @@ internal class FPDFCreator
       }
     }
     bool isTaggedElseIgnored = !rc.CreatingPDFUA() ? false : rc.Settings.PDFUA_PutPageSequenceAreasInPartElements;
-    new WriterAdapter(rc, (PDFPage) null);
+    new WriterAdapter(rc, null);
     bool ForceNewPage = true;
     // The loop keeps going while any non-static flow has content left, or any footnotes or
     // before-floats are still pending. Those can spill onto later pages after the flows are
@@ -486,7 +486,7 @@ internal class FPDFCreator
       assembler.InitialiseNewPage(ForceNewPage);
       ForceNewPage = false;
       FLogicalPage logicalPage = rc.GetLogicalPage();
-      AreaStack stack = new AreaStack((ObjectWithAttributes) logicalPage.getPageViewportArea(), (ObjectWithAttributes) logicalPage.getPageReferenceArea());
+      AreaStack stack = new AreaStack(logicalPage.getPageViewportArea(), logicalPage.getPageReferenceArea());
       foreach (FlowRouting flow_routing in NonStaticFlowRoutings)
       {
         this.LayoutAllRegionsInFlowRouting(stack, rc, flow_routing, true, false);
@@ -565,11 +565,11 @@ internal class FPDFCreator
         logicalPage1.DisposeOfCurrentPageContents();
         rc.disposePage(logicalPage1);
         rc.bDisposing = false;
-        rc.setCurrentPage((FLogicalPage) null);
+        rc.setCurrentPage(null);
         foreach (FlowRouting flowRouting in flowRoutings)
           flowRouting.getMapOfRegionsOnCurrentPage().Clear();
       }
-      FlowRouting oversizedFootnoteRouting = (FlowRouting) null;
+      FlowRouting oversizedFootnoteRouting = null;
       foreach (FlowRouting nonStaticFlowRouting in NonStaticFlowRoutings)
       {
         MultiFlowReader multiFlowReader = nonStaticFlowRouting.getMultiFlowReader();
@@ -587,12 +587,11 @@ internal class FPDFCreator
                 FOFootnoteBody foFootnoteBody = (FOFootnoteBody) obj;
                 int footnoteHeight = foFootnoteBody.content_block_progression_dimension;
                 FORegion containingRegion = foFootnoteBody.getContainingRegion();
-                int num2 = footnoteHeight;
                 int blockProgressionDimension = containingRegion.content_block_progression_dimension;
                 // A single pending footnote that is taller than its containing region's content
                 // height can never fit beside body text. It is sent to footnote-only pages so the
                 // main loop does not keep retrying it.
-                if (num2 > blockProgressionDimension)
+                if (footnoteHeight > blockProgressionDimension)
                   oversizedFootnoteRouting = nonStaticFlowRouting;
               }
             }
@@ -633,7 +632,7 @@ internal class FPDFCreator
       {
         FOFootnoteBody foFootnoteBody = (FOFootnoteBody) obj;
         if (foFootnoteBody != null && foFootnoteBody.getCountOfChildren() > 0)
-          footnoteChildren.add_range((System.Collections.IEnumerable) foFootnoteBody.getChildren());
+          footnoteChildren.add_range(foFootnoteBody.getChildren());
       }
     }
     // The footnote bodies' children are moved into the pending blocks and the footnote list is
@@ -647,7 +646,7 @@ internal class FPDFCreator
     {
       assembler.InitialiseNewPage(false);
       FLogicalPage logicalPage = rc.GetLogicalPage();
-      AreaStack stack = new AreaStack((ObjectWithAttributes) logicalPage.getPageViewportArea(), (ObjectWithAttributes) logicalPage.getPageReferenceArea());
+      AreaStack stack = new AreaStack(logicalPage.getPageViewportArea(), logicalPage.getPageReferenceArea());
       foreach (FORegion forRegion in this.LayoutAllRegionsInFlowRouting(stack, rc, flowRouting, true, false))
         forRegion.moveBlockFromMainToFootnoteReferenceArea();
       foreach (FlowRouting staticFlowRouting in staticFlowRoutings)
@@ -674,7 +673,7 @@ internal class FPDFCreator
     // pages are laid out normally.
     assembler.setForcingBlankPage(true, is_last_page).InitialiseNewPage(false);
     FLogicalPage logicalPage = rc.GetLogicalPage();
-    AreaStack stack = new AreaStack((ObjectWithAttributes) logicalPage.getPageViewportArea(), (ObjectWithAttributes) logicalPage.getPageReferenceArea());
+    AreaStack stack = new AreaStack(logicalPage.getPageViewportArea(), logicalPage.getPageReferenceArea());
     foreach (FlowRouting staticFlowRouting in staticFlowRoutings)
       this.LayoutAllRegionsInFlowRouting(stack, rc, staticFlowRouting, false, true);
     bool ForceNewPage = rc.RenderPagesAsSoonAsTheyAreFilled();
@@ -690,17 +689,17 @@ internal class FPDFCreator
     ExtendedMap<string, string> attributes = pageSequenceContentIterator.getAttributes();
     string name = attributes.get("master-reference");
     if (name == null)
-      throw new Exception("line " + (object) pageSequenceContentIterator.getLineNumber() + " fo:page-sequence-master has no master-reference attribute");
+      throw new Exception("line " + pageSequenceContentIterator.getLineNumber() + " fo:page-sequence-master has no master-reference attribute");
     StringToPageMasterMap pageMasters = rc.getLayoutMasterSet().getPageMasters();
     if (pageMasters == null)
-      throw new Exception("line " + (object) pageSequenceContentIterator.getLineNumber() + " page-sequence found but there are no page masters");
+      throw new Exception("line " + pageSequenceContentIterator.getLineNumber() + " page-sequence found but there are no page masters");
     if (!pageMasters.ContainsKey(name))
-      throw new Exception("line " + (object) pageSequenceContentIterator.getLineNumber() + " no page sequence found called " + name);
+      throw new Exception("line " + pageSequenceContentIterator.getLineNumber() + " no page sequence found called " + name);
     // Checking for the name does not rule out a null entry, so both cases are tested and each
     // gives its own message.
     FAbstractPageMaster fabstractPageMaster = pageMasters[name];
     if (fabstractPageMaster == null)
-      throw new Exception("line " + (object) pageSequenceContentIterator.getLineNumber() + " page-sequence has master-reference attribute \"" + name + "\" but there are no page masters with this name");
+      throw new Exception("line " + pageSequenceContentIterator.getLineNumber() + " page-sequence has master-reference attribute \"" + name + "\" but there are no page masters with this name");
     fabstractPageMaster.reset();
     FOPageSequence node = new FOPageSequence(rc);
     node.OuterPageMaster = fabstractPageMaster;
@@ -746,9 +745,9 @@ internal class FPDFCreator
         FORegion forRegion = regionsOnCurrentPage[regionName];
         // The result is cleared before each region so the page-break check reads only this
         // region's outcome.
-        rc.setLastFormattingResult((FormattingResult) null);
-        stack.push((ObjectWithAttributes) forRegion);
-        laidOutRegions.push_back((object) forRegion);
+        rc.setLastFormattingResult(null);
+        stack.push(forRegion);
+        laidOutRegions.push_back(forRegion);
         this.LayoutOneRegion(stack, rc, flow_routing, writing_static_content);
         if (commit_markers && rc.getMarkersAreUsedInThisDocument())
           this.commitMarkers(rc, forRegion);
@@ -805,8 +804,8 @@ internal class FPDFCreator
     }
     ObjectWithAttributes[] nodes = new ObjectWithAttributes[2]
     {
-      (ObjectWithAttributes) rc.GetLogicalPage(),
-      (ObjectWithAttributes) region
+      rc.GetLogicalPage(),
+      region
     };
     bool data_is_complete = false;
     MultiFlowReader multiFlowReader = flow_routing.getMultiFlowReader();
@@ -820,7 +819,7 @@ internal class FPDFCreator
       {
         foreach (BlockLevelNode blockLevelNode in unpositionedNormalBlocks)
         {
-          blockLevelNode.accept((IVisitor) countingVisitorWithLetters);
+          blockLevelNode.accept(countingVisitorWithLetters);
           if (countingVisitorWithLetters.getFinished())
             break;
         }
@@ -871,7 +870,7 @@ internal class FPDFCreator
       }
     }
     MarkerCommitVisitor visitor = new MarkerCommitVisitor(rc, pageNumberPhysical);
-    region.accept((IVisitor) visitor);
+    region.accept(visitor);
   }
 
   private void RenderOneBodyRegion(
@@ -893,7 +892,7 @@ internal class FPDFCreator
     ExtendedList<FlowRouting> NonStaticFlowRoutings)
   {
     if (rc.GetLogicalPage() == null)
-      return (false, (FFOSimplePageMaster) null);
+      return (false, null);
     // The page counts as last in its sequence only when no non-static routing has pending
     // footnotes or pending blocks. Otherwise no master change is considered.
     bool IsLastPageInPageSequence = true;
@@ -911,12 +910,12 @@ internal class FPDFCreator
       }
     }
     if (!IsLastPageInPageSequence)
-      return (false, (FFOSimplePageMaster) null);
+      return (false, null);
     FOPageSequence currentPageSequence = rc.getCurrentPageSequence();
     FLogicalPageNum pageNumberLogical = rc.getPageNumberLogical();
     // The page count in the sequence already includes the current page, so a count of 1 means this
     // is the first page.
-    bool IsFirstPageInPageSequence = (long) currentPageSequence.getPageCountInSequence() == 1L;
+    bool IsFirstPageInPageSequence = currentPageSequence.getPageCountInSequence() == 1L;
     bool IsBlankPage = false;
     FStateSummary summary = new FStateSummary();
     summary.IsFirstPageInPageSequence = IsFirstPageInPageSequence;
@@ -926,7 +925,7 @@ internal class FPDFCreator
     summary.PagesAllocatedFromSequence = currentPageSequence.getPageCountInSequence();
     (bool firstMatch, FFOSimplePageMaster ffoSimplePageMaster) = currentPageSequence.OuterPageMaster.GetFirstMatch(rc, summary);
     if (!firstMatch)
-      return (false, (FFOSimplePageMaster) null);
+      return (false, null);
     // The flag is true only when the matched master is a different object from the current one.
     // Reference comparison is used, so an equal but separate instance still counts as a change.
     return ((object) currentPageSequence.CurrentSimplePageMaster != (object) ffoSimplePageMaster, ffoSimplePageMaster);
@@ -955,14 +954,14 @@ internal class FPDFCreator
       {
         ExtendedList<object> sras = mainReferenceArea.getSRAs();
         if (!ExtendedList<object>.empty(sras))
-          mainSpanAreas.Add((object) name, (object) sras);
+          mainSpanAreas.Add(name, sras);
       }
       if (footnoteReferenceArea != null)
       {
         footnoteHeights.Add(name, footnoteReferenceArea.allocation_block_progression_dimension);
         ExtendedList<object> sras = footnoteReferenceArea.getSRAs();
         if (!ExtendedList<object>.empty(sras))
-          footnoteSpanAreas.Add((object) name, (object) sras);
+          footnoteSpanAreas.Add(name, sras);
       }
     }
     FOPageSequence currentPageSequence = rc.getCurrentPageSequence();
@@ -972,7 +971,7 @@ internal class FPDFCreator
       string key = (string) keyValuePair.Key;
       ExtendedList<object> mainSras = (ExtendedList<object>) keyValuePair.Value;
       // Footnote span areas are restored only for regions that also had main span areas saved.
-      ExtendedList<object> footnoteSras = (ExtendedList<object>) footnoteSpanAreas.getObject((object) key);
+      ExtendedList<object> footnoteSras = (ExtendedList<object>) footnoteSpanAreas.getObject(key);
       FORegion bodyRegion = logicalPage.getBodyRegion(key);
       if (bodyRegion != null)
       {
@@ -1016,7 +1015,7 @@ internal class FPDFCreator
     FlowRouting flow_routing)
   {
     ExtendedList<FOFloat_Before> floatNodes = new ExtendedList<FOFloat_Before>();
-    IVisitor visitor = (IVisitor) new FindPositionedBeforeFloatAnchors(rc, floatNodes);
+    IVisitor visitor = new FindPositionedBeforeFloatAnchors(rc, floatNodes);
     region.accept(visitor);
     if (ExtendedList<FOFloat_Before>.empty(floatNodes))
       return;
@@ -1029,7 +1028,7 @@ internal class FPDFCreator
   {
     ExtendedList<object> tablesToReposition = new ExtendedList<object>();
     ExtendedList<object> tablesWithStringAligns = new ExtendedList<object>();
-    IVisitor visitor = (IVisitor) new FindVariableAndSplitTables(rc, tablesToReposition, tablesWithStringAligns);
+    IVisitor visitor = new FindVariableAndSplitTables(rc, tablesToReposition, tablesWithStringAligns);
     region.accept(visitor);
     foreach (FOTable foTable in tablesToReposition)
       foTable.repositionHeaderBodiesAndFooter();
@@ -1039,7 +1038,7 @@ internal class FPDFCreator
 
   private void reportOverflows(FORegion region)
   {
-    IVisitor visitor = (IVisitor) new OverflowReportingVisitor();
+    IVisitor visitor = new OverflowReportingVisitor();
     region.accept(visitor);
   }
 
@@ -1093,7 +1092,7 @@ internal class FPDFCreator
     StringToPageMasterMap pageMasters = rc.getLayoutMasterSet().getPageMasters();
     foreach (string key in singlePageMasterNames)
     {
-      FAbstractPageMaster fabstractPageMaster = (FAbstractPageMaster) null;
+      FAbstractPageMaster fabstractPageMaster = null;
       if (pageMasters.ContainsKey(key))
         fabstractPageMaster = pageMasters.get(key);
       if (fabstractPageMaster is FFOSimplePageMaster ffoSimplePageMaster)
@@ -1101,7 +1100,7 @@ internal class FPDFCreator
     }
     foreach (string regionName in region_names_in_fr)
     {
-      if (regionNamesInMasters.contains((object) regionName))
+      if (regionNamesInMasters.contains(regionName))
         return false;
     }
     return true;
@@ -1115,20 +1114,20 @@ internal class FPDFCreator
     FIntermediateFormat intermediateFormat = rc.getIntermediateFormat();
     if (intermediateFormat == null)
       return;
-    float numerator = (float) intermediateFormat.getCountOfBlockElementsInPageSequences();
-    if ((double) numerator < 1.0)
+    float numerator = intermediateFormat.getCountOfBlockElementsInPageSequences();
+    if (numerator < 1.0)
       return;
     // Progress is the share of block elements written so far, clamped to 100 below. Example: 250
     // written of 1000 gives 25.0.
-    float percentage = (float) (100.0 * (double) rc.getBlockElementsWrittenCount() / (double) numerator);
+    float percentage = (float) (100.0 * rc.getBlockElementsWrittenCount() / numerator);
     // No report is made for the first 10 pages, for a percentage of zero, or when no page has been
     // added since the last report.
-    if (this.PagesGenerated <= this._pages_generated_at_last_progress_report || this.PagesGenerated <= 10 || (double) percentage == 0.0)
+    if (this.PagesGenerated <= this._pages_generated_at_last_progress_report || this.PagesGenerated <= 10 || percentage == 0.0)
       return;
     float clampedPercentage = Math.Min(percentage, 100f);
     // A report is made only when progress has risen by more than one percentage point since the
     // last one. Example: after 25.0, a value of 25.9 is skipped and 26.5 is reported.
-    if ((double) clampedPercentage - 1.0 <= (double) this._pages_generated_at_last_progress_report_percentage)
+    if (clampedPercentage - 1.0 <= this._pages_generated_at_last_progress_report_percentage)
       return;
     this._pages_generated_at_last_progress_report_percentage = clampedPercentage;
     progressCallback.Report(clampedPercentage);
