@@ -293,27 +293,27 @@ namespace ibex4.fonts
 		{
 			int numberOfGlyphs = getNumberOfGlyphs();
 			m_offset = m_tableDirectory.getOffsetForTable("hmtx");
-			int num = Math.Max(m_horizontalHeaderTable.numberOfHMetrics, numberOfGlyphs);
-			m_metricsHorizontal = new GlyphMetric[num];
+			int metricCount = Math.Max(m_horizontalHeaderTable.numberOfHMetrics, numberOfGlyphs);
+			m_metricsHorizontal = new GlyphMetric[metricCount];
 			for (int i = 0; i < m_metricsHorizontal.Length; i++)
 			{
 				m_metricsHorizontal[i] = new GlyphMetric();
 			}
 			
-			int num2 = 0;
-			var num3 = 0;
-			var num4 = 0;
-			for (; num2 < m_horizontalHeaderTable.numberOfHMetrics; num2++)
+			int glyphIndex = 0;
+			var advanceWidth = 0;
+			var leftSideBearing = 0;
+			for (; glyphIndex < m_horizontalHeaderTable.numberOfHMetrics; glyphIndex++)
 			{
-				num3 = readUnsignedFWord();
-				num4 = readUnsignedFWord();
-				m_metricsHorizontal[num2].setWidth(num3);
-				m_metricsHorizontal[num2].setLSB(num4);
+				advanceWidth = readUnsignedFWord();
+				leftSideBearing = readUnsignedFWord();
+				m_metricsHorizontal[glyphIndex].setWidth(advanceWidth);
+				m_metricsHorizontal[glyphIndex].setLSB(leftSideBearing);
 			}
-			for (; num2 < m_metricsHorizontal.Length; num2++)
+			for (; glyphIndex < m_metricsHorizontal.Length; glyphIndex++)
 			{
-				m_metricsHorizontal[num2].setWidth(num3);
-				m_metricsHorizontal[num2].setLSB(num4);
+				m_metricsHorizontal[glyphIndex].setWidth(advanceWidth);
+				m_metricsHorizontal[glyphIndex].setLSB(leftSideBearing);
 			}
 		}
 
@@ -442,23 +442,23 @@ namespace ibex4.fonts
 			m_offset = m_tableDirectory.getOffsetForTable("loca");
 			for (int i = 0; i < numberOfGlyphs + 1; i++)
 			{
-				int num = 0;
+				int glyphOffset = 0;
 				if (m_headTable.formatOfLocaTable == 1)
 				{
-					num = (int)readUnsignedLong();
+					glyphOffset = (int)readUnsignedLong();
 				}
 				else
 				{
-					num = readUnsignedShort();
-					num *= 2;
+					glyphOffset = readUnsignedShort();
+					glyphOffset *= 2;
 				}
 				if (i < numberOfGlyphs)
 				{
-					m_metricsHorizontal[i].setOffset(num);
+					m_metricsHorizontal[i].setOffset(glyphOffset);
 					continue;
 				}
 				m_locaTable = new LocaTable();
-				m_locaTable.setEndOfTable(num);
+				m_locaTable.setEndOfTable(glyphOffset);
 			}
 		}
 
@@ -492,13 +492,13 @@ namespace ibex4.fonts
 			// names in languages like japanese or chinese are read after the english names
 			m_nameTable = new NameTable();
 			m_offset = m_tableDirectory.getOffsetForTable("name");
-			int num = m_offset;
+			int tableOffset = m_offset;
 			m_offset += 2;
-			int num2 = readUnsignedShort();
-			int num3 = readUnsignedShort();
-			List<NameRecord> list = new List<NameRecord>();
-			List<NameRecord> list2 = new List<NameRecord>();
-			for (int i = 0; i < num2; ++i)
+			int recordCount = readUnsignedShort();
+			int stringStorageOffset = readUnsignedShort();
+			List<NameRecord> otherRecords = new List<NameRecord>();
+			List<NameRecord> nonEnglishRecords = new List<NameRecord>();
+			for (int i = 0; i < recordCount; ++i)
 			{
 				NameRecord nameRecord;
 				nameRecord.platformID = readUnsignedShort();
@@ -509,38 +509,38 @@ namespace ibex4.fonts
 				nameRecord.offsetToThisString = readUnsignedShort();
 				if (nonEnglishLCIDs.Contains(nameRecord.languageID))
 				{
-					list2.Add(nameRecord);
+					nonEnglishRecords.Add(nameRecord);
 				}
 				else
 				{
-					list.Add(nameRecord);
+					otherRecords.Add(nameRecord);
 				}
 			}
-			foreach (NameRecord nameRecord2 in list)
+			foreach (NameRecord nameRecord2 in otherRecords)
 			{
 				if (nameRecord2.platformID == 3)
 				{
 					if (nameRecord2.nameID == 1 && (m_nameTable.fontName == "" || nameRecord2.languageID == 1033))
 					{
-						m_offset = num + num3 + nameRecord2.offsetToThisString;
+						m_offset = tableOffset + stringStorageOffset + nameRecord2.offsetToThisString;
 						m_nameTable.fontName = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
 					if (nameRecord2.nameID == 2 && (m_nameTable.style == "" || nameRecord2.languageID == 1033))
 					{
-						m_offset = num + num3 + nameRecord2.offsetToThisString;
+						m_offset = tableOffset + stringStorageOffset + nameRecord2.offsetToThisString;
 						m_nameTable.style = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
 					if (nameRecord2.nameID == 4 && (m_nameTable.fullName == "" || nameRecord2.languageID == 1033))
 					{
-						m_offset = num + num3 + nameRecord2.offsetToThisString;
+						m_offset = tableOffset + stringStorageOffset + nameRecord2.offsetToThisString;
 						m_nameTable.fullName = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
 				}
 			}
-			foreach (NameRecord nameRecord3 in list)
+			foreach (NameRecord nameRecord3 in otherRecords)
 			{
 				if (nameRecord3.platformID == 3)
 				{
@@ -548,7 +548,7 @@ namespace ibex4.fonts
 				}
 				if (nameRecord3.nameID == 1 && m_nameTable.fontName == "")
 				{
-					m_offset = num + num3 + nameRecord3.offsetToThisString;
+					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
 					if (nameRecord3.platformID == 0)
 					{
 						m_nameTable.fontName = readUnicodeString(nameRecord3.stringLength);
@@ -560,7 +560,7 @@ namespace ibex4.fonts
 				}
 				else if (nameRecord3.nameID == 2 && m_nameTable.style == "")
 				{
-					m_offset = num + num3 + nameRecord3.offsetToThisString;
+					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
 					if (nameRecord3.platformID == 0)
 					{
 						m_nameTable.style = readUnicodeString(nameRecord3.stringLength);
@@ -572,7 +572,7 @@ namespace ibex4.fonts
 				}
 				else if (nameRecord3.nameID == 4 && m_nameTable.fullName == "")
 				{
-					m_offset = num + num3 + nameRecord3.offsetToThisString;
+					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
 					if (nameRecord3.platformID == 0)
 					{
 						m_nameTable.fullName = readUnicodeString(nameRecord3.stringLength);
@@ -583,11 +583,11 @@ namespace ibex4.fonts
 					}
 				}
 			}
-			foreach (NameRecord nameRecord4 in list2)
+			foreach (NameRecord nameRecord4 in nonEnglishRecords)
 			{
 				if (nameRecord4.nameID == 1)
 				{
-					m_offset = num + num3 + nameRecord4.offsetToThisString;
+					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					string text;
 					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
 					{
@@ -608,7 +608,7 @@ namespace ibex4.fonts
 				}
 				else if (nameRecord4.nameID == 2 && m_nameTable.style == "")
 				{
-					m_offset = num + num3 + nameRecord4.offsetToThisString;
+					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
 					{
 						m_nameTable.style = readUnicodeString(nameRecord4.stringLength);
@@ -620,7 +620,7 @@ namespace ibex4.fonts
 				}
 				else if (nameRecord4.nameID == 4 && m_nameTable.fullName == "")
 				{
-					m_offset = num + num3 + nameRecord4.offsetToThisString;
+					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
 					{
 						m_nameTable.fullName = readUnicodeString(nameRecord4.stringLength);
