@@ -466,13 +466,13 @@ namespace ibex4.fonts
 
 		static HashSet<int> nonEnglishLCIDs = new HashSet<int>
 {
-    4,      // Chinese
-    2052,   // Chinese (PRC)
-    3076,   // Chinese (Hong Kong)
-    4100,   // Chinese (Singapore)
-    1028,   // Chinese (Taiwan)
-    1041,   // Japanese
-    1042,   // Korean
+    LCID_Chinese,      // Chinese
+    LCID_Chinese_PRC,   // Chinese (PRC)
+    LCID_Chinese_Hong_Kong,   // Chinese (Hong Kong)
+    LCID_Chinese_Singapore,   // Chinese (Singapore)
+    LCID_Chinese_Taiwan,   // Chinese (Taiwan)
+    LCID_Japanese,   // Japanese
+    LCID_Korean,   // Korean
 };
 		const int NAMEID_NAME = 1;
 		const int NAMEID_STYLE = 2;
@@ -520,19 +520,19 @@ namespace ibex4.fonts
 			{
 				if (nameRecord2.platformID == 3)
 				{
-					if (nameRecord2.nameID == 1 && (m_nameTable.fontName == "" || nameRecord2.languageID == 1033))
+					if (nameRecord2.nameID == NAMEID_NAME && (m_nameTable.fontName == "" || nameRecord2.languageID == 1033))
 					{
 						m_offset = tableOffset + stringStorageOffset + nameRecord2.offsetToThisString;
 						m_nameTable.fontName = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
-					if (nameRecord2.nameID == 2 && (m_nameTable.style == "" || nameRecord2.languageID == 1033))
+					if (nameRecord2.nameID == NAMEID_STYLE && (m_nameTable.style == "" || nameRecord2.languageID == 1033))
 					{
 						m_offset = tableOffset + stringStorageOffset + nameRecord2.offsetToThisString;
 						m_nameTable.style = readUnicodeString(nameRecord2.stringLength);
 						continue;
 					}
-					if (nameRecord2.nameID == 4 && (m_nameTable.fullName == "" || nameRecord2.languageID == 1033))
+					if (nameRecord2.nameID == NAMEID_FULLNAME && (m_nameTable.fullName == "" || nameRecord2.languageID == 1033))
 					{
 						m_offset = tableOffset + stringStorageOffset + nameRecord2.offsetToThisString;
 						m_nameTable.fullName = readUnicodeString(nameRecord2.stringLength);
@@ -546,7 +546,7 @@ namespace ibex4.fonts
 				{
 					continue;
 				}
-				if (nameRecord3.nameID == 1 && m_nameTable.fontName == "")
+				if (nameRecord3.nameID == NAMEID_NAME && m_nameTable.fontName == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
 					if (nameRecord3.platformID == 0)
@@ -558,7 +558,7 @@ namespace ibex4.fonts
 						m_nameTable.fontName = readString(nameRecord3.stringLength);
 					}
 				}
-				else if (nameRecord3.nameID == 2 && m_nameTable.style == "")
+				else if (nameRecord3.nameID == NAMEID_STYLE && m_nameTable.style == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
 					if (nameRecord3.platformID == 0)
@@ -570,7 +570,7 @@ namespace ibex4.fonts
 						m_nameTable.style = readString(nameRecord3.stringLength);
 					}
 				}
-				else if (nameRecord3.nameID == 4 && m_nameTable.fullName == "")
+				else if (nameRecord3.nameID == NAMEID_FULLNAME && m_nameTable.fullName == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
 					if (nameRecord3.platformID == 0)
@@ -585,7 +585,7 @@ namespace ibex4.fonts
 			}
 			foreach (NameRecord nameRecord4 in nonEnglishRecords)
 			{
-				if (nameRecord4.nameID == 1)
+				if (nameRecord4.nameID == NAMEID_NAME)
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					string text;
@@ -606,7 +606,7 @@ namespace ibex4.fonts
 						m_nameTable.additionalFontNames.Add(text);
 					}
 				}
-				else if (nameRecord4.nameID == 2 && m_nameTable.style == "")
+				else if (nameRecord4.nameID == NAMEID_STYLE && m_nameTable.style == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
@@ -618,7 +618,7 @@ namespace ibex4.fonts
 						m_nameTable.style = readString(nameRecord4.stringLength);
 					}
 				}
-				else if (nameRecord4.nameID == 4 && m_nameTable.fullName == "")
+				else if (nameRecord4.nameID == NAMEID_FULLNAME && m_nameTable.fullName == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
