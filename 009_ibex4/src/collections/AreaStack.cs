@@ -236,14 +236,14 @@ internal class AreaStack :ICloneable
 		TransformMatrix transformMatrix = null;
 		foreach (ObjectWithAttributes item in _impl)
 		{
-			TransformMatrix transformMatrix2 = new TransformMatrix();
-			transformMatrix2.a = 1f;
-			transformMatrix2.b = 0f;
-			transformMatrix2.c = 0f;
-			transformMatrix2.d = 1f;
-			transformMatrix2.e = item.allocation_offset_left_edge;
-			transformMatrix2.f = item.allocation_offset_top_edge;
-			TransformMatrix transform = transformMatrix2;
+			TransformMatrix allocationOffset = new TransformMatrix();
+			allocationOffset.a = 1f;
+			allocationOffset.b = 0f;
+			allocationOffset.c = 0f;
+			allocationOffset.d = 1f;
+			allocationOffset.e = item.allocation_offset_left_edge;
+			allocationOffset.f = item.allocation_offset_top_edge;
+			TransformMatrix transform = allocationOffset;
 			if (transformMatrix == null)
 			{
 				transformMatrix = transform;
@@ -255,30 +255,30 @@ internal class AreaStack :ICloneable
 
 			// For a rotated item this matrix holds the rotation, translated by the content origin,
 			// as in getMatrixFromTo.
-			TransformMatrix transformMatrix3 = new TransformMatrix();
+			TransformMatrix contentTransform = new TransformMatrix();
 			if (item.content_rotation_ccw_degrees == 0f)
 			{
-				transformMatrix3.a = 1f;
-				transformMatrix3.b = 0f;
-				transformMatrix3.c = 0f;
-				transformMatrix3.d = 1f;
-				transformMatrix3.e = item.content_offset_left_edge;
-				transformMatrix3.f = item.content_offset_top_edge;
+				contentTransform.a = 1f;
+				contentTransform.b = 0f;
+				contentTransform.c = 0f;
+				contentTransform.d = 1f;
+				contentTransform.e = item.content_offset_left_edge;
+				contentTransform.f = item.content_offset_top_edge;
 			}
 			else
 			{
-				double value = FTransform.degreeToRadian(item.content_rotation_ccw_degrees);
-				double num = Math.Cos(value);
-				double num2 = Math.Sin(value);
-				transformMatrix3.a = (float)num;
-				transformMatrix3.b = (float)num2;
-				transformMatrix3.c = (float)(0.0 - num2);
-				transformMatrix3.d = (float)num;
-				transformMatrix3.e = item.content_origin_offset_x;
-				transformMatrix3.f = item.content_origin_offset_y;
+				double radians = FTransform.degreeToRadian(item.content_rotation_ccw_degrees);
+				double cos = Math.Cos(radians);
+				double sin = Math.Sin(radians);
+				contentTransform.a = (float)cos;
+				contentTransform.b = (float)sin;
+				contentTransform.c = (float)(0.0 - sin);
+				contentTransform.d = (float)cos;
+				contentTransform.e = item.content_origin_offset_x;
+				contentTransform.f = item.content_origin_offset_y;
 			}
 
-			transformMatrix.multiplyInPlace(transformMatrix3);
+			transformMatrix.multiplyInPlace(contentTransform);
 
 			if (item == containing_reference_area)
 			{
@@ -295,55 +295,55 @@ internal class AreaStack :ICloneable
 	public TransformMatrix getMatrixFromTo(ObjectWithAttributes containing_reference_area, bool include_reference_area, ObjectWithAttributes parent)
 	{
 		TransformMatrix transformMatrix = new TransformMatrix(1f, 0f, 0f, 1f, 0f, 0f);
-		bool flag = false;
+		bool reachedReferenceArea = false;
 		// One scratch matrix is reused for every step, so multiplyInPlace must consume its values
 		// before they are overwritten.
-		TransformMatrix transformMatrix2 = new TransformMatrix();
+		TransformMatrix scratch = new TransformMatrix();
 		foreach (ObjectWithAttributes item in _impl)
 		{
-			if (!flag)
+			if (!reachedReferenceArea)
 			{
 				if (item != containing_reference_area)
 				{
 					continue;
 				}
-				flag = true;
+				reachedReferenceArea = true;
 				if (!include_reference_area)
 				{
 					continue;
 				}
 			}
-			transformMatrix2.a = 1f;
-			transformMatrix2.b = 0f;
-			transformMatrix2.c = 0f;
-			transformMatrix2.d = 1f;
-			transformMatrix2.e = item.allocation_offset_left_edge;
-			transformMatrix2.f = item.allocation_offset_top_edge;
-			transformMatrix.multiplyInPlace(transformMatrix2);
+			scratch.a = 1f;
+			scratch.b = 0f;
+			scratch.c = 0f;
+			scratch.d = 1f;
+			scratch.e = item.allocation_offset_left_edge;
+			scratch.f = item.allocation_offset_top_edge;
+			transformMatrix.multiplyInPlace(scratch);
 			if (item.content_rotation_ccw_degrees == 0f)
 			{
-				transformMatrix2.a = 1f;
-				transformMatrix2.b = 0f;
-				transformMatrix2.c = 0f;
-				transformMatrix2.d = 1f;
-				transformMatrix2.e = item.content_offset_left_edge;
-				transformMatrix2.f = item.content_offset_top_edge;
+				scratch.a = 1f;
+				scratch.b = 0f;
+				scratch.c = 0f;
+				scratch.d = 1f;
+				scratch.e = item.content_offset_left_edge;
+				scratch.f = item.content_offset_top_edge;
 			}
 			else
 			{
 				// Rotation by θ counter-clockwise: a=cos, b=sin, c=-sin, d=cos, translated by the
 				// content origin. Example: 90° gives a=0, b=1, c=-1, d=0.
-				double value = FTransform.degreeToRadian(item.content_rotation_ccw_degrees);
-				double num = Math.Cos(value);
-				double num2 = Math.Sin(value);
-				transformMatrix2.a = (float)num;
-				transformMatrix2.b = (float)num2;
-				transformMatrix2.c = (float)(0.0 - num2);
-				transformMatrix2.d = (float)num;
-				transformMatrix2.e = item.content_origin_offset_x;
-				transformMatrix2.f = item.content_origin_offset_y;
+				double radians = FTransform.degreeToRadian(item.content_rotation_ccw_degrees);
+				double cos = Math.Cos(radians);
+				double sin = Math.Sin(radians);
+				scratch.a = (float)cos;
+				scratch.b = (float)sin;
+				scratch.c = (float)(0.0 - sin);
+				scratch.d = (float)cos;
+				scratch.e = item.content_origin_offset_x;
+				scratch.f = item.content_origin_offset_y;
 			}
-			transformMatrix.multiplyInPlace(transformMatrix2);
+			transformMatrix.multiplyInPlace(scratch);
 			if (item == parent)
 			{
 				break;
@@ -386,16 +386,16 @@ internal class AreaStack :ICloneable
 	{
 		// With a null target, the search covers the whole stack at once; otherwise matching starts
 		// only with the entry below target, so target itself is never returned.
-		bool flag = target == null;
+		bool matching = target == null;
 		for (int num = _impl.size() - 1; num >= 0; num--)
 		{
-			if (flag && _impl[num] is ITextDestination)
+			if (matching && _impl[num] is ITextDestination)
 			{
 				return (ITextDestination)(object)_impl[num];
 			}
 			if (target == null || (object)_impl[num] == (object)target)
 			{
-				flag = true;
+				matching = true;
 			}
 		}
 		return null;
