@@ -198,7 +198,7 @@ internal class AreaStack :ICloneable
 
 	public ObjectWithAttributes getReferenceArea()
 	{
-		return (ObjectWithAttributes)(object)Find<AReferenceArea>();
+		return (ObjectWithAttributes)Find<AReferenceArea>();
 	}
 
 	public FSpanReferenceArea getSpanReferenceArea()
@@ -243,14 +243,13 @@ internal class AreaStack :ICloneable
 			allocationOffset.d = 1f;
 			allocationOffset.e = item.allocation_offset_left_edge;
 			allocationOffset.f = item.allocation_offset_top_edge;
-			TransformMatrix transform = allocationOffset;
 			if (transformMatrix == null)
 			{
-				transformMatrix = transform;
+				transformMatrix = allocationOffset;
 			}
 			else
 			{
-				transformMatrix.multiplyInPlace(transform);
+				transformMatrix.multiplyInPlace(allocationOffset);
 			}
 
 			// For a rotated item this matrix holds the rotation, translated by the content origin,
@@ -391,9 +390,9 @@ internal class AreaStack :ICloneable
 		{
 			if (matching && _impl[num] is ITextDestination)
 			{
-				return (ITextDestination)(object)_impl[num];
+				return (ITextDestination)_impl[num];
 			}
-			if (target == null || (object)_impl[num] == (object)target)
+			if (target == null || _impl[num] == target)
 			{
 				matching = true;
 			}
@@ -407,7 +406,7 @@ internal class AreaStack :ICloneable
 		{
 			if (_impl[num] is ITextDestination)
 			{
-				return (ITextDestination)(object)_impl[num];
+				return (ITextDestination)_impl[num];
 			}
 		}
 		return null;
