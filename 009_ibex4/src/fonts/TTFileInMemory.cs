@@ -666,7 +666,7 @@ namespace ibex4.fonts
 		{
 			m_postTable = new PostTable();
 			m_offset = m_tableDirectory.getOffsetForTable("post");
-			long num = readLong();
+			long version = readLong();
 			m_postTable.italicAngle = readFixed1616();
 			m_postTable.underlinePosition = readShort();
 			m_postTable.underlineThickness = readShort();
@@ -675,33 +675,33 @@ namespace ibex4.fonts
 			m_offset += 4;
 			m_offset += 4;
 			m_offset += 4;
-			if (num != 65536L && num == 131072L)
+			if (version != 65536L && version == 131072L)
 			{
-				int num2 = readUnsignedShort();
-				int[] array = new int[num2];
-				int num3 = 0;
-				for (int i = 0; i < num2; i++)
+				int glyphCount = readUnsignedShort();
+				int[] glyphNameIndex = new int[glyphCount];
+				int customNameCount = 0;
+				for (int i = 0; i < glyphCount; i++)
 				{
-					array[i] = readUnsignedShort();
-					if (array[i] > 257)
+					glyphNameIndex[i] = readUnsignedShort();
+					if (glyphNameIndex[i] > 257)
 					{
-						num3++;
+						customNameCount++;
 					}
 				}
-				string[] array2 = new string[num3];
-				for (int j = 0; j < array2.Length; j++)
+				string[] customNames = new string[customNameCount];
+				for (int j = 0; j < customNames.Length; j++)
 				{
-					int num4 = readUnsignedByte();
-					array2[j] = readString(num4);
+					int nameLength = readUnsignedByte();
+					customNames[j] = readString(nameLength);
 				}
-				for (int k = 0; k < num2; k++)
+				for (int k = 0; k < glyphCount; k++)
 				{
-					int num5 = array[k];
-					if (num5 < 0 || num5 > 257 || k >= m_metricsHorizontal.Length)
+					int nameIndex = glyphNameIndex[k];
+					if (nameIndex < 0 || nameIndex > 257 || k >= m_metricsHorizontal.Length)
 					{
-						if (num5 <= 32767 && k < m_metricsHorizontal.Length)
+						if (nameIndex <= 32767 && k < m_metricsHorizontal.Length)
 						{
-							num5 -= 258;
+							nameIndex -= 258;
 						}
 					}
 				}
@@ -733,10 +733,10 @@ namespace ibex4.fonts
 				kerningSubTable.allocateSpaceForPairs(kerningSubTable.nPairs);
 				for (int j = 0; j < kerningSubTable.nPairs; j++)
 				{
-					int num = j * 3;
-					kerningSubTable.data[num] = readUnsignedShort();
-					kerningSubTable.data[num + 1] = readUnsignedShort();
-					kerningSubTable.data[num + 2] = readFWord();
+					int pairStart = j * 3;
+					kerningSubTable.data[pairStart] = readUnsignedShort();
+					kerningSubTable.data[pairStart + 1] = readUnsignedShort();
+					kerningSubTable.data[pairStart + 2] = readFWord();
 				}
 			}
 		}
@@ -833,98 +833,98 @@ namespace ibex4.fonts
 		{
 			
 			m_controlData = new ControlData();
-			int num = readUnsignedShort();
+			int length = readUnsignedShort();
 			m_offset += 2;
-			int num2 = readUnsignedShort();
+			int segCountX2 = readUnsignedShort();
 			readUnsignedShort();
 			readUnsignedShort();
 			readUnsignedShort();
-			int num3 = num2 / 2;
-			int num4 = (num - (16 + 8 * num3)) / 2;
-			int[] array = new int[num3];
-			int[] array2 = new int[num3];
-			int[] array3 = new int[num3];
-			int[] array4 = new int[num3];
-			int[] array5 = new int[num4];
-			for (int i = 0; i < num3; i++)
+			int segCount = segCountX2 / 2;
+			int glyphIdArrayLength = (length - (16 + 8 * segCount)) / 2;
+			int[] endCode = new int[segCount];
+			int[] startCode = new int[segCount];
+			int[] idDelta = new int[segCount];
+			int[] idRangeOffset = new int[segCount];
+			int[] glyphIdArray = new int[glyphIdArrayLength];
+			for (int i = 0; i < segCount; i++)
 			{
-				array[i] = readUnsignedShort();
+				endCode[i] = readUnsignedShort();
 			}
 			m_offset += 2;
-			for (int j = 0; j < num3; j++)
+			for (int j = 0; j < segCount; j++)
 			{
-				array2[j] = readUnsignedShort();
+				startCode[j] = readUnsignedShort();
 			}
-			for (int k = 0; k < num3; k++)
+			for (int k = 0; k < segCount; k++)
 			{
-				array3[k] = readUnsignedShort();
+				idDelta[k] = readUnsignedShort();
 			}
-			int offset = m_offset;
-			for (int l = 0; l < num3; l++)
+			int idRangeOffsetStart = m_offset;
+			for (int l = 0; l < segCount; l++)
 			{
-				array4[l] = readUnsignedShort();
+				idRangeOffset[l] = readUnsignedShort();
 			}
-			for (int m = 0; m < num4; m++)
+			for (int m = 0; m < glyphIdArrayLength; m++)
 			{
-				array5[m] = readUnsignedShort();
+				glyphIdArray[m] = readUnsignedShort();
 			}
-			for (int n = 0; n < num3; n++)
+			for (int n = 0; n < segCount; n++)
 			{
-				for (int num5 = array2[n]; num5 <= array[n]; num5++)
+				for (int charCode = startCode[n]; charCode <= endCode[n]; charCode++)
 				{
-					if (num5 == 65535)
+					if (charCode == 65535)
 					{
 						continue;
 					}
-					if (num5 > m_controlData.lastChar)
+					if (charCode > m_controlData.lastChar)
 					{
-						m_controlData.lastChar = num5;
+						m_controlData.lastChar = charCode;
 					}
-					if (m_controlData.firstChar == -1 || num5 < m_controlData.firstChar)
+					if (m_controlData.firstChar == -1 || charCode < m_controlData.firstChar)
 					{
-						m_controlData.firstChar = num5;
+						m_controlData.firstChar = charCode;
 					}
-					int num6;
-					if (array4[n] != 0)
+					int glyphIndex;
+					if (idRangeOffset[n] != 0)
 					{
-						int num7 = array2[n];
-						int num8 = num5 - num7;
-						int num9 = offset + 2 * n;
-						int num10 = array4[n] + num8 * 2 + num9;
-						m_offset = num10;
-						int num11 = readUnsignedShort();
-						if (num11 == 0)
+						int segmentStartCode = startCode[n];
+						int codeOffset = charCode - segmentStartCode;
+						int idRangeOffsetAddress = idRangeOffsetStart + 2 * n;
+						int glyphIdAddress = idRangeOffset[n] + codeOffset * 2 + idRangeOffsetAddress;
+						m_offset = glyphIdAddress;
+						int glyphId = readUnsignedShort();
+						if (glyphId == 0)
 						{
-							num6 = 0;
+							glyphIndex = 0;
 						}
 						else
 						{
-							num6 = (num11 + array3[n]) % 65536;
+							glyphIndex = (glyphId + idDelta[n]) % 65536;
 						}
 					}
 					else
 					{
-						num6 = (num5 + array3[n]) & 0xFFFF;
+						glyphIndex = (charCode + idDelta[n]) & 0xFFFF;
 					}
 					if (encodingID == 0)
 					{
-						int num12 = num5 - 61440;
-						if (num12 < 0)
+						int symbolCode = charCode - 61440;
+						if (symbolCode < 0)
 						{
-							num12 = num5;
+							symbolCode = charCode;
 						}
-						unicodeCodeToGlyphIndex[num12] = num6;
+						unicodeCodeToGlyphIndex[symbolCode] = glyphIndex;
 					}
 					else
 					{
-						unicodeCodeToGlyphIndex[num5] = num6;
+						unicodeCodeToGlyphIndex[charCode] = glyphIndex;
 					}
-					glyphIndexToUnicode[num6] = num5;
-					updateListOfUnicodesForGlpyh(num6, num5);
-					Format4_UpdateAnsiCodesForUnicodeValue(ansiCodesForUnicodeValue, num6, num5);
-					if (num6 >= 0 && num6 < m_metricsHorizontal.Length)
+					glyphIndexToUnicode[glyphIndex] = charCode;
+					updateListOfUnicodesForGlpyh(glyphIndex, charCode);
+					Format4_UpdateAnsiCodesForUnicodeValue(ansiCodesForUnicodeValue, glyphIndex, charCode);
+					if (glyphIndex >= 0 && glyphIndex < m_metricsHorizontal.Length)
 					{
-						m_widthsForCharacterCode[num5] = m_metricsHorizontal[num6].getWidth();
+						m_widthsForCharacterCode[charCode] = m_metricsHorizontal[glyphIndex].getWidth();
 					}
 				}
 			}
@@ -978,12 +978,12 @@ namespace ibex4.fonts
 				else if (cMapEncoding.encodingID == 10)
 				{
 					m_offset = cMapEncoding.absoluteOffset;
-					int num = readUnsignedShort();
-					if (num == 4)
+					int format = readUnsignedShort();
+					if (format == 4)
 					{
 						readFormat4CMAP(unicodeCodeToGlyphNumber, glyphIndexToUnicode, ansiCodesForUnicodeValue, cMapEncoding.encodingID);
 					}
-					else if (num == 12)
+					else if (format == 12)
 					{
 						readFormat12CMAP(unicodeCodeToGlyphNumber, glyphIndexToUnicode, ansiCodesForUnicodeValue, cMapEncoding.encodingID);
 					}
@@ -1082,29 +1082,29 @@ namespace ibex4.fonts
 			readUnsignedShort();
 			readUnsignedLong();
 			readUnsignedLong();
-			long num = readUnsignedLong();
-			for (long num2 = 0L; num2 < num; num2++)
+			long numGroups = readUnsignedLong();
+			for (long group = 0L; group < numGroups; group++)
 			{
-				long num3 = readUnsignedLong();
-				long num4 = readUnsignedLong();
-				long num5 = readUnsignedLong();
-				for (long num6 = num3; num6 <= num4; num6++)
+				long startCharCode = readUnsignedLong();
+				long endCharCode = readUnsignedLong();
+				long startGlyphId = readUnsignedLong();
+				for (long charCode = startCharCode; charCode <= endCharCode; charCode++)
 				{
-					if (num6 > m_controlData.lastChar)
+					if (charCode > m_controlData.lastChar)
 					{
-						m_controlData.lastChar = (int)num6;
+						m_controlData.lastChar = (int)charCode;
 					}
-					if (m_controlData.firstChar == -1 || num6 < m_controlData.firstChar)
+					if (m_controlData.firstChar == -1 || charCode < m_controlData.firstChar)
 					{
-						m_controlData.firstChar = (int)num6;
+						m_controlData.firstChar = (int)charCode;
 					}
-					long num7 = num5 + (num6 - num3);
-					unicodeCodeToGlyphIndex[(int)num6] = (int)num7;
-					glyphIndexToUnicode[(int)num7] = (int)num6;
-					updateListOfUnicodesForGlpyh((int)num7, (int)num6);
-					if (num7 >= 0 && num7 < m_metricsHorizontal.Length)
+					long glyphIndex = startGlyphId + (charCode - startCharCode);
+					unicodeCodeToGlyphIndex[(int)charCode] = (int)glyphIndex;
+					glyphIndexToUnicode[(int)glyphIndex] = (int)charCode;
+					updateListOfUnicodesForGlpyh((int)glyphIndex, (int)charCode);
+					if (glyphIndex >= 0 && glyphIndex < m_metricsHorizontal.Length)
 					{
-						m_widthsForCharacterCode[(int)num6] = m_metricsHorizontal[(int)num7].getWidth();
+						m_widthsForCharacterCode[(int)charCode] = m_metricsHorizontal[(int)glyphIndex].getWidth();
 					}
 				}
 			}
@@ -1236,8 +1236,8 @@ namespace ibex4.fonts
 		private CoverageTable readCoverageTable(int offset)
 		{
 			m_offset = offset;
-			int num = readUnsignedShort();
-			if (num == 1)
+			int coverageFormat = readUnsignedShort();
+			if (coverageFormat == 1)
 			{
 				CoverageTableFormat1 coverageTableFormat = new CoverageTableFormat1();
 				coverageTableFormat.GlyphCount = readUnsignedShort();
@@ -1248,7 +1248,7 @@ namespace ibex4.fonts
 				}
 				return coverageTableFormat;
 			}
-			if (num == 2)
+			if (coverageFormat == 2)
 			{
 				CoverageTableFormat2 coverageTableFormat2 = new CoverageTableFormat2();
 				coverageTableFormat2.RangeCount = readUnsignedShort();
@@ -1262,7 +1262,7 @@ namespace ibex4.fonts
 				}
 				return coverageTableFormat2;
 			}
-			Logger.getLogger().info("found unexpected CoverageTableFormat " + num);
+			Logger.getLogger().info("found unexpected CoverageTableFormat " + coverageFormat);
 			return null;
 		}
 
@@ -1270,8 +1270,8 @@ namespace ibex4.fonts
 		{
 			for (int i = 0; i < subtable_count; i++)
 			{
-				int num = offset + subtable_offsets[i];
-				m_offset = num;
+				int subtableOffset = offset + subtable_offsets[i];
+				m_offset = subtableOffset;
 				Lookup lookup = new Lookup();
 				lookup.PosFormat = readUnsignedShort();
 				lookup.MarkCoverage = readOffset();
@@ -1279,18 +1279,18 @@ namespace ibex4.fonts
 				lookup.ClassCount = readUnsignedShort();
 				lookup.MarkArrayOffset = readOffset();
 				lookup.BaseArrayOffset = readOffset();
-				lookup.MarkGlyphsCoverageTable = readCoverageTable(num + lookup.MarkCoverage);
-				lookup.BaseGlyphsCoverageTable = readCoverageTable(num + lookup.BaseCoverage);
-				lookup.MarkGlyphsArray = readMarkArray(num + lookup.MarkArrayOffset);
-				lookup.BaseGlyphsArray = readBaseArray(num + lookup.BaseArrayOffset, lookup.ClassCount);
+				lookup.MarkGlyphsCoverageTable = readCoverageTable(subtableOffset + lookup.MarkCoverage);
+				lookup.BaseGlyphsCoverageTable = readCoverageTable(subtableOffset + lookup.BaseCoverage);
+				lookup.MarkGlyphsArray = readMarkArray(subtableOffset + lookup.MarkArrayOffset);
+				lookup.BaseGlyphsArray = readBaseArray(subtableOffset + lookup.BaseArrayOffset, lookup.ClassCount);
 				
 				if (lookup.MarkGlyphsCoverageTable is CoverageTableFormat1)
 				{
 					CoverageTableFormat1 coverageTableFormat = (CoverageTableFormat1)lookup.MarkGlyphsCoverageTable;
 					for (int j = 0; j < coverageTableFormat.GlyphCount; j++)
 					{
-						int num2 = coverageTableFormat.GlyphArray[j];
-						m_GPOSTable.mark_ids[num2] = num2;
+						int glyphId = coverageTableFormat.GlyphArray[j];
+						m_GPOSTable.mark_ids[glyphId] = glyphId;
 					}
 				}
 				else if (lookup.MarkGlyphsCoverageTable is CoverageTableFormat2)
@@ -1312,55 +1312,55 @@ namespace ibex4.fonts
 		private void readGPOSLookupListTable(int offset)
 		{
 			m_offset = offset;
-			int num = readUnsignedShort();
-			int[] array = new int[num];
-			for (int i = 0; i < num; i++)
+			int lookupCount = readUnsignedShort();
+			int[] lookupOffsets = new int[lookupCount];
+			for (int i = 0; i < lookupCount; i++)
 			{
-				array[i] = readOffset();
+				lookupOffsets[i] = readOffset();
 			}
-			int[] array2 = new int[num];
-			int[] array3 = new int[num];
-			int[] array4 = new int[num];
-			for (int j = 0; j < num; j++)
+			int[] lookupTypes = new int[lookupCount];
+			int[] lookupFlags = new int[lookupCount];
+			int[] subTableCounts = new int[lookupCount];
+			for (int j = 0; j < lookupCount; j++)
 			{
-				int num2 = offset + array[j];
-				m_offset = num2;
-				array2[j] = readUnsignedShort();
-				array3[j] = readUnsignedShort();
-				array4[j] = readUnsignedShort();
-				int[] array5 = new int[array4[j]];
-				for (int k = 0; k < array4[j]; k++)
+				int lookupOffset = offset + lookupOffsets[j];
+				m_offset = lookupOffset;
+				lookupTypes[j] = readUnsignedShort();
+				lookupFlags[j] = readUnsignedShort();
+				subTableCounts[j] = readUnsignedShort();
+				int[] subtableOffsets = new int[subTableCounts[j]];
+				for (int k = 0; k < subTableCounts[j]; k++)
 				{
-					array5[k] = readOffset();
+					subtableOffsets[k] = readOffset();
 				}
-				if (array2[j] == 4)
+				if (lookupTypes[j] == 4)
 				{
-					int offset2 = m_offset;
-					readGPOSLookupTable(num2, array4[j], array5);
-					m_offset = offset2;
+					int savedOffset = m_offset;
+					readGPOSLookupTable(lookupOffset, subTableCounts[j], subtableOffsets);
+					m_offset = savedOffset;
 					continue;
 				}
-				if (array2[j] != 9)
+				if (lookupTypes[j] != 9)
 				{
 					continue;
 				}
-				for (int k = 0; k < array4[j]; k++)
+				for (int k = 0; k < subTableCounts[j]; k++)
 				{
-					int num3 = num2 + array5[k];
-					m_offset = num3;
+					int extensionSubtableOffset = lookupOffset + subtableOffsets[k];
+					m_offset = extensionSubtableOffset;
 					if (readUnsignedShort() != 1)
 					{
 						Logger.getLogger().info("error reading lookup table 9 from font");
 						break;
 					}
-					int num4 = readUnsignedShort();
-					long num5 = readLong();
-					if (num4 == 4)
+					int extensionLookupType = readUnsignedShort();
+					long extensionOffset = readLong();
+					if (extensionLookupType == 4)
 					{
 						int[] intArray = new int[1];
-						readGPOSLookupTable((int)(num3 + num5), 1, intArray);
+						readGPOSLookupTable((int)(extensionSubtableOffset + extensionOffset), 1, intArray);
 					}
-					m_offset = num3;
+					m_offset = extensionSubtableOffset;
 				}
 			}
 		}
