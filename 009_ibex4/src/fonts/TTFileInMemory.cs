@@ -518,7 +518,7 @@ namespace ibex4.fonts
 			}
 			foreach (NameRecord nameRecord2 in otherRecords)
 			{
-				if (nameRecord2.platformID == 3)
+				if (nameRecord2.platformID == Platforms.WINDOWS)
 				{
 					if (nameRecord2.nameID == NAMEID_NAME && (m_nameTable.fontName == "" || nameRecord2.languageID == 1033))
 					{
@@ -542,14 +542,14 @@ namespace ibex4.fonts
 			}
 			foreach (NameRecord nameRecord3 in otherRecords)
 			{
-				if (nameRecord3.platformID == 3)
+				if (nameRecord3.platformID == Platforms.WINDOWS)
 				{
 					continue;
 				}
 				if (nameRecord3.nameID == NAMEID_NAME && m_nameTable.fontName == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
-					if (nameRecord3.platformID == 0)
+					if (nameRecord3.platformID == Platforms.APPLE_UNICODE)
 					{
 						m_nameTable.fontName = readUnicodeString(nameRecord3.stringLength);
 					}
@@ -561,7 +561,7 @@ namespace ibex4.fonts
 				else if (nameRecord3.nameID == NAMEID_STYLE && m_nameTable.style == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
-					if (nameRecord3.platformID == 0)
+					if (nameRecord3.platformID == Platforms.APPLE_UNICODE)
 					{
 						m_nameTable.style = readUnicodeString(nameRecord3.stringLength);
 					}
@@ -573,7 +573,7 @@ namespace ibex4.fonts
 				else if (nameRecord3.nameID == NAMEID_FULLNAME && m_nameTable.fullName == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord3.offsetToThisString;
-					if (nameRecord3.platformID == 0)
+					if (nameRecord3.platformID == Platforms.APPLE_UNICODE)
 					{
 						m_nameTable.fullName = readUnicodeString(nameRecord3.stringLength);
 					}
@@ -589,7 +589,7 @@ namespace ibex4.fonts
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
 					string text;
-					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
+					if (nameRecord4.platformID == Platforms.APPLE_UNICODE || nameRecord4.platformID == Platforms.WINDOWS)
 					{
 						text = readUnicodeString(nameRecord4.stringLength);
 					}
@@ -609,7 +609,7 @@ namespace ibex4.fonts
 				else if (nameRecord4.nameID == NAMEID_STYLE && m_nameTable.style == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
-					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
+					if (nameRecord4.platformID == Platforms.APPLE_UNICODE || nameRecord4.platformID == Platforms.WINDOWS)
 					{
 						m_nameTable.style = readUnicodeString(nameRecord4.stringLength);
 					}
@@ -621,7 +621,7 @@ namespace ibex4.fonts
 				else if (nameRecord4.nameID == NAMEID_FULLNAME && m_nameTable.fullName == "")
 				{
 					m_offset = tableOffset + stringStorageOffset + nameRecord4.offsetToThisString;
-					if (nameRecord4.platformID == 0 || nameRecord4.platformID == 3)
+					if (nameRecord4.platformID == Platforms.APPLE_UNICODE || nameRecord4.platformID == Platforms.WINDOWS)
 					{
 						m_nameTable.fullName = readUnicodeString(nameRecord4.stringLength);
 					}
@@ -906,7 +906,7 @@ namespace ibex4.fonts
 					{
 						glyphIndex = (charCode + idDelta[n]) & 0xFFFF;
 					}
-					if (encodingID == 0)
+					if (encodingID == EncodingIDS.SYMBOL)
 					{
 						int symbolCode = charCode - 61440;
 						if (symbolCode < 0)
@@ -955,13 +955,13 @@ namespace ibex4.fonts
 			for (int j = 0; j < cMap.nTables; j++)
 			{
 				CMapEncoding cMapEncoding = cMap.encodings[j];
-				if (cMapEncoding.platformID != 3)
+				if (cMapEncoding.platformID != Platforms.WINDOWS)
 				{
 					continue;
 				}
-				if (cMapEncoding.encodingID == 1 || cMapEncoding.encodingID == 0)
+				if (cMapEncoding.encodingID == EncodingIDS.UNICODE || cMapEncoding.encodingID == EncodingIDS.SYMBOL)
 				{
-					if (cMapEncoding.encodingID == 0)
+					if (cMapEncoding.encodingID == EncodingIDS.SYMBOL)
 					{
 						m_isSymbolFont = true;
 					}
@@ -970,20 +970,20 @@ namespace ibex4.fonts
 						m_isSymbolFont = false;
 					}
 					m_offset = cMapEncoding.absoluteOffset;
-					if (readUnsignedShort() == 4)
+					if (readUnsignedShort() == CMapEncoding.FORMAT4)
 					{
 						readFormat4CMAP(unicodeCodeToGlyphNumber, glyphIndexToUnicode, ansiCodesForUnicodeValue, cMapEncoding.encodingID);
 					}
 				}
-				else if (cMapEncoding.encodingID == 10)
+				else if (cMapEncoding.encodingID == EncodingIDS.UNICODE_UCS_4)
 				{
 					m_offset = cMapEncoding.absoluteOffset;
 					int format = readUnsignedShort();
-					if (format == 4)
+					if (format == CMapEncoding.FORMAT4)
 					{
 						readFormat4CMAP(unicodeCodeToGlyphNumber, glyphIndexToUnicode, ansiCodesForUnicodeValue, cMapEncoding.encodingID);
 					}
-					else if (format == 12)
+					else if (format == CMapEncoding.FORMAT12)
 					{
 						readFormat12CMAP(unicodeCodeToGlyphNumber, glyphIndexToUnicode, ansiCodesForUnicodeValue, cMapEncoding.encodingID);
 					}
@@ -1333,14 +1333,14 @@ namespace ibex4.fonts
 				{
 					subtableOffsets[k] = readOffset();
 				}
-				if (lookupTypes[j] == 4)
+				if (lookupTypes[j] == (int)LookupType.MarkToBase)
 				{
 					int savedOffset = m_offset;
 					readGPOSLookupTable(lookupOffset, subTableCounts[j], subtableOffsets);
 					m_offset = savedOffset;
 					continue;
 				}
-				if (lookupTypes[j] != 9)
+				if (lookupTypes[j] != (int)LookupType.ExtensionPositioning)
 				{
 					continue;
 				}
@@ -1355,7 +1355,7 @@ namespace ibex4.fonts
 					}
 					int extensionLookupType = readUnsignedShort();
 					long extensionOffset = readLong();
-					if (extensionLookupType == 4)
+					if (extensionLookupType == (int)LookupType.MarkToBase)
 					{
 						int[] intArray = new int[1];
 						readGPOSLookupTable((int)(extensionSubtableOffset + extensionOffset), 1, intArray);
