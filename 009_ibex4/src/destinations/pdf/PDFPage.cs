@@ -774,14 +774,14 @@ namespace ibex4.destinations.pdf
         private void flushPendingList(FRenderingContext rc, FTextState page_text_state, ExtendedList<FRun> Runs, int start_of_pending_list, int pending_list_size)
         {
 
-            FRun run0 = null;
+            FRun firstRun = null;
             // find first visible
             for (int i = start_of_pending_list; i < start_of_pending_list + pending_list_size; ++i)
             {
                 FRun run = Runs[i];
-                if (run0 == null)
+                if (firstRun == null)
                 {
-                    run0 = run;
+                    firstRun = run;
                 }
                 run.writeUnderlinesAndStrikeThrough(rc, page_text_state);
             }
@@ -792,9 +792,9 @@ namespace ibex4.destinations.pdf
             bool shimmed = false;
             bool ctm_modified = false;
             page_text_state.pushGraphicsState(rc); // create temporary scope for translate and scale
-            if (run0 != null)
+            if (firstRun != null)
             {
-                FTransform ft = run0.TransformToStartOfRun;
+                FTransform ft = firstRun.TransformToStartOfRun;
                 page_text_state.translate(rc, ft);
             }
 
@@ -826,11 +826,11 @@ namespace ibex4.destinations.pdf
                     float cX = 0f;
                     float cY = 0f;
 
-                    FTransform ft4 = run.TransformToStartOfRun;
-                    if (ft4 != null)
+                    FTransform startOfRun = run.TransformToStartOfRun;
+                    if (startOfRun != null)
                     {
-                        cX = ft4.dx * 0.001f; // X location, relative to CropBox
-                        cY = ft4.dy * 0.001f; // Y location, relative to CropBox
+                        cX = startOfRun.dx * 0.001f; // X location, relative to CropBox
+                        cY = startOfRun.dy * 0.001f; // Y location, relative to CropBox
                     }
 
                     cat.addNamedDestination(

@@ -80,9 +80,9 @@ internal class CIDFontType2 : TrueTypeFont, IWriteableAsPDF
         if ( _subset )
         {
             PrimitiveArrayExpandable @out = new();
-            PrimitiveArrayExpandable out2 = new();
+            PrimitiveArrayExpandable widths = new();
             @out.add( new PrimitiveInteger( 0 ) );
-            @out.add( out2 );
+            @out.add( widths );
             System.Collections.IEnumerator it = _mappings.getNewIndexIterator();
             while ( it.MoveNext() )
             {
@@ -90,7 +90,7 @@ internal class CIDFontType2 : TrueTypeFont, IWriteableAsPDF
                 // so a gap would shift every later width.
                 int newIndex = IntHelper.intFromObject( it.Current );
                 Mapping m = _mappings.getMappingFromNewIndex( newIndex );
-                out2.add( new PrimitiveInteger( m.width ) );
+                widths.add( new PrimitiveInteger( m.width ) );
             }
 
             return @out;

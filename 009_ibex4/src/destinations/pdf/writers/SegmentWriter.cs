@@ -26,15 +26,15 @@ internal  class SegmentWriter : SegmentListHolderWriter {
 		TransformationStack tstack, object obj, bool add_objects,
 		EPassType pass_type) {
 		if (!(obj is ibex4.logical.Segment)) return;
-		ibex4.logical.Segment obj2 = (ibex4.logical.Segment)obj;
+		ibex4.logical.Segment segment = (ibex4.logical.Segment)obj;
 		var l = new StraightLine(
-			obj2.absoluteX1, obj2.absoluteY1,
-			obj2.absoluteX2, obj2.absoluteY2,
-			obj2.lineWidth,
-			obj2.background_color
+			segment.absoluteX1, segment.absoluteY1,
+			segment.absoluteX2, segment.absoluteY2,
+			segment.lineWidth,
+			segment.background_color
 		);
 		// tstack.peek() must hold the transform the segment's coordinates are relative to.
-		adapter.addObject(tstack.peek(), l, obj2.z_index, add_objects);
+		adapter.addObject(tstack.peek(), l, segment.z_index, add_objects);
 	}
 }
 }
