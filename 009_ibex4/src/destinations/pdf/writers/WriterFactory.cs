@@ -179,9 +179,8 @@ namespace ibex4.destinations.pdf.writers
             }
             bool XmlLangPropertySpecified = false;
             bool EInContent = false;
-            foreach (var o3 in Collection)
+            foreach (var o in Collection)
             {
-                var o = o3;
                 if (o is ObjectWithAttributes)
                 {
                     ObjectWithAttributes owa = (ObjectWithAttributes)o;
@@ -206,9 +205,8 @@ namespace ibex4.destinations.pdf.writers
                 /*
                     Create a Span
                 */
-                foreach (var o3 in Collection)
+                foreach (var o in Collection)
                 {
-                    var o = o3;
                     if (o is ObjectWithAttributes)
                     {
                         ObjectWithAttributes owa = (ObjectWithAttributes)o;
