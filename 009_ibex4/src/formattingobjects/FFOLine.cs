@@ -207,8 +207,7 @@ namespace ibex4.formattingobjects
             if (m_children.Count == 0)
                 return null;
 
-            FPCDATA fPCDATA = (FPCDATA)m_children.last();
-            return fPCDATA;
+            return (FPCDATA)m_children.last();
         }
 
         public bool getContainsDeferringWords()
