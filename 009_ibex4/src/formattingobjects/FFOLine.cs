@@ -329,8 +329,8 @@ foreach (FInlineLevelNode o in m_children)
                         int iNumOfLetters = pcdata.getLetterCount();
                         // Rough width estimate from letter count times font size scaled by 1000;
                         // with no-wrap the whole line also becomes the minimum width.
-                        int lll = (int)(iNumOfLetters * fFontSize * 1000);
-                        iLongestLine += lll;
+                        int estimatedWidth = (int)(iNumOfLetters * fFontSize * 1000);
+                        iLongestLine += estimatedWidth;
                     }
 
                     mc.contentWidth = System.Math.Max(mc.contentWidth, iLongestLine);

@@ -585,11 +585,11 @@ namespace ibex4.destinations.pdf
                                 }
                             }
 
-                            PDFTransparencyGroupXObject gfg = ii.getTransparencyGroupWrapper();
+                            PDFTransparencyGroupXObject groupWrapper = ii.getTransparencyGroupWrapper();
 
-                            if (gfg != null)
+                            if (groupWrapper != null)
                             {
-                                _xobject_dictionary.addEntry(gfg.getName(), new IndirectReference(gfg));
+                                _xobject_dictionary.addEntry(groupWrapper.getName(), new IndirectReference(groupWrapper));
                             }
                         }
                     }
@@ -666,11 +666,11 @@ namespace ibex4.destinations.pdf
                                 }
                             }
 
-                            PDFTransparencyGroupXObject gfg = vectorImageInvocation.getTransparencyGroupWrapper();
+                            PDFTransparencyGroupXObject groupWrapper = vectorImageInvocation.getTransparencyGroupWrapper();
 
-                            if (gfg != null)
+                            if (groupWrapper != null)
                             {
-                                _xobject_dictionary.addEntry(gfg.getName(), new IndirectReference(gfg));
+                                _xobject_dictionary.addEntry(groupWrapper.getName(), new IndirectReference(groupWrapper));
                             }
                         }
                     }
