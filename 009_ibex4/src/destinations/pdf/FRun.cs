@@ -156,10 +156,9 @@ namespace ibex4.destinations.pdf
                 return false;
             }
 
-            FRenderingContext frc = rc;
             rc.getFont(first_letter.LetterFontHandle);
 
-            IPhysicalFont font = frc.getPhysicalFontFromLogicalFont(rc, first_letter.LetterFontHandle);
+            IPhysicalFont font = rc.getPhysicalFontFromLogicalFont(rc, first_letter.LetterFontHandle);
             if (font == null)
             {
                 return false;
