@@ -38,9 +38,9 @@ namespace ibex4.creation {
 		 */
 		public static bool getIsHighSurrogate(int ch)
 		{
-			if(ch < 0xD800)
+			if(ch < Unicode.SURROGATE_HIGH_RANGE_START)
 				return false;
-			if(ch > 0xDBFF)
+			if(ch > Unicode.SURROGATE_HIGH_RANGE_END)
 				return false;
 			return true;
 		}
@@ -53,9 +53,9 @@ namespace ibex4.creation {
 		 */
 		public static bool getIsLowSurrogate(int ch)
 		{
-			if(ch < 0xDC00)
+			if(ch < Unicode.SURROGATE_LOW_RANGE_START)
 				return false;
-			if(ch > 0xDFFF)
+			if(ch > Unicode.SURROGATE_LOW_RANGE_END)
 				return false;
 			return true;
 		}
@@ -66,7 +66,7 @@ namespace ibex4.creation {
 		/// </summary>
 		public static int getSurrogateValue(char high_surrogate, char low_surrogate)
 		{
-			return (((high_surrogate - 0xD800) * 0x400) + (low_surrogate - 0xDC00) + 0x10000);
+			return (((high_surrogate - Unicode.SURROGATE_HIGH_RANGE_START) * 0x400) + (low_surrogate - Unicode.SURROGATE_LOW_RANGE_START) + 0x10000);
 		}
 
 		/// <summary>
@@ -263,11 +263,11 @@ namespace ibex4.creation {
 					{
 						new_pcdata_node = new PCDATA_LineBreak(rc);
 					}
-					else if(inner_str[0] == 0x2028)					// line-separator
+					else if(inner_str[0] == Unicode.UNICODE_LINE_BREAK)					// line-separator
 					{
 						new_pcdata_node = new PCDATA_LineBreak(rc);
 					}
-					else if(inner_str[0] == 0x2029)					// paragraph-separator
+					else if(inner_str[0] == Unicode.UNICODE_PARAGRAPH_SEPARATOR)					// paragraph-separator
 					{	
 						new_pcdata_node = new PCDATA_LineBreak(rc);
 					}
@@ -287,30 +287,30 @@ namespace ibex4.creation {
 							new_pcdata_node = newws;
 						}
 					}
-					else if(inner_str[0] == 0x200B)					// ZERO WIDTH SPACE - insert a PCDATA_ZeroWidthSpace to ensure breaking
+					else if(inner_str[0] == Unicode.ZERO_WIDTH_SPACE)					// ZERO WIDTH SPACE - insert a PCDATA_ZeroWidthSpace to ensure breaking
 						// works when a string contains both ZWSPs and
 						// glyphs in different  scripts.)
 					{
 						var newwidthspace = new PCDATA_ZeroWidthSpace(rc);
-                  newwidthspace.appendCharacter((char)0x200b, resolver.getType(0x200B));
+                  newwidthspace.appendCharacter(Unicode.ZERO_WIDTH_SPACE, resolver.getType(Unicode.ZERO_WIDTH_SPACE));
 						new_pcdata_node = newwidthspace;
 
 					}
-					else if(inner_str[0] == 0x2060)					// WORD JOINER
+					else if(inner_str[0] == Unicode.ZERO_WIDTH_NON_BREAKING_SPACE)					// WORD JOINER
 					{
 						var newwordjoiner = new PCDATA_WordJoiner(rc);
-                  newwordjoiner.appendCharacter((char)0x2060, resolver.getType(0x2060));
+                  newwordjoiner.appendCharacter(Unicode.ZERO_WIDTH_NON_BREAKING_SPACE, resolver.getType(Unicode.ZERO_WIDTH_NON_BREAKING_SPACE));
 						new_pcdata_node = newwordjoiner;
 
 					}
-					else if(inner_str[0] >= 0x202A && inner_str[0] <= 0x202E)
+					else if(inner_str[0] >= Unicode.BIDI_CONTROL_CODE_MIN && inner_str[0] <= Unicode.BIDI_CONTROL_CODE_MAX)
 					{
 						var newbidi = new PCDATA_BidiControlCode(rc);
                   newbidi.appendCharacter(inner_str[0], resolver.getType(inner_str[0]));
 						new_pcdata_node = newbidi;
 
 					}
-					else if(inner_str[0] == 0x200F || inner_str[0] == 0x200E)
+					else if(inner_str[0] == Unicode.RLM || inner_str[0] == Unicode.LRM)
 					{
 						var newbidi = new PCDATA_BidiControlCode(rc);
                   newbidi.appendCharacter(inner_str[0], resolver.getType(inner_str[0]));
@@ -350,7 +350,7 @@ namespace ibex4.creation {
                         ++num_atoms_created;
 
                         var zws = new PCDATA_ZeroWidthSpace(rc);
-                        zws.appendCharacter((char)0x200B, resolver.getType(0x200B));
+                        zws.appendCharacter(Unicode.ZERO_WIDTH_SPACE, resolver.getType(Unicode.ZERO_WIDTH_SPACE));
                         zws.SetProperties_ZOrder_Parent(null, context, true);
                         td.push_back(zws);
                      }

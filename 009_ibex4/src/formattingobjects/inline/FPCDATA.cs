@@ -184,7 +184,7 @@ namespace ibex4.formattingobjects.inline
                                     if (mainFont.getIsUnicode())
                                         L.CodePoint = 0x0000;
                                     else
-                                        L.CodePoint = 0x0020;
+                                        L.CodePoint = Unicode.SPACE;
                                     L.notdef = true;
                                 }
                             }
@@ -206,7 +206,7 @@ namespace ibex4.formattingobjects.inline
                 // still take room. Control codes and the ranges below are then forced back to
                 // zero.
                 if (letter_width == 0)
-                    letter_width = L_fnt.getWidthOf(0x0020, 0, FontSize);
+                    letter_width = L_fnt.getWidthOf(Unicode.SPACE, 0, FontSize);
 
                 if (BidiControlCodes.getIsControlCode(L.CodePoint))
                     letter_width = 0;
@@ -256,7 +256,7 @@ namespace ibex4.formattingobjects.inline
                             if (previousOnLine is PCDATA_WordBreakBase)
                             {
                                 //OK, we are after a space.
-                                kern = mainFont.getKerningX(0x0020, L.CodePoint);
+                                kern = mainFont.getKerningX(Unicode.SPACE, L.CodePoint);
                             }
                         }
                     }
@@ -340,7 +340,7 @@ namespace ibex4.formattingobjects.inline
                                     if (mainFont.getIsUnicode())
                                         L.CodePoint = 0x0000;
                                     else
-                                        L.CodePoint = 0x0020;
+                                        L.CodePoint = Unicode.SPACE;
                                     L.notdef = true;
                                 }
                             }
@@ -382,7 +382,7 @@ namespace ibex4.formattingobjects.inline
                     ret.soft++;
                     continue;
                 }
-                if (item.CodePoint == 0x2010)
+                if (item.CodePoint == Unicode.UNICODE_HYPHEN)
                 {
                     ret.unicode++;
                     continue;
@@ -1573,7 +1573,7 @@ namespace ibex4.formattingobjects.inline
                 if (!ExtendedList<FLetter>.empty(mLetters))
                 {
                     FLetter fAlmostLast = mLetters.last();
-                    if (fAlmostLast.CodePoint == 0x00AD)
+                    if (fAlmostLast.CodePoint == Unicode.SOFT_HYPHEN)
                     {
                         fAlmostLast.suppressed = false;
                         fAlmostLast.CodePoint = rc.Settings.PrintedSoftHyphen;
@@ -1611,7 +1611,7 @@ namespace ibex4.formattingobjects.inline
                         break;
                     meaningful_pixels -= width;
                     carry_to_index++;
-                    if ((item.CodePoint == 0x002D) || (item.CodePoint == Unicode.SOFT_HYPHEN))
+                    if ((item.CodePoint == Unicode.ASCII_HYPHEN) || (item.CodePoint == Unicode.SOFT_HYPHEN))
                     {
                         last_recorded_hyphen_position = next_record_hyphen_position;
                     }
