@@ -374,7 +374,7 @@ namespace ibex4.color
 
             // getValue() lower-cases the text, so an upper-case "RGB-ICC(" in the stylesheet still
             // passes the prefix test.
-            String value = (String) color.getValue();
+            String value = color.getValue();
             short modifier = color.getModifier();
             if (!value.StartsWith("rgb-icc(" ))
             {
@@ -513,7 +513,7 @@ namespace ibex4.color
                 return vector;
             }
 
-            String value = (String) color.getValue();
+            String value = color.getValue();
             short modifier = color.getModifier();
             
             if (value == null) {

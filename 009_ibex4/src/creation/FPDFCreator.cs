@@ -928,7 +928,7 @@ internal class FPDFCreator
       return (false, null);
     // The flag is true only when the matched master is a different object from the current one.
     // Reference comparison is used, so an equal but separate instance still counts as a change.
-    return ((object) currentPageSequence.CurrentSimplePageMaster != (object) ffoSimplePageMaster, ffoSimplePageMaster);
+    return (currentPageSequence.CurrentSimplePageMaster != ffoSimplePageMaster, ffoSimplePageMaster);
   }
 
   private void ReformatForChangedPageMaster(

@@ -403,8 +403,8 @@ namespace ibex4.fonts
             FontDatabaseEntry entry = result.entry;
             if (entry.type == ibex4.constants.font_type.builtin)
             {
-                _documentFonts[combined] = (ILogicalFont)entry.logical;
-                font = (ILogicalFont)entry.logical;
+                _documentFonts[combined] = entry.logical;
+                font = entry.logical;
                 return font;
             }
             else if (entry.type == ibex4.constants.font_type.callback_truetype 

@@ -121,7 +121,7 @@ namespace ibex4.formattingobjects
                 BlockLevelNode child;
                 child = m_children.getAt(i);
                 child.calcTraits();
-                BlockLevelNode next_block = (BlockLevelNode)child;
+                BlockLevelNode next_block = child;
                 // Encroachment and indent caches are reset on each pass, because positioning may
                 // run again after a split.
                 next_block.start_encroachment = 0;
@@ -304,7 +304,7 @@ namespace ibex4.formattingobjects
             {
                 return null;
             }
-            return (ObjectWithAttributes)m_children.first();
+            return m_children.first();
         }
 
         public void push_back(BlockLevelNode child)
@@ -351,7 +351,7 @@ namespace ibex4.formattingobjects
             {
                 return null;
             }
-            return (ObjectWithAttributes)(m_children.first());
+            return m_children.first();
         }
 
         public int getCountOfVerticalChildren()
@@ -365,7 +365,7 @@ namespace ibex4.formattingobjects
             {
                 return null;
             }
-            return (ObjectWithAttributes)m_children.last();
+            return m_children.last();
         }
 
         public override bool empty()

@@ -451,7 +451,7 @@ foreach (FInlineLevelNode o in m_children)
             }
             // The reference space is seven ninths of the font's space glyph. Example: a 9000-wide
             // space gives 7000, so a space stretched to 10000 contributes 3000.
-            int width_of_a_space = (int)(((float)font.getWidthOf(32, 0, word.FontSize)) * 7.0f / 9.0f);
+            int width_of_a_space = (int)(font.getWidthOf(32, 0, word.FontSize) * 7.0f / 9.0f);
             foreach (FInlineLevelNode o in m_children)
             {
                 if (o is PCDATA_WordBreak)

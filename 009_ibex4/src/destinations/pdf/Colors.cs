@@ -38,9 +38,9 @@ namespace ibex4.destinations.pdf
                 float blue = 0;
                 try
                 {
-                    red = (float)System.Convert.ToInt32(strValue.Substring(1, 2), 16);
-                    green = (float)System.Convert.ToInt32(strValue.Substring(3, 2), 16);
-                    blue = (float)System.Convert.ToInt32(strValue.Substring(5, 2), 16);
+                    red = System.Convert.ToInt32(strValue.Substring(1, 2), 16);
+                    green = System.Convert.ToInt32(strValue.Substring(3, 2), 16);
+                    blue = System.Convert.ToInt32(strValue.Substring(5, 2), 16);
                 }
                 catch (System.Exception e)
                 {
@@ -123,11 +123,11 @@ namespace ibex4.destinations.pdf
                         {
                             // Values are parsed as integers, so "rgb(50.5,0,0)" fails and falls
                             // back to red.
-                            red = (float)System.Convert.ToInt32(tokenArray[0],
+                            red = System.Convert.ToInt32(tokenArray[0],
                                 ByteHelper.NZFormat);
-                            green = (float)System.Convert.ToInt32(tokenArray[1],
+                            green = System.Convert.ToInt32(tokenArray[1],
                                 ByteHelper.NZFormat);
-                            blue = (float)System.Convert.ToInt32(tokenArray[2],
+                            blue = System.Convert.ToInt32(tokenArray[2],
                                 ByteHelper.NZFormat);
                         }
                         catch (System.Exception)

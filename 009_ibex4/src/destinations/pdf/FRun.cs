@@ -206,7 +206,7 @@ namespace ibex4.destinations.pdf
                     if ((physical_font == null) || (current_font_handle != letter.LetterFontHandle))
                     {
                         ILogicalFont font = rc.getFont(letter.LetterFontHandle);
-                        physical_font = rc.getPhysicalFontFromLogicalFont(rc, (ILogicalFontRO )font);
+                        physical_font = rc.getPhysicalFontFromLogicalFont(rc, font);
                         current_font_handle = letter.LetterFontHandle;
                     }
 
@@ -448,7 +448,7 @@ namespace ibex4.destinations.pdf
 		public bool establishFont(FRenderingContext rc, FTextState pts)
 		{
 			ILogicalFont lf = rc.getFont( this.getFirstFontHandle());
-			IPhysicalFont pf = rc.getPhysicalFontFromLogicalFont(rc, (ILogicalFontRO)lf);
+			IPhysicalFont pf = rc.getPhysicalFontFromLogicalFont(rc, lf);
 
 			// Boldness comes from the logical font being a BoldFontShim, not from the physical
 			// font.
@@ -463,7 +463,7 @@ namespace ibex4.destinations.pdf
 		public bool establishFont(FRenderingContext rc, FTextState pts, int fontHandle)
 		{
 			ILogicalFont lf = rc.getFont(fontHandle);
-			IPhysicalFont pf = rc.getPhysicalFontFromLogicalFont(rc, (ILogicalFontRO)lf);
+			IPhysicalFont pf = rc.getPhysicalFontFromLogicalFont(rc, lf);
 
 			bool is_bold = (lf != null) && (lf is BoldFontShim);
 
@@ -528,7 +528,7 @@ namespace ibex4.destinations.pdf
                 if (is_first)
                 {
                     // OK, just move to the start, and add any start kerning into the x value
-                    pts.textMoveTo(rc, (float) (allocation_offset_start_edge + start_kerning) * 0.001f,
+                    pts.textMoveTo(rc, (allocation_offset_start_edge + start_kerning) * 0.001f,
                         (float) (-ascender * 0.001f), inverted);
                     move_done = true;
                 }
@@ -639,7 +639,7 @@ namespace ibex4.destinations.pdf
                 if (other.color == null)
                     return false;
 
-                if (!this.color.Equals((object)other.color))
+                if (!this.color.Equals(other.color))
                     return false;
             }
 

@@ -324,7 +324,7 @@ internal class FTextState : TextStateBase
         if (_strokingColorStack.size() > 0)
         {
             _current_stroking_color = (FOColour)_strokingColorStack.last();
-            if ((object?)_current_stroking_color == NULL_COLOR)
+            if (_current_stroking_color == NULL_COLOR)
                 _current_stroking_color = null;
             _strokingColorStack.remove_last();
         }
@@ -334,7 +334,7 @@ internal class FTextState : TextStateBase
         if (_nonStrokingColorStack.size() > 0)
         {
             _current_non_stroking_color = (FOColour)_nonStrokingColorStack.last()!;
-            if ((object?)_current_non_stroking_color == NULL_COLOR)
+            if (_current_non_stroking_color == NULL_COLOR)
                 _current_non_stroking_color = null;
             _nonStrokingColorStack.remove_last();
         }
@@ -384,7 +384,7 @@ internal class FTextState : TextStateBase
         FTransform imageSpace = new FTransform(image_width_mps / 1000.0f, 0, 0, image_height_mps / 1000.0f, 0, 0);
         composed.MultiplyInPlace(imageSpace.m11, imageSpace.m12, imageSpace.m21, imageSpace.m22, imageSpace.dx, imageSpace.dy);
 
-        new FTransform(composed.m11, composed.m12, composed.m21, composed.m22, composed.dx, composed.dy, (ObjectWithAttributes?)null);
+        new FTransform(composed.m11, composed.m12, composed.m21, composed.m22, composed.dx, composed.dy, null);
 
         bool didPushState = pushGraphicsState(rc);
         Validate(typeof(FOp_Translate));

@@ -72,8 +72,8 @@ class FTransform
         m12 = _sin;
         m21 = -_sin;
         m22 = _cos;
-        dx = (float)x;
-        dy = (float)y;
+        dx = x;
+        dy = y;
     }
 
     static public double degreeToRadian(double degree)
@@ -149,8 +149,8 @@ class FTransform
           , _sin
           , -_sin
           , _cos
-        , (float)x
-        , (float)y
+        , x
+        , y
     );
 
         this.MultiplyInPlace(matrix_for_rotation);

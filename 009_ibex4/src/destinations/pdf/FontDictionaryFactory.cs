@@ -21,7 +21,7 @@ internal class FontDictionaryFactory
 
         foreach (ILogicalFont lf in usedFonts)
         {
-            IPhysicalFont pf = rc.getPhysicalFontFromLogicalFont(rc, (ILogicalFontRO)lf);
+            IPhysicalFont pf = rc.getPhysicalFontFromLogicalFont(rc, lf);
             // A font with number 0 has not been numbered yet, so it gets the next number before it
             // is referenced.
             if (pf.getNumber() == 0)

@@ -128,7 +128,7 @@ namespace ibex4.destinations.pdf
 
       sequenceThatRepresentsTheIndex.add(Names.INDEXED);
       sequenceThatRepresentsTheIndex.add(Names.DEVICERGB);
-      sequenceThatRepresentsTheIndex.add(new PrimitiveInteger((int)map_size_one_minus));
+      sequenceThatRepresentsTheIndex.add(new PrimitiveInteger(map_size_one_minus));
       sequenceThatRepresentsTheIndex.add(new IndirectReference(imageColorSpace));
       // Without palette data the colour-space stream is left empty.
       if(image.paletteColorData != null)
@@ -216,8 +216,8 @@ namespace ibex4.destinations.pdf
       addColorMask(xo, image, image.bits);
       addAlphaMask(xo, image, image.bits);
 
-      xo.addEntry(Names.NAME_WIDTH, new PrimitiveInteger((int)image.width));
-      xo.addEntry(Names.NAME_HEIGHT, new PrimitiveInteger((int)image.height));
+      xo.addEntry(Names.NAME_WIDTH, new PrimitiveInteger(image.width));
+      xo.addEntry(Names.NAME_HEIGHT, new PrimitiveInteger(image.height));
 
       // The enum's integer value is written as the bit count, so its values must equal real bit
       // depths.

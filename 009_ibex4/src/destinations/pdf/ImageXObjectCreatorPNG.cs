@@ -22,7 +22,7 @@ namespace ibex4.destinations.pdf
       FPrimitiveDictionary decodeParms = new FPrimitiveDictionary();
       // Predictor 15 tells the reader that each row carries its own PNG filter byte.
       decodeParms.addEntry(Names.PREDICTOR, new PrimitiveInteger(15));
-      decodeParms.addEntry(Names.COLUMNS, new PrimitiveInteger((int)logicalImage.width));
+      decodeParms.addEntry(Names.COLUMNS, new PrimitiveInteger(logicalImage.width));
       decodeParms.addEntry(Names.NAME_BITSPERCOMPONENT, new PrimitiveInteger((int)logicalImage.bits));
       int img_colors;
       // Colors is always 3, so the decode parameters assume three-channel rows.

@@ -191,12 +191,12 @@ namespace ibex4.destinations.pdf
 
             // Create a "MediaBox" entry for Page (http://partners.adobe.com/public/developer/en/pdf/PDFReference16.pdf, Table 3.27)
             float[] box_dimension = new float[4];
-            box_dimension[0] = (float)0;
-            box_dimension[1] = (float)0;
+            box_dimension[0] = 0;
+            box_dimension[1] = 0;
             // Layout units are thousandths of a point. For example, a width of 595000 becomes 595
             // in the MediaBox.
-            box_dimension[2] = (float)(page.nonrotateablearea.width / 1000f);
-            box_dimension[3] = (float)(page.nonrotateablearea.height / 1000f);
+            box_dimension[2] = page.nonrotateablearea.width / 1000f;
+            box_dimension[3] = page.nonrotateablearea.height / 1000f;
             this.addEntry(Names.MEDIABOX, new PrimitiveArrayOfFloats(box_dimension));
 
             // These branches are exclusive. A PDF/UA page gets no bleed or trim box, and no
@@ -464,7 +464,7 @@ namespace ibex4.destinations.pdf
                     annotation.setNumberIfZero(rc);
                     // Only queued on the catalog here; the annotation itself is written later.
                     rc.Catalog.addAnnotationForWritingAfterDeferredLines(annotation);
-                    anList.add(new IndirectReference((IHasReference)annotation));
+                    anList.add(new IndirectReference(annotation));
                 }
             }
 

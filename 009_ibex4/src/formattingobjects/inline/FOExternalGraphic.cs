@@ -245,9 +245,9 @@ namespace ibex4.formattingobjects.inline
                 {
                     return;
                 }
-                image_height.optimum = (int)((float)image_width.optimum / (float)aspect_ratio);
-                image_height.min = (int)((float)image_width.min / (float)aspect_ratio);
-                image_height.max = (int)((float)image_width.max / (float)aspect_ratio);
+                image_height.optimum = (int)(image_width.optimum / (float)aspect_ratio);
+                image_height.min = (int)(image_width.min / (float)aspect_ratio);
+                image_height.max = (int)(image_width.max / (float)aspect_ratio);
             }
         }
 
@@ -265,9 +265,9 @@ namespace ibex4.formattingobjects.inline
                 {
                     return;
                 }
-                image_width.optimum = (int)((float)image_height.optimum * (float)aspect_ratio);
-                image_width.min = (int)((float)image_height.min * (float)aspect_ratio);
-                image_width.max = (int)((float)image_height.max * (float)aspect_ratio);
+                image_width.optimum = (int)(image_height.optimum * (float)aspect_ratio);
+                image_width.min = (int)(image_height.min * (float)aspect_ratio);
+                image_width.max = (int)(image_height.max * (float)aspect_ratio);
             }
         }
 
@@ -343,9 +343,9 @@ namespace ibex4.formattingobjects.inline
             {
                 return;
             }
-            image_width.optimum = (int)((float)image_height.optimum * aspect_ratio);
-            image_width.min = (int)((float)image_height.min * aspect_ratio);
-            image_width.max = (int)((float)image_height.max * aspect_ratio);
+            image_width.optimum = (int)(image_height.optimum * aspect_ratio);
+            image_width.min = (int)(image_height.min * aspect_ratio);
+            image_width.max = (int)(image_height.max * aspect_ratio);
         }
 
         private void scaleImageHeightFromWidth(SizingMPS image_width, SizingMPS_Height image_height)
@@ -355,9 +355,9 @@ namespace ibex4.formattingobjects.inline
             {
                 return;
             }
-            image_height.optimum = (int)((float)image_width.optimum / (float)aspect_ratio);
-            image_height.min = (int)((float)image_width.min / (float)aspect_ratio);
-            image_height.max = (int)((float)image_width.max / (float)aspect_ratio);
+            image_height.optimum = (int)(image_width.optimum / (float)aspect_ratio);
+            image_height.min = (int)(image_width.min / (float)aspect_ratio);
+            image_height.max = (int)(image_width.max / (float)aspect_ratio);
         }
 
         /// <summary>
@@ -560,15 +560,15 @@ namespace ibex4.formattingobjects.inline
                     }
                 }
 
-                _image_height_scaled = (int)image_height.optimum;
-                _image_width_scaled = (int)image_width.optimum;
+                _image_height_scaled = image_height.optimum;
+                _image_width_scaled = image_width.optimum;
 
-                _image_height_unscaled = (int)image_height.raw_value;
-                _image_width_unscaled = (int)image_width.raw_value;
+                _image_height_unscaled = image_height.raw_value;
+                _image_width_unscaled = image_width.raw_value;
 
                 // Allocation = content plus borders and padding on each axis.
-                content_block_progression_dimension = (int)viewport_height.optimum;
-                content_ipd = (int)viewport_width.optimum;
+                content_block_progression_dimension = viewport_height.optimum;
+                content_ipd = viewport_width.optimum;
                 allocation_ipd = content_ipd + getBorderAndPaddingInline();
                 allocation_block_progression_dimension = content_block_progression_dimension + getBorderAndPaddingBlock();
             }
@@ -733,7 +733,7 @@ namespace ibex4.formattingobjects.inline
 
             if (image_aspect_ratio != 0)
             {
-                _image_height_scaled = (int)((double)_image_width_scaled / image_aspect_ratio);
+                _image_height_scaled = (int)(_image_width_scaled / image_aspect_ratio);
             }
         }
 

@@ -82,7 +82,7 @@ namespace ibex4.formattingobjects.inline
                 AbstractInlinePlacer.AssignFontHandles(rc, this);
 
             ILogicalFont mainFont = rc.getFont(Fonts.MainFontHandle);
-            Property propLetterSpacing = get((int)Ids.LETTER_SPACING);
+            Property propLetterSpacing = get(Ids.LETTER_SPACING);
             bool bHasApplicableLetterSpacing = false;
             int ApplicableLetterSpacing = 0;
             if (!propLetterSpacing.getIsNormal())
@@ -94,7 +94,7 @@ namespace ibex4.formattingobjects.inline
                     bHasApplicableLetterSpacing = true;
             }
 
-            Property propFontStretch = get((int)Ids.FONT_STRETCH);
+            Property propFontStretch = get(Ids.FONT_STRETCH);
             bool FontStretchApplies = false;
             float FontStretchValue = 1f;
             // Only "semi-condensed" maps to a factor (0.85); every other stretch keyword leaves
@@ -446,7 +446,7 @@ namespace ibex4.formattingobjects.inline
 
         public void appendCharacter(char ch, EBidiType bt)
         {
-            FLetter L = new FLetter((int)ch, bt);
+            FLetter L = new FLetter(ch, bt);
             
             if (mLetters != null)
                 mLetters.push_back(L);
@@ -1054,7 +1054,7 @@ namespace ibex4.formattingobjects.inline
         {
             if (_whiteSpaceCollapse == EWhitespaceCollapse.unknown)
             {
-                if (get((int)Ids.HYPHENATE).getSpecifiedEquals("true"))
+                if (get(Ids.HYPHENATE).getSpecifiedEquals("true"))
                     _whiteSpaceCollapse = EWhitespaceCollapse.collapse;
                 else
                     _whiteSpaceCollapse = EWhitespaceCollapse.preserve;
@@ -1236,7 +1236,7 @@ namespace ibex4.formattingobjects.inline
             // A word with no font size set falls back to the font-size property, so that the width
             // is not zero.
             if (FontSize == 0)
-                FontSize = get((int)Ids.FONT_SIZE).getPts(this);
+                FontSize = get(Ids.FONT_SIZE).getPts(this);
 
             float mps = 0f;
 
@@ -1340,7 +1340,7 @@ namespace ibex4.formattingobjects.inline
 
         public void applyTextTransform()
         {
-            var Transform = get((int)Ids.TEXT_TRANSFORM);
+            var Transform = get(Ids.TEXT_TRANSFORM);
             string strTransform = Transform.getString(this);
             if ("none".Equals(strTransform))
             {
@@ -1371,7 +1371,7 @@ namespace ibex4.formattingobjects.inline
             if (mLetters.empty())
                 return;
 
-            float TempFontSize = FontSize > 0 ? FontSize : this.get((int)Ids.FONT_SIZE).getPts(this);
+            float TempFontSize = FontSize > 0 ? FontSize : this.get(Ids.FONT_SIZE).getPts(this);
 
             for (int i = 0; i < mLetters.size(); i++)
             {
@@ -1393,8 +1393,8 @@ namespace ibex4.formattingobjects.inline
                                 {
                                     // Anchor values are scaled from a 2048-unit em to mps. For
                                     // example, 1024 at 12pt gives 1024/2048*12*1000 = 6000.
-                                    nMarkLevel = (int)((float)nMarkLevel / 2048f * (float)TempFontSize * 1000f);
-                                    nBaseLevel = (int)((float)nBaseLevel / 2048f * (float)TempFontSize * 1000f);
+                                    nMarkLevel = (int)(nMarkLevel / 2048f * (float)TempFontSize * 1000f);
+                                    nBaseLevel = (int)(nBaseLevel / 2048f * (float)TempFontSize * 1000f);
                                     // The mark is moved by the gap between its anchor and the
                                     // anchor of the base glyph that follows it: up when the base
                                     // anchor is higher, down otherwise.

@@ -37,7 +37,7 @@ namespace ibex4.formattingobjects.inline
 		public override void calculateWidth(FRenderingContext rc, FInlineLevelNode previousOnLine) {
 			this.allocation_ipd = this.padding_right;
 			if (_retain_end_border) {
-				this.allocation_ipd = (int) (this.allocation_ipd + (int) this.getBorderWidthEnd()) ;
+				this.allocation_ipd = this.allocation_ipd + this.getBorderWidthEnd() ;
 			}
 			this.content_ipd = this.allocation_ipd;
 		}

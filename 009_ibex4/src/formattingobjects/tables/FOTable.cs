@@ -181,7 +181,7 @@ namespace ibex4.formattingobjects.tables
                 int the_column_number_one_indexed = next_column_number_one_indexed;
                 if (col.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER))
                 {
-                    the_column_number_one_indexed = (int)col.get(Ids.COLUMN_NUMBER).getInteger(col);
+                    the_column_number_one_indexed = col.get(Ids.COLUMN_NUMBER).getInteger(col);
                     if (the_column_number_one_indexed < 1)
                     {
                         StringBuilder builder = new StringBuilder();
@@ -233,7 +233,7 @@ namespace ibex4.formattingobjects.tables
 
                     if (col.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER))
                     {
-                        col_num_one_indexed = (int)col.get(Ids.COLUMN_NUMBER).getInteger(col);
+                        col_num_one_indexed = col.get(Ids.COLUMN_NUMBER).getInteger(col);
                     }
 
                     _highest_column_number_discovered = Math.Max(_highest_column_number_discovered, col_num_one_indexed);

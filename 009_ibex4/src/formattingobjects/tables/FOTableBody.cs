@@ -1217,7 +1217,7 @@ internal class FOTableBody : BlockLevelNode, IAnObjectWithBorders, ICloneable, S
         int countdown = m_rows.size();
         foreach (FOTableRow row in this)
         {
-            foreach (FOTableCell cell in (FOTableRow)row)
+            foreach (FOTableCell cell in row)
             {
                 if (cell.getRowspan() > countdown)
                 {
@@ -1428,7 +1428,7 @@ internal class FOTableBody : BlockLevelNode, IAnObjectWithBorders, ICloneable, S
         int number_of_rows_left = this.getRowCollection().size();
         foreach (FOTableRow row in this)
         {
-            foreach (FOTableCell cell in (FOTableRow)row)
+            foreach (FOTableCell cell in row)
             {
                 int rowspan = cell.getRowspan();
 
@@ -1466,7 +1466,7 @@ internal class FOTableBody : BlockLevelNode, IAnObjectWithBorders, ICloneable, S
         int current = 0;
         foreach (FOTableRow row in this)
         {
-            foreach (FOTableCell cell in (FOTableRow)row)
+            foreach (FOTableCell cell in row)
             {
                 if (cell.getOriginalRowspan() >= 2)
                 {
@@ -1509,7 +1509,7 @@ internal class FOTableBody : BlockLevelNode, IAnObjectWithBorders, ICloneable, S
         int current = 0;
         foreach (FOTableRow row in this)
         {
-            foreach (FOTableCell cell in (FOTableRow)row)
+            foreach (FOTableCell cell in row)
             {
                 bool add = false;
                 if (current == last)

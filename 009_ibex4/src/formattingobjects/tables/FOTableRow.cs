@@ -1097,7 +1097,7 @@ namespace ibex4.formattingobjects.tables
             AutoData out_data_single = new AutoData();
             // The row's auto data is the sum of the per-column maxima.
             foreach (KeyValuePair<int, AutoData> a in dataForColumns) {
-                AutoData ad = (AutoData)a.Value;
+                AutoData ad = a.Value;
 
                 // Modify the out data with the things from this column.
                 out_data_single.all_words_mps += ad.all_words_mps;

@@ -138,7 +138,7 @@ abstract class FOTableWithFixedHeaders : FOTable
 
 		spacing.absorbSpaceAfterFromLastChild (
 			rc, child_spacing,
-			(BlockLevelNode) body);
+			body);
 
 		// Advances the offset so the next body, or the footer, starts below this one.
 		cumulative_block_progression_dimension +=

@@ -224,7 +224,7 @@ abstract class FOTableWithVariableHeaders : FOTable
 
 			spacing.absorbSpaceAfterFromLastChild (
 				rc, child_spacing,
-				(BlockLevelNode) body);
+				body);
 
 			// The offset grows by each body's allocated height, so the footer lands below the last
 			// body.

@@ -151,13 +151,13 @@ internal class CIDFontType2 : TrueTypeFont, IWriteableAsPDF
             int numGlyphsRemaining = ( numGlyphs - numRemainder ) / 8;
             for ( int i = 0 ; i < numGlyphsRemaining ; i++ )
             {
-                cidSetBin[ i ] = ( byte ) ( 0xff );
+                cidSetBin[ i ] = 0xff;
             }
 
             int pos = numGlyphsRemaining;
             if ( pos < cidSetBin.Length )
             {
-                cidSetBin[ pos ] = ( byte ) ( 0x00 );
+                cidSetBin[ pos ] = 0x00;
                 for ( int i = 0 ; i < numRemainder ; i++ )
                 {
                     byte mask = ( byte ) ( 0x80 >> i );

@@ -43,12 +43,12 @@ namespace ibex4.destinations.pdf.fonts
 				entry.setLength( sourceEntry.getLength() );
 				dest_.appendFrom(source_, sourceEntry.getOffsetOfTable(), entry.getLength() );
 				// Force IndexToLocFormat to 1, so the loca table uses 32 bit offsets.
-				dest_.putByte( entry.getOffsetOfTable() + 50, (byte) 0 );
-				dest_.putByte( entry.getOffsetOfTable() + 51, (byte) 1);
+				dest_.putByte( entry.getOffsetOfTable() + 50, 0 );
+				dest_.putByte( entry.getOffsetOfTable() + 51, 1);
 				// The copied checkSumAdjustment is cleared, as the checksums below require.
 				dest_.putULong( offsetOfChecksumAdjustment_, 0 );
 			}
-			entry.setLength( dest_.getOffset() - (int) entry.getOffsetOfTable() );
+			entry.setLength( dest_.getOffset() - entry.getOffsetOfTable() );
 		}
 
 		protected void putHorizontalHeaderTable(TableDirectoryEntry entry)
@@ -76,7 +76,7 @@ namespace ibex4.destinations.pdf.fonts
 				entry.setLength( sourceEntry.getLength() );
 				dest_.appendFrom(source_, sourceEntry.getOffsetOfTable(), entry.getLength() );
 				// update numGlyphs - the number of glyphs in the new font
-				dest_.putUShort( (int) entry.getOffsetOfTable() + 4, mappings_.size() );
+				dest_.putUShort( entry.getOffsetOfTable() + 4, mappings_.size() );
 			}
 			entry.setLength( dest_.getOffset() - entry.getOffsetOfTable() );
 		}
@@ -169,7 +169,7 @@ namespace ibex4.destinations.pdf.fonts
 					{
 						glyphLength = 0;
 					}
-					locations_[destLocaIndex] = dest_.getOffset() - (int) entry.getOffsetOfTable();
+					locations_[destLocaIndex] = dest_.getOffset() - entry.getOffsetOfTable();
 
 					if ((destLocaIndex + 1) == nGlyphs) 
 					{

@@ -99,7 +99,7 @@ internal abstract class LeaderFactory
             // A near-zero spacing is treated as unset and dots are packed edge to edge. A spacing
             // of 1.5 with a dot width of 4000 advances 6000 per step.
             if (System.Math.Abs (spacing) < 0.001) {
-                drawing_position += (int)dot_width;
+                drawing_position += dot_width;
             } else {
                 // The cast truncates. A negative spacing, or a product below 1, moves the position
                 // backwards or not at all, and the loop then never reaches the break.

@@ -46,7 +46,7 @@ internal class RuleFactory
 
     private static int getThickness (FOLeader word)
     {
-        float thickness = word.@get (Ids.RULE_THICKNESS).getMps ((ObjectWithAttributes)word);
+        float thickness = word.@get (Ids.RULE_THICKNESS).getMps (word);
         return (int)thickness;
     }
 
@@ -60,7 +60,7 @@ internal class RuleFactory
         int thickness = getThickness (word);
         // Half the thickness, negated, shifts the line start so the stroke is centred on the
         // original y.
-        int deccalageY = (int)-thickness / 2;
+        int deccalageY = -thickness / 2;
         start.ay = start.ay + deccalageY;
     }
 

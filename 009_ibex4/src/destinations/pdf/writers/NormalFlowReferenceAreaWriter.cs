@@ -84,11 +84,11 @@ internal class NormalFlowReferenceAreaWriter : IDCollector, IPDFWriter {
 		bool add_objects) {
 		
 		// A zero width means no bar is drawn.
-		int barBarWidth = bar.get(ChangeBarWidthProperty).getMps((ObjectWithAttributes)bar);
+		int barBarWidth = bar.get(ChangeBarWidthProperty).getMps(bar);
 		if (barBarWidth == 0) { return; }
 		string barColorString = bar.get(ChangeBarColorProperty).getSpecifiedWithUnits();
 		bar.background_color = ColorFactory.make(barColorString);
-		int barOffset = bar.get(ChangeBarOffsetProperty).getMps((ObjectWithAttributes)bar);
+		int barOffset = bar.get(ChangeBarOffsetProperty).getMps(bar);
 		bar.allocation_ipd = bar.content_ipd = barBarWidth;
 		string barPlacementString = bar.get(ChangeBarPlacementProperty).getSpecifiedWithUnits();
 		string barPlacement = "left";

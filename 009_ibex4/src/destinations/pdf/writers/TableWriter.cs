@@ -319,7 +319,7 @@ internal class TableWriter : IDCollector, IPDFWriter
                     if (spansColumns.ContainsKey(fo_cell_1))
                     {
                         ExtendedList<int> spanCols = spansColumns.get(fo_cell_1);
-                        if (spanCols.contains((int)col_ix))
+                        if (spanCols.contains(col_ix))
                         {
                             spansAlreadyKnown = true;
                         }
@@ -565,7 +565,7 @@ internal class TableWriter : IDCollector, IPDFWriter
                     if (spansColumns.ContainsKey(fo_cell_1))
                     {
                         ExtendedList<int> spanCols = spansColumns.get(fo_cell_1);
-                        if (spanCols.contains((int)col_ix))
+                        if (spanCols.contains(col_ix))
                         {
                             spansAlreadyKnown = true;
                         }

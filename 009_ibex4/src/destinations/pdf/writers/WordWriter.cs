@@ -476,7 +476,7 @@ namespace ibex4.destinations.pdf.writers
 
             if (word is FPCDATA fpcdata)
             {
-                ((FPCDATA)fpcdata).AnnotationsCreatedFromThisWord.Add(cross_reference_or_external_hyperlink);
+                fpcdata.AnnotationsCreatedFromThisWord.Add(cross_reference_or_external_hyperlink);
             }
             if (word is WordBase wordBase)
             {

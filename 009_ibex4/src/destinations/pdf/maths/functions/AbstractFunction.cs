@@ -143,7 +143,7 @@ internal class StitchingFunction : EncodingFunction
             PrimitiveArrayExpandable pobjs = new PrimitiveArrayExpandable ();
             foreach (object o in _functions) {
                 PDFObject pobj = (PDFObject)o;
-                pobjs.add (new IndirectReference ((IHasReference)pobj));
+                pobjs.add (new IndirectReference (pobj));
             }
             this.addEntry (Names.FUNCTIONS, pobjs);
         }

@@ -305,7 +305,7 @@ internal abstract class AbstractShadingPattern : MathObject
     protected void appendFunction ()
     {
         if (_function != null) {
-            this.addEntry (Names.FUNCTION, new IndirectReference ((IHasReference)_function));
+            this.addEntry (Names.FUNCTION, new IndirectReference (_function));
         }
     }
 
