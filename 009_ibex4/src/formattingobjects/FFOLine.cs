@@ -586,9 +586,9 @@ foreach (FInlineLevelNode o in m_children)
             // trailing edges 3 gives left edge 107 and next offset 150.
             word.allocation_offset_left_edge = cumulative_inline_dimension + word.space_before + sumOfLeadingEdges;      //left bound
             cumulative_inline_dimension += word.space_before + word.allocation_ipd + word.space_after + sumOfLeadingEdges + sumOfTrailingEdges;        //for the next iteration
-            // A height source of zero makes the word take the full line height, so words without
+            // A FontSize height source makes the word take the full line height, so words without
             // their own height fill the line box.
-            if ((int)word.getHeightSource() == 0)
+            if (word.getHeightSource() == HeightSource.FontSize)
             {
                 word.allocation_block_progression_dimension = word.content_block_progression_dimension = this.allocation_block_progression_dimension;
             }
