@@ -1052,7 +1052,7 @@ internal class FPDFCreator
       ExtendedList<object> pendingBlocks = rc.getPendingBlocks(flowRouting);
       if (!ExtendedList<object>.empty(pendingBlocks))
       {
-        bool flag = false;
+        bool regionInPageMaster = false;
         ExtendedList<object> regionNames = flowRouting.getRegionNames();
         if (simplePageMaster != null && !ExtendedList<object>.empty(regionNames))
         {
@@ -1060,7 +1060,7 @@ internal class FPDFCreator
           {
             if (simplePageMaster.getContainsRegion(regionName))
             {
-              flag = true;
+              regionInPageMaster = true;
               break;
             }
           }
