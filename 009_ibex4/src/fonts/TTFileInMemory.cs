@@ -780,20 +780,20 @@ namespace ibex4.fonts
 		public long calculateChecksum(int start, int len)
 		{
 			
-			long num = 0L;
+			long checksum = 0L;
 			for (int i = 0; i < len && start + i + 3 < _data.Length; i += 4)
 			{
-				long num2 = (long)_data[start + i] << 24;
-				num2 += _data[start + i + 1] << 16;
-				num2 += _data[start + i + 2] << 8;
-				num2 += _data[start + i + 3];
-				num += num2;
-				if (num > 4294967295L)
+				long word = (long)_data[start + i] << 24;
+				word += _data[start + i + 1] << 16;
+				word += _data[start + i + 2] << 8;
+				word += _data[start + i + 3];
+				checksum += word;
+				if (checksum > 4294967295L)
 				{
-					num -= 4294967296L;
+					checksum -= 4294967296L;
 				}
 			}
-			return num;
+			return checksum;
 		}
 
 		public void writeHeaders()

@@ -1074,10 +1074,10 @@ namespace ibex4.destinations.pdf
         return;
       }
 
-      int num;
-      while ((num = st.Read(buffer, 0, buffer.Length)) > 0)
+      int bytesRead;
+      while ((bytesRead = st.Read(buffer, 0, buffer.Length)) > 0)
       {
-        arr.Write(buffer, 0, num);
+        arr.Write(buffer, 0, bytesRead);
       }
 
       st.Close();
