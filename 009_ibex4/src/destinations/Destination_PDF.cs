@@ -610,7 +610,7 @@ namespace ibex4.destinations
                 {
                     if (rc.CountStructureElementStack() > 0)
                     {
-                        IStructureStackable qq = rc.PeekStructureElementStack();
+                        IStructureStackable topElement = rc.PeekStructureElementStack();
                         rc.PopStructureElementStack();
                     }
                 }
