@@ -96,8 +96,7 @@ public class PostcardUtil
 
     public static Postcard<T> RehydrateEventPostcardGeneric<T>(EventRecord record) where T : IEvent
     {
-        var body = record.ToPostcard<T>();
-        return body;
+        return record.ToPostcard<T>();
     }
 
     public static IPostcard RehydrateEventPostcard(EventRecord record)
@@ -142,7 +141,6 @@ public class PostcardUtil
 
     public static Postcard<T> RehydratePostcardGeneric<T>(string json) where T : IMessage
     {
-        var body = JsonSerializer.Deserialize<Postcard<T>>(json, options);
-        return body;
+        return JsonSerializer.Deserialize<Postcard<T>>(json, options);
     }
 }

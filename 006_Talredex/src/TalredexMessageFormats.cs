@@ -22,9 +22,7 @@ public class TalredexProtobufSerializer
     public string SerializeToString<T>(T item)
     {
         var buffer = Serialize(item);
-        var b64 = Convert.ToBase64String(buffer);
-
-        return b64;
+        return Convert.ToBase64String(buffer);
     }
 
     public byte[] Serialize<T>(T item)

@@ -318,8 +318,7 @@ public class ClientAppStartup
         // org and location.
         var all = new ClientAppLocalSettings(device.DeviceId, device.DeviceName, device.Username, orgCode, locationName);
 
-        var wsr = await store.WriteAsync(all);
-        return wsr;
+        return await store.WriteAsync(all);
     }
 
 

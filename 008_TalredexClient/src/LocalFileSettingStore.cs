@@ -29,8 +29,7 @@ public class LocalFileSettingStore : ILocalSettingStore, ILocalTokenStore
             return Result.Fail("no settings found");
         }
         var s = new SettingTool(all);
-        var vr = ClientAppLocalSettings.Validate(s);
-        return vr;
+        return ClientAppLocalSettings.Validate(s);
     }
 
     public Result<DeviceCoreInfo> GetDeviceInfo()

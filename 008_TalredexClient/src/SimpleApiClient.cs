@@ -132,8 +132,6 @@ public class SimpleApiClient
         if (token == null)
             return Result.Fail<WappUser>("token is null");
 
-        var result = await GetResultAsync<WappUser>("user", token);
-
-        return result;
+        return await GetResultAsync<WappUser>("user", token);
     }
 }

@@ -254,7 +254,7 @@ public class SalesReporter
 
     private static List<object> getSaleItemsLineHeader()
     {
-        var dic = new List<object>()
+        return new List<object>()
         {
             "Sale Id",
             "Date",
@@ -269,8 +269,6 @@ public class SalesReporter
             "Tray price",
             "Line total"
         };
-
-        return dic;
     }
 
     /// <summary>

@@ -43,8 +43,7 @@ namespace Yummy.Client.DataStore
             {
                 using (var db = new ClientDataStoreContext(fullPath))
                 {
-                    var things = await db.PickTray.AsNoTracking().ToListAsync();
-                    return things;
+                    return await db.PickTray.AsNoTracking().ToListAsync();
                 }
             }
         }
@@ -368,11 +367,10 @@ namespace Yummy.Client.DataStore
                         traySQL += "\n AND EmployeeId = {2}";
                     }
 
-                    var result = await db.PickTray
+                    return await db.PickTray
                         .FromSqlRaw(traySQL, bindings.ToArray())
                         .AsNoTracking()
                         .ToArrayAsync();
-                    return result;
                 }
             }
         }
@@ -400,11 +398,10 @@ namespace Yummy.Client.DataStore
                         traySQL += "\n AND EmployeeId = {1}";
                     }
 
-                    var result = await db.PickTray
+                    return await db.PickTray
                         .FromSqlRaw(traySQL, bindings.ToArray())
                         .AsNoTracking()
                         .ToArrayAsync();
-                    return result;
                 }
             }
 

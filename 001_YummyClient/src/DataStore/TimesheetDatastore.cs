@@ -407,8 +407,7 @@ public class TimesheetDatastore : ISeriousDatastore<RawTimesheetRecord>, IMergea
         using (await mutex.LockAsync())
         using (ClientDataStoreContext db = new ClientDataStoreContext(fullPath))
         {
-            var res = await DbSyncHelper.ClearSyncInfo(db, syncEntryName);
-            return res;
+            return await DbSyncHelper.ClearSyncInfo(db, syncEntryName);
         }
     }
 

@@ -261,8 +261,7 @@ namespace Yummy.Client.DataStore
             using (await mutex.LockAsync())
             using (ClientDataStoreContext db = new ClientDataStoreContext(fullPath))
             {
-                var res = await DbSyncHelper.ClearSyncInfo(db, syncEntryName);
-                return res;
+                return await DbSyncHelper.ClearSyncInfo(db, syncEntryName);
             }
         }
     }

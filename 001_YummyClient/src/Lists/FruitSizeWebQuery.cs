@@ -18,8 +18,7 @@ public class FruitSizeWebQuery(YummyWebApiClient api) : IFruitSizeQuery, Yummy.S
 
     public async Task<IEnumerable<FruitSize>> GetAllAsync()
     {
-        var result = await webapi.GetAsync<IEnumerable<FruitSize>>($"{path}/");
-        return result;
+        return await webapi.GetAsync<IEnumerable<FruitSize>>($"{path}/");
     }
 
     public async Task<FruitSize> GetAsync(string key)

@@ -19,14 +19,12 @@ public class LocationWebQuery(YummyWebApiClient api) : ILocationQuery, Yummy.Syn
     public async Task<IEnumerable<int>> GetActiveAsync(DateTime startDate, DateTime endDate)
     {
         // Dates go into the route as yyyy-MM-dd, so any time of day on either bound is dropped.
-        var result = await webapi.GetAsync<IEnumerable<int>>($"{path}/active/{startDate:yyyy-MM-dd}/{endDate:yyyy-MM-dd}");
-        return result;
+        return await webapi.GetAsync<IEnumerable<int>>($"{path}/active/{startDate:yyyy-MM-dd}/{endDate:yyyy-MM-dd}");
     }
 
     public async Task<IEnumerable<Location>> GetAllAsync()
     {
-        var result = await webapi.GetAsync<IEnumerable<Location>>($"{path}/");
-        return result;
+        return await webapi.GetAsync<IEnumerable<Location>>($"{path}/");
     }
 
     /// <summary>

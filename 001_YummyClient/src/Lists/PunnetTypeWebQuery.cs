@@ -19,8 +19,7 @@ public class PunnetTypeWebQuery(YummyWebApiClient api) : Yummy.Sync.IBasicSyncQu
 
     public async Task<IEnumerable<Yummy.List.PunnetType>> GetAllAsync()
     {
-        var result = await webapi.GetAsync<IEnumerable<Yummy.List.PunnetType>>($"{path}/");
-        return result;
+        return await webapi.GetAsync<IEnumerable<Yummy.List.PunnetType>>($"{path}/");
     }
 
     public async Task<Yummy.List.PunnetType> GetAsync(int key)

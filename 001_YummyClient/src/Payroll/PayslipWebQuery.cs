@@ -40,8 +40,7 @@ namespace Yummy.Client.Payroll
         {
             // Year-to-date records arrive in their final type, so the server's result message is
             // returned unchanged.
-            ResultMessage<PayslipYtd> ResultMessage = await webApi.GetExpectResultMessageAsync<PayslipYtd>($"{path}/payslipytdv2byid/{payslipId}", SerializationMethod.MetroJSON);
-            return ResultMessage;
+            return await webApi.GetExpectResultMessageAsync<PayslipYtd>($"{path}/payslipytdv2byid/{payslipId}", SerializationMethod.MetroJSON);
         }
 
         public async Task<ResultMessage<List<Payslip>>> GetPayslips(DateTime periodStart, DateTime periodEnd)
@@ -82,35 +81,30 @@ namespace Yummy.Client.Payroll
             // The format specifier writes only the date, so the time part is left out as in the
             // payslip routes. The extra argument 300 is passed by the date, employee and
             // contractor year-to-date queries but not by the recruiter one.
-            ResultMessage<List<PayslipYtd>> ResultMessage = await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2bydate/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON, 300);
-            return ResultMessage;
+            return await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2bydate/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON, 300);
         }
 
         public async Task<ResultMessage<List<PayslipYtd>>> GetPayslipYtds(DateTime periodStart, DateTime periodEnd, int employeeId)
         {
-            ResultMessage<List<PayslipYtd>> ResultMessage = await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2byemployee/{employeeId}/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON, 300);
-            return ResultMessage;
+            return await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2byemployee/{employeeId}/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON, 300);
         }
 
         public async Task<ResultMessage<List<PayslipYtd>>> GetPayslipYtdsForContractor(DateTime periodStart, DateTime periodEnd, int contractorId)
         {
-            ResultMessage<List<PayslipYtd>> ResultMessage = await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2bycontractor/{contractorId}/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON, 300);
-            return ResultMessage;
+            return await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2bycontractor/{contractorId}/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON, 300);
         }
 
         public async Task<ResultMessage<List<PayslipYtd>>> GetPayslipYtdsForRecruiter(DateTime periodStart, DateTime periodEnd, int recruiterId)
         {
             // Passes no 300 argument, unlike the other year-to-date queries.
-            ResultMessage<List<PayslipYtd>> ResultMessage = await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2byrecruiter/{recruiterId}/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON);
-            return ResultMessage;
+            return await webApi.GetExpectResultMessageAsync<List<PayslipYtd>>($"{path}/payslipytdv2byrecruiter/{recruiterId}/{periodStart:yyyy-MM-dd}/{periodEnd:yyyy-MM-dd}", SerializationMethod.MetroJSON);
         }
 
         public async Task<ResultMessage<List<PayslipItemType>>> GetPayslipItemTypes()
         {
             // Uses GetAsync with ResultMessage as the body type and no serialisation method. The
             // route is written out in full rather than built from path.
-            ResultMessage<List<PayslipItemType>> ResultMessage = await webApi.GetAsync<ResultMessage<List<PayslipItemType>>>("payroll/payslipitemtypes");
-            return ResultMessage;
+            return await webApi.GetAsync<ResultMessage<List<PayslipItemType>>>("payroll/payslipitemtypes");
         }
     }
 }

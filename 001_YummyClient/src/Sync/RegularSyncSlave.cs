@@ -196,8 +196,7 @@ public class RegularSyncSlave<T, PK>(
 				{
 					// PullAll reports its own status, metrics and data-changed event. This method
 					// returns its result unchanged.
-					var res = await this.PullAll();
-					return res;
+					return await this.PullAll();
 				}
 				finally
 				{

@@ -93,9 +93,7 @@ namespace Yummy.Reporter.Payroll
             // Templates are loaded as embedded resources of this assembly. The TemplateFileName
             // values are manifest resource names, so they must follow the namespace and folder of
             // each embedded file.
-            var rptingservice = await ReportingService.CreateAssemblyEmbedded([ ibex, csvtype ], Assembly.GetExecutingAssembly(), reports);
-
-            return rptingservice;
+            return await ReportingService.CreateAssemblyEmbedded([ ibex, csvtype ], Assembly.GetExecutingAssembly(), reports);
         }
 
         public static async Task<PayrunReporter> Create(string outputFolder, ILoggerFacade logger)
