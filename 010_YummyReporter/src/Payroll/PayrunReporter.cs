@@ -385,21 +385,12 @@ namespace Yummy.Reporter.Payroll
 
         public async Task<string> InHousePayReport(YummyWeek week, Contractor? contractor, IEnumerable<PayslipDisplayViewModel> payslips, Contractor? farm, IEnumerable<TimesheetActivity> activities, decimal superRate)
         {
-            // p is payslips
-            // c is contractor
-            // t is current week
-            var p = payslips;
-
-            var c = contractor;
-            var t = week;
-            var bv = superRate;
-
             // The cost centre allocations from this report feed the per-business breakdown. Hourly
             // and piece allocations are merged so each business appears once.
-            var cpr = InHousePayrollReport.FromPayslips(t, p, c, bv);
+            var cpr = InHousePayrollReport.FromPayslips(week, payslips, contractor, superRate);
             // Activity costs are broken down from every item on every payslip, resolved against
             // the supplied timesheet activities.
-            var ca = PayrollCostsPreProcessor.BreakdownToGrossActivityCosts(p.SelectMany(a => a.PayslipItems), activities);
+            var ca = PayrollCostsPreProcessor.BreakdownToGrossActivityCosts(payslips.SelectMany(a => a.PayslipItems), activities);
             var ba = BusinessCostAllocation.MergeHourlyAndPiece(cpr.CostCentres.GetAllocations());
 
 
