@@ -70,13 +70,13 @@ namespace Yummy.Client.Agronomy
 
 			var rows = await GetFieldProductionAsync(season);
 
-			var wm = DateTimeOffset.Now;
+			var loadedAt = DateTimeOffset.Now;
 
 			var primary = new HarvestSeasonWindowBand(
 				SeasonWindowBandKind.ColdHistory,
 				season.StartDate,
 				season.EndDate,
-				wm,
+				loadedAt,
 				rows);
 
 			// Start MaxValue and end MinValue give an inverted, empty range that marks a band with
@@ -85,20 +85,20 @@ namespace Yummy.Client.Agronomy
 				SeasonWindowBandKind.WarmRecent,
 				DateTime.MaxValue,
 				DateTime.MinValue,
-				wm,
+				loadedAt,
 				Array.Empty<FieldProductionDay>());
 
 			var post = new HarvestSeasonWindowBand(
 				SeasonWindowBandKind.HotToday,
 				DateTime.MaxValue,
 				DateTime.MinValue,
-				wm,
+				loadedAt,
 				Array.Empty<FieldProductionDay>());
 
 			return new HarvestSeasonWindowRead(
 				season.StartDate,
 				season.EndDate,
-				wm,
+				loadedAt,
 				primary,
 				pre,
 				post,
@@ -145,33 +145,33 @@ namespace Yummy.Client.Agronomy
 			// WarmRecent and HotToday are intentionally empty in fallback mode.
 			var rows = await GetBlockUnitProductionAsync(season);
 
-			var wm = DateTimeOffset.Now;
+			var loadedAt = DateTimeOffset.Now;
 
 			var primary = new BlockUnitProductionSeasonWindowBand(
 				SeasonWindowBandKind.ColdHistory,
 				season.StartDate,
 				season.EndDate,
-				wm,
+				loadedAt,
 				rows);
 
 			var pre = new BlockUnitProductionSeasonWindowBand(
 				SeasonWindowBandKind.WarmRecent,
 				DateTime.MaxValue,
 				DateTime.MinValue,
-				wm,
+				loadedAt,
 				Array.Empty<BlockUnitProductionDay>());
 
 			var post = new BlockUnitProductionSeasonWindowBand(
 				SeasonWindowBandKind.HotToday,
 				DateTime.MaxValue,
 				DateTime.MinValue,
-				wm,
+				loadedAt,
 				Array.Empty<BlockUnitProductionDay>());
 
 			return new BlockUnitProductionSeasonWindowRead(
 				season.StartDate,
 				season.EndDate,
-				wm,
+				loadedAt,
 				primary,
 				pre,
 				post,
