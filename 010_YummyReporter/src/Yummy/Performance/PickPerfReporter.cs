@@ -860,14 +860,13 @@ public class PickPerfReporter : IPerfReporter
                     2 => group.Sum(a => a.InnerCount)==0m?1:2, // if specified as inners then inners if there were any; otherwise outers
                     _ => 0, // if specified as anything else (null) then do kgs
                 };
-                var toAdd_ = doKgsOutersInners_ switch
+                var toAdd = doKgsOutersInners_ switch
                 {
                     0 => group.Sum(a => a.KgsPicked),
                     1 => group.Sum(a => a.OuterCount),
                     2 => group.Sum(a => a.InnerCount),
                     _ => group.Sum(a => a.KgsPicked),
                 };
-                var toAdd = toAdd_;
                 var outerOrInnerName = doKgsOutersInners_ switch
                 {
                     0 => "kgs",
