@@ -377,7 +377,7 @@ namespace Yummy.Client
             {
                 client.Timeout = TimeSpan.FromSeconds(timeout);
 
-                var jsonstring = JsonConvert.SerializeObject((object)content, Utils.JsonSettings);
+                var jsonstring = JsonConvert.SerializeObject(content, Utils.JsonSettings);
 
                 var subjectContent = new StringContent(jsonstring, Encoding.UTF8, "application/json");
                 HttpResponseMessage response;
@@ -440,7 +440,7 @@ namespace Yummy.Client
             {
                 client.Timeout = TimeSpan.FromSeconds(timeout);
 
-                var jsonstring = JsonConvert.SerializeObject((object)content, Utils.JsonSettings);
+                var jsonstring = JsonConvert.SerializeObject(content, Utils.JsonSettings);
 
                 var subjectContent = new StringContent(jsonstring, Encoding.UTF8, "application/json");
 
@@ -488,7 +488,7 @@ namespace Yummy.Client
             {
                 client.Timeout = TimeSpan.FromSeconds(timeout);
 
-                var jsonstring = JsonConvert.SerializeObject((object)content, Utils.JsonSettings);
+                var jsonstring = JsonConvert.SerializeObject(content, Utils.JsonSettings);
 
                 var subjectContent = new StringContent(jsonstring, Encoding.UTF8, "application/json");
                 HttpResponseMessage response;

@@ -16,7 +16,7 @@ public static partial class Performance
 	{
 		// When no tray type has this id, a placeholder "Unknown Tray" with id -1 is returned
 		// instead of null. The first match wins if ids repeat.
-		return SeqModule.TryFind(FuncConvert.FromFunc((PunnetType x) => x.PunnetTypeId == punnetTypeId), punnets)?.Value ?? new PunnetType(-1, "Unknown Tray", "", 0, 0, isSeconds: false, 0, (decimal?)0m, "", "", (bool?)false, string.Empty, string.Empty, string.Empty);
+		return SeqModule.TryFind(FuncConvert.FromFunc((PunnetType x) => x.PunnetTypeId == punnetTypeId), punnets)?.Value ?? new PunnetType(-1, "Unknown Tray", "", 0, 0, isSeconds: false, 0, 0m, "", "", false, string.Empty, string.Empty, string.Empty);
 	}
 
 	/// <summary>

@@ -249,7 +249,7 @@ namespace Yummy.Performance
             foreach (var r in records)
             {
                 var packer = r.Perf as PerfPacker;
-                var worker = r.Perf as IPerfWorker;
+                var worker = r.Perf;
 
                 var row = new List<object>();
                 // A packer without a session gets a null date cell instead of throwing.
