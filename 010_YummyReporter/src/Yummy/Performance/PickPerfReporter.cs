@@ -361,7 +361,7 @@ public class PickPerfReporter : IPerfReporter
                 // quantity, then to trays. For example, three rows with PayBy 2 and one with PayBy
                 // 1 give 2.
                 int containerPayBy = group
-                       .Where(unit => unit.PayBy is 1 or 2)
+                       .Where(unit => unit.PayBy is PayUnitId.Tray or PayUnitId.Punnet)
                         .GroupBy(unit => unit.PayBy!.Value)
                         .Select(payByGroup => new
                         {
@@ -373,11 +373,11 @@ public class PickPerfReporter : IPerfReporter
                         .Select(group => group.PayBy as int?)
                         .FirstOrDefault()
                     ?? (group.SelectMany(unit => unit.PayVariants ?? [])
-                        .Any(variant => variant?.PayById == 1 && variant.Quantity > 0)
-                        ? 1
+                        .Any(variant => variant?.PayById == PayUnitId.Tray && variant.Quantity > 0)
+                        ? PayUnitId.Tray
                         : group.SelectMany(unit => unit.PayVariants ?? [])
-                            .Any(variant => variant?.PayById == 2 && variant.Quantity > 0)
-                        ? 2
+                            .Any(variant => variant?.PayById == PayUnitId.Punnet && variant.Quantity > 0)
+                        ? PayUnitId.Punnet
                         : PayUnitId.Tray);
 
                 // Chooses the container name with the largest summed quantity for the chosen
