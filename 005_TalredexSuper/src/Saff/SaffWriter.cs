@@ -164,7 +164,7 @@ namespace Talredex.Super.Saff
         /// </summary>
         private static string[] EmptyRow()
         {
-            string[] cells = new string[133];
+            string[] cells = new string[SaffLayout.ColumnCount];
             System.Array.Fill(cells, "");
             return cells;
         }

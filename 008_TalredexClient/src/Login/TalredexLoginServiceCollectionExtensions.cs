@@ -80,7 +80,7 @@ public static class TalredexLoginServiceCollectionExtensions
         {
             client.BaseAddress = options.ApiBaseUri;
             // Caps each API call, including the user lookup during start, at 30 seconds.
-            client.Timeout = TimeSpan.FromSeconds(30);
+            client.Timeout = TimeSpan.FromSeconds(ApiClient.DefaultTimeout);
             client.DefaultRequestHeaders.Add("User-Agent", $"{options.AppName} {options.AppVersion}");
             client.DefaultRequestHeaders.Add("Accept", "application/json");
         }).AddHttpMessageHandler<AuthTokenHandler>();
