@@ -365,7 +365,7 @@ public class LocalConfig : IAppConfig
     public bool Set(string key, object value)
     {
         this.enforceLoaded();
-        var exisitng = dic.ContainsKey(key) ? dic[key] : null;
+        var existing = dic.ContainsKey(key) ? dic[key] : null;
         if (value is null)
         {
             dic.Remove(key);
@@ -380,7 +380,7 @@ public class LocalConfig : IAppConfig
             var tuple = observables != null && observables.TryGetValue(key, out var found) ? found : null;
             if(tuple != null)
             {
-                if(exisitng != value?.ToString())
+                if(existing != value?.ToString())
                 {
                     var subjectType = typeof(Subject<>).MakeGenericType(tuple.Item2);
                     subjectType.GetMethod("OnNext").Invoke(tuple.Item1, new object[] { value });

@@ -91,9 +91,9 @@ namespace Yummy.Client.App
 
 			if (username == null)
 			{
-				var creditials = GetSavedCredentials();
-				username = creditials.username;
-				password = creditials.password;
+				var credentials = GetSavedCredentials();
+				username = credentials.username;
+				password = credentials.password;
 			}
 			if (username == null || password == null)
 			{

@@ -223,20 +223,20 @@ public class TrackableSyncSlave<T, PK> : ISyncSlave where T : class where PK : I
                 return ResultMessage.Fail(result.Message);
             }
 
-            ChangeTrackingStatus status2 = result.Result;
+            ChangeTrackingStatus trackingStatus = result.Result;
 
             // Example: last sync 3 days ago with a 2-day retention means intermediate changes may
             // have been purged, so only a full pull is consistent.
-            if (serverTime - storeTime > status2.RetentionTime)
+            if (serverTime - storeTime > trackingStatus.RetentionTime)
             {
                 return await PullAll();
             }
-            else if (storeVer.Value == status2.SyncVersion)
+            else if (storeVer.Value == trackingStatus.SyncVersion)
             {
                 SyncMetrics.ApiCompleted(metrics); // Not necessary to call a completed.
                 UpdateSyncStatus(SyncerStatus.Ok);
                 SyncMetrics.Completed(logger, metrics, this.Title, nameof(TrackableSyncSlave<T, PK>), typeof(T).Name,
-                    nameof(PullChanges), true, 0, 0, storeVer, status2.SyncVersion, "already up to date");
+                    nameof(PullChanges), true, 0, 0, storeVer, trackingStatus.SyncVersion, "already up to date");
                 return ResultMessage.EmptySuccess;
             }
             else
@@ -245,10 +245,10 @@ public class TrackableSyncSlave<T, PK> : ISyncSlave where T : class where PK : I
                 var request = await query.PullChangesAsync(storeVer.Value);
                 if (!request.Success || request.Result == null)
                 {
-                    var wtfIsMyStatus = await SyncUtil.WotsMyStatus(this, webapi);
-                    UpdateSyncStatus(wtfIsMyStatus, request.Message);
+                    var status = await SyncUtil.WotsMyStatus(this, webapi);
+                    UpdateSyncStatus(status, request.Message);
                     SyncMetrics.Completed(logger, metrics, this.Title, nameof(TrackableSyncSlave<T, PK>), typeof(T).Name,
-                        nameof(PullChanges), false, null, null, syncVersionBefore, status2.SyncVersion, request.Message);
+                        nameof(PullChanges), false, null, null, syncVersionBefore, trackingStatus.SyncVersion, request.Message);
                     return ResultMessage.Fail(request.Message);
                 }
                 SyncMetrics.ApiCompleted(metrics); // Just the api request timed.

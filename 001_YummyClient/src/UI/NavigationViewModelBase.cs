@@ -30,9 +30,9 @@ namespace Yummy.Client.UI
         {
         }
 
-        public virtual void RaisePropertyChanged([CallerMemberName] string propertName = null)
+        public virtual void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
-            OnPropertyChanged(propertName);
+            OnPropertyChanged(propertyName);
         }
 
         public IObservable<ScreenStates> StateChanged
