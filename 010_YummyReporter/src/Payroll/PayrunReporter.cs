@@ -225,15 +225,15 @@ namespace Yummy.Reporter.Payroll
             // Headers are distinct and sorted, so every row built from the same arrays lines up
             // column for column with the header row. For example, activities "Pick" and "Pack"
             // plus one hourly item with no activity give "Pack", "Pick", "Other".
-            var hourlpres = hours.Where(a => a.Activity != null).Select(i => i.Activity!.Description).Distinct().OrderBy(a => a);
+            var hourlyActivityNames = hours.Where(a => a.Activity != null).Select(i => i.Activity!.Description).Distinct().OrderBy(a => a);
 
             if (hours.Any(a => a.Activity == null))
             {
-                hourlyheaders = [.. hourlpres, "Other"];
+                hourlyheaders = [.. hourlyActivityNames, "Other"];
             }
             else
             {
-                hourlyheaders = [.. hourlpres];
+                hourlyheaders = [.. hourlyActivityNames];
             }
             
             // Non-hourly columns are keyed by item description, not activity, so two piece items

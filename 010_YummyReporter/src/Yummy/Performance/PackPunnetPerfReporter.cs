@@ -193,7 +193,7 @@ namespace Yummy.Performance
 
             // Groups on all six fields, so the same code with a different name forms a separate
             // group.
-            var isDivLocActPairs = records
+            var divLocActSessions = records
                 .Select(r => r.Perf)
                 .GroupBy(p =>
                 {
@@ -206,7 +206,7 @@ namespace Yummy.Performance
             // Lazy, so it is re-evaluated for the header and for every row. It reads the fixed
             // lists above, so each pass yields the same order and the unit columns stay aligned
             // with the header.
-            var uniqueUnits = isDivLocActPairs
+            var uniqueUnits = divLocActSessions
                 .SelectMany(s => s.PerfWorkers.SelectMany(p => p.WorkUnits)
                                       .GroupBy(u => new UnitRecord(s.DivisionCode, s.DivisionName, s.ActivityId, s.ActivityName, u.UnitName, u.PayableVariantName))
                                       .Select(a => a.Key));
