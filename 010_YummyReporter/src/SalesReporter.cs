@@ -146,7 +146,7 @@ public class SalesReporter
     /// </summary>
     private static List<object> getSaleOneLineHeader(string[] chargeTypes, string[] trayTypes)
     {
-        var dic = new List<object>()
+        var header = new List<object>()
         {
             "Sale Id",
             "Date",
@@ -160,11 +160,11 @@ public class SalesReporter
             "Trays",
             "Priced"
         };
-        dic.AddRange(chargeTypes);
-        dic.AddRange(trayTypes);
-        dic.Add("Comments");
+        header.AddRange(chargeTypes);
+        header.AddRange(trayTypes);
+        header.Add("Comments");
 
-        return dic;
+        return header;
     }
 
     private static List<object> getSaleOneLineRow(Sale sale, IEnumerable<SaleChargeType> activeCharges,
