@@ -392,7 +392,7 @@ public class SqliteDataStore(string fullPath, ILoggerFacade logger)
         var recordType = typeof(T).FullName;
         // The records are built lazily, during the loop in the overload below, which runs under
         // the lock.
-        var incomingRecords = entities.Select(a => (SqliteLocalRecord)SqliteLocalRecord.From(a));
+        var incomingRecords = entities.Select(a => SqliteLocalRecord.From(a));
         return ReplaceAllAsync(recordType, incomingRecords);
     }
 
