@@ -8,12 +8,12 @@ namespace Yummy.Reporter;
 
 /// <summary>
 /// A report over the payslips of one employer. The typed RunReport gathers its arguments under the
-/// keys the reports read, lets the report prepare them (practice) and runs it.
+/// keys the reports read, lets the report prepare them (prepare) and runs it.
 /// </summary>
 public interface ITalredexEmployerPayslipsReport : ITalredexReport
 {
     /// <summary>Fills data in place before the template is filled; reports that prepare nothing keep this.</summary>
-    Task practice(string format, Dictionary<string, object> data) => Task.CompletedTask;
+    Task prepare(string format, Dictionary<string, object> data) => Task.CompletedTask;
 
     async Task<ResultMessage<Stream>> RunReport(string format, Contractor employer, Organisation org,
         IEnumerable<PayslipDisplayViewModel> payslips, DateTime startDate, DateTime endDate, decimal superRate, decimal gstRate)
@@ -28,7 +28,7 @@ public interface ITalredexEmployerPayslipsReport : ITalredexReport
             ["superRate"] = superRate,
             ["gstRate"] = gstRate,
         };
-        await practice(format, data);
+        await prepare(format, data);
         return await RunReport(data, format);
     }
 
@@ -42,7 +42,7 @@ public interface ITalredexEmployerPayslipsReport : ITalredexReport
 public interface ITalredexPayslipsReport : ITalredexReport
 {
     /// <summary>Fills data in place before the template is filled; reports that prepare nothing keep this.</summary>
-    Task practice(string format, Dictionary<string, object> data) => Task.CompletedTask;
+    Task prepare(string format, Dictionary<string, object> data) => Task.CompletedTask;
 
     async Task<ResultMessage<Stream>> RunReport(string format, IEnumerable<PayslipDisplayViewModel> payslips,
         DateTime startDate, DateTime endDate, IEnumerable<Contractor> contractors, decimal superRate, decimal gstRate)
@@ -56,7 +56,7 @@ public interface ITalredexPayslipsReport : ITalredexReport
             ["superRate"] = superRate,
             ["gstRate"] = gstRate,
         };
-        await practice(format, data);
+        await prepare(format, data);
         return await RunReport(data, format);
     }
 

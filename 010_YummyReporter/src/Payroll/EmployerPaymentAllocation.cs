@@ -61,7 +61,7 @@ public class EmployerPaymentAllocation : ITalredexEmployerPayslipsReport
 	/// Fills data in place, replacing the keys set here; the input keys must be present and of the
 	/// cast types, or a cast or lookup throws.
 	/// </summary>
-	public async Task practice(string format, Dictionary<string, object> data)
+	public async Task prepare(string format, Dictionary<string, object> data)
 	{
 		var payStart = (DateTime)data["startDate"];
 		var payEnd = (DateTime)data["endDate"];

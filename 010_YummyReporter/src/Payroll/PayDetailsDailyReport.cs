@@ -12,7 +12,7 @@ using System.IO;
 namespace Yummy.Reporter.Payroll;
 
 /// <summary>
-/// Payslip report with one row per pay item; RunReport picks the template by format, and practice
+/// Payslip report with one row per pay item; RunReport picks the template by format, and prepare
 /// fills the data it reads.
 /// </summary>
 public class PayDetailsDailyReport : ITalredexPayslipsReport
@@ -62,7 +62,7 @@ public class PayDetailsDailyReport : ITalredexPayslipsReport
     /// PayslipDisplayViewModel; a missing key or another type throws. Writes "endDateString",
     /// "rows" and "Items" back into the same dictionary.
     /// </summary>
-    public async Task practice(string format, Dictionary<string, object> data)
+    public async Task prepare(string format, Dictionary<string, object> data)
     {
         var startDate = (DateTime)data["startDate"];
         var endDate = (DateTime)data["endDate"];

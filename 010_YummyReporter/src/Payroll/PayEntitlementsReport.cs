@@ -59,7 +59,7 @@ public class PayEntitlementsReport : ITalredexPayslipsReport
     /// writes "endDateString", "rows" and "Items". The payslips are sorted here without any
     /// cost-type filter.
     /// </summary>
-    public async Task practice(string format, Dictionary<string, object> data)
+    public async Task prepare(string format, Dictionary<string, object> data)
     {
         var startDate = (DateTime)data["startDate"];
         var endDate = (DateTime)data["endDate"];
