@@ -23,14 +23,14 @@ public class PalletLabeller : ITalredexPalletReport
     public static IEnumerable<ReportInfo> GetReportInfos()
     {
         var foReportType = new IbexFoReportType();
-        var yes = new ReportInfo.Builder()
+        var wpfLabel = new ReportInfo.Builder()
             .CsXml(REPORTNAME_PalletLabelWpf)
             .TemplateFileName("Yummy.Reporter.Shed.pallet_label.xml")
             .Build();
         var label = new ReportInfo.Builder()
             .NoScript(REPORTNAME_PalletLabelPdf, foReportType, "Yummy.Reporter.Shed.pallet_label.fo")
             .Build();
-        return [yes, label];
+        return [wpfLabel, label];
     }
 
     public PalletLabeller(IReportingService reportingService)

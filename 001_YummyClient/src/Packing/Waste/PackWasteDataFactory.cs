@@ -26,9 +26,9 @@ public class PackWasteDataFactory(string dbPath, YummyWebApiClient apiClient, Yu
         localQuery = new PackWasteLocalQuery(ds, ms);
                 // Pack waste has no sync-down path; updates arrive only through
                 // PackWasteWeighedEvent.
-                var et = new EmptySyncSlave();
+                var syncSlave = new EmptySyncSlave();
 
-        return (localQuery, et);
+        return (localQuery, syncSlave);
     }
     
     /// <summary>
