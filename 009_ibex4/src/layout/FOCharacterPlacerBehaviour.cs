@@ -26,7 +26,7 @@ namespace ibex4.layout
                 // line, while retain and unknown values allow it.
                 case EWhitespaceTreatment.ignore:
                 case EWhitespaceTreatment.ignore_if_surrounding_linefeed:
-                    string wce = word.get((int)Ids.WHITE_SPACE_COLLAPSE).getSpecifiedWithUnits();
+                    string wce = word.get(Ids.WHITE_SPACE_COLLAPSE).getSpecifiedWithUnits();
                     if ("auto".Equals(wce))
                     {
                         // A single space is suppressed, any other character is kept.

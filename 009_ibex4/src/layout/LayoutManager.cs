@@ -40,7 +40,7 @@ namespace ibex4.layout {
 			}
 		}
 		private static void moveDownPastFloatsForClear(FRenderingContext rc, AreaStack stack, ObjectWithAttributes block) {
-			String clear = block.get((int)Ids.CLEAR).getSpecifiedWithUnits();
+			String clear = block.get(Ids.CLEAR).getSpecifiedWithUnits();
 			// "auto" means no clearance was asked for, so the block keeps its position.
 			if ("auto".Equals(clear)) {
 				return;
@@ -122,7 +122,7 @@ namespace ibex4.layout {
 			if (start_intrusion == 0 && end_intrusion == 0) {
 				return;
 			}
-			String float_attribute = block.get((int)Ids.WRAP_OPTION).getSpecifiedWithUnits();
+			String float_attribute = block.get(Ids.WRAP_OPTION).getSpecifiedWithUnits();
 			// Under "auto", reference areas are treated as "block" and everything else as "line".
 			if ("auto".Equals(float_attribute)) {
 				if (block is AReferenceArea) {

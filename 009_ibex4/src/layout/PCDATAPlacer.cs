@@ -25,7 +25,7 @@ namespace ibex4.layout
         protected override FInlineLevelNode splitWord(FRenderingContext rc, AreaStack stack, FFOLine currentLine, FInlineLevelNode abs, int room)
         {
             FPCDATA fp = (FPCDATA)abs;
-            string hy = fp.get((int)Ids.HYPHENATE).getSpecifiedWithUnits();
+            string hy = fp.get(Ids.HYPHENATE).getSpecifiedWithUnits();
             HyphenCounts hs = HyphenCounts.ZERO;
             // Hyphenation applies only when the property is specified exactly as "true". Otherwise
             // every count stays zero and the word is cut without hyphens.

@@ -95,7 +95,7 @@ namespace ibex4.layout
                     return false;
                 case EWhitespaceTreatment.ignore:
                 case EWhitespaceTreatment.ignore_if_surrounding_linefeed:
-                    string wce = word.get((int)Ids.WHITE_SPACE_COLLAPSE).getSpecifiedWithUnits();
+                    string wce = word.get(Ids.WHITE_SPACE_COLLAPSE).getSpecifiedWithUnits();
                     if ("auto".Equals(wce))
                     {
                         return true;

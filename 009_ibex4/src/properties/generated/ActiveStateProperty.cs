@@ -17,7 +17,7 @@ internal class ActiveStateProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.ACTIVE_STATE;
+        return Ids.ACTIVE_STATE;
     }
 
 

@@ -17,7 +17,7 @@ internal class AutoRestoreProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.AUTO_RESTORE;
+        return Ids.AUTO_RESTORE;
     }
 
 

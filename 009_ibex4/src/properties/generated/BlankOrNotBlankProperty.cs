@@ -14,7 +14,7 @@ internal class BlankOrNotBlankProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.BLANK_OR_NOT_BLANK;
+        return Ids.BLANK_OR_NOT_BLANK;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ internal class BorderAfterPrecedenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.BORDER_AFTER_PRECEDENCE;
+        return Ids.BORDER_AFTER_PRECEDENCE;
     }
 
 

@@ -18,7 +18,7 @@ internal class BorderBeforePrecedenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.BORDER_BEFORE_PRECEDENCE;
+        return Ids.BORDER_BEFORE_PRECEDENCE;
     }
 
 

@@ -14,7 +14,7 @@ internal class BorderCollapseProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.BORDER_COLLAPSE;
+        return Ids.BORDER_COLLAPSE;
     }
 
     /// <summary>

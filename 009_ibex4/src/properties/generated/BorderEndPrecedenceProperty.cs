@@ -17,7 +17,7 @@ internal class BorderEndPrecedenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.BORDER_END_PRECEDENCE;
+        return Ids.BORDER_END_PRECEDENCE;
     }
 
 

@@ -18,7 +18,7 @@ internal class BorderSeparationProperty : BorderSeparationCompoundProperty
     /// </summary>
     public override int getId()
     {
-        return (int) Ids.BORDER_SEPARATION;
+        return Ids.BORDER_SEPARATION;
     }
 
     /// <summary>

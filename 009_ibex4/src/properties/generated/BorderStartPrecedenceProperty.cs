@@ -18,7 +18,7 @@ internal class BorderStartPrecedenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.BORDER_START_PRECEDENCE;
+        return Ids.BORDER_START_PRECEDENCE;
     }
 
 

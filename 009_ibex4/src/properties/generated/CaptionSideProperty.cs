@@ -14,7 +14,7 @@ internal class CaptionSideProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.CAPTION_SIDE;
+        return Ids.CAPTION_SIDE;
     }
 
     /// <summary>

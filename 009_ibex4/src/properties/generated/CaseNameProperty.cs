@@ -17,7 +17,7 @@ internal class CaseNameProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.CASE_NAME;
+        return Ids.CASE_NAME;
     }
 
 

@@ -18,7 +18,7 @@ internal class CaseTitleProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.CASE_TITLE;
+        return Ids.CASE_TITLE;
     }
 
 

@@ -14,7 +14,7 @@ internal class ColumnCountProperty : ibex4.properties.bases.NumberInherit
 
     public override int getId()
     {
-        return (int) Ids.COLUMN_COUNT;
+        return Ids.COLUMN_COUNT;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class ColumnGapProperty : ibex4.properties.bases.LengthPercentage
 
     public override int getId()
     {
-        return (int) Ids.COLUMN_GAP;
+        return Ids.COLUMN_GAP;
     }
 
     /// <summary>

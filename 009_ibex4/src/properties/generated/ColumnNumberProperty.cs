@@ -17,7 +17,7 @@ internal class ColumnNumberProperty : ibex4.properties.bases.NumberProp
 
     public override int getId()
     {
-        return (int) Ids.COLUMN_NUMBER;
+        return Ids.COLUMN_NUMBER;
     }
 
 

@@ -14,7 +14,7 @@ internal class ColumnWidthProperty : ibex4.properties.bases.LengthPercentage
 
     public override int getId()
     {
-        return (int) Ids.COLUMN_WIDTH;
+        return Ids.COLUMN_WIDTH;
     }
 
 

@@ -18,7 +18,7 @@ internal class DestinationPlacementOffsetProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.DESTINATION_PLACEMENT_OFFSET;
+        return Ids.DESTINATION_PLACEMENT_OFFSET;
     }
 
 

@@ -14,7 +14,7 @@ internal class DirectionProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.DIRECTION;
+        return Ids.DIRECTION;
     }
 
     /// <summary>

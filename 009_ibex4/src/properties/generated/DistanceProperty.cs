@@ -18,7 +18,7 @@ internal class DistanceProperty : ibex4.properties.bases.HandCodedExtentProperty
 
     public override int getId()
     {
-        return (int) Ids.DISTANCE;
+        return Ids.DISTANCE;
     }
 
     public override void initialise(FRenderingContext rc)

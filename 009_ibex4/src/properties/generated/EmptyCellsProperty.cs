@@ -14,7 +14,7 @@ internal class EmptyCellsProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.EMPTY_CELLS;
+        return Ids.EMPTY_CELLS;
     }
 
     /// <summary>

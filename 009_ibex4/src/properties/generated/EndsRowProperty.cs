@@ -14,7 +14,7 @@ internal class EndsRowProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.ENDS_ROW;
+        return Ids.ENDS_ROW;
     }
 
     /// <summary>

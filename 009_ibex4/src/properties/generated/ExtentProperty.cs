@@ -17,7 +17,7 @@ internal class ExtentProperty : ibex4.properties.bases.HandCodedExtentProperty
     /// </summary>
     public override int getId()
     {
-        return (int) Ids.EXTENT;
+        return Ids.EXTENT;
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ internal class ExternalDestinationProperty : StringProperty, NotParseable
 
     public override int getId()
     {
-        return (int) Ids.EXTERNAL_DESTINATION;
+        return Ids.EXTERNAL_DESTINATION;
     }
 
 

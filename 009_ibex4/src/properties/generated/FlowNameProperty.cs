@@ -17,7 +17,7 @@ internal class FlowNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.FLOW_NAME;
+        return Ids.FLOW_NAME;
     }
 
 

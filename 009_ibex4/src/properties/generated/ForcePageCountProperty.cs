@@ -14,7 +14,7 @@ internal class ForcePageCountProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.FORCE_PAGE_COUNT;
+        return Ids.FORCE_PAGE_COUNT;
     }
 
     /// <summary>

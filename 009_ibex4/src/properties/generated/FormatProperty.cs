@@ -14,7 +14,7 @@ internal class FormatProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.FORMAT;
+        return Ids.FORMAT;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class GroupingSeparatorProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.GROUPING_SEPARATOR;
+        return Ids.GROUPING_SEPARATOR;
     }
 
     /// <summary>

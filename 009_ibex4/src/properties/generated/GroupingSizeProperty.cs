@@ -14,7 +14,7 @@ internal class GroupingSizeProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.GROUPING_SIZE;
+        return Ids.GROUPING_SIZE;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ internal class IndicateDestinationProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.INDICATE_DESTINATION;
+        return Ids.INDICATE_DESTINATION;
     }
 
 

@@ -14,7 +14,7 @@ internal class InitialPageNumberProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.INITIAL_PAGE_NUMBER;
+        return Ids.INITIAL_PAGE_NUMBER;
     }
 
     /// <summary>

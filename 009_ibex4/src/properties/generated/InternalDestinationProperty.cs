@@ -19,7 +19,7 @@ internal class InternalDestinationProperty : StringProperty, NotParseable
 
     public override int getId()
     {
-        return (int) Ids.INTERNAL_DESTINATION;
+        return Ids.INTERNAL_DESTINATION;
     }
 
 

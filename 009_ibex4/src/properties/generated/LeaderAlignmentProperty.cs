@@ -14,7 +14,7 @@ internal class LeaderAlignmentProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.LEADER_ALIGNMENT;
+        return Ids.LEADER_ALIGNMENT;
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ internal class LeaderLengthProperty : ibex4.properties.bases.HandCodedLeaderLeng
     /// </summary>
     public override int getId()
     {
-        return (int) Ids.LEADER_LENGTH;
+        return Ids.LEADER_LENGTH;
     }
 
     public override string getName()

@@ -14,7 +14,7 @@ internal class LeaderPatternProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.LEADER_PATTERN;
+        return Ids.LEADER_PATTERN;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class LeaderPatternWidthProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.LEADER_PATTERN_WIDTH;
+        return Ids.LEADER_PATTERN_WIDTH;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class LetterValueProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.LETTER_VALUE;
+        return Ids.LETTER_VALUE;
     }
 
     /// <summary>

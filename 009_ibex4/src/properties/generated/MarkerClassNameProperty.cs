@@ -14,7 +14,7 @@ internal class MarkerClassNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.MARKER_CLASS_NAME;
+        return Ids.MARKER_CLASS_NAME;
     }
 
     /// <summary>

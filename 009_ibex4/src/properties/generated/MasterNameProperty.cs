@@ -17,7 +17,7 @@ internal class MasterNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.MASTER_NAME;
+        return Ids.MASTER_NAME;
     }
 
 

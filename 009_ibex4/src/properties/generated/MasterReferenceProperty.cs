@@ -17,7 +17,7 @@ internal class MasterReferenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.MASTER_REFERENCE;
+        return Ids.MASTER_REFERENCE;
     }
 
 

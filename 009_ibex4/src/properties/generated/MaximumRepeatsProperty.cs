@@ -14,7 +14,7 @@ internal class MaximumRepeatsProperty : ibex4.properties.bases.HandCodedMaximumR
 
     public override int getId()
     {
-        return (int) Ids.MAXIMUM_REPEATS;
+        return Ids.MAXIMUM_REPEATS;
     }
 
     /// <summary>

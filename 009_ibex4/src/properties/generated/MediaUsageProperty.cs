@@ -14,7 +14,7 @@ internal class MediaUsageProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.MEDIA_USAGE;
+        return Ids.MEDIA_USAGE;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class NumberColumnsRepeatedProperty : ibex4.properties.bases.NumberProp
 
     public override int getId()
     {
-        return (int) Ids.NUMBER_COLUMNS_REPEATED;
+        return Ids.NUMBER_COLUMNS_REPEATED;
     }
 
     /// <summary>

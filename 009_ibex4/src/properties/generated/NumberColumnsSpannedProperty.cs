@@ -14,7 +14,7 @@ internal class NumberColumnsSpannedProperty : ibex4.properties.bases.NumberProp
 
     public override int getId()
     {
-        return (int) Ids.NUMBER_COLUMNS_SPANNED;
+        return Ids.NUMBER_COLUMNS_SPANNED;
     }
 
     /// <summary>

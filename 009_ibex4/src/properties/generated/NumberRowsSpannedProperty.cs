@@ -14,7 +14,7 @@ internal class NumberRowsSpannedProperty : ibex4.properties.bases.NumberProp
 
     public override int getId()
     {
-        return (int) Ids.NUMBER_ROWS_SPANNED;
+        return Ids.NUMBER_ROWS_SPANNED;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class OddOrEvenProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.ODD_OR_EVEN;
+        return Ids.ODD_OR_EVEN;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class PageHeightProperty : ibex4.properties.bases.HandCodedPageHeightPr
 
     public override int getId()
     {
-        return (int) Ids.PAGE_HEIGHT;
+        return Ids.PAGE_HEIGHT;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class PagePositionProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.PAGE_POSITION;
+        return Ids.PAGE_POSITION;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class PageWidthProperty : ibex4.properties.bases.HandCodedPageWidthProp
 
     public override int getId()
     {
-        return (int) Ids.PAGE_WIDTH;
+        return Ids.PAGE_WIDTH;
     }
 
     /// <summary>

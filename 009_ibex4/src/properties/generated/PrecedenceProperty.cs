@@ -14,7 +14,7 @@ internal class PrecedenceProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.PRECEDENCE;
+        return Ids.PRECEDENCE;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ internal class RegionNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.REGION_NAME;
+        return Ids.REGION_NAME;
     }
 
 

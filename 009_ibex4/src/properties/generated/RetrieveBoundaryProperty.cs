@@ -14,7 +14,7 @@ internal class RetrieveBoundaryProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.RETRIEVE_BOUNDARY;
+        return Ids.RETRIEVE_BOUNDARY;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class RetrieveBoundaryWithinTableProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.RETRIEVE_BOUNDARY_WITHIN_TABLE;
+        return Ids.RETRIEVE_BOUNDARY_WITHIN_TABLE;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class RetrieveClassNameProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.RETRIEVE_CLASS_NAME;
+        return Ids.RETRIEVE_CLASS_NAME;
     }
 
     /// <summary>

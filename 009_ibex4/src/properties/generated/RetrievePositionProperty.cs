@@ -14,7 +14,7 @@ internal class RetrievePositionProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.RETRIEVE_POSITION;
+        return Ids.RETRIEVE_POSITION;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal class RetrievePositionWithinTableProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.RETRIEVE_POSITION_WITHIN_TABLE;
+        return Ids.RETRIEVE_POSITION_WITHIN_TABLE;
     }
 
     /// <summary>

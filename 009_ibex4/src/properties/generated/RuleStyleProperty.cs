@@ -14,7 +14,7 @@ internal class RuleStyleProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.RULE_STYLE;
+        return Ids.RULE_STYLE;
     }
 
     /// <summary>

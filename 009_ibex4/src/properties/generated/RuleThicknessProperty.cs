@@ -14,7 +14,7 @@ internal class RuleThicknessProperty : ibex4.properties.bases.Length
 
     public override int getId()
     {
-        return (int) Ids.RULE_THICKNESS;
+        return Ids.RULE_THICKNESS;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ internal class ShowDestinationProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.SHOW_DESTINATION;
+        return Ids.SHOW_DESTINATION;
     }
 
 

@@ -14,7 +14,7 @@ internal class StartingStateProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.STARTING_STATE;
+        return Ids.STARTING_STATE;
     }
 
     /// <summary>

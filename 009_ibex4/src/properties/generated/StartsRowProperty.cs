@@ -14,7 +14,7 @@ internal class StartsRowProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.STARTS_ROW;
+        return Ids.STARTS_ROW;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ internal class SwitchToProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.SWITCH_TO;
+        return Ids.SWITCH_TO;
     }
 
 

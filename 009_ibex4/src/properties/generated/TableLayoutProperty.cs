@@ -14,7 +14,7 @@ internal class TableLayoutProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.TABLE_LAYOUT;
+        return Ids.TABLE_LAYOUT;
     }
 
     /// <summary>

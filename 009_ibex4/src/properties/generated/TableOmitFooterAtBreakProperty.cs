@@ -14,7 +14,7 @@ internal class TableOmitFooterAtBreakProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.TABLE_OMIT_FOOTER_AT_BREAK;
+        return Ids.TABLE_OMIT_FOOTER_AT_BREAK;
     }
 
     /// <summary>

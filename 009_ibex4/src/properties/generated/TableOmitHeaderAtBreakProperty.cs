@@ -14,7 +14,7 @@ internal class TableOmitHeaderAtBreakProperty : StringProperty
 
     public override int getId()
     {
-        return (int) Ids.TABLE_OMIT_HEADER_AT_BREAK;
+        return Ids.TABLE_OMIT_HEADER_AT_BREAK;
     }
 
     /// <summary>

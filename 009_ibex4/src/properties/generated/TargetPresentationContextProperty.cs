@@ -18,7 +18,7 @@ internal class TargetPresentationContextProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.TARGET_PRESENTATION_CONTEXT;
+        return Ids.TARGET_PRESENTATION_CONTEXT;
     }
 
 

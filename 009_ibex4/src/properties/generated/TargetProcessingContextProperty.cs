@@ -18,7 +18,7 @@ internal class TargetProcessingContextProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.TARGET_PROCESSING_CONTEXT;
+        return Ids.TARGET_PROCESSING_CONTEXT;
     }
 
 

@@ -17,7 +17,7 @@ internal class TargetStylesheetProperty : Property
 
     public override int getId()
     {
-        return (int) Ids.TARGET_STYLESHEET;
+        return Ids.TARGET_STYLESHEET;
     }
 
 

@@ -32,7 +32,7 @@ internal class PDF_UA_EventHandler : XMLEventHandler
 
         // Role attributes are ignored only when the attribute is set on this element and equals
         // exactly "true".
-        if (node.GetHasPropertyNotInherited((int)Ids.IGNORE_ROLE_ATTRIBUTES) && node.get((int)Ids.IGNORE_ROLE_ATTRIBUTES).getString(node) == "true")
+        if (node.GetHasPropertyNotInherited(Ids.IGNORE_ROLE_ATTRIBUTES) && node.get(Ids.IGNORE_ROLE_ATTRIBUTES).getString(node) == "true")
         {
             node.bIgnoreRoleAttributes = true;
         }

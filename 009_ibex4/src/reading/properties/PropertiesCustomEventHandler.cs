@@ -20,11 +20,11 @@ internal class PropertiesCustomEventHandler : XMLEventHandler
 
         // The name must be set on this element itself, not inherited, so a parent's name never
         // produces a duplicate entry.
-        if (evnt.context.document != null && node.GetHasPropertyNotInherited((int)Ids.NAME))
+        if (evnt.context.document != null && node.GetHasPropertyNotInherited(Ids.NAME))
         {
-            string customAttributeName = node.get((int)Ids.NAME).getSpecifiedWithUnits();
+            string customAttributeName = node.get(Ids.NAME).getSpecifiedWithUnits();
             // The value is read without checking that it was specified; only the name is tested.
-            string customAttributeValue = node.get((int)Ids.VALUE).getSpecifiedWithUnits();
+            string customAttributeValue = node.get(Ids.VALUE).getSpecifiedWithUnits();
             evnt.context.document.addCustomAttribute(customAttributeName, customAttributeValue);
         }
     }
