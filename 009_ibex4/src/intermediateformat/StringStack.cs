@@ -10,7 +10,7 @@ namespace ibex4.intermediateformat
     {
         public void Push(string value)
         {
-            _impl.Push((object)value);
+            _impl.Push(value);
         }
         public string Pop()
         {

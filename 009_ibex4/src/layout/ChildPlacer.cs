@@ -44,7 +44,7 @@ namespace ibex4.layout {
 						}
 						fo.num_times_formatted++;
 						fo.getOwnBackgroundFromNested();
-						FInlineLevelNode was_not_formatted = (FInlineLevelNode)placer.PlaceNormally(rc, stack, spacing, last_block,blo, CurrentColumnNumberZeroBased);
+						FInlineLevelNode was_not_formatted = placer.PlaceNormally(rc, stack, spacing, last_block,blo, CurrentColumnNumberZeroBased);
 						// A line left on the stack by the placer is popped, so the next block sees
 						// the enclosing area.
 						if (stack.peek() is FFOLine) {

@@ -31,7 +31,7 @@ namespace ibex4.layout
 
             // A limited region is always formatted as one column, with no footnotes and no
             // before-floats. Its result is not stored in the rendering context.
-            FORegion pars = (FORegion)stack.getRegion();
+            FORegion pars = stack.getRegion();
             int cbd = pars.content_block_progression_dimension;
             if (pars.getIsLimited())
             {
@@ -95,7 +95,7 @@ namespace ibex4.layout
             ExtendedList<object> pendingFootnotesGoHere,
             bool data_is_complete)
         {
-            FORegion r = (FORegion)stack.getRegion();
+            FORegion r = stack.getRegion();
             int cbd = r.content_block_progression_dimension;
             // Footnotes are always formatted as a single column without nested footnotes.
             Formatter1ColNoFootnotes ff = new Formatter1ColNoFootnotes(r.allocation_block_progression_dimension);

@@ -235,7 +235,7 @@ namespace ibex4.layout {
                     // SolutionComparer sorts by ascending score, so last() is the best candidate
                     // for each block and tops.first() is the lowest of those bests.
                     arr.Sort(new SolutionComparer());
-                    FSolution bottom = (FSolution)arr.last();
+                    FSolution bottom = arr.last();
                     tops.push_back(bottom);
                 }
                 tops.Sort(new SolutionComparer());

@@ -184,7 +184,7 @@ namespace ibex4.layout {
                 }
 
                 if (recur.getSubSolutionCount() == 1) {
-                    recur = (FSolution)recur.SubSolutions.first();
+                    recur = recur.SubSolutions.first();
                 } else {
                     if (recur.getChildrenAreHorizontal()) {
                         ExtendedMap<object, object> alloc_to_fSol = new ExtendedMap<object, object>();

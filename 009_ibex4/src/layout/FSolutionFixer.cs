@@ -31,8 +31,8 @@ namespace ibex4.layout {
                 return 0;
             }
             int result = 0;
-            FSolution s1  = (FSolution)o1;
-            FSolution s2 = (FSolution)o2;
+            FSolution s1  = o1;
+            FSolution s2 = o2;
             if (s1 == null || s2 == null) {
                 return result;
             }

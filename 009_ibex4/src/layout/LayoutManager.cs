@@ -384,7 +384,7 @@ namespace ibex4.layout {
 					foreach (ObjectWithAttributes list_item in list) {
 						if (list_item != block && list_item is AReferenceArea) {
 							if (list_item.content_block_progression_dimension != 0) {
-								ref_anchor = (ObjectWithAttributes)list_item;
+								ref_anchor = list_item;
 								break;
 							}
 						}
@@ -491,7 +491,7 @@ namespace ibex4.layout {
 					foreach (ObjectWithAttributes list_item in list) {
 						if (list_item != block && list_item is AReferenceArea) {
 							if (list_item.content_block_progression_dimension != 0) {
-								ref_anchor = (ObjectWithAttributes)list_item;
+								ref_anchor = list_item;
 								break;
 							}
 						}

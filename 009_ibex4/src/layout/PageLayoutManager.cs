@@ -178,7 +178,7 @@ namespace ibex4.layout
 			// area.
 			if ((container != null) && (container.getCompletelyLoaded()))
 			{
-				BlockLevelNode last_block = (BlockLevelNode)children.last();
+				BlockLevelNode last_block = children.last();
 				if (last_block.GetHasPropertyNotInherited(Ids.BREAK_AFTER))
 				{
 					last_block.setPropertyToNull(Ids.BREAK_AFTER);

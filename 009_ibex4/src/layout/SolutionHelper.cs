@@ -1192,7 +1192,7 @@ internal class SolutionHelper
             {
                 foreach (FOTableCell cell in ((FOTableRow)block).getCells())
                 {
-                    cells.push_back((BlockLevelNode)cell);
+                    cells.push_back(cell);
                 }
             }
             else if (block is FOTableAndCaption_Horizontal)
@@ -1204,11 +1204,11 @@ internal class SolutionHelper
                 FOTable table = me.getTable();
                 if (caption != null)
                 {
-                    cells.push_back((BlockLevelNode)caption);
+                    cells.push_back(caption);
                 }
                 if (table != null)
                 {
-                    cells.push_back((BlockLevelNode)table);
+                    cells.push_back(table);
                 }
             }
             else if (block is FOListItem)
@@ -1218,11 +1218,11 @@ internal class SolutionHelper
                 FOListItemBody body = me.getBody();
                 if (label != null)
                 {
-                    cells.push_back((BlockLevelNode)label);
+                    cells.push_back(label);
                 }
                 if (body != null)
                 {
-                    cells.push_back((BlockLevelNode)body);
+                    cells.push_back(body);
                 }
             }
             else

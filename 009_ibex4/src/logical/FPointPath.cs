@@ -39,7 +39,7 @@ namespace ibex4.logical
 			LineToPathComponent l = null;
 			while (count >= 0)
 			{
-				if ((object)Instructions[count] is LineToPathComponent)
+				if (Instructions[count] is LineToPathComponent)
 				{
 					l = (LineToPathComponent) (object)Instructions[count];
 					break;

@@ -649,7 +649,7 @@ namespace ibex4.parser2
 				if(rc!=null)
 				{
 					NewFactory factory = rc.getFactory();
-					if((object)factory != null && factory.nameToId.ContainsKey(s)){
+					if(factory != null && factory.nameToId.ContainsKey(s)){
 						int id = factory.nameToId[s];
 						this.evaluateSpecifiedId(parser, operands, id, false);
 					}
@@ -989,7 +989,7 @@ namespace ibex4.parser2
 				if(rc!=null)
 				{
 					NewFactory factory = rc.getFactory();
-					if((object)factory != null && factory.nameToId.ContainsKey(s)){
+					if(factory != null && factory.nameToId.ContainsKey(s)){
 						int id = factory.nameToId[s];
 						this.evaluateSpecifiedId(parser, operands, id, true);
 					}

@@ -39,7 +39,7 @@ namespace ibex4.renderer {
             }
             var found_first_match = false;
             foreach(ObjectWithAttributes block in _objects_inside_change_bar) {
-                if((object)block.getContainingNFRA() == (object)containing_nfra) {
+                if(block.getContainingNFRA() == containing_nfra) {
                     var cumulative_offset = block.getCumulativeOffsetFromNFRA_V();
                     block.getContainingReferenceArea();
                     var fo_line = block.getContainingLine();

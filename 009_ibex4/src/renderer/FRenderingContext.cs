@@ -1362,7 +1362,7 @@ namespace ibex4.renderer {
           if (ns != null && ns.StartsWith(XMLConstants.XMLNS)) {
             // then we should extract the ibex mapping
             ns = ns.Substring((XMLConstants.XMLNS).Length);
-            string value = (string)e.Value;
+            string value = e.Value;
             addNamespaceMapping(ns, value);
           }
         }
@@ -1757,11 +1757,11 @@ namespace ibex4.renderer {
     /// This requires a catalog that has already been set.
     /// </summary>
     public PDFObject getDefaultColorSpace() {
-      return (PDFObject)(Catalog.getDefaultICCColorSpace());
+      return Catalog.getDefaultICCColorSpace();
     }
 
     public PDFObject getDefaultColorSpaceStream() {
-      return (PDFObject)Catalog.getDefaultColorSpaceStream();
+      return Catalog.getDefaultColorSpaceStream();
     }
 
     /// <summary>Return an array (stored indirect) of ICCBased DefaultColorSpaceStream</summary>
@@ -2164,7 +2164,7 @@ namespace ibex4.renderer {
       }
       IPhysicalFont ret = (IPhysicalFont)_logicalToPhysicalFontMap.getObject(font);
       if (ret != null) {
-        return (IPhysicalFont)ret;
+        return ret;
       }
       ret = FontObjectFactory.create(rc, font);
       _logicalToPhysicalFontMap[font] = ret; // cache this for later!
@@ -2211,7 +2211,7 @@ namespace ibex4.renderer {
       } else {
         entry.addEntry(Names.CS, getPrimitiveReferenceToDefaultColorStream());
       }
-      XObject ixo = ((XObject)image.getXObject());
+      XObject ixo = image.getXObject();
       group.setImageXObject(ixo);
 
       ResourcesDictionary resources = new ResourcesDictionary();

@@ -78,7 +78,7 @@ private void findZIndexes(ExtendedMap<int, int> results, FSvgNode node) {
 
 private ExtendedMap<int, int> findZIndexes(SvgTree tree) {
 	ExtendedMap<int, int> results = new ExtendedMap<int, int>();
-	findZIndexes(results, (FSvgNode)tree.getRoot());
+	findZIndexes(results, tree.getRoot());
 	return results;
 }
 

@@ -113,7 +113,7 @@ namespace ibex4.svg.nodes
             // get the interesting end points, move forwards from start of path.
             for (int i = 0; i < al.size(); i++)
             {
-                GPPart gpp = al.getAt((int)i);
+                GPPart gpp = al.getAt(i);
                 if (!(gpp is IGetFinalPoint))
                 {
                     continue;

@@ -40,7 +40,7 @@ namespace ibex4.svg.nodes
                 char
                     c = byte_str[i];
 
-                if (bidi.getRequiresBidiOrShaping((char)c))
+                if (bidi.getRequiresBidiOrShaping(c))
                 {
                     return true;
                 }

@@ -386,7 +386,7 @@ namespace ibex4.svg.nodewriters
 
                     if (ttsp != null)
                     {
-                        TSpanNode tspan2 = ttsp as TSpanNode;
+                        TSpanNode tspan2 = ttsp;
                         if (re_ordered.contains(tspan2))
                         {
                             if (!tspan2.empty())
@@ -406,7 +406,7 @@ namespace ibex4.svg.nodewriters
                                 current_tspan.letters.push_back(current_letter);
                                 continue;
                             }
-                            current_tspan = ttsp as TSpanNode;
+                            current_tspan = ttsp;
                             tspan2.letters.push_back(current_letter);
                         }
                         else
@@ -415,7 +415,7 @@ namespace ibex4.svg.nodewriters
                             // holds only the letters it has in visual order.
                             tspan2.letters.clear();
                             re_ordered.push_back(tspan2);
-                            current_tspan = ttsp as TSpanNode;
+                            current_tspan = ttsp;
                             current_source = tspan2;
                             tspan2.letters.push_back(current_letter);
                         }

@@ -27,7 +27,7 @@ namespace ibex4.svg.properties
 				_value = 0;
 				return;
 			}
-			string val = attrs[name] as string;
+			string val = attrs[name];
 			float multiplier = 1;
 			if (val != null)
 			{

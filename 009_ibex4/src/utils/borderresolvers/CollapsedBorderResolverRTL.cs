@@ -61,7 +61,7 @@ namespace ibex4.utils.borderresolvers {
             }
             // _table is dereferenced here and just below, so the later null test never sees a null
             // table; a null table fails at the calcTraits call or the call after this cast.
-            _table_borders = (ObjectWithAttributes)_table;
+            _table_borders = _table;
 
             _highest_column_number_discovered = _table.getHighestColumnNumberDiscovered();
 
@@ -78,7 +78,7 @@ namespace ibex4.utils.borderresolvers {
                 }
             }
 
-            _body_borders = (ObjectWithAttributes)_body;
+            _body_borders = _body;
             // Total row count of the body. It is used to detect the last row in the body and to
             // cap each batch.
             _total_rows_in_current_body = _body.size();
@@ -89,7 +89,7 @@ namespace ibex4.utils.borderresolvers {
             this._table = table;
             this._body = body;
 
-            _table_borders = (ObjectWithAttributes)_table;
+            _table_borders = _table;
 
             _highest_column_number_discovered = _table.getHighestColumnNumberDiscovered();
 
@@ -104,7 +104,7 @@ namespace ibex4.utils.borderresolvers {
                 }
             }
 
-            _body_borders = (ObjectWithAttributes)_body;
+            _body_borders = _body;
             _total_rows_in_current_body = _body.size();
         }
 
@@ -244,12 +244,12 @@ namespace ibex4.utils.borderresolvers {
 
                 row.setBordersCollapsedToCells(true);
 
-                ObjectWithAttributes row_borders = (ObjectWithAttributes)row;
+                ObjectWithAttributes row_borders = row;
 
                 for (int col_num = 0; col_num < max_cols; col_num++) {
                     FOTableCell cell = (FOTableCell)cell_map_for_row.getObject(col_num);
                     if (cell != null) {
-                        ObjectWithAttributes cell_borders = (ObjectWithAttributes)cell;
+                        ObjectWithAttributes cell_borders = cell;
                         bool is_first_row = false;
                         bool is_first_cell = false;
                         // A cell gets a top border when it is in row 0 or when no cell covers the
@@ -845,7 +845,7 @@ namespace ibex4.utils.borderresolvers {
             for (int col_num = 0; col_num < max_cols; col_num++) {
                 FOTableCell cell = (FOTableCell)cell_map_for_row.getObject(col_num);
                 if (cell != null) {
-                    ObjectWithAttributes cell_borders = (ObjectWithAttributes)cell;
+                    ObjectWithAttributes cell_borders = cell;
                     bool is_last_row_in_body = false;
                     resolveBottomBorder(cell, is_last_row_in_body, lower_is_last_body,
                                        row_num, col_num, row_borders, cell_borders,
@@ -877,7 +877,7 @@ namespace ibex4.utils.borderresolvers {
             for (int col_num = 0; col_num < max_cols; col_num++) {
                 FOTableCell cell = (FOTableCell)cell_map_for_row.getObject(col_num);
                 if (cell != null) {
-                    ObjectWithAttributes cell_borders = (ObjectWithAttributes)cell;
+                    ObjectWithAttributes cell_borders = cell;
                     bool is_last_row_in_body = false;
                     resolve_bottom_border_merging_two_parts(upper_body, lower_body, cell, is_last_row_in_body,
                                                            lower_is_last_body, row_num, col_num,

@@ -48,7 +48,7 @@ namespace ibex4.utils.borderresolvers
          */
         public SideRTL(ObjectWithAttributes source, EBorderSide side, EBorderCollapsedFrom isfrom) {
             this.style = EBorderStyle.None;
-            this.width_uncollapsed = (int) 0;
+            this.width_uncollapsed = 0;
             this.color = null;
             this.from = isfrom;
 

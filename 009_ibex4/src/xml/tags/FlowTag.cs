@@ -37,7 +37,7 @@ internal class FlowTag : Tag
 			return;
         }
         ps.incrementFlowElementCount();
-        string name = (string)attrs["flow-name"];
+        string name = attrs["flow-name"];
         if (StringHelper.empty(name))
         {
             // A missing flow name is fatal, as blocks copy it from the flow.

@@ -39,7 +39,7 @@ internal class WrapperTag :TagForElementsWhichCanBeBlockOrInline
             FOWrapper fow = (FOWrapper)o;
             if (fow.GetHasPropertyNotInherited(Ids.LEFT) || fow.GetHasPropertyNotInherited(Ids.RIGHT))
             {
-                ObjectWithAttributes o2 = (ObjectWithAttributes)context.peek();
+                ObjectWithAttributes o2 = context.peek();
                 if (o2 != null)
                 {
                     // A parent that takes inline children gets an inline placeholder; any other
