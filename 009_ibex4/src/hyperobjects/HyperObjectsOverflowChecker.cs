@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.logging;
 using ibex4.logical;
@@ -31,9 +32,9 @@ namespace ibex4.hyperobjects
 		/// </summary>
 		private bool logOverflowOnThisBlock(BlockLevelNode block)
 		{
-			if ("true".Equals(block.getSpecified(298)) &&
-				block.GetHasPropertyNotInherited(98) &&
-				block.GetHasPropertyNotInherited(219))
+			if ("true".Equals(block.getSpecified(Ids.IBEX_WARNING_ON_OVERFLOW)) &&
+				block.GetHasPropertyNotInherited(Ids.BLOCK_PROGRESSION_DIMENSION) &&
+				block.GetHasPropertyNotInherited(Ids.ID))
 			{
 				return true;
 			}
@@ -117,7 +118,7 @@ namespace ibex4.hyperobjects
 			{
 				foreach (BlockLevelNode ell in overflow_blocks)
 				{
-					if (ell.GetHasPropertyNotInherited(219))
+					if (ell.GetHasPropertyNotInherited(Ids.ID))
 					{
 						string id = ell.id();
 						if (!utils.helpers.StringHelper.empty(id))
@@ -240,7 +241,7 @@ namespace ibex4.hyperobjects
 
 		public static bool logRegionHeightForThisBlock(BlockLevelNode block)
 		{
-			if ("true".Equals(block.getSpecified(298)))
+			if ("true".Equals(block.getSpecified(Ids.IBEX_WARNING_ON_OVERFLOW)))
 			{
 				return true;
 			}

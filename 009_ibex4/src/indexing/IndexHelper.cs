@@ -1,5 +1,6 @@
 using ibex4.bidi;
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.io;
@@ -59,13 +60,13 @@ internal class IndexHelper
         // run over <index-key-reference ref-index-keys
         foreach (FOIndexKeyReference ikr in IndexKeyReferenceElements)
         {
-            if (!ikr.GetHasPropertyNotInherited(229))
+            if (!ikr.GetHasPropertyNotInherited(Ids.REF_INDEX_KEY))
             {
                 Logger.getLogger().warning("index-key-reference at " + ikr.getXMLLocation() + " has no ref-index-key attribute");
                 continue;
 
             }
-            string ref_index_key = ikr.get(229).getSpecifiedWithUnits();
+            string ref_index_key = ikr.get(Ids.REF_INDEX_KEY).getSpecifiedWithUnits();
             // create a data structure of pages for each key reference.
             if (StringHelper.empty(ref_index_key))
             {
@@ -153,8 +154,8 @@ internal class IndexHelper
         }
         // set the owning index-key-reference number on each cited page
         merged_page_numbers.setIndexKeyReferenceNumbers(fo_index_page_citation_list);
-        string merge_key_refs_s = fo_index_page_citation_list.get(231).getSpecifiedWithUnits();
-        string merge_s = fo_index_page_citation_list.get(232).getSpecifiedWithUnits();
+        string merge_key_refs_s = fo_index_page_citation_list.get(Ids.MERGE_PAGES_ACROSS_INDEX_KEY_REFERENCES).getSpecifiedWithUnits();
+        string merge_s = fo_index_page_citation_list.get(Ids.MERGE_SEQUENTIAL_PAGE_NUMBERS).getSpecifiedWithUnits();
         // Get the merge-key-references.
         // do it inside one key reference container, no merging between
         if ("leave-separate".Equals(merge_key_refs_s))

@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.renderer;
 using ibex4.utils;
@@ -34,7 +35,7 @@ internal class IndexPageCitationList
     {
         // Property 233 chooses whether pages from different key references may merge into one
         // range. Only the exact value "merge" enables it.
-        string merge_s = fo.get(233).getSpecifiedWithUnits();
+        string merge_s = fo.get(Ids.MERGE_RANGES_ACROSS_INDEX_KEY_REFERENCES).getSpecifiedWithUnits();
         bool merge_ranges = "merge".Equals(merge_s);
         //requirement from the standard: 
         //"If an index-page-citation-list contains one or more index-page-citations where the auto-ranges attribute has the value merge, the user agent must:

@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.formatters;
@@ -14,7 +15,7 @@ namespace ibex4.layout
 		{
 			InlineMarker marker = (InlineMarker)word;
 			return !(marker.getMakesMarks() ||
-					marker.GetHasPropertyNotInherited(219));
+					marker.GetHasPropertyNotInherited(Ids.ID));
 		}
 
 		public override bool getElementCanHaveSpaceStartAndEnd()
@@ -27,7 +28,7 @@ namespace ibex4.layout
 		/// </summary>
 		protected bool getStartOrEndMarkerIsRetained(FInlineLevelNode word)
 		{
-			if (word.GetHasPropertyNotInherited(219))
+			if (word.GetHasPropertyNotInherited(Ids.ID))
 			{
 				return true;
 			}

@@ -287,8 +287,8 @@ namespace ibex4.layout
             {
                 // Property 144 is compared as strings on both blocks; a null string would throw
                 // here.
-                string s1 = prevBlock.get(144).getString(prevBlock );
-                string s2 =      block.get(144).getString(     block);
+                string s1 = prevBlock.get(Ids.SPAN).getString(prevBlock );
+                string s2 =      block.get(Ids.SPAN).getString(     block);
                 if (s1.Equals(s2) == false)
                     ret = true;
             }

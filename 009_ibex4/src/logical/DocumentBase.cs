@@ -51,7 +51,7 @@ namespace ibex4.logical
 			this._fontPool = pool;
 			m_rc = new FRenderingContext(new ObjectNumberer(), this, null, new Assembler(), pool, finder);
             m_rc.Catalog = new FCatalog(m_rc);
-            setProperty(64, m_rc.Settings.DefaultFontFamily);
+            setProperty(Ids.FONT_FAMILY, m_rc.Settings.DefaultFontFamily);
 			m_rc.setDestination(new Destination_PDF(m_rc));
 			m_rc.getAssembler().initialise(m_rc);
 			m_rc.setSettings(_settings);

@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.fontdatabase;
 using ibex4.formattingobjects;
 using ibex4.interfaces;
@@ -23,15 +24,15 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 	/// </summary>
 	void CopyAttributesFromCriteria(FitTestParams criteria, FOBlock block)
 	{
-		block.setProperty(64, criteria.fontFamily);
+		block.setProperty(Ids.FONT_FAMILY, criteria.fontFamily);
 		if (criteria.bold)
 		{
-			block.setProperty(72, "bold");
+			block.setProperty(Ids.FONT_WEIGHT, "bold");
 		}
 
 		if (criteria.italic)
 		{
-			block.setProperty(70, "italic");
+			block.setProperty(Ids.FONT_STYLE, "italic");
 		}
 
 		// Letter spacing and line height are only set when given, so empty strings keep the
@@ -41,16 +42,16 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 			var rc = block.getRC();
 			var ls = new ibex4.properties.generated.LetterSpacingProperty(rc);
 			ls.setSpecified(rc, criteria.letterSpacing);
-			ls.get(290).setSpecified(rc, criteria.letterSpacing);
-			block.setProperty(119, ls);
+			ls.get(Ids.OPTIMUM).setSpecified(rc, criteria.letterSpacing);
+			block.setProperty(Ids.LETTER_SPACING, ls);
 		}
 
 		if (criteria.lineHeight != null && criteria.lineHeight != "")
 		{
-			block.setProperty(106, criteria.lineHeight);
+			block.setProperty(Ids.LINE_HEIGHT, criteria.lineHeight);
 		}
 
-		block.setProperty(66, criteria.fontSize);
+		block.setProperty(Ids.FONT_SIZE, criteria.fontSize);
 	}
 
 	/// <summary>
@@ -59,23 +60,23 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 	/// </summary>
 	void CopyAttributesFromCriteria(FitTestParams criteria, ibex4.formattingobjects.inline.FPCDATA pcdata)
 	{
-		pcdata.setProperty(64, criteria.fontFamily);
+		pcdata.setProperty(Ids.FONT_FAMILY, criteria.fontFamily);
 		if (criteria.bold)
 		{
-			pcdata.setProperty(72, "bold");
+			pcdata.setProperty(Ids.FONT_WEIGHT, "bold");
 		}
 
 		if (criteria.italic)
 		{
-			pcdata.setProperty(70, "italic");
+			pcdata.setProperty(Ids.FONT_STYLE, "italic");
 		}
 
-		pcdata.setProperty(66, criteria.fontSize);
+		pcdata.setProperty(Ids.FONT_SIZE, criteria.fontSize);
 		var rc = pcdata.getRC();
 		var ls = new ibex4.properties.generated.LetterSpacingProperty(rc);
 		ls.setSpecified(rc, criteria.letterSpacing);
-		ls.get(290).setSpecified(rc, criteria.letterSpacing);
-		pcdata.setProperty(119, ls);
+		ls.get(Ids.OPTIMUM).setSpecified(rc, criteria.letterSpacing);
+		pcdata.setProperty(Ids.LETTER_SPACING, ls);
 		if (pcdata != null)
 		{
 			ibex4.layout.AbstractInlinePlacer.updateFontSize(m_rc, pcdata);
@@ -135,16 +136,16 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 		}
 		{
 			var dummy_block = new ObjectWithAttributes(m_rc);
-			dummy_block.setProperty(101, criteria.width);
-			dummy_block.setProperty(98, criteria.height);
+			dummy_block.setProperty(Ids.INLINE_PROGRESSION_DIMENSION, criteria.width);
+			dummy_block.setProperty(Ids.BLOCK_PROGRESSION_DIMENSION, criteria.height);
 			if (diagnostics == null)
 			{
 				diagnostics = new FitTestDiagnostics();
 			}
 			// Width and height are resolved to the engine's internal unit so they compare directly
 			// with laid-out allocations.
-			diagnostics.widthMps = dummy_block.get(101).getMps(dummy_block);
-			diagnostics.heightMps = dummy_block.get(98).getMps(dummy_block);
+			diagnostics.widthMps = dummy_block.get(Ids.INLINE_PROGRESSION_DIMENSION).getMps(dummy_block);
+			diagnostics.heightMps = dummy_block.get(Ids.BLOCK_PROGRESSION_DIMENSION).getMps(dummy_block);
 			if (diagnostics.widthMps <= 0)
 			{
 				throw new System.Exception("width is <= zero");
@@ -183,7 +184,7 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 						diagnostics.firstLineWhichIsTooWide = count + 1;
 						return false;
 					}
-					diagnostics.lineHeight[count] = word.get(106).get(290).getMps(word);
+					diagnostics.lineHeight[count] = word.get(Ids.LINE_HEIGHT).get(Ids.OPTIMUM).getMps(word);
 					count++;
 				}
 			}

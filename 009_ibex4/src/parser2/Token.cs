@@ -356,7 +356,7 @@ namespace ibex4.parser2
                 {
                     owa = parser.getContainer();
                 }
-                font_size_in_pts = owa.get( 66 ).getPts( owa );
+                font_size_in_pts = owa.get( Ids.FONT_SIZE ).getPts( owa );
                 if( font_size_in_pts == 0 )
                 {
                     Logger.getLogger().severe( "Cannot evaluate '" + str + "' because attribute evaluation context font size is zero" );

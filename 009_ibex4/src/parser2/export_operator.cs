@@ -384,7 +384,7 @@ namespace ibex4.parser2
 
 			if (parentList!=null)
 			{
-				separation = parentList.get(221).getMps(parentList);
+				separation = parentList.get(Ids.PROVISIONAL_DISTANCE_BETWEEN_STARTS).getMps(parentList);
 				indentStart = parentList.GetIndentStart();
             }
 
@@ -434,10 +434,10 @@ namespace ibex4.parser2
 				}
 			}
 
-			Property property = parentList.get(221);
+			Property property = parentList.get(Ids.PROVISIONAL_DISTANCE_BETWEEN_STARTS);
 			int indentStart = parentList.GetIndentStart();
 
-			Property property2 = parentList.get(220);
+			Property property2 = parentList.get(Ids.PROVISIONAL_LABEL_SEPARATION);
 
 			int maxIntrusion = LayoutManager.getMaxStartIntrusion (fo.getRC(), null, fo);
 

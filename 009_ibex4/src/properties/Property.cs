@@ -421,14 +421,14 @@ namespace ibex4.properties {
 					{
 						// Property id 66 is used here as the font size whose value the em
 						// multiplies.
-						Property inheritedProperty = percentageReferringObject.get(66);
+						Property inheritedProperty = percentageReferringObject.get(Ids.FONT_SIZE);
 							
 						bool foundProperty = false;
 						if (inheritedProperty != null) {
 							// search backwards to find the object which has the property we inherit from
 							for (ObjectWithAttributes check = percentageReferringObject; check != null; check = check.getParent()) {
 								if (check.getHasThisInstanceOfAProperty(inheritedProperty)) {
-									size = percentageReferringObject.get(66).getMps(check);
+									size = percentageReferringObject.get(Ids.FONT_SIZE).getMps(check);
 									foundProperty=true;
 									break;
 								}
@@ -437,7 +437,7 @@ namespace ibex4.properties {
 						
 						if(!foundProperty) {
 							// we have not found a value so use the original (probably default) value
-							size = percentageReferringObject.get(66).getMps(percentageReferringObject);
+							size = percentageReferringObject.get(Ids.FONT_SIZE).getMps(percentageReferringObject);
 						}
 					}
 					else
@@ -494,7 +494,7 @@ namespace ibex4.properties {
 								case ePercentRefersTo.line_height:
 									// The basis is read through nested property ids 106 and 290 on
 									// the referring object.
-									percentageSizeValue = percentageReferringObject.get(106).get(290).getMps(percentageReferringObject);
+									percentageSizeValue = percentageReferringObject.get(Ids.LINE_HEIGHT).get(Ids.OPTIMUM).getMps(percentageReferringObject);
 									break;
 								case ePercentRefersTo.nonrotatable_width:
 									if (container is FLogicalPage) {
@@ -513,7 +513,7 @@ namespace ibex4.properties {
 									}
 									break;
 								case ePercentRefersTo.font_size:
-									percentageSizeValue = percentageReferringObject.get(66).getMps(percentageReferringObject);
+									percentageSizeValue = percentageReferringObject.get(Ids.FONT_SIZE).getMps(percentageReferringObject);
 									break;
 								case ePercentRefersTo.content:
 									percentageSizeValue = _contentSize;
@@ -616,7 +616,7 @@ namespace ibex4.properties {
 						} else {
 							// The em basis is the referring ancestor's font size in points; for
 							// example 12pt and "2" give 24pt.
-							float refSize = percentageReferringObject.get(66).getPts(percentageReferringObject);
+							float refSize = percentageReferringObject.get(Ids.FONT_SIZE).getPts(percentageReferringObject);
 							pointSize = refSize * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
 						}
 					}
@@ -646,7 +646,7 @@ namespace ibex4.properties {
 						}
 						else
 						{
-							size = search.get(66).getPts(search);
+							size = search.get(Ids.FONT_SIZE).getPts(search);
 						}
 					}
 					float result = 12f;
@@ -688,14 +688,14 @@ namespace ibex4.properties {
 					search = container.getParent();
 					if (search != null)
 					{
-						Property inheritedProperty = search.get(66);
+						Property inheritedProperty = search.get(Ids.FONT_SIZE);
 						while (this == inheritedProperty && search != null)
 						{
 							search = search.getParent();
 
 							if (search != null)
 							{
-								inheritedProperty = search.get(66);
+								inheritedProperty = search.get(Ids.FONT_SIZE);
 							}
 					   }
 					}
@@ -736,7 +736,7 @@ namespace ibex4.properties {
 			ObjectWithAttributes par = container.getParent();
 			if (par != null) {
 				// The parent's font size is evaluated against the child container, not the parent.
-				l.value = par.get(66).getPts(container);
+				l.value = par.get(Ids.FONT_SIZE).getPts(container);
 			}
 			return l;
 		}
@@ -747,7 +747,7 @@ namespace ibex4.properties {
 			l.value = 0;
 
 			if (container != null) {
-				l.value = container.get(66).getPts(container);
+				l.value = container.get(Ids.FONT_SIZE).getPts(container);
 			}
 			return l;
 		}

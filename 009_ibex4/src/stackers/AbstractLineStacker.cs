@@ -67,14 +67,14 @@ internal abstract class AbstractLineStacker
     private void calculateAscenderAndOtherMembers(FOBlock block, FFOLine line)
     {
         m_block_font = m_rc.getFontFactory().getFont(block, -1);
-        float pts = block.get(66).getPts(block);
+        float pts = block.get(Ids.FONT_SIZE).getPts(block);
         // Font size is held in thousandths of a point, so 12pt becomes 12000.
         m_block_font_size = (int)(pts * 1000f);
         m_block_ascender = (int)(m_block_font.getAscender() * pts);
         // The descender is negated so it is stored as a positive distance below the baseline.
         m_block_descender = (int)(-(m_block_font.getDescender() * pts));
         int i = m_block_ascender + m_block_descender;
-        SpaceOptimumProperty lineheight = (SpaceOptimumProperty)((LineHeightProperty)block.get(106)).get(290);
+        SpaceOptimumProperty lineheight = (SpaceOptimumProperty)((LineHeightProperty)block.get(Ids.LINE_HEIGHT)).get(Ids.OPTIMUM);
         m_line_height = lineheight.getMps(block);
         // Leading is the line height minus the font's ascender plus descender; for example a line
         // height of 14400 with 9600 + 2400 of font gives 2400, so half leading is 1200.
@@ -198,7 +198,7 @@ internal abstract class AbstractLineStacker
         // baselineShiftIncreasesLineHeight.
         foreach (FInlineLevelNode inlineLevelNode in line)
         {
-            string str = inlineLevelNode.get(107).getString(inlineLevelNode);
+            string str = inlineLevelNode.get(Ids.LINE_HEIGHT_SHIFT_ADJUSTMENT).getString(inlineLevelNode);
             inlineLevelNode.baselineShiftIncreasesLineHeight = true;
             if ("disregard-shifts".Equals(str))
                 inlineLevelNode.baselineShiftIncreasesLineHeight = false;
@@ -419,7 +419,7 @@ internal abstract class AbstractLineStacker
                 int num1 = 0;
                 float fontSize = node.FontSize;
                 ILogicalFontRO logicalFontRo = rc.getFont(node.Fonts.MainFontHandle) ?? m_rc.getFontFactory().getFont(node, -1);
-                string str = node.get(107).getString(node);
+                string str = node.get(Ids.LINE_HEIGHT_SHIFT_ADJUSTMENT).getString(node);
                 node.baseline_shift = calculateBaselineShift(node, m_block_font, fontSize);
                 Baseline alignmentBaseline = node.getAlignmentBaseline();
                 switch (node.getHeightSource())
@@ -604,22 +604,22 @@ internal abstract class AbstractLineStacker
     /// </summary>
     public static int calculateBaselineShift(ObjectWithAttributes word, ILogicalFontRO font, float fontSize)
     {
-        eBaselineShift eBaselineShift = ((BaselineShiftProperty)word.get(94)).getShift();
+        eBaselineShift eBaselineShift = ((BaselineShiftProperty)word.get(Ids.BASELINE_SHIFT)).getShift();
         int num = 0;
         switch (eBaselineShift)
         {
             case ibex4.constants.eBaselineShift.baseline:
-                num = word.get(94).getMps(word);
+                num = word.get(Ids.BASELINE_SHIFT).getMps(word);
                 break;
             case ibex4.constants.eBaselineShift.subscript:
-                num = word.get(94).getMps(word);
+                num = word.get(Ids.BASELINE_SHIFT).getMps(word);
                 break;
             case ibex4.constants.eBaselineShift.superscript:
-                num = word.get(94).getMps(word);
+                num = word.get(Ids.BASELINE_SHIFT).getMps(word);
                 break;
             case ibex4.constants.eBaselineShift.length:
             default:
-                num = word.get(94).getMps(word);
+                num = word.get(Ids.BASELINE_SHIFT).getMps(word);
                 break;
         }
 

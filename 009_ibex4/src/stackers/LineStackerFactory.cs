@@ -12,7 +12,7 @@ internal abstract class LineStackerFactory
 {
     public static AbstractLineStacker make(FRenderingContext rc, FFOLine line)
     {
-        string str = line.get(108).getString(line);
+        string str = line.get(Ids.LINE_STACKING_STRATEGY).getString(line);
         if (LineStackingStrategies.FONT_HEIGHT.Equals(str))
             return rc.getLineStackerFontHeight();
         if (LineStackingStrategies.LINE_HEIGHT.Equals(str))

@@ -34,7 +34,7 @@ internal class LineStackerFontHeight : AbstractLineStacker
                 case HeightSource.Image:
                 case HeightSource.InlineContainer:
                     num1 = inlineLevelNode.recalculateBlockProgressionDimension();
-                    str1 = inlineLevelNode.get(93).getString(inlineLevelNode);
+                    str1 = inlineLevelNode.get(Ids.ALIGNMENT_BASELINE).getString(inlineLevelNode);
                     // Middle-aligned images and containers are split evenly about the baseline;
                     // all others sit wholly above it.
                     if ("middle".Equals(str1))

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 
 
+using ibex4.constants;
 using ibex4.destinations.pdf;
 using ibex4.logging;
 using ibex4.renderer;
@@ -1001,13 +1002,13 @@ public static SvgFontData getFontHandleAndFontSize(FRenderingContext rc, FSvgNod
 	string font_weight = node.getFontWeight().getString();
 	string font_size = node.getFontSizeProperty().getString();
 	FOBlock block = new FOBlock(rc);
-	block.setProperty(64, font_family);
-	block.setProperty(66, font_size);
-	block.setProperty(70, font_style);
-	block.setProperty(72, font_weight);
+	block.setProperty(Ids.FONT_FAMILY, font_family);
+	block.setProperty(Ids.FONT_SIZE, font_size);
+	block.setProperty(Ids.FONT_STYLE, font_style);
+	block.setProperty(Ids.FONT_WEIGHT, font_weight);
 	// getMps returns millipoints, so multiplying by 0.001 gives points; for example 12000 becomes
 	// 12.
-	fontData.font_size_pts = (block.get(66).getMps(block)) * 0.001f;
+	fontData.font_size_pts = (block.get(Ids.FONT_SIZE).getMps(block)) * 0.001f;
 	fontData.font_handle = rc.GetFontHandleFromFactory(block);
 	return fontData;
 }
@@ -1020,11 +1021,11 @@ public static SvgFontData getFontHandle(FRenderingContext rc, FSvgNode node, int
 	string font_weight = node.getFontWeight().getString();
 	string font_size = node.getFontSizeProperty().getString();
 	FOBlock block = new FOBlock(rc);
-	block.setProperty(64, font_family);
-	block.setProperty(66, font_size);
-	block.setProperty(70, font_style);
-	block.setProperty(72, font_weight);
-	fontData.font_size_pts = (block.get(66).getMps(block)) * 0.001f;
+	block.setProperty(Ids.FONT_FAMILY, font_family);
+	block.setProperty(Ids.FONT_SIZE, font_size);
+	block.setProperty(Ids.FONT_STYLE, font_style);
+	block.setProperty(Ids.FONT_WEIGHT, font_weight);
+	fontData.font_size_pts = (block.get(Ids.FONT_SIZE).getMps(block)) * 0.001f;
 	fontData.font_handle = rc.GetFontHandleFromFactory(block, code_point);
 	return fontData;
 }

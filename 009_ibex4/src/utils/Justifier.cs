@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.properties.generated;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
@@ -32,7 +33,7 @@ class Justifier
 				{
 					flead.recalculateWidth(); //work out the width based on its length property
 					//old leaders with no width can cause trouble too, so skip them
-					if ((flead.GetHasPropertyNotInherited(148)) && (flead.@get(148).@get(289).getMps(flead) <= 0))
+					if ((flead.GetHasPropertyNotInherited(Ids.LEADER_LENGTH)) && (flead.@get(Ids.LEADER_LENGTH).@get(Ids.MAXIMUM).getMps(flead) <= 0))
 					{
 						continue; 
 					}

@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.tables;
 using ibex4.logical;
@@ -65,7 +66,7 @@ namespace ibex4.utils
 
             // A non-zero value of the absolute after-property overrides the populated range and
             // marks the space as retained.
-            int mps = block.get(82).getMps(block);
+            int mps = block.get(Ids.MARGIN_BOTTOM).getMps(block);
             if (mps != 0)
             {
                 s.getRange().set(mps, mps, mps);
@@ -84,7 +85,7 @@ namespace ibex4.utils
             s._parent = block;
             s.populateFromSpaceBefore(block);
 
-            int mps = block.get(81).getMps(block);
+            int mps = block.get(Ids.MARGIN_TOP).getMps(block);
             if (mps != 0)
             {
                 s._range.set(mps);
@@ -187,8 +188,8 @@ namespace ibex4.utils
             {
                 max = p.get(288).getMps(block);
                 min = p.get(289).getMps(block);
-                mid = p.get(290).getMps(block);
-                SpacePrecedenceProperty sp = (SpacePrecedenceProperty)p.get(191);
+                mid = p.get(Ids.OPTIMUM).getMps(block);
+                SpacePrecedenceProperty sp = (SpacePrecedenceProperty)p.get(Ids.PRECEDENCE);
                 // A forced precedence leaves _precedenceValue unchanged, and so does auto, which
                 // stays 0 on a fresh instance.
                 if (sp.getIsForced())
@@ -203,7 +204,7 @@ namespace ibex4.utils
                     }
                 }
                 // retain
-                SpaceRetainProperty srp = (SpaceRetainProperty)p.get(291);
+                SpaceRetainProperty srp = (SpaceRetainProperty)p.get(Ids.CONDITIONALITY);
                 // An auto retain leaves _retain as it was.
                 if (srp.getIsAuto(block) == false)
                 {

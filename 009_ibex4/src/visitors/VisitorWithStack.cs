@@ -560,7 +560,7 @@ namespace ibex4.visitors
          // against the current page number.
          if (this.CurrentPage != null)
          {
-            if (Target.GetHasPropertyNotInherited(219))
+            if (Target.GetHasPropertyNotInherited(Ids.ID))
             {
                string Id = Target.@get(219).getString(Target);
 
@@ -694,7 +694,7 @@ namespace ibex4.visitors
 
          if (this.CurrentPage != null)
          {
-            if (Target.GetHasPropertyNotInherited(228))
+            if (Target.GetHasPropertyNotInherited(Ids.INDEX_KEY))
             {
                // If an element has an index key property, we want this to "index" on
                // this page so an element in the index will link to it.
@@ -1319,7 +1319,7 @@ namespace ibex4.visitors
          if (target == null) { return; }
          if (target is BlockLevelNode)
          {
-            if (target.GetHasPropertyNotInherited(101))
+            if (target.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
             {
                properties.generated.InlineProgressionDimensionProperty
                    ipd = (properties.generated.InlineProgressionDimensionProperty) target.@get(101);
@@ -1353,7 +1353,7 @@ namespace ibex4.visitors
                   int column_width_sum = 0;
                   foreach (FOTableColumn col in columns)
                   {
-                     if (col.GetHasPropertyNotInherited(201))
+                     if (col.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
                      {
                         column_width_sum += col.@get(201).getMps(target);
                      }

@@ -25,7 +25,7 @@ internal class BorderProperty : ShortHandPropertyExpander
     /// </summary>
     public override void createRealProperties(FRenderingContext rc, ObjectWithAttributes container, string? s)
     {
-        ShortHandPropertyExpander? sp = rc.getExpander(239);
+        ShortHandPropertyExpander? sp = rc.getExpander(Ids.BORDER_LEFT);
         if (sp != null)
         {
             sp.overridePrecisionLevel(PrecisionLevels.BORDER);
@@ -35,7 +35,7 @@ internal class BorderProperty : ShortHandPropertyExpander
             sp.restorePrecisionLevel();
         }
 
-        sp = rc.getExpander(240);
+        sp = rc.getExpander(Ids.BORDER_RIGHT);
         if (sp != null)
         {
             sp.overridePrecisionLevel(PrecisionLevels.BORDER);
@@ -43,7 +43,7 @@ internal class BorderProperty : ShortHandPropertyExpander
             sp.restorePrecisionLevel();
         }
 
-        sp = rc.getExpander(243);
+        sp = rc.getExpander(Ids.BORDER_TOP);
         if (sp != null)
         {
             sp.overridePrecisionLevel(PrecisionLevels.BORDER);
@@ -51,7 +51,7 @@ internal class BorderProperty : ShortHandPropertyExpander
             sp.restorePrecisionLevel();
         }
 
-        sp = rc.getExpander(237);
+        sp = rc.getExpander(Ids.BORDER_BOTTOM);
         if (sp != null)
         {
             sp.overridePrecisionLevel(PrecisionLevels.BORDER);

@@ -320,12 +320,12 @@ namespace ibex4.svg.nodewriters
                         // The numbers 64 to 72 are property ids on a scratch block. Setting them
                         // lets the font size be resolved into mps the same way block properties
                         // are, and this is repeated for every character.
-                        blk.setProperty(64, tspan.getFontFamily().getString());
-                        blk.setProperty(66, tspan.getFontSizeProperty().getString());
-                        blk.setProperty(70, tspan.getFontStyle().getString());
-                        blk.setProperty(72, tspan.getFontWeight().getString());
+                        blk.setProperty(Ids.FONT_FAMILY, tspan.getFontFamily().getString());
+                        blk.setProperty(Ids.FONT_SIZE, tspan.getFontSizeProperty().getString());
+                        blk.setProperty(Ids.FONT_STYLE, tspan.getFontStyle().getString());
+                        blk.setProperty(Ids.FONT_WEIGHT, tspan.getFontWeight().getString());
                         // The size is converted from mps to points by multiplying by 0.001.
-                        letter.FontSize = (float)blk.get(66).getMps(blk) * 0.001f;
+                        letter.FontSize = (float)blk.get(Ids.FONT_SIZE).getMps(blk) * 0.001f;
                         letter.BidiType = resolver.getType(character);
                         bidiTypeList.push_back(letter.BidiType);
                         letters.push_back(letter);

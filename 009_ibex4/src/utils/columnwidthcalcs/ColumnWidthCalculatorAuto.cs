@@ -34,9 +34,9 @@ class ColumnWidthCalculatorAuto: IColumnWidthCalculator
       // Columns without an explicit number follow on from the previous one, so numbering is
       // sequential unless overridden.
       int column_number_one_based = next_column_number_one_based;
-      if(tableColumn.GetHasPropertyNotInherited(200))
+      if(tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER))
       {
-        column_number_one_based = tableColumn.get(200).getInteger(tableColumn);
+        column_number_one_based = tableColumn.get(Ids.COLUMN_NUMBER).getInteger(tableColumn);
       }
       if(column_number_one_based < 1 || column_number_one_based > col_count)
       {
@@ -318,7 +318,7 @@ class ColumnWidthCalculatorAuto: IColumnWidthCalculator
         # region // abort if we have very narrow columns
         // Columns narrower than property 66 times the configured multiplier make the whole table
         // fall back to equal widths.
-        distribution = table.get(66).getMps(table);
+        distribution = table.get(Ids.FONT_SIZE).getMps(table);
         distribution *= rc.Settings.AutoFormatMinWidthMultipler;
         for (int i = 0; i < column_widths_array.Length; ++i)
         {

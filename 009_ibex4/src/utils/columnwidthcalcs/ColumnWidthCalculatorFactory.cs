@@ -145,7 +145,7 @@ class ColumnWidthCalculatorFactory
       bool bWidths = true;
       foreach (FOTableCell cell in row)
       {
-        if (!cell.GetHasPropertyNotInherited(101))
+        if (!cell.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
         {
           bWidths = false;
           break;

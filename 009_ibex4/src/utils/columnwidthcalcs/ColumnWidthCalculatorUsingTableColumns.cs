@@ -41,9 +41,9 @@ class ColumnWidthCalculatorUsingTableColumns: IColumnWidthCalculator
 
       // get the column number
       int next_column_number_one_based = total_number_columns;
-      if (tableColumn.GetHasPropertyNotInherited(200))
+      if (tableColumn.GetHasPropertyNotInherited(Ids.COLUMN_NUMBER))
       {
-        next_column_number_one_based = tableColumn.get(200).getInteger(tableColumn);
+        next_column_number_one_based = tableColumn.get(Ids.COLUMN_NUMBER).getInteger(tableColumn);
       }
       if(raw_value == null)
       {

@@ -96,12 +96,12 @@ class ColumnWidthCalculatorWidths: IColumnWidthCalculator
             FOTableCell op = apCELL[n1];
             if (op != null)
             {
-              if (op.GetHasPropertyNotInherited(101))
+              if (op.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
               {
-                if (!(op.get(101).getIsAuto(op) ||
-                    op.get(101).get(290).getIsAuto(op)))
+                if (!(op.get(Ids.INLINE_PROGRESSION_DIMENSION).getIsAuto(op) ||
+                    op.get(Ids.INLINE_PROGRESSION_DIMENSION).get(Ids.OPTIMUM).getIsAuto(op)))
                 {
-                  int w = ((InlineProgressionDimensionProperty)op.get(101)).get(290).getMps(op);
+                  int w = ((InlineProgressionDimensionProperty)op.get(Ids.INLINE_PROGRESSION_DIMENSION)).get(Ids.OPTIMUM).getMps(op);
                   int col = op.getColspan();
                   if (col == 1)
                   {

@@ -181,14 +181,14 @@ namespace ibex4.utils.creators
                 // Only apply corner rounding on the appropriate edge columns
                 if (IsFirstColumn)
                 {
-                    corners.radius_top_left = _source.get(316).getMps(_source);
-                    corners.radius_bottom_left = _source.get(318).getMps(_source);
+                    corners.radius_top_left = _source.get(Ids.IBEX_RADIUS_TOP_LEFT).getMps(_source);
+                    corners.radius_bottom_left = _source.get(Ids.IBEX_RADIUS_BOTTOM_LEFT).getMps(_source);
 
                 }
                 if (IsLastColumn)
                 {
-                    corners.radius_top_right = _source.get(317).getMps(_source);
-                    corners.radius_bottom_right = _source.get(319).getMps(_source);
+                    corners.radius_top_right = _source.get(Ids.IBEX_RADIUS_TOP_RIGHT).getMps(_source);
+                    corners.radius_bottom_right = _source.get(Ids.IBEX_RADIUS_BOTTOM_RIGHT).getMps(_source);
                 }
             }
 

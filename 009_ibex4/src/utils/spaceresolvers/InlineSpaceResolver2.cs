@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.formattingobjects.inline;
 using ibex4.formattingobjects;
 using ibex4.utils;
@@ -40,14 +41,14 @@ namespace ibex4.utils.spaceresolvers
             int rawResult = 0;
             // Caches the start-side precedence on word on every call. When it is not set on word
             // itself, the precedence is 0 and unforced.
-            if (word.GetHasPropertyNotInherited(90) == false)
+            if (word.GetHasPropertyNotInherited(Ids.SPACE_START) == false)
             {
                 word.inline_precedence_left = 0;
                 word.inline_precedence_left_is_forced = false;
             }
             else
             {
-                SpacePrecedenceProperty p = (SpacePrecedenceProperty)word.get(90).get(191);
+                SpacePrecedenceProperty p = (SpacePrecedenceProperty)word.get(Ids.SPACE_START).get(Ids.PRECEDENCE);
                 string sp = p.getSpecifiedWithUnits();
                 if ("force".Equals(sp))
                 {
@@ -64,14 +65,14 @@ namespace ibex4.utils.spaceresolvers
             // The same caching is done for prev's end side; prev is untouched when null.
             if (prev != null)
             {
-                if (prev.GetHasPropertyNotInherited(89) == false)
+                if (prev.GetHasPropertyNotInherited(Ids.SPACE_END) == false)
                 {
                     prev.textarea_precedence_right = 0;
                     prev.textarea_precedence_right_is_forced = false;
                 }
                 else
                 {
-                    SpacePrecedenceProperty q = (SpacePrecedenceProperty)prev.get(89).get(191);
+                    SpacePrecedenceProperty q = (SpacePrecedenceProperty)prev.get(Ids.SPACE_END).get(Ids.PRECEDENCE);
                     string sq = q.getSpecifiedWithUnits();
                     if ("force".Equals(sq))
                     {

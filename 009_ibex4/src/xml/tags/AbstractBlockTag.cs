@@ -94,7 +94,7 @@ internal abstract class AbstractBlockTag : Tag
 		block.updateAfterAttributesSet();
 		// Property 144 set to "all" is only meaningful on direct flow children, so elsewhere it is
 		// warned about but kept.
-		string s = block.get(144).getString(block);
+		string s = block.get(Ids.SPAN).getString(block);
 		if ("all".Equals(s) && (!(block.getParent() is FOFlow)))
 		{
 			Logger.getLogger().warning("A block level element  at " + block.getXMLLocation() + " has " + Ids.names[144] + "='all'.  This should only be done on blocks which are immediately children of fo:flow blocks ");
@@ -105,7 +105,7 @@ internal abstract class AbstractBlockTag : Tag
 		attachChildObjectToParent(context, block);
 		// Property 180 is the flow name set by FlowTag; null means the block is outside any flow,
 		// which is fatal.
-		Property p = context.getAttributeGoingBackUpStack(180);
+		Property p = context.getAttributeGoingBackUpStack(Ids.FLOW_NAME);
 		if (p == null)
 		{
 			if (name == null)
@@ -114,7 +114,7 @@ internal abstract class AbstractBlockTag : Tag
 			}
 			throw new IbexException(block.getXMLLocation() + " error with '" + name + "' element, cannot determine flow name, is element outside of an fo:flow element?");
 		}
-		block.addProperty(180, p);  // copy flow name value down from contianing flow object
+		block.addProperty(Ids.FLOW_NAME, p);  // copy flow name value down from contianing flow object
 		if (block.getParent() is AbstractFlowOrStaticContent)
 		{
 			FORegion region = context.getContainingRegion();

@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.intermediateformat;
@@ -24,7 +25,7 @@ internal class BasicLinkTag : Tag
 		bl.SetProperties_ZOrder_Parent(attrs, context, true);
 		// Properties 156 and 157 are the two destination attributes; a link with neither is kept
 		// but warned about.
-		if (!bl.GetHasPropertyNotInherited(156) && !bl.GetHasPropertyNotInherited(157))
+		if (!bl.GetHasPropertyNotInherited(Ids.EXTERNAL_DESTINATION) && !bl.GetHasPropertyNotInherited(Ids.INTERNAL_DESTINATION))
 		{
 			Logger.getLogger().warning(context.getXMLLocation() + " a basic-link must have either an external-destination attribute or an internal-destination attribute.");
 		}

@@ -16,7 +16,7 @@ internal class CharacterTag : Tag
         FOCharacter ch = new FOCharacter(rc);
         ch.SetProperties_ZOrder_Parent(attrs, context, true);
         // Only the first character of property 118 is used; extra characters are ignored.
-        string? s = ch.get(118).getString(ch);
+        string? s = ch.get(Ids.CHARACTER).getString(ch);
         if (s == null || s.Length == 0)
         {
             ibex4.logging.Logger.getLogger().warning("A character element at " + ch.getXMLLocation() +

@@ -35,7 +35,7 @@ internal class ExternalGraphicTag : Tag
         RegexWrapper regex;
         // src is normally url(' ') or url(" ") or url( xxx ), but some documents have a plain file name
 
-        string src = image.get(224).getString(image);
+        string src = image.get(Ids.SRC).getString(image);
         ExtendedList<LogicalImage> list = null;
         if (src == null)
         {

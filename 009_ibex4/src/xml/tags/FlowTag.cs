@@ -32,7 +32,7 @@ internal class FlowTag : Tag
         // pushed.
         if (ps.getFlowElementCount() > 0)
         {
-            Logger.getLogger().warning("A page sequence with master-reference '" + ps.get(184).getString(ps) + "' contains more than one fo:flow.  The XSL-FO standard requires that a fo:page-sequence contain exactly one fo:flow. All but the first one are ignored");
+            Logger.getLogger().warning("A page sequence with master-reference '" + ps.get(Ids.MASTER_REFERENCE).getString(ps) + "' contains more than one fo:flow.  The XSL-FO standard requires that a fo:page-sequence contain exactly one fo:flow. All but the first one are ignored");
 			context.current_itr.skipRestOfCurrentElement();
 			return;
         }

@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.intermediateformat;
@@ -21,14 +22,14 @@ internal class InlineContainerTag : Tag
         pico.getBlockLevelAspect().SetProperties_ZOrder_Parent(attrs, context, true);
         // The numbered properties are cleared on the inline side, and borders removed, so they
         // apply only through the block-level aspect and are not drawn twice.
-        pico.setPropertyToNull(83)
-            .setPropertyToNull(84)
-            .setPropertyToNull(81)
-            .setPropertyToNull(82)
-            .setPropertyToNull(62)
-            .setPropertyToNull(63)
-            .setPropertyToNull(60)
-            .setPropertyToNull(61)
+        pico.setPropertyToNull(Ids.MARGIN_LEFT)
+            .setPropertyToNull(Ids.MARGIN_RIGHT)
+            .setPropertyToNull(Ids.MARGIN_TOP)
+            .setPropertyToNull(Ids.MARGIN_BOTTOM)
+            .setPropertyToNull(Ids.PADDING_LEFT)
+            .setPropertyToNull(Ids.PADDING_RIGHT)
+            .setPropertyToNull(Ids.PADDING_TOP)
+            .setPropertyToNull(Ids.PADDING_BOTTOM)
             .clearBorders();
         appendInlineToCurrentTextDestination(context, pico);
         //push both the inline-container and its block-level aspect

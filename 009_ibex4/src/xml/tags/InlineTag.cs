@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.interfaces;
@@ -75,7 +76,7 @@ internal class InlineTag : TagWithBidiFunctions
             LineCreationTrigger tr = new LineCreationTrigger(rc);
             // Property 219 is copied to the trigger only when set on this node, not when
             // inherited.
-            if (node.GetHasPropertyNotInherited(219))
+            if (node.GetHasPropertyNotInherited(Ids.ID))
             {
                 tr.appendAttributesFrom(node);
             }

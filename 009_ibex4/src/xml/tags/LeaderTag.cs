@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects.inline;
 using ibex4.intermediateformat;
 using ibex4.renderer;
@@ -15,7 +16,7 @@ internal class LeaderTag : Tag
         FOLeader fo = new FOLeader(rc);
         fo.SetProperties_ZOrder_Parent(attrs, context, true);
 
-        var pattern = fo.get(146);
+        var pattern = fo.get(Ids.LEADER_PATTERN);
         var path = pattern.getString(fo);
         //"leaders drawn using rule style patterns - With a rule pattern the alphabetic and baseline properties are used to
         //position the leader vertically with respect to the inline progression dimension.

@@ -14,7 +14,7 @@ internal class ListItemBodyTag : AbstractBlockTag
     protected override void checkAttributesAndConfigure(BlockLevelNode block)
     {
         // Property 87 must be set on the body itself; an inherited value does not count.
-        if (!block.GetHasPropertyNotInherited(87))
+        if (!block.GetHasPropertyNotInherited(Ids.START_INDENT))
         {
             //$this is OK if list-block is wrapped around list items
             Logger.getLogger().warning("fo:list-item-body at " + block.getXMLLocation() +

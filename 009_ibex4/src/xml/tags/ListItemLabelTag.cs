@@ -15,7 +15,7 @@ internal class ListItemLabelTag : AbstractBlockTag
     protected override void checkAttributesAndConfigure(BlockLevelNode block)
     {
         // Property 88 must be set on the label itself, not inherited.
-        if (!block.GetHasPropertyNotInherited(88))
+        if (!block.GetHasPropertyNotInherited(Ids.END_INDENT))
         {
             //$this is OK if list-block is wrapped around list items
             Logger.getLogger().warning("fo:list-item-label at " + block.getXMLLocation() +

@@ -20,9 +20,9 @@ internal class RetrieveMarkerTag : Tag
         // tree.
         ObjectWithAttributes n = new ObjectWithAttributes(rc);
         n.createProperties(context, attrs);
-        string? markerClass = n.get(166).getString(n);
-        string? unparsedText = n.get(168).getString(n);
-        string? position = n.get(167).getString(n);
+        string? markerClass = n.get(Ids.RETRIEVE_CLASS_NAME).getString(n);
+        string? unparsedText = n.get(Ids.RETRIEVE_BOUNDARY).getString(n);
+        string? position = n.get(Ids.RETRIEVE_POSITION).getString(n);
 
         // Page numbers default to zero when no logical page exists yet.
         FLogicalPageNum targetLogical = new FLogicalPageNum(0);

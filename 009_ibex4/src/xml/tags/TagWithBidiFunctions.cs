@@ -1,5 +1,6 @@
 using ibex4.bidi;
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.intermediateformat;
@@ -19,8 +20,8 @@ internal abstract class TagWithBidiFunctions : Tag
     /// </summary>
     protected void insertBidiStartCharacters(FRenderingContext rc, XMLContext context, FOInline node)
     {
-        string unicodeBidi = node.get(216).getSpecifiedWithUnits();
-        string direction = node.get(211).getSpecifiedWithUnits();
+        string unicodeBidi = node.get(Ids.UNICODE_BIDI).getSpecifiedWithUnits();
+        string direction = node.get(Ids.DIRECTION).getSpecifiedWithUnits();
 
         if ("normal".Equals(unicodeBidi))
         {
@@ -73,10 +74,10 @@ internal abstract class TagWithBidiFunctions : Tag
     /// </summary>
     protected void insertBidiEndCharacters(FRenderingContext rc, XMLContext context, FOInline node)
     {
-        string unicodeBidi = node.get(216).getSpecifiedWithUnits();
+        string unicodeBidi = node.get(Ids.UNICODE_BIDI).getSpecifiedWithUnits();
         if ("embed".Equals(unicodeBidi) || "bidi-override".Equals(unicodeBidi))
         {
-            node.get(211).getSpecifiedWithUnits(); //irrelevant when closing
+            node.get(Ids.DIRECTION).getSpecifiedWithUnits(); //irrelevant when closing
             PCDATA_BidiControlCode end = new PCDATA_BidiControlCode(rc);
             end.appendCharacter((char)8236, rc.getBidiTypeResolver()); //POP DIRECTIONAL FORMATTING
             end.setParent(node);
