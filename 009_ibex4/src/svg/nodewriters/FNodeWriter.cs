@@ -59,14 +59,12 @@ namespace ibex4.svg.nodewriters
 
         protected IbexPen getStandardPen(FSvgNode node)
         {
-            IbexPen p = PenFactory.make(node, "stroke", "stroke-opacity");
-            return p;
+            return PenFactory.make(node, "stroke", "stroke-opacity");
         }
 
         protected IIbexBrush getStandardBrush(FSvgNode node)
         {
-            IIbexBrush b = BrushFactory.make(node, Svg.Fill, Svg.FillOpacity);
-            return b;
+            return BrushFactory.make(node, Svg.Fill, Svg.FillOpacity);
         }
 
         /// <summary>

@@ -111,7 +111,6 @@ internal class IntHelper
     {
         if (obj == null)
             return 0;
-        var ball = (int)obj;
-        return ball;
+        return (int)obj;
     }
 }
