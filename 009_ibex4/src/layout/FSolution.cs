@@ -321,16 +321,16 @@ namespace ibex4.layout {
             if (SubSolutions.Count == 0) {
                 return;
             }
-            int kebab = 0;
+            int children_with_keep = 0;
             int max_keep = 0;
             foreach (FSolution s in SubSolutions) {
                 s.PromoteKeepValuesFromSubsolutionsIfAll();
                 max_keep = Math.Max(max_keep, s.KeepWithNextOrPrevStrength);
                 if (s.KeepWithNextOrPrevStrength > 0) {
-                    kebab++;
+                    children_with_keep++;
                 }
             }
-            if (kebab == SubSolutions.Count) {
+            if (children_with_keep == SubSolutions.Count) {
                 KeepWithNextOrPrevStrength = max_keep;
             }
         }
