@@ -376,11 +376,11 @@ namespace ibex4.svg.nodewriters
             public float end;
         }
         /// <summary>
-        /// Despite the field names, start is x and end is y of the target point.
+        /// The target point.
         /// </summary>
         public struct Args_LineTo
         {
-            public float start, end;
+            public float x, y;
         }
         public struct Args_MoveTo
         {
@@ -410,9 +410,9 @@ namespace ibex4.svg.nodewriters
                 {
                     AdvanceCommaOrWS(ref pos);
                     Args_LineTo curve;
-                    curve.start = ReadFloat(ref pos);
+                    curve.x = ReadFloat(ref pos);
                     AdvanceCommaOrWS(ref pos);
-                    curve.end = ReadFloat(ref pos);
+                    curve.y = ReadFloat(ref pos);
                     list.Add(curve);
                 }
                 catch (System.Exception)
@@ -770,7 +770,7 @@ namespace ibex4.svg.nodewriters
                             ibex4.svg.paths.MoveType mt = command == ibex4.svg.paths.EPathCommand.LineToRelative ? ibex4.svg.paths.MoveType.Relative : ibex4.svg.paths.MoveType.Absolute;
                             foreach (PathPart.Args_LineTo pos2 in list)
                             {
-                                path.lineTo(pos2.start, pos2.end, mt);
+                                path.lineTo(pos2.x, pos2.y, mt);
                             }
                         }
                         #endregion
