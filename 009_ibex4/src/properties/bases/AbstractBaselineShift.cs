@@ -9,7 +9,7 @@ namespace ibex4.properties.bases
     abstract class AbstractBaselineShift : LengthPercentageInherit
     {
         private eBaselineShift _shift;
-        public AbstractBaselineShift(FRenderingContext rc, ePercentRefersTo xx) : base(rc, xx)
+        public AbstractBaselineShift(FRenderingContext rc, ePercentRefersTo refers) : base(rc, refers)
         {
         }
         public override void setSpecified(FRenderingContext rc, string s)

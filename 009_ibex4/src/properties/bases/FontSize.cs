@@ -11,9 +11,9 @@ namespace ibex4.properties.bases
     /// </summary>
     abstract class FontSize : Property
     {
-        public FontSize(FRenderingContext rc, ePercentRefersTo x) : base(rc)
+        public FontSize(FRenderingContext rc, ePercentRefersTo refers) : base(rc)
         {
-            _percentRefersTo = x;
+            _percentRefersTo = refers;
         }
         /// <summary>
         /// Percentages resolve against the parent font size, so 150% of a 10pt parent gives 15pt.
