@@ -62,7 +62,7 @@ class Justifier
 			} //Work out the actual space to be allocated. Scaled by a factor and stored as a delta in each Leader in the line
 			if (total_leader_space > 0)
 			{
-                int xx = 0;
+                int total_allocated = 0;
                 foreach (FOLeader flead in leaders)
 				{
 					// Each leader gets a share of space in proportion to how much it can grow.
@@ -70,9 +70,9 @@ class Justifier
 					// truncation leftover stays in space.
 					int multiplier = (int)((double)((flead.getCalculatedMaxWidth() - flead.allocation_ipd)) / total_leader_space * space);
 					flead.allocation_ipd += multiplier;
-					xx += multiplier;
+					total_allocated += multiplier;
 				}
-				space -= xx;
+				space -= total_allocated;
 			}
 		}
 		return space;
