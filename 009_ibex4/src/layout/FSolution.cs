@@ -295,7 +295,7 @@ namespace ibex4.layout {
                 // 999999 is handled as the "always" keep strength and takes the penalty from
                 // settings. Any other strength costs 10 per level, so a strength of 3 subtracts
                 // 30.
-                if (KeepWithNextOrPrevStrength == 999999) {
+                if (KeepWithNextOrPrevStrength == Strengths.ALWAYS) {
                     ret -= rc.Settings.CoverageBreakPenaltyAlways;
 
                 } else if (KeepWithNextOrPrevStrength != 0) {

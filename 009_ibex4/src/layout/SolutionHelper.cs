@@ -834,7 +834,7 @@ internal class SolutionHelper
                     split_column_sol.KeepWithNextOrPrevStrength =
                         System.Math.Max(
                             split_column_sol.KeepWithNextOrPrevStrength,
-                            999999);
+                            Strengths.WIDOW_ORPHAN_LINK);
                 }
                 else if (adaptor.getRemainingLinesAreNotEnoughForWidows(
                     remainingBlocksInBlock))
@@ -842,7 +842,7 @@ internal class SolutionHelper
                     split_column_sol.KeepWithNextOrPrevStrength =
                         System.Math.Max(
                             split_column_sol.KeepWithNextOrPrevStrength,
-                            999999);
+                            Strengths.WIDOW_ORPHAN_LINK);
                 }
 
                 sol.addChild(split_column_sol);

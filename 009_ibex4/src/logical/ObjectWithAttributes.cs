@@ -2035,7 +2035,7 @@ namespace ibex4.logical
 			}
 			if ("always".Equals(s) || "true".Equals(s))
 			{
-				return 999999;
+				return Strengths.ALWAYS;
 			}
 			double d;
 			if (double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
