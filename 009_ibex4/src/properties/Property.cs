@@ -2,6 +2,7 @@ using System;
 using ibex4.constants;
 using ibex4.logical;
 using ibex4.renderer;
+using ibex4.utils;
 using ibex4.logging;
 using ibex4.utils.helpers;
 using ibex4.color;
@@ -381,18 +382,18 @@ namespace ibex4.properties {
 					return 0;
 				case EPropertyType.length_cm:
 					// 1cm is about 28.3447pt, so "2" cm gives 56689 millipoints after truncation.
-					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * 28344.6699218750);
+					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * ConverterUtil.CM_TO_MPS);
 				case EPropertyType.length_in:
-					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * 72000);
+					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * ConverterUtil.INCHES_TO_MPS);
 				case EPropertyType.length_mm:
 					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * 2834.46704101563);
 				case EPropertyType.length_pc:
-					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * 12000);
+					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * ConverterUtil.PC_TO_MPS);
 				case EPropertyType.length_pt:
-					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * 1000);
+					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * ConverterUtil.PTS_TO_MPS);
 				case EPropertyType.length_px:
 					// Uses 0.75pt per pixel, so "100" px gives 75000.
-					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * 750);
+					return (int)(Convert.ToDouble(_specified, ByteHelper.NZFormat) * ConverterUtil.PX_TO_MPS);
 				case EPropertyType.length_mps:
 					return Convert.ToInt32(this._specified, ByteHelper.NZFormat);
 				case EPropertyType.length_em:
@@ -587,21 +588,21 @@ namespace ibex4.properties {
 					break;
 				case EPropertyType.length_pc:
 					// twelve points to the pica
-					pointSize = (float)12.0 * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
+					pointSize = ConverterUtil.PC_TO_PT * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
 					break;
 				case EPropertyType.length_cm:
-					pointSize = 28.34467f * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
+					pointSize = ConverterUtil.CM_TO_PTS * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
 					break;
 				case EPropertyType.length_mm:
-					pointSize = 2.834467f * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
+					pointSize = ConverterUtil.MM_TO_PTS * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
 					break;
 				case EPropertyType.length_in:
-					pointSize = (float)72.0 * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
+					pointSize = ConverterUtil.IN_TO_PTSf * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
 					break;
 				case EPropertyType.length_px:
 					// 750 per pixel divided by 1000 gives 0.75pt per pixel, the same ratio
 					// getMps() uses.
-					pointSize = (float)750 * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
+					pointSize = ConverterUtil.PX_TO_MPS * (float)Convert.ToDouble(this._specified, ByteHelper.NZFormat);
 					pointSize = pointSize / 1000;
 					break;
 				case EPropertyType.length_em:
