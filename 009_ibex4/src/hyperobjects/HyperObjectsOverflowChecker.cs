@@ -9,6 +9,7 @@ using ibex4.logical;
 using ibex4.properties;
 using ibex4.regions;
 using ibex4.renderer;
+using ibex4.utils;
 
 namespace ibex4.hyperobjects
 {
@@ -47,7 +48,7 @@ namespace ibex4.hyperobjects
 		/// </summary>
 		private double roundedCmFromMps(int mps)
 		{
-			return Math.Round(((double)mps) / 1000.0 * 0.035277776420116425, 2);
+			return Math.Round(((double)mps) / 1000.0 * ConverterUtil.PTS_TO_CMf, 2);
 		}
 		
 		/// <summary>
@@ -56,7 +57,7 @@ namespace ibex4.hyperobjects
 		/// </summary>
 		private double roundedCmFromPts(float pts)
 		{
-			return Math.Round((double)pts * 0.035277776420116425, 2);
+			return Math.Round((double)pts * ConverterUtil.PTS_TO_CMf, 2);
 		}
 		
 		/// <summary>

@@ -152,19 +152,19 @@ namespace ibex4.parser2
                 }
                 case(eUnits.PC):
                 {
-                    this.value = this.value * 12;
+                    this.value = this.value * ConverterUtil.PC_TO_PT;
                     this.units = eUnits.PT;
                     break;
                 }
                 case(eUnits.IN):
                 {
-                    this.value = this.value * 72;
+                    this.value = this.value * ConverterUtil.IN_TO_PTS;
                     this.units = eUnits.PT;
                     break;
                 }
                 case(eUnits.MPS):
                 {
-                    this.value = this.value * 0.001f;
+                    this.value = this.value * ConverterUtil.MPS_TO_PTS;
                     this.units = eUnits.PT;
                     break;
                 }
@@ -182,12 +182,12 @@ namespace ibex4.parser2
                         }
                         case(eUnits.IN):
                         {
-                            value = value / 2.54f;
+                            value = value / ConverterUtil.IN_TO_CMf;
                             break;
                         }
                         case(eUnits.MPS):
                         {
-                            value = value * 28344.67f;
+                            value = value * ConverterUtil.CM_TO_MPS;
                             break;
                         }
                         case(eUnits.PX):
@@ -197,7 +197,7 @@ namespace ibex4.parser2
                         }
                         case(eUnits.PT):
                         {
-                            value = value * 28.34467f;
+                            value = value * ConverterUtil.CM_TO_PTS;
                             break;
                         }
                         case(eUnits.MM):
@@ -227,17 +227,17 @@ namespace ibex4.parser2
                         }
                         case(eUnits.IN):
                         {
-                            value = value * 0.013888889f;
+                            value = value * ConverterUtil.PTS_TO_IN;
                             break;
                         }
                         case(eUnits.MPS):
                         {
-                            value = value * 1000;
+                            value = value * ConverterUtil.PTS_TO_MPS;
                             break;
                         }
                         case(eUnits.CM):
                         {
-                            value = value * 0.035277776f;
+                            value = value * ConverterUtil.PTS_TO_CMf;
                             break;
                         }
                         case(eUnits.MM):
@@ -247,7 +247,7 @@ namespace ibex4.parser2
                         }
                         case(eUnits.PC):
                         {
-                            value = value * 0.083333336f;
+                            value = value * ConverterUtil.PT_TO_PC;
                             break;
                         }
                         default:

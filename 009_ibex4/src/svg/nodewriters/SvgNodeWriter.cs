@@ -8,6 +8,7 @@ using ibex4.regions;
 using ibex4.renderer;
 using ibex4.svg.nodes;
 using ibex4.svg.properties;
+using ibex4.utils;
 using ibex4.utils.helpers;
 namespace ibex4.svg.nodewriters {
 #nullable disable warnings
@@ -103,10 +104,10 @@ namespace ibex4.svg.nodewriters {
             // A zero width or height becomes the outer size in pixels at 4/3 pixels per point. For
             // example, 300000 millipoints is 300 points, and 300 * 1000 * 0.0013333333 gives 400.
             if (svg_width == 0)
-				svg_width = (outer_width_points * 1000f)  * 0.0013333333f;
+				svg_width = (outer_width_points * 1000f)  * ConverterUtil.MPS_TO_PX;
 
 			if(svg_height == 0)
-				svg_height = (outer_height_points * 1000f) * 0.0013333333f;
+				svg_height = (outer_height_points * 1000f) * ConverterUtil.MPS_TO_PX;
 
 			int extra_pops = 0;
 
@@ -123,9 +124,9 @@ namespace ibex4.svg.nodewriters {
 			SvgPoint pt_scale_2 = new SvgPoint();
 			// The inner box is the outer box in pixels (points * 4/3). The first fit maps points
 			// to pixels, and the second fits the view box into those pixels.
-			SvgRect vb_innerbox = new SvgRect(0f, 0f, outer_width_points * 1.3333334f, outer_height_points * 1.3333334f);
+			SvgRect vb_innerbox = new SvgRect(0f, 0f, outer_width_points * ConverterUtil.PTS_TO_PX, outer_height_points * ConverterUtil.PTS_TO_PX);
 
-			SvgViewbox vb_outerbox = new SvgViewbox(0f, 0f, outer_width_points * 1.3333334f, outer_height_points * 1.3333334f);
+			SvgViewbox vb_outerbox = new SvgViewbox(0f, 0f, outer_width_points * ConverterUtil.PTS_TO_PX, outer_height_points * ConverterUtil.PTS_TO_PX);
 
 			rend.fitToViewbox(svg, outer_svg_rect, vb_outerbox, pt_translate_1, pt_scale_1, false);	// to viewport pixels
 
@@ -215,10 +216,10 @@ namespace ibex4.svg.nodewriters {
             }
 
             if (svg_width == 0)
-				svg_width = (outer_width_points * 1000f)  * 0.0013333333f;
+				svg_width = (outer_width_points * 1000f)  * ConverterUtil.MPS_TO_PX;
 
 			if(svg_height == 0)
-				svg_height = (outer_height_points * 1000f) * 0.0013333333f;
+				svg_height = (outer_height_points * 1000f) * ConverterUtil.MPS_TO_PX;
 
 			int extra_pops = 0;
 
@@ -232,8 +233,8 @@ namespace ibex4.svg.nodewriters {
             svg.getViewBox();
 			SvgPoint pt_translate_1 = new SvgPoint();
 			SvgPoint pt_scale_1 = new SvgPoint();
-			SvgRect vb_innerbox = new SvgRect(0f, 0f, outer_width_points * 1.3333334f, outer_height_points * 1.3333334f);
-			SvgViewbox vb_outerbox = new SvgViewbox(0f, 0f, outer_width_points * 1.3333334f, outer_height_points * 1.3333334f);
+			SvgRect vb_innerbox = new SvgRect(0f, 0f, outer_width_points * ConverterUtil.PTS_TO_PX, outer_height_points * ConverterUtil.PTS_TO_PX);
+			SvgViewbox vb_outerbox = new SvgViewbox(0f, 0f, outer_width_points * ConverterUtil.PTS_TO_PX, outer_height_points * ConverterUtil.PTS_TO_PX);
 
 			rend.fitToViewbox(svg, outer_svg_rect, vb_outerbox, pt_translate_1, pt_scale_1, false);	// to viewport pixels
 

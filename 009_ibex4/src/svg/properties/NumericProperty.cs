@@ -1,5 +1,6 @@
 using ibex4.collections;
 using ibex4.svg.nodes;
+using ibex4.utils;
 using ibex4.utils.helpers;
 
 namespace ibex4.svg.properties
@@ -77,61 +78,61 @@ namespace ibex4.svg.properties
 			if (pair.str.EndsWith("in"))
 			{
 				pair.str = StringHelper.removeLast(pair.str, "in");
-				pair.multiplier = 72000;
+				pair.multiplier = ConverterUtil.INCHES_TO_MPS;
 				if (return_pixels)
 				{
-					pair.multiplier = pair.multiplier * 0.0013333333f;
+					pair.multiplier = pair.multiplier * ConverterUtil.MPS_TO_PX;
 				}
 				return true;
 			}
 			if (pair.str.EndsWith("cm"))
 			{
 				pair.str = StringHelper.removeLast(pair.str, "cm");
-				pair.multiplier = 28344.67f;
+				pair.multiplier = ConverterUtil.CM_TO_MPS;
 
 				if (return_pixels)
 				{
-					pair.multiplier = pair.multiplier * 0.0013333333f;
+					pair.multiplier = pair.multiplier * ConverterUtil.MPS_TO_PX;
 				}
 				return true;
 			}
 			if (pair.str.EndsWith("pt"))
 			{
 				pair.str = StringHelper.removeLast(pair.str, "pt");
-				pair.multiplier = 1000;
+				pair.multiplier = ConverterUtil.PTS_TO_MPS;
 				if (return_pixels)
 				{
-					pair.multiplier = pair.multiplier * 0.0013333333f;
+					pair.multiplier = pair.multiplier * ConverterUtil.MPS_TO_PX;
 				}
 				return true;
 			}
 			if (pair.str.EndsWith("pc"))
 			{
 				pair.str = StringHelper.removeLast(pair.str, "pc");
-				pair.multiplier = 1000 * 12;
+				pair.multiplier = ConverterUtil.PC_TO_MPS;
 				if (return_pixels)
 				{
-					pair.multiplier = pair.multiplier * 0.0013333333f;
+					pair.multiplier = pair.multiplier * ConverterUtil.MPS_TO_PX;
 				}
 				return true;
 			}
 			if (pair.str.EndsWith("mm"))
 			{
 				pair.str = StringHelper.removeLast(pair.str, "mm");
-				pair.multiplier = 2834.467f;
+				pair.multiplier = ConverterUtil.MM_TO_MPS;
 				if (return_pixels)
 				{
-					pair.multiplier = pair.multiplier * 0.0013333333f;
+					pair.multiplier = pair.multiplier * ConverterUtil.MPS_TO_PX;
 				}
 				return true;
 			}
 			if (pair.str.EndsWith("px"))
 			{
 				pair.str = StringHelper.removeLast(pair.str, "px");
-				pair.multiplier = 1000 * 0.75f;
+				pair.multiplier = ConverterUtil.PX_TO_MPS;
 				if (return_pixels)
 				{
-					pair.multiplier = pair.multiplier * 0.0013333333f;
+					pair.multiplier = pair.multiplier * ConverterUtil.MPS_TO_PX;
 				}
 				return true;
 			}
