@@ -1405,17 +1405,17 @@ public void setStrokeColor(StringBuilder exec, IbexPen pen)
 	float opacity = pen.getStrokeOpacity();
 	if (color != null) {
 		if (color.Length > 0) {
-			r = (float)color[0];
+			r = color[0];
 		}
 		if (color.Length > 1) {
-			g = (float)color[1];
+			g = color[1];
 		}
 		if (color.Length > 2) {
-			b = (float)color[2];
+			b = color[2];
 		}
 		// A fourth colour component overrides the pen's stroke opacity.
 		if (color.Length > 3) {
-			opacity = (float)color[3];
+			opacity = color[3];
 		}
 	}
 	appendOpacity(exec, opacity, true);
@@ -1464,16 +1464,16 @@ public void setStrokeColorOnly(StringBuilder exec, IbexPen pen) {
 	float opacity = pen.getStrokeOpacity();
 	if (color != null) {
 		if (color.Length > 0) {
-			r = (float)color[0];
+			r = color[0];
 		}
 		if (color.Length > 1) {
-			g = (float)color[1];
+			g = color[1];
 		}
 		if (color.Length > 2) {
-			b = (float)color[2];
+			b = color[2];
 		}
 		if (color.Length > 3) {
-			opacity = (float)color[3];
+			opacity = color[3];
 		}
 	}
 	appendOpacity(exec, opacity, true);

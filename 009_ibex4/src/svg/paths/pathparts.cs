@@ -70,10 +70,10 @@ namespace ibex4.svg.paths
             }
             else
             {
-                top_left.x = (float)Math.Min(top_left.x, inner_top_left_x);
-                top_left.y = (float)Math.Min(top_left.y, inner_top_left_y);
-                bottom_right.x = (float)Math.Max(bottom_right.x, inner_top_left_x + inner_width);
-                bottom_right.y = (float)Math.Max(bottom_right.y, inner_top_left_y + inner_height);
+                top_left.x = Math.Min(top_left.x, inner_top_left_x);
+                top_left.y = Math.Min(top_left.y, inner_top_left_y);
+                bottom_right.x = Math.Max(bottom_right.x, inner_top_left_x + inner_width);
+                bottom_right.y = Math.Max(bottom_right.y, inner_top_left_y + inner_height);
             }
         }
 
@@ -231,10 +231,10 @@ namespace ibex4.svg.paths
             }
             else
             {
-                top_left.x = (float)Math.Min(top_left.x, x);
-                top_left.y = (float)Math.Min(top_left.y, y);
-                bottom_right.x = (float)Math.Max(bottom_right.x, x + width);
-                bottom_right.y = (float)Math.Max(bottom_right.y, y + height);
+                top_left.x = Math.Min(top_left.x, x);
+                top_left.y = Math.Min(top_left.y, y);
+                bottom_right.x = Math.Max(bottom_right.x, x + width);
+                bottom_right.y = Math.Max(bottom_right.y, y + height);
             }
         }
     }
