@@ -82,7 +82,7 @@ namespace ibex4.hyperobjects
 				ObjectWithAttributes page_sequence = region.getContainingPageSequence();
 				if (page_sequence != null)
 				{
-					logger.info("ibex-warn-on-overflow: name of containing page master=\"" + page_sequence.@get(184).getString(page_sequence) + "\"");
+					logger.info("ibex-warn-on-overflow: name of containing page master=\"" + page_sequence.@get(Ids.MASTER_REFERENCE).getString(page_sequence) + "\"");
 				}
 			}
 		}
@@ -137,8 +137,8 @@ namespace ibex4.hyperobjects
 				foreach (BlockLevelNode block in nfra)
 				{
 					//if warn-on-overflow is specified
-					string id = block.@get(298).getSpecifiedWithUnits();
-					string block_id = block.@get(219).getSpecifiedWithUnits();
+					string id = block.@get(Ids.IBEX_WARNING_ON_OVERFLOW).getSpecifiedWithUnits();
+					string block_id = block.@get(Ids.ID).getSpecifiedWithUnits();
 					
 					// The value of 298 must be exactly "true"; any other spelling or a missing
 					// value leaves the block out.
@@ -204,10 +204,10 @@ namespace ibex4.hyperobjects
 					{
 						// Uses sub-property 290 of 98 and falls back to 289 when 290 is auto; if
 						// both are auto, no overflow line is written.
-						Property p = first_block.@get(98).@get(290);
+						Property p = first_block.@get(Ids.BLOCK_PROGRESSION_DIMENSION).@get(Ids.OPTIMUM);
 						if (p.getIsAuto(first_block))
 						{
-							p = first_block.@get(98).@get(289);
+							p = first_block.@get(Ids.BLOCK_PROGRESSION_DIMENSION).@get(Ids.MAXIMUM);
 						}
 						
 						if (!p.getIsAuto(first_block))

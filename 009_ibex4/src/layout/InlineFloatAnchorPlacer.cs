@@ -1,4 +1,5 @@
 using ibex4.collections;
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.formattingobjects.inline;
 using ibex4.logical;
@@ -103,7 +104,7 @@ namespace ibex4.layout
 
 					// Properties are looked up by number here; the float is pushed so that its top
 					// is no higher than the bottom of the line.
-					int line_height = ((LineHeightProperty)line.@get(106)).@get(290).getMps(line);
+					int line_height = ((LineHeightProperty)line.@get(Ids.LINE_HEIGHT)).@get(Ids.OPTIMUM).getMps(line);
 					int line_bottom = line.getCumulativeOffsetFromReferenceAreaV(null) + line_height;
 					int flot_top = flot.getCumulativeOffsetFromReferenceAreaV(null);
 					if (flot_top < line_bottom)

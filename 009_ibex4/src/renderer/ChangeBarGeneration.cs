@@ -1,3 +1,4 @@
+using ibex4.constants;
 using ibex4.formattingobjects;
 using ibex4.logging;
 using ibex4.logical;
@@ -56,10 +57,10 @@ namespace ibex4.renderer {
                 Logger.getLogger().warning("found a change-bar-end at " + end.getXMLLocation() + " cannot find matching change-bar-begin");
                 return;
             }
-            var end_bar_id = end.@get(321).getSpecifiedWithUnits();
+            var end_bar_id = end.@get(Ids.CHANGE_BAR_CLASS).getSpecifiedWithUnits();
             for(var lp = _bars.size() - 1; lp >= 0; lp--) {
                 var begin = (ChangeBar)_bars.getAt(lp);
-                var trial_bar_id = begin.@get(321).getSpecifiedWithUnits();
+                var trial_bar_id = begin.@get(Ids.CHANGE_BAR_CLASS).getSpecifiedWithUnits();
                 if(end_bar_id.Equals(trial_bar_id)) {
                     _bars.remove(begin);
                     return;

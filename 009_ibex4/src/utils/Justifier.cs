@@ -38,7 +38,7 @@ class Justifier
 						continue; 
 					}
 				}
-				LeaderLengthProperty lengthprop = (LeaderLengthProperty)flead.@get(148);
+				LeaderLengthProperty lengthprop = (LeaderLengthProperty)flead.@get(Ids.LEADER_LENGTH);
 				//NOTE we need to cache the value of the width of the leader and then restore it, as the space calculations
 				//and contents calculations overwrite whatever is there
 				ValueCache2 vc1 = new ValueCache2(line);
@@ -50,7 +50,7 @@ class Justifier
 				line.content_ipd = width_to_align_in;
 				flead.setParent(line);
 				//NOTE if the leader length property is relative, it will be in the right context (see previous line)
-				int w = lengthprop.@get(289).getMps(flead); //Length specified
+				int w = lengthprop.@get(Ids.MAXIMUM).getMps(flead); //Length specified
 				flead.setCalculatedMaxWidth(w);
 				vc1.rollback();
 				vc2.rollback();

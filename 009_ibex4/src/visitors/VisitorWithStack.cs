@@ -151,7 +151,7 @@ namespace ibex4.visitors
             return;
          }
 
-         String break_before = target.@get(135).getString(target);
+         String break_before = target.@get(Ids.BREAK_BEFORE).getString(target);
 
          // A break-before on the first content of a page would only produce an empty page, so
          // break-before is checked only once the visitor is past the top.
@@ -181,7 +181,7 @@ namespace ibex4.visitors
             }
          }
 
-         String break_after = target.@get(134).getString(target);
+         String break_after = target.@get(Ids.BREAK_AFTER).getString(target);
 
          if (this._detect_col_break && "column".Equals(break_after))
          {
@@ -401,7 +401,7 @@ namespace ibex4.visitors
 
                   if (this.m_keep_together_collection != null)
                   {
-                     Property keep_together = anchor.@get(320);
+                     Property keep_together = anchor.@get(Ids.IBEX_KEEP_WITH_BODY);
 
                      if (keep_together != null && ("always" == keep_together.getString(anchor)))
                      {
@@ -458,7 +458,7 @@ namespace ibex4.visitors
 
                   if (this.m_keepTogetherCollection != null)
                   {
-                     Property keep_together = anchor.@get(320);
+                     Property keep_together = anchor.@get(Ids.IBEX_KEEP_WITH_BODY);
 
                      if (keep_together != null && ("always" == keep_together.getString(anchor)))
                      {
@@ -562,7 +562,7 @@ namespace ibex4.visitors
          {
             if (Target.GetHasPropertyNotInherited(Ids.ID))
             {
-               string Id = Target.@get(219).getString(Target);
+               string Id = Target.@get(Ids.ID).getString(Target);
 
                if (Id != null && Id.Length > 0)
                {
@@ -661,15 +661,15 @@ namespace ibex4.visitors
          {
             Range NewRange = new Range();
 
-            NewRange.ID = Target.@get(219).getString(Target);
-            NewRange.IndexKey = Target.@get(228).getString(Target);
-            NewRange.IndexClass = Target.@get(227).getString(Target);
+            NewRange.ID = Target.@get(Ids.ID).getString(Target);
+            NewRange.IndexKey = Target.@get(Ids.INDEX_KEY).getString(Target);
+            NewRange.IndexClass = Target.@get(Ids.INDEX_CLASS).getString(Target);
 
             this.ApplyingRanges.Add(NewRange);
          }
          else if (Target is FOIndexRangeEnd_BlockLevel || Target is FOIndexRangeEnd_InlineLevel)
          {
-            string RefId = Target.@get(222).getString(Target);
+            string RefId = Target.@get(Ids.REF_ID).getString(Target);
 
             // Walks backward so RemoveAt does not skip elements. Every open range with a matching
             // id is closed, not just the last one.
@@ -699,8 +699,8 @@ namespace ibex4.visitors
                // If an element has an index key property, we want this to "index" on
                // this page so an element in the index will link to it.
 
-               string SortKey = Target.@get(228).getString(Target);
-               string Class = Target.@get(227).getString(Target);
+               string SortKey = Target.@get(Ids.INDEX_KEY).getString(Target);
+               string Class = Target.@get(Ids.INDEX_CLASS).getString(Target);
 
                // Entries go to the target's own rendering context, not this visitor's. An empty or
                // null key is skipped.
@@ -1322,9 +1322,9 @@ namespace ibex4.visitors
             if (target.GetHasPropertyNotInherited(Ids.INLINE_PROGRESSION_DIMENSION))
             {
                properties.generated.InlineProgressionDimensionProperty
-                   ipd = (properties.generated.InlineProgressionDimensionProperty) target.@get(101);
+                   ipd = (properties.generated.InlineProgressionDimensionProperty) target.@get(Ids.INLINE_PROGRESSION_DIMENSION);
 
-               Property min_width = ipd.@get(288);
+               Property min_width = ipd.@get(Ids.MINIMUM);
                Property max_width = ipd.@get(290);
 
                // Both the minimum and the maximum of the inline-progression dimension raise the
@@ -1355,7 +1355,7 @@ namespace ibex4.visitors
                   {
                      if (col.GetHasPropertyNotInherited(Ids.COLUMN_WIDTH))
                      {
-                        column_width_sum += col.@get(201).getMps(target);
+                        column_width_sum += col.@get(Ids.COLUMN_WIDTH).getMps(target);
                      }
                   }
                   this._min_width = Math.Max(this._min_width, column_width_sum);
