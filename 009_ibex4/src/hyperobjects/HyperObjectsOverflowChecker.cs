@@ -137,12 +137,12 @@ namespace ibex4.hyperobjects
 				foreach (BlockLevelNode block in nfra)
 				{
 					//if warn-on-overflow is specified
-					string id = block.@get(Ids.IBEX_WARNING_ON_OVERFLOW).getSpecifiedWithUnits();
+					string warn_on_overflow = block.@get(Ids.IBEX_WARNING_ON_OVERFLOW).getSpecifiedWithUnits();
 					string block_id = block.@get(Ids.ID).getSpecifiedWithUnits();
 					
 					// The value of 298 must be exactly "true"; any other spelling or a missing
 					// value leaves the block out.
-					if (!utils.helpers.StringHelper.empty(block_id) && "true".Equals(id))
+					if (!utils.helpers.StringHelper.empty(block_id) && "true".Equals(warn_on_overflow))
 					{
 						// Assumes a missing key reads as null from this map rather than throwing;
 						// the first block with a given key creates its list.
