@@ -58,19 +58,19 @@ internal class ExternalGraphicTag : Tag
                 filename = src;
             }
 
-			// -1 when property 273 is absent or not an integer, such as auto.
-			int page_no = -1;
-        	if (image.GetHasPropertyNotInherited(273))
+			// -1 when dpi is absent or not an integer, such as auto.
+			int dpi = -1;
+        	if (image.GetHasPropertyNotInherited(Ids.DPI))
         	{
         		try
 				{
-                    page_no = image.get(273).getInteger(image); // its either number or auto
+                    dpi = image.get(Ids.DPI).getInteger(image); // its either number or auto
 				}
 				catch (Exception)
 				{ //  ignore
                 }
 			}
-			list = rc.getImage(filename, image, page_no, attrs);
+			list = rc.getImage(filename, image, dpi, attrs);
             // Only the first image returned is used; an image that fails to load is still pushed
             // but never added to the text.
             if (list != null && list.Count > 0)

@@ -139,14 +139,14 @@ internal class InstreamForeignObjectTag : Tag
             Logger.getLogger().warning("found an instream-foreign-object not inside a block");
         }
 
-        // -1 means no limit; a value that cannot be read as an integer also leaves -1.
-        int maxHeight = -1;
+        // -1 when dpi is absent; a value that cannot be read as an integer also leaves -1.
+        int dpi = -1;
 
-        if (fo.GetHasPropertyNotInherited(273))
+        if (fo.GetHasPropertyNotInherited(Ids.DPI))
         {
             try
             {
-                maxHeight = fo.get(273).getInteger(fo);
+                dpi = fo.get(Ids.DPI).getInteger(fo);
             }
             catch (Exception) { }
         }
@@ -157,7 +157,7 @@ internal class InstreamForeignObjectTag : Tag
         string xml = readSVGIntoString(iform, offsetHere);
         // Example: the first graphic gets "inline-svg-0", the next "inline-svg-1".
         string name = "inline-svg-" + _uniqueFileNameCounter++;
-        LogicalImage? li = rc.getImage(fo, name, xml, maxHeight);
+        LogicalImage? li = rc.getImage(fo, name, xml, dpi);
         // A failed image load leaves nothing in the text and gives no warning here.
         if (li != null)
         {
