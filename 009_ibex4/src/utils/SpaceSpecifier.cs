@@ -176,9 +176,9 @@ namespace ibex4.utils
                 }
             }
 
-            int max = 0;
-            int mid = 0;
             int min = 0;
+            int mid = 0;
+            int max = 0;
 
             Property p = block.get(id);
 
@@ -186,8 +186,8 @@ namespace ibex4.utils
             // is a single length or auto.
             if (p is Space)
             {
-                max = p.get(288).getMps(block);
-                min = p.get(289).getMps(block);
+                min = p.get(Ids.MINIMUM).getMps(block);
+                max = p.get(Ids.MAXIMUM).getMps(block);
                 mid = p.get(Ids.OPTIMUM).getMps(block);
                 SpacePrecedenceProperty sp = (SpacePrecedenceProperty)p.get(Ids.PRECEDENCE);
                 // A forced precedence leaves _precedenceValue unchanged, and so does auto, which
@@ -216,19 +216,19 @@ namespace ibex4.utils
                 // space before == 'auto'
                 if (p.getIsAuto(block))
                 { // from section 6.8.2
-                    max = 0;
-                    mid = 0;
                     min = 0;
+                    mid = 0;
+                    max = 0;
                 }
                 else
                 {
-                    mid = max = min = p.getMps(block);
+                    mid = min = max = p.getMps(block);
                 }
                 // A non-compound space is always retained.
                 _retain = true;
             }
 
-            _range.set(max, mid, min);
+            _range.set(min, mid, max);
             _range.normalise();
         }
 
