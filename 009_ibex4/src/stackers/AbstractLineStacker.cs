@@ -204,63 +204,63 @@ internal abstract class AbstractLineStacker
                 inlineLevelNode.baselineShiftIncreasesLineHeight = false;
         }
 
-        foreach (FInlineLevelNode naked in line)
+        foreach (FInlineLevelNode node in line)
         {
             int num1 = 0;
-            float fontSize = naked.FontSize;
-            switch (naked)
+            float fontSize = node.FontSize;
+            switch (node)
             {
                 case PCDATA_LineBreak _:
                     continue;
                 default:
-                    ILogicalFontRO logicalFontRo = rc.getFont(naked.Fonts.MainFontHandle) ?? m_rc.getFontFactory().getFont(naked, -1);
-                    naked.baseline_shift = calculateBaselineShift(naked, m_block_font, fontSize);
-                    Baseline alignmentBaseline = naked.getAlignmentBaseline();
+                    ILogicalFontRO logicalFontRo = rc.getFont(node.Fonts.MainFontHandle) ?? m_rc.getFontFactory().getFont(node, -1);
+                    node.baseline_shift = calculateBaselineShift(node, m_block_font, fontSize);
+                    Baseline alignmentBaseline = node.getAlignmentBaseline();
                     // Nodes aligned to the before edge are set aside; they can be placed only once
                     // the height above the baseline from the other nodes is known.
                     if (alignmentBaseline == Baseline.TextBeforeEdge || alignmentBaseline == Baseline.BeforeEdge)
                     {
-                        stack.push_back(naked);
+                        stack.push_back(node);
                         continue;
                     }
                     bool flag2 = alignmentBaseline == Baseline.Dominant || Baseline.Middle == alignmentBaseline ||
                                  Baseline.AfterEdge == alignmentBaseline;
-                    switch (naked.getHeightSource())
+                    switch (node.getHeightSource())
                     {
                         case HeightSource.FontSize:
-                            naked.ascender = (int)(logicalFontRo.getAscender() * fontSize);
-                            naked.descender = -(int)(logicalFontRo.getDescender() * fontSize);
-                            naked.above_baseline = naked.ascender;
-                            naked.below_baseline = naked.descender;
+                            node.ascender = (int)(logicalFontRo.getAscender() * fontSize);
+                            node.descender = -(int)(logicalFontRo.getDescender() * fontSize);
+                            node.above_baseline = node.ascender;
+                            node.below_baseline = node.descender;
                             if (flag2)
                             {
                                 // When shifts count, the shifted extent enters the line's maximum;
                                 // otherwise the unshifted extent does, and the node is still drawn
                                 // shifted.
-                                if (naked.baselineShiftIncreasesLineHeight)
+                                if (node.baselineShiftIncreasesLineHeight)
                                 {
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
-                                    above = Math.Max(naked.above_baseline, above);
-                                    below = Math.Max(naked.below_baseline, below);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
+                                    above = Math.Max(node.above_baseline, above);
+                                    below = Math.Max(node.below_baseline, below);
                                 }
                                 else
                                 {
-                                    above = Math.Max(naked.above_baseline, above);
-                                    below = Math.Max(naked.below_baseline, below);
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
+                                    above = Math.Max(node.above_baseline, above);
+                                    below = Math.Max(node.below_baseline, below);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
                                 }
                             }
 
                             // num1 is set in each branch but is not read after this loop.
-                            num1 = naked.ascender + naked.descender;
+                            num1 = node.ascender + node.descender;
                             continue;
                         case HeightSource.Image:
                             num1 = 0;
-                            num1 = naked is FOExternalGraphic
-                                ? ((FOExternalGraphic)naked).recalculateBlockProgressionDimension2()
-                                : naked.recalculateBlockProgressionDimension();
+                            num1 = node is FOExternalGraphic
+                                ? ((FOExternalGraphic)node).recalculateBlockProgressionDimension2()
+                                : node.recalculateBlockProgressionDimension();
                             switch (alignmentBaseline)
                             {
                                 case Baseline.BeforeEdge:
@@ -268,56 +268,56 @@ internal abstract class AbstractLineStacker
                                 case Baseline.TextBeforeEdge:
                                     continue;
                                 case Baseline.Middle:
-                                    naked.ascender = num1 / 2;
-                                    naked.above_baseline = num1 / 2;
-                                    naked.descender = naked.ascender;
-                                    naked.below_baseline = naked.above_baseline;
+                                    node.ascender = num1 / 2;
+                                    node.above_baseline = num1 / 2;
+                                    node.descender = node.ascender;
+                                    node.below_baseline = node.above_baseline;
                                     if (!flag2)
                                         continue;
-                                    if (naked.baselineShiftIncreasesLineHeight)
+                                    if (node.baselineShiftIncreasesLineHeight)
                                     {
-                                        above = Math.Max(naked.above_baseline + naked.baseline_shift, above);
-                                        below = Math.Max(naked.below_baseline - naked.baseline_shift, below);
+                                        above = Math.Max(node.above_baseline + node.baseline_shift, above);
+                                        below = Math.Max(node.below_baseline - node.baseline_shift, below);
                                     }
                                     else
                                     {
-                                        above = Math.Max(naked.above_baseline, above);
-                                        below = Math.Max(naked.below_baseline, below);
+                                        above = Math.Max(node.above_baseline, above);
+                                        below = Math.Max(node.below_baseline, below);
                                     }
 
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
                                     continue;
                                 case Baseline.AfterEdge:
                                 case Baseline.TextAfterEdge:
                                     // After-edge images sit wholly above the baseline and are left
                                     // out of the running maximum; the after-edge pass below
                                     // handles them.
-                                    naked.above_baseline = num1;
-                                    naked.below_baseline = 0;
+                                    node.above_baseline = num1;
+                                    node.below_baseline = 0;
                                     continue;
                                 case Baseline.Dominant:
                                 default:
-                                    naked.ascender = num1;
-                                    naked.above_baseline = naked.ascender;
-                                    naked.descender = 0;
+                                    node.ascender = num1;
+                                    node.above_baseline = node.ascender;
+                                    node.descender = 0;
                                     if (!flag2)
                                         continue;
-                                    if (naked.baselineShiftIncreasesLineHeight)
+                                    if (node.baselineShiftIncreasesLineHeight)
                                     {
-                                        naked.above_baseline += naked.baseline_shift;
-                                        naked.descender -= naked.baseline_shift;
-                                        above = Math.Max(naked.above_baseline, above);
+                                        node.above_baseline += node.baseline_shift;
+                                        node.descender -= node.baseline_shift;
+                                        above = Math.Max(node.above_baseline, above);
                                         continue;
                                     }
 
-                                    above = Math.Max(naked.ascender, above);
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.descender -= naked.baseline_shift;
+                                    above = Math.Max(node.ascender, above);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.descender -= node.baseline_shift;
                                     continue;
                             }
                         case HeightSource.InlineContainer:
-                            num1 = naked.recalculateBlockProgressionDimension();
+                            num1 = node.recalculateBlockProgressionDimension();
                             switch (alignmentBaseline)
                             {
                                 case Baseline.BeforeEdge:
@@ -325,47 +325,47 @@ internal abstract class AbstractLineStacker
                                 case Baseline.TextBeforeEdge:
                                     continue;
                                 case Baseline.Middle:
-                                    naked.ascender = num1 / 2;
-                                    naked.descender = naked.ascender;
-                                    naked.above_baseline = num1 / 2;
-                                    naked.below_baseline = naked.above_baseline;
+                                    node.ascender = num1 / 2;
+                                    node.descender = node.ascender;
+                                    node.above_baseline = num1 / 2;
+                                    node.below_baseline = node.above_baseline;
                                     if (!flag2)
                                         continue;
-                                    if (naked.baselineShiftIncreasesLineHeight)
+                                    if (node.baselineShiftIncreasesLineHeight)
                                     {
-                                        naked.above_baseline += naked.baseline_shift;
-                                        naked.below_baseline -= naked.baseline_shift;
-                                        above = Math.Max(naked.above_baseline, above);
-                                        below = Math.Max(naked.below_baseline, below);
+                                        node.above_baseline += node.baseline_shift;
+                                        node.below_baseline -= node.baseline_shift;
+                                        above = Math.Max(node.above_baseline, above);
+                                        below = Math.Max(node.below_baseline, below);
                                         continue;
                                     }
 
-                                    above = Math.Max(naked.above_baseline, above);
-                                    below = Math.Max(naked.below_baseline, below);
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
+                                    above = Math.Max(node.above_baseline, above);
+                                    below = Math.Max(node.below_baseline, below);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
                                     continue;
                                 case Baseline.AfterEdge:
                                 case Baseline.TextAfterEdge:
-                                    naked.above_baseline = num1;
-                                    naked.below_baseline = 0;
-                                    naked.ascender = naked.above_baseline;
-                                    naked.descender = naked.below_baseline;
+                                    node.above_baseline = num1;
+                                    node.below_baseline = 0;
+                                    node.ascender = node.above_baseline;
+                                    node.descender = node.below_baseline;
                                     if (!flag2)
                                         continue;
-                                    if (naked.baselineShiftIncreasesLineHeight)
+                                    if (node.baselineShiftIncreasesLineHeight)
                                     {
-                                        naked.above_baseline += naked.baseline_shift;
-                                        naked.below_baseline -= naked.baseline_shift;
-                                        above = Math.Max(naked.above_baseline, above);
-                                        below = Math.Max(naked.below_baseline, below);
+                                        node.above_baseline += node.baseline_shift;
+                                        node.below_baseline -= node.baseline_shift;
+                                        above = Math.Max(node.above_baseline, above);
+                                        below = Math.Max(node.below_baseline, below);
                                         continue;
                                     }
 
-                                    above = Math.Max(naked.above_baseline, above);
-                                    below = Math.Max(naked.below_baseline, below);
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
+                                    above = Math.Max(node.above_baseline, above);
+                                    below = Math.Max(node.below_baseline, below);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
                                     continue;
                                 case Baseline.Dominant:
                                     break;
@@ -373,32 +373,32 @@ internal abstract class AbstractLineStacker
 
                             // An inline container takes its height above the baseline from its
                             // first line's baseline; other nodes use their font's ascender.
-                            if (naked is FOInlineContainer)
+                            if (node is FOInlineContainer)
                             {
-                                FOInlineContainer foInlineContainer = (FOInlineContainer)naked;
-                                naked.ascender = foInlineContainer.getHeightAboveFirstBaseline();
-                                naked.above_baseline = naked.ascender;
+                                FOInlineContainer foInlineContainer = (FOInlineContainer)node;
+                                node.ascender = foInlineContainer.getHeightAboveFirstBaseline();
+                                node.above_baseline = node.ascender;
                             }
                             else
-                                naked.ascender = getAscender(naked);
+                                node.ascender = getAscender(node);
 
-                            naked.descender = num1 - naked.ascender;
-                            naked.below_baseline = num1 - naked.above_baseline;
+                            node.descender = num1 - node.ascender;
+                            node.below_baseline = num1 - node.above_baseline;
                             if (flag2)
                             {
-                                if (naked.baselineShiftIncreasesLineHeight)
+                                if (node.baselineShiftIncreasesLineHeight)
                                 {
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
-                                    above = Math.Max(naked.above_baseline, above);
-                                    below = Math.Max(naked.below_baseline, below);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
+                                    above = Math.Max(node.above_baseline, above);
+                                    below = Math.Max(node.below_baseline, below);
                                 }
                                 else
                                 {
-                                    above = Math.Max(naked.above_baseline, above);
-                                    below = Math.Max(naked.below_baseline, below);
-                                    naked.above_baseline += naked.baseline_shift;
-                                    naked.below_baseline -= naked.baseline_shift;
+                                    above = Math.Max(node.above_baseline, above);
+                                    below = Math.Max(node.below_baseline, below);
+                                    node.above_baseline += node.baseline_shift;
+                                    node.below_baseline -= node.baseline_shift;
                                 }
                             }
 
