@@ -58,7 +58,7 @@ internal class ExternalGraphicTag : Tag
                 filename = src;
             }
 
-			// -1 when dpi is absent or not an integer, such as auto.
+			// -1 when property 273 is absent or not an integer, such as auto.
 			int dpi = -1;
         	if (image.GetHasPropertyNotInherited(Ids.DPI))
         	{
