@@ -89,7 +89,7 @@ namespace ZensaRix.Agronomy
                 // Message and the save command depend on this value, so both are refreshed with
                 // it.
                 OnPropertyChanged("Message");
-                ((DelegateCommandBase)SaveCommand).RaiseCanExecuteChanged();
+                SaveCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -101,7 +101,7 @@ namespace ZensaRix.Agronomy
                 cultivar = value;
                 OnPropertyChanged("Cultivar");
                 OnPropertyChanged("Message");
-                ((DelegateCommandBase)SaveCommand).RaiseCanExecuteChanged();
+                SaveCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -113,7 +113,7 @@ namespace ZensaRix.Agronomy
                 location = value;
                 OnPropertyChanged("Location");
                 OnPropertyChanged("Message");
-                ((DelegateCommandBase)SaveCommand).RaiseCanExecuteChanged();
+                SaveCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -131,7 +131,7 @@ namespace ZensaRix.Agronomy
                 numPlants = value;
                 OnPropertyChanged("NumPlants");
                 OnPropertyChanged("Message");
-                ((DelegateCommandBase)SaveCommand).RaiseCanExecuteChanged();
+                SaveCommand.RaiseCanExecuteChanged();
             }
         }
 

@@ -204,7 +204,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
 
     private async void ExecuteExportPickDays()
     {
-        var data = selectedProduction.OrderBy(a => (a as PickedFieldsDay).WorkDate);
+        var data = selectedProduction.OrderBy(a => a.WorkDate);
         var filename = $"Field kgs daily {seasonNavigator.SelectedSeason.SeasonStartDate.Year} {DateTime.Now:yyyy-MM-dd HH:mm}.csv";
         await reportKgs(data, filename);
     }
@@ -213,7 +213,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
     /// </summary>
     private async void ExecuteGpp()
     {
-        var data = selectedProduction.OrderBy(a => (a as PickedFieldsDay).WorkDate);
+        var data = selectedProduction.OrderBy(a => a.WorkDate);
         var filename = $"GramsPerPlantDaily_{seasonNavigator.SelectedSeason.SeasonStartDate.Year}_{DateTime.Today:yyyy-MM-dd}.xlsx";
         await reportGpp(data, filename);
     }

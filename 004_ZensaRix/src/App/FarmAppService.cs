@@ -1004,16 +1004,16 @@ namespace ZensaRix.App
 
             PlainBarcodeVM plainBarcodeSheet = new(plainBarcodeGenerator);
             var boxSheet = new BoxLabelVM(prov, punnetQuery, localUserConfig);
-            // Worker tags and punnet QR codes need the local employee store. The inner "as" gives
+            // Worker tags and punnet QR codes need the local employee store. The "as" gives
             // null for any other employee client.
-            var workersBarcodeSheet = new WorkerTagVM(prov, (SimpleLocalQuery<Yummy.Employees.EmployeeSummary, int>)(employeeQuery as EmployeeLocalQuery), localUserConfig);
-            var punnetQR = new PunnetQRVM(prov, (SimpleLocalQuery<Yummy.Employees.EmployeeSummary, int>)(this.employeeQuery as EmployeeLocalQuery), this.punnetQuery, this.localUserConfig);
+            var workersBarcodeSheet = new WorkerTagVM(prov, employeeQuery as EmployeeLocalQuery, localUserConfig);
+            var punnetQR = new PunnetQRVM(prov, this.employeeQuery as EmployeeLocalQuery, this.punnetQuery, this.localUserConfig);
             var controlBarcodeSheet = new ControlBarcodeVM(plainBarcodeGenerator);
             var cultivarQRSheet = new CultivarBarcodeVM(plainBarcodeGenerator, cultivarQuery);
             var fieldBarcodeSheet = new FieldBarcodeVM(plainBarcodeGenerator, fieldLocalQuery, cultivarQuery);
             var rowBarcodeSheet = new RowBarcodeVM(prov, fieldLocalQuery);
             var plantingBoxSheet = new PlantingBoxVM(prov, cultivarQuery, runnerGrowerQuery, farmApp);
-            var cageBarcodeSheet = new PickingTrayBarcodeVM(prov, (SimpleLocalQuery<Yummy.Picking.TrayDefinition, int>)trayDefinitionLocalQuery, this.farmApp);
+            var cageBarcodeSheet = new PickingTrayBarcodeVM(prov, trayDefinitionLocalQuery, this.farmApp);
             var containerSheet = new ContainerQuantityVM(prov, punnetQuery, trayDefinitionLocalQuery);
 
             List<IBarcodeModule> screens = new();

@@ -42,8 +42,8 @@ namespace ZensaRix.Barcodes
             // current, which sets Title and Content.
             this.xlabels = new(BarcodeXLabels.GetControlCodes());
             XLabels = new(xlabels);
-            ((CollectionView)XLabels).CurrentChanged += XLabels_CurrentChanged;
-            ((CollectionView)XLabels).MoveCurrentToFirst();
+            XLabels.CurrentChanged += XLabels_CurrentChanged;
+            XLabels.MoveCurrentToFirst();
             XLabels_CurrentChanged(XLabels, EventArgs.Empty);
         }
 
@@ -53,7 +53,7 @@ namespace ZensaRix.Barcodes
         /// </summary>
         private void XLabels_CurrentChanged(object? sender, EventArgs e)
         {
-            if (((CollectionView)XLabels).CurrentItem is BarcodeDisplayVM x)
+            if (XLabels.CurrentItem is BarcodeDisplayVM x)
             {
                 this.Title = x.CodeTitle;
                 this.Content = x.Code;

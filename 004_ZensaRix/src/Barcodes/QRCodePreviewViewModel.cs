@@ -242,9 +242,9 @@ public class QRCodePreviewViewModel : BindableBase
         }
         // set preview offset, target units to display
         var displayRatio = PreviewWidth / unitSize.Width;
-        PreviewOffsetX = (double)Layout.OffsetX * displayRatio;
-        PreviewOffsetY = (double)Layout.OffsetY * displayRatio;
-        PreviewCodeSide = (double)Layout.CodeSide * displayRatio;
+        PreviewOffsetX = Layout.OffsetX * displayRatio;
+        PreviewOffsetY = Layout.OffsetY * displayRatio;
+        PreviewCodeSide = Layout.CodeSide * displayRatio;
         var thickness = Layout.MarginThickness;
         PreviewMargin = new Thickness(thickness.Left * displayRatio, thickness.Top * displayRatio,
             thickness.Right * displayRatio, thickness.Bottom * displayRatio);

@@ -120,7 +120,7 @@ namespace ZensaRix.Financial
 
                 return a != null && (a as IBusinessPayrollReport).PeriodStart.Date == selectedWeek.Date;
             }; 
-            ((ListCollectionView)ContractorsWeeklyReports).CustomSort = new ContractorReportsComparer();
+            ContractorsWeeklyReports.CustomSort = new ContractorReportsComparer();
             ContractorsWeeklyReports.IsLiveFiltering = true;
             ContractorsWeeklyReports.IsLiveSorting = true;
 
