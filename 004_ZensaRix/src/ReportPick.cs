@@ -42,10 +42,10 @@ using Punfai.Report.Fillers;using Punfai.Report.OfficeOpenXml.Fillers;using Punf
    row[0]=result.Perf.GetStartTime()?.ToString("yyyy-MM-dd");
    row[1]=result.Perf.EmployeeId;
    row[2]=result.Perf.EmployeeName;
-   string[] names=unitNames;int index;
-   for (index=0;index<names.Length;index++)
+   int index;
+   for (index=0;index<unitNames.Length;index++)
    {
-    var unitName=names[index];
+    var unitName=unitNames[index];
     // The picker's overall Kgs and counts are written under every unit column, not per-unit
     // figures, and Perf must be a PerfPicker or the cast throws.
     var kgs=((PerfPicker)result.Perf).Kgs;var outerCount=((PerfPicker)result.Perf).OuterCount;var innerCount=((PerfPicker)result.Perf).InnerCount;

@@ -346,11 +346,10 @@ public class AgronomyOverViewModel : NavigationViewModelBase, IDisposable
         .Distinct()
         .ToList<string>();
 
-      var divisionList = divisions;
       foreach (var div in cdiv)
       {
         // First throws if a cultivar carries a division code that is not in allDivisions.
-        divisionList.Add(allDivisions.First(d => d.DivisionCode == div));
+        divisions.Add(allDivisions.First(d => d.DivisionCode == div));
       }
 
       Divisions.MoveCurrentToFirst();
@@ -377,7 +376,7 @@ public class AgronomyOverViewModel : NavigationViewModelBase, IDisposable
     if (item is null || item.Id == locationAll.Id)
       return locations.Where(a => a != locationAll).ToArray();
 
-    return (new Location[] { item }).ToArray();
+    return new Location[] { item };
   }
 
   private void setupLocations(Location[] seasonLocs)
@@ -475,7 +474,6 @@ public class AgronomyOverViewModel : NavigationViewModelBase, IDisposable
               && f.CultivarId.HasValue
               && cultivars.First(c => c.CultivarGuid == f.CultivarId).DivisionCode == division.DivisionCode
               )
-          .ToArray()
           .ToArray();
   }
 

@@ -131,8 +131,7 @@ public class QRCodePreviewViewModel : BindableBase
     public string BarcodeText {
         get {
             var scancode = new Scancode(btype, content);
-            var text = encoder.Encode(scancode);
-            return text;
+            return encoder.Encode(scancode);
         }
     }
 

@@ -369,8 +369,7 @@ public class RowBarcodeVM : BindableBase, IBarcodeModule
         get {
 
             var scancode = new Scancode(btype, content);
-            var text = encoder.EncodeWithStartAndStop(scancode);
-            return text;
+            return encoder.EncodeWithStartAndStop(scancode);
         }
     }
 

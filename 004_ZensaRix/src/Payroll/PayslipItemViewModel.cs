@@ -343,8 +343,7 @@ namespace ZensaRix.Payroll
             {
                 return null;
             }
-            PayslipItem pi = new PayslipItem(PayslipItemId, PayslipId, type.Id, activityId, Description, Quantity, Rate, Amount, locationId, hoursWorked, workDate, sessionId);
-            return pi;
+            return new PayslipItem(PayslipItemId, PayslipId, type.Id, activityId, Description, Quantity, Rate, Amount, locationId, hoursWorked, workDate, sessionId);
         }
         /// <summary>
         /// Sets the rate without recalculating the amount and without emitting PayslipItemChanged,

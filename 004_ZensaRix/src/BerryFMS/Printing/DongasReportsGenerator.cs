@@ -47,8 +47,7 @@ namespace BerryFMS.Printing
 
 			};
 
-			var res = await DongasReporterFlowExtended.ProduceOverviewXaml(overview, log);
-			return res;
+			return await DongasReporterFlowExtended.ProduceOverviewXaml(overview, log);
 		}
 
 		public async Task<FlowDocument> CreateFlowAsync(List<RentAuditReport> audit)
