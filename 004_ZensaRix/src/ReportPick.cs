@@ -53,7 +53,7 @@ using Punfai.Report.Fillers;using Punfai.Report.OfficeOpenXml.Fillers;using Punf
     if (showKgs){row[firstUnitCol+unitCol]=Math.Round(kgs,2);}
     // PayBy 2 selects the inner count; any other value, or a unit the picker lacks, selects the
     // outer count.
-    if (showContainers){row[firstUnitCol+unitCol+containerOffset]=payBy.GetValueOrDefault()==2?innerCount:outerCount;}
+    if (showContainers){row[firstUnitCol+unitCol+containerOffset]=payBy.GetValueOrDefault()==(int)PayByIndex.Items?innerCount:outerCount;}
     unitCol+=containerOffset+1;
    }
    row[totalsCol]=Math.Round(result.Perf.HoursClocked,2);
@@ -83,7 +83,7 @@ using Punfai.Report.Fillers;using Punfai.Report.OfficeOpenXml.Fillers;using Punf
  {
   var matches=paybys.Where(a=>a.UnitName==unitName);
   // A unit with no entry defaults to pay-by 1.
-  if (matches.Count()==0){return 1;}
+  if (matches.Count()==0){return (int)PayByIndex.FullContainers;}
   return matches.Select(a=>a.PayById).First();
  }
  public static string UnitContainerName(string unitName,IEnumerable<PerfWorkerPay> allresults)
@@ -93,7 +93,7 @@ using Punfai.Report.Fillers;using Punfai.Report.OfficeOpenXml.Fillers;using Punf
   var unit=allresults.Select(p=>(PerfPicker)p.Perf).SelectMany(pp=>pp.WorkUnits).Where(a=>a.UnitName==unitName).FirstOrDefault();
   string containerName;
   // Fallback name is "punnet" for pay-by 2 and "tray" otherwise.
-  if (unit.PayBy==2){containerName=unit.PayVariants.FirstOrDefault(a=>a.PayById==unit.PayBy)?.Name??"punnet";}
+  if (unit.PayBy==(int)PayByIndex.Items){containerName=unit.PayVariants.FirstOrDefault(a=>a.PayById==unit.PayBy)?.Name??"punnet";}
   else{containerName=unit.PayVariants.FirstOrDefault(a=>a.PayById==unit.PayBy)?.Name??"tray";}
   // "Strawberry tray" with container "tray" yields "Strawberry trays" instead of repeating the
   // word.
