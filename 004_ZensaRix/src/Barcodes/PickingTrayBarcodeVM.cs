@@ -70,11 +70,11 @@ namespace ZensaRix.Barcodes
         }
         public PickingTrayBarcodeVM(
             RegularPrinter regularPrinter,
-            SimpleLocalQuery<TrayDefinition, int> pickingQuery,
+            SimpleLocalQuery<TrayDefinition, int> trayDefQuery,
             FarmAppSettings farmApp)
         {
             this.regularPrinter = regularPrinter;
-            this.trayDefQuery = pickingQuery;
+            this.trayDefQuery = trayDefQuery;
             this.farmApp = farmApp;
 
             // Preview
@@ -248,11 +248,11 @@ namespace ZensaRix.Barcodes
                         
             // All scale, padding, rotation and offset values come from the preview layout, so the
             // print matches what is shown.
-            var genero = new ShortBarcodeGenerator(li,
+            var generator = new ShortBarcodeGenerator(li,
                 l.ScaleXDouble, l.ScaleYDouble,
                 captionFontSize: Preview.CaptionSizeDouble,
                 l.PaddingThickness, l.Rotation, l.OffsetX, l.OffsetY);
-            regularPrinter.Print(genero, q, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
+            regularPrinter.Print(generator, q, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
 
         }
         private bool CanPrint()

@@ -40,7 +40,7 @@ public class PayrollOverViewModel:NavigationViewModelBase
   public PayrollOverViewModel(
     FarmAppSettings farmApp,
     IMessageStream messageStream,
-    IPayrunQuery q,
+    IPayrunQuery payrunQuery,
     IContractorQuery contractorQuery,
     CommandWebQuery commandQuery,
     ISessionQuery sessionQuery,
@@ -48,7 +48,7 @@ public class PayrollOverViewModel:NavigationViewModelBase
   {
     this.farmApp = farmApp;
     this.messageStream = messageStream;
-    this.payrunQuery = q;
+    this.payrunQuery = payrunQuery;
     this.contractorQuery = contractorQuery;
     this.commandQuery = commandQuery;
     this.sessionQuery = sessionQuery;
@@ -325,16 +325,16 @@ public class PayrollOverViewModel:NavigationViewModelBase
     IYummyQueuedCommand sent;
     if (selectedEpps != null && selectedEpps.Length > 0)
     {
-      var arry = selectedEpps.Select(a => a.EmployeeId).ToArray();
-      var arry2 = selectedEpps.Select(a=>new PayrollEmployeeContractorExpectation(a.EmployeeId,a.ContractorId)).ToArray();
-      var cmd = new ProcessSomePayslipsCommand(Guid.NewGuid(), Summary.Payrun.PayrollWeek.Date, arry, newPayDate,arry2);
+      var employeeIds = selectedEpps.Select(a => a.EmployeeId).ToArray();
+      var expectations = selectedEpps.Select(a=>new PayrollEmployeeContractorExpectation(a.EmployeeId,a.ContractorId)).ToArray();
+      var cmd = new ProcessSomePayslipsCommand(Guid.NewGuid(), Summary.Payrun.PayrollWeek.Date, employeeIds, newPayDate,expectations);
       sent = cmd;
       result = await messageStream.SendAsync(cmd);
     }
     else
     {
-      var arry2=Summary.PaysPending.Select(a=>new PayrollEmployeeContractorExpectation(a.EmployeeId,a.ContractorId)).ToArray();
-      var cmd =new ProcessPayrollCommand(Guid.NewGuid(), Summary.Payrun.PayrollWeek.Date, newPayDate,arry2);
+      var expectations=Summary.PaysPending.Select(a=>new PayrollEmployeeContractorExpectation(a.EmployeeId,a.ContractorId)).ToArray();
+      var cmd =new ProcessPayrollCommand(Guid.NewGuid(), Summary.Payrun.PayrollWeek.Date, newPayDate,expectations);
       sent = cmd;
       result =
         await messageStream.SendAsync(cmd);
