@@ -238,7 +238,7 @@ namespace ZensaRix.App
             var cxc = Yummy.Client.App.ConnectionManager.GetStartupCentralConnections();
             logger.LogInfo("FMS startup: central login API {0}; token endpoint {1}", cxc.ApiCentral, cxc.ApiToken);
             var tokenservice = new UserTokenService(this.localUserConfig, new Uri(cxc.ApiToken), this.logger);
-            var tok = localUserConfig.Get("username");
+            var username = localUserConfig.Get("username");
             var pwd = localUserConfig.Get("password");
             var rem = localUserConfig.GetBoolean("rememberMe");
             var pallet_master = localUserConfig.GetBoolean("palletmaster");
@@ -250,7 +250,7 @@ namespace ZensaRix.App
 
             this.orgQuery = new Yummy.Client.Central.OrganisationWebQuery(ysc);
             this.loginVM = new LoginViewModel(tokenservice, acctRep,
-                string.IsNullOrEmpty(tok) ? "" : tok,
+                string.IsNullOrEmpty(username) ? "" : username,
                 rem ?? false, string.IsNullOrEmpty(pwd) ? "" : pwd, frontendTokenProvider,
                 loginCoordinator, localUserConfig, shellLifecycle);
 

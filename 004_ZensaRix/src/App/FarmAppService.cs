@@ -1086,7 +1086,7 @@ namespace ZensaRix.App
             var cultivarsSheet = new CultivarsSetupViewModel(this.cultivarQuery, this.divisionQuery, this.messageStream, this.cultivarSyncerHandle);
             var darSheet = new PackingPriceSetupViewModel(punnetQuery, divisionQuery, this.farmApp, this.messageStream, this.punnetTypeSyncerHandle);
             var trayDefScreen = new TrayDefinitionsSetupViewModel(trayDefinitionLocalQuery, divisionQuery, punnetQuery, messageStream, trayDefinitionSyncerHandle, this.ou.IsInRole("SuperUser"),this.farmApp);
-            var payTypeQuery = new PayTypeSetupVM(payslipQuery, messageStream);
+            var payTypeSheet = new PayTypeSetupVM(payslipQuery, messageStream);
             var locationSheet = new LocationSetupVM(this.locationQuery, this.messageStream);
             var performanceScreenSetup = new PerformanceScreenSetupViewModel(this.settingsQuery, this.messageStream);
 
@@ -1099,7 +1099,7 @@ namespace ZensaRix.App
             if (this.ou.HasPermission("setup.farm")) screens.Add(cultivarsSheet);
             if (this.ou.HasPermission("setup.farm")) screens.Add(darSheet);
             if (this.ou.HasPermission("setup.farm")) screens.Add(trayDefScreen);
-            if (this.ou.HasPermission("setup.farm")) screens.Add(payTypeQuery); // This fits under payrates
+            if (this.ou.HasPermission("setup.farm")) screens.Add(payTypeSheet); // This fits under payrates
             if (this.ou.HasPermission("setup.farm")) screens.Add(locationSheet);
             if (this.ou.HasPermission("setup.farm")) screens.Add(performanceScreenSetup);
             return screens;

@@ -29,9 +29,9 @@ namespace ZensaRix.Home
         {
             // UseShellExecute hands the string to the shell, so the default browser or handler
             // opens it; a null or empty string throws.
-            var uri = new ProcessStartInfo(url);
-            uri.UseShellExecute = true;
-            Process.Start(uri);
+            var startInfo = new ProcessStartInfo(url);
+            startInfo.UseShellExecute = true;
+            Process.Start(startInfo);
         }
     }
 }
