@@ -65,7 +65,7 @@ public class PayrollReportingViewModel : NavigationViewModelBase
     private bool goFaster = false;
     private List<PayslipDisplayViewModel> slips = new List<PayslipDisplayViewModel>();
     object lockObj = new object();
-    FlowDocument? flow2;
+    FlowDocument? printFlow;
     private ITalredexReport selectedReport;
     private decimal gstRate = 0.1M;
     private decimal superRate = 11.0M;
@@ -237,7 +237,7 @@ public class PayrollReportingViewModel : NavigationViewModelBase
                 var value = rep2.Result;
                 value.Position = 0;
                 // The report stream is copied so that two separate FlowDocuments can be built. One
-                // is shown in the viewer, and flow2 is kept for printing, because a document can
+                // is shown in the viewer, and printFlow is kept for printing, because a document can
                 // only sit in one viewer at a time. Both streams are rewound first, because CopyTo
                 // leaves the source positioned at its end.
                 var simpleStream = new MemoryStream();
@@ -245,9 +245,9 @@ public class PayrollReportingViewModel : NavigationViewModelBase
                 value.Seek(0, SeekOrigin.Begin);
                 simpleStream.Seek(0, SeekOrigin.Begin);
                 var flow = XamlReporter.ProduceFlowDocument(value);
-                // flow2 is what the "wpf" print path sends to the printer, so printing always uses
+                // printFlow is what the "wpf" print path sends to the printer, so printing always uses
                 // the most recently previewed report.
-                flow2 = XamlReporter.ProduceFlowDocument(simpleStream);
+                printFlow = XamlReporter.ProduceFlowDocument(simpleStream);
                 FlowReportViewer = new FlowDocumentScrollViewer();
                 FlowReportViewer.Document = flow;
                 RaisePropertyChanged(nameof(FlowReportViewer));
@@ -270,7 +270,7 @@ public class PayrollReportingViewModel : NavigationViewModelBase
                 value.Seek(0, SeekOrigin.Begin);
                 simpleStream.Seek(0, SeekOrigin.Begin);
                 var flow = XamlReporter.ProduceFlowDocument(value);
-                flow2 = XamlReporter.ProduceFlowDocument(simpleStream);
+                printFlow = XamlReporter.ProduceFlowDocument(simpleStream);
                 FlowReportViewer = new FlowDocumentScrollViewer();
                 FlowReportViewer.Document = flow;
                 RaisePropertyChanged(nameof(FlowReportViewer));
@@ -356,7 +356,7 @@ public class PayrollReportingViewModel : NavigationViewModelBase
         var format = (arg as string)?.ToLower();
         if (format == "wpf")
         {
-            if (flow2 == null)
+            if (printFlow == null)
             {
                 Message = "Choose a report first";
                 return;
@@ -364,7 +364,7 @@ public class PayrollReportingViewModel : NavigationViewModelBase
 
             var rp = new RegularPrinter(PrinterKey,
                 appSettings.LocalConfig, appSettings.Logger);
-            await rp.Print(flow2, new Thickness(20), true);
+            await rp.Print(printFlow, new Thickness(20), true);
             return;
         }
 
