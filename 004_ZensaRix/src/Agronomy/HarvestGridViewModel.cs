@@ -380,7 +380,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
                 return;
             // Fields are sorted before duplicates are removed, so for each field number the entry
             // kept is the first by Location and then by DisplayName.
-            seasonFields = removeDuplcateFieldNumbers(qry).ToList();
+            seasonFields = removeDuplicateFieldNumbers(qry).ToList();
             foreach (var f in seasonFields)
                 f.NameCultivar(cultivars);
 
@@ -700,7 +700,7 @@ public class HarvestGridViewModel : NavigationViewModelBase, IDisposable
     /// Keeps the first field seen for each FieldNumber. The List.Contains check makes this
     /// quadratic in the number of fields.
     /// </summary>
-    IEnumerable<Field> removeDuplcateFieldNumbers(IEnumerable<Field> fields)
+    IEnumerable<Field> removeDuplicateFieldNumbers(IEnumerable<Field> fields)
     {
         var nums = new List<int>();
         var res = new List<Field>();
