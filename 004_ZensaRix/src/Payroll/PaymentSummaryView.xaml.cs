@@ -99,7 +99,7 @@ namespace ZensaRix.Payroll
             GrandTotalCount = 782;
             Title = "Payment Summaries";
         }
-        public PaymentSummaryViewModel(Yummy.Payroll.IPaygQueries q,
+        public PaymentSummaryViewModel(Yummy.Payroll.IPaygQueries paygQuery,
                               Yummy.Contractors.IContractorQuery contractorQuery,
                               Yummy.Types.IMessageStream mediator,
                               Yummy.Logging.ILoggerFacade logger,
@@ -107,7 +107,7 @@ namespace ZensaRix.Payroll
         {
             IsTestMode = isTestingMode;
 
-            paygQuery = q;
+            this.paygQuery = paygQuery;
             this.contractorQuery = contractorQuery;
             this.mediator = mediator;
             this.logger = logger;
