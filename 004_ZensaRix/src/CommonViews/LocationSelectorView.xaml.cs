@@ -52,8 +52,8 @@ public class LocationSelectorViewModel : BindableBase {
     /// Publishes all currently selected locations, not just the one that changed.
     /// </summary>
     private void onLocationSelectionChanged(SelectableLocation sloc) {
-        var selectedKeys = locations.Where(a => a.IsSelected).Select(b => b.Location).ToArray();
-        subject.OnNext(selectedKeys);
+        var selectedLocations = locations.Where(a => a.IsSelected).Select(b => b.Location).ToArray();
+        subject.OnNext(selectedLocations);
     }
 
     public bool IsEnabled { get => isEnabled; set {
