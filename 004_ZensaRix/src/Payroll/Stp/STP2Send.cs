@@ -150,7 +150,7 @@ namespace ZensaRix.Payroll.Stp
         /// empty when nothing matched) and message the service's detail; Success is false only when
         /// the request itself failed.
         /// </summary>
-        public async Task<(bool Success, string message, string response)> CheckReponse(string abn, string declarer, string payrollTrxId)
+        public async Task<(bool Success, string message, string response)> CheckResponse(string abn, string declarer, string payrollTrxId)
         {
             try
             {

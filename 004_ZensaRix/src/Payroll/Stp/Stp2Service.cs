@@ -1148,13 +1148,13 @@ namespace ZensaRix.Payroll.Stp
             {
                 // The status is looked up by ABN, declarer and PayrollTrxId, so those three must
                 // match what was lodged.
-                var responseResult = await stpSender.CheckReponse(
+                var responseResult = await stpSender.CheckResponse(
                     stp.ABN,
                     stp.AcceptedBy,
                     stp.PayrollTrxId);
                 ok = responseResult.Success;
                 if (!ok)
-                {  // a processing error in CheckReponse
+                {  // a processing error in CheckResponse
                     result = responseResult.message;
                 }
                 else
