@@ -313,9 +313,9 @@ namespace ZensaRix.App
 
             organisationNameLoaded?.Invoke(org.Name);
 
-            var sustUser = yu.Organisations.FirstOrDefault(a => string.Equals(a.OrgCode, org.Code, StringComparison.OrdinalIgnoreCase))
+            var orgUser = yu.Organisations.FirstOrDefault(a => string.Equals(a.OrgCode, org.Code, StringComparison.OrdinalIgnoreCase))
                 ?? yu.Organisations.FirstOrDefault(a => string.Equals(a.OrgCode, organisationCode, StringComparison.OrdinalIgnoreCase));
-            if (sustUser is null)
+            if (orgUser is null)
             {
                 logger.LogInfo(
                     "FMS farm open: user {0} has no legacy organisation user row for requested={1}, resolved={2}",
@@ -332,14 +332,14 @@ namespace ZensaRix.App
             var eventAggregator = new EventAggregator();
             var wc = new Yummy.Client.App.AppSettingsWebQuery(ysc, ms, logger);
 
-            var appsettings = new Yummy.App.FarmAppSettings(org, yu, sustUser, this.stationName, finalReportFolder, this.currentVersion, this.localUserConfig, this.localAppFolder, this.logger, wc, session.ToLegacyAppInfoService());
+            var appsettings = new Yummy.App.FarmAppSettings(org, yu, orgUser, this.stationName, finalReportFolder, this.currentVersion, this.localUserConfig, this.localAppFolder, this.logger, wc, session.ToLegacyAppInfoService());
             var appDataFolder = new DirectoryInfo(this.localAppFolder);
             var dataStoreFilename = $"dataStore-{org.Code}.db";
             var dataStoreAbsoluteFilename = new FileInfo(Path.Combine(appDataFolder.FullName, dataStoreFilename)).FullName;
             logger.LogInfo("FMS paths: farm data store {0}", dataStoreAbsoluteFilename);
 
             this.farmAppService = new FarmAppService(
-                        sustUser, this.conman, finalReportFolder, ysc, org, this.orgQuery, commander,
+                        orgUser, this.conman, finalReportFolder, ysc, org, this.orgQuery, commander,
                         this.workerQuery, this.workplaceQueryFactory, yu, eventAggregator, ms, appsettings, this.localUserConfig,
                         logger, 
                         this.localAppFolder, dataStoreAbsoluteFilename, this.pcPermissions, yummyTokenProvider, services.GetRequiredService<FmsBlazorHostState>(),
