@@ -313,9 +313,9 @@ public class CultivarsSetupViewModel : NavigationViewModelBase, ISetupPage, IDis
         {
             try
             {
-                foreach (Division clave in await divisionQuery.GetAllAsync())
+                foreach (Division division in await divisionQuery.GetAllAsync())
                 {
-                    Divisions.Add(clave);
+                    Divisions.Add(division);
                 }
             }
             catch (Exception e)
