@@ -134,7 +134,7 @@ namespace ZensaRix.Financial
             this.RefreshContCommand = new DelegateCommand(ExecuteRefreshContractorExpenses, CanExecuteRefreshExpenses);
             this.ExportProdDataCommand = new DelegateCommand(ExecuteExportProdData, CanExecuteRefreshProdData);
             ContractorReportsNextWeekCommand = new DelegateCommand(ExecuteContractorReportsNextWeek);
-            ContractorReportsPreviousWeekCommand = new DelegateCommand(ExecuteContractoresReportsPreviousWeek);
+            ContractorReportsPreviousWeekCommand = new DelegateCommand(ExecuteContractorReportsPreviousWeek);
 
             DivsSelectedCommand = new DelegateCommand<object>(ExecuteDivisionsSelected);
             LocationsSelectedCommand = new DelegateCommand<object>(ExecuteLocationsSelected);
@@ -398,7 +398,7 @@ namespace ZensaRix.Financial
             OnPropertyChanged("TotalForAllContractorsWeekly");
         }
 
-        private async void ExecuteContractoresReportsPreviousWeek()
+        private async void ExecuteContractorReportsPreviousWeek()
         {
             DateTime selectedWeek = ContractorSelectedWeek.DayOfWeek == DayOfWeek.Sunday ?
                     ContractorSelectedWeek.AddDays(-6) : ContractorSelectedWeek.AddDays(-(int)ContractorSelectedWeek.DayOfWeek + 1);
