@@ -328,7 +328,7 @@ public sealed class FmsBlocksSetupPageQuery : IBlocksSetupPageQuery
                 block.PlantCount,
                 block.PlantedAt.HasValue ? DateOnly.FromDateTime(block.PlantedAt.Value) : null,
                 block.GrowerId.HasValue && growerNames.TryGetValue(block.GrowerId.Value, out var grower) ? grower : null,
-                block.Area.HasValue ? Convert.ToDecimal(block.Area.Value) : null,
+                block.Area,
                 DescribeChange(index > 0 ? ordered[index - 1] : null, block),
                 CreateRows(block, cultivarNames),
                 block.CultivarGuid,

@@ -371,7 +371,7 @@ namespace ZensaRix.Payroll {
         }
 
         private Contractor? getContractor() {
-            if ((ContractorsCV.CurrentItem as Contractor) is Contractor contractor) {
+            if (ContractorsCV.CurrentItem is Contractor contractor) {
                 // An Id of -1 is treated the same as having no employer selected.
                 return contractor.Id != -1? contractor : null;
             }
