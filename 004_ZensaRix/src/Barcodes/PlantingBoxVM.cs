@@ -508,8 +508,8 @@ public class PlantingBoxVM : BindableBase, IBarcodeModule
 				string caption = ((cultivar != null || runner != null) ? $"{pb.PlantCount}|{cultivar?.Description}|{runner?.Description}|{pb.BoxSequence}" : $"{pb.PlantCount}|{pb.BoxSequence}");
 				qrList.Add((barcode: encoder.EncodeWithStartAndStop(barcode), caption: caption));
 			}
-			ShortBarcodeGenerator pcg = new ShortBarcodeGenerator(qrList, scalex, scaley, rest.captionSize);
-			regularPrinter.Print(pcg, queue, rest.mr, size);
+			ShortBarcodeGenerator generator = new ShortBarcodeGenerator(qrList, scalex, scaley, rest.captionSize);
+			regularPrinter.Print(generator, queue, rest.mr, size);
 		}
 	}
 

@@ -192,9 +192,9 @@ namespace ZensaRix.Barcodes
                 }
 
                 var p = Preview.Layout;
-                var printer = new ShortBarcodeGenerator(items, p.ScaleXDouble, p.ScaleYDouble, Preview.CaptionSizeDouble,
+                var generator = new ShortBarcodeGenerator(items, p.ScaleXDouble, p.ScaleYDouble, Preview.CaptionSizeDouble,
                     p.PaddingThickness, p.Rotation, p.OffsetX, p.OffsetY, Preview.BarcodeFontFamily);
-                regularPrinter.Print(printer, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
+                regularPrinter.Print(generator, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
 
                 SequenceStart = lastSeq;
                 localUserConfig.Set(WorkerTagSequenceKey, lastSeq);
