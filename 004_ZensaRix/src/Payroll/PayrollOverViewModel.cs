@@ -589,8 +589,8 @@ public class PayrollOverViewModel:NavigationViewModelBase
   /// </summary>
   private async Task afterPageLoadsSeeWhatsGoingOn()
   {
-    var taks = activeCheckingTask;
-    if (taks != null && taks.Status != TaskStatus.Running)
+    var task = activeCheckingTask;
+    if (task != null && task.Status != TaskStatus.Running)
     {
       return;
     }
