@@ -388,7 +388,7 @@ namespace ZensaRix.Payroll
                 {
                     return PayslipItems.Any(p =>
                     {
-                        return p.ItemType?.Id == 2 || p.ItemType?.Id == 3;
+                        return p.ItemType?.Id == (int)PayslipItemTypes.PieceRateWage || p.ItemType?.Id == (int)PayslipItemTypes.PieceRateMinFloor;
                     });
                 }
                 return false;
@@ -533,8 +533,8 @@ namespace ZensaRix.Payroll
                 // The && binds tighter than ||, so each counter only advances for its own item
                 // type. Id 100 counts toward the super limit and 120 toward the tax limit. A
                 // second item of either type fails validation.
-                if (item.ItemType.Id == 100 && ++superCount > 1 ||
-                    item.ItemType.Id == 120 && ++taxCount > 1)
+                if (item.ItemType.Id == (int)PayslipItemTypes.Tax && ++superCount > 1 ||
+                    item.ItemType.Id == (int)PayslipItemTypes.SuperGuarantee && ++taxCount > 1)
                 {
                     // CanExecute must return at once, so the message is shown and then cleared
                     // after 5 seconds on a pool thread. Every CanExecute re-query that hits the
@@ -787,13 +787,13 @@ namespace ZensaRix.Payroll
                 TaxAmount = Super = null;
                 if (TaxAmount == null)
                 {
-                    var item = PayslipItems.FirstOrDefault(a => a.ItemType?.Id == 100);
+                    var item = PayslipItems.FirstOrDefault(a => a.ItemType?.Id == (int)PayslipItemTypes.Tax);
                     if (item != null)
                         item.NotSure = true;
                 }
                 if (Super == null)
                 {
-                    var item = PayslipItems.FirstOrDefault(a => a.ItemType?.Id == 101 || a.ItemType?.Id == 120);
+                    var item = PayslipItems.FirstOrDefault(a => a.ItemType?.Id == (int)PayslipItemTypes.SuperOld || a.ItemType?.Id == (int)PayslipItemTypes.SuperGuarantee);
                     if (item != null)
                         item.NotSure = true;
                 }
