@@ -531,10 +531,10 @@ namespace ZensaRix.Payroll
             {
                 if (item.ItemType == null) return false;
                 // The && binds tighter than ||, so each counter only advances for its own item
-                // type. Id 100 counts toward the super limit and 120 toward the tax limit. A
+                // type: Tax lines count in taxCount and SuperGuarantee lines in superCount. A
                 // second item of either type fails validation.
-                if (item.ItemType.Id == (int)PayslipItemTypes.Tax && ++superCount > 1 ||
-                    item.ItemType.Id == (int)PayslipItemTypes.SuperGuarantee && ++taxCount > 1)
+                if (item.ItemType.Id == (int)PayslipItemTypes.Tax && ++taxCount > 1 ||
+                    item.ItemType.Id == (int)PayslipItemTypes.SuperGuarantee && ++superCount > 1)
                 {
                     // CanExecute must return at once, so the message is shown and then cleared
                     // after 5 seconds on a pool thread. Every CanExecute re-query that hits the
