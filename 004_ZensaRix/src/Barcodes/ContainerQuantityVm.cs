@@ -212,10 +212,10 @@ namespace ZensaRix.Barcodes
             // Quantity is taken with .Value here; CanPrint keeps Print disabled while it is null.
             data.Add((encoder.EncodeWithStartAndStop(code), getCaption(inputs.description, inputs.qType, inputs.quantity!.Value)));
             var layout = Preview.Layout;
-            ShortBarcodeGenerator bg = new(data, layout.ScaleXDouble, layout.ScaleYDouble,
+            ShortBarcodeGenerator generator = new(data, layout.ScaleXDouble, layout.ScaleYDouble,
                 this.Preview.CaptionSizeDouble, layout.PaddingThickness,
                 layout.Rotation, layout.OffsetX, layout.OffsetY, Preview.BarcodeFontFamily);
-            this.regularPrinter.Print(bg, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
+            this.regularPrinter.Print(generator, queue, Preview.Layout.MarginThickness, Preview.Layout.PageSize);
             isLoading = false;
             PrintCommand.RaiseCanExecuteChanged();
         }
