@@ -18,7 +18,8 @@ thisYear = new(DateTime.Now.Year);
  // while this instance lives.
  thisSeason = Yummy.Types.YummySeason.FromDate(DateTime.Today, seasonStartMonth);
  season = Yummy.Types.YummySeason.FromDate(DateTime.Today, seasonStartMonth);
- 
+ PreviousSeasonCommand = new Prism.Commands.DelegateCommand(ExecutePreviousSeason, CanExecutePrevious);
+ NextSeasonCommand = new Prism.Commands.DelegateCommand(ExecuteNextSeason, CanExecuteNext);
  }
 
  public SeasonNavigatorViewModel(int seasonStartMonth)
