@@ -713,12 +713,13 @@ namespace ibex4.formattingobjects.inline
         /// </summary>
         public void reduceWidthTo(int mps, bool force)
         {
+            // The scaled ratio is taken before the width changes.
+            double image_aspect_ratio = getScaledAspectRatio();
             allocation_ipd = mps;
             _image_width_scaled = mps;
             adjustImageScaleWidthForBorders();
 
             // Recalculate scaled height  if necessary
-            double image_aspect_ratio = getScaledAspectRatio();
             if (image_aspect_ratio == 0)
             {
                 image_aspect_ratio = _image.getAspectRatio();
