@@ -156,11 +156,11 @@ public class PerformanceOverViewModel: NavigationViewModelBase, IDisposable
     {
         this.isLoading = true;
         raise();
-        // Only the date part is passed, so a time component on workDate never reaches the query.
-        Task sheetTask = sheet.RunQuery(this.workDate.Date);
 
         try
         {
+            // Only the date part is passed, so a time component on workDate never reaches the query.
+            Task sheetTask = sheet.RunQuery(this.workDate.Date);
             // Awaiting the started task here lets failures from RunQuery land in the catch.
             await sheetTask;
         }
