@@ -603,9 +603,9 @@ namespace ZensaRix.Performance.Pack
                 subscriptions = Data.Select(a =>   a.Changed.Subscribe(pissuChanged)).ToArray();
             }
 
-            this.raise();
             StatusMessage = $"{Data.Count} packers found";
             this.IsWorking = false;
+            this.raise();
         }
 
 
