@@ -157,6 +157,19 @@ public class ScanCodeTests
         Assert.Equal((code.Type, code.Value), (back.Type, back.Value));
         Assert.Throws<ArgumentException>(() => decoder.Decode(scanned[..^1] + (char)(scanned[^1] + 1)));
     }
+
+    [Fact]
+    public void RetroCodeWithALowercaseTypeLetterDecodesToItsOwnType()
+    {
+        // A punnet box tag is 'b', the punnet box 'B'.
+        var decoder = new RetroDecoder();
+
+        var tag = decoder.Decode(RetroEncoder.Encode(BarcodeType.PunnetBoxTag, "12"));
+        var box = decoder.Decode(RetroEncoder.Encode(BarcodeType.PunnetBox, "12"));
+
+        Assert.Equal((BarcodeType.PunnetBoxTag, "12"), (tag.Type, tag.Value));
+        Assert.Equal((BarcodeType.PunnetBox, "12"), (box.Type, box.Value));
+    }
 }
 
 public class PunnetIssueTests

@@ -39,11 +39,12 @@ namespace Yummy.Hardware
 			if (input[0] != PrefixChar)
 				throw new ArgumentException($"Barcode must start with prefix '{PrefixChar}", "input");
 
-			// Upper-casing happens before validation, so lowercase scans pass. A lowercase type
-			// letter such as 'b' becomes 'B' and maps to a different type.
-			string barcode = input.ToUpper().Substring(1);	// Remove initial prefix and capitalise. Need to send scancodes with lowercase.
+			// Only the content is upper-cased, so lowercase content scans pass. The type letter keeps
+			// its case, as a lowercase letter such as 'b' is a type of its own and, as in
+			// RetroEncoder, adds 0 to the checksum.
+			string barcode = input.Substring(1, 1) + input.Substring(2).ToUpper();	// Remove initial prefix and capitalise the content. Need to send scancodes with lowercase.
 
-			if (!HasValidChars(barcode))
+			if (!HasValidChars(barcode.ToUpper()))
 				throw new ArgumentException("Invalid characters for barcode", "barcode");
 
 			// The last character is the checksum and is left out of the returned label.
