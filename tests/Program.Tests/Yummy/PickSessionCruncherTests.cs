@@ -1,5 +1,9 @@
 using Xunit;
+using Yummy.Agronomy;
 using Yummy.Central;
+using Yummy.Contractors;
+using Yummy.Employees;
+using Yummy.List;
 using Yummy.Performance;
 using Yummy.Picking;
 using Yummy.Picking.Crunch;
@@ -45,6 +49,40 @@ public class PickSessionCruncherTests
         // 80 and 160 kg over equal hours against an average of 15 kg/h: scores 2/3 and 4/3.
         var scores = stats.SessionPerfStats.PickerScores;
         Assert.Equal((0.666667m, 1.333333m), (Math.Round(scores[0], 6), Math.Round(scores[1], 6)));
+    }
+
+    [Fact]
+    public async Task SecondLoadWhileTheListsAreLoadingWaitsForEveryList()
+    {
+        var session = Session();
+        var org = new Organisation("F", "farm", "", "Farm", null!, null!, null!, "", 7, null!, [], "");
+        var pays = new[] { Picker(session, 1, 10m), Picker(session, 2, 20m) };
+        var blocks = new TaskCompletionSource<IEnumerable<Block>>();
+        var growers = new TaskCompletionSource<List<RunnerGrower>>();
+        var cultivars = new TaskCompletionSource<IEnumerable<Cultivar>>();
+        var employees = new TaskCompletionSource<IEnumerable<EmployeeSummary>>();
+        var contractors = new TaskCompletionSource<IEnumerable<Contractor>>();
+        var cruncher = new PickSessionCruncher(org,
+            ProductionWeeksTests.Fake<IBlockQuery>.Of(("GetAll", _ => blocks.Task)),
+            ProductionWeeksTests.Fake<ICultivarQuery>.Of(("GetAllAsync", _ => cultivars.Task)),
+            ProductionWeeksTests.Fake<IRunnerGrowerQuery>.Of(("GetAllAsync", _ => growers.Task)),
+            ProductionWeeksTests.Fake<IEmployeeQuery>.Of(("GetAllAsync", _ => employees.Task)),
+            ProductionWeeksTests.Fake<IContractorQuery>.Of(("GetAllAsync", _ => contractors.Task)));
+
+        // The blocks arrive first; the session is loaded again before the other lists arrive.
+        var first = cruncher.Load(session, pays);
+        blocks.SetResult([]);
+        var second = cruncher.Load(session, pays);
+        growers.SetResult([]);
+        cultivars.SetResult([]);
+        employees.SetResult([]);
+        contractors.SetResult([]);
+
+        foreach (var result in new[] { await first, await second })
+        {
+            Assert.True(result.Success, result.Message);
+            Assert.Equal([2, 1], result.Result!.PickerSessionPerfStats.Select(p => p.EmployeeId));
+        }
     }
 
     static PickSession ContractorSession(int contractorId, PickSessionStatsUnit unit, DateTimeOffset? declaredStart = null) =>

@@ -149,7 +149,8 @@ public class PickSessionCruncher
 
     /// <summary>
     /// All five queries start before any await so they run at the same time; blocks is assigned
-    /// first, so a concurrent beginLoad can see it set while the other lists are still null.
+    /// last, so a concurrent beginLoad sees it set only once every list is loaded, and loads the
+    /// lists itself until then.
     /// </summary>
     async  Task loadLists()
     {
@@ -159,10 +160,10 @@ public class PickSessionCruncher
         var getEmployees = employeeQuery.GetAllAsync();
         var getContractors = contractorQuery.GetAllAsync();
 
-        blocks = await getBlocks;
         growers = await getGrowers;
         cultivars = await getCultivars;
         employees = await getEmployees;
         contractors = await getContractors;
+        blocks = await getBlocks;
     }
 }
