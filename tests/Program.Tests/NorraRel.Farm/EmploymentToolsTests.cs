@@ -2,6 +2,7 @@ using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using NorraRel.Farm.Components.People;
 using NorraRel.Farm.Contracts;
+using NorraRel.Farm.Pages;
 using NorraRel.Farm.Services;
 using Talredex.Central;
 using Talredex.Worker;
@@ -150,11 +151,42 @@ public class EmploymentToolsTests
         tool.WaitForAssertion(() => Assert.Contains("Exported 1 affected worker/Host record(s) across 1 enabled Host(s).", tool.Markup));
     }
 
+    [Fact]
+    public async Task Employment_ReloadsTheHostsWhenARefreshFollowsAResetFromTheHost()
+    {
+        var hosts = new HostPay();
+        var signal = new Signal();
+        await using var context = Create(new WorkspaceSource(), new Commander());
+        context.Services.AddSingleton<IHostPayAlignmentSource>(hosts);
+        context.Services.AddSingleton<IPeopleGroupsRefresh>(signal);
+
+        var page = context.Render<Employment>();
+        page.WaitForAssertion(() => Assert.Contains("Host allocation", page.Markup));
+
+        // The host raises the reset and then the refresh from a thread of its own while the renderer
+        // is busy, so the page's work for each waits its turn behind the work in hand.
+        await page.InvokeAsync(() =>
+        {
+            var host = new Thread(() => { signal.Reset(); signal.Refresh(); });
+            host.Start();
+            host.Join();
+        });
+        await page.InvokeAsync(() => { });
+
+        Assert.Equal(2, hosts.Lists);
+        page.WaitForAssertion(() => Assert.Contains("Host allocation", page.Markup));
+    }
+
     /// <summary>Stands in for the host's FmsHostPayAlignmentSource.</summary>
     private sealed class HostPay : IHostPayAlignmentSource
     {
-        public Task<HostPayHostListPayload> ListEnabledHostsAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
-            Task.FromResult(new HostPayHostListPayload([new HostPayHostOption("HOST1", "Host One", 1)]));
+        public int Lists { get; private set; }
+
+        public Task<HostPayHostListPayload> ListEnabledHostsAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default)
+        {
+            Lists++;
+            return Task.FromResult(new HostPayHostListPayload([new HostPayHostOption("HOST1", "Host One", 1)]));
+        }
 
         public Task<HostPayHostCountPayload> ScanHostCountsAsync(DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
             Task.FromResult(new HostPayHostCountPayload([]));
@@ -162,6 +194,16 @@ public class EmploymentToolsTests
         public Task<PeopleGroupListPayload<HostPayDiscrepancyRow>> ScanHostAsync(string hostCode, DateOnly from, DateOnly to, CancellationToken cancellationToken = default) =>
             Task.FromResult(new PeopleGroupListPayload<HostPayDiscrepancyRow>([
                 new HostPayDiscrepancyRow(hostCode, 15, 900, "Ann Lee", 30, "Labour Co", DateTime.Today, "Rate differs", "25.00", "26.00", 1, true, 5)]));
+    }
+
+    /// <summary>Stands in for the host's FmsPeopleGroupsRefresh, raising its signals when told.</summary>
+    private sealed class Signal : IPeopleGroupsRefresh
+    {
+        public event Action? RefreshRequested;
+        public event Action? ResetRequested;
+
+        public void Reset() => ResetRequested?.Invoke();
+        public void Refresh() => RefreshRequested?.Invoke();
     }
 
     private static EmploymentBulkCandidate Ann => new(5, 900, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), false, DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-30), DateTime.Today.AddDays(-7), DateTime.Today.AddDays(-1), 5);

@@ -177,17 +177,17 @@ public class Employment : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// Runs only after a reset, so ordinary refresh signals do not reload hosts. The flag is
-    /// cleared inside the dispatched callback, before the load, so a second signal arriving during
-    /// the await is ignored.
+    /// Runs only after a reset, so ordinary refresh signals do not reload hosts. The flag is read
+    /// and cleared inside the dispatched callback, after a reset queued before it, and before the
+    /// load, so a second signal arriving during the await is ignored.
     /// </summary>
     private void OnHostRefreshRequested()
     {
-        if (!needsFarmInitialise)
-            return;
-
         _ = InvokeAsync(async () =>
         {
+            if (!needsFarmInitialise)
+                return;
+
             needsFarmInitialise = false;
             await LoadLinkedHostsAsync();
             StateHasChanged();
