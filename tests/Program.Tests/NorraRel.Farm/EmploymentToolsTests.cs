@@ -115,6 +115,67 @@ public class EmploymentToolsTests
     }
 
     [Fact]
+    public async Task Conditions_KeepsTheSelectionWhenARowIsClickedWhileThePreviewLoads()
+    {
+        var source = new WorkspaceSource();
+        var preview = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        source.PreviewGate = preview.Task;
+        await using var context = Create(source, new Commander());
+
+        var tool = context.Render<EmploymentConditionsChange>();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent == "Scan").Click());
+        tool.WaitForElement(".conditions-table-wrap input[type=checkbox]").Change(true);
+        tool.FindAll(".conditions-change select")[2].Change("Level 2");
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.FindAll("tbody tr").Single(row => row.TextContent.Contains("Ann Lee")).Click();
+        preview.SetResult();
+
+        tool.WaitForAssertion(() => Assert.Contains("Confirm and queue", tool.Markup));
+        Assert.Contains("1 selected of 1", tool.Markup);
+    }
+
+    [Fact]
+    public async Task Terminate_KeepsTheSelectionWhenARowIsClickedWhileThePreviewLoads()
+    {
+        var source = new WorkspaceSource();
+        var preview = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        source.PreviewGate = preview.Task;
+        await using var context = Create(source, new Commander());
+
+        var tool = context.Render<EmploymentCohortChange>(parameters => parameters.Add(p => p.Action, EmploymentCohortAction.Terminate));
+        tool.WaitForAssertion(() => tool.Find(".employment-bulk-filters select").Change("3"));
+        tool.FindAll("button").Single(button => button.TextContent == "Scan workers").Click();
+        tool.WaitForAssertion(() => tool.FindAll("tbody tr").Single(row => row.TextContent.Contains("Ann Lee")).Click());
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.FindAll("tbody tr").Single(row => row.TextContent.Contains("Ann Lee")).Click();
+        preview.SetResult();
+
+        tool.WaitForAssertion(() => Assert.Contains("Confirm and queue", tool.Markup));
+        Assert.Contains("1 selected of 1 worker(s)", tool.Markup);
+    }
+
+    [Fact]
+    public async Task HostAllocation_KeepsTheSelectionWhenARowIsClickedWhileThePreviewLoads()
+    {
+        var source = new WorkspaceSource();
+        var preview = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        source.PreviewGate = preview.Task;
+        await using var context = Create(source, new Commander());
+
+        var tool = context.Render<HostAllocationView>();
+        tool.WaitForElement(".host-allocation-filters select").Change("HOST2");
+        tool.FindAll(".host-chips button").Single(button => button.TextContent == "Host One").Click();
+        tool.FindAll("button").Single(button => button.TextContent == "Scan workers").Click();
+        tool.WaitForElement(".host-allocation-table input[type=checkbox]").Change(true);
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.FindAll(".host-allocation-table tbody tr").Single(row => row.TextContent.Contains("Ann Lee")).Click();
+        preview.SetResult();
+
+        tool.WaitForAssertion(() => Assert.Contains("Confirm and queue", tool.Markup));
+        Assert.Contains("1 selected of 1", tool.Markup);
+    }
+
+    [Fact]
     public async Task CheckAndRepair_ScansAnOrganisationAndQueuesTheSelectedRepairs()
     {
         var alignment = new Alignment();
@@ -217,6 +278,8 @@ public class EmploymentToolsTests
         public List<EmploymentConditionsPreviewRequest> ConditionPreviews { get; } = [];
         public List<HostAllocationCohortRequest> Cohorts { get; } = [];
         public List<HostAllocationPreviewRequest> Allocations { get; } = [];
+        /// <summary>What each preview waits on before it answers; done unless a test holds it.</summary>
+        public Task PreviewGate { get; set; } = Task.CompletedTask;
 
         public Task<EmploymentBulkOptionsPayload> GetBulkOptionsAsync(CancellationToken cancellationToken = default) =>
             Task.FromResult(new EmploymentBulkOptionsPayload([
@@ -226,10 +289,11 @@ public class EmploymentToolsTests
         public Task<EmploymentBulkCandidatesPayload> GetBulkCandidatesAsync(EmploymentBulkCohort cohort, DateTime from, int? sourceContractorId, CancellationToken cancellationToken = default) =>
             Task.FromResult(new EmploymentBulkCandidatesPayload([Ann]));
 
-        public Task<EmploymentTerminationPreviewPayload> PreviewTerminationAsync(EmploymentTerminationPreviewRequest request, CancellationToken cancellationToken = default)
+        public async Task<EmploymentTerminationPreviewPayload> PreviewTerminationAsync(EmploymentTerminationPreviewRequest request, CancellationToken cancellationToken = default)
         {
             Terminations.Add(request);
-            return Task.FromResult(new EmploymentTerminationPreviewPayload([new EmploymentTerminationPreviewItem(5, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), DateTime.Today, true, false, "Ends today", [])]));
+            await PreviewGate;
+            return new EmploymentTerminationPreviewPayload([new EmploymentTerminationPreviewItem(5, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), DateTime.Today, true, false, "Ends today", [])]);
         }
 
         public Task<EmploymentBulkPreviewPayload> PreviewBulkTransitionAsync(EmploymentBulkPreviewRequest request, CancellationToken cancellationToken = default)
@@ -247,12 +311,13 @@ public class EmploymentToolsTests
             return Task.FromResult(new HostAllocationCohortPayload([new HostAllocationCandidate(5, 900, "Ann Lee", 7, DateTime.Today.AddDays(-60), DateTime.Today.AddDays(-1), ["HOST1"], false, null, "Not allocated")], request.From, DateTime.Today));
         }
 
-        public Task<HostAllocationPreviewPayload> PreviewHostAllocationAsync(HostAllocationPreviewRequest request, CancellationToken cancellationToken = default)
+        public async Task<HostAllocationPreviewPayload> PreviewHostAllocationAsync(HostAllocationPreviewRequest request, CancellationToken cancellationToken = default)
         {
             Allocations.Add(request);
             var readiness = new WorkerIntakeReadiness(default, default, "Ready", [], [], [], [], [], [], 900, 5, null, "FARM1", "HOST2", 7, false);
-            return Task.FromResult(new HostAllocationPreviewPayload("FARM1", "HOST2", [
-                new HostAllocationPreviewItem(5, 900, "Ann Lee", 7, 40, request.EmploymentStartDate, false, true, HostAllocationResolution.Automatic, "Allocates", readiness)]));
+            await PreviewGate;
+            return new HostAllocationPreviewPayload("FARM1", "HOST2", [
+                new HostAllocationPreviewItem(5, 900, "Ann Lee", 7, 40, request.EmploymentStartDate, false, true, HostAllocationResolution.Automatic, "Allocates", readiness)]);
         }
 
         public Task<HostAllocationHomeGapCountsPayload> GetHomeGapCountsAsync(DateTime from, CancellationToken cancellationToken = default) => throw new NotSupportedException();
@@ -266,11 +331,12 @@ public class EmploymentToolsTests
                 periodFrom, periodThrough, effectiveDate));
         }
 
-        public Task<EmploymentConditionsPreviewPayload> PreviewConditionsAsync(EmploymentConditionsPreviewRequest request, CancellationToken cancellationToken = default)
+        public async Task<EmploymentConditionsPreviewPayload> PreviewConditionsAsync(EmploymentConditionsPreviewRequest request, CancellationToken cancellationToken = default)
         {
             ConditionPreviews.Add(request);
-            return Task.FromResult(new EmploymentConditionsPreviewPayload([
-                new EmploymentConditionsPreviewItem(5, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), request.EffectiveDate, request.EffectiveDate, null, "res", "C", "Level 1", null, "res", "C", "Level 2", null, true, false, "Level up", [])]));
+            await PreviewGate;
+            return new EmploymentConditionsPreviewPayload([
+                new EmploymentConditionsPreviewItem(5, "Ann Lee", 3, "Labour Co", 30, DateTime.Today.AddDays(-60), request.EffectiveDate, request.EffectiveDate, null, "res", "C", "Level 1", null, "res", "C", "Level 2", null, true, false, "Level up", [])]);
         }
 
         public Task<EmploymentWorkspaceEmployeeSearchPayload> SearchEmployeesAsync(string search, CancellationToken cancellationToken = default) => throw new NotSupportedException();
