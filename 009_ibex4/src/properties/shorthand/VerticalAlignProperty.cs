@@ -84,7 +84,7 @@ namespace ibex4.properties.shorthand
 	        // Any value that is not a keyword is treated as a length or percentage and passed
 	        // through unchanged into alignment-adjust.
 	        setAttributeIfNotAlreadySet(rc,container,Ids.ALIGNMENT_ADJUST,s,PrecisionLevels.VERTICAL_ALIGN);
-	        setAttributeIfNotAlreadySet(rc,container,Ids.BASELINE_SHIFT,"super",PrecisionLevels.VERTICAL_ALIGN);
+	        setAttributeIfNotAlreadySet(rc,container,Ids.BASELINE_SHIFT,"baseline",PrecisionLevels.VERTICAL_ALIGN);
 	        setAttributeIfNotAlreadySet(rc,container,Ids.DOMINANT_BASELINE,"auto",PrecisionLevels.VERTICAL_ALIGN);
 		}
 

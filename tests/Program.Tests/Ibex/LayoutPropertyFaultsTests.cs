@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ibex4;
+using UglyToad.PdfPig;
+using UglyToad.PdfPig.Content;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Layout properties of the FO engine on a 10cm by 6cm page with 1cm margins, read back with
+    /// PdfPig: the baselines of the words and the edges of the images, in points.
+    /// </summary>
+    public class LayoutPropertyFaultsTests
+    {
+        private const double Cm = 72 / 2.54;
+
+        // A 4 by 4 red PNG, drawn 1cm high.
+        private const string Image = "<fo:external-graphic src='url(data:image/png;base64," +
+            "iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg==)' content-height='1cm'";
+
+        private class Layout
+        {
+            public Dictionary<string, double> Baselines = new Dictionary<string, double>();
+            public List<(double Top, double Bottom)> Images = new List<(double Top, double Bottom)>();
+        }
+
+        private static Layout Render(string body)
+        {
+            string fo = "<?xml version='1.0' encoding='UTF-8'?>" +
+                "<fo:root xmlns:fo='http://www.w3.org/1999/XSL/Format'>" +
+                "<fo:layout-master-set><fo:simple-page-master master-name='p' page-width='10cm' page-height='6cm' margin='1cm'>" +
+                "<fo:region-body/></fo:simple-page-master></fo:layout-master-set>" +
+                "<fo:page-sequence master-reference='p'><fo:flow flow-name='xsl-region-body'>" + body +
+                "</fo:flow></fo:page-sequence></fo:root>";
+            using MemoryStream input = new MemoryStream(Encoding.UTF8.GetBytes(fo));
+            using MemoryStream output = new MemoryStream();
+            new FODocument().generate(input, output, false);
+            using PdfDocument pdf = PdfDocument.Open(output.ToArray());
+            Page page = pdf.GetPage(1);
+            Layout layout = new Layout();
+            foreach (Word word in page.GetWords().Where(w => w.Text.Length > 1 && char.IsUpper(w.Text[0])))
+            {
+                layout.Baselines[word.Text] = word.Letters[0].StartBaseLine.Y;
+            }
+            layout.Images.AddRange(page.GetImages().Select(i => (i.BoundingBox.Top, i.BoundingBox.Bottom)));
+            return layout;
+        }
+
+        [Fact]
+        public void VerticalAlignLengthDoesNotRaiseAsSuperscript()
+        {
+            // a zero length adjusts nothing, so the image sits on the baseline as a plain one does
+            Layout zero = Render("<fo:block>Apples " + Image + " vertical-align='0pt'/> Pears</fo:block>");
+            Layout plain = Render("<fo:block>Apples " + Image + "/> Pears</fo:block>");
+
+            Assert.Equal(plain.Baselines["Apples"], zero.Baselines["Apples"], 1);
+            Assert.Equal(zero.Baselines["Apples"], zero.Images.Single().Bottom, 1);
+        }
+    }
+}
