@@ -25,10 +25,6 @@ internal class LineStackerFontHeight : AbstractLineStacker
         {
             inlineLevelNode.ascender = m_block_ascender;
             inlineLevelNode.descender = m_block_descender;
-            // Top offset puts the node's bottom on the block baseline, one half leading plus
-            // ascender from the line top.
-            inlineLevelNode.allocation_offset_top_edge =
-                m_half_leading + m_block_ascender - inlineLevelNode.allocation_block_progression_dimension;
             switch (inlineLevelNode.getHeightSource())
             {
                 case HeightSource.Image:
@@ -49,6 +45,10 @@ internal class LineStackerFontHeight : AbstractLineStacker
                 case HeightSource.FontSize:
                     break;
             }
+            // Top offset puts the node's bottom, with its dimension recalculated above, on the block
+            // baseline, one half leading plus ascender from the line top.
+            inlineLevelNode.allocation_offset_top_edge =
+                m_half_leading + m_block_ascender - inlineLevelNode.allocation_block_progression_dimension;
         }
     }
 }

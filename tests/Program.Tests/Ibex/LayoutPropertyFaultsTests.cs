@@ -59,5 +59,17 @@ namespace Program.Tests
             Assert.Equal(plain.Baselines["Apples"], zero.Baselines["Apples"], 1);
             Assert.Equal(zero.Baselines["Apples"], zero.Images.Single().Bottom, 1);
         }
+
+        [Fact]
+        public void FontHeightLineSetsAnImageOnTheBaselineAtItsRecalculatedHeight()
+        {
+            // the 2cm optimum gives way to the 1cm image when the line recalculates it
+            Layout resized = Render("<fo:block line-stacking-strategy='font-height'>Apples " + Image +
+                " block-progression-dimension.optimum='2cm'/> Pears</fo:block>");
+            Layout plain = Render("<fo:block line-stacking-strategy='font-height'>Apples " + Image + "/> Pears</fo:block>");
+
+            Assert.Equal(1 * Cm, resized.Images.Single().Top - resized.Images.Single().Bottom, 1);
+            Assert.Equal(plain.Images.Single().Bottom, resized.Images.Single().Bottom, 1);
+        }
     }
 }
