@@ -45,10 +45,11 @@ internal class LineStackerFontHeight : AbstractLineStacker
                 case HeightSource.FontSize:
                     break;
             }
-            // Top offset puts the node's bottom, with its dimension recalculated above, on the block
-            // baseline, one half leading plus ascender from the line top.
+            // Top offset puts the node on the block baseline, one half leading plus ascender from
+            // the line top: text by its ascender, an image or container by the ascender set above
+            // from its recalculated height (its bottom, or its middle when middle-aligned).
             inlineLevelNode.allocation_offset_top_edge =
-                m_half_leading + m_block_ascender - inlineLevelNode.allocation_block_progression_dimension;
+                m_half_leading + m_block_ascender - inlineLevelNode.ascender;
         }
     }
 }

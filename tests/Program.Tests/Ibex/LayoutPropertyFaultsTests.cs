@@ -71,5 +71,19 @@ namespace Program.Tests
             Assert.Equal(1 * Cm, resized.Images.Single().Top - resized.Images.Single().Bottom, 1);
             Assert.Equal(plain.Images.Single().Bottom, resized.Images.Single().Bottom, 1);
         }
+
+        [Fact]
+        public void FontHeightLineKeepsItsTextOnTheBaseline()
+        {
+            Layout fontHeight = Render("<fo:block line-stacking-strategy='font-height' linefeed-treatment='preserve'>Apples\nPears " +
+                Image + "/></fo:block><fo:block>Plums</fo:block>");
+            Layout maxHeight = Render("<fo:block linefeed-treatment='preserve'>Apples\nPears</fo:block><fo:block>Plums</fo:block>");
+
+            // a line of one font sits where the other strategies put it, and the image on its baseline
+            Assert.Equal(maxHeight.Baselines["Apples"], fontHeight.Baselines["Apples"], 1);
+            Assert.Equal(maxHeight.Baselines["Pears"], fontHeight.Baselines["Pears"], 1);
+            Assert.Equal(maxHeight.Baselines["Plums"], fontHeight.Baselines["Plums"], 1);
+            Assert.Equal(fontHeight.Baselines["Pears"], fontHeight.Images.Single().Bottom, 1);
+        }
     }
 }
