@@ -51,6 +51,7 @@ private void ExecutePreviousSeason()
 {
      season = season.GetLastSeason();
      OnPropertyChanged(nameof(SelectedSeason));
+     NextSeasonCommand.RaiseCanExecuteChanged();
 }
 private bool CanExecutePrevious()
 {
@@ -67,6 +68,7 @@ private void ExecuteNextSeason()
  }
     
     OnPropertyChanged(nameof(SelectedSeason));
+    NextSeasonCommand.RaiseCanExecuteChanged();
 }
  
 private bool CanExecuteNext()

@@ -23,4 +23,17 @@ public class SeasonNavigatorViewModelTests
 
         Assert.Equal(thisSeason.GetLastSeason().SeasonStartDate, navigator.SelectedSeason.SeasonStartDate);
     }
+
+    [Fact]
+    public void Stepping_back_enables_Next_and_stepping_forward_to_this_season_disables_it_again()
+    {
+        var navigator = new SeasonNavigatorViewModel(1);
+        var nextStates = new List<bool>();
+        navigator.NextSeasonCommand.CanExecuteChanged += (_, _) => nextStates.Add(navigator.NextSeasonCommand.CanExecute());
+
+        navigator.PreviousSeasonCommand.Execute();
+        navigator.NextSeasonCommand.Execute();
+
+        Assert.Equal([true, false], nextStates);
+    }
 }
