@@ -356,12 +356,12 @@ public sealed class FmsFarmOperationsDashboardQuery : IFarmOperationsDashboardQu
         if (runtime.SyncMaster is not null)
         {
             oldestListSync = await GetOldestListSyncAsync(runtime.SyncMaster);
-            // The severities look inverted (Error gives Info, other non-idle states give Warning),
-            // but they are kept as written. Only Warning messages affect the overall state.
+            // Ordinary syncing is only Info; an error or any other non-idle state is a Warning.
+            // Only Warning messages affect the overall state.
             if (runtime.SyncMaster.SyncStatus != SyncerStatus.Idle)
             {
                 messages.Add(new DashboardMessage(
-                    runtime.SyncMaster.SyncStatus == SyncerStatus.Error ? "Info" : "Warning",
+                    runtime.SyncMaster.SyncStatus == SyncerStatus.Syncing ? "Info" : "Warning",
                     "Sync is not up to date",
                     $"Current FMS sync status is {runtime.SyncMaster.SyncStatus}."));
             }

@@ -1,9 +1,12 @@
 using Talredex.Central;
+using Talredex.Dashboard;
 using Xunit;
 using Yummy.App;
 using Yummy.Client.Agronomy;
 using Yummy.Client.Performance;
 using Yummy.Dashboard;
+using Yummy.Sync;
+using Yummy.Types;
 using ZensaRix.Blazor;
 using Organisation = Yummy.Central.Organisation;
 
@@ -47,5 +50,40 @@ public class FmsDashboardServerTests
         Assert.True((await rules.UnmuteRuleAsync(Farm, rule.Id)).Success);
         Assert.Single((await awol.GetSummaryAsync(Farm, Today)).Rows);
         Assert.Equal(2, (await rules.GetPreferencesAsync(Farm)).Rules.Count(r => r.UnmutedAt is not null));
+    }
+
+    [Theory]
+    [InlineData(SyncerStatus.Error, DashboardFreshnessState.PartialError)]
+    [InlineData(SyncerStatus.Syncing, DashboardFreshnessState.Fresh)]
+    public async Task Snapshot_AFailedSyncMarksTheLocalSnapshotPartialErrorAndOrdinarySyncingLeavesItFresh(SyncerStatus status, DashboardFreshnessState expected)
+    {
+        await using var api = await FarmApiSession.StartAsync();
+        var hostState = new FmsBlazorHostState();
+        var org = new Organisation("B1", "BERRY1", "", "Berry Farm", null!, null!, null!, "", 7, null!, [], "");
+        hostState.SetFarm(new FarmAppSettings(org, null!, null!, "", "", null!, null!, "", api.Logger, null!, null!), null!,
+            new LightSessionWebQuery(api.Client), new ProductionWebQuery(api.Client), null!, new SyncMaster(status), null!, null!, null!, null!, null!, null!, null!, null!, null!, null);
+        var dashboard = new FmsFarmOperationsDashboardQuery(hostState, new FmsDashboardSnapshotDiskCache(Path.GetDirectoryName(api.DbPath)!, api.Logger), api.Logger);
+
+        await dashboard.InvalidateSnapshotAsync(Farm, Today);
+        var snapshot = await dashboard.GetSnapshotAsync(Farm, Today);
+
+        Assert.Equal(expected, snapshot.FreshnessState);
+        Assert.Contains(snapshot.Messages, m => m.Title == "Sync is not up to date");
+    }
+
+    private sealed class SyncMaster(SyncerStatus status) : ISyncMaster
+    {
+        public SyncerStatus SyncStatus => status;
+        public IEnumerable<ISyncSlave> Syncers => [];
+        public Task<ResultMessage> PullAll() => throw new NotSupportedException();
+        public Task<ResultMessage> PullChanges() => throw new NotSupportedException();
+        public Task<ResultMessage> HardReset() => throw new NotSupportedException();
+        public Task KeepSyncersUpdated() => Task.CompletedTask;
+        public Task StopSyncer() => Task.CompletedTask;
+        public IObservable<SyncerStatus> SyncStatusChanged => throw new NotSupportedException();
+        public IObservable<(ISyncSlave Syncer, SyncerStatus Status, string Reason)> SyncStatusChangedDetailed => throw new NotSupportedException();
+        public IObservable<Type> DataChanged => throw new NotSupportedException();
+        public bool IsDisposed => false;
+        public void Dispose() { }
     }
 }
