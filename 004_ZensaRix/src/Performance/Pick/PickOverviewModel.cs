@@ -152,10 +152,11 @@ public class PickOverviewModel : ObservableObject, IPerfOverview
         var week = YummyWeek.FromDate(WorkDate);
         var resultMessage = await sessionQuery.GetSessionsAsync(week.StartDate, week.EndDate);
 
+        // The lists are emptied first, so a failed query does not leave the previous date's sessions listed.
+        TodaySessions.Clear();
+        WeekSessions.Clear();
         if (resultMessage.Success)
         {
-            TodaySessions.Clear();
-            WeekSessions.Clear();
             // Only sessions whose activity has SystemCode PICKING are listed.
             var pickActs = activities.Where(a => a.SystemCode == "PICKING").Select(a => a.Id);
             foreach (var ss in resultMessage.Result.Where(s => pickActs.Contains(s.ActivityId)))
