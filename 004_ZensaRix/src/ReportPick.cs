@@ -46,9 +46,10 @@ using Punfai.Report.Fillers;using Punfai.Report.OfficeOpenXml.Fillers;using Punf
    for (index=0;index<unitNames.Length;index++)
    {
     var unitName=unitNames[index];
-    // The picker's overall Kgs and counts are written under every unit column, not per-unit
-    // figures, and Perf must be a PerfPicker or the cast throws.
-    var kgs=((PerfPicker)result.Perf).Kgs;var outerCount=((PerfPicker)result.Perf).OuterCount;var innerCount=((PerfPicker)result.Perf).InnerCount;
+    // Each unit column holds the picker's Kgs and counts for that unit alone, and Perf must be a
+    // PerfPicker or the cast throws.
+    var unitVariants=((PerfPicker)result.Perf).WorkUnits.Where(a=>a.UnitName==unitName).SelectMany(a=>a.PayVariants);
+    var kgs=unitVariants.Where(a=>a.PayById==(int)PayByIndex.KgsPicked).Sum(a=>a.Quantity);var outerCount=unitVariants.Where(a=>a.PayById==(int)PayByIndex.FullContainers).Sum(a=>a.Quantity);var innerCount=unitVariants.Where(a=>a.PayById==(int)PayByIndex.Items).Sum(a=>a.Quantity);
     var payBy=((PerfPicker)result.Perf).WorkUnits.Where(a=>a.UnitName==unitName).Select(a=>a.PayBy).FirstOrDefault();
     if (showKgs){row[firstUnitCol+unitCol]=Math.Round(kgs,2);}
     // PayBy 2 selects the inner count; any other value, or a unit the picker lacks, selects the
