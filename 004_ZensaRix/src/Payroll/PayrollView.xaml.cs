@@ -134,10 +134,16 @@ namespace ZensaRix.Payroll
             if (sheet == null) return;
             isLoading = true;
             raise();
-            // Only the date part is passed; the time of day is dropped.
-            await sheet.RunQuery(workDate.Date);
-            isLoading = false;
-            raise();
+            try
+            {
+                // Only the date part is passed; the time of day is dropped.
+                await sheet.RunQuery(workDate.Date);
+            }
+            finally
+            {
+                isLoading = false;
+                raise();
+            }
         }
         public override void OnNavigatedTo()
         {
