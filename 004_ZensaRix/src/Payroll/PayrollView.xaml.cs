@@ -60,8 +60,9 @@ namespace ZensaRix.Payroll
         {
             var sheet = PagesCV.CurrentItem as ILoadByDate;
             var page =  PagesCV.CurrentItem as INavigationAware;
-            // Throws if the current item is null, for example when the page list is empty.
-            page.OnNavigatedTo();
+            // The current item is null when no page is current, for example when the page list is
+            // empty; no page is told then.
+            page?.OnNavigatedTo();
             // Pages that do not implement ILoadByDate get null here, which RunQueryOnSingleSheet
             // ignores.
             _ = RunQueryOnSingleSheet(sheet);
@@ -70,8 +71,9 @@ namespace ZensaRix.Payroll
         private void PagesCV_CurrentChanging(object sender, EventArgs e)
         {
             var page = PagesCV.CurrentItem as INavigationAware;
-            // Called before the selection moves, so the page being left is told first.
-            page.OnNavigatedFrom();
+            // Called before the selection moves, so the page being left is told first; there is
+            // none while no page is current.
+            page?.OnNavigatedFrom();
         }
         public DateTime WorkDate
         { 
