@@ -31,11 +31,18 @@ namespace ZensaRix.Payroll
         {
             var viewModel = new PayrollOverViewModel();
 
+            PreviousDayCommand    = new DelegateCommand(ExecutePreviousDay, CanExecuteLoad);
+            NextDayCommand        = new DelegateCommand(ExecuteNextDay,     CanExecuteLoad);
+            LoadCommand           = new DelegateCommand(ExecuteLoad,        CanExecuteLoad);
+
             workDate = DateTime.Today;
 
             pages = new ObservableCollection<INavigationAware>();
 
             pages.Add(viewModel);
+            PagesCV =       new ListCollectionView(pages);
+            PagesCV.CurrentChanged += PagesCV_CurrentChanged;
+            PagesCV.CurrentChanging += PagesCV_CurrentChanging;
         }
 
         public PayrollViewModel(IEnumerable<INavigationAware> pages)
