@@ -388,7 +388,7 @@ namespace ZensaRix.Work.PunnetIssue
 
         /// <summary>
         /// This raises change events for several properties at once, because most of them are set
-        /// without notification. ShowDay is not included, so it is not refreshed from here.
+        /// without notification.
         /// </summary>
         private void raise()
         {
@@ -397,6 +397,7 @@ namespace ZensaRix.Work.PunnetIssue
             this.OnPropertyChanged("ShowLoading");
             this.OnPropertyChanged("ShowStatus");
             this.OnPropertyChanged("ShowSheet");
+            this.OnPropertyChanged("ShowDay");
             this.OnPropertyChanged("StartDate");
             this.OnPropertyChanged("EndDate");
             this.OnPropertyChanged("SelectedLocation");
