@@ -318,6 +318,8 @@ namespace ZensaRix.Work.PunnetIssue
             this.raise();
             //refresh the data with the week data, because when we were in the Day view, the selected date will have changed
             await RunQuery(this.WorkWeek);
+            // The reload sets the screen back to Sheet or Status, so the day view is shown again.
+            this.ScreenState = PissuScreenStates.Day;
             this.ShowLoading = false;
             raise();
         }
