@@ -5,6 +5,7 @@ using Punfai.Report.ReportTypes;
 using Yummy.Reporter;
 using Xunit;
 using Yummy.Contractors;
+using Yummy.Packing.PunnetIssue;
 using Yummy.Payroll;
 using Yummy.Payroll.LabourCosts;
 using Yummy.Payroll.Stp;
@@ -185,6 +186,16 @@ public class ReporterJobsTests : IDisposable
 
         var lines = File.ReadAllLines(path).Where(l => l.Length > 0).ToArray();
         Assert.Equal(["Issued at,Employee Id,Employee,Punnet type,Quantity", "2024-07-02 07:05,11,Jane Citizen,250g,40", "2024-07-02 07:09,12,Ann Smith,500g,24"], lines);
+    }
+
+    [Fact]
+    public async Task PunnetIssueReports_throw_when_generation_fails_and_return_no_file()
+    {
+        // A reporting service that holds neither punnet-issue report fails both.
+        var service = await ReportingService.CreateAssemblyEmbedded([new CsvReportType()], Assembly.GetAssembly(typeof(DicTool)), [], null);
+        var reporter = new ZensaRix.Work.PunnetIssue.PissueReporter(folder, service, null);
+        await Assert.ThrowsAsync<InvalidOperationException>(() => reporter.HistorySheet([], "pissues.csv"));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => reporter.PackerTotals([new PackerTotal(11, [(3, 40)])], [], [], "totals.csv"));
     }
 
     private static readonly RecordedWorkReportScope HostScope = new("FARM", new DateTime(2024, 7, 1), new DateTime(2024, 7, 7), [7]);

@@ -67,11 +67,13 @@ public class PissueReporter
         // argument, is the file that was written.
         string path = FileTool.PrepareOutputFilePath(preferredFilename, outfolder, null);
         using var output = new FileStream(path, FileMode.Create, FileAccess.Write);
+        using var errors = new MemoryStream();
 
-        // The generator's result is ignored. A path is returned whether or not generation
-        // succeeded.
+        // A failed generation throws with the generator's reason, so no path is returned for it.
         var result = await reportingService.GenerateReportAsync
-                    (REPORTNAME_PissueHistory, dic, output, null, true);
+                    (REPORTNAME_PissueHistory, dic, output, errors, true);
+        if (!result)
+            throw new InvalidOperationException(System.Text.Encoding.UTF8.GetString(errors.ToArray()));
         return path;
     }
     static IDictionary<string,object> ToDic(PackingPunnetDisplayVM item)
@@ -110,9 +112,12 @@ public class PissueReporter
 
         string path = FileTool.PrepareOutputFilePath(preferredFilename, outfolder, null);
         using var output = new FileStream(path, FileMode.Create, FileAccess.Write);
+        using var errors = new MemoryStream();
 
         var result = await reportingService.GenerateReportAsync
-                    (REPORTNAME_PissuePackerTotals, data, output, null, true);
+                    (REPORTNAME_PissuePackerTotals, data, output, errors, true);
+        if (!result)
+            throw new InvalidOperationException(System.Text.Encoding.UTF8.GetString(errors.ToArray()));
         return path;
     }
 
