@@ -85,5 +85,16 @@ namespace Program.Tests
             Assert.Equal(maxHeight.Baselines["Plums"], fontHeight.Baselines["Plums"], 1);
             Assert.Equal(fontHeight.Baselines["Pears"], fontHeight.Images.Single().Bottom, 1);
         }
+
+        [Fact]
+        public void PageBreakInsideAvoidDoesNotKeepTheBlockWithTheNext()
+        {
+            // one line is left after six: the three-line block goes over, the block before it stays
+            Layout page = Render(string.Concat(Enumerable.Range(1, 5).Select(i => "<fo:block>Line" + i + "</fo:block>")) +
+                "<fo:block page-break-inside='avoid'>Apples</fo:block><fo:block linefeed-treatment='preserve'>Pears\nPlums\nFigs</fo:block>");
+
+            Assert.Contains("Apples", page.Baselines.Keys);
+            Assert.DoesNotContain("Pears", page.Baselines.Keys);
+        }
     }
 }

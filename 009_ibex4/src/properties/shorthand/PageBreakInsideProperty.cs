@@ -7,7 +7,7 @@ using ibex4.logging;
 namespace ibex4.properties.shorthand
 {
   /// <summary>
-  /// Passes zero ids to the base because this override never uses them and sets keep-with-next
+  /// Passes zero ids to the base because this override never uses them and sets keep-together
   /// directly.
   /// </summary>
   internal class PageBreakInsideProperty : PageBreakExpanderProperty
@@ -24,12 +24,12 @@ namespace ibex4.properties.shorthand
     {
 		if ("auto".Equals(s))
 		{
-	        setAttributeIfNotAlreadySet(rc,container,Ids.KEEP_WITH_NEXT,"auto",PrecisionLevels.PAGE_BREAK_INSIDE);
+	        setAttributeIfNotAlreadySet(rc,container,Ids.KEEP_TOGETHER,"auto",PrecisionLevels.PAGE_BREAK_INSIDE);
 		}
 		else if ("avoid".Equals(s))
 		{ 
-	        // "avoid" is expressed by setting keep-with-next to "always".
-	        setAttributeIfNotAlreadySet(rc,container,Ids.KEEP_WITH_NEXT,"always",PrecisionLevels.PAGE_BREAK_INSIDE);
+	        // "avoid" is expressed by setting keep-together to "always".
+	        setAttributeIfNotAlreadySet(rc,container,Ids.KEEP_TOGETHER,"always",PrecisionLevels.PAGE_BREAK_INSIDE);
 	    }
 		else
 		{
