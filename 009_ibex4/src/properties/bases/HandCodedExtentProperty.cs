@@ -19,19 +19,20 @@ namespace ibex4.properties.bases
             if (container is FORegion o_r)
             {
                 ERegionType rt = o_r.getType();
-                // Main and region-before use the parent width; region-after and region-start use
-                // the parent height. Any other region, or a non-region container, gets a length
-                // that only has its units set.
+                // Main, region-start and region-end use the parent width; region-before and
+                // region-after use the parent height. Any other region, or a non-region container,
+                // gets a length that only has its units set.
                 switch (rt)
                 {
                     case (ERegionType.Body):
-                    case (ERegionType.Before):
+                    case (ERegionType.Start):
+                    case (ERegionType.End):
                         {
                             len = getPercentageOfWidthOfParent(container);
                             break;
                         }
                     case (ERegionType.After):
-                    case (ERegionType.Start):
+                    case (ERegionType.Before):
                         {
                             len = getPercentageOfHeightOfParent(container);
                             break;
