@@ -122,7 +122,7 @@ namespace ibex4.layout {
 			if (start_intrusion == 0 && end_intrusion == 0) {
 				return;
 			}
-			String float_attribute = block.get(Ids.WRAP_OPTION).getSpecifiedWithUnits();
+			String float_attribute = block.get(Ids.INTRUSION_DISPLACE).getSpecifiedWithUnits();
 			// Under "auto", reference areas are treated as "block" and everything else as "line".
 			if ("auto".Equals(float_attribute)) {
 				if (block is AReferenceArea) {
