@@ -43,12 +43,12 @@ public class MemoryAppConfig: IAppConfig
     }
 
     /// <summary>
-    /// A missing key throws KeyNotFoundException, and only an unparsable value gives null. The same
-    /// holds for the typed getters below.
+    /// A missing key or an unparsable value gives null. The same holds for the typed getters
+    /// below.
     /// </summary>
     public bool? GetBoolean(string key)
     {
-        if (bool.TryParse(data[key], out var r))
+        if (bool.TryParse(Get(key), out var r))
         {
             return r;
         }
@@ -60,7 +60,7 @@ public class MemoryAppConfig: IAppConfig
     /// </summary>
     public DateTime? GetDateTime(string key)
     {
-        if(DateTime.TryParse(data[key], out var result))
+        if(DateTime.TryParse(Get(key), out var result))
         {
             return result;
         }
@@ -69,7 +69,7 @@ public class MemoryAppConfig: IAppConfig
 
     public DateTimeOffset? GetDateTimeOffset(string key)
     {
-        if(DateTimeOffset.TryParse(data[key], out var result))
+        if(DateTimeOffset.TryParse(Get(key), out var result))
         {
             return result;
         }
@@ -78,7 +78,7 @@ public class MemoryAppConfig: IAppConfig
 
     public decimal? GetDecimal(string key)
     {
-        if(decimal.TryParse(data[key], out var result))
+        if(decimal.TryParse(Get(key), out var result))
         {
             return result;
         }
@@ -87,7 +87,7 @@ public class MemoryAppConfig: IAppConfig
 
     public double? GetDouble(string key)
     {
-        if(double.TryParse(data[key], out var result))
+        if(double.TryParse(Get(key), out var result))
         {
             return result;
         }
@@ -96,7 +96,7 @@ public class MemoryAppConfig: IAppConfig
 
     public int? GetInt32(string key)
     {
-        if(int.TryParse(data[key], out var result))
+        if(int.TryParse(Get(key), out var result))
         {
             return result;
         }
@@ -105,7 +105,7 @@ public class MemoryAppConfig: IAppConfig
 
     public long? GetInt64(string key)
     {
-        if(long.TryParse(data[key], out var result))
+        if(long.TryParse(Get(key), out var result))
         {
             return result;
         }
@@ -114,7 +114,7 @@ public class MemoryAppConfig: IAppConfig
 
     public int[] GetIntArray(string key)
     {
-        var val = data[key];
+        var val = Get(key);
         if(val is null)
         {
             return Array.Empty<int>();
@@ -128,7 +128,7 @@ public class MemoryAppConfig: IAppConfig
 
     public Color GetColor(String key, Color defaultColor)
     {
-        if (int.TryParse(data[key], out var a))
+        if (int.TryParse(Get(key), out var a))
         {
             // Expects a packed ARGB integer, for example -16777216 is opaque black.
             return Color.FromArgb(a);
