@@ -553,9 +553,10 @@ namespace Yummy.Client
 
         public async Task<ResultMessage> DownloadFile(string path, CancellationToken token, IProgress<double> progress)
         {
-            // Creates an empty temp file. On success its path is returned in Message, and the
-            // callers below open it through result.Message.
-            string fileName = Path.GetTempFileName();
+            // The temp file is created only once the response has content. On success its path is
+            // returned in Message, and the callers below open it through result.Message so that it
+            // is deleted when they close it. A failed copy deletes it here.
+            string fileName;
 
             using (HttpClient client = await CreateHttpClientAsync(token).ConfigureAwait(false))
             {
@@ -593,6 +594,7 @@ namespace Yummy.Client
 
                 var canReportProgress = total != -1 && progress != null;
 
+                fileName = Path.GetTempFileName();
                 using (var contentStream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                 using (var fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None, 8192, true))
                 {
@@ -641,6 +643,8 @@ namespace Yummy.Client
                     catch (Exception e)
                     {
                         logger.Error(e);
+                        fileStream.Dispose();
+                        File.Delete(fileName);
                         return ResultMessage.Fail(e.Message);
                     }
                 }
@@ -742,7 +746,7 @@ namespace Yummy.Client
 
             var itemCount = 1;
             var message = "OK";
-            using (FileStream stream = File.OpenRead(result.Message))
+            using (FileStream stream = new FileStream(result.Message, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose))
             {
                 var position = 0L;
                 try
@@ -816,7 +820,7 @@ namespace Yummy.Client
             var szer = Utils.GetSerializer(method);
 
             var items = new List<T>();
-            using (FileStream stream = File.OpenRead(result.Message))
+            using (FileStream stream = new FileStream(result.Message, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose))
             {
                 try
                 {

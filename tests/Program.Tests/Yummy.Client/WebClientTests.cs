@@ -8,6 +8,8 @@ using Yummy.Client.Lists;
 using Yummy.Client.Sales;
 using Yummy.Client.Sync;
 using Yummy.List;
+using Yummy.Packing;
+using Yummy.Serialisation;
 using Yummy.Central;
 using Yummy.Client;
 using Yummy.Client.App;
@@ -122,5 +124,38 @@ public class WebClientTests
         Assert.Equal(["Fresh Market", "Coast Wholesale"], (await customers.GetAllAsync()).Select(a => a.Name));
         await api.StandIns.StopApiAsync();
         Assert.Empty(await customers.GetAllAsync());
+    }
+}
+
+[CollectionDefinition(nameof(OwnTempFolder), DisableParallelization = true)]
+public class OwnTempFolder;
+
+/// <summary>
+/// Downloads with the temp folder pointed at a folder of the test's own, which no other test
+/// writes to while it runs.
+/// </summary>
+[Collection(nameof(OwnTempFolder))]
+public class WebClientDownloadTests
+{
+    [Fact]
+    public async Task DownloadLeavesNoTempFileOnceReadOrFailed()
+    {
+        await using var session = await FarmApiSession.StartAsync();
+        var temp = Directory.CreateTempSubdirectory("yummy-download-").FullName;
+        var given = Environment.GetEnvironmentVariable("TMPDIR");
+        Environment.SetEnvironmentVariable("TMPDIR", temp);
+        try
+        {
+            var read = await session.Client.GetFromDownload<PalletType>("pallet/types", SerializationMethod.JSON, null!, CancellationToken.None);
+            var missing = await session.Client.ProcessFromDownload<PalletType>("no/such/path", SerializationMethod.JSON, _ => Task.CompletedTask, CancellationToken.None);
+
+            Assert.Equal((false, true), (read.Message.StartsWith("Failed at url"), missing.Message.StartsWith("Failed at url")));
+            Assert.Empty(Directory.GetFiles(temp));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TMPDIR", given);
+            Directory.Delete(temp, recursive: true);
+        }
     }
 }
