@@ -90,6 +90,22 @@ public class EmploymentToolsTests
     }
 
     [Fact]
+    public async Task Conditions_ShowsTheErrorWhenAProgressPollFails()
+    {
+        var commander = new Commander { ProgressFailure = new HttpRequestException("The farm server did not answer.") };
+        await using var context = Create(new WorkspaceSource(), commander);
+
+        var tool = context.Render<EmploymentConditionsChange>();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent == "Scan").Click());
+        tool.WaitForElement(".conditions-table-wrap input[type=checkbox]").Change(true);
+        tool.FindAll(".conditions-change select")[2].Change("Level 2");
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent.StartsWith("Confirm and queue")).Click());
+
+        tool.WaitForAssertion(() => Assert.Equal("The farm server did not answer.", tool.Find(".conditions-status").TextContent));
+    }
+
+    [Fact]
     public async Task HostAllocation_PreviewsTheSelectedHomeWorkersOnTheTargetHostAndQueuesThem()
     {
         var source = new WorkspaceSource();
@@ -351,6 +367,8 @@ public class EmploymentToolsTests
         public List<EmploymentConditionsPreviewPayload> QueuedConditions { get; } = [];
         public List<HostAllocationPreviewPayload> QueuedAllocations { get; } = [];
         public bool CanSubmit => true;
+        /// <summary>What each progress poll fails with; nothing unless a test sets it.</summary>
+        public Exception? ProgressFailure { get; init; }
 
         public Task<EmploymentBulkQueueResult> QueueTerminationsAsync(EmploymentTerminationPreviewPayload preview, CancellationToken cancellationToken = default)
         {
@@ -362,7 +380,9 @@ public class EmploymentToolsTests
             Task.FromResult(new EmploymentBulkQueueResult(true, "Queued.", new EmploymentBulkQueuedCommand(Guid.NewGuid(), preview.Items.Count)));
 
         public Task<HostPayRepairCommandProgress> GetBulkProgressAsync(EmploymentBulkQueuedCommand command, long? afterLogId = null, CancellationToken cancellationToken = default) =>
-            Task.FromResult(new HostPayRepairCommandProgress(command.CommandGuid, false, false, "Done.", 1, ["Employee 5 moved."]));
+            ProgressFailure is null
+                ? Task.FromResult(new HostPayRepairCommandProgress(command.CommandGuid, false, false, "Done.", 1, ["Employee 5 moved."]))
+                : Task.FromException<HostPayRepairCommandProgress>(ProgressFailure);
 
         public Task<IReadOnlyList<EmploymentBulkQueuedCommand>> FindActiveBulkTransitionsAsync(CancellationToken cancellationToken = default) =>
             Task.FromResult<IReadOnlyList<EmploymentBulkQueuedCommand>>([]);
