@@ -90,6 +90,22 @@ public class EmploymentToolsTests
     }
 
     [Fact]
+    public async Task Conditions_DropsThePreviewWhenAnotherFieldChangesAfterIt()
+    {
+        await using var context = Create(new WorkspaceSource(), new Commander());
+
+        var tool = context.Render<EmploymentConditionsChange>();
+        tool.WaitForAssertion(() => tool.FindAll("button").Single(button => button.TextContent == "Scan").Click());
+        tool.WaitForElement(".conditions-table-wrap input[type=checkbox]").Change(true);
+        tool.FindAll(".conditions-change select")[2].Change("Level 2");
+        tool.FindAll("button").Single(button => button.TextContent == "Preview").Click();
+        tool.WaitForAssertion(() => Assert.Contains("Confirm and queue", tool.Markup));
+        tool.FindAll(".conditions-change select")[0].Change("whm");
+
+        Assert.DoesNotContain("Confirm and queue", tool.Markup);
+    }
+
+    [Fact]
     public async Task Conditions_ShowsTheErrorWhenAProgressPollFails()
     {
         var commander = new Commander { ProgressFailure = new HttpRequestException("The farm server did not answer.") };
