@@ -81,6 +81,18 @@ public class PickingHistoryTests
         page.WaitForAssertion(() => Assert.Equal([null, 5], cache.DashboardLocations));
     }
 
+    [Fact]
+    public async Task FarmOverview_ShowsTheErrorAndNoSampleFiguresWhenTheCacheFails()
+    {
+        var cache = new HistoryCache { Dashboard = (_, _, _) => throw new HttpRequestException("The farm server did not answer.") };
+        await using var context = Create(cache);
+
+        var page = context.Render<NorraRel.Farm.Pages.FarmOverview>();
+
+        page.WaitForAssertion(() => Assert.Contains("The farm dashboard could not be loaded: The farm server did not answer.", page.Markup));
+        Assert.DoesNotContain("4,810", page.Markup);
+    }
+
     /// <summary>Stands in for the host's picking history cache.</summary>
     private sealed class HistoryCache : IPickingHistoryCache
     {

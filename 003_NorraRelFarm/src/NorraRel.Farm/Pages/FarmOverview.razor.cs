@@ -19,8 +19,8 @@ public partial class FarmOverview : IDisposable
     [Inject] private OrganisationSelectionState OrganisationSelection { get; set; } = default!;
 
     /// <summary>
-    /// Sample data lets the page render straight away and covers the cases where the cache has no
-    /// rows or throws.
+    /// Sample data lets the page render straight away, until the first load returns. A load that
+    /// throws shows an empty dashboard with its error instead.
     /// </summary>
     private FarmOverviewSnapshot snapshot = FarmOverviewSnapshot.Sample();
     /// <summary>
@@ -477,9 +477,11 @@ public partial class FarmOverview : IDisposable
                     .ToArray();
             }
         }
-        catch
+        catch (Exception ex)
         {
-            snapshot = FarmOverviewSnapshot.Sample();
+            var (startDate, endDate) = ResolveDateRange();
+            snapshot = FarmOverviewSnapshot.FromLiveData(FarmOperationalDashboard.Empty(startDate, endDate, ex.Message, selectedLocationId), timeframeMode, selectedLocationId is null)
+                with { OperatingStatus = "Not loaded", OperatingMessage = "The farm dashboard could not be loaded: " + ex.Message };
         }
         finally
         {
