@@ -199,12 +199,14 @@ namespace ibex4.fonts
             _unicode_to_glyph_index.Add(0x25CA, 0xE0);	//	#LOZENGE
             // The angle brackets U+3008 and U+3009 take bytes 0xE1 and 0xF1.
             _unicode_to_glyph_index.Add(0x3008, 0xE1);	//	#LEFT ANGLE BRACKET
-            _unicode_to_glyph_index.Add(0x00AE, 0xE2);	//	#REGISTERED SIGN
-            _unicode_to_glyph_index.Add(0xF87F, 0xE2);	//	#REGISTERED SIGN SERIF
-            _unicode_to_glyph_index.Add(0x00A9, 0xE3);	//	#COPYRIGHT SIGN
-            _unicode_to_glyph_index.Add(0xF87F, 0xE3);	//	#COPYRIGHT SIGN SERIF
-            _unicode_to_glyph_index.Add(0x2122, 0xE4);	//	#TRADE MARK SIGN
-            _unicode_to_glyph_index.Add(0xF87F, 0xE4);	//	#TRADE MARK SIGN SERIF
+            // Bytes 0xE2 to 0xE4 are the sans-serif forms. U+00AE, U+00A9 and U+2122 keep the
+            // serif forms at 0xD2 to 0xD4; the sans-serif forms each have a private-use code point.
+            _unicode_to_glyph_index.TryAdd(0x00AE, 0xE2);	//	#REGISTERED SIGN
+            _unicode_to_glyph_index.Add(0xF8E8, 0xE2);	//	#REGISTERED SIGN SANS SERIF
+            _unicode_to_glyph_index.TryAdd(0x00A9, 0xE3);	//	#COPYRIGHT SIGN
+            _unicode_to_glyph_index.Add(0xF8E9, 0xE3);	//	#COPYRIGHT SIGN SANS SERIF
+            _unicode_to_glyph_index.TryAdd(0x2122, 0xE4);	//	#TRADE MARK SIGN
+            _unicode_to_glyph_index.Add(0xF8EA, 0xE4);	//	#TRADE MARK SIGN SANS SERIF
             _unicode_to_glyph_index.Add(0x2211, 0xE5);	//	#N-ARY SUMMATION
             // Bytes 0xE6 to 0xEF and 0xF3 to 0xFE are the pieces for assembling large parentheses,
             // brackets, braces and integrals. Each piece has its own code point.

@@ -125,6 +125,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SymbolCodePageGivesEachSignItsOwnByte()
+        {
+            Assert.Equal(0x70, ibex4.fonts.CodePage42.getGlyphIndex(0x03C0));
+            // the plain signs take the serif forms, the private-use ones the sans-serif forms
+            Assert.Equal(new[] { 0xD2, 0xD3, 0xD4 }, new[] { 0x00AE, 0x00A9, 0x2122 }.Select(ibex4.fonts.CodePage42.getGlyphIndex));
+            Assert.Equal(new[] { 0xE2, 0xE3, 0xE4 }, new[] { 0xF8E8, 0xF8E9, 0xF8EA }.Select(ibex4.fonts.CodePage42.getGlyphIndex));
+        }
+
+        [Fact]
         public void MachineTrueTypeFontIsLoadedAndEmbedded()
         {
             byte[] bytes = Render(Document("<fo:block font-family='DejaVu Sans'>Plums</fo:block>"));
