@@ -197,10 +197,21 @@ internal class FODocumentImpl_PDF : FODocument_Implementation, IFODocument
 				block.content_ipd = diagnostics.widthMps;
 				CopyAttributesFromCriteria(criteria, block);
 				var current_word = "";
-				// Newlines are not emitted as breaks here, so the last word of one line joins the
-				// first word of the next.
+				var line_number = 0;
 				foreach (var it in lines)
 				{
+					// Each newline ends the word before it and forces a new line, as in the unwrapped
+					// mode.
+					if (line_number++ > 0)
+					{
+						var word = MakeWord(criteria, current_word);
+						if (word != null)
+						{
+							block.push_back(word);
+						}
+						current_word = "";
+						block.push_back(new ibex4.formattingobjects.inline.PCDATA_LineBreak(m_rc));
+					}
 					for (var i = 0; i < it.Length; i++)
 					{
 						var ch = it[i];

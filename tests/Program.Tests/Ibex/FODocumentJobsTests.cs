@@ -125,6 +125,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DoesTextFitWrapsAtEachNewline()
+        {
+            // room for two 14.4pt lines: each newline starts a line, an empty one too
+            FitTestParams box = new FitTestParams { fontFamily = "helvetica", width = "10cm", height = "1.1cm" };
+            FitTestDiagnostics diagnostics = new FitTestDiagnostics();
+
+            Assert.False(new FODocument().DoesTextFit(box, "Apples\nPears\n\nPlums", diagnostics));
+            Assert.Equal(4, diagnostics.lineCount);
+            Assert.Equal(2, diagnostics.numberOfLinesWhichFitVertically);
+        }
+
+        [Fact]
         public void SymbolCodePageGivesEachSignItsOwnByte()
         {
             Assert.Equal(0x70, ibex4.fonts.CodePage42.getGlyphIndex(0x03C0));
