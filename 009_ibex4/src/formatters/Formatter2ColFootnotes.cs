@@ -292,9 +292,11 @@ namespace ibex4.formatters
 
          _helper.LayoutFootnotesIfAny(rc, incoming_stack, pending_footnotes_go_here, (int) ETraitValue.position_anchored_within_block_container_footnotes_cannot_split);
 
-         // This line reads best_attempt unconditionally, so it expects at least one attempt to
-         // have been recorded.
-         region.getFootnoteReferenceArea().retainOnlyFootnotesInSolution(rc, region, best_attempt.footnotes_which_fitted, anchored_footnote_ids, pending_footnotes_go_here);
+         // With no attempt there is no count to keep, so the footnotes stay as they were laid out.
+         if (best_attempt != null)
+         {
+            region.getFootnoteReferenceArea().retainOnlyFootnotesInSolution(rc, region, best_attempt.footnotes_which_fitted, anchored_footnote_ids, pending_footnotes_go_here);
+         }
 
          return final_result;
       }

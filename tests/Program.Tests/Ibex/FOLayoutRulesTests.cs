@@ -205,6 +205,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TwoColumnBodyWithAFootnoteIsLaidOut()
+        {
+            List<Dictionary<string, (double X, double Y)>> pages = Layout(
+                "<fo:block>Apples <fo:footnote><fo:inline>1</fo:inline><fo:footnote-body><fo:block>Note</fo:block></fo:footnote-body></fo:footnote></fo:block>",
+                "<fo:region-body column-count='2'/>");
+
+            Assert.Contains("Apples", pages[0].Keys);
+            Assert.Contains(pages, page => page.ContainsKey("Note"));
+        }
+
+        [Fact]
         public void PageBreakAvoidKeepsTheBlockWithItsNeighbour()
         {
             List<Dictionary<string, (double X, double Y)>> after = Layout(
