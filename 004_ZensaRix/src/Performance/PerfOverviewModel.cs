@@ -65,11 +65,11 @@ public class PerfOverviewModel : BindableBase, IPerfOverview
         var week = YummyWeek.FromDate(WorkDate);
         var sessions = await sessionQuery!.GetSessionsAsync(week.StartDate, week.EndDate);
 
-        // On a failed query the previous lists are left unchanged.
+        // The lists are emptied first, so a failed query does not leave the previous date's sessions listed.
+        TodaySessions.Clear();
+        WeekSessions.Clear();
         if (sessions.Success)
         {
-            TodaySessions.Clear();
-            WeekSessions.Clear();
             foreach (var session in sessions.Result)
             {
                 // Exact DateTime comparison, so a session only counts for today if its WorkDate
