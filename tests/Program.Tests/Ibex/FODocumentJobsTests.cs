@@ -371,5 +371,16 @@ namespace Program.Tests
             Assert.Contains(pdf.GetPage(1).ExperimentalAccess.Paths,
                 path => path.IsFilled && path.FillColor.ToRGBValues() == (1.0, 0.0, 0.0));
         }
+
+        [Fact]
+        public void BackgroundShorthandWithAColourOrRepeatWordInTheImageNameDrawsTheImage()
+        {
+            string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "red-apples-repeat.png");
+            File.WriteAllBytes(file, Convert.FromBase64String(PNG));
+
+            using PdfDocument pdf = PdfDocument.Open(Render(Document("<fo:block background=\"url('" + file + "') no-repeat\">Apples</fo:block>")));
+
+            Assert.Single(pdf.GetPage(1).GetImages());
+        }
     }
 }

@@ -29,11 +29,11 @@ internal class BackgroundProperty : ShortHandPropertyExpander
     public override void createRealProperties(FRenderingContext rc, ObjectWithAttributes container, string? s)
     {
         RegexWrapperFactory factory = rc.getRegexWrapperFactory();
-        // The keyword alternatives are unanchored, so any token containing, for example, "red"
-        // counts as a color.
-        RegexWrapper colors = factory.make(@"black|silver|gray|white|maroon|red|purple|fuchsia|green|lime|navy|olive|blue|teal|aqua|lightgray|lightgrey|pink|orange|magenta|cyan|transparent|yellow|#[0-9a-fA-F]+|rgb\(.*\)");
+        // The color and repeat tests are anchored, so only a whole token counts and a url whose
+        // name holds, for example, "red" or "repeat" reaches the image test.
+        RegexWrapper colors = factory.make(@"^(?:black|silver|gray|white|maroon|red|purple|fuchsia|green|lime|navy|olive|blue|teal|aqua|lightgray|lightgrey|pink|orange|magenta|cyan|transparent|yellow|#[0-9a-fA-F]+|rgb\(.*\))$");
         RegexWrapper colorsICC = factory.make(@"rgb-icc\(.*\)");
-        RegexWrapper repeats = factory.make("repeat-x|repeat-y|no-repeat|repeat");
+        RegexWrapper repeats = factory.make("^(?:repeat-x|repeat-y|no-repeat|repeat)$");
         RegexWrapper image = factory.make("^url\\(\\s*(['|\"]?)(.*)\\1\\s*\\)$");
         RegexWrapper attachment = factory.make("scroll|fixed");
 
@@ -41,8 +41,6 @@ internal class BackgroundProperty : ShortHandPropertyExpander
         {
             if (colors.getIsMatch(str))
             {
-                // Stores the first match only, so the stored value can be a substring of the
-                // token.
                 string? res = colors.execute(str).value(0, 0);
                 if (res != null)
                 {
