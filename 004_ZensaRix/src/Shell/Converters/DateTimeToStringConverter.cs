@@ -91,8 +91,9 @@ namespace ZensaRix.Shell.Converters
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             DateTime tempDate;
-            // A failed parse leaves DateTime.MinValue, which is returned instead of an error.
-            DateTime.TryParse(value.ToString(), out tempDate);
+            // Text that is not a date gives UnsetValue, which the binding reports as a conversion error.
+            if (!DateTime.TryParse(value.ToString(), out tempDate))
+                return System.Windows.DependencyProperty.UnsetValue;
             System.Console.WriteLine("loading date string: {0}", value);
             System.Console.WriteLine("got date: {0}", tempDate.ToString());
             return tempDate;

@@ -89,8 +89,9 @@ namespace ZensaRix.Shell.Converters
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             DateTime tempDate;
-            // Unparsable text yields DateTime.MinValue.
-            DateTime.TryParse(value.ToString(), out tempDate);
+            // Unparsable text gives UnsetValue, which the binding reports as a conversion error.
+            if (!DateTime.TryParse(value.ToString(), out tempDate))
+                return System.Windows.DependencyProperty.UnsetValue;
             return tempDate;
         }
 
