@@ -622,13 +622,15 @@ namespace ibex4.formattingobjects;
 
         /**
          * Split this object
-         * @return The split back part of the object, or null if no split is necessary
+         * @return The leading part, which the caller keeps where it was placed, or null if no split
+         * is necessary; this object keeps the rest and becomes the trailing part
          */
         public BlockLevelNode split(FRenderingContext rc,
                                             AreaStack stack, FORegion region, FSolution best, ExtendedList<object> unpositionedBlocks, int current_column_number)
         {
-            // splitImpl builds the tail, and this node is then marked as a part. Both sizes are
-            // recalculated before borders are dropped, so each part measures its own content.
+            // splitImpl builds the leading part, returned here as tail, and this node, which keeps
+            // the rest, is marked as the tail. Both sizes are recalculated before borders are
+            // dropped, so each part measures its own content.
             BlockLevelNode tail;
             getHasBeenSplit();
             tail = splitImpl(rc, stack, region, best, unpositionedBlocks, current_column_number);
