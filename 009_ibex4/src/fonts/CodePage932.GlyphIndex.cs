@@ -7,7 +7,7 @@ namespace ibex4.fonts
         /// <summary>
         /// Maps Unicode code points to glyph indices; lookups go through getGlyphIndex.
         /// </summary>
-        private static ExtendedMap<int, int> _unicode_to_glyph_index;
+        private static ExtendedMap<int, int> _unicode_to_glyph_index = new();
 
         public static int getGlyphIndex(int code_point)
         {

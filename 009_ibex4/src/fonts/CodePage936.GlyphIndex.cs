@@ -3,7 +3,7 @@ using ibex4.collections;
 namespace ibex4.fonts {
   public abstract partial class CodePage936 {
 
-    private static ExtendedMap<int, int> _unicode_to_glyph_index;
+    private static ExtendedMap<int, int> _unicode_to_glyph_index = new();
     /// <summary>
     /// Returns the glyph index for a Unicode code point; unmapped code points give glyph zero.
     /// </summary>

@@ -14,7 +14,7 @@ public abstract partial class CodePage949
     /// <summary>
     /// Shared by all callers; getGlyphIndex only reads it.
     /// </summary>
-    private static ExtendedMap<int, int> _unicode_to_glyph_index;
+    private static ExtendedMap<int, int> _unicode_to_glyph_index = new();
 
     /*
      * Gets the glyph index for the provided unicode code point

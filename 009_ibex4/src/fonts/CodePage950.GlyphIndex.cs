@@ -8,7 +8,7 @@ namespace ibex4.fonts;
 /// </summary>
 public abstract partial class CodePage950
 {
-	static ExtendedMap<int, int> _unicode_to_glyph_index;
+	static ExtendedMap<int, int> _unicode_to_glyph_index = new();
 	/// <summary>
 	/// Code points with no entry in the map return glyph index 0 rather than throwing.
 	/// </summary>

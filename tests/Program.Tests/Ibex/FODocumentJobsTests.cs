@@ -146,6 +146,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EastAsianCodePagesGiveGlyphZeroForACodePointWithNoEntry()
+        {
+            Assert.Equal(new[] { 0, 0, 0, 0 }, new[] {
+                ibex4.fonts.CodePage932.getGlyphIndex(0x4E00), ibex4.fonts.CodePage936.getGlyphIndex(0x4E00),
+                ibex4.fonts.CodePage949.getGlyphIndex(0xAC00), ibex4.fonts.CodePage950.getGlyphIndex(0x4E00) });
+        }
+
+        [Fact]
         public void MachineTrueTypeFontIsLoadedAndEmbedded()
         {
             byte[] bytes = Render(Document("<fo:block font-family='DejaVu Sans'>Plums</fo:block>"));
